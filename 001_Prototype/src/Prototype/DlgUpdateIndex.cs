@@ -1,0 +1,228 @@
+using System;
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Controls;
+using Prototype.Business.Model.Config;
+using Prototype.Business.Model.Item;
+
+namespace Prototype
+{
+    /// <summary>
+    /// Interaction logic for DlgUpdateIndex.xaml
+    /// </summary>
+    public sealed partial class DlgUpdateIndex : Window
+    {
+        private TreeNode2 selectItem = null;
+        private UCtrBuilderWorkspace builderWs = null;
+        private List<TreeNode2> moveToItemList = null;
+        private TreeNode2 equalParent = null;
+        private TreeNode2 higherParent = null;
+
+        public DlgUpdateIndex(Window parent, UCtrBuilderWorkspace builderWs,
+                TreeNode2 selItem)
+                : base()
+        {
+            this.InitializeComponent();
+            this.ResizeMode = ResizeMode.NoResize;
+            this.Owner = parent;
+            this.builderWs = builderWs;
+            this.selectItem = selItem;
+            this.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+
+            this.moveToItemList = new List<TreeNode2>();
+
+            // Create the values for parent items in this dialog
+            FillInBuilderItems();
+        }
+
+        /// <summary>
+        /// Fills moveToItemList with the selected node's siblings of the same type, leaving out the
+        /// node itself. equalParent becomes the sibling right after the node, and higherParent the
+        /// sibling right before it.
+        /// </summary>
+        private void FillInBuilderItems()
+        {
+            this.moveToItemList.Clear();
+            this.indexNameBox.Text = this.selectItem.Text;
+            // Assumes the node has an owner; a root node would throw here.
+            TreeNode2 holder = this.selectItem.Owner();
+            bool flag = false;
+            int a = 0;
+            for ( ; a < holder.ChildList.Count; a++)
+            {
+                TreeNode2 bi = holder.ChildList[a];
+                bool flag2 = bi.NodeType() != this.selectItem.NodeType();
+                if (flag2)
+                {
+                    continue;
+                }
+                bool flag3 = bi.Equals(this.selectItem);
+                if (flag3)
+                {
+                    flag = true;
+                    bool flag4 = this.moveToItemList.Count > 0;
+                    if (flag4)
+                    {
+                        this.higherParent = this.moveToItemList[this.moveToItemList.Count - 1];
+                    }
+                }
+                else
+                {
+                    this.moveToItemList.Add(bi);
+                    bool flag5 = flag;
+                    if (flag5)
+                    {
+                        this.equalParent = bi;
+                        flag = false;
+                    }
+                    else
+                    {
+                        // The sibling right after the node is not added to the first list, since
+                        // it matches the Before mode that starts checked, where moving before it
+                        // would change nothing.
+                        this.positionCombo.Items.Add(bi.Text);
+                    }
+                }
+            }
+        }
+        // If no location has been selected, show a warning
+        private bool locationNotSelected()
+        {
+            // Index 0 is treated as nothing selected, so the first entry in the list can never be
+            // chosen.
+            bool flag = this.positionCombo.SelectedIndex <= 0;
+            bool result;
+            if (flag)
+            {
+                MessageDialog.ShowInformation(RString.TIP_SELECT_LOCATION);
+                this.positionCombo.Focus();
+                result = false;
+            }
+            else
+            {
+                result = true;
+            }
+            return result;
+        }
+        private void btnSave_Click(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                bool flag = !locationNotSelected();
+                if (flag)
+                {
+                    return;
+                }
+                TreeNode2 toPosition = this.findSelectedLocation();
+                // true means place the node after the target, and false means before it.
+                bool flag2 = this.builderWs.SubmitNodeMove(this.selectItem, toPosition, this.afterRadio.IsChecked.GetValueOrDefault() == true && this.afterRadio.IsChecked.HasValue);
+                if (flag2)
+                {
+                    this.Close();
+                }
+            }
+            finally
+            {
+            }
+        }
+        private void btnCancel_Click(object sender, RoutedEventArgs e)
+        {
+            DialogResult = new bool?(false);
+        }
+        private void window_loaded(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+            }
+            catch
+            {
+            }
+        }
+
+        /// <summary>
+        /// In After mode the sibling just before the node is hidden, because moving after it would
+        /// change nothing.
+        /// </summary>
+        private void RadioParentLocs(object sender, RoutedEventArgs e)
+        {
+            bool flag = this.moveToItemList == null;
+            if (flag)
+            {
+                return;
+            }
+            this.positionCombo.Items.Clear();
+            int i = 0;
+            while (i < this.moveToItemList.Count)
+            {
+                TreeNode2 bi = this.moveToItemList[i];
+                bool flag2 = this.higherParent != null && bi.Equals(this.higherParent);
+                if (!flag2)
+                {
+                    this.positionCombo.Items.Add(bi.Text);
+                }
+                i++;
+            }
+        }
+
+        private void RadioEqualLocs(object sender, RoutedEventArgs e)
+        {
+            bool flag = this.moveToItemList == null;
+            if (flag)
+            {
+                return;
+            }
+            this.positionCombo.Items.Clear();
+            int i = 0;
+            while (i < this.moveToItemList.Count)
+            {
+                TreeNode2 bi = this.moveToItemList[i];
+                bool flag2 = this.equalParent != null && bi.Equals(this.equalParent);
+                if (!flag2)
+                {
+                    this.positionCombo.Items.Add(bi.Text);
+                }
+                i++;
+            }
+        }
+
+        /// <summary>
+        /// Turns the combo index back into a node. It skips the same sibling the current mode
+        /// hides, so the positions line up with the visible list. It returns null when no entry
+        /// matches.
+        /// </summary>
+        private TreeNode2 findSelectedLocation()
+        {
+            int findIndex = this.positionCombo.SelectedIndex;
+            TreeNode2 retItem = null;
+            int x = -1;
+            for (int i = 0; i < this.moveToItemList.Count; i++)
+            {
+                TreeNode2 bi = this.moveToItemList[i];
+                if (this.beforeRadio.IsChecked.GetValueOrDefault() == true && this.beforeRadio.IsChecked.HasValue)
+                {
+                    bool flag = this.equalParent != null && bi.Equals(this.equalParent);
+                    if (flag)
+                    {
+                        continue;
+                    }
+                }
+                else
+                {
+                    bool flag2 = this.higherParent != null && bi.Equals(this.higherParent);
+                    if (flag2)
+                    {
+                        continue;
+                    }
+                }
+                x++;
+                bool flag3 = x == findIndex;
+                if (flag3)
+                {
+                    retItem = bi;
+                    break;
+                }
+            }
+            return retItem;
+        }
+    }
+}

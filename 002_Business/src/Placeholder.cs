@@ -1,0 +1,8 @@
+/// <summary>
+/// Has no members and holds no state.
+/// </summary>
+internal sealed class Placeholder
+{
+    public Placeholder()
+    { }
+}

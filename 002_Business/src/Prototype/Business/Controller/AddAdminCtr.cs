@@ -1,0 +1,794 @@
+using Prototype.Business.Model.Data;
+using Prototype.Business.Model.Lib;
+using Prototype.Business.Model.Mapping;
+using Prototype.Business.Model.Transport;
+using Prototype.Data.SysUser;
+using System;
+using System.Collections.Generic;
+
+namespace Prototype.Business.Controller
+{
+    /// <summary>
+    /// Application Controller
+    /// </summary>
+    public class AddAdminCtr : IRequestProcessor
+    {
+        public AddAdminCtr()
+        {
+
+        }
+
+        /// <summary>
+        /// Dispatches on the posted event name; any name not listed here throws, so a new button
+        /// must get its own branch. "success" only sets a local status and writes nothing to the
+        /// response.
+        /// </summary>
+        public void ProcessRequest(RequestReader request)
+        {
+            // Initialize Variables
+            string procStatus = null;
+            string eventName = request.eventName;
+
+            if (TextOption.TextEquals(eventName, "success"))
+            {
+                procStatus = "success";
+            }
+            else if (TextOption.TextEquals(eventName, "btnADD"))
+            {
+                this.AddApplication(request);
+            }
+            else if (TextOption.TextEquals(eventName, "btnADDMultiple"))
+            {
+                this.AddMultipleApplication(request);
+            }
+            else if (TextOption.TextEquals(eventName, "btnADDLIST"))
+            {
+                this.AddApplicationList(request);
+            }
+            else if (TextOption.TextEquals(eventName, "btnUPDATE"))
+            {
+                this.UpdateApplication(request);
+            }
+            else
+            {
+                // To prompt to user that the requested operation cannot be completed
+                throw new Exception("Event not supported");
+            }
+        }
+
+        /// <summary>
+        /// Adds one application in a single transaction, then tries to create its physical folder,
+        /// then writes the audit event. The new key is put on the response before anything runs, so
+        /// the caller sees it even when the insert fails.
+        /// </summary>
+        private void AddApplication(RequestReader request)
+        {
+            // new record pk
+            string nPK = TextOption.Get34BitGUID();
+            request.Response.SetProperty("pk", nPK);
+
+            // Get Attribute Value
+            string appName = request.GetAttributeValue("txtAppName");
+            string appNumber = request.GetAttributeValue("txtAppNumber");
+            string relPath = request.GetAttributeValue("txtPGPath");
+            string indicationID = request.GetAttributeValue("slctIndication");
+            string repoID = request.GetAttributeValue("slctRepo");
+            string prodFamilyID = request.GetAttributeValue("slctProdFamily");
+            string prodID = request.GetAttributeValue("slctProd");
+            string createFolder = request.GetAttributeValue("cboxCreateFolder");
+            createFolder = HrefOptions.PathTrim(createFolder);
+            // bool.Parse throws on a missing or non-boolean value, and that happens before any
+            // transaction is opened.
+            bool activeVal = bool.Parse(request.GetAttributeValue("slctActive"));
+            string pbkey = request.GetAttributeValue("publishkey");
+
+            // Instantiate Class Controller
+            DSApplication dsApplication = new DSApplication(request.DatastoreDB);
+
+            // Datastore routine
+            int instRecords = 0;
+
+            try
+            {
+                // Start database transaction
+                request.DatastoreDB.StartTransaction();
+
+                // Insert Defined Records
+                instRecords = dsApplication.InsertRecord(nPK, appNumber,
+                    relPath, appName, prodID, createFolder, indicationID,
+                    repoID, prodFamilyID, activeVal, request.session.UserName, pbkey);
+
+                // Update Writable to true
+                instRecords = dsApplication.UpdateWritable(nPK, true, request.session.UserName);
+
+                // Commit database transaction
+                request.DatastoreDB.CommitTransaction();
+
+                // Folder creation runs only after the commit, and its errors are swallowed, so a
+                // missing or failed folder never undoes the saved record.
+                try
+                {
+                    // Create Physical Folder
+                    DSRepository dsRepository = new DSRepository(request.DatastoreDB);
+                    // The repository here is looked up with the product ID rather than the
+                    // repository ID read above.
+                    dsRepository = dsRepository.LoadRecord(prodID);
+                    string folderPath = PathOptions.Combine(dsRepository.RepoPath, createFolder);
+
+                    // Creates the folder only when the combined path stays under the repository
+                    // root, so a folder name that climbs out of it with ".." is skipped without
+                    // any error.
+                    if (IsInsideFolder(dsRepository.RepoPath, folderPath))
+                    {
+                        // Verify if path exists
+                        bool vfolder = FileSystemOptions.VerifyFolderExists(folderPath);
+                        if (!vfolder)
+                        {
+                            // Create Folder
+                            FileSystemOptions.CreateFolder(folderPath);
+                        }
+                    }
+
+                }
+                catch (Exception) { }
+
+            }
+            catch (Exception ex)
+            {
+                // Rollback database transaction
+                request.DatastoreDB.RollbackTransaction();
+                // Rethrowing with "throw ex" resets the stack trace to this line.
+                throw ex;
+            }
+
+            /* Response */
+            request.Response.SetRecordsAffected(instRecords);
+            // The arguments are passed by position and do not line up with the parameter names of
+            // the overload they reach, so the audit labels follow position. For example, relPath
+            // lands in nAppName and is recorded as "Application Name".
+            this.SendApplicationNotification(request, nPK, appNumber,
+                relPath, appName, prodID, createFolder, indicationID,
+                repoID, prodFamilyID, activeVal);
+            request.Response.SetStatusAsSuccess(string.Empty);
+        }
+
+        /// <summary>
+        /// Same insert as AddApplication, but it skips the writable flag and the folder creation,
+        /// and the affected count comes from the insert alone.
+        /// </summary>
+        private void AddMultipleApplication(RequestReader request)
+        {
+            // new record pk
+            string nPK = TextOption.Get34BitGUID();
+            request.Response.SetProperty("pk", nPK);
+
+            // Get Attribute Value
+            string appName = request.GetAttributeValue("txtAppName");
+            string appNumber = request.GetAttributeValue("txtAppNumber");
+            string relPath = request.GetAttributeValue("txtPGPath");
+            string indicationID = request.GetAttributeValue("slctIndication");
+            string repoID = request.GetAttributeValue("slctRepo");
+            string prodFamilyID = request.GetAttributeValue("slctProdFamily");
+            string prodID = request.GetAttributeValue("slctProd");
+            string createFolder = request.GetAttributeValue("cboxCreateFolder");
+            createFolder = HrefOptions.PathTrim(createFolder);
+            bool activeVal = bool.Parse(request.GetAttributeValue("slctActive"));
+            string pbkey = request.GetAttributeValue("publishkey");
+
+            // Instantiate Class Controller
+            DSApplication dsApplication = new DSApplication(request.DatastoreDB);
+
+            // Datastore routine
+            int instRecords = 0;
+
+            try
+            {
+                // Start database transaction
+                request.DatastoreDB.StartTransaction();
+
+                // Insert Defined Records
+                instRecords = dsApplication.InsertRecord(nPK, appNumber,
+                    relPath, appName, prodID, createFolder, indicationID,
+                    repoID, prodFamilyID, activeVal, request.session.UserName, pbkey);
+
+                // Commit database transaction
+                request.DatastoreDB.CommitTransaction();
+            }
+            catch (Exception ex)
+            {
+                // Rollback database transaction
+                request.DatastoreDB.RollbackTransaction();
+                throw ex;
+            }
+
+            /* Response */
+            request.Response.SetRecordsAffected(instRecords);
+            this.SendMultipleApplicationNotification(request, nPK, appNumber,
+                relPath, appName, prodID, createFolder, indicationID,
+                repoID, prodFamilyID, activeVal);
+            request.Response.SetStatusAsSuccess(string.Empty);
+        }
+
+        /// <summary>
+        /// Edits an existing application. The stored record is loaded before the edit so the audit
+        /// trail can record the old values beside the new ones.
+        /// </summary>
+        private void UpdateApplication(RequestReader request)
+        {
+            // Get Attribute Value
+            string appPK = request.GetAttributeValue("pk");
+            string appNumber = request.GetAttributeValue("txtAppNumber");
+            string relPath = request.GetAttributeValue("txtPGPath");
+            string indicationID = request.GetAttributeValue("slctIndication");
+            string repoID = request.GetAttributeValue("slctRepo");
+            string prodFamilyID = request.GetAttributeValue("slctProdFamily");
+            string createFolder = request.GetAttributeValue("cboxCreateFolder");
+            createFolder = HrefOptions.PathTrim(createFolder);
+            bool activeVal = bool.Parse(request.GetAttributeValue("slctActive"));
+            string pbkey = request.GetAttributeValue("publishkey");
+
+            // Instantiate Class Controller
+            DSApplication dsApplication = new DSApplication(request.DatastoreDB);
+            // This load must stay ahead of EditRecord; after the edit it would return the new
+            // values and every audit entry would show no change.
+            DSApplication preAppVal = dsApplication.LoadRecord(appPK);
+
+            // Datastore routine
+            int instRecords = 0;
+
+            try
+            {
+                // Start database transaction
+                request.DatastoreDB.StartTransaction();
+
+                // Edit Defined Records
+                instRecords = dsApplication.EditRecord(appPK, appNumber,
+                    relPath, indicationID, repoID, prodFamilyID,
+                    createFolder, activeVal, request.session.UserName, pbkey);
+
+                // Commit database transaction
+                request.DatastoreDB.CommitTransaction();
+
+                try
+                {
+                    // Create Physical Folder
+                    DSRepository dsRepository = new DSRepository(request.DatastoreDB);
+                    // The folder is placed under the repository the application had before this
+                    // edit, even if the edit changes the repository.
+                    dsRepository = dsRepository.LoadRecord(preAppVal.RepoID);
+                    string folderPath = PathOptions.Combine(dsRepository.RepoPath, createFolder);
+
+                    if (IsInsideFolder(dsRepository.RepoPath, folderPath))
+                    {
+                        // Verify if path exists
+                        bool vfolder = FileSystemOptions.VerifyFolderExists(folderPath);
+                        if (!vfolder)
+                        {
+                            // Create Folder
+                            FileSystemOptions.CreateFolder(folderPath);
+                        }
+                    }
+
+                }
+                catch (Exception) { }
+            }
+            catch (Exception ex)
+            {
+                // Rollback database transaction
+                request.DatastoreDB.RollbackTransaction();
+                throw ex;
+            }
+
+            /* Response */
+            request.Response.SetRecordsAffected(instRecords);
+            this.SendApplicationNotification(request, preAppVal, appPK,
+                appNumber, relPath, createFolder,
+                indicationID, repoID, prodFamilyID, activeVal);
+            request.Response.SetStatusAsSuccess(string.Empty);
+        }
+
+        /// <summary>
+        /// Adds appCount applications from suffixed fields (_0, _1, ...). Each item commits on its
+        /// own, so a failed item does not roll back the ones before it. A zero, or text that
+        /// TextOption.GetIntFromText turns into zero, adds nothing and still reports success.
+        /// </summary>
+        private void AddApplicationList(RequestReader request)
+        {
+            // Number of applications sent
+            int appCount = TextOption.GetIntFromText(request.GetAttributeValue("appCount"));
+            int successCount = 0;
+            int failedCount = 0;
+
+            for (int i = 0; i < appCount; i++)
+            {
+                // Add single application
+                bool added = this.AddApplicationItem(request, i);
+                if (added)
+                {
+                    successCount++;
+                }
+                else
+                {
+                    failedCount++;
+                }
+
+                string suffix = "_" + i.ToString();
+                // The per-item status is "True" or "False", using bool.ToString.
+                request.Response.SetProperty("status" + suffix, added.ToString());
+            }
+
+            /* Response */
+            request.Response.SetProperty("successCount", successCount.ToString());
+            request.Response.SetProperty("failedCount", failedCount.ToString());
+            // Only the successful items count as affected records; the overall status is success
+            // even when every item failed.
+            request.Response.SetRecordsAffected(successCount);
+            request.Response.SetStatusAsSuccess(string.Empty);
+        }
+
+        /// <summary>
+        /// Adds one batch item and returns whether its insert committed. Every exception is caught,
+        /// and its message is put in "error_&lt;index&gt;" instead of being thrown, so the batch
+        /// loop always runs to the end.
+        /// </summary>
+        private bool AddApplicationItem(RequestReader request, int index)
+        {
+            bool added = false;
+            string suffix = "_" + index.ToString();
+
+            try
+            {
+                // new record pk
+                string nPK = TextOption.Get34BitGUID();
+                request.Response.SetProperty("pk" + suffix, nPK);
+
+                // Get Attribute Value
+                string appName = request.GetAttributeValue("txtAppName" + suffix);
+                string appNumber = request.GetAttributeValue("txtAppNumber" + suffix);
+                string relPath = request.GetAttributeValue("txtPGPath" + suffix);
+                string indicationID = request.GetAttributeValue("slctIndication" + suffix);
+                string repoID = request.GetAttributeValue("slctRepo" + suffix);
+                string prodFamilyID = request.GetAttributeValue("slctProdFamily" + suffix);
+                string prodID = request.GetAttributeValue("slctProd" + suffix);
+                string createFolder = request.GetAttributeValue("cboxCreateFolder" + suffix);
+                createFolder = HrefOptions.PathTrim(createFolder);
+                bool activeVal = bool.Parse(request.GetAttributeValue("slctActive" + suffix));
+                // Batch items are always stored with an empty publish key.
+                string pbkey = string.Empty;
+
+                // Instantiate Class Controller
+                DSApplication dsApplication = new DSApplication(request.DatastoreDB);
+
+                // Datastore routine
+                int instRecords = 0;
+
+                try
+                {
+                    // Start database transaction
+                    request.DatastoreDB.StartTransaction();
+
+                    // Insert Defined Records
+                    instRecords = dsApplication.InsertRecord(nPK, appNumber,
+                        relPath, appName, prodID, createFolder, indicationID,
+                        repoID, prodFamilyID, activeVal, request.session.UserName, pbkey);
+
+                    // Commit database transaction
+                    request.DatastoreDB.CommitTransaction();
+                    // Set only after the commit, so a later failure in the notification cannot
+                    // turn a saved item into a reported failure.
+                    added = true;
+                }
+                catch (Exception ex)
+                {
+                    // Rollback database transaction
+                    request.DatastoreDB.RollbackTransaction();
+                    throw ex;
+                }
+
+                this.SendApplicationItemNotification(request, nPK, appNumber,
+                    relPath, appName, prodID, createFolder, indicationID,
+                    repoID, prodFamilyID, activeVal);
+            }
+            catch (Exception ex)
+            {
+                request.Response.SetProperty("error" + suffix, "Error: " + ex.Message);
+            }
+
+            return added;
+        }
+
+        /// <summary>
+        /// Writes an "Add Application" audit event plus one detail row per field. All errors are
+        /// swallowed, and audit rows are rolled back without affecting the already committed
+        /// application.
+        /// </summary>
+        private void SendApplicationNotification(RequestReader request,
+            string pk, string nAppName, string nRelPath,
+            string nAppNumber, string nRepoID, string nBasePath,
+            string nProdFamID, string nProdID, string nIndicationID,
+            bool nActive)
+        {
+            try
+            {
+                // Instantiate data class
+                DSEvent dsEvent = new DSEvent(request.DatastoreDB);
+                DSEventDet dsEventDet = new DSEventDet(request.DatastoreDB);
+                DSBASections dsBASections = new DSBASections(request.DatastoreDB);
+                // The dictionary is loaded but never read here; it still costs one query.
+                Dictionary<string, string> dictDSbasection = dsBASections.GetAllDataDictionary();
+
+                DSRepository dsRepo = new DSRepository(request.DatastoreDB);
+                DSProductFamily dsProdFam = new DSProductFamily(request.DatastoreDB);
+                DSProduct dsProduct = new DSProduct(request.DatastoreDB);
+                DSIndication dsIndication = new DSIndication(request.DatastoreDB);
+                // Each display name comes from loading the record for the given ID. The audit
+                // takes the repository name, not its path, for "Repository Path".
+                dsRepo = dsRepo.LoadRecord(nRepoID);
+                dsProdFam = dsProdFam.LoadRecord(nProdFamID);
+                dsProduct = dsProduct.LoadRecord(nProdID);
+                dsIndication = dsIndication.LoadRecord(nIndicationID);
+
+                // Instantiate class
+                string eve_pk = TextOption.Get34BitGUID();
+                string evename = "Add Application";
+
+                // This is a separate transaction from the data change, so an audit failure never
+                // reaches the caller.
+                try
+                {
+                    // Start database transaction
+                    request.DatastoreDB.StartTransaction();
+
+                    // Insert Event Summary Data
+                    int instRecords = dsEvent.InsertRecord(eve_pk,
+                        request.session.UserID, request.session.UserName,
+                        request.session.IPAddress, request.session.SessionID,
+                        DateTime.Now, DateTime.Now, "Source Application", evename, "Administration",
+                        nAppName, "Application", "General Information",
+                        pk, string.Empty,
+                        string.Empty, request.session.UserName);
+
+                    // Insert property changed
+                    this.InsertEventProperty(dsEventDet, eve_pk,
+                        request.session.UserName, string.Empty,
+                        nAppName, "Application Name");
+                    this.InsertEventProperty(dsEventDet, eve_pk,
+                        request.session.UserName, string.Empty,
+                        nRelPath, "Relative Path");
+                    this.InsertEventProperty(dsEventDet, eve_pk,
+                        request.session.UserName, string.Empty,
+                        nAppNumber, "Application Number");
+                    this.InsertEventProperty(dsEventDet, eve_pk,
+                        request.session.UserName, string.Empty,
+                        dsRepo.RepoName, "Repository Path");
+                    this.InsertEventProperty(dsEventDet, eve_pk,
+                        request.session.UserName, string.Empty,
+                        nBasePath, "Physical Folder Name");
+                    this.InsertEventProperty(dsEventDet, eve_pk,
+                        request.session.UserName, string.Empty,
+                        dsProdFam.ProdFamilyName, "Product Family");
+                    this.InsertEventProperty(dsEventDet, eve_pk,
+                        request.session.UserName, string.Empty,
+                        dsProduct.ProdName, "Product");
+                    this.InsertEventProperty(dsEventDet, eve_pk,
+                        request.session.UserName, string.Empty,
+                        dsIndication.IndicationName, "Indication");
+                    this.InsertEventProperty(dsEventDet, eve_pk,
+                        request.session.UserName, string.Empty,
+                        TextOption.GetTransText(nActive.ToString()), "Is Active");
+                    // Commit database transaction
+                    request.DatastoreDB.CommitTransaction();
+                }
+                catch
+                {
+                    // Rollback database transaction
+                    request.DatastoreDB.RollbackTransaction();
+                }
+            }
+            catch
+            {
+            }
+        }
+
+        /// <summary>
+        /// Same audit as SendApplicationNotification, used by the multiple-add path.
+        /// </summary>
+        private void SendMultipleApplicationNotification(RequestReader request,
+            string pk, string nAppName, string nRelPath,
+            string nAppNumber, string nRepoID, string nBasePath,
+            string nProdFamID, string nProdID, string nIndicationID,
+            bool nActive)
+        {
+            try
+            {
+                // Instantiate data class
+                DSEvent dsEvent = new DSEvent(request.DatastoreDB);
+                DSEventDet dsEventDet = new DSEventDet(request.DatastoreDB);
+                DSBASections dsBASections = new DSBASections(request.DatastoreDB);
+                Dictionary<string, string> dictDSbasection = dsBASections.GetAllDataDictionary();
+
+                DSRepository dsRepo = new DSRepository(request.DatastoreDB);
+                DSProductFamily dsProdFam = new DSProductFamily(request.DatastoreDB);
+                DSProduct dsProduct = new DSProduct(request.DatastoreDB);
+                DSIndication dsIndication = new DSIndication(request.DatastoreDB);
+                dsRepo = dsRepo.LoadRecord(nRepoID);
+                dsProdFam = dsProdFam.LoadRecord(nProdFamID);
+                dsProduct = dsProduct.LoadRecord(nProdID);
+                dsIndication = dsIndication.LoadRecord(nIndicationID);
+
+                // Instantiate class
+                string eve_pk = TextOption.Get34BitGUID();
+                string evename = "Add Application";
+
+                try
+                {
+                    // Start database transaction
+                    request.DatastoreDB.StartTransaction();
+
+                    // Insert Event Summary Data
+                    int instRecords = dsEvent.InsertRecord(eve_pk,
+                        request.session.UserID, request.session.UserName,
+                        request.session.IPAddress, request.session.SessionID,
+                        DateTime.Now, DateTime.Now, "Source Application", evename, "Administration",
+                        nAppName, "Application", "General Information",
+                        pk, string.Empty,
+                        string.Empty, request.session.UserName);
+
+                    // Insert property changed
+                    this.InsertEventProperty(dsEventDet, eve_pk,
+                        request.session.UserName, string.Empty,
+                        nAppName, "Application Name");
+                    this.InsertEventProperty(dsEventDet, eve_pk,
+                        request.session.UserName, string.Empty,
+                        nRelPath, "Relative Path");
+                    this.InsertEventProperty(dsEventDet, eve_pk,
+                        request.session.UserName, string.Empty,
+                        nAppNumber, "Application Number");
+                    this.InsertEventProperty(dsEventDet, eve_pk,
+                        request.session.UserName, string.Empty,
+                        dsRepo.RepoName, "Repository Path");
+                    this.InsertEventProperty(dsEventDet, eve_pk,
+                        request.session.UserName, string.Empty,
+                        nBasePath, "Physical Folder Name");
+                    this.InsertEventProperty(dsEventDet, eve_pk,
+                        request.session.UserName, string.Empty,
+                        dsProdFam.ProdFamilyName, "Product Family");
+                    this.InsertEventProperty(dsEventDet, eve_pk,
+                        request.session.UserName, string.Empty,
+                        dsProduct.ProdName, "Product");
+                    this.InsertEventProperty(dsEventDet, eve_pk,
+                        request.session.UserName, string.Empty,
+                        dsIndication.IndicationName, "Indication");
+                    this.InsertEventProperty(dsEventDet, eve_pk,
+                        request.session.UserName, string.Empty,
+                        TextOption.GetTransText(nActive.ToString()), "Is Active");
+                    // Commit database transaction
+                    request.DatastoreDB.CommitTransaction();
+                }
+                catch
+                {
+                    // Rollback database transaction
+                    request.DatastoreDB.RollbackTransaction();
+                }
+            }
+            catch
+            {
+            }
+        }
+
+        /// <summary>
+        /// Same audit as SendApplicationNotification, used for each batch item.
+        /// </summary>
+        private void SendApplicationItemNotification(RequestReader request,
+            string pk, string nAppName, string nRelPath,
+            string nAppNumber, string nRepoID, string nBasePath,
+            string nProdFamID, string nProdID, string nIndicationID,
+            bool nActive)
+        {
+            try
+            {
+                // Instantiate data class
+                DSEvent dsEvent = new DSEvent(request.DatastoreDB);
+                DSEventDet dsEventDet = new DSEventDet(request.DatastoreDB);
+                DSBASections dsBASections = new DSBASections(request.DatastoreDB);
+                Dictionary<string, string> dictDSbasection = dsBASections.GetAllDataDictionary();
+
+                DSRepository dsRepo = new DSRepository(request.DatastoreDB);
+                DSProductFamily dsProdFam = new DSProductFamily(request.DatastoreDB);
+                DSProduct dsProduct = new DSProduct(request.DatastoreDB);
+                DSIndication dsIndication = new DSIndication(request.DatastoreDB);
+                dsRepo = dsRepo.LoadRecord(nRepoID);
+                dsProdFam = dsProdFam.LoadRecord(nProdFamID);
+                dsProduct = dsProduct.LoadRecord(nProdID);
+                dsIndication = dsIndication.LoadRecord(nIndicationID);
+
+                // Instantiate class
+                string eve_pk = TextOption.Get34BitGUID();
+                string evename = "Add Application";
+
+                try
+                {
+                    // Start database transaction
+                    request.DatastoreDB.StartTransaction();
+
+                    // Insert Event Summary Data
+                    int instRecords = dsEvent.InsertRecord(eve_pk,
+                        request.session.UserID, request.session.UserName,
+                        request.session.IPAddress, request.session.SessionID,
+                        DateTime.Now, DateTime.Now, "Source Application", evename, "Administration",
+                        nAppName, "Application", "General Information",
+                        pk, string.Empty,
+                        string.Empty, request.session.UserName);
+
+                    // Insert property changed
+                    this.InsertEventProperty(dsEventDet, eve_pk,
+                        request.session.UserName, string.Empty,
+                        nAppName, "Application Name");
+                    this.InsertEventProperty(dsEventDet, eve_pk,
+                        request.session.UserName, string.Empty,
+                        nRelPath, "Relative Path");
+                    this.InsertEventProperty(dsEventDet, eve_pk,
+                        request.session.UserName, string.Empty,
+                        nAppNumber, "Application Number");
+                    this.InsertEventProperty(dsEventDet, eve_pk,
+                        request.session.UserName, string.Empty,
+                        dsRepo.RepoName, "Repository Path");
+                    this.InsertEventProperty(dsEventDet, eve_pk,
+                        request.session.UserName, string.Empty,
+                        nBasePath, "Physical Folder Name");
+                    this.InsertEventProperty(dsEventDet, eve_pk,
+                        request.session.UserName, string.Empty,
+                        dsProdFam.ProdFamilyName, "Product Family");
+                    this.InsertEventProperty(dsEventDet, eve_pk,
+                        request.session.UserName, string.Empty,
+                        dsProduct.ProdName, "Product");
+                    this.InsertEventProperty(dsEventDet, eve_pk,
+                        request.session.UserName, string.Empty,
+                        dsIndication.IndicationName, "Indication");
+                    this.InsertEventProperty(dsEventDet, eve_pk,
+                        request.session.UserName, string.Empty,
+                        TextOption.GetTransText(nActive.ToString()), "Is Active");
+                    // Commit database transaction
+                    request.DatastoreDB.CommitTransaction();
+                }
+                catch
+                {
+                    // Rollback database transaction
+                    request.DatastoreDB.RollbackTransaction();
+                }
+            }
+            catch
+            {
+            }
+        }
+
+        /// <summary>
+        /// Writes an "Edit Application" audit event comparing the stored values with the submitted
+        /// ones. InsertEventProperty skips any field that did not change.
+        /// </summary>
+        private void SendApplicationNotification(RequestReader request,
+            DSApplication preAppVal, string pk, string nAppName,
+            string nAppNumber, string nBasePath, string nProdFamID,
+            string nProdID, string nIndicationID, bool nActive)
+        {
+            try
+            {
+                // Instantiate data class
+                DSEvent dsEvent = new DSEvent(request.DatastoreDB);
+                DSEventDet dsEventDet = new DSEventDet(request.DatastoreDB);
+                DSBASections dsBASections = new DSBASections(request.DatastoreDB);
+                Dictionary<string, string> dictDSbasection = dsBASections.GetAllDataDictionary();
+
+                DSProductFamily dsProdFam = new DSProductFamily(request.DatastoreDB);
+                DSProduct dsProduct = new DSProduct(request.DatastoreDB);
+                DSIndication dsIndication = new DSIndication(request.DatastoreDB);
+                dsProdFam = dsProdFam.LoadRecord(nProdFamID);
+                dsProduct = dsProduct.LoadRecord(nProdID);
+                dsIndication = dsIndication.LoadRecord(nIndicationID);
+
+                // The loaded instances are reused to fetch the previous names. If LoadRecord
+                // returns the same instance, the new and old names would match and those fields
+                // would drop out of the audit.
+                DSProductFamily dsPPFam = dsProdFam.LoadRecord(preAppVal.PfID);
+                DSProduct dsPProduct = dsProduct.LoadRecord(preAppVal.ProdID);
+                DSIndication dsPIndication = dsIndication.LoadRecord(preAppVal.IndID);
+
+                // Instantiate class
+                string eve_pk = TextOption.Get34BitGUID();
+                string evename = "Edit Application";
+
+                try
+                {
+                    // Start database transaction
+                    request.DatastoreDB.StartTransaction();
+
+                    // Insert Event Summary Data
+                    int instRecords = dsEvent.InsertRecord(eve_pk,
+                        request.session.UserID, request.session.UserName,
+                        request.session.IPAddress, request.session.SessionID,
+                        DateTime.Now, DateTime.Now, "Source Application", evename, "Administration",
+                        nAppName, "Application", "General Information",
+                        pk, string.Empty,
+                        string.Empty, request.session.UserName);
+
+                    // Insert property changed
+                    this.InsertEventProperty(dsEventDet, eve_pk,
+                        request.session.UserName, preAppVal.AppName, nAppName,
+                        "Application Name");
+                    // The old application number is stored under the label "Relative Path", and
+                    // the old relative path under "Physical Folder Name".
+                    this.InsertEventProperty(dsEventDet, eve_pk,
+                        request.session.UserName, preAppVal.AppNumber, nAppNumber,
+                        "Relative Path");
+                    this.InsertEventProperty(dsEventDet, eve_pk,
+                        request.session.UserName, preAppVal.RelPath, nBasePath,
+                        "Physical Folder Name");
+                    this.InsertEventProperty(dsEventDet, eve_pk,
+                        request.session.UserName, dsPPFam.ProdFamilyName,
+                        dsProdFam.ProdFamilyName, "Product Family");
+                    this.InsertEventProperty(dsEventDet, eve_pk,
+                        request.session.UserName, dsPProduct.ProdName,
+                        dsProduct.ProdName, "Product");
+                    this.InsertEventProperty(dsEventDet, eve_pk,
+                        request.session.UserName, dsPIndication.IndicationName,
+                        dsIndication.IndicationName, "Indication");
+                    this.InsertEventProperty(dsEventDet, eve_pk,
+                        request.session.UserName,
+                        TextOption.GetTransText(preAppVal.IsActive.ToString()),
+                        TextOption.GetTransText(nActive.ToString()), "Is Active");
+                    // Commit database transaction
+                    request.DatastoreDB.CommitTransaction();
+                }
+                catch
+                {
+                    // Rollback database transaction
+                    request.DatastoreDB.RollbackTransaction();
+                }
+            }
+            catch
+            {
+            }
+        }
+
+        /// <summary>
+        /// Returns true when folderPath resolves to basePath itself or to something beneath it.
+        /// Both paths are made absolute and given a trailing separator, so "C:\repo" does not match
+        /// "C:\repo2\x". The comparison ignores case. An empty base resolves against the current
+        /// directory, and GetFullPath throws on invalid path characters.
+        /// </summary>
+        private static bool IsInsideFolder(string basePath, string folderPath)
+        {
+            string baseFull = System.IO.Path.GetFullPath(string.IsNullOrEmpty(basePath) ? "." : basePath);
+            baseFull = baseFull.TrimEnd(System.IO.Path.DirectorySeparatorChar, System.IO.Path.AltDirectorySeparatorChar)
+                + System.IO.Path.DirectorySeparatorChar;
+            string targetFull = System.IO.Path.GetFullPath(folderPath).TrimEnd(
+                System.IO.Path.DirectorySeparatorChar, System.IO.Path.AltDirectorySeparatorChar)
+                + System.IO.Path.DirectorySeparatorChar;
+            return targetFull.StartsWith(baseFull, StringComparison.OrdinalIgnoreCase);
+        }
+
+        /// <summary>
+        /// Adds a detail row only when the old and new values differ under a case-sensitive
+        /// comparison; for example, "abc" and "ABC" produce a row. A new record passes an empty old
+        /// value, so empty new values are skipped. Any error is swallowed.
+        /// </summary>
+        private void InsertEventProperty(DSEventDet dsEventDet,
+            string pk, string sessionUserName, string apValue,
+            string cmValue, string propName)
+        {
+            try
+            {
+                bool check = !TextOption.TextEqualsWithCase(apValue, cmValue);
+                if (check)
+                {
+                    // Insert Event Property Changed
+                    dsEventDet.InsertRecord(pk, propName,
+                        apValue, cmValue, sessionUserName);
+                }
+            }
+            catch
+            {
+            }
+        }
+    }
+}

@@ -1,0 +1,24 @@
+using System;
+using Prototype.Business.Model.Entity;
+using Prototype.Business.Model.Lib;
+using Prototype.Business.Model.Transport;
+using Prototype.Data.Repository;
+
+namespace Prototype.Business.Controller
+{
+    public class DeletePublisherCtr : IRequestProcessor
+    {
+        public void ProcessRequest(RequestReader request)
+        {
+            String eventCommand = null;
+            String eventName = request.eventName;
+            // Only the generic delete event is accepted. Any other event name throws
+            // PROCESS_NOTFOUND, and neither path writes anything to the response.
+            if (TextOption.TextEquals(eventName, ConstantString.DELETE))
+                eventCommand = ConstantString.DELETE;
+            else
+                throw new Exception(GlobalMessages.PROCESS_NOTFOUND);
+
+        }
+    }
+}

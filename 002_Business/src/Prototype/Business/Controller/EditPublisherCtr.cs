@@ -1,0 +1,31 @@
+using System;
+using Prototype.Business.Model.Builder;
+using Prototype.Business.Model.Transport;
+using Prototype.Business.Model.Entity;
+using Prototype.Business.Model.Lib;
+
+namespace Prototype.Business.Controller
+{
+    public class EditPublisherCtr : IRequestProcessor
+    {
+        public EditPublisherCtr()
+        {
+        }
+
+        public void ProcessRequest(RequestReader request)
+        {
+            String strEvt = null;
+            string eventName = request.eventName;
+            if (TextOption.TextEquals(eventName, "GetAppXML"))
+            {
+                strEvt = "GetAppXMLResult";
+                request.Response.SetStatusAsSuccess(strEvt);
+                return;
+            }
+            else
+            {
+                throw new Exception(PRNSeqCaption.Err_Invalid_Event);
+            }
+        }
+    }
+}

@@ -1,0 +1,33 @@
+using System;
+
+
+using Prototype.Business.Builder;
+using Prototype.Business.Config;
+using Prototype.Business.Model.Common;
+using Prototype.Business.Model.Lib;
+using Prototype.Business.Model.Transport;
+
+using Prototype.Data.Base;
+using Prototype.Data.MediaStream;
+
+namespace Prototype.Business.Controller
+{
+    public class ProcessValidatorCtr : IRequestProcessor
+    {
+        public ProcessValidatorCtr()
+        {
+        }
+
+        public void ProcessRequest(RequestReader request)
+        {
+            string s1 = null;
+            string eventname = request.eventName;
+
+            if (TextOption.TextEquals(eventname, EventName.eName019))
+                s1 = EventName.eName019;
+            else
+                throw new Exception(ExceptionMsg.eMsg001);
+
+        }
+    }
+}

@@ -1,0 +1,68 @@
+using System;
+
+using Prototype.Business;
+using Prototype.Business.Model;
+using Prototype.Data;
+using Prototype.Business.Util;
+using Prototype.Business.Model.Lib;
+using Prototype.Business.Model.Transport;
+
+namespace Prototype.Business.Controller
+{
+    /// <summary>
+    /// Routes discussion-message events for the current session user; every branch reads or writes
+    /// messages keyed by session UserID.
+    /// </summary>
+    public class SpecialGeneralCtr : IRequestProcessor
+    {
+        public SpecialGeneralCtr()
+        {
+        }
+
+        #region IRequestProcessor Members
+
+        public void ProcessRequest(RequestReader request)
+        {
+            string eventName = request.eventName;
+
+            if (TextOption.TextEquals(eventName, "get_today_discussion"))
+            {
+                MessageRepository sysgendocDL = new MessageRepository(request.DatastoreDB);
+                int GenDocIssueNum;
+                int GenDocArticleNum;
+                // The article count is the return value and the issue count comes back through the
+                // out parameter; both are sent as string properties.
+                GenDocArticleNum = sysgendocDL.CountUnreadMessages(request.session.UserID, out GenDocIssueNum);
+                request.Response.SetProperty("GenDocArticleNum", GenDocArticleNum.ToString());
+                request.Response.SetProperty("GenDocIssueNum", GenDocIssueNum.ToString());
+                request.Response.SetStatusAsSuccess(String.Empty);
+            }
+
+            else if (TextOption.TextEquals(eventName, "retrieve_discussion_from_database"))
+            {
+                MessageRepository sysgendocDL = new MessageRepository(request.DatastoreDB);
+                string GenDocIssueNum1 = sysgendocDL.ExportMessagesAsXml(request.session.UserID);
+                // The exported XML travels as the success status text rather than as a named
+                // property.
+                request.Response.SetStatusAsSuccess(GenDocIssueNum1);
+            }
+            else if (TextOption.TextEquals(eventName, "add_general_user"))
+            {
+                string lastMessage = request.GetAttributeValue("lastMessage");
+                MessageRepository sysgendocDL = new MessageRepository(request.DatastoreDB);
+                // The attribute value goes to the repository exactly as read, with the session
+                // name stored beside the user ID.
+                sysgendocDL.InsertMessage(lastMessage, request.session.UserID, request.session.UserName);
+                request.Response.SetStatusAsSuccess(String.Empty);
+            }
+            else
+            {
+                // Any event name not matched above fails the whole request by throwing instead of
+                // setting a failure status.
+                throw (new Exception("Unrecognized event for special general document event."));
+            }
+        }
+
+        #endregion
+    }
+}

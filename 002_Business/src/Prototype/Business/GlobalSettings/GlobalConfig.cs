@@ -1,0 +1,16 @@
+using Prototype.Business.Model.Lib;
+using Prototype.Business.Model.Lib.RegionHandler;
+using Prototype.Business.Model.Logging;
+
+namespace Prototype.Business.GlobalSettings
+{
+    public class GlobalConfig
+    {
+        public GlobalConfig()
+        {
+
+        }
+
+        public static string DB_CONNECTION_URL_DOC = string.Empty;
+    }
+}

@@ -1,0 +1,262 @@
+using Prototype.Business.Model.Data;
+using Prototype.Business.Model.Lib;
+using System;
+using System.Collections.Generic;
+using System.Data;
+
+namespace Prototype.Data.SysUser
+{
+    /// <summary>
+    /// Provides internal function to manage database objects of table SEQ_METADATA_PRODUCT.
+    /// </summary>
+    public class DSSeqMetadataProduct
+    {
+        #region define variables
+        /// <summary>
+        /// Shared by this instance and every record LoadAllRecords creates, so loaded records query
+        /// through the same connection they were read from.
+        /// </summary>
+        IDatabase database = null; // database connection
+
+        /// <summary>
+        /// Gets or sets record ID (34bit GUID)
+        /// </summary>
+        public string RecordID { get; set; }
+        /// <summary>
+        /// Gets or sets sequence ID (Foreign Key to SEQUENCE table)
+        /// </summary>
+        public string SequenceID { get; set; }
+        /// <summary>
+        /// Gets or sets serial order of this record
+        /// </summary>
+        public int SerialNum { get; set; }
+        /// <summary>
+        /// Gets or sets manufacturer name
+        /// </summary>
+        public string Manufacturer { get; set; }
+        /// <summary>
+        /// Gets or sets product name
+        /// </summary>
+        public string Product { get; set; }
+        /// <summary>
+        /// Gets or sets dosage form of the product
+        /// </summary>
+        public string DosageForm { get; set; }
+        /// <summary>
+        /// Gets or sets matched publication folder name
+        /// </summary>
+        public string FolderName { get; set; }
+        /// <summary>
+        /// Gets or sets string describing excipient list of current prod
+        /// </summary>
+        public string ExcpList { get; set; }
+        /// <summary>
+        /// Gets or sets created user ID
+        /// </summary>
+        public string CreatedBy { get; set; }
+        /// <summary>
+        /// Gets or sets created time stamp (GMT time)
+        /// </summary>
+        public Nullable<DateTime> CreatedTS { get; set; }
+        /// <summary>
+        /// Gets or sets last modified user
+        /// </summary>
+        public string ModifiedBy { get; set; }
+        /// <summary>
+        /// Gets or sets last modified time stamp (GMT time)
+        /// </summary>
+        public Nullable<DateTime> ModifiedTS { get; set; }
+        #endregion
+
+        #region constructors / destructors
+        /// <summary>
+        /// Constructor of DSSeqMetadataProduct
+        /// </summary>
+        /// <param name="databaseImpl">Database connection</param>
+        public DSSeqMetadataProduct(IDatabase databaseImpl)
+        {
+            // Stored without a null check, so a null connection only fails later, when a load,
+            // insert or delete first uses it.
+            this.database = databaseImpl;
+        }
+        #endregion
+
+        #region database access methods
+
+        /// <summary>
+        /// Load all records within specified GML sequence
+        /// </summary>
+        /// <param name="sequenceID">Sequence ID</param>
+        /// <returns>List of loaded records</returns>
+        public List<DSSeqMetadataProduct> LoadAllRecords(string sequenceID)
+        {
+            // initialize
+            List<DSSeqMetadataProduct> data = new List<DSSeqMetadataProduct>();
+            List<DatabaseParameter> parameters = new List<DatabaseParameter>();
+
+            // generates select statement and required parameters
+            string selectStatement = QueryStrUtil.suSeqMetadataProduct_LoadAllRecords();
+            // The sequence ID is passed as a parameter rather than spliced into the query text, so
+            // its value never changes the statement itself.
+            parameters.Add(new DatabaseParameter(TableFields.SEQUENCE_ID, sequenceID));
+
+            // execute DataTable query
+            DataTable dataTable = this.database.GetTableData(selectStatement, parameters);
+
+            // assign results to custom object
+            if (dataTable != null)
+            {
+                // each row (record)
+                for (int i = 0; i < dataTable.Rows.Count; i++)
+                {
+                    DataRow drd = dataTable.Rows[i];
+                    // Each row gets a fresh instance carrying the same connection, so any returned
+                    // record can itself run further queries.
+                    DSSeqMetadataProduct seqMeta = new DSSeqMetadataProduct(this.database);
+
+                    // insert attributes to current object
+                    seqMeta.AssignValues(drd);
+
+                    // add current metadata object to data List
+                    data.Add(seqMeta);
+                }
+            }
+
+            // success, return data record(s)
+            return data;
+        }
+
+        /// <summary>
+        /// Insert record
+        /// </summary>
+        /// <param name="seqID">Sequence ID</param>
+        /// <param name="serialNum">Serial number, to control order of list display</param>
+        /// <param name="folderName">Publication folder name</param>
+        /// <param name="prodName">Product name</param>
+        /// <param name="dosageForm">Dosage form</param>
+        /// <param name="manufacturer">Manufacturer name</param>
+        /// <param name="linkedExcp">Linked excipient list</param>
+        /// <param name="createdUser">Created user account</param>
+        /// <returns>Number of rows affected</returns>
+        public int InsertRecord(string seqID, int serialNum,
+            string folderName, string prodName, string dosageForm,
+            string manufacturer, string linkedExcp, string createdUser)
+        {
+            // Taken once so that created and modified times on a new row are identical; the stored
+            // time is UTC even though the local clock is read first.
+            DateTime timestamp = DateTime.Now.ToUniversalTime();
+            // The key is generated here rather than passed in, so callers cannot choose or know
+            // the new record's ID from this method.
+            string recordID = TextOption.Get34BitGUID();
+
+            // initialize SQL query and parameters
+            string query = QueryStrUtil.suSeqMetadataProduct_InsertRecord();
+
+            List<DatabaseParameter> parameters = new List<DatabaseParameter>();
+            parameters.Add(new DatabaseParameter(TableFields.RECORD_ID, recordID));
+            parameters.Add(new DatabaseParameter(TableFields.SEQUENCE_ID, seqID));
+            // The serial number travels as text; AssignValues parses it back with int.Parse, so
+            // the column must stay numeric text.
+            parameters.Add(new DatabaseParameter(TableFields.SERIAL_NUM, serialNum.ToString()));
+            parameters.Add(new DatabaseParameter(TableFields.FOLDER_NAME, folderName));
+            parameters.Add(new DatabaseParameter(TableFields.PRODUCT_NAME, prodName));
+            parameters.Add(new DatabaseParameter(TableFields.DOSAGE_FORM, dosageForm));
+            parameters.Add(new DatabaseParameter(TableFields.MANUFACTURER, manufacturer));
+            // The linked excipient list is stored as a single string exactly as given; this class
+            // neither splits nor checks it against excipient records.
+            parameters.Add(new DatabaseParameter(TableFields.EXCP_LIST, linkedExcp));
+            parameters.Add(new DatabaseParameter(TableFields.CREATED_TS, timestamp, DatabaseParamType.DATE));
+            parameters.Add(new DatabaseParameter(TableFields.CREATED_BY, createdUser));
+            parameters.Add(new DatabaseParameter(TableFields.MODIFIED_TS, timestamp, DatabaseParamType.DATE));
+            // A new record counts as modified by its creator at creation time, so the modified
+            // fields are never empty after insert.
+            parameters.Add(new DatabaseParameter(TableFields.MODIFIED_BY, createdUser));
+
+            int iRetVal = this.database.Execute(query, parameters);
+
+            return iRetVal;
+        }
+
+        /// <summary>
+        /// Removes all records of the specified sequence
+        /// </summary>
+        /// <param name="sequenceID">Sequence ID</param>
+        /// <returns>Number of rows affected</returns>
+        public int DeleteRecord(string sequenceID)
+        {
+            // initialize
+            DateTime timestamp = DateTime.Now.ToUniversalTime();
+            // Deletes by sequence, not by record ID: every product row of that sequence goes in
+            // one call, and a sequence with no rows yields 0.
+            string cmd = QueryStrUtil.suSeqMetadataProduct_DeleteRecord();
+
+            // generates required parameters
+            List<DatabaseParameter> parameters = new List<DatabaseParameter>();
+            parameters.Add(new DatabaseParameter(TableFields.SEQUENCE_ID, sequenceID));
+
+            // execute SQL statement
+            int iRetVal = this.database.Execute(cmd, parameters);
+
+            return iRetVal;
+        }
+
+        /// <summary>
+        /// Assign database values to current object attributes
+        /// </summary>
+        /// <param name="drd">DataRow of DataTable</param>
+        void AssignValues(DataRow drd)
+        {
+            this.RecordID = drd[TableFields.RECORD_ID]?.ToString() ?? string.Empty;
+            this.SequenceID = drd[TableFields.SEQUENCE_ID]?.ToString() ?? string.Empty;
+            // A DBNull serial number becomes an empty string here and int.Parse then throws, so
+            // this column must never be null for a row to load.
+            this.SerialNum = int.Parse(drd[TableFields.SERIAL_NUM]?.ToString() ?? string.Empty);
+            this.FolderName = drd[TableFields.FOLDER_NAME]?.ToString() ?? string.Empty;
+            this.Manufacturer = drd[TableFields.MANUFACTURER]?.ToString() ?? string.Empty;
+            this.Product = drd[TableFields.PRODUCT_NAME]?.ToString() ?? string.Empty;
+            this.DosageForm = drd[TableFields.DOSAGE_FORM]?.ToString() ?? string.Empty;
+            // Read back into ExcpList but not written by GetAllDataXML, so the excipient links
+            // never appear in the exported XML.
+            this.ExcpList = drd[TableFields.EXCP_LIST]?.ToString() ?? string.Empty;
+            this.CreatedBy = drd[TableFields.CREATED_BY]?.ToString() ?? string.Empty;
+            this.ModifiedBy = drd[TableFields.MODIFIED_BY]?.ToString() ?? string.Empty;
+            // Timestamps are converted from their string form by the connection, so the parsing
+            // rules of that implementation decide what CreatedTS and ModifiedTS become.
+            this.CreatedTS = this.database.ToDateTimeObject(drd[TableFields.CREATED_TS]?.ToString() ?? string.Empty);
+            this.ModifiedTS = this.database.ToDateTimeObject(drd[TableFields.MODIFIED_TS]?.ToString() ?? string.Empty);
+        }
+
+        /// <summary>
+        /// Get all database record as an XML object of current table
+        /// </summary>
+        /// <param name="sequenceID">Sequence ID (= attribute ID of SEQUENCE table)</param>
+        /// <returns>XML string</returns>
+        public string GetAllDataXML(string sequenceID)
+        {
+            // Exports record ID, product, dosage form, manufacturer and folder name; serial
+            // number, excipient list and audit fields are left out.
+            List<DSSeqMetadataProduct> data = LoadAllRecords(sequenceID);
+            System.Xml.XmlDocument doc = XMLQuery.GetInitXmlDoc();
+
+            for (int i = 0; i < data.Count; i++)
+            {
+                DSSeqMetadataProduct record = data[i];
+                System.Xml.XmlNode node = doc.CreateElement(TableFields.SU_SEQ_METADATA_PRODUCT);
+                XMLQuery.SetAttribute(node, TableFields.RECORD_ID, record.RecordID);
+                XMLQuery.SetAttribute(node, TableFields.PRODUCT_NAME, record.Product);
+                XMLQuery.SetAttribute(node, TableFields.DOSAGE_FORM, record.DosageForm);
+                XMLQuery.SetAttribute(node, TableFields.MANUFACTURER, record.Manufacturer);
+                XMLQuery.SetAttribute(node, TableFields.FOLDER_NAME, record.FolderName);
+
+                // Nodes follow the order the load query returns rows in; with no rows the initial
+                // document comes back with an empty root.
+                doc.DocumentElement.AppendChild(node);
+            }
+
+            string xmlString = doc.OuterXml;
+
+            return xmlString;
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,163 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using Prototype.Business.Model.Lib;
+using Prototype.Business.Model.Data;
+
+
+namespace Prototype.Data.SysUser
+{
+
+  /// <summary>
+  /// Each instance is one name/value setting for a user, and also the data access for the settings
+  /// table.
+  /// </summary>
+  public class DSUserSettings
+  {
+
+    public DSUserSettings(IDatabase databaseImpl)
+    {
+      dbImpl = databaseImpl;
+    }
+
+    #region Properties
+
+    public string PropID { get; set; }
+    public string PropName { get; set; }
+    public string PropValue { get; set; }
+    public string UserID { get; set; }
+    public string CreatedBy { get; set; }
+    public DateTime? CreatedTS { get; set; }
+    public string ModifiedBy { get; set; }
+    public DateTime? ModifiedTS { get; set; }
+
+    #endregion
+
+    public List<DSUserSettings> LoadAllSettingsByUser(string userID)
+    {
+      List<DSUserSettings> ml = new List<DSUserSettings>();
+
+      // IFNULL turns NULL columns, timestamps included, into '', so every string property is
+      // non-null after PopulateModelFromRow.
+      string sql = @"SELECT
+                          IFNULL(PropID, '') AS PROID,
+                          IFNULL(PropName, '') AS PRONM,
+                          IFNULL(PropValue, '') AS PROVN,
+                          IFNULL(UserID, '') AS USRID,
+                          IFNULL(CreatedBy, '') AS CRTBY,
+                          IFNULL(ModifiedBy, '') AS MODBY,
+                          IFNULL(CreatedTS, '') AS CRTTS,
+                          IFNULL(ModifiedTS, '') AS MODTS
+                        FROM proto_prod.prototype_tbl_sys_user_settings
+                        WHERE UserID = @PRONM";
+
+      List<DatabaseParameter> pl = new List<DatabaseParameter>();
+
+      pl.Add(new DatabaseParameter("@PRONM", userID));
+
+      DataTable dt = dbImpl.GetTableData(sql, pl);
+      if (dt != null)
+      {
+        for (int x = 0; x < dt.Rows.Count; x++)
+        {
+          DataRow row = dt.Rows[x];
+          DSUserSettings us = new DSUserSettings(dbImpl);
+          us.PopulateModelFromRow(row);
+          ml.Add(us);
+        }
+      }
+      return ml;
+    }
+
+    private void PopulateModelFromRow(DataRow row)
+    {
+      PropID = (row["PROID"]?.ToString() ?? string.Empty);
+      PropName = (row["PRONM"]?.ToString() ?? string.Empty);
+      PropValue = (row["PROVN"]?.ToString() ?? string.Empty);
+
+      UserID = (row["USRID"]?.ToString() ?? string.Empty);
+      CreatedBy = (row["CRTBY"]?.ToString() ?? string.Empty);
+      ModifiedBy = (row["MODBY"]?.ToString() ?? string.Empty);
+      CreatedTS = dbImpl.ToDateTimeObject(row["CRTTS"]?.ToString() ?? string.Empty);
+      ModifiedTS = dbImpl.ToDateTimeObject(row["MODTS"]?.ToString() ?? string.Empty);
+    }
+
+    /// <summary>
+    /// Removes all settings for the user in one statement and returns the number of rows deleted,
+    /// which is 0 when the user had none. This is the only way to clear settings, since
+    /// InsertRecord cannot remove a setting.
+    /// </summary>
+    public int DeleteEntriesByID(string userID)
+    {
+      DateTime serverTime = DateTime.Now.ToUniversalTime();
+
+      string counterField = TextOption.Get34BitGUID();
+
+      string sql = @"
+                      DELETE FROM proto_prod.prototype_tbl_sys_user_settings WHERE UserID = @USRID ";
+
+      List<DatabaseParameter> pl = new List<DatabaseParameter>();
+
+      pl.Add(new DatabaseParameter("@USRID", userID));
+
+      int affectedRowCount = dbImpl.Execute(sql, pl);
+      return affectedRowCount;
+    }
+
+    /// <summary>
+    /// Saves one setting. When the insert hits an existing unique key, PropValue, CreatedTS and
+    /// CreatedBy are overwritten and PropID stays as it was. The category argument is not stored.
+    /// </summary>
+    public int InsertRecord(string userID, string propName,string propValue, string category, string createdUser)
+    {
+
+      // Stored as UTC, the same as in the group map.
+      DateTime serverTime = DateTime.Now.ToUniversalTime();
+
+      string counterField = TextOption.Get34BitGUID();
+
+      string sql = @"INSERT INTO proto_prod.prototype_tbl_sys_user_settings
+                        (
+                        PropID,
+                        UserID,
+                        PropName,
+                        PropValue,
+                        CreatedTS,
+                        CreatedBy) VALUES (
+                        @PROID,
+                        @USRID,
+                        @PRONM,
+                        @PROVN,
+                        @CRTTS,
+                        @CRTBY)
+                      ON DUPLICATE KEY UPDATE
+                        PropValue=@PROVN,
+                        CreatedTS=@CRTTS1,
+                        CreatedBy=@CRTBY1";
+
+      List<DatabaseParameter> pl = new List<DatabaseParameter>();
+
+      pl.Add(new DatabaseParameter("@PROID", counterField));
+      pl.Add(new DatabaseParameter("@USRID", userID));
+      pl.Add(new DatabaseParameter("@PRONM", propName));
+      pl.Add(new DatabaseParameter("@PROVN", propValue));
+      pl.Add(new DatabaseParameter("@CRTTS", serverTime, DatabaseParamType.TIME));
+      pl.Add(new DatabaseParameter("@CRTBY", createdUser));
+
+      pl.Add(new DatabaseParameter("@CRTTS1", serverTime, DatabaseParamType.TIME));
+      pl.Add(new DatabaseParameter("@CRTBY1", createdUser));
+
+      int affectedRowCount = dbImpl.Execute(sql, pl);
+      return affectedRowCount;
+    }
+
+    IDatabase dbImpl = null;
+
+  }
+
+  public enum enmDSIdCounterField
+  {
+    DS_MESSAGE_COUNTER
+  }
+
+}
