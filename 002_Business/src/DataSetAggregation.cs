@@ -6,7 +6,6 @@ using System.Linq;
 using System.Xml;
 using Prototype.Business.Model.Config;
 using Prototype.Business.Model.Lib;
-using Prototype.Business.Model.Lib.Default;
 using Prototype.Business.Model.Transport;
 #endregion
 

@@ -5,7 +5,6 @@ using System.IO;
 using System.Xml;
 
 using Prototype.Business.Model.Lib;
-using Prototype.Business.App;
 using Prototype.Business.Val;
 
 internal sealed partial class SubmissionValidator7 : IXmlNodeHandler

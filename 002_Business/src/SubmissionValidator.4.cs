@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Xml;
 using Prototype.Business.Model.Lib;
 using Prototype.Data;
-using Prototype.Model;
 
 internal sealed partial class SubmissionValidator : IXmlNodeHandler {
     /// <summary>

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Xml;
 using System.Collections.Generic;
-using Prototype.Model;
 using Prototype.Business.Model.Lib;
 
 internal sealed partial class SubmissionValidator2 : IXmlNodeHandler

@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Xml;
-using Prototype.Business.Model.Domain;
 using Prototype.Business.Model.Lib;
-using Prototype.Business.Bll.Processes.Conversion.SpSipOps;
-using Prototype.Business.Bll.Common;
 using Prototype.Business.Val;
 
 internal sealed partial class SubmissionValidator2 : IXmlNodeHandler

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Xml;
 using Prototype.Business.Model.Lib;
 using Prototype.Business.Val;
@@ -354,5 +355,13 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
         }
 
         return result;
+    }
+
+    /// <summary>
+    /// This region has no checks for this group: the nodes keep the status the runner gave them,
+    /// so the runner counts them as not processed.
+    /// </summary>
+    public void SortNodes(List<XmlNode> nodes)
+    {
     }
 }

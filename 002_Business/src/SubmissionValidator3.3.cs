@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
 using Prototype.Business.Model.Lib;
-using Prototype.Model;
 using Prototype.Business;
 
 internal sealed partial class SubmissionValidator3 : IXmlNodeHandler

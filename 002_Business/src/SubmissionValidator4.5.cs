@@ -3,9 +3,7 @@ using System.IO;
 using System.Xml;
 using System.Collections.Generic;
 
-using CommonModel = Prototype.Model.Common;
 
-using Prototype.Model.Lib;
 using Prototype.Business.Model.Lib;
 using Prototype.Business.Val;
 using IOPath = System.IO.Path;

@@ -4,7 +4,6 @@ using System.Globalization;
 using System.DirectoryServices;
 using System.Xml;
 
-using Prototype.Model;
 using Prototype.Data;
 
 using Prototype.Business.Model.Lib;

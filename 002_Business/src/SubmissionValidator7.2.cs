@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Xml;
 using Prototype.Business.Util;
 using Prototype.Business.Model.Lib;
-using Prototype.Business.Constants;
 
 internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
 {
