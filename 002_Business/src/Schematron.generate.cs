@@ -156,7 +156,7 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
             string previousSequence;
             // Only the first value is compared with the previous sequence's value,
             // case-sensitively. A missing previous document or node means no check.
-            XmlDocument previousDoc = GetFrameState().fj(true, out previousSequence);
+            XmlDocument previousDoc = GetFrameState().GetLatestLowerDocument(true, out previousSequence);
             if (previousDoc != null)
             {
                 XmlNode previousNode = previousDoc.SelectSingleNode(StringTable.zd(1595488529));
@@ -232,7 +232,7 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
 
             // Every envelope is compared with the same expected sequence number from the context,
             // so each envelope with another number is reported separately.
-            string expectedSequence = GetContext().xy.sequenceNum;
+            string expectedSequence = GetContext().sequenceInfo.sequenceNum;
             if (expectedSequence != sequenceNumber)
             {
                 string message = string.Concat(new string[] { StringTable.zd(1595467434), expectedSequence, StringTable.zd(1595467333), sequenceNumber, StringTable.zd(1595489212), id });
@@ -250,7 +250,7 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
             else
             {
                 string otherName;
-                if (GetFrameState().fj(sequenceNumber, out otherName))
+                if (GetFrameState().FindSequenceByLeafTitle(sequenceNumber, out otherName))
                 {
                     AppendMessageIfNotNull(sequenceInUseNode, string.Concat(StringTable.zd(1595483996), otherName, StringTable.zd(1595443591)), MessageSeverity.Error, null);
                 }
@@ -340,7 +340,7 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
             // version must not exceed the current one, and the current one must not exceed the
             // next.
             string previousRegionalName;
-            XmlDocument previousRegional = GetFrameState().fj(true, out previousRegionalName);
+            XmlDocument previousRegional = GetFrameState().GetLatestLowerDocument(true, out previousRegionalName);
             if (previousRegional != null)
             {
                 string previousVersion = XMLQuery.GetAttribute(previousRegional.DocumentElement, StringTable.zd(1595437837));
@@ -353,7 +353,7 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
             }
 
             string nextRegionalName;
-            XmlDocument nextRegional = GetFrameState().fk(true, out nextRegionalName);
+            XmlDocument nextRegional = GetFrameState().GetFirstHigherDocument(true, out nextRegionalName);
             if (nextRegional != null)
             {
                 string nextVersion = XMLQuery.GetAttribute(nextRegional.DocumentElement, StringTable.zd(1595437837));
@@ -368,7 +368,7 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
             // The same ordering rule applied to the ICH backbone instead of the regional one,
             // selected by the false argument.
             string previousIchName;
-            XmlDocument previousIch = GetFrameState().fj(false, out previousIchName);
+            XmlDocument previousIch = GetFrameState().GetLatestLowerDocument(false, out previousIchName);
             if (previousIch != null)
             {
                 string previousVersion = XMLQuery.GetAttribute(previousIch.DocumentElement, StringTable.zd(1595437837));
@@ -381,7 +381,7 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
             }
 
             string nextIchName;
-            XmlDocument nextIch = GetFrameState().fk(false, out nextIchName);
+            XmlDocument nextIch = GetFrameState().GetFirstHigherDocument(false, out nextIchName);
             if (nextIch != null)
             {
                 string nextVersion = XMLQuery.GetAttribute(nextIch.DocumentElement, StringTable.zd(1595437837));
@@ -443,14 +443,14 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
         // prefix is expected depends on how the regional version string starts.
         if (isTypeD || isTypeC)
         {
-            string regVersion = GetContext().ym().Submission.RegVersion;
+            string regVersion = GetContext().GetSubmissionFrame().Submission.RegVersion;
             bool useAlternatePrefix = !regVersion.StartsWith(StringTable.zd(1595427431)) && !regVersion.StartsWith(StringTable.zd(1595427454));
             string filePrefix = StringTable.zd(1595487790);
             if (useAlternatePrefix)
             {
                 filePrefix = StringTable.zd(1595488202);
             }
-            string folder = PathOptions.Combine(GetContext().ym().Submission.RegionalBackboneFolder, StringTable.zd(1595488252));
+            string folder = PathOptions.Combine(GetContext().GetSubmissionFrame().Submission.RegionalBackboneFolder, StringTable.zd(1595488252));
             DirectoryInfo directory = new DirectoryInfo(folder);
             bool found = false;
             // A missing folder and a folder without a matching file give the same informational
@@ -480,7 +480,7 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
             if (!found)
             {
                 string searchPattern = string.Concat(filePrefix, StringTable.zd(1595488069));
-                directory = new DirectoryInfo(GetContext().ym().Submission.RegionalBackboneFolder);
+                directory = new DirectoryInfo(GetContext().GetSubmissionFrame().Submission.RegionalBackboneFolder);
                 // Searches the whole backbone tree for files with the expected prefix and reports
                 // each one's location, presumably to point the user at a misplaced file.
                 FileInfo[] files = directory.GetFiles(searchPattern, SearchOption.AllDirectories);
@@ -493,7 +493,7 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
                         // example, root "C:\r" and file "C:\r\a\b.xml" give "\a\b.xml", then
                         // "a/b.xml", before the fixed prefix is added. Trim also removes the
                         // leading separator left when the root has no trailing one.
-                        int rootLength = GetContext().ym().Submission.RegionalBackboneFolder.Length;
+                        int rootLength = GetContext().GetSubmissionFrame().Submission.RegionalBackboneFolder.Length;
                         string relativePath = files[i].FullName.Substring(rootLength);
                         relativePath = relativePath.Replace('\\', '/').Trim(new char[] { '/' });
                         relativePath = string.Concat(StringTable.zd(1595488113), relativePath);

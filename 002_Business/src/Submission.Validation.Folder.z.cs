@@ -43,8 +43,8 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
 	/// </summary>
 	private int CheckSequenceFileExtensions(XmlNode parentNode, bool isModule1)
 	{
-		string m1Folder = PathOptions.Combine(GetContext().xy.sequenceFolder, ICSecKeywords.Module1Folder);
-		string skippedFolder = PathOptions.Combine(GetContext().xy.sequenceFolder, ICSecKeywords.ICHFolder);
+		string m1Folder = PathOptions.Combine(GetContext().sequenceInfo.sequenceFolder, ICSecKeywords.Module1Folder);
+		string skippedFolder = PathOptions.Combine(GetContext().sequenceInfo.sequenceFolder, ICSecKeywords.ICHFolder);
 		// Both prefixes and each file path are lowercased, so the folder match ignores case.
 		// Because it is a plain prefix test, a sibling folder whose name begins with the same text
 		// also counts as inside.
@@ -608,7 +608,7 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
 	private int CheckSequenceFileExistence(XmlNode parentNode)
 	{
 		string fileName = ICSecKeywords.ICHMetadataFileName;
-		string filepath_metadata = PathOptions.Combine(GetContext().ym().Submission.SequenceFolderPath, fileName);
+		string filepath_metadata = PathOptions.Combine(GetContext().GetSubmissionFrame().Submission.SequenceFolderPath, fileName);
 		bool fileNotExists = !FileSystemOptions.VerifyFileExists(filepath_metadata);
 		if (fileNotExists)
 		{
@@ -622,7 +622,7 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
 	private int CheckSequenceFileNameCase(XmlNode parentNode)
 	{
 		string fileName = ICSecKeywords.ICHMetadataFileName;
-		string filepath_metadata = PathOptions.Combine(GetContext().ym().Submission.SequenceFolderPath, fileName);
+		string filepath_metadata = PathOptions.Combine(GetContext().GetSubmissionFrame().Submission.SequenceFolderPath, fileName);
 		bool fileNotFound = !FileSystemOptions.VerifyFileExists(filepath_metadata);
 		if (fileNotFound)
 		{
@@ -644,11 +644,11 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
 	private int CheckSequenceRegionVersion(XmlNode parentNode)
 	{
 		string fileName = ICSecKeywords.ICHMetadataFileName;
-		string filepath_metadata = PathOptions.Combine(GetContext().ym().Submission.SequenceFolderPath, fileName);
+		string filepath_metadata = PathOptions.Combine(GetContext().GetSubmissionFrame().Submission.SequenceFolderPath, fileName);
 		bool fileExists = FileSystemOptions.VerifyFileExists(filepath_metadata);
 		if (fileExists)
 		{
-			ValidateFileChecksum(parentNode, false, "ICH_File_Type", GetContext().ym().Submission.RegVersion, ICSecKeywords.ICHMetadataFileCaseName, fileName);
+			ValidateFileChecksum(parentNode, false, "ICH_File_Type", GetContext().GetSubmissionFrame().Submission.RegVersion, ICSecKeywords.ICHMetadataFileCaseName, fileName);
 		}
 
 		return parentNode.ChildNodes.Count;
@@ -657,7 +657,7 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
 	private int CheckRegionFileExistence(XmlNode parentNode)
 	{
 		string fileName = ICSecKeywords.ICHReviewFileName;
-		string filepath_review = PathOptions.Combine(GetContext().ym().Submission.SequenceFolderPath, fileName);
+		string filepath_review = PathOptions.Combine(GetContext().GetSubmissionFrame().Submission.SequenceFolderPath, fileName);
 		bool fileNotExists = !FileSystemOptions.VerifyFileExists(filepath_review);
 		if (fileNotExists)
 		{
@@ -671,7 +671,7 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
 	private int CheckRegionFileNameCase(XmlNode parentNode)
 	{
 		string fileName = ICSecKeywords.ICHReviewFileName;
-		string filepath_review = PathOptions.Combine(GetContext().ym().Submission.SequenceFolderPath, fileName);
+		string filepath_review = PathOptions.Combine(GetContext().GetSubmissionFrame().Submission.SequenceFolderPath, fileName);
 		bool fileNotFound = !FileSystemOptions.VerifyFileExists(filepath_review);
 		if (fileNotFound)
 		{
@@ -804,11 +804,11 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
 	private int CheckRegionVersionValue(XmlNode parentNode)
 	{
 		string fileName = ICSecKeywords.ICHReviewFileName;
-		string filepath_review = PathOptions.Combine(GetContext().ym().Submission.SequenceFolderPath, fileName);
+		string filepath_review = PathOptions.Combine(GetContext().GetSubmissionFrame().Submission.SequenceFolderPath, fileName);
 		bool fileExists = FileSystemOptions.VerifyFileExists(filepath_review);
 		if (fileExists)
 		{
-			ValidateFileChecksum(parentNode, false, "ICH_File_Type", GetContext().ym().Submission.RegVersion, ICSecKeywords.ICHReviewFileCaseName, fileName);
+			ValidateFileChecksum(parentNode, false, "ICH_File_Type", GetContext().GetSubmissionFrame().Submission.RegVersion, ICSecKeywords.ICHReviewFileCaseName, fileName);
 		}
 
 		return parentNode.ChildNodes.Count;
@@ -822,18 +822,18 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
 	private int CheckSequenceFolderCount(XmlNode parentNode)
 	{
 		eCTDQuery query = new eCTDQuery();
-		List<string> seqFolders = query.Get4DigitSequenceFolders(GetContext().xy.applicationFolder);
+		List<string> seqFolders = query.Get4DigitSequenceFolders(GetContext().sequenceInfo.applicationFolder);
 		bool folderExists = seqFolders.Count == 1;
 		if (folderExists)
 		{
 			string currentSeqFolder = seqFolders[0];
-			bool folderVersionExists = TextOption.TextEquals(currentSeqFolder, GetContext().xy.sequenceNum);
+			bool folderVersionExists = TextOption.TextEquals(currentSeqFolder, GetContext().sequenceInfo.sequenceNum);
 			if (folderVersionExists)
 			{
-				bool isNewSequence = !TextOption.TextEquals(GetContext().xy.sequenceNum, ICSecKeywords.newSequenceName);
+				bool isNewSequence = !TextOption.TextEquals(GetContext().sequenceInfo.sequenceNum, ICSecKeywords.newSequenceName);
 				if (isNewSequence)
 				{
-					string message = "Sequence folder name should not have any numbers in this sequence - " + GetContext().xy.sequenceNum;
+					string message = "Sequence folder name should not have any numbers in this sequence - " + GetContext().sequenceInfo.sequenceNum;
 					AppendMessageElement(parentNode, message, MessageSeverity.Error, null);
 				}
 			}

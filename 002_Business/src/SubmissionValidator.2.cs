@@ -20,8 +20,8 @@ internal sealed partial class SubmissionValidator : IXmlNodeHandler
         // Both layout flags come from RegVersion prefixes. The first enables the XPath-list pass
         // and the section placement check, and the second enables the single-master pass and the
         // date check.
-        bool isMasterCollSubmissionSequence = GetSubmissionContext().ym().Submission.RegVersion.StartsWith(StringTable.zd(1595437859));
-        bool isMasterCollSubmission = GetSubmissionContext().ym().Submission.RegVersion.StartsWith(StringTable.zd(1595452192));
+        bool isMasterCollSubmissionSequence = GetSubmissionContext().GetSubmissionFrame().Submission.RegVersion.StartsWith(StringTable.zd(1595437859));
+        bool isMasterCollSubmission = GetSubmissionContext().GetSubmissionFrame().Submission.RegVersion.StartsWith(StringTable.zd(1595452192));
 
         Dictionary<string, string> appMiscNodes = LoadAppSubTypeLookup();
 
@@ -194,7 +194,7 @@ internal sealed partial class SubmissionValidator : IXmlNodeHandler
                     try
                     {
                         XPDFDocument pdf = new XPDFDocument(filePath, filename, formFieldElement,
-                            GetSubmissionContext().xy.applicationFolder, GetSubmissionContext().xy.sequenceNum);
+                            GetSubmissionContext().sequenceInfo.applicationFolder, GetSubmissionContext().sequenceInfo.sequenceNum);
                         hasFormFields = pdf.IsFormFieldExists();
                         if (hasFormFields && validBackboneApp)
                         {
@@ -365,7 +365,7 @@ internal sealed partial class SubmissionValidator : IXmlNodeHandler
     /// </summary>
     public void RemoveDuplicates(List<XmlNode> xNodes)
     {
-        bool isMasterCollSubmissionSequence = GetSubmissionContext().ym().Submission.RegVersion.StartsWith(StringTable.zd(1595437859));
+        bool isMasterCollSubmissionSequence = GetSubmissionContext().GetSubmissionFrame().Submission.RegVersion.StartsWith(StringTable.zd(1595437859));
         if (isMasterCollSubmissionSequence)
         {
             ValidateSubmission2(xNodes);

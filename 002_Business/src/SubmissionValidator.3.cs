@@ -72,7 +72,7 @@ internal sealed partial class SubmissionValidator : IXmlNodeHandler
 
         // Which version family the submission belongs to decides whether the date and
         // folder-prefix rules apply.
-        bool isExtendedVersion = GetSubmissionContext().ym().Submission.RegVersion.StartsWith(StringTable.zd(1595452192));
+        bool isExtendedVersion = GetSubmissionContext().GetSubmissionFrame().Submission.RegVersion.StartsWith(StringTable.zd(1595452192));
         Dictionary<string, string> applicationTypeIdentities = LoadAppSubTypeLookup();
         string supplySequenceNum = null;
 
@@ -205,7 +205,7 @@ internal sealed partial class SubmissionValidator : IXmlNodeHandler
             string sequencefolder;
             // Compares with the submission number recorded in the previous sequence. When no
             // previous sequence resolves, nothing is compared and the number is accepted.
-            XmlDocument ssnno = GetLinkResolver().fj(true, out sequencefolder);
+            XmlDocument ssnno = GetLinkResolver().GetLatestLowerDocument(true, out sequencefolder);
             if (ssnno != null)
             {
                 XmlNode irssubmissionno = ssnno.SelectSingleNode(StringTable.zd(1595428038));
@@ -284,7 +284,7 @@ internal sealed partial class SubmissionValidator : IXmlNodeHandler
         }
 
         // Only the last path segment is compared with the applicant sequence number.
-        string lowestPath = PathOptions.GetLowestPathEntry(GetSubmissionContext().xy.applicationFolder);
+        string lowestPath = PathOptions.GetLowestPathEntry(GetSubmissionContext().sequenceInfo.applicationFolder);
 
         string applicationFolder =
             lowestPath;
@@ -344,7 +344,7 @@ internal sealed partial class SubmissionValidator : IXmlNodeHandler
         }
 
         string schemaSequenceNumber =
-            GetSubmissionContext().xy.sequenceNum;
+            GetSubmissionContext().sequenceInfo.sequenceNum;
 
         bool isSequenceNumMisMatch =
             schemaSequenceNumber != supplySequenceNum;
@@ -383,7 +383,7 @@ internal sealed partial class SubmissionValidator : IXmlNodeHandler
             // fj returning true means the number is already taken by an earlier sequence, which it
             // names in ssn for the message.
             bool verify =
-                GetLinkResolver().fj(supplySequenceNum, out ssn);
+                GetLinkResolver().FindSequenceByLeafTitle(supplySequenceNum, out ssn);
             if (verify)
             {
                 message =
@@ -432,7 +432,7 @@ internal sealed partial class SubmissionValidator : IXmlNodeHandler
             // so a bad name reports just the format error.
             if (isFileTypeValidAndNumberValid)
             {
-                string applicationFolderFileName = PathOptions.Combine(GetSubmissionContext().xy.applicationFolder, fileNameValue);
+                string applicationFolderFileName = PathOptions.Combine(GetSubmissionContext().sequenceInfo.applicationFolder, fileNameValue);
 
                 bool pathNotExists =
                     !FileSystemOptions.VerifyFolderExists(applicationFolderFileName);
@@ -445,7 +445,7 @@ internal sealed partial class SubmissionValidator : IXmlNodeHandler
                     AppendRuleNode(xmlnodeReferencedFolderMissing, message, MessageSeverity.Error, null);
                 }
 
-                XmlDocument irssubmissionno = GetLinkResolver().fj(fileNameValue, true);
+                XmlDocument irssubmissionno = GetLinkResolver().LoadDocument(fileNameValue, true);
                 if (irssubmissionno != null)
                 {
                     // Stops at the first match, so a referenced sequence that points back to this
@@ -458,7 +458,7 @@ internal sealed partial class SubmissionValidator : IXmlNodeHandler
                         string submissionnoValue = reportSubmissionNoNode.InnerText;
 
                         bool isSameSubmission =
-                            TextOption.TextEquals(submissionnoValue, GetSubmissionContext().xy.sequenceNum);
+                            TextOption.TextEquals(submissionnoValue, GetSubmissionContext().sequenceInfo.sequenceNum);
                         if (isSameSubmission)
                         {
                             message =
@@ -522,7 +522,7 @@ internal sealed partial class SubmissionValidator : IXmlNodeHandler
         // check, and uses it here for the schema version. When there is no previous filing it
         // returns null and the version check is skipped.
         XmlDocument validSchemaDocument =
-            GetLinkResolver().fj(true, out previousSequenceFolder);
+            GetLinkResolver().GetLatestLowerDocument(true, out previousSequenceFolder);
 
         if (validSchemaDocument != null)
         {

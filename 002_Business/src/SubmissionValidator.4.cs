@@ -45,7 +45,7 @@ internal sealed partial class SubmissionValidator : IXmlNodeHandler {
 
         // Only a region version starting with "13." reads the assignment details. With any other
         // version hasActiveAssignment stays false, and every later check guarded by it is skipped.
-        bool isVersion13 = GetSubmissionContext().ym().Submission.RegVersion.StartsWith( "13." );
+        bool isVersion13 = GetSubmissionContext().GetSubmissionFrame().Submission.RegVersion.StartsWith( "13." );
 
         XmlNode generalNode = XMLQuery.GetSingleChild( regionDoc.DocumentElement, "general" );
         XmlNode addressesNode = XMLQuery.GetSingleChild( generalNode, "addresses" );
@@ -67,7 +67,7 @@ internal sealed partial class SubmissionValidator : IXmlNodeHandler {
         else {
             // The server copy of the region document is fetched here only when a local unit number
             // exists. It is fetched again further down for the version and attorney checks.
-            XmlDocument serverDoc = GetLinkResolver().fj(true, out string serverRevision);
+            XmlDocument serverDoc = GetLinkResolver().GetLatestLowerDocument(true, out string serverRevision);
             if (serverDoc != null)
             {
                 XmlNode serverUnitNumberNode = serverDoc.SelectSingleNode("/general/addresses/shipping_address_unit_number");
@@ -148,7 +148,7 @@ internal sealed partial class SubmissionValidator : IXmlNodeHandler {
 
         if ( hasActiveAssignment )
         {
-            GetLinkResolver().fj( certificateNumber, authorizationCode, out string matchedSequence, out string matchedCode );
+            GetLinkResolver().FindLatestMatchingEntry( certificateNumber, authorizationCode, out string matchedSequence, out string matchedCode );
 
             // The resolver's match is reported as a failure only when the server returns the same
             // authorization code. A null code means no match was found, and nothing is reported.
@@ -165,7 +165,7 @@ internal sealed partial class SubmissionValidator : IXmlNodeHandler {
 
         if ( hasActiveAssignment )
         {                
-            GetLinkResolver().fk( certificateNumber, submissionType, out string lettersSequence, out string lettersCode );
+            GetLinkResolver().FindOtherVersionEntry( certificateNumber, submissionType, out string lettersSequence, out string lettersCode );
 
             // Here the failure runs the other way: it is reported when the resolver's code differs
             // from the submission type. A null code is skipped.
@@ -182,7 +182,7 @@ internal sealed partial class SubmissionValidator : IXmlNodeHandler {
         if ( hasActiveAssignment )
         {
             string sequenceFolderName = GetSubmissionFrame().Submission.SequenceFolderName;
-            GetLinkResolver().fj( certificateNumber, sequenceFolderName, submissionType, out string splitSequence, out string splitCode );
+            GetLinkResolver().FindHighestSequenceMatch( certificateNumber, sequenceFolderName, submissionType, out string splitSequence, out string splitCode );
 
             // A null split sequence means the resolver found nothing, and nothing is reported. Any
             // other value that differs from the certificate number fails.
@@ -216,7 +216,7 @@ internal sealed partial class SubmissionValidator : IXmlNodeHandler {
 
         // The folder name is the last segment of the application folder path, for example
         // "C:\apps\123456" gives "123456".
-        string folderName = PathOptions.GetLowestPathEntry( GetSubmissionContext().xy.applicationFolder );
+        string folderName = PathOptions.GetLowestPathEntry( GetSubmissionContext().sequenceInfo.applicationFolder );
         string regVersion = XMLQuery.GetAttribute(GetSubmissionFrame().Submission.docRegion.DocumentElement, "RegVersion");
 
         string folderAppNumber = folderName;
@@ -255,7 +255,7 @@ internal sealed partial class SubmissionValidator : IXmlNodeHandler {
         }
 
         //start check sequence           
-        string expectedSequence = GetSubmissionContext().xy.sequenceNum;
+        string expectedSequence = GetSubmissionContext().sequenceInfo.sequenceNum;
         // The sequence from the context must equal the sequence read from the active detail,
         // character for character. A null sequenceNumber always differs from a non-null expected
         // value.
@@ -278,7 +278,7 @@ internal sealed partial class SubmissionValidator : IXmlNodeHandler {
         if ( isValidSequence && hasActiveAssignment )
         {
             string folderSequence = null;
-            bool isFolderMismatch = GetLinkResolver().fj(sequenceNumber, out folderSequence);
+            bool isFolderMismatch = GetLinkResolver().FindSequenceByLeafTitle(sequenceNumber, out folderSequence);
             if ( isFolderMismatch )
             {
                 string folderMatchMessage = SubmissionStrings.PB_ASSIGNMENTS_ERROR_FOLDER_MATCH_BEGIN + folderSequence + SubmissionStrings.PB_ASSIGNMENTS_application_error_END;
@@ -287,7 +287,7 @@ internal sealed partial class SubmissionValidator : IXmlNodeHandler {
         }
 
         //check folder number
-        XmlDocument serverRegionDoc = GetLinkResolver().fj(true, out string serverRevisionNumber);
+        XmlDocument serverRegionDoc = GetLinkResolver().GetLatestLowerDocument(true, out string serverRevisionNumber);
         if ( serverRegionDoc != null && hasActiveAssignment )
         {
             string minimumVersion = SubmissionStrings.RegVersionNumber_v31;
@@ -383,7 +383,7 @@ internal sealed partial class SubmissionValidator : IXmlNodeHandler {
 
                 string sequenceFolder = sequenceNode.InnerText;
 
-                string sequencePath = PathOptions.Combine( GetSubmissionContext().xy.applicationFolder, sequenceFolder );
+                string sequencePath = PathOptions.Combine( GetSubmissionContext().sequenceInfo.applicationFolder, sequenceFolder );
                 bool folderExists = FileSystemOptions.VerifyFolderExists( sequencePath );
 
 

@@ -67,7 +67,7 @@ internal sealed partial class SubmissionValidator : IXmlNodeHandler
         // The prefix of the submission's regional version decides which envelope layout is read.
         // One branch scans the regional nodes; the other reads a single fixed path under the
         // document element.
-        bool isRemovingInvestigationalNumber = GetSubmissionContext().ym().Submission.RegVersion.StartsWith(StringTable.zd(1595452192));
+        bool isRemovingInvestigationalNumber = GetSubmissionContext().GetSubmissionFrame().Submission.RegVersion.StartsWith(StringTable.zd(1595452192));
 
         if (!isRemovingInvestigationalNumber)
         {
@@ -297,7 +297,7 @@ internal sealed partial class SubmissionValidator : IXmlNodeHandler
                 if (TextOption.TextEquals(currNodeOperation, StringTable.zd(1595431748)))
                 {
                     string linkError = null;
-                    int linkResult = GetLinkResolver().fj(currNodeHREF, linkTarget, out linkError);
+                    int linkResult = GetLinkResolver().CheckSequenceGap(currNodeHREF, linkTarget, out linkError);
                     if (linkResult != 1)
                     {
                         string linkMessage = linkError + StringTable.zd(1595420121) + precededPath;
@@ -305,7 +305,7 @@ internal sealed partial class SubmissionValidator : IXmlNodeHandler
                     }
                 }
 
-                string taggingFilePath = PathOptions.Combine(GetSubmissionContext().xy.sequenceFolder, currNodeHREF);
+                string taggingFilePath = PathOptions.Combine(GetSubmissionContext().sequenceInfo.sequenceFolder, currNodeHREF);
                 bool taggingFileExists = FileSystemOptions.VerifyFileExists(taggingFilePath);
                 bool isDtdValid = false;
 
@@ -517,7 +517,7 @@ internal sealed partial class SubmissionValidator : IXmlNodeHandler
                     string modifiedIdentifier = null;
                     string modifiedSequence = null;
                     string modifiedError = null;
-                    int modifiedResult = GetLinkResolver().fj(currNodeHREF, linkTarget, out modifiedError, out modifiedSequence, out modifiedIdentifier);
+                    int modifiedResult = GetLinkResolver().ValidateSequenceFile(currNodeHREF, linkTarget, out modifiedError, out modifiedSequence, out modifiedIdentifier);
 
                     if (modifiedResult != 1)
                     {
@@ -526,7 +526,7 @@ internal sealed partial class SubmissionValidator : IXmlNodeHandler
                     }
                     else if (!TextOption.TextEqualsWithCase(taggingId, modifiedIdentifier))
                     {
-                        string identifierMessage = StringTable.zd(1595471955) + GetSubmissionContext().xy.sequenceNum + StringTable.zd(1595471984) + taggingId + StringTable.zd(1595432681);
+                        string identifierMessage = StringTable.zd(1595471955) + GetSubmissionContext().sequenceInfo.sequenceNum + StringTable.zd(1595471984) + taggingId + StringTable.zd(1595432681);
                         identifierMessage = identifierMessage + StringTable.zd(1595471997) + modifiedSequence + StringTable.zd(1595471984) + modifiedIdentifier + StringTable.zd(1595432681);
                         identifierMessage = identifierMessage + StringTable.zd(1595420121) + appendedPath;
                         AppendRuleNode(modifiedFileNode, identifierMessage, MessageSeverity.Error, currNodeID);
@@ -937,7 +937,7 @@ internal sealed partial class SubmissionValidator : IXmlNodeHandler
                     // The referenced DTD, resolved from the tagging file's folder and
                     // canonicalised, must lie under a fixed folder of the sequence. The test is a
                     // prefix match on the path string.
-                    string dtdFolder = PathOptions.Combine(GetSubmissionContext().xy.sequenceFolder, StringTable.zd(1595471133));
+                    string dtdFolder = PathOptions.Combine(GetSubmissionContext().sequenceInfo.sequenceFolder, StringTable.zd(1595471133));
                     string dtdPath = PathOptions.Combine(taggingFileFolder, dtdReference);
                     string canonicalDtdPath = PathOptions.GetCanonicalPath(dtdPath);
 
@@ -957,7 +957,7 @@ internal sealed partial class SubmissionValidator : IXmlNodeHandler
                 {
                     // The stylesheet must meet the same folder rule as the DTD. It must also
                     // exist, and both failures go to the same rule node.
-                    string stylesheetFolder = PathOptions.Combine(GetSubmissionContext().xy.sequenceFolder, StringTable.zd(1595471503));
+                    string stylesheetFolder = PathOptions.Combine(GetSubmissionContext().sequenceInfo.sequenceFolder, StringTable.zd(1595471503));
                     string stylesheetPath = PathOptions.Combine(taggingFileFolder, stylesheetReference);
                     string canonicalStylesheetPath = PathOptions.GetCanonicalPath(stylesheetPath);
 
@@ -1088,7 +1088,7 @@ internal sealed partial class SubmissionValidator : IXmlNodeHandler
                     continue;
                 }
 
-                string primaryFilePath = PathOptions.Combine(GetSubmissionContext().xy.sequenceFolder, primaryFolder, primaryFileName);
+                string primaryFilePath = PathOptions.Combine(GetSubmissionContext().sequenceInfo.sequenceFolder, primaryFolder, primaryFileName);
                 string primaryRelativePath = PathOptions.Combine(primaryFolder, primaryFileName);
 
                 if (FileSystemOptions.VerifyFileExists(primaryFilePath))
@@ -1126,7 +1126,7 @@ internal sealed partial class SubmissionValidator : IXmlNodeHandler
                     continue;
                 }
 
-                string alternateFilePath = PathOptions.Combine(GetSubmissionContext().xy.sequenceFolder, alternateFolder, alternateFileName);
+                string alternateFilePath = PathOptions.Combine(GetSubmissionContext().sequenceInfo.sequenceFolder, alternateFolder, alternateFileName);
                 string alternateRelativePath = PathOptions.Combine(alternateFolder, alternateFileName);
                 bool isSpecialFile = TextOption.TextEquals(alternateFileName, StringTable.zd(1595469984));
 
@@ -1163,7 +1163,7 @@ internal sealed partial class SubmissionValidator : IXmlNodeHandler
                 string specialFileName = XMLQuery.GetAttribute(specialFileNode, StringTable.zd(1595417269));
                 string specialFolder = XMLQuery.GetAttribute(specialFileNode, StringTable.zd(1595414385));
                 string specialExpected = XMLQuery.GetAttribute(specialFileNode, StringTable.zd(1595419074));
-                string specialFilePath = PathOptions.Combine(GetSubmissionContext().xy.sequenceFolder, specialFolder, specialFileName);
+                string specialFilePath = PathOptions.Combine(GetSubmissionContext().sequenceInfo.sequenceFolder, specialFolder, specialFileName);
                 string specialRelativePath = PathOptions.Combine(specialFolder, specialFileName);
                 // The actual checksum is computed again here for the message. This is the same
                 // file hashed inside the loop.

@@ -369,7 +369,7 @@ private int ReportChecksumErrors(XmlNode parent) {
 
   ((XmlElement)parent).SetAttribute(StringTable.zd(1595419618), StringTable.zd(1595460622));
 
-  GetSubmissionContext().yp();
+  GetSubmissionContext().SaveDocument();
 
   var consoleInvoker = new ConsoleInvoker(GetSubmissionContext());
 

@@ -622,7 +622,7 @@ internal sealed partial class SubmissionValidator : IXmlNodeHandler
     private Dictionary<string, string> LoadSequenceFileValues()
     {
         Dictionary<string, string> values = new Dictionary<string, string>();
-        string folder = PathOptions.Combine(GetSubmissionContext().xy.sequenceFolder, StringTable.zd(1595471503));
+        string folder = PathOptions.Combine(GetSubmissionContext().sequenceInfo.sequenceFolder, StringTable.zd(1595471503));
 
         bool hasFolder = FileSystemOptions.VerifyFolderExists(folder);
 
@@ -678,7 +678,7 @@ internal sealed partial class SubmissionValidator : IXmlNodeHandler
         // Narrows in two steps: first to the group with the table identifier, then to the child
         // whose identifier equals the submission's regional version.
         XmlNode group = XMLQuery.GetSingleChildWithAttribute(lookup.DocumentElement, StringTable.zd(1595422936), StringTable.zd(1595437661), StringTable.zd(1595444769));
-        group = XMLQuery.GetSingleChildWithAttribute(group, StringTable.zd(1595418391), StringTable.zd(1595437661), GetSubmissionContext().ym().Submission.RegVersion);
+        group = XMLQuery.GetSingleChildWithAttribute(group, StringTable.zd(1595418391), StringTable.zd(1595437661), GetSubmissionContext().GetSubmissionFrame().Submission.RegVersion);
 
         // If either lookup finds nothing, group is null. Reading its children then throws inside
         // this try and the method returns an empty or partial dictionary.
@@ -798,7 +798,7 @@ internal sealed partial class SubmissionValidator : IXmlNodeHandler
     /// </summary>
     private int CheckRegionNodes(XmlNode node)
     {
-        bool isVersionMatch = GetSubmissionContext().ym().Submission.RegVersion.StartsWith(StringTable.zd(1595452192));
+        bool isVersionMatch = GetSubmissionContext().GetSubmissionFrame().Submission.RegVersion.StartsWith(StringTable.zd(1595452192));
         XmlDocument region = GetSubmissionFrame().Submission.docRegion;
 
         string firstPath = isVersionMatch ? StringTable.zd(1595468237) : StringTable.zd(1595475808);

@@ -157,7 +157,7 @@ internal sealed partial class SubmissionValidator : IXmlNodeHandler
 	{
 
 		string regLeafHref = GetSubmissionFrame().Submission.regLeafHref;
-		string regionRecordFolder = "util/dtd/" + GetSubmissionContext().xy.appRecord.Region + "/";
+		string regionRecordFolder = "util/dtd/" + GetSubmissionContext().sequenceInfo.appRecord.Region + "/";
 		// Only the folder is lower-cased. Contains is ordinal and case-sensitive, so the href must
 		// hold the folder in lower case.
 		regionRecordFolder = regionRecordFolder.ToLower();
@@ -179,10 +179,10 @@ internal sealed partial class SubmissionValidator : IXmlNodeHandler
 	int CheckChecksumsForRegVersion(System.Xml.XmlNode valNode)
 	{
 
-		string seqFolder = GetSubmissionContext().xy.sequenceFolder;
+		string seqFolder = GetSubmissionContext().sequenceInfo.sequenceFolder;
 		string checksumListPath = PathOptions.Combine(seqFolder, StringTable.zd(1595418954));
 		checksumListPath = PathOptions.PathTrim(checksumListPath);
-		string seqFolderPathCleaned = PathOptions.PathTrim(GetSubmissionContext().xy.sequenceFolder);
+		string seqFolderPathCleaned = PathOptions.PathTrim(GetSubmissionContext().sequenceInfo.sequenceFolder);
 		XmlDocument checksumList = GetSettingsFrame().GetChecksumListXML();
 		XmlNode regionChecksumSearch = XMLQuery.GetSingleChildWithAttribute(checksumList.DocumentElement, "region", StringTable.zd(1595417269), GetSubmissionFrame().Submission.RegionCode);
 		XmlNode noRegionChecksumSearch = XMLQuery.GetSingleChildWithAttribute(checksumList.DocumentElement, "region", StringTable.zd(1595417269), "00Default");
@@ -261,10 +261,10 @@ internal sealed partial class SubmissionValidator : IXmlNodeHandler
 
 	int CheckUnlistedFiles(System.Xml.XmlNode valNode)
 	{
-		string seqFolder = GetSubmissionContext().xy.sequenceFolder;
+		string seqFolder = GetSubmissionContext().sequenceInfo.sequenceFolder;
 		string checksumListPath = PathOptions.Combine(seqFolder, StringTable.zd(1595418954));
 		checksumListPath = PathOptions.PathTrim(checksumListPath);
-		string seqFolderPathCleaned = PathOptions.PathTrim(GetSubmissionContext().xy.sequenceFolder);
+		string seqFolderPathCleaned = PathOptions.PathTrim(GetSubmissionContext().sequenceInfo.sequenceFolder);
 		XmlDocument checksumList = GetSettingsFrame().GetChecksumListXML();
 		XmlNode regionChecksumSearch = XMLQuery.GetSingleChildWithAttribute(checksumList.DocumentElement, "region", StringTable.zd(1595417269), GetSubmissionFrame().Submission.RegionCode);
 		XmlNode noRegionChecksumSearch = XMLQuery.GetSingleChildWithAttribute(checksumList.DocumentElement, "region", StringTable.zd(1595417269), "00Default");
@@ -391,7 +391,7 @@ internal sealed partial class SubmissionValidator : IXmlNodeHandler
 				if (leafIsProtocol)
 				{
 					checkIsSpe = true;
-					string checkLeafPath = PathOptions.Combine(GetSubmissionContext().xy.sequenceFolder, leaf);
+					string checkLeafPath = PathOptions.Combine(GetSubmissionContext().sequenceInfo.sequenceFolder, leaf);
 					bool leafExists = FileSystemOptions.VerifyFileExists(checkLeafPath);
 					if (leafExists)
 					{
@@ -462,7 +462,7 @@ internal sealed partial class SubmissionValidator : IXmlNodeHandler
 
 		try
 		{
-			string checkLeafPath = PathOptions.Combine(GetSubmissionContext().xy.sequenceFolder, leaf);
+			string checkLeafPath = PathOptions.Combine(GetSubmissionContext().sequenceInfo.sequenceFolder, leaf);
 			bool leafExists = FileSystemOptions.VerifyFileExists(checkLeafPath);
 			bool uploadNeedsToBeNewEspecialSTFFile = leaf.Trim().ToLower().EndsWith(StringTable.zd(1595478147));
 			if (uploadNeedsToBeNewEspecialSTFFile)
@@ -576,10 +576,10 @@ internal sealed partial class SubmissionValidator : IXmlNodeHandler
 
 	int CheckChecksumsForStfVersion(System.Xml.XmlNode valNode)
 	{
-		string seqFolder = GetSubmissionContext().xy.sequenceFolder;
+		string seqFolder = GetSubmissionContext().sequenceInfo.sequenceFolder;
 		string checksumListPath = PathOptions.Combine(seqFolder, StringTable.zd(1595418954));
 		checksumListPath = PathOptions.PathTrim(checksumListPath);
-		string seqFolderPathCleaned = PathOptions.PathTrim(GetSubmissionContext().xy.sequenceFolder);
+		string seqFolderPathCleaned = PathOptions.PathTrim(GetSubmissionContext().sequenceInfo.sequenceFolder);
 		XmlDocument checksumList = GetSettingsFrame().GetChecksumListXML();
 		XmlNode regionChecksumSearch = XMLQuery.GetSingleChildWithAttribute(checksumList.DocumentElement, "region", StringTable.zd(1595417269), GetSubmissionFrame().Submission.RegionCode);
 		XmlNode noRegionChecksumSearch = XMLQuery.GetSingleChildWithAttribute(checksumList.DocumentElement, "region", StringTable.zd(1595417269), "00Default");

@@ -81,7 +81,7 @@ internal sealed partial class SubmissionValidator : IXmlNodeHandler
         {
             string textSegment = textSegments[segmentIdx].Trim();
 
-            string lowestPath = PathOptions.GetLowestPathEntry(GetSubmissionContext().appStateInfo.applicationFolder);
+            string lowestPath = PathOptions.GetLowestPathEntry(GetSubmissionContext().sequenceInfo.applicationFolder);
             // The path shown is cut down to start at the lowest folder of the application folder,
             // so messages stay short.
             textSegment = "Error at Root node 'n256_assembled_submission_unit', " + textSegment + " Message Id : [" + PathOptions.GetFilePathStartingFromSubFolder(message, lowestPath);

@@ -167,7 +167,7 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
                         // messages, and any other value fills mappingNode, which the consistency
                         // checks below read. Consistency checks run only when the mapping
                         // succeeded.
-                        int     mappingResult = GetContext().asl().fj(GetSubmissionFrame().Leaves[index].IsRegionalLeaf(), title, ref mappingNode, ref mappedValue);
+                        int     mappingResult = GetContext().GetSubmissionObserver().FindRegionalNode(GetSubmissionFrame().Leaves[index].IsRegionalLeaf(), title, ref mappingNode, ref mappedValue);
                         if (mappingResult == -1)
                         {
                             string unmappedMessage = StringTable.zd(1595468940) + title + StringTable.zd(1595443591);
@@ -210,7 +210,7 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
                                 // This second lookup uses the lower-cased, trimmed title, so the
                                 // comparison ignores case and surrounding whitespace, while the
                                 // message still shows the title as written.
-                                bool   titleMatches = GetContext().asl().fj(GetSubmissionFrame().Leaves[index].IsRegionalLeaf(), normalizedTitle, out expectedValue);
+                                bool   titleMatches = GetContext().GetSubmissionObserver().HasEntryInSequence(GetSubmissionFrame().Leaves[index].IsRegionalLeaf(), normalizedTitle, out expectedValue);
                                 if (!titleMatches)
                                 {
                                     string mismatchMessage = StringTable.zd(1595469171) + expectedValue + StringTable.zd(1595469070) + title + StringTable.zd(1595443591);
@@ -238,11 +238,11 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
                     });
                     if (isRegional)
                     {
-                        fullHref = GetContext().xy.sequenceNum + StringTable.zd(1595443625) + GetContext().xy.appRecord.Region.ToLower() + StringTable.zd(1595420113) + fullHref;
+                        fullHref = GetContext().sequenceInfo.sequenceNum + StringTable.zd(1595443625) + GetContext().sequenceInfo.appRecord.Region.ToLower() + StringTable.zd(1595420113) + fullHref;
                     }
                     else
                     {
-                        fullHref = GetContext().xy.sequenceNum + StringTable.zd(1595420113) + fullHref;
+                        fullHref = GetContext().sequenceInfo.sequenceNum + StringTable.zd(1595420113) + fullHref;
                     }
                     if (fullHref.Length > GetSettingsFrame().MaxLengthHref)
                     {
@@ -583,7 +583,7 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
                     // no form fields.
                     try
                     {
-                        XPDFDocument document = new XPDFDocument(filePath, href, reportElement, GetContext().xy.applicationFolder, GetContext().xy.sequenceNum);
+                        XPDFDocument document = new XPDFDocument(filePath, href, reportElement, GetContext().sequenceInfo.applicationFolder, GetContext().sequenceInfo.sequenceNum);
                         hasFormFields = document.IsFormFieldExists();
                     }
                     catch {}

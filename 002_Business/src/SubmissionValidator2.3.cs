@@ -55,7 +55,7 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
 		isCopies = TextOption.TextEquals(statusCode, StringTable.Get(1595476427)) || TextOption.TextEquals(statusCode, StringTable.Get(1595476477));
 		GetSubmissionFrame().envelopeApplicationType = String.Empty;
 		GetSubmissionFrame().envelopeSubmissionType = submissionCode;
-		sequenceNumber = GetContext().Application.sequenceNum;
+		sequenceNumber = GetContext().sequenceInfo.sequenceNum;
 		// Plain string comparison, so a missing received number is reported as a mismatch unless
 		// the sequence number is also null.
 		if (sequenceNumber != receivedNumber) {
@@ -73,7 +73,7 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
 		// yields one error, not two.
 		if (isValidNumber) {
 		    string reservedName = null;
-		    bool isReserved = GetSettings().TryGetReservedValue(receivedNumber, out reservedName);
+		    bool isReserved = GetSettings().FindSequenceByLeafTitle(receivedNumber, out reservedName);
 		    if (isReserved) {
 		        string message = StringTable.Get(1595483996) + reservedName + StringTable.Get(1595443591);
 		        AddErrorNode(reservedappnumerr, message);

@@ -513,7 +513,7 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
         }
 
         ((XmlElement)xnode).SetAttribute(StringTable.zd(1595419618), StringTable.zd(1595460622));
-        GetContext().yp();
+        GetContext().SaveDocument();
         ConsoleInvoker ivk = new ConsoleInvoker(GetContext());
         // The checksum validation run must finish before the Leaves checksums are compared below.
         ivk.ValidateMD5AsConsole(GetSubmissionFrame().Leaves, GetSubmissionFrame().fileList);
@@ -676,8 +676,8 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
     /// </summary>
     private int AddDisallowedFileReports(XmlNode xnode, bool boolModule1)
     {
-        string strModule1Folder = PathOptions.Combine(GetContext().xy.sequenceFolder, StringTable.zd(1595476343));
-        string strExcludedFolder = PathOptions.Combine(GetContext().xy.sequenceFolder, StringTable.zd(1595462614));
+        string strModule1Folder = PathOptions.Combine(GetContext().sequenceInfo.sequenceFolder, StringTable.zd(1595476343));
+        string strExcludedFolder = PathOptions.Combine(GetContext().sequenceInfo.sequenceFolder, StringTable.zd(1595462614));
         // Both prefixes and each file path are lower-cased, so folder matching ignores case.
         // Matching is by plain prefix, so a sibling folder whose name starts with the same text
         // also matches.

@@ -730,7 +730,7 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
 		for (int i = 0; i < lines.Length; i++)
 		{
 			string message = lines[i].Trim();
-			string lowestPathEntry = PathOptions.GetLowestPathEntry(GetContext().xy.applicationFolder);
+			string lowestPathEntry = PathOptions.GetLowestPathEntry(GetContext().sequenceInfo.applicationFolder);
 			message = StringTable.zd(1595464781) + message + StringTable.zd(1595464810) + PathOptions.GetFilePathStartingFromSubFolder(file, lowestPathEntry);
 			if (lines[i].Trim() != string.Empty)
 			{

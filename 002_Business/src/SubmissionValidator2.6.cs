@@ -37,7 +37,7 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
 	private Dictionary<string, string> LoadSequenceFileAttributes()
 	{
 		Dictionary<string, string> dictionary = new Dictionary<string, string>();
-		string text = PathOptions.Combine(GetContext().xy.sequenceFolder, "SentMessage");
+		string text = PathOptions.Combine(GetContext().sequenceInfo.sequenceFolder, "SentMessage");
 		bool flag = FileSystemOptions.VerifyFolderExists(text);
 		if (flag)
 		{
@@ -289,7 +289,7 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
 	{
 		string text = string.Empty;
 		string text2 = string.Empty;
-		string text3 = GetContext().xy.sequenceFolder;
+		string text3 = GetContext().sequenceInfo.sequenceFolder;
 		string text4 = PathOptions.Combine(text3, "Regional");
 		bool flag = !name_only;
 		bool flag2 = flag;
@@ -310,7 +310,7 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
 		}
 		else
 		{
-			text3 = GetContext().ym().Submission.RegionalBackboneFolder;
+			text3 = GetContext().GetSubmissionFrame().Submission.RegionalBackboneFolder;
 			XmlDocument docRegion = GetSubmissionFrame().Submission.docRegion;
 			bool flag4 = region_node;
 			if (flag4)
@@ -408,7 +408,7 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
 	private int CheckSequenceFileExists2(XmlNode xs_ax)
 	{
 		string text = "eList.txt";
-		string text2 = PathOptions.Combine(GetContext().ym().Submission.SequenceFolderPath, text);
+		string text2 = PathOptions.Combine(GetContext().GetSubmissionFrame().Submission.SequenceFolderPath, text);
 		bool flag = !FileSystemOptions.VerifyFileExists(text2);
 		string text3;
 		if (flag)
@@ -427,7 +427,7 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
 	private int CheckSequenceFileName(XmlNode xs_ax)
 	{
 		string text = "eList.txt";
-		string text2 = PathOptions.Combine(GetContext().ym().Submission.SequenceFolderPath, text);
+		string text2 = PathOptions.Combine(GetContext().GetSubmissionFrame().Submission.SequenceFolderPath, text);
 		bool flag = FileSystemOptions.VerifyFileExists(text2);
 		bool flag2 = flag;
 		if (flag2)
@@ -448,14 +448,14 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
 	private int CheckSequenceFileVersion(XmlNode xs_ax)
 	{
 		string text = "eList.txt";
-		string text2 = PathOptions.Combine(GetContext().ym().Submission.SequenceFolderPath, text);
+		string text2 = PathOptions.Combine(GetContext().GetSubmissionFrame().Submission.SequenceFolderPath, text);
 		bool flag = FileSystemOptions.VerifyFileExists(text2);
 		bool flag2 = flag;
 		if (flag2)
 		{
 			// The version key here comes from RegVersion, not from the backbone's
 			// RegionalSequenceType value.
-			CheckFileChecksum(xs_ax, false, "RegionalSequenceType", GetContext().ym().Submission.RegVersion, "eList.txt", text);
+			CheckFileChecksum(xs_ax, false, "RegionalSequenceType", GetContext().GetSubmissionFrame().Submission.RegVersion, "eList.txt", text);
 		}
 		int count = xs_ax.ChildNodes.Count;
 		return count;
@@ -464,7 +464,7 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
 	private int CheckSecondaryFileExists(XmlNode xs_ax)
 	{
 		string text = "PRIDOM_eList.txt";
-		string text2 = PathOptions.Combine(GetContext().ym().Submission.SequenceFolderPath, text);
+		string text2 = PathOptions.Combine(GetContext().GetSubmissionFrame().Submission.SequenceFolderPath, text);
 		bool flag = !FileSystemOptions.VerifyFileExists(text2);
 		string text3;
 		if (flag)
@@ -479,7 +479,7 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
 	private int CheckSecondaryFileName(XmlNode xs_ax)
 	{
 		string text = "PRIDOM_eList.txt";
-		string text2 = PathOptions.Combine(GetContext().ym().Submission.SequenceFolderPath, text);
+		string text2 = PathOptions.Combine(GetContext().GetSubmissionFrame().Submission.SequenceFolderPath, text);
 		bool flag = FileSystemOptions.VerifyFileExists(text2);
 		bool flag2 = flag;
 		if (flag2)
@@ -500,11 +500,11 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
 	private int CheckSecondaryFileVersion(XmlNode xs_ax)
 	{
 		string text = "PRIDOM_eList.txt";
-		string text2 = PathOptions.Combine(GetContext().ym().Submission.SequenceFolderPath, text);
+		string text2 = PathOptions.Combine(GetContext().GetSubmissionFrame().Submission.SequenceFolderPath, text);
 		bool flag = FileSystemOptions.VerifyFileExists(text2);
 		if (flag)
 		{
-			CheckFileChecksum(xs_ax, false, "RegionalSequenceType", GetContext().ym().Submission.RegVersion, "PRIDOM_eList.txt", text);
+			CheckFileChecksum(xs_ax, false, "RegionalSequenceType", GetContext().GetSubmissionFrame().Submission.RegVersion, "PRIDOM_eList.txt", text);
 		}
 		int count = xs_ax.ChildNodes.Count;
 		return count;
@@ -934,7 +934,7 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
 		string regLeafHref = GetSubmissionFrame().Submission.regLeafHref;
 		// The expected fragment is lower-cased but regLeafHref is not. An href must contain the
 		// lower-case form, e.g. Region "EU" expects "/ictd/lorem/eu/1".
-		string text = "/iCTD/Lorem/" + GetContext().xy.appRecord.Region + "/1";
+		string text = "/iCTD/Lorem/" + GetContext().sequenceInfo.appRecord.Region + "/1";
 		text = text.ToLower();
 		bool flag = !regLeafHref.Contains(text);
 		string text2;
@@ -957,12 +957,12 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
 	{
 		// With name_only false, leaf_path is taken relative to the sequence folder; with true, it
 		// is taken relative to the regional backbone folder instead.
-		string fullPath = PathOptions.Combine(GetContext().xy.sequenceFolder, leaf_path);
+		string fullPath = PathOptions.Combine(GetContext().sequenceInfo.sequenceFolder, leaf_path);
 		bool flag = name_only;
 		bool flag2 = flag;
 		if (flag2)
 		{
-			fullPath = PathOptions.Combine(GetContext().ym().Submission.RegionalBackboneFolder, leaf_path);
+			fullPath = PathOptions.Combine(GetContext().GetSubmissionFrame().Submission.RegionalBackboneFolder, leaf_path);
 		}
 		XmlDocument xmlDocument = GetSettingsFrame().GetChecksumListXML();
 		XmlNode singleChildWithAttribute = XMLQuery.GetSingleChildWithAttribute(xmlDocument.DocumentElement, "Directory", "RequestType", attrs);

@@ -12,7 +12,7 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
     /// </summary>
     private int CheckFileChecksums(XmlNode errors)
     {
-        string folderBase = PathOptions.PathTrim(GetContext().xy.sequenceFolder);
+        string folderBase = PathOptions.PathTrim(GetContext().sequenceInfo.sequenceFolder);
         XmlDocument checksumsDoc = GetSettingsFrame().GetChecksumListXML();
         XmlNode regCategory = XMLQuery.GetSingleChildWithAttribute(checksumsDoc.DocumentElement, "ParentNode", "Name", GetSubmissionFrame().Submission.RegionCode);
         XmlNode ichCategory = XMLQuery.GetSingleChildWithAttribute(checksumsDoc.DocumentElement, "ParentNode", "Name", DataKeys.ICH);
@@ -75,7 +75,7 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
     /// </summary>
     private int CheckMissingFiles(XmlNode errors)
     {
-        string folderBase = PathOptions.PathTrim(GetContext().xy.sequenceFolder);
+        string folderBase = PathOptions.PathTrim(GetContext().sequenceInfo.sequenceFolder);
         XmlDocument checksumsDoc = GetSettingsFrame().GetChecksumListXML();
         XmlNode regCategory = XMLQuery.GetSingleChildWithAttribute(checksumsDoc.DocumentElement, "ParentNode", "Name", GetSubmissionFrame().Submission.RegionCode);
         XmlNode ichCategory = XMLQuery.GetSingleChildWithAttribute(checksumsDoc.DocumentElement, "ParentNode", "Name", DataKeys.ICH);
@@ -178,9 +178,9 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
     /// </summary>
     private int CheckExtraFiles(XmlNode errors)
     {
-        string seqFolder = PathOptions.Combine(GetContext().xy.sequenceFolder, StringTable.zd(1595418954));
+        string seqFolder = PathOptions.Combine(GetContext().sequenceInfo.sequenceFolder, StringTable.zd(1595418954));
         seqFolder = PathOptions.PathTrim(seqFolder);
-        string folderBase = PathOptions.PathTrim(GetContext().xy.sequenceFolder);
+        string folderBase = PathOptions.PathTrim(GetContext().sequenceInfo.sequenceFolder);
         XmlDocument checksumsDoc = GetSettingsFrame().GetChecksumListXML();
         XmlNode regCategory = XMLQuery.GetSingleChildWithAttribute(checksumsDoc.DocumentElement, "ParentNode", "Name", GetSubmissionFrame().Submission.RegionCode);
         XmlNode ichCategory = XMLQuery.GetSingleChildWithAttribute(checksumsDoc.DocumentElement, "ParentNode", "Name", DataKeys.ICH);
@@ -265,7 +265,7 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
     /// </summary>
     private int CheckRegionFileName(XmlNode errors)
     {
-        System.IO.DirectoryInfo di = new System.IO.DirectoryInfo(GetContext().xy.sequenceFolder);
+        System.IO.DirectoryInfo di = new System.IO.DirectoryInfo(GetContext().sequenceInfo.sequenceFolder);
         System.IO.FileInfo[] filenames = di.GetFiles();
         if (filenames != null)
         {
@@ -297,7 +297,7 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
     /// </summary>
     private int CheckRegionalBackbonePath(XmlNode errors)
     {
-        string seqS = GetContext().xy.sequenceFolder;
+        string seqS = GetContext().sequenceInfo.sequenceFolder;
         string regBackboneFolder = PathOptions.Combine(seqS, TH.Core.Tables.Folders.RegionalBackbone);
         System.IO.DirectoryInfo di = new System.IO.DirectoryInfo(regBackboneFolder);
         System.IO.FileInfo[] filenames = di.GetFiles();
@@ -322,14 +322,14 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
             }
         }
 
-        seqS = GetContext().ym().Submission.RegionalBackbonePath;
-        string regBackboneFile = PathOptions.Combine(GetContext().xy.sequenceFolder, StringTable.zd(1595476929));
+        seqS = GetContext().GetSubmissionFrame().Submission.RegionalBackbonePath;
+        string regBackboneFile = PathOptions.Combine(GetContext().sequenceInfo.sequenceFolder, StringTable.zd(1595476929));
         // An error is added when the paths differ, though the variable is named as if the check
         // passed.
         bool backboneOk = !PathOptions.PathEquals(seqS, regBackboneFile);
         if (backboneOk)
         {
-            string error = "The submission backbone file element at " + GetContext().ym().Submission.regLeafHref + StringTable.zd(1595476989);
+            string error = "The submission backbone file element at " + GetContext().GetSubmissionFrame().Submission.regLeafHref + StringTable.zd(1595476989);
             AddErrorNode(errors, error);
         }
 
@@ -341,12 +341,12 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
     /// </summary>
     private int CheckRegionalBackboneFolder(XmlNode errors)
     {
-        string seqS = GetContext().ym().Submission.RegionalBackboneFolder;
-        string regBackboneFile = PathOptions.Combine(GetContext().xy.sequenceFolder, TH.Core.Tables.Folders.RegionalBackbone);
+        string seqS = GetContext().GetSubmissionFrame().Submission.RegionalBackboneFolder;
+        string regBackboneFile = PathOptions.Combine(GetContext().sequenceInfo.sequenceFolder, TH.Core.Tables.Folders.RegionalBackbone);
         bool backboneOk = !PathOptions.PathEquals(seqS,regBackboneFile);
         if (backboneOk)
         {
-            string error = "The submission backbone file element at " + GetContext().ym().Submission.regLeafHref + StringTable.zd(1595476989);
+            string error = "The submission backbone file element at " + GetContext().GetSubmissionFrame().Submission.regLeafHref + StringTable.zd(1595476989);
             AddErrorNode(errors, error);
         }
 

@@ -140,7 +140,7 @@ internal sealed partial class SubmissionValidator3 : IXmlNodeHandler
                     // The result is a three-way value. -1 and 0 are the two failure cases reported
                     // below. Any other value means the referenced leaf was found, and it is
                     // returned through previousLeaf.
-                    int num4 = GetFrameSource().asl().fj(GetSubmissionFrame().Leaves[j].IsRegionalLeaf(), attribute4, ref previousLeaf, ref text11);
+                    int num4 = GetFrameSource().GetSubmissionObserver().FindRegionalNode(GetSubmissionFrame().Leaves[j].IsRegionalLeaf(), attribute4, ref previousLeaf, ref text11);
                     if (num4 == -1)
                     {
                         string text12 = StringTable.zd(1595468940) + attribute4 + StringTable.zd(1595443591);
@@ -200,7 +200,7 @@ internal sealed partial class SubmissionValidator3 : IXmlNodeHandler
                             // This overload looks up the normalised reference and returns the
                             // sequence that holds it. That sequence is included in the message
                             // when the check fails.
-                            bool found = GetFrameSource().asl().fj(GetSubmissionFrame().Leaves[j].IsRegionalLeaf(), text18, out sequence);
+                            bool found = GetFrameSource().GetSubmissionObserver().HasEntryInSequence(GetSubmissionFrame().Leaves[j].IsRegionalLeaf(), text18, out sequence);
                             if (!found)
                             {
                                 string text20 = StringTable.zd(1595469171) + sequence + StringTable.zd(1595469070) + attribute4 + StringTable.zd(1595443591);
@@ -224,11 +224,11 @@ internal sealed partial class SubmissionValidator3 : IXmlNodeHandler
                 // shorter reference than other leaves.
                 if (boolean1)
                 {
-                    path = GetFrameSource().xy.sequenceNum + StringTable.zd(1595443625) + GetFrameSource().xy.appRecord.Region.ToLower() + StringTable.zd(1595420113) + path;
+                    path = GetFrameSource().sequenceInfo.sequenceNum + StringTable.zd(1595443625) + GetFrameSource().sequenceInfo.appRecord.Region.ToLower() + StringTable.zd(1595420113) + path;
                 }
                 else
                 {
-                    path = GetFrameSource().xy.sequenceNum + StringTable.zd(1595420113) + path;
+                    path = GetFrameSource().sequenceInfo.sequenceNum + StringTable.zd(1595420113) + path;
                 }
                 // The limit is exclusive. A path whose length exactly equals MaxLengthHref passes.
                 if (path.Length > GetSettingsFrame().MaxLengthHref)
@@ -551,7 +551,7 @@ internal sealed partial class SubmissionValidator3 : IXmlNodeHandler
                     // unreadable file is reported the same way as a form without form fields.
                     try
                     {
-                        XPDFDocument xPDFDocument1 = new XPDFDocument(text4, attribute1, xmlElement1, GetFrameSource().xy.applicationFolder, GetFrameSource().xy.sequenceNum);
+                        XPDFDocument xPDFDocument1 = new XPDFDocument(text4, attribute1, xmlElement1, GetFrameSource().sequenceInfo.applicationFolder, GetFrameSource().sequenceInfo.sequenceNum);
                         flag9 = xPDFDocument1.IsFormFieldExists();
                     }
                     catch

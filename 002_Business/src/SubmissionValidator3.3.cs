@@ -73,7 +73,7 @@ internal sealed partial class SubmissionValidator3 : IXmlNodeHandler
 
         // Step 6: ID_33	
         string errNotInMetadata_ID33 = null;
-        string transmissionSeqNumber = GetFrameSource().DbaData.sequenceNum;
+        string transmissionSeqNumber = GetFrameSource().sequenceInfo.sequenceNum;
         // Ordinal string comparison, so "12" and "0012" count as different, and a missing leaf
         // sequence number always differs unless the transmission value is also null.
         if (transmissionSeqNumber != refElemLeafSequenceNumText)
@@ -102,7 +102,7 @@ internal sealed partial class SubmissionValidator3 : IXmlNodeHandler
             // A true result from SequenceNumGreaterThanLastSubByName is what raises the ordering
             // error, so the check is reported when this call returns true; newRegInfName is only
             // read in that case.
-            bool seqNumOrderGood = GetDataFrame().SequenceNumGreaterThanLastSubByName(refElemLeafSequenceNumText, out newRegInfName);
+            bool seqNumOrderGood = GetDataFrame().FindSequenceByLeafTitle(refElemLeafSequenceNumText, out newRegInfName);
             if (seqNumOrderGood)
             {
                 string err_ID35 = StringTable.Get(1595483996) + newRegInfName + StringTable.Get(1595443591);
@@ -115,7 +115,7 @@ internal sealed partial class SubmissionValidator3 : IXmlNodeHandler
         string lastSubFolderNameTemp;
         // A null document means no earlier region has been stored, so the region-name comparison
         // is skipped entirely for a first submission.
-        XmlDocument newRegionSubDoc = GetDataFrame().GetSubmissionRegion_DocByName(true, out lastSubFolderNameTemp);
+        XmlDocument newRegionSubDoc = GetDataFrame().GetLatestLowerDocument(true, out lastSubFolderNameTemp);
         bool haveWeSavedAnyRegionsYet = newRegionSubDoc != null;
         if (haveWeSavedAnyRegionsYet)
         {

@@ -217,14 +217,14 @@ internal sealed partial class SubmissionValidator3 : IXmlNodeHandler
 				if (TextOption.TextEquals(operatorValue, StringTable.Get(1595431748)))
 				{
 					string deletePublishedFilename = null;
-					int count = GetDataFrame().CountReferences(hrefValue, leafVersion, out deletePublishedFilename);
+					int count = GetDataFrame().CheckSequenceGap(hrefValue, leafVersion, out deletePublishedFilename);
 					if (count != 1)
 					{
 						AppendMessageElement(operationErrorNode, deletePublishedFilename + StringTable.Get(1595420121) + nodeName);
 					}
 				}
 
-				string filePathSDI = PathOptions.Combine(GetFrameSource().SequenceInfo.sequenceFolder, hrefValue);
+				string filePathSDI = PathOptions.Combine(GetFrameSource().sequenceInfo.sequenceFolder, hrefValue);
 
 				// The file is checked against its DTD only if it exists. A missing or invalid file
 				// ends the checks for this leaf, since the rest needs a parsed document.
@@ -411,7 +411,7 @@ internal sealed partial class SubmissionValidator3 : IXmlNodeHandler
 					string previousSequenceNum = null;
 					string previousSubmissionId = null;
 					string referenceMessage = null;
-					int count = GetDataFrame().CountReferences(hrefValue, leafVersion, out referenceMessage, out previousSubmissionId, out previousSequenceNum);
+					int count = GetDataFrame().ValidateSequenceFile(hrefValue, leafVersion, out referenceMessage, out previousSubmissionId, out previousSequenceNum);
 
 					if (count != 1)
 					{
@@ -419,7 +419,7 @@ internal sealed partial class SubmissionValidator3 : IXmlNodeHandler
 					}
 					else if (!TextOption.TextEqualsWithCase(modified_CurrentSequenceNum, previousSequenceNum))
 					{
-						string message = StringTable.Get(1595471955) + GetFrameSource().SequenceInfo.sequenceNum + StringTable.Get(1595471984) + modified_CurrentSequenceNum + StringTable.Get(1595432681);
+						string message = StringTable.Get(1595471955) + GetFrameSource().sequenceInfo.sequenceNum + StringTable.Get(1595471984) + modified_CurrentSequenceNum + StringTable.Get(1595432681);
 						message = message + StringTable.Get(1595471997) + previousSubmissionId + StringTable.Get(1595471984) + previousSequenceNum + StringTable.Get(1595432681);
 						message = message + StringTable.Get(1595420121) + fullHrefPath;
 						AppendMessageElement(previousSequenceErrorNode, message);
@@ -632,7 +632,7 @@ internal sealed partial class SubmissionValidator3 : IXmlNodeHandler
 				}
 				else
 				{
-					string allowedFolder = PathOptions.Combine(GetFrameSource().SequenceInfo.sequenceFolder, StringTable.Get(1595471133));
+					string allowedFolder = PathOptions.Combine(GetFrameSource().sequenceInfo.sequenceFolder, StringTable.Get(1595471133));
 					string submissionIdPath = PathOptions.Combine(sdiFolderPath, submissionId);
 					string canonicalSubmissionIdPath = PathOptions.GetCanonicalPath(submissionIdPath);
 					// The resolved submission id path must begin with the allowed folder. This
@@ -650,7 +650,7 @@ internal sealed partial class SubmissionValidator3 : IXmlNodeHandler
 				}
 				else
 				{
-					string allowedFolder = PathOptions.Combine(GetFrameSource().SequenceInfo.sequenceFolder, StringTable.Get(1595471503));
+					string allowedFolder = PathOptions.Combine(GetFrameSource().sequenceInfo.sequenceFolder, StringTable.Get(1595471503));
 					string sequenceNumberPath = PathOptions.Combine(sdiFolderPath, sequenceNumber);
 					string canonicalSequenceNumberPath = PathOptions.GetCanonicalPath(sequenceNumberPath);
 					if (!canonicalSequenceNumberPath.StartsWith(allowedFolder))
@@ -747,7 +747,7 @@ internal sealed partial class SubmissionValidator3 : IXmlNodeHandler
 				string mod_Checksum = XMLQuery.GetAttribute(moduleLeaffNode, StringTable.Get(1595419074));
 				if (TextOption.IsEmpty(mod_Checksum))
 				{ continue; }
-				string filePath = PathOptions.Combine(GetFrameSource().SequenceInfo.sequenceFolder, mod_Path, mod_Name);
+				string filePath = PathOptions.Combine(GetFrameSource().sequenceInfo.sequenceFolder, mod_Path, mod_Name);
 				string node_Path = PathOptions.Combine(mod_Path, mod_Name);
 				if (FileSystemOptions.VerifyFileExists(filePath))
 				{
@@ -775,7 +775,7 @@ internal sealed partial class SubmissionValidator3 : IXmlNodeHandler
 				string mod_Checksum = XMLQuery.GetAttribute(moduleLeaffNode, StringTable.Get(1595419074));
 				if (TextOption.IsEmpty(mod_Checksum))
 				{ continue; }
-				string filePath = PathOptions.Combine(GetFrameSource().SequenceInfo.sequenceFolder, mod_Path, mod_Name);
+				string filePath = PathOptions.Combine(GetFrameSource().sequenceInfo.sequenceFolder, mod_Path, mod_Name);
 				string node_Path = PathOptions.Combine(mod_Path, mod_Name);
 				// A mismatch on the special file is not reported per entry. It is reported once,
 				// and only when it appears, exists, and none of its entries match. For example,
@@ -811,7 +811,7 @@ internal sealed partial class SubmissionValidator3 : IXmlNodeHandler
 				string mod_Name = XMLQuery.GetAttribute(specialFileNode, StringTable.Get(1595417269));
 				string mod_Path = XMLQuery.GetAttribute(specialFileNode, StringTable.Get(1595414385));
 				string mod_Checksum = XMLQuery.GetAttribute(specialFileNode, StringTable.Get(1595419074));
-				string filePath = PathOptions.Combine(GetFrameSource().SequenceInfo.sequenceFolder, mod_Path, mod_Name);
+				string filePath = PathOptions.Combine(GetFrameSource().sequenceInfo.sequenceFolder, mod_Path, mod_Name);
 				string node_Path = PathOptions.Combine(mod_Path, mod_Name);
 				string computedChecksum = checksumOption.GetMD5OfFile(filePath);
 				string message = StringTable.Get(1595470064) + node_Path + StringTable.Get(1595471984) + computedChecksum + StringTable.Get(1595469970) + mod_Checksum + StringTable.Get(1595432681);

@@ -476,7 +476,7 @@ internal sealed partial class SubmissionValidator3 : IXmlNodeHandler
         }
 
         ((XmlElement)node).SetAttribute(StringTable.zd(1595419618), StringTable.zd(1595460622));
-        GetFrameSource().yp();
+        GetFrameSource().SaveDocument();
 
         ConsoleInvoker invoker = new ConsoleInvoker(GetFrameSource());
         // The console run fills in leaf.Checksum, which the per-leaf comparison below reads.
@@ -681,8 +681,8 @@ internal sealed partial class SubmissionValidator3 : IXmlNodeHandler
     /// </summary>
     private int IsLegacyCheck(XmlNode node, bool isLegacy)
     {
-        string cp = PathOptions.Combine(GetFrameSource().xy.sequenceFolder, StringTable.zd(1595462181));
-        string sp = PathOptions.Combine(GetFrameSource().xy.sequenceFolder, StringTable.zd(1595462614));
+        string cp = PathOptions.Combine(GetFrameSource().sequenceInfo.sequenceFolder, StringTable.zd(1595462181));
+        string sp = PathOptions.Combine(GetFrameSource().sequenceInfo.sequenceFolder, StringTable.zd(1595462614));
 
         // Both prefixes and each file path are lowercased, so the prefix tests ignore case.
         cp = cp.ToLower();

@@ -346,7 +346,7 @@ internal sealed partial class SubmissionValidator3 : IXmlNodeHandler {
 		string href = GetSubmissionFrame().Submission.regLeafHref;
 		// Only the expected fragment is lowercased, so href must contain it in lowercase. A null
 		// href throws here.
-		string expected = StringTable.zd(1595450345) + GetFrameSource().xy.appRecord.Region + StringTable.zd(1595420113);
+		string expected = StringTable.zd(1595450345) + GetFrameSource().sequenceInfo.appRecord.Region + StringTable.zd(1595420113);
 		expected = expected.ToLower();
 		if (!href.Contains(expected)) {
 			string message = StringTable.zd(1595464185) + href + StringTable.zd(1595443591);
@@ -361,7 +361,7 @@ internal sealed partial class SubmissionValidator3 : IXmlNodeHandler {
 	/// reported by CheckStfChecksumEntries, not here.
 	/// </summary>
 	private int CheckChecksumSequenceFiles(XmlNode errorNode) {
-		string sequenceFolder = PathOptions.PathTrim(GetFrameSource().xy.sequenceFolder);
+		string sequenceFolder = PathOptions.PathTrim(GetFrameSource().sequenceInfo.sequenceFolder);
 		XmlDocument checksumList = GetSettingsFrame().GetChecksumListXML();
 
 		XmlNode regionNode = XMLQuery.GetSingleChildWithAttribute(checksumList.DocumentElement, StringTable.zd(1595422936), StringTable.zd(1595417269),
@@ -421,7 +421,7 @@ internal sealed partial class SubmissionValidator3 : IXmlNodeHandler {
 	/// per lowercased, trimmed name, so the same name listed twice is checked only once.
 	/// </summary>
 	private int CheckStfChecksumEntries(XmlNode errorNode) {
-		string sequenceFolder = PathOptions.PathTrim(GetFrameSource().xy.sequenceFolder);
+		string sequenceFolder = PathOptions.PathTrim(GetFrameSource().sequenceInfo.sequenceFolder);
 		XmlDocument checksumList = GetSettingsFrame().GetChecksumListXML();
 
 		XmlNode regionNode = XMLQuery.GetSingleChildWithAttribute(checksumList.DocumentElement, StringTable.zd(1595422936), StringTable.zd(1595417269),
@@ -517,10 +517,10 @@ internal sealed partial class SubmissionValidator3 : IXmlNodeHandler {
 	/// sides are reduced with PathTrim and GetPathKey so they compare under the same key form.
 	/// </summary>
 	private int CheckSequenceFolderFiles(XmlNode errorNode) {
-		string scanFolder = PathOptions.Combine(GetFrameSource().xy.sequenceFolder, StringTable.zd(1595418954));
+		string scanFolder = PathOptions.Combine(GetFrameSource().sequenceInfo.sequenceFolder, StringTable.zd(1595418954));
 		scanFolder = PathOptions.PathTrim(scanFolder);
 
-		string sequenceFolder = PathOptions.PathTrim(GetFrameSource().xy.sequenceFolder);
+		string sequenceFolder = PathOptions.PathTrim(GetFrameSource().sequenceInfo.sequenceFolder);
 		XmlDocument checksumList = GetSettingsFrame().GetChecksumListXML();
 
 		XmlNode regionNode = XMLQuery.GetSingleChildWithAttribute(checksumList.DocumentElement, StringTable.zd(1595422936), StringTable.zd(1595417269),
@@ -665,9 +665,9 @@ internal sealed partial class SubmissionValidator3 : IXmlNodeHandler {
 	/// path is resolved against the regional backbone folder instead of the sequence folder.
 	/// </summary>
 	private int VerifyChecksumEntry(XmlNode errorNode, bool useBackboneFolder, string groupName, string version, string entryName, string relativePath) {
-		string fullPath = PathOptions.Combine(GetFrameSource().xy.sequenceFolder, relativePath);
+		string fullPath = PathOptions.Combine(GetFrameSource().sequenceInfo.sequenceFolder, relativePath);
 		if (useBackboneFolder) {
-			fullPath = PathOptions.Combine(GetFrameSource().ym().Submission.RegionalBackboneFolder, relativePath);
+			fullPath = PathOptions.Combine(GetFrameSource().GetSubmissionFrame().Submission.RegionalBackboneFolder, relativePath);
 		}
 		XmlDocument checksumList = GetSettingsFrame().GetChecksumListXML();
 		XmlNode groupNode = XMLQuery.GetSingleChildWithAttribute(checksumList.DocumentElement, StringTable.zd(1595422936), StringTable.zd(1595417269), groupName);

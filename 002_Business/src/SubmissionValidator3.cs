@@ -86,13 +86,13 @@ internal sealed partial class SubmissionValidator3 : IXmlNodeHandler
     bool isChecksums = Prototype.Business.Model.Lib.TextOption.TextEquals(checkType, StringTable.zd(1595446829));
     if(isChecksums)
     {
-      return this.ValidateChecksums(node);
+      return this.VerifyChecksums(node);
     }
     
     bool isHiddenItems = Prototype.Business.Model.Lib.TextOption.TextEquals(checkType, StringTable.zd(1595447233));
     if(isHiddenItems)
     {
-      return this.AppendHiddenItems(node);
+      return this.AddHiddenFilesErrorToTemplate(node);
     }
     
     bool isPlaceholderAttributes = Prototype.Business.Model.Lib.TextOption.TextEquals(checkType, StringTable.zd(1595442586));
@@ -110,37 +110,37 @@ internal sealed partial class SubmissionValidator3 : IXmlNodeHandler
     bool isEmptyFolders = Prototype.Business.Model.Lib.TextOption.TextEquals(checkType, StringTable.zd(1595447273));
     if(isEmptyFolders)
     {
-      return this.AppendEmptyFolders(node);
+      return this.AddEmptyFolderErrorToTemplate(node);
     }
     
     bool isNoExtension = Prototype.Business.Model.Lib.TextOption.TextEquals(checkType, StringTable.zd(1595447197));
     if(isNoExtension)
     {
-      return this.AppendFilesWithoutExtension(node);
+      return this.AddFileNoExtensionsErrorToTemplate(node);
     }
     
     bool isLongFolderNames = Prototype.Business.Model.Lib.TextOption.TextEquals(checkType, StringTable.zd(1595447217));
     if(isLongFolderNames)
     {
-      return this.AppendLongFolderNames(node);
+      return this.AddFolderNameLengthExceedsErrorToTemplate(node);
     }
     
     bool isOversizedFiles = Prototype.Business.Model.Lib.TextOption.TextEquals(checkType, StringTable.zd(1595447205));
     if(isOversizedFiles)
     {
-      return this.AppendOversizedFiles(node);
+      return this.AddFilesExceedsCustomSizeToTemplate(node);
     }
     
     bool isPasswordProtected = Prototype.Business.Model.Lib.TextOption.TextEquals(checkType, StringTable.zd(1595447129));
     if(isPasswordProtected)
     {
-      return this.AppendPasswordProtectedFiles(node);
+      return this.AddEncryptedWordDocumentsToTemplate(node);
     }
     
     bool isDisallowedExtensions = Prototype.Business.Model.Lib.TextOption.TextEquals(checkType, StringTable.zd(1595447117));
     if(isDisallowedExtensions)
     {
-      return this.AppendDisallowedExtensions(node);
+      return this.AddNonAllowedFilesInSequenceToTemplate(node);
     }
     
     // The two extension types share one method and differ only in the boolean flag, false here and

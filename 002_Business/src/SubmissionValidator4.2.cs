@@ -53,9 +53,9 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
         // second time it is seen, so these hold exactly the values that occur on more than one
         // leaf. The second loop needs the full sets before it checks any leaf, which is why this
         // is a separate pass.
-        for (int p = 0; p < anx().Leaves.Count; p++)
+        for (int p = 0; p < _ValidationFrame.Leaves.Count; p++)
         {
-            XmlNode xmlLeaf = anx().Leaves[p].Leaf;
+            XmlNode xmlLeaf = _ValidationFrame.Leaves[p].Leaf;
             String originalOriginalFileName   = XMLQuery.GetOriginalAttribute(xmlLeaf, StringTable.zd(1595423956)) ?? string.Empty;
             // Values are lowercased and trimmed before comparison, so "A.pdf" and " a.pdf" count
             // as the same value.
@@ -104,10 +104,10 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
         originalNameTitle.Clear();
         hrefXml.Clear();
 
-        for (int i = 0; i < anx().Leaves.Count; i++)
+        for (int i = 0; i < _ValidationFrame.Leaves.Count; i++)
         {
-            XmlNode xmlLeaf                 = anx().Leaves[i].Leaf;
-            bool    isRegional              = anx().Leaves[i].IsRegionalLeaf();
+            XmlNode xmlLeaf                 = _ValidationFrame.Leaves[i].Leaf;
+            bool    isRegional              = _ValidationFrame.Leaves[i].IsRegionalLeaf();
             String  originalOperator        = XMLQuery.GetOriginalAttribute(xmlLeaf, StringTable.zd(1595419064)) ?? string.Empty;
             String  actualChecksum          = XMLQuery.GetOriginalAttribute(xmlLeaf, StringTable.zd(1595418420)) ?? string.Empty;
 
@@ -135,7 +135,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
                     originalOperator != StringTable.zd(1595418969))
                 {
                     String msg = StringTable.zd(1595446242) + originalOperator + StringTable.zd(1595443591);
-                    AppendLeafMetadata(operationException, anx().Leaves[i], msg);
+                    AppendLeafMetadata(operationException, _ValidationFrame.Leaves[i], msg);
                 }
             }
 
@@ -144,7 +144,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
                 if (TextOption.TextEquals(actualChecksum, StringTable.zd(1595418408)) == false)
                 {
                     String msg = StringTable.zd(1595446167) + actualChecksum + StringTable.zd(1595443591);
-                    AppendLeafMetadata(fixedValueException, anx().Leaves[i], msg);
+                    AppendLeafMetadata(fixedValueException, _ValidationFrame.Leaves[i], msg);
                 }
             }
 
@@ -158,7 +158,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
                     if (TextOption.IsEmpty(checkSum) == false)
                     {
                         String msg = StringTable.zd(1595446156) + checkSum + StringTable.zd(1595443591);
-                        AppendLeafMetadata(operationException, anx().Leaves[i], msg);
+                        AppendLeafMetadata(operationException, _ValidationFrame.Leaves[i], msg);
                     }
                 }
             }
@@ -172,7 +172,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
                     if (TextOption.IsEmpty(checkSum))
                     {
                         String msg = StringTable.zd(1595446206);
-                        AppendLeafMetadata(operationException, anx().Leaves[i], msg);
+                        AppendLeafMetadata(operationException, _ValidationFrame.Leaves[i], msg);
                     }
                 }
             }
@@ -184,17 +184,17 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
                 if (hrefLeaf.ContainsKey(fileNameKey))
                 {
                     String msg = StringTable.zd(1595446105) + checkSum + StringTable.zd(1595443591);
-                    AppendLeafMetadata(duplicateHrefException, anx().Leaves[i], msg);
+                    AppendLeafMetadata(duplicateHrefException, _ValidationFrame.Leaves[i], msg);
                 }
             }
 
             if (TextOption.IsEmpty(checkSum) == false && (primaryFileException != null || secondaryFileException != null))
             {
-                String filePath   = anx().Leaves[i].Doc.FilePath;
+                String filePath   = _ValidationFrame.Leaves[i].Doc.FilePath;
                 // A result of 1 goes to the primary exception and 2 to the secondary one. Any
                 // other result means no message. Both cases build the same text and differ only in
                 // which exception records it.
-                Int32  fileResult = any().fj(filePath);
+                Int32  fileResult = _DocumentLocator.ClassifyPath(filePath);
 
                 if (fileResult == 1)
                 {
@@ -202,7 +202,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
 
                     if (primaryFileException != null)
                     {
-                        AppendLeafMetadata(primaryFileException, anx().Leaves[i], msg);
+                        AppendLeafMetadata(primaryFileException, _ValidationFrame.Leaves[i], msg);
                     }
                 }
                 else if (fileResult == 2)
@@ -211,7 +211,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
 
                     if (secondaryFileException != null)
                     {
-                        AppendLeafMetadata(secondaryFileException, anx().Leaves[i], msg);
+                        AppendLeafMetadata(secondaryFileException, _ValidationFrame.Leaves[i], msg);
                     }
                 }
             }
@@ -225,7 +225,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
                     if (checkSum.Contains(StringTable.zd(1595420102)) || checkSum.Contains(StringTable.zd(1595423898)))
                     {
                         String msg = StringTable.zd(1595446156) + checkSum + StringTable.zd(1595443591);
-                        AppendLeafMetadata(invalidCharException, anx().Leaves[i], msg);
+                        AppendLeafMetadata(invalidCharException, _ValidationFrame.Leaves[i], msg);
                     }
                 }
 
@@ -234,7 +234,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
                     if (originalFileName.Contains(StringTable.zd(1595420102)) || originalFileName.Contains(StringTable.zd(1595423898)))
                     {
                         String msg = StringTable.zd(1595446038) + originalFileName + StringTable.zd(1595443591);
-                        AppendLeafMetadata(invalidCharException, anx().Leaves[i], msg);
+                        AppendLeafMetadata(invalidCharException, _ValidationFrame.Leaves[i], msg);
                     }
                 }
             }
@@ -249,7 +249,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
                     if (TextOption.IsEmpty(originalFileName) == false)
                     {
                         String msg = StringTable.zd(1595446024) + originalFileName + StringTable.zd(1595443591);
-                        AppendLeafMetadata(operationException, anx().Leaves[i], msg);
+                        AppendLeafMetadata(operationException, _ValidationFrame.Leaves[i], msg);
                     }
                 }
             }
@@ -263,7 +263,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
                     if (TextOption.IsEmpty(originalFileName))
                     {
                         String msg = StringTable.zd(1595446051);
-                        AppendLeafMetadata(operationException, anx().Leaves[i], msg);
+                        AppendLeafMetadata(operationException, _ValidationFrame.Leaves[i], msg);
                     }
                 }
             }
@@ -283,7 +283,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
                         if (fileNames.ContainsKey(titleKey))
                         {
                             String msg = StringTable.zd(1595469003) + originalFileName + StringTable.zd(1595443591);
-                            AppendLeafMetadata(duplicateTitleException, anx().Leaves[i], msg);
+                            AppendLeafMetadata(duplicateTitleException, _ValidationFrame.Leaves[i], msg);
                         }
 
                         XmlNode referencedLeaf = null;
@@ -291,7 +291,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
                         // -1 and 0 are two different lookup failures, each with its own message.
                         // Any other value means referencedLeaf and referencedPath were filled and
                         // can be read below.
-                        Int32   lookupResult   = gh().asl().fj(anx().Leaves[i].IsRegionalLeaf(), originalFileName, ref referencedLeaf, ref referencedPath);
+                        Int32   lookupResult   = _Rule.GetSubmissionObserver().FindRegionalNode(_ValidationFrame.Leaves[i].IsRegionalLeaf(), originalFileName, ref referencedLeaf, ref referencedPath);
 
                         if (lookupResult == -1)
                         {
@@ -299,7 +299,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
 
                             if (referenceException != null)
                             {
-                                AppendLeafMetadata(referenceException, anx().Leaves[i], msg);
+                                AppendLeafMetadata(referenceException, _ValidationFrame.Leaves[i], msg);
                             }
                         }
                         else if (lookupResult == 0)
@@ -308,7 +308,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
 
                             if (referenceException != null)
                             {
-                                AppendLeafMetadata(referenceException, anx().Leaves[i], msg);
+                                AppendLeafMetadata(referenceException, _ValidationFrame.Leaves[i], msg);
                             }
                         }
                         else if (deletedReferenceException != null)
@@ -318,26 +318,26 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
                             if (TextOption.TextEquals(referencedOperator, StringTable.zd(1595418969)))
                             {
                                 String msg = StringTable.zd(1595468915) + originalFileName + StringTable.zd(1595443591);
-                                AppendLeafMetadata(deletedReferenceException, anx().Leaves[i], msg);
+                                AppendLeafMetadata(deletedReferenceException, _ValidationFrame.Leaves[i], msg);
                             }
 
                             if (TextOption.TextEquals(referencedOperator, StringTable.zd(1595431748)) && TextOption.TextEquals(originalOperator, StringTable.zd(1595431748)))
                             {
                                 // An STF leaf is left out here because the STF block below handles
                                 // its repeated-operation case with a different message.
-                                if (anx().Leaves[i].IsSTFXMLLeaf() == false)
+                                if (_ValidationFrame.Leaves[i].IsSTFXMLLeaf() == false)
                                 {
                                     String msg = StringTable.zd(1595468850) + originalFileName + StringTable.zd(1595443591);
-                                    AppendLeafMetadata(repeatedOperationException, anx().Leaves[i], msg);
+                                    AppendLeafMetadata(repeatedOperationException, _ValidationFrame.Leaves[i], msg);
                                 }
                             }
 
-                            if (anx().Leaves[i].IsSTFXMLLeaf())
+                            if (_ValidationFrame.Leaves[i].IsSTFXMLLeaf())
                             {
                                 if (TextOption.TextEquals(originalOperator, StringTable.zd(1595426484)))
                                 {
                                     String msg = StringTable.zd(1595469311) + originalFileName + StringTable.zd(1595443591);
-                                    AppendLeafMetadata(stfOperationException, anx().Leaves[i], msg);
+                                    AppendLeafMetadata(stfOperationException, _ValidationFrame.Leaves[i], msg);
                                 }
                                 else if (TextOption.TextEquals(originalOperator, StringTable.zd(1595431748)))
                                 {
@@ -347,7 +347,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
                                     if (TextOption.TextEquals(referencedOperator, StringTable.zd(1595426484)) || TextOption.TextEquals(referencedOperator, StringTable.zd(1595418969)))
                                     {
                                         String msg = StringTable.zd(1595469235) + originalFileName + StringTable.zd(1595443591);
-                                        AppendLeafMetadata(stfOperationException, anx().Leaves[i], msg);
+                                        AppendLeafMetadata(stfOperationException, _ValidationFrame.Leaves[i], msg);
                                     }
                                 }
                             }
@@ -355,12 +355,12 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
                             String  expectedFolder;
                             // The lookup key is the lowercased, trimmed title from 247, not the
                             // raw value. expectedFolder is used only in the failure message.
-                            Boolean isFolderValid = gh().asl().fj(anx().Leaves[i].IsRegionalLeaf(), titleKey, out expectedFolder);
+                            Boolean isFolderValid = _Rule.GetSubmissionObserver().HasEntryInSequence(_ValidationFrame.Leaves[i].IsRegionalLeaf(), titleKey, out expectedFolder);
 
                             if (isFolderValid == false)
                             {
                                 String msg = StringTable.zd(1595469171) + expectedFolder + StringTable.zd(1595469070) + originalFileName + StringTable.zd(1595443591);
-                                AppendLeafMetadata(folderException, anx().Leaves[i], msg);
+                                AppendLeafMetadata(folderException, _ValidationFrame.Leaves[i], msg);
                             }
 
                             if (originalOperator == StringTable.zd(1595431748) || originalOperator == StringTable.zd(1595426484))
@@ -368,13 +368,13 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
                                 // The comparison needs both files on disk. If the current file is
                                 // missing, the check is skipped here, and the missing-file rule
                                 // reports it on its own.
-                                if (anx().Leaves[i].Doc.exists)
+                                if (_ValidationFrame.Leaves[i].Doc.exists)
                                 {
                                     String referencedHref   = XMLQuery.GetEctdLeafHref(referencedLeaf);
-                                    String submissionFolder = PathOptions.GetFolderPath(anx().sequenceFolderPath);
+                                    String submissionFolder = PathOptions.GetFolderPath(_ValidationFrame.sequenceFolderPath);
                                     String regionFolder     = string.Empty;
 
-                                    if (anx().Leaves[i].IsRegionalLeaf())
+                                    if (_ValidationFrame.Leaves[i].IsRegionalLeaf())
                                     {
                                         regionFolder = StringTable.zd(1595469095);
                                     }
@@ -385,7 +385,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
                                     // part is empty.
                                     String referencedFolder = PathOptions.Combine(submissionFolder, referencedPath, regionFolder);
                                     String referencedFile   = PathOptions.Combine(referencedFolder, referencedHref);
-                                    String currentFile      = anx().Leaves[i].Doc.FilePath;
+                                    String currentFile      = _ValidationFrame.Leaves[i].Doc.FilePath;
 
                                     if (FileSystemOptions.VerifyFileExists(referencedFile))
                                     {
@@ -396,13 +396,13 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
                                         {
                                             String msg = StringTable.zd(1595469523) + originalFileName + StringTable.zd(1595443591);
 
-                                            if (TextOption.TextEquals(anx().Leaves[i].Module, StringTable.zd(1595418566)))
+                                            if (TextOption.TextEquals(_ValidationFrame.Leaves[i].Module, StringTable.zd(1595418566)))
                                             {
-                                                AppendLeafMetadata(sameModuleFileException, anx().Leaves[i], msg);
+                                                AppendLeafMetadata(sameModuleFileException, _ValidationFrame.Leaves[i], msg);
                                             }
                                             else
                                             {
-                                                AppendLeafMetadata(sameFileException, anx().Leaves[i], msg);
+                                                AppendLeafMetadata(sameFileException, _ValidationFrame.Leaves[i], msg);
                                             }
                                         }
                                     }
@@ -429,20 +429,20 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
                     {
                         // Regional leaves get an extra region segment, lowercased, so the same
                         // reference counts as longer there than on a non-regional leaf.
-                        fullHref = gh().xy.sequenceNum + StringTable.zd(1595443625) + gh().xy.appRecord.Region.ToLower() + StringTable.zd(1595420113) + fullHref;
+                        fullHref = _Rule.sequenceInfo.sequenceNum + StringTable.zd(1595443625) + _Rule.sequenceInfo.appRecord.Region.ToLower() + StringTable.zd(1595420113) + fullHref;
                     }
                     else
                     {
-                        fullHref = gh().xy.sequenceNum + StringTable.zd(1595420113) + fullHref;
+                        fullHref = _Rule.sequenceInfo.sequenceNum + StringTable.zd(1595420113) + fullHref;
                     }
 
                     // The limit applies to the full path with its prefix, not to the raw
                     // attribute.
-                    if (fullHref.Length > anz().MaxLengthHref)
+                    if (fullHref.Length > _ValidationSettingsFrame.MaxLengthHref)
                     {
                         String msg = StringTable.zd(1595469550) + fullHref.Length.ToString() + StringTable.zd(1595443591);
-                        msg = msg + StringTable.zd(1595469448) + anz().MaxLengthHref.ToString() + StringTable.zd(1595443591);
-                        AppendLeafMetadata(hrefException, anx().Leaves[i], msg);
+                        msg = msg + StringTable.zd(1595469448) + _ValidationSettingsFrame.MaxLengthHref.ToString() + StringTable.zd(1595443591);
+                        AppendLeafMetadata(hrefException, _ValidationFrame.Leaves[i], msg);
                     }
                 }
             }
@@ -460,7 +460,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
                     if (IsMatched == false)
                     {
                         String msg = StringTable.zd(1595469379);
-                        AppendLeafMetadata(hrefException, anx().Leaves[i], msg);
+                        AppendLeafMetadata(hrefException, _ValidationFrame.Leaves[i], msg);
                     }
                 }
             }
@@ -489,7 +489,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
                     if (IsMatched == false)
                     {
                         String msg = StringTable.zd(1595469313);
-                        AppendLeafMetadata(hrefException, anx().Leaves[i], msg);
+                        AppendLeafMetadata(hrefException, _ValidationFrame.Leaves[i], msg);
                     }
                 }
             }
@@ -509,10 +509,10 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
                     }
                     // The length counts the file name only, after the last separator. For
                     // "m1/abc.pdf" that is 7, whatever the folders are.
-                    if (strLeaf.Length > anz().MaxFileNameLength)
+                    if (strLeaf.Length > _ValidationSettingsFrame.MaxFileNameLength)
                     {
-                        String msg = StringTable.zd(1595469782) + strLeaf.Length.ToString() + StringTable.zd(1595469814) + anz().MaxFileNameLength.ToString() + StringTable.zd(1595414535);
-                        AppendLeafMetadata(hrefException, anx().Leaves[i], msg);
+                        String msg = StringTable.zd(1595469782) + strLeaf.Length.ToString() + StringTable.zd(1595469814) + _ValidationSettingsFrame.MaxFileNameLength.ToString() + StringTable.zd(1595414535);
+                        AppendLeafMetadata(hrefException, _ValidationFrame.Leaves[i], msg);
                     }
                 }
             }
@@ -526,7 +526,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
                     if (prevHashCode != prevHashCode.ToLower())
                     {
                         String msg = StringTable.zd(1595446156) + checkSum + StringTable.zd(1595443591);
-                        AppendLeafMetadata(hrefException, anx().Leaves[i], msg);
+                        AppendLeafMetadata(hrefException, _ValidationFrame.Leaves[i], msg);
                     }
                 }
             }
@@ -538,7 +538,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
                 if (TextOption.IsEmpty(modifiedFilePath))
                 {
                     String msg = StringTable.zd(1595469800);
-                    AppendLeafMetadata(emptyTextException, anx().Leaves[i], msg);
+                    AppendLeafMetadata(emptyTextException, _ValidationFrame.Leaves[i], msg);
                 }
             }
 
@@ -548,7 +548,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
                 if (modifiedFilePath != null && (modifiedFilePath.StartsWith(StringTable.zd(1595469701)) || modifiedFilePath.EndsWith(StringTable.zd(1595469701))))
                 {
                     String msg = StringTable.zd(1595469709) + modifiedFilePath + StringTable.zd(1595443591);
-                    AppendLeafMetadata(textCharException, anx().Leaves[i], msg);
+                    AppendLeafMetadata(textCharException, _ValidationFrame.Leaves[i], msg);
                 }
             }
 
@@ -577,7 +577,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
                     // trimmed off. With two names, ",a,b" becomes "a,b".
                     printStr = printStr.TrimStart(new char[] { ',' });
                     String szDesc = StringTable.zd(1595469728) + printStr + StringTable.zd(1595469652);
-                    AppendLeafMetadata(attributeCharException, anx().Leaves[i], szDesc);
+                    AppendLeafMetadata(attributeCharException, _ValidationFrame.Leaves[i], szDesc);
                 }
             }
 
@@ -587,7 +587,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
                 if (TextOption.IsEmpty(attributeValue))
                 {
                     String msg = StringTable.zd(1595469667);
-                    AppendLeafMetadata(missingAttributeException, anx().Leaves[i], msg);
+                    AppendLeafMetadata(missingAttributeException, _ValidationFrame.Leaves[i], msg);
                 }
             }
 
@@ -599,10 +599,10 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
                 {
                     if (TextOption.IsEmpty(checkSum) == false)
                     {
-                        if (anx().Leaves[i].Doc.exists == false)
+                        if (_ValidationFrame.Leaves[i].Doc.exists == false)
                         {
                             String msg = StringTable.zd(1595469572);
-                            AppendLeafMetadata(missingFileException, anx().Leaves[i], msg);
+                            AppendLeafMetadata(missingFileException, _ValidationFrame.Leaves[i], msg);
                         }
                     }
                 }
@@ -614,7 +614,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
                 {
                     if (TextOption.IsEmpty(checkSum) == false)
                     {
-                        CheckLeafFileLocation(fileLocationException, anx().Leaves[i]);
+                        CheckLeafFileLocation(fileLocationException, _ValidationFrame.Leaves[i]);
                     }
                 }
             }
@@ -630,7 +630,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
                     if (attributeValue != null && attributeValue.Length > 0)
                     {
                         String msg = StringTable.zd(1595469630);
-                        AppendLeafMetadata(deleteAttributeException, anx().Leaves[i], msg);
+                        AppendLeafMetadata(deleteAttributeException, _ValidationFrame.Leaves[i], msg);
                     }
                 }
             }
@@ -641,16 +641,16 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
 
                 // Both texts share one limit and are reported separately, so a leaf can get two
                 // messages here.
-                if (modifiedFilePath != null && modifiedFilePath.Length > anz().MaxTextDataLength)
+                if (modifiedFilePath != null && modifiedFilePath.Length > _ValidationSettingsFrame.MaxTextDataLength)
                 {
-                    String msg = StringTable.zd(1595468027) + modifiedFilePath.Length.ToString() + StringTable.zd(1595467922) + anz().MaxTextDataLength.ToString();
-                    AppendLeafMetadata(textLengthException, anx().Leaves[i], msg);
+                    String msg = StringTable.zd(1595468027) + modifiedFilePath.Length.ToString() + StringTable.zd(1595467922) + _ValidationSettingsFrame.MaxTextDataLength.ToString();
+                    AppendLeafMetadata(textLengthException, _ValidationFrame.Leaves[i], msg);
                 }
 
-                if (otherText != null && otherText.Length > anz().MaxTextDataLength)
+                if (otherText != null && otherText.Length > _ValidationSettingsFrame.MaxTextDataLength)
                 {
-                    String msg = StringTable.zd(1595467916) + otherText.Length.ToString() + StringTable.zd(1595467922) + anz().MaxTextDataLength.ToString();
-                    AppendLeafMetadata(textLengthException, anx().Leaves[i], msg);
+                    String msg = StringTable.zd(1595467916) + otherText.Length.ToString() + StringTable.zd(1595467922) + _ValidationSettingsFrame.MaxTextDataLength.ToString();
+                    AppendLeafMetadata(textLengthException, _ValidationFrame.Leaves[i], msg);
                 }
             }
 
@@ -674,7 +674,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
                 if (isValid == false)
                 {
                     String msg = StringTable.zd(1595467858);
-                    AppendLeafMetadata(firstCharException, anx().Leaves[i], msg);
+                    AppendLeafMetadata(firstCharException, _ValidationFrame.Leaves[i], msg);
                 }
             }
         }
@@ -696,7 +696,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
         {
             // The whole section list is reported once, with a single message, as soon as it has
             // any entry. This is separate from the per-section checks below.
-            if (anx().NEList.Count > 0)
+            if (_ValidationFrame.NEList.Count > 0)
             {
                 String msg = StringTable.zd(1595467886);
                 AppendErrorMessage(sectionException, msg);
@@ -708,10 +708,10 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
 
         // Each section gets its own messages. The parent element name and the module point to
         // where the section sits, since the title itself may be empty.
-        while ( ct < anx().NEList.Count)
+        while ( ct < _ValidationFrame.NEList.Count)
         {
-            XmlNode node   = anx().NEList[ct].Secion ;
-            String module   = anx().NEList[ct].Module;
+            XmlNode node   = _ValidationFrame.NEList[ct].Secion ;
+            String module   = _ValidationFrame.NEList[ct].Module;
             String proposedTitle = query.GetOriginalLeafTitle(node);
 
             if (emptyTitleException != null)

@@ -19,7 +19,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
     XmlNode crpReqErrors = FindNodeByKey(dicNodes, StringTable.GetString(1595441450));
     XmlNode crpDocErrors = FindNodeByKey(dicNodes, StringTable.GetString(1595441886));
     XmlNode crpEnvDocsCount = FindNodeByKey(dicNodes, StringTable.GetString(1595441906));
-    XmlNode crpEnvDocsNoMatchCollection = GetRegionCollection().Submission.docRegion.SelectSingleNode(StringTable.GetString(1595468237));
+    XmlNode crpEnvDocsNoMatchCollection = _ValidationFrame.Submission.docRegion.SelectSingleNode(StringTable.GetString(1595468237));
     //
     List<XmlNode> listApplications = new List<XmlNode>(); // a place to store target app nodes
     List<string> pageApplicationTypes = new List<string>(); // a place to iterate over application types
@@ -97,7 +97,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
       {
         XmlNode xmlNodeDocumentWithError = nodes[documentIndex];
         string filename = XMLQuery.GetAttribute(xmlNodeDocumentWithError, StringTable.GetString(1595419048));
-        string path = PathOptions.Combine(GetRegionCollection().Submission.RegionalBackboneFolder, filename);
+        string path = PathOptions.Combine(_ValidationFrame.Submission.RegionalBackboneFolder, filename);
         bool wasFileFound = FileSystemOptions.VerifyFileExists(path);
         if (wasFileFound)
         {
@@ -107,7 +107,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
           bool hasFormFields = false;
           try
           {
-            XPDFDocument pdfDocument = new XPDFDocument(path, filename, nodeToFill, GetGlobals().SubmissionInfo.applicationFolder, GetGlobals().SubmissionInfo.sequenceNum);
+            XPDFDocument pdfDocument = new XPDFDocument(path, filename, nodeToFill, _Rule.sequenceInfo.applicationFolder, _Rule.sequenceInfo.sequenceNum);
             hasFormFields = pdfDocument.IsFormFieldExists();
           }
           catch
@@ -163,8 +163,8 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
       }
     }
     //
-    bool isPhaseApplicationType1 = TextOption.TextEquals(GetRegionCollection().envelopeApplicationType, StringTable.GetString(1595468472)) || TextOption.TextEquals(GetRegionCollection().envelopeApplicationType, StringTable.GetString(1595468462));
-    bool isPhaseScanningComplete = TextOption.TextEquals(GetRegionCollection().envelopeApplicationType, StringTable.GetString(1595419278)) && TextOption.TextEquals(GetRegionCollection().envelopeSubmissionType, StringTable.GetString(1595468372));
+    bool isPhaseApplicationType1 = TextOption.TextEquals(_ValidationFrame.envelopeApplicationType, StringTable.GetString(1595468472)) || TextOption.TextEquals(_ValidationFrame.envelopeApplicationType, StringTable.GetString(1595468462));
+    bool isPhaseScanningComplete = TextOption.TextEquals(_ValidationFrame.envelopeApplicationType, StringTable.GetString(1595419278)) && TextOption.TextEquals(_ValidationFrame.envelopeSubmissionType, StringTable.GetString(1595468372));
     int documentsStandardCount = 0;
     int documentsTCCount = 0;
     int documentsACCount = 0;
@@ -199,7 +199,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
     }
     //
     // Confirm environement parameter choices are correct
-    List<string> applicationTypes = GetRequiredFileList(GetRegionCollection().envelopeApplicationType);
+    List<string> applicationTypes = GetRequiredFileList(_ValidationFrame.envelopeApplicationType);
     //
     bool hasStandardDocs = applicationTypes.Contains(StringTable.GetString(1595455765));
     bool hasExhibitDocs = applicationTypes.Contains(StringTable.GetString(1595455854));
@@ -207,13 +207,13 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
     bool standardDocuments = hasStandardDocs && documentsTCCount > 0;
     if (standardDocuments)
     {
-      string errorMessage = StringTable.GetString(1595468756) + GetRegionCollection().envelopeApplicationType + StringTable.GetString(1595468693);
+      string errorMessage = StringTable.GetString(1595468756) + _ValidationFrame.envelopeApplicationType + StringTable.GetString(1595468693);
       AppendErrorMessage(crpEnvDocsCount, errorMessage);
     }
     bool exhibitDocuments = hasExhibitDocs && documentsStandardCount > 0;
     if (exhibitDocuments)
     {
-      string errorMessage = StringTable.GetString(1595468562) + GetRegionCollection().envelopeApplicationType + StringTable.GetString(1595468693);
+      string errorMessage = StringTable.GetString(1595468562) + _ValidationFrame.envelopeApplicationType + StringTable.GetString(1595468693);
       AppendErrorMessage(crpEnvDocsCount, errorMessage);
     }
   }
@@ -221,13 +221,13 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
   public void RemoveDuplicates(List<XmlNode> listOfNodes)
   {
     Dictionary<string, XmlNode> dicNodes = IndexNodesByName(listOfNodes);
-    XmlDocument docRegion = GetRegionCollection().Submission.docRegion;
+    XmlDocument docRegion = _ValidationFrame.Submission.docRegion;
     XmlDocument docAppLookup = ConfigUtil.GetAppSubTypeLookupXML();
     XmlNode docAppLookupRoot = docAppLookup.DocumentElement;
     XmlNode docRegVersionRoot = XMLQuery.GetSingleChildWithAttribute(docAppLookupRoot, StringTable.GetString(1595422936), StringTable.GetString(1595437661), StringTable.GetString(1595466963));
     // The lookup is narrowed in two steps: first to the fixed section, then to the entry for this
     // submission's regional version.
-    docRegVersionRoot = XMLQuery.GetSingleChildWithAttribute(docRegVersionRoot, StringTable.GetString(1595418391), StringTable.GetString(1595437661), GetGlobals().GetRegionCollection().Submission.RegVersion);
+    docRegVersionRoot = XMLQuery.GetSingleChildWithAttribute(docRegVersionRoot, StringTable.GetString(1595418391), StringTable.GetString(1595437661), _Rule.GetSubmissionFrame().Submission.RegVersion);
     //
     XmlNode appTypes = XMLQuery.GetSingleChild(docRegVersionRoot, StringTable.GetString(1595429615));
     XmlNode subTypesApp = XMLQuery.GetSingleChild(docRegVersionRoot, StringTable.GetString(1595429534));
@@ -237,8 +237,8 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
     first = XMLQuery.GetSingleChild(first, StringTable.GetString(1595437787));
     // The phase and transupdate entries are chosen by the same regional version, under a different
     // key attribute from the one above.
-    XmlNode phase = XMLQuery.GetSingleChildWithAttribute(first, StringTable.GetString(1595467007), StringTable.GetString(1595437837), GetGlobals().GetRegionCollection().Submission.RegVersion);
-    XmlNode transupdate = XMLQuery.GetSingleChildWithAttribute(first, StringTable.GetString(1595438032), StringTable.GetString(1595437837), GetGlobals().GetRegionCollection().Submission.RegVersion);
+    XmlNode phase = XMLQuery.GetSingleChildWithAttribute(first, StringTable.GetString(1595467007), StringTable.GetString(1595437837), _Rule.GetSubmissionFrame().Submission.RegVersion);
+    XmlNode transupdate = XMLQuery.GetSingleChildWithAttribute(first, StringTable.GetString(1595438032), StringTable.GetString(1595437837), _Rule.GetSubmissionFrame().Submission.RegVersion);
     //
     List<string> listNodeList = new List<string>();
     List<string> listString = new List<string>();
@@ -292,14 +292,14 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
     XmlNode transactionContent = XMLQuery.GetSingleChild(xmlNodeMainContent, StringTable.GetString(1595438032));
     string contentType = XMLQuery.GetAttribute(transactionContent, StringTable.GetString(1595437661));
     //
-    GetRegionCollection().envelopeAppNumber = applicationNumber;
+    _ValidationFrame.envelopeAppNumber = applicationNumber;
     // ValidateDtd reads envelopeSubmissionType to decide the scanning-complete phase, so this
     // value must be stored before ValidateDtd runs. Otherwise that check sees whatever an earlier
     // envelope left behind.
-    GetRegionCollection().envelopeSubmissionType = submissionType;
+    _ValidationFrame.envelopeSubmissionType = submissionType;
     // The application number must equal the last segment of the application folder path. The
     // comparison is ordinal and keeps case.
-    string folderApplicationNumber = PathOptions.GetLowestPathEntry(GetGlobals().SubmissionInfo.applicationFolder);
+    string folderApplicationNumber = PathOptions.GetLowestPathEntry(_Rule.sequenceInfo.applicationFolder);
     string message;
     if (TextOption.IsEmpty(applicationNumber))
     {
@@ -379,7 +379,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
         }
       }
     }
-    string sequenceNum2 = GetGlobals().SubmissionInfo.sequenceNum;
+    string sequenceNum2 = _Rule.sequenceInfo.sequenceNum;
     bool notEqual = sequenceNum2 != sequenceNum;
     if (notEqual)
     {
@@ -413,10 +413,10 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
       {
         // The comparison is numeric, so "0010" is later than "0009". A referenced sequence is
         // reported only when it is later than the current sequence folder.
-        bool hasMatch = int.Parse(docstring) > int.Parse(GetRegionCollection().Submission.SequenceFolderName);
+        bool hasMatch = int.Parse(docstring) > int.Parse(_ValidationFrame.Submission.SequenceFolderName);
         if (hasMatch)
         {
-          message = StringTable.GetString(1595467731) + docstring + StringTable.GetString(1595467763) + GetRegionCollection().Submission.SequenceFolderName + StringTable.GetString(1595443591);
+          message = StringTable.GetString(1595467731) + docstring + StringTable.GetString(1595467763) + _ValidationFrame.Submission.SequenceFolderName + StringTable.GetString(1595443591);
           AppendMessage(crpDocEnvelopDocList, message);
         }
       }

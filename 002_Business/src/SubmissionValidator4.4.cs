@@ -30,7 +30,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
 	public void SortNodes(List<XmlNode> regionNodes)
 	{
 		Dictionary<string, XmlNode> regionDict = IndexNodesByName(regionNodes);
-		XmlDocument condoc = GetApp().Submission.docRegion;
+		XmlDocument condoc = _ValidationFrame.Submission.docRegion;
 		
 		XmlNode ndLeaves_PUBNAME_MISSING = FindNodeByKey(regionDict, StringTable.zd(1595448186));
 		XmlNode ndLeaves_PUBNAME_INCONSISTENT = FindNodeByKey(regionDict, StringTable.zd(1595448118));
@@ -80,10 +80,10 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
 		// This first pass must finish before the main loop, because the schema checks look up
 		// schema file names in leafRefs. That includes leaves listed later in the sequence than
 		// the document that references them.
-		for (int k = 0; k < GetApp().Leaves.Count; k++) 
+		for (int k = 0; k < _ValidationFrame.Leaves.Count; k++) 
 		{ 
-			XmlNode leafNode = GetApp().Leaves[k].Leaf;
-			string leafModule = GetApp().Leaves[k].Module;
+			XmlNode leafNode = _ValidationFrame.Leaves[k].Leaf;
+			string leafModule = _ValidationFrame.Leaves[k].Module;
 			string leafID = XMLQuery.GetAttribute(leafNode, StringTable.zd(1595418605));
 			
 			bool leafIsUnmodifiable = TextOption.TextEquals(leafModule, StringTable.zd(1595431653)) || TextOption.TextEquals(leafModule, StringTable.zd(1595431570));
@@ -92,7 +92,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
 			{
 				// Dictionary.Add throws on a repeated key, so two leaves of these modules with the
 				// same ID stop the whole method here. This happens before any finding is recorded.
-				leafRefs.Add(leafID, GetApp().Leaves[k]);
+				leafRefs.Add(leafID, _ValidationFrame.Leaves[k]);
 			}
 		}
 		
@@ -101,10 +101,10 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
 		bool detrimentalSeqIssuesFound = false;
 		bool extraneousSeqIssuesFound = false;
 		
-		for (int k = 0; k < GetApp().Leaves.Count; k++) 
+		for (int k = 0; k < _ValidationFrame.Leaves.Count; k++) 
 		{ 
-			XmlNode leafNode = GetApp().Leaves[k].Leaf;
-			string leafModule = GetApp().Leaves[k].Module;
+			XmlNode leafNode = _ValidationFrame.Leaves[k].Leaf;
+			string leafModule = _ValidationFrame.Leaves[k].Module;
 			string leafID = XMLQuery.GetAttribute(leafNode, StringTable.zd(1595418605));
 			
 			string refPublicName = XMLQuery.GetAttribute(leafNode, StringTable.zd(1595418391));
@@ -182,7 +182,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
 							}
 						}
 						
-						leaves.Add(GetApp().Leaves[k]);
+						leaves.Add(_ValidationFrame.Leaves[k]);
 					}
 					
 					// This is the negation of leafIsUnmodifiable. Leaves from any other module are
@@ -215,7 +215,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
 					// filesetleaves collects every leaf that gets past both filters, even one
 					// without a sequence reference. The third pass checks these leaves for a link
 					// from some schema.
-					filesetleaves.Add(GetApp().Leaves[k]);
+					filesetleaves.Add(_ValidationFrame.Leaves[k]);
 					
 					// ----------------------------------------------------------------------
 					
@@ -279,7 +279,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
 					
 					// ------------------------------------ //
 					
-					string xmlFilepathAll = PathOptions.Combine(GetSession().smgr.sequenceFolder, refFilePath);
+					string xmlFilepathAll = PathOptions.Combine(_Rule.sequenceInfo.sequenceFolder, refFilePath);
 					
 					
 				// -----------------------------------
@@ -532,7 +532,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
 						}
 						else if (!TextOption.TextEqualsWithCase(docRefType, docTypeFromInput))
 						{
-							string err = StringTable.zd(1595471955) + GetSession().smgr.sequenceNum + StringTable.zd(1595471984) + docRefType + StringTable.zd(1595432681);
+							string err = StringTable.zd(1595471955) + _Rule.sequenceInfo.sequenceNum + StringTable.zd(1595471984) + docRefType + StringTable.zd(1595432681);
 							err = err + StringTable.zd(1595471997) + leafLogicalParentFromInput + StringTable.zd(1595471984) + docTypeFromInput + StringTable.zd(1595432681);
 							err = err + StringTable.zd(1595420121) + baseKeyStr; 
 							AppendMessage(ndLeaves_XLMNS_LINK_INCONSISTENT, err);
@@ -615,7 +615,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
 								
 								// The folder the schema resolves to, relative to the document,
 								// must be exactly the index folder.
-								if (!PathOptions.PathEquals(absPathToSchemaFolder, GetApp().indexXMLPath))
+								if (!PathOptions.PathEquals(absPathToSchemaFolder, _ValidationFrame.indexXMLPath))
 								{
 									string err = StringTable.zd(1595472260) + schemaRefKey + StringTable.zd(1595472291) + refFilenameParsed + StringTable.zd(1595432681);
 									
@@ -816,7 +816,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
 					}
 					else
 					{
-						string allowedFolder = PathOptions.Combine(GetSession().smgr.sequenceFolder, StringTable.zd(1595471133));
+						string allowedFolder = PathOptions.Combine(_Rule.sequenceInfo.sequenceFolder, StringTable.zd(1595471133));
 						string combinedPath = PathOptions.Combine(refDocFolder, processingValue);
 						string absPath = PathOptions.GetCanonicalPath(combinedPath);
 						
@@ -837,7 +837,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
 					}
 					else
 					{
-						string allowedFolder = PathOptions.Combine(GetSession().smgr.sequenceFolder, StringTable.zd(1595471503));
+						string allowedFolder = PathOptions.Combine(_Rule.sequenceInfo.sequenceFolder, StringTable.zd(1595471503));
 						string combinedPath = PathOptions.Combine(refDocFolder, otherValue);
 						string absPath = PathOptions.GetCanonicalPath(combinedPath);
 						
@@ -946,7 +946,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
 		
 		// ------------------------------------ //
 		
-		XmlDocument checksumListDoc = GetCmgr().GetChecksumListXML();
+		XmlDocument checksumListDoc = _ValidationSettingsFrame.GetChecksumListXML();
 		XmlNode xmlNode_HeaderList = XMLQuery.GetSingleChildWithAttribute(checksumListDoc.DocumentElement, StringTable.zd(1595422936), StringTable.zd(1595417269), StringTable.zd(1595423931));
 		ChecksumOptions checksumValidate = new ChecksumOptions();
 		
@@ -968,7 +968,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
 				// over without a finding.
 				if (TextOption.IsEmpty(checksumOfFileBeingValidated)) { continue; }
 				
-				string fullFilepath = PathOptions.Combine(GetSession().smgr.sequenceFolder, containingFolder, childAppType);
+				string fullFilepath = PathOptions.Combine(_Rule.sequenceInfo.sequenceFolder, containingFolder, childAppType);
 				string nicklePath = PathOptions.Combine(containingFolder, childAppType);
 				
 				bool locFileFoundLocally = FileSystemOptions.VerifyFileExists(fullFilepath);
@@ -1005,7 +1005,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
 				
 				if (TextOption.IsEmpty(checksumOfFileBeingValidated)) { continue; }
 				
-				string fullFilepath = PathOptions.Combine(GetSession().smgr.sequenceFolder, containingFolder, childAppType);
+				string fullFilepath = PathOptions.Combine(_Rule.sequenceInfo.sequenceFolder, containingFolder, childAppType);
 				string nicklePath = PathOptions.Combine(containingFolder, childAppType);
 				
 				bool fileIsIndexXml = TextOption.TextEquals(childAppType, StringTable.zd(1595469984));
@@ -1051,7 +1051,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
 				string containingFolder = XMLQuery.GetAttribute(indexNode, StringTable.zd(1595414385));
 				string checksumOfFileBeingValidated = XMLQuery.GetAttribute(indexNode, StringTable.zd(1595419074));
 				
-				string fullFilepath = PathOptions.Combine(GetSession().smgr.sequenceFolder, containingFolder, childAppType);
+				string fullFilepath = PathOptions.Combine(_Rule.sequenceInfo.sequenceFolder, containingFolder, childAppType);
 				string nicklePath = PathOptions.Combine(containingFolder, childAppType);
 				
 				// The checksum is recomputed for the last index entry that exists, which is the

@@ -50,8 +50,8 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
 
         // The PDF validation runs once for all leaves and PDFs, and its XML result drives every
         // message below. Results are grouped per publication by the path attribute.
-        ConsoleInvoker consoleInvoker = new ConsoleInvoker(GetWorkbook());
-        XmlDocument xmlDocPDFValidation = consoleInvoker.ValidatePDFsAsConsole(GetLeafData().Leaves, GetLeafData().pdfList);
+        ConsoleInvoker consoleInvoker = new ConsoleInvoker(_Rule);
+        XmlDocument xmlDocPDFValidation = consoleInvoker.ValidatePDFsAsConsole(_ValidationFrame.Leaves, _ValidationFrame.pdfList);
         // The root path is read from the document element. Every publication's path is expected to
         // start with it, because the relative paths are cut from it.
         string xPathDocPublicationRoot = XMLQuery.GetOriginalAttribute(xmlDocPDFValidation.DocumentElement, StringTable.Get(1595409939));
@@ -133,7 +133,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
                     // The version check is skipped entirely when the version attribute is absent.
                     if (strVersion != null)
                     {
-                        bool blIsAllowedPDFVersion=GetStrategy().IsAllowedPDFVersion(strVersion);
+                        bool blIsAllowedPDFVersion=_ValidationSettingsFrame.IsAllowedPDFVersion(strVersion);
                         if (!blIsAllowedPDFVersion)
                         {
                             string strErrMessage = StringTable.Get(1595470746) + strVersion + StringTable.Get(1595470734) + relativePath + pathSuffix;
@@ -493,12 +493,12 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
         }
 
         ((XmlElement)majorResult).SetAttribute(StringTable.Get(1595419618), StringTable.Get(1595460622));
-        GetWorkbook().Save();
-        ConsoleInvoker consoleInvoker = new ConsoleInvoker(GetWorkbook());
+        _Rule.SaveDocument();
+        ConsoleInvoker consoleInvoker = new ConsoleInvoker(_Rule);
         // This run fills each leaf's metadata checksum, which the per-leaf comparison below reads.
-        consoleInvoker.ValidateMD5AsConsole(GetLeafData().Leaves, GetLeafData().fileList);
+        consoleInvoker.ValidateMD5AsConsole(_ValidationFrame.Leaves, _ValidationFrame.fileList);
 
-        string checksumFilePath = PathOptions.Combine(GetLeafData().sequenceFolderPath, StringTable.Get(1595418686));
+        string checksumFilePath = PathOptions.Combine(_ValidationFrame.sequenceFolderPath, StringTable.Get(1595418686));
         bool blChecksumFileMissing = !FileSystemOptions.VerifyFileExists(checksumFilePath);
         if (blChecksumFileMissing)
         {
@@ -510,7 +510,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
             // The expected checksum is the whole file content, compared case-insensitively with no
             // trimming. A trailing newline in the checksum file therefore causes a mismatch.
             string strExpectedChecksum = FileSystemOptions.GetFileContents(checksumFilePath);
-            string indexFilePath = PathOptions.Combine(GetLeafData().sequenceFolderPath, StringTable.Get(1595419090));
+            string indexFilePath = PathOptions.Combine(_ValidationFrame.sequenceFolderPath, StringTable.Get(1595419090));
             ChecksumOptions checksumOptions = new ChecksumOptions();
             string strActualChecksum = checksumOptions.GetMD5OfFile(indexFilePath);
             // string.Compare with ignoreCase true treats hex digits in either case as equal. A
@@ -523,9 +523,9 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
             }
         }
 
-        for (int i = 0; i < GetLeafData().Leaves.Count; i++)
+        for (int i = 0; i < _ValidationFrame.Leaves.Count; i++)
         {
-            ValLeafFileMetadata leafMetadata = GetLeafData().Leaves[i];
+            ValLeafFileMetadata leafMetadata = _ValidationFrame.Leaves[i];
             // Leaves whose document does not exist are skipped, so missing files produce no
             // checksum error here.
             if (leafMetadata.Doc.exists)
@@ -551,18 +551,18 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
     /// </summary>
     private int ReportHiddenEntries(XmlNode majorResult)
     {
-        for (int i = 0; i < GetLeafData().lstFSFilesHidden.Count; i++)
+        for (int i = 0; i < _ValidationFrame.lstFSFilesHidden.Count; i++)
         {
-            string filePath = GetLeafData().lstFSFilesHidden[i];
-            string relativeFilesHidden = GetLeafData().GetRelativePath(filePath);
+            string filePath = _ValidationFrame.lstFSFilesHidden[i];
+            string relativeFilesHidden = _ValidationFrame.GetRelativePath(filePath);
             string strFilesHiddenError=StringTable.Get(1595460946) + relativeFilesHidden + StringTable.Get(1595443591);
             AppendErrorMessage(majorResult, strFilesHiddenError);
         }
 
-        for (int i = 0; i < GetLeafData().lstFSFoldersHidden.Count; i++)
+        for (int i = 0; i < _ValidationFrame.lstFSFoldersHidden.Count; i++)
         {
-            string directoryPath = GetLeafData().lstFSFoldersHidden[i];
-            string relativeFoldersHidden = GetLeafData().GetRelativePath(directoryPath);
+            string directoryPath = _ValidationFrame.lstFSFoldersHidden[i];
+            string relativeFoldersHidden = _ValidationFrame.GetRelativePath(directoryPath);
             string strFoldersHiddenError=StringTable.Get(1595460959) + relativeFoldersHidden + StringTable.Get(1595443591);
             AppendErrorMessage(majorResult, strFoldersHiddenError);
         }
@@ -574,10 +574,10 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
     /// </summary>
     private int ReportEmptyFolders(XmlNode majorResult)
     {
-        for (int i = 0; i < GetLeafData().lstFSEmptyFolder.Count; i++)
+        for (int i = 0; i < _ValidationFrame.lstFSEmptyFolder.Count; i++)
         {
-            string directoryPath = GetLeafData().lstFSEmptyFolder[i];
-            string relativeEmptyFolder = GetLeafData().GetRelativePath(directoryPath);
+            string directoryPath = _ValidationFrame.lstFSEmptyFolder[i];
+            string relativeEmptyFolder = _ValidationFrame.GetRelativePath(directoryPath);
             string strEmptyFolderError= StringTable.Get(1595460942) + relativeEmptyFolder;
             AppendErrorMessage(majorResult, strEmptyFolderError);
         }
@@ -590,10 +590,10 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
     /// </summary>
     private int ReportFilesWithoutExtension(XmlNode majorResult)
     {
-        for (int i = 0; i < GetLeafData().lstFSFileNoExtension.Count; i++)
+        for (int i = 0; i < _ValidationFrame.lstFSFileNoExtension.Count; i++)
         {
-            string filePath = GetLeafData().lstFSFileNoExtension[i];
-            string strRelativePathFileNoExtension = GetLeafData().GetRelativePath(filePath);
+            string filePath = _ValidationFrame.lstFSFileNoExtension[i];
+            string strRelativePathFileNoExtension = _ValidationFrame.GetRelativePath(filePath);
             string strFileNoExtensionError=StringTable.Get(1595460946) + strRelativePathFileNoExtension + StringTable.Get(1595443591);
             AppendErrorMessage(majorResult, strFileNoExtensionError);
         }
@@ -602,10 +602,10 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
 
     private int ReportLongFolderNames(XmlNode majorResult)
     {
-        for (int i = 0; i < GetLeafData().lstFSFolderNameLengthExceeds.Count; i++)
+        for (int i = 0; i < _ValidationFrame.lstFSFolderNameLengthExceeds.Count; i++)
         {
-            string directoryPath = GetLeafData().lstFSFolderNameLengthExceeds[i];
-            string strRelativePathFolderNameLength = GetLeafData().GetRelativePath(directoryPath);
+            string directoryPath = _ValidationFrame.lstFSFolderNameLengthExceeds[i];
+            string strRelativePathFolderNameLength = _ValidationFrame.GetRelativePath(directoryPath);
             string strFolderNameLengthError=StringTable.Get(1595460883) + strRelativePathFolderNameLength + StringTable.Get(1595443591);
             AppendErrorMessage(majorResult, strFolderNameLengthError);
         }
@@ -618,16 +618,16 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
     /// </summary>
     private int ReportOversizedFiles(XmlNode majorResult)
     {
-        for (int i = 0; i < GetLeafData().lstFSFiles.Count; i++)
+        for (int i = 0; i < _ValidationFrame.lstFSFiles.Count; i++)
         {
-            string filePath = GetLeafData().lstFSFiles[i];
+            string filePath = _ValidationFrame.lstFSFiles[i];
             double fileSize = FileSystemOptions.GetFileSizeInMB(filePath);
             string extn = PathOptions.GetExtension(filePath);
-            int maxFileSizeLimit = GetStrategy().GetMaxFileSizeLimit(extn);
+            int maxFileSizeLimit = _ValidationSettingsFrame.GetMaxFileSizeLimit(extn);
             bool isMaxFileSizeLimitExceeds = fileSize > maxFileSizeLimit;
             if (isMaxFileSizeLimitExceeds)
             {
-                string strRelativePathFileSize = GetLeafData().GetRelativePath(filePath);
+                string strRelativePathFileSize = _ValidationFrame.GetRelativePath(filePath);
                 string strFileSizeError=StringTable.Get(1595460897) + strRelativePathFileSize;
                 AppendErrorMessage(majorResult, strFileSizeError);
             }
@@ -642,9 +642,9 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
     /// </summary>
     private int ReportPasswordProtectedOffice(XmlNode majorResult)
     {
-        for (int i = 0; i < GetLeafData().lstFSFiles.Count; i++)
+        for (int i = 0; i < _ValidationFrame.lstFSFiles.Count; i++)
         {
-            string filePath = GetLeafData().lstFSFiles[i];
+            string filePath = _ValidationFrame.lstFSFiles[i];
             double fileSize = FileSystemOptions.GetFileSizeInMB(filePath);
             string extn = PathOptions.GetExtension(filePath);
             bool blIsOfficeFile = (extn.TextEquals(StringTable.Get(1595461335)) || extn.TextEquals(StringTable.Get(1595461314)) || extn.TextEquals(StringTable.Get(1595461320)) || extn.TextEquals(StringTable.Get(1595461366)) || extn.TextEquals(StringTable.Get(1595461373)));
@@ -655,7 +655,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
                 bool isPasswordProtected = objMsOffice.IsPasswordProtected(filePath);
                 if (isPasswordProtected)
                 {
-                    string strValidatonFileName = GetLeafData().GetRelativePath(filePath);
+                    string strValidatonFileName = _ValidationFrame.GetRelativePath(filePath);
                     string strPasswordProtectionError=StringTable.Get(1595460946) + strValidatonFileName + StringTable.Get(1595443591);
                     AppendErrorMessage(majorResult, strPasswordProtectionError);
                 }
@@ -670,9 +670,9 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
     /// </summary>
     private int ReportDisallowedExtensions(XmlNode majorResult)
     {
-        for (int i = 0; i < GetLeafData().lstFSFiles.Count; i++)
+        for (int i = 0; i < _ValidationFrame.lstFSFiles.Count; i++)
         {
-            string filePath = GetLeafData().lstFSFiles[i];
+            string filePath = _ValidationFrame.lstFSFiles[i];
             string extn = PathOptions.GetExtension(filePath);
 
             // The check runs only when the extension is non-empty, so files without an extension
@@ -681,11 +681,11 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
             bool blIsExtensionEmpty = !(extn.IsEmpty());
             if (blIsExtensionEmpty)
             {
-                bool blIsAllowedExtension = GetStrategy().IsAllowedExtension(extn);
+                bool blIsAllowedExtension = _ValidationSettingsFrame.IsAllowedExtension(extn);
                 if (!blIsAllowedExtension)
                 { 
 
-                    string strFilesWithout=StringTable.Get(1595461355) + GetLeafData().GetRelativePath(filePath) + StringTable.Get(1595443591);
+                    string strFilesWithout=StringTable.Get(1595461355) + _ValidationFrame.GetRelativePath(filePath) + StringTable.Get(1595443591);
                     AppendErrorMessage(majorResult, strFilesWithout);                        
                 }
             }

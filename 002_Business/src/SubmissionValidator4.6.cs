@@ -16,8 +16,8 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
     {
         // Both files are keyed through GetPathKey so that they compare the same way as the
         // file-system listing below.
-        string indexPath = PathOptions.Combine(anx().sequenceFolderPath, StringTable.zd(1595419090));
-        string checksumPath = PathOptions.Combine(anx().sequenceFolderPath, StringTable.zd(1595418686));
+        string indexPath = PathOptions.Combine(_ValidationFrame.sequenceFolderPath, StringTable.zd(1595419090));
+        string checksumPath = PathOptions.Combine(_ValidationFrame.sequenceFolderPath, StringTable.zd(1595418686));
 
         // Used as a set, and the values are never read. Add throws on a repeated key, so the two
         // paths here must produce different keys.
@@ -26,9 +26,9 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
         ignoredFiles.Add(PathOptions.GetPathKey(checksumPath), string.Empty);
 
         Dictionary<string, string> referencedFiles = new Dictionary<string, string>();
-        for (CInt32 leafIndex = 0; leafIndex < anx().Leaves.Count; leafIndex++)
+        for (CInt32 leafIndex = 0; leafIndex < _ValidationFrame.Leaves.Count; leafIndex++)
         {
-            XmlNode leaf = anx().Leaves[leafIndex].Leaf;
+            XmlNode leaf = _ValidationFrame.Leaves[leafIndex].Leaf;
             // A missing state attribute becomes empty, so a leaf without one counts as active.
             string state = XMLQuery.GetOriginalAttribute(leaf, StringTable.zd(1595419064)) ?? string.Empty;
             string link = XMLQuery.GetOriginalAttribute(leaf, StringTable.zd(1595419048));
@@ -41,10 +41,10 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
                 {
                     // Only documents that exist on disk can match a file-system entry, so links to
                     // missing files add nothing here.
-                    CBoolean docExists = anx().Leaves[leafIndex].Doc.exists;
+                    CBoolean docExists = _ValidationFrame.Leaves[leafIndex].Doc.exists;
                     if (docExists)
                     {
-                        string docPath = anx().Leaves[leafIndex].Doc.FilePath;
+                        string docPath = _ValidationFrame.Leaves[leafIndex].Doc.FilePath;
                         string docKey = PathOptions.GetPathKey(docPath);
                         // Several leaves may point at the same document. The guard is needed
                         // because Dictionary.Add throws on a duplicate key.
@@ -58,14 +58,14 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
             }
         }
 
-        string excludedFolder = PathOptions.Combine(anx().sequenceFolderPath, StringTable.zd(1595418954));
+        string excludedFolder = PathOptions.Combine(_ValidationFrame.sequenceFolderPath, StringTable.zd(1595418954));
         string excludedKey = PathOptions.GetPathKey(excludedFolder);
         // The suffix is part of the key, and exclusion below is a plain StartsWith on that full
         // string.
         excludedKey += StringTable.zd(1595420102);
-        for (CInt32 fileIndex = 0; fileIndex < anx().lstFSFiles.Count; fileIndex++)
+        for (CInt32 fileIndex = 0; fileIndex < _ValidationFrame.lstFSFiles.Count; fileIndex++)
         {
-            string filePath = anx().lstFSFiles[fileIndex];
+            string filePath = _ValidationFrame.lstFSFiles[fileIndex];
             string fileKey = PathOptions.GetPathKey(filePath);
 
             CBoolean isExcluded = fileKey.StartsWith(excludedKey);
@@ -82,7 +82,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
                 CBoolean isUnreferenced = !referencedFiles.ContainsKey(fileKey);
                 if (isUnreferenced)
                 {
-                    string relativePath = anx().GetRelativePath(filePath);
+                    string relativePath = _ValidationFrame.GetRelativePath(filePath);
                     string message = StringTable.zd(1595461262) + relativePath + StringTable.zd(1595443591);
                     AppendErrorMessage(errorNode, message);
                 }
@@ -116,7 +116,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
         }
         string linkText = link ?? string.Empty;
         string parentName = XMLQuery.GetEctdLogicalParentName(leaf);
-        string expectedFolder = anx().amd().anj(true, parentName);
+        string expectedFolder = _ValidationFrame.amd().anj(true, parentName);
         string folder = PathOptions.GetFolderPath(linkText);
         CBoolean isValid = false;
         CBoolean sameFolder = PathOptions.PathEquals(folder, expectedFolder);
@@ -135,7 +135,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
             }
             else
             {
-                isValid = anx().amd().dz(folder);
+                isValid = _ValidationFrame.amd().dz(folder);
             }
         }
 
@@ -175,9 +175,9 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
     /// </summary>
     public CInt32 ReportSectionsWithSpecialAttributes(XmlNode errorNode)
     {
-        for (CInt32 sectionIndex = 0; sectionIndex < anx().SectionList.Count; sectionIndex++)
+        for (CInt32 sectionIndex = 0; sectionIndex < _ValidationFrame.SectionList.Count; sectionIndex++)
         {
-            ValSectionMetadata sectionMetadata = anx().SectionList[sectionIndex];
+            ValSectionMetadata sectionMetadata = _ValidationFrame.SectionList[sectionIndex];
             XmlNode section = sectionMetadata.Secion;
             CBoolean found = false;
             string attributeNames = string.Empty;
@@ -223,7 +223,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
         attributeNames.Add(StringTable.zd(1595461599));
         attributeNames.Add(StringTable.zd(1595461628));
 
-        XmlDocument document = anx().Submission.docICH;
+        XmlDocument document = _ValidationFrame.Submission.docICH;
         List<XmlNode> identifiedNodes = new List<XmlNode>();
 
         Dictionary<string, string> duplicates = new Dictionary<string, string>();
@@ -308,7 +308,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
     /// </summary>
     private CInt32 CheckRegionChildAttributes(XmlNode errorNode)
     {
-        XmlDocument document = anx().Submission.docRegion;
+        XmlDocument document = _ValidationFrame.Submission.docRegion;
         XmlNode parent = XMLQuery.XSelectSingleNode(document, StringTable.zd(1595461387));
         XmlNodeList nodes = null;
         CBoolean hasParent = parent != null;
@@ -343,13 +343,13 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
     private CInt32 CheckLeafModuleAttributes(XmlNode errorNode)
     {
         CInt32 count = 0;
-        for (CInt32 leafIndex = 0; leafIndex < anx().Leaves.Count; leafIndex++)
+        for (CInt32 leafIndex = 0; leafIndex < _ValidationFrame.Leaves.Count; leafIndex++)
         {
-            string module = anx().Leaves[leafIndex].Module;
+            string module = _ValidationFrame.Leaves[leafIndex].Module;
             CBoolean isOtherModule = !TextOption.TextEquals(module, StringTable.zd(1595418566));
             if (isOtherModule)
             {
-                string value = XMLQuery.GetAttribute(anx().Leaves[leafIndex].Leaf, StringTable.zd(1595419064));
+                string value = XMLQuery.GetAttribute(_ValidationFrame.Leaves[leafIndex].Leaf, StringTable.zd(1595419064));
                 CBoolean matches = TextOption.TextEquals(value, StringTable.zd(1595416781));
                 if (matches)
                 {
@@ -423,7 +423,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
             }
         }
 
-        XmlDocument document = anx().Submission.docRegion;
+        XmlDocument document = _ValidationFrame.Submission.docRegion;
         XmlNodeList regionNodes = document.SelectNodes(StringTable.zd(1595444670));
         for (CInt32 nodeIndex = 0; nodeIndex < regionNodes.Count; nodeIndex++)
         {
@@ -525,7 +525,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
     /// </summary>
     private CInt32 CheckRegionSequenceValues(XmlNode errorNode, string value, List<string> sequences)
     {
-        XmlDocument document = anx().Submission.docRegion;
+        XmlDocument document = _ValidationFrame.Submission.docRegion;
         CBoolean applies = TextOption.TextEqualsWithCase(value, StringTable.zd(1595460073)) && sequences.Count > 0;
         if (applies)
         {
@@ -534,10 +534,10 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
             // current sequence. int.Parse on the current sequence number throws if that number is
             // not numeric.
             int.TryParse(sequences[0], out sequenceNumber);
-            CBoolean isEarlier = sequenceNumber < CInt32.Parse(gh().xy.sequenceNum);
+            CBoolean isEarlier = sequenceNumber < CInt32.Parse(_Rule.sequenceInfo.sequenceNum);
             if (isEarlier)
             {
-                string previousValue = gh().asl().ans(sequences[0]);
+                string previousValue = _Rule.GetSubmissionObserver().ReadRegionAttribute(sequences[0]);
                 CBoolean sameValue = TextOption.TextEqualsWithCase(previousValue, StringTable.zd(1595460073));
                 if (sameValue)
                 {
@@ -558,16 +558,16 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
     /// </summary>
     private CInt32 CheckRegionSequenceValueMatch(XmlNode errorNode, string value, List<string> sequences)
     {
-        XmlDocument document = anx().Submission.docRegion;
+        XmlDocument document = _ValidationFrame.Submission.docRegion;
         CBoolean hasSequences = sequences.Count > 0;
         if (hasSequences)
         {
             CInt32 sequenceNumber = 0;
             int.TryParse(sequences[0], out sequenceNumber);
-            CBoolean isEarlier = sequenceNumber < CInt32.Parse(gh().xy.sequenceNum);
+            CBoolean isEarlier = sequenceNumber < CInt32.Parse(_Rule.sequenceInfo.sequenceNum);
             if (isEarlier)
             {
-                string previousValue = gh().asl().ans(sequences[0]);
+                string previousValue = _Rule.GetSubmissionObserver().ReadRegionAttribute(sequences[0]);
                 CBoolean differs = !TextOption.TextEqualsWithCase(previousValue, value);
                 if (differs)
                 {
@@ -588,7 +588,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
     /// </summary>
     private CInt32 CheckChildLeafReferences(XmlNode errorNode)
     {
-        XmlDocument document = anx().Submission.docRegion;
+        XmlDocument document = _ValidationFrame.Submission.docRegion;
         XmlNode parent = XMLQuery.XSelectSingleNode(document, StringTable.zd(1595460251));
         List<XmlNode> children = null;
         CBoolean hasParent = parent != null;
@@ -653,7 +653,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
     /// </summary>
     private CInt32 ReportLeafAttributes(XmlNode errorNode)
     {
-        XmlDocument document = anx().Submission.docRegion;
+        XmlDocument document = _ValidationFrame.Submission.docRegion;
         XmlNode parent = XMLQuery.XSelectSingleNode(document, StringTable.zd(1595460251));
         List<XmlNode> children = null;
         CBoolean hasParent = parent != null;
@@ -689,7 +689,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
     /// </summary>
     private CInt32 CheckChecksumFile(XmlNode errorNode)
     {
-        string checksumPath = PathOptions.Combine(anx().sequenceFolderPath, StringTable.zd(1595418686));
+        string checksumPath = PathOptions.Combine(_ValidationFrame.sequenceFolderPath, StringTable.zd(1595418686));
         CBoolean missing = !FileSystemOptions.VerifyFileExists(checksumPath);
         if (missing)
         {
@@ -710,7 +710,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
             else
             {
                 ChecksumOptions checksumOptions = new ChecksumOptions();
-                string actualChecksum = checksumOptions.GetMD5OfFile(anx().Submission.BackboneFilePath);
+                string actualChecksum = checksumOptions.GetMD5OfFile(_ValidationFrame.Submission.BackboneFilePath);
                 CBoolean differs = !TextOption.TextEquals(actualChecksum, storedChecksum);
                 if (differs)
                 {
@@ -729,10 +729,10 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
     /// </summary>
     private CInt32 ReportSectionsWithNoLeaf(XmlNode errorNode)
     {
-        for (CInt32 i = 0; i < anx().SectionWithNoLeaf.Count; i++)
+        for (CInt32 i = 0; i < _ValidationFrame.SectionWithNoLeaf.Count; i++)
         {
-            XmlNode section = anx().SectionWithNoLeaf[i].Secion;
-            string module = anx().SectionWithNoLeaf[i].Module;
+            XmlNode section = _ValidationFrame.SectionWithNoLeaf[i].Secion;
+            string module = _ValidationFrame.SectionWithNoLeaf[i].Module;
 
             string message = StringTable.zd(1595460485) + section.Name + StringTable.zd(1595460538) + section.ParentNode.Name + StringTable.zd(1595460433) + module;
             AppendErrorMessage(errorNode, message);
@@ -749,8 +749,8 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
     private CInt32 CheckSpecialSectionsPresence(XmlNode errorNode)
     {
         string attributeName = StringTable.zd(1595427213);
-        List<ValSectionMetadata> firstSections = anx().GetICHSpecialSections(StringTable.zd(1595426711));
-        List<ValSectionMetadata> secondSections = anx().GetICHSpecialSections(StringTable.zd(1595425023));
+        List<ValSectionMetadata> firstSections = _ValidationFrame.GetICHSpecialSections(StringTable.zd(1595426711));
+        List<ValSectionMetadata> secondSections = _ValidationFrame.GetICHSpecialSections(StringTable.zd(1595425023));
 
         for (CInt32 index = 0; index < firstSections.Count; index++)
         {
@@ -792,8 +792,8 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
     private CInt32 CheckAlternateSpecialSections(XmlNode errorNode)
     {
         string attributeName = StringTable.zd(1595432627);
-        List<ValSectionMetadata> firstSections = anx().GetICHSpecialSections(StringTable.zd(1595426777));
-        List<ValSectionMetadata> secondSections = anx().GetICHSpecialSections(StringTable.zd(1595426593));
+        List<ValSectionMetadata> firstSections = _ValidationFrame.GetICHSpecialSections(StringTable.zd(1595426777));
+        List<ValSectionMetadata> secondSections = _ValidationFrame.GetICHSpecialSections(StringTable.zd(1595426593));
 
         for (CInt32 index = 0; index < firstSections.Count; index++)
         {
@@ -834,8 +834,8 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
     private CInt32 CheckSecondarySpecialSections(XmlNode errorNode)
     {
         string attributeName = StringTable.zd(1595432462);
-        List<ValSectionMetadata> firstSections = anx().GetICHSpecialSections(StringTable.zd(1595432611));
-        List<ValSectionMetadata> secondSections = anx().GetICHSpecialSections(StringTable.zd(1595432521));
+        List<ValSectionMetadata> firstSections = _ValidationFrame.GetICHSpecialSections(StringTable.zd(1595432611));
+        List<ValSectionMetadata> secondSections = _ValidationFrame.GetICHSpecialSections(StringTable.zd(1595432521));
 
         for (CInt32 index = 0; index < firstSections.Count; index++)
         {
@@ -876,7 +876,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
     private CInt32 CheckSectionAttributesPresent(XmlNode errorNode)
     {
         string attributeName = StringTable.zd(1595432795);
-        List<ValSectionMetadata> sections = anx().GetICHSpecialSections(StringTable.zd(1595432837));
+        List<ValSectionMetadata> sections = _ValidationFrame.GetICHSpecialSections(StringTable.zd(1595432837));
         for (CInt32 index = 0; index < sections.Count; index++)
         {
             XmlNode section = sections[index].Secion;
@@ -898,7 +898,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
     /// </summary>
     private CInt32 CheckSectionsWithAttribute(XmlNode errorNode, string attributeName)
     {
-        List<ValSectionMetadata> sections = anx().GetICHSpecialSectionsWithAttribute(attributeName);
+        List<ValSectionMetadata> sections = _ValidationFrame.GetICHSpecialSectionsWithAttribute(attributeName);
         for (CInt32 index = 0; index < sections.Count; index++)
         {
             XmlNode section = sections[index].Secion;

@@ -49,7 +49,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
         attributeNames.Add(StringTable.Get(1595432666));
         attributeNames.Add(StringTable.Get(1595432462));
         attributeNames.Add(StringTable.Get(1595432795));
-        List<ValSectionMetadata> specialSections = GetContext().ICHSpecialSections;
+        List<ValSectionMetadata> specialSections = _ValidationFrame.ICHSpecialSections;
         for (int i = 0; i < specialSections.Count; i++)
         {
             XmlNode section = specialSections[i].Secion;
@@ -148,7 +148,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
     /// </summary>
     private void ReportUnknownAttributeValues(XmlNode messages, string xpath, string attributeName, Dictionary<string, string> knownValues)
     {
-        XmlDocument regionDocument = GetContext().Submission.docRegion;
+        XmlDocument regionDocument = _ValidationFrame.Submission.docRegion;
         XmlNodeList nodes = regionDocument.SelectNodes(xpath);
         for (int i = 0; i < nodes.Count; i++)
         {
@@ -221,7 +221,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
         Dictionary<string, string> map = new Dictionary<string, string>();
         // The folder sits under the configured sequence folder. If it does not exist, an empty map
         // is returned.
-        string folder = PathOptions.Combine(GetApplication().Settings.sequenceFolder, StringTable.Get(1595471503));
+        string folder = PathOptions.Combine(_Rule.sequenceInfo.sequenceFolder, StringTable.Get(1595471503));
         if (FileSystemOptions.VerifyFolderExists(folder))
         {
             List<string> files = FileSystemOptions.GetAllFilesFromFolderNoSort(folder, StringTable.Get(1595457835));
@@ -261,7 +261,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
 
     private int ValidateLeafHrefs(XmlNode messages, string sectionPath, string ruleName)
     {
-        XmlDocument regionDocument = GetContext().Submission.docRegion;
+        XmlDocument regionDocument = _ValidationFrame.Submission.docRegion;
         // Only direct children with the given name are examined, unlike ValidateSectionLeafHrefs,
         // which uses an XPath selection. If the section is not found, the result depends on how
         // GetMultipleChildren handles a null parent.
@@ -341,7 +341,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
         string documentLabel;
         if (!regional)
         {
-            XmlDocument ichDocument = GetContext().Submission.docICH;
+            XmlDocument ichDocument = _ValidationFrame.Submission.docICH;
             if (checkVersion)
             {
                 // The ?? keeps extracted non-null so that Contains below cannot throw.
@@ -356,7 +356,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
         }
         else
         {
-            XmlDocument regionDocument = GetContext().Submission.docRegion;
+            XmlDocument regionDocument = _ValidationFrame.Submission.docRegion;
             if (checkVersion)
             {
                 extracted = ExtractIchDocumentName(regionDocument) ?? string.Empty;
@@ -378,7 +378,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
 
     private int ReportSequenceFolderFiles(XmlNode messages)
     {
-        string folder = GetContext().sequenceFolderPath;
+        string folder = _ValidationFrame.sequenceFolderPath;
         if (FileSystemOptions.VerifyFolderExists(folder))
         {
             DirectoryInfo directory = new DirectoryInfo(folder);
@@ -403,7 +403,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
     private int ReportSubfolderFiles(XmlNode messages)
     {
         // Any file directly inside this subfolder is reported, with no allowed names.
-        string folder = PathOptions.Combine(GetContext().sequenceFolderPath, StringTable.Get(1595418566));
+        string folder = PathOptions.Combine(_ValidationFrame.sequenceFolderPath, StringTable.Get(1595418566));
         if (FileSystemOptions.VerifyFolderExists(folder))
         {
             DirectoryInfo directory = new DirectoryInfo(folder);
@@ -422,7 +422,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
 
     private int ValidateSectionLeafHrefs(XmlNode messages, string sectionPath, string ruleName)
     {
-        XmlDocument regionDocument = GetContext().Submission.docRegion;
+        XmlDocument regionDocument = _ValidationFrame.Submission.docRegion;
         XmlNode section = XMLQuery.XSelectSingleNode(regionDocument, StringTable.Get(1595423997) + sectionPath);
         // A null selection is tolerated here, unlike in ValidateLeafHrefs.
         XmlNodeList leaves = XMLQuery.XSelectNodes(section, StringTable.Get(1595452064));
@@ -447,7 +447,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
 
     private int ValidateHrefAttributes(XmlNode messages)
     {
-        XmlDocument regionDocument = GetContext().Submission.docRegion;
+        XmlDocument regionDocument = _ValidationFrame.Submission.docRegion;
         // Both nodes are optional. A missing node or a node with no leaves produces a single
         // message instead of per-leaf checks.
         XmlNode secondaryNode = regionDocument.SelectSingleNode(StringTable.Get(1595458327));
@@ -513,7 +513,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
         for (int i = 0; i < lines.Length; i++)
         {
             string message = lines[i].Trim();
-            string applicationFolderName = PathOptions.GetLowestPathEntry(GetApplication().Settings.applicationFolder);
+            string applicationFolderName = PathOptions.GetLowestPathEntry(_Rule.sequenceInfo.applicationFolder);
             // The message is built before the blank check but is only appended when the line has
             // text. The path is shown from the application folder name downward.
             message = StringTable.Get(1595464781) + message + StringTable.Get(1595464810) + PathOptions.GetFilePathStartingFromSubFolder(filePath, applicationFolderName);
@@ -539,7 +539,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
         for (int i = 0; i < lines.Length; i++)
         {
             string message = lines[i].Trim();
-            string applicationFolderName = PathOptions.GetLowestPathEntry(GetApplication().Settings.applicationFolder);
+            string applicationFolderName = PathOptions.GetLowestPathEntry(_Rule.sequenceInfo.applicationFolder);
             message = StringTable.Get(1595464781) + message + StringTable.Get(1595464810) + PathOptions.GetFilePathStartingFromSubFolder(filePath, applicationFolderName);
             if (lines[i].Trim() != string.Empty)
             {
@@ -552,7 +552,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
 
     private int ValidateRegionPresence(XmlNode messages)
     {
-        XmlDocument regionDocument = GetContext().Submission.docRegion;
+        XmlDocument regionDocument = _ValidationFrame.Submission.docRegion;
         XmlNodeList nodes = XMLQuery.XSelectNodes(regionDocument, StringTable.Get(1595464734));
         // A null or empty selection is reported once.
         if (nodes == null || !(nodes.Count > 0))
@@ -564,7 +564,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
 
     private int ValidateSingleIchChild(XmlNode messages)
     {
-        XmlDocument ichDocument = GetContext().Submission.docICH;
+        XmlDocument ichDocument = _ValidationFrame.Submission.docICH;
         XmlNode root = XMLQuery.GetSingleChild((XmlNode)ichDocument, StringTable.Get(1595419085));
         List<XmlNode> children = XMLQuery.GetMultipleChildren(root, StringTable.Get(1595418675));
         // Only more than one matching child is reported. Zero children, or a null list, adds
@@ -578,7 +578,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
 
     private int ValidateIchVersion(XmlNode messages)
     {
-        XmlDocument ichDocument = GetContext().Submission.docICH;
+        XmlDocument ichDocument = _ValidationFrame.Submission.docICH;
         // A null attribute means it is absent. An empty string counts as present, and then the
         // version extracted from the text is checked.
         string version = XMLQuery.GetOriginalAttribute(ichDocument.DocumentElement, StringTable.Get(1595437837));
@@ -599,7 +599,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
 
     private int ValidateIchVersionFormat(XmlNode messages)
     {
-        XmlDocument ichDocument = GetContext().Submission.docICH;
+        XmlDocument ichDocument = _ValidationFrame.Submission.docICH;
         string version = XMLQuery.GetOriginalAttribute(ichDocument.DocumentElement, StringTable.Get(1595437837));
         // A missing attribute is left to ValidateIchVersion, so no duplicate message comes from
         // this method.
@@ -630,7 +630,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
 
     private int ValidateRegionVersion(XmlNode messages)
     {
-        XmlDocument regionDocument = GetContext().Submission.docRegion;
+        XmlDocument regionDocument = _ValidationFrame.Submission.docRegion;
         string version = XMLQuery.GetOriginalAttribute(regionDocument.DocumentElement, StringTable.Get(1595437837));
         if (version == null)
         {
@@ -649,7 +649,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
 
     private int ValidateRegionVersionFormat(XmlNode messages)
     {
-        XmlDocument regionDocument = GetContext().Submission.docRegion;
+        XmlDocument regionDocument = _ValidationFrame.Submission.docRegion;
         string version = XMLQuery.GetOriginalAttribute(regionDocument.DocumentElement, StringTable.Get(1595437837));
         if (version != null)
         {
@@ -680,7 +680,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
 
     private int ValidateRegionFolderPrefix(XmlNode messages)
     {
-        XmlDocument regionDocument = GetContext().Submission.docRegion;
+        XmlDocument regionDocument = _ValidationFrame.Submission.docRegion;
         string documentName = ExtractIchDocumentName(regionDocument);
         // Lowercasing and turning backslashes into slashes make the prefix test ignore case and
         // separator style. For example, "A\B\c" becomes "a/b/c".
@@ -695,7 +695,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
 
     private int ValidateBackboneFolderPrefix(XmlNode messages)
     {
-        XmlDocument regionDocument = GetContext().Submission.docRegion;
+        XmlDocument regionDocument = _ValidationFrame.Submission.docRegion;
         // Same normalization as ValidateRegionFolderPrefix, applied to the other extracted name
         // and prefix. An empty name fails the prefix test and is reported.
         string documentName = ExtractRegionDocumentName(regionDocument);

@@ -8,7 +8,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
 {
     private int CheckOperationLeaf(XmlNode criticalErrors)
     {
-        string xmlLang = GetSubmissionItem().Submission.regLeafOperation;
+        string xmlLang = _ValidationFrame.Submission.regLeafOperation;
         // Only the "replace" leaf operation passes, and the comparison is case-sensitive.
         bool condition = !PIVlib.TextOption.TextEqualsWithCase(xmlLang, "replace");
         string message;
@@ -24,8 +24,8 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
     }
     private int CheckHrefLeaf(XmlNode criticalErrors)
     {
-        string href = GetSubmissionItem().Submission.regLeafHref;
-        string regionName = "m2/" + GetAppRules().xy.appRecord.Region + "/";
+        string href = _ValidationFrame.Submission.regLeafHref;
+        string regionName = "m2/" + _Rule.sequenceInfo.appRecord.Region + "/";
         regionName = regionName.ToLower();
         // Region is lowercased inside "m2/<region>/", but href itself is not lowercased. An href
         // whose region folder is written in upper case fails this check.
@@ -41,14 +41,14 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
     }
     private int CheckSequenceFileEntries(XmlNode criticalErrors)
     {
-        string relativePath = PIVlib.PathOptions.Combine(GetAppRules().xy.sequenceFolder, @"m2\");
+        string relativePath = PIVlib.PathOptions.Combine(_Rule.sequenceInfo.sequenceFolder, @"m2\");
         relativePath = PIVlib.PathOptions.PathTrim(relativePath);
-        string sequenceFolder = PIVlib.PathOptions.PathTrim(GetAppRules().xy.sequenceFolder);
-        XmlDocument doc = GetValBase().GetChecksumListXML();
-        XmlNode regionList = PIVlib.XMLQuery.GetSingleChildWithAttribute(doc.DocumentElement, "module", "module", GetSubmissionItem().Submission.RegionCode);
+        string sequenceFolder = PIVlib.PathOptions.PathTrim(_Rule.sequenceInfo.sequenceFolder);
+        XmlDocument doc = _ValidationSettingsFrame.GetChecksumListXML();
+        XmlNode regionList = PIVlib.XMLQuery.GetSingleChildWithAttribute(doc.DocumentElement, "module", "module", _ValidationFrame.Submission.RegionCode);
         XmlNode regionList2 = PIVlib.XMLQuery.GetSingleChildWithAttribute(doc.DocumentElement, "module", "module", "ich");
-        XmlNode regionVersion = PIVlib.XMLQuery.GetSingleChildWithAttribute(regionList, "version", "module", GetSubmissionItem().Submission.RegVersion);
-        XmlNode ichVersion = PIVlib.XMLQuery.GetSingleChildWithAttribute(regionList2, "version", "module", GetSubmissionItem().Submission.ICHVersion);
+        XmlNode regionVersion = PIVlib.XMLQuery.GetSingleChildWithAttribute(regionList, "version", "module", _ValidationFrame.Submission.RegVersion);
+        XmlNode ichVersion = PIVlib.XMLQuery.GetSingleChildWithAttribute(regionList2, "version", "module", _ValidationFrame.Submission.ICHVersion);
         List<XmlNode> files = new List<XmlNode>();
         bool doesContains = regionVersion != null;
         if (doesContains)
@@ -88,14 +88,14 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
     }
     private int CheckFileChecksums(XmlNode criticalErrors)
     {
-        string relativePath = PIVlib.PathOptions.Combine(GetAppRules().xy.sequenceFolder, @"m2\");
+        string relativePath = PIVlib.PathOptions.Combine(_Rule.sequenceInfo.sequenceFolder, @"m2\");
         relativePath = PIVlib.PathOptions.PathTrim(relativePath);
-        string sequenceFolder = PIVlib.PathOptions.PathTrim(GetAppRules().xy.sequenceFolder);
-        XmlDocument doc = GetValBase().GetChecksumListXML();
-        XmlNode regionList = PIVlib.XMLQuery.GetSingleChildWithAttribute(doc.DocumentElement, "module", "module", GetSubmissionItem().Submission.RegionCode);
+        string sequenceFolder = PIVlib.PathOptions.PathTrim(_Rule.sequenceInfo.sequenceFolder);
+        XmlDocument doc = _ValidationSettingsFrame.GetChecksumListXML();
+        XmlNode regionList = PIVlib.XMLQuery.GetSingleChildWithAttribute(doc.DocumentElement, "module", "module", _ValidationFrame.Submission.RegionCode);
         XmlNode regionList2 = PIVlib.XMLQuery.GetSingleChildWithAttribute(doc.DocumentElement, "module", "module", "ich");
-        XmlNode regionVersion = PIVlib.XMLQuery.GetSingleChildWithAttribute(regionList, "version", "module", GetSubmissionItem().Submission.RegVersion);
-        XmlNode ichVersion = PIVlib.XMLQuery.GetSingleChildWithAttribute(regionList2, "version", "module", GetSubmissionItem().Submission.ICHVersion);
+        XmlNode regionVersion = PIVlib.XMLQuery.GetSingleChildWithAttribute(regionList, "version", "module", _ValidationFrame.Submission.RegVersion);
+        XmlNode ichVersion = PIVlib.XMLQuery.GetSingleChildWithAttribute(regionList2, "version", "module", _ValidationFrame.Submission.ICHVersion);
         List<XmlNode> files = new List<XmlNode>();
         PIVlib.ChecksumOptions md5Checksum = new PIVlib.ChecksumOptions();
         bool doesContains = regionVersion != null;
@@ -149,15 +149,15 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
     }
     private int CheckUnlistedFiles(XmlNode criticalErrors)
     {
-        string relativePath = PIVlib.PathOptions.Combine(GetAppRules().xy.sequenceFolder, @"m2\");
+        string relativePath = PIVlib.PathOptions.Combine(_Rule.sequenceInfo.sequenceFolder, @"m2\");
         relativePath = PIVlib.PathOptions.PathTrim(relativePath);
-        string sequenceFolder = PIVlib.PathOptions.PathTrim(GetAppRules().xy.sequenceFolder);
-        XmlDocument doc = GetValBase().GetChecksumListXML();
-        XmlNode regionList = PIVlib.XMLQuery.GetSingleChildWithAttribute(doc.DocumentElement, "module", "module", GetSubmissionItem().Submission.RegionCode);
+        string sequenceFolder = PIVlib.PathOptions.PathTrim(_Rule.sequenceInfo.sequenceFolder);
+        XmlDocument doc = _ValidationSettingsFrame.GetChecksumListXML();
+        XmlNode regionList = PIVlib.XMLQuery.GetSingleChildWithAttribute(doc.DocumentElement, "module", "module", _ValidationFrame.Submission.RegionCode);
         XmlNode regionList2 = PIVlib.XMLQuery.GetSingleChildWithAttribute(doc.DocumentElement, "module", "module", "ich");
         XmlNode regionList3 = PIVlib.XMLQuery.GetSingleChildWithAttribute(doc.DocumentElement, "module", "module", "envfiles");
-        XmlNode regionVersion = PIVlib.XMLQuery.GetSingleChildWithAttribute(regionList, "version", "module", GetSubmissionItem().Submission.RegVersion);
-        XmlNode ichVersion = PIVlib.XMLQuery.GetSingleChildWithAttribute(regionList2, "version", "module", GetSubmissionItem().Submission.ICHVersion);
+        XmlNode regionVersion = PIVlib.XMLQuery.GetSingleChildWithAttribute(regionList, "version", "module", _ValidationFrame.Submission.RegVersion);
+        XmlNode ichVersion = PIVlib.XMLQuery.GetSingleChildWithAttribute(regionList2, "version", "module", _ValidationFrame.Submission.ICHVersion);
         List<XmlNode> files = new List<XmlNode>();
         bool doesContains = regionVersion != null;
         if (doesContains)
@@ -173,7 +173,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
             XmlNode child = ichVersion.ChildNodes[j];
             files.Add(child);
         }
-        string stfVersion = GetSubmissionItem().STFVersionFromXML;
+        string stfVersion = _ValidationFrame.STFVersionFromXML;
         bool conditionSTF = false;
         Dictionary<string, string> loaded = new Dictionary<string, string>();
         bool doesSFTVerexists = !PIVlib.TextOption.IsEmpty(stfVersion);
@@ -254,15 +254,15 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
     }
     private int CheckFolderFiles(XmlNode criticalErrors)
     {
-        string relativePath = PIVlib.PathOptions.Combine(GetAppRules().xy.sequenceFolder, @"m2\");
+        string relativePath = PIVlib.PathOptions.Combine(_Rule.sequenceInfo.sequenceFolder, @"m2\");
         relativePath = PIVlib.PathOptions.PathTrim(relativePath);
-        string sequenceFolder = PIVlib.PathOptions.PathTrim(GetAppRules().xy.sequenceFolder);
-        XmlDocument doc = GetValBase().GetChecksumListXML();
-        XmlNode regionList = PIVlib.XMLQuery.GetSingleChildWithAttribute(doc.DocumentElement, "module", "module", GetSubmissionItem().Submission.RegionCode);
+        string sequenceFolder = PIVlib.PathOptions.PathTrim(_Rule.sequenceInfo.sequenceFolder);
+        XmlDocument doc = _ValidationSettingsFrame.GetChecksumListXML();
+        XmlNode regionList = PIVlib.XMLQuery.GetSingleChildWithAttribute(doc.DocumentElement, "module", "module", _ValidationFrame.Submission.RegionCode);
         XmlNode regionList2 = PIVlib.XMLQuery.GetSingleChildWithAttribute(doc.DocumentElement, "module", "module", "ich");
         XmlNode regionList3 = PIVlib.XMLQuery.GetSingleChildWithAttribute(doc.DocumentElement, "module", "module", "envfiles");
-        XmlNode regionVersion = PIVlib.XMLQuery.GetSingleChildWithAttribute(regionList, "version", "module", GetSubmissionItem().Submission.RegVersion);
-        XmlNode ichVersion = PIVlib.XMLQuery.GetSingleChildWithAttribute(regionList2, "version", "module", GetSubmissionItem().Submission.ICHVersion);
+        XmlNode regionVersion = PIVlib.XMLQuery.GetSingleChildWithAttribute(regionList, "version", "module", _ValidationFrame.Submission.RegVersion);
+        XmlNode ichVersion = PIVlib.XMLQuery.GetSingleChildWithAttribute(regionList2, "version", "module", _ValidationFrame.Submission.ICHVersion);
         List<XmlNode> files = new List<XmlNode>();
         bool doesContains = regionVersion != null;
         if (doesContains)
@@ -278,7 +278,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
             XmlNode child = ichVersion.ChildNodes[j];
             files.Add(child);
         }
-        string stfVersion = GetSubmissionItem().STFVersionFromXML;
+        string stfVersion = _ValidationFrame.STFVersionFromXML;
         Dictionary<string, string> all = new Dictionary<string, string>();
         bool doesSFTVerexists = !PIVlib.TextOption.IsEmpty(stfVersion);
         if (doesSFTVerexists)

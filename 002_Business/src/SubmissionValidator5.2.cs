@@ -41,7 +41,7 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler {
         // the sequence folder name decides whether this counts as an initial sequence. The flag is
         // computed for every run because the lifecycle checks also read it.
         isInitialSequence = TextOption.TextEquals(GetSubmissionFrame().Submission.SequenceFolderName, StringTable.zd(1595442380)) || TextOption.TextEquals(regionText, StringTable.zd(1595462818));
-        string applicationFolderName = PathOptions.GetLowestPathEntry(Frame().xy.applicationFolder);
+        string applicationFolderName = PathOptions.GetLowestPathEntry(Frame().sequenceInfo.applicationFolder);
         // The first pass fills these dictionaries as sets, and their values are never read.
         // Because duplicates are known before the second pass starts, every leaf sharing a value
         // is reported, including the first one, not only the later repeats.
@@ -99,7 +99,7 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler {
             // category rule is on. Categories other than 1 and 2 produce no message.
             if (!TextOption.IsEmpty(href) && (fileCategoryOneRule != null || fileCategoryTwoRule != null)) {
                 string filePath = GetSubmissionFrame().Leaves[index].Doc.FilePath;
-                int fileCategory = GetRuleFrame().fj(filePath);
+                int fileCategory = GetRuleFrame().ClassifyPath(filePath);
                 if (fileCategory == 1) {
                     string message = StringTable.zd(1595462828);
                     if (fileCategoryOneRule != null) {
@@ -199,7 +199,7 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler {
                         // The result -1 and the result 0 each add a distinct lifecycle message.
                         // Any other value means modifiedLeaf and modifiedSequence were filled in
                         // by the ref parameters and can be used below.
-                        int lookupResult = Frame().asl().fj(GetSubmissionFrame().Leaves[index].IsRegionalLeaf(), modifiedFile, ref modifiedLeaf, ref modifiedSequence);
+                        int lookupResult = Frame().GetSubmissionObserver().FindRegionalNode(GetSubmissionFrame().Leaves[index].IsRegionalLeaf(), modifiedFile, ref modifiedLeaf, ref modifiedSequence);
                         if (lookupResult == -1) {
                             string message = StringTable.zd(1595468940) + modifiedFile + StringTable.zd(1595443591);
                             if (lifecycleRule != null) {
@@ -242,7 +242,7 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler {
                             }
                             string expectedPath;
                             // expectedPath is used only in the message when the check fails.
-                            bool pathMatches = Frame().asl().fj(GetSubmissionFrame().Leaves[index].IsRegionalLeaf(), normalizedModifiedFile, out expectedPath);
+                            bool pathMatches = Frame().GetSubmissionObserver().HasEntryInSequence(GetSubmissionFrame().Leaves[index].IsRegionalLeaf(), normalizedModifiedFile, out expectedPath);
                             if (!pathMatches) {
                                 string message = StringTable.zd(1595469171) + expectedPath + StringTable.zd(1595469070) + modifiedFile + StringTable.zd(1595443591);
                                 if (lifecycleRule != null) {
@@ -326,9 +326,9 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler {
                     // Regional leaves also include the lowercased region name in the measured
                     // length.
                     if (isRegionalLeaf) {
-                        fullHref = applicationFolderName + StringTable.zd(1595420113) + Frame().xy.sequenceNum + StringTable.zd(1595443625) + Frame().xy.appRecord.Region.ToLower() + StringTable.zd(1595420113) + fullHref;
+                        fullHref = applicationFolderName + StringTable.zd(1595420113) + Frame().sequenceInfo.sequenceNum + StringTable.zd(1595443625) + Frame().sequenceInfo.appRecord.Region.ToLower() + StringTable.zd(1595420113) + fullHref;
                     } else {
-                        fullHref = applicationFolderName + StringTable.zd(1595420113) + Frame().xy.sequenceNum + StringTable.zd(1595420113) + fullHref;
+                        fullHref = applicationFolderName + StringTable.zd(1595420113) + Frame().sequenceInfo.sequenceNum + StringTable.zd(1595420113) + fullHref;
                     }
                     if (fullHref.Length > GetSettingsFrame().MaxLengthHref) {
                         string message = StringTable.zd(1595469550) + fullHref.Length.ToString() + StringTable.zd(1595443591);

@@ -117,7 +117,7 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler
                     try
                     {
                         XPDFDocument xpdfDoc = new XPDFDocument(absoluteFileName, val, descendant,
-                            Frame().xy.applicationFolder, Frame().xy.sequenceNum);
+                            Frame().sequenceInfo.applicationFolder, Frame().sequenceInfo.sequenceNum);
                         pdfFormFieldsExist = xpdfDoc.IsFormFieldExists();
                     }
                     catch
@@ -249,7 +249,7 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler
 
         // The registered version decides which header layout is read. The other layout nests
         // sequence, application number and date one level deeper.
-        bool isCurrentVersion = Frame().ym().Submission.RegVersion.StartsWith(StringTable.zd(1595428665));
+        bool isCurrentVersion = Frame().GetSubmissionFrame().Submission.RegVersion.StartsWith(StringTable.zd(1595428665));
 
         XmlNode header = XMLQuery.GetSingleChild(docRegion.DocumentElement, StringTable.zd(1595426856));
         XmlNode folderNode = XMLQuery.GetSingleChild(header, StringTable.zd(1595419173));
@@ -382,7 +382,7 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler
             }
         }
 
-        string applicationFolderName = PathOptions.GetLowestPathEntry(Frame().xy.applicationFolder);
+        string applicationFolderName = PathOptions.GetLowestPathEntry(Frame().sequenceInfo.applicationFolder);
         // This is an exact, case-sensitive string comparison. A missing application number (null)
         // never equals the folder name.
         if (applicationFolderName != appNumber)
@@ -416,7 +416,7 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler
             }
         }
 
-        string sequenceNum = Frame().xy.sequenceNum;
+        string sequenceNum = Frame().sequenceInfo.sequenceNum;
         // This is an exact string comparison, so "0005" and "5" count as different.
         if (sequenceNum != sequence)
         {

@@ -212,12 +212,12 @@ internal sealed partial class SubmissionValidator5
                 if (TextOption.TextEquals(operation, StringTable.zd(1595431748)))
                 {
                     string ruleMessage = null;
-                    int ruleResult = GetRuleFrame().fj(href, referenceAttribute, out ruleMessage);
+                    int ruleResult = GetRuleFrame().CheckSequenceGap(href, referenceAttribute, out ruleMessage);
                     if (ruleResult != 1)
                         AppendMessageIfPresent(errorInvalidOperation, ruleMessage + StringTable.zd(1595420121) + debugMsg_asTokens, MessageSeverity.Error, ID);
                 }
 
-                string href_file = PathOptions.Combine(Frame().xy.sequenceFolder, href);
+                string href_file = PathOptions.Combine(Frame().sequenceInfo.sequenceFolder, href);
                 bool fileExists = FileSystemOptions.VerifyFileExists(href_file);
                 bool isValidXml = false;
                 // DTD validation runs only on a file that exists. The not-found check comes first,
@@ -394,14 +394,14 @@ internal sealed partial class SubmissionValidator5
                     string previousSequenceValue = null;
                     string previousSequence = null;
                     string ruleMessage = null;
-                    int ruleResult = GetRuleFrame().fj(href, referenceAttribute, out ruleMessage, out previousSequence, out previousSequenceValue);
+                    int ruleResult = GetRuleFrame().ValidateSequenceFile(href, referenceAttribute, out ruleMessage, out previousSequence, out previousSequenceValue);
                     if (ruleResult != 1)
                     {
                         AppendMessageIfPresent(errorSequenceMismatch, ruleMessage + StringTable.zd(1595420121) + debugMsg_asTokens, MessageSeverity.Error, ID);
                     }
                     else if (!TextOption.TextEqualsWithCase(sequenceValue, previousSequenceValue))
                     {
-                        string sequenceMsg = StringTable.zd(1595471955) + Frame().xy.sequenceNum + StringTable.zd(1595471984) + sequenceValue + StringTable.zd(1595432681);
+                        string sequenceMsg = StringTable.zd(1595471955) + Frame().sequenceInfo.sequenceNum + StringTable.zd(1595471984) + sequenceValue + StringTable.zd(1595432681);
                         sequenceMsg = sequenceMsg + StringTable.zd(1595471997) + previousSequence + StringTable.zd(1595471984) + previousSequenceValue + StringTable.zd(1595432681);
                         sequenceMsg = sequenceMsg + StringTable.zd(1595420121) + debugMsg;
                         AppendMessageIfPresent(errorSequenceMismatch, sequenceMsg, MessageSeverity.Error, ID);
@@ -648,7 +648,7 @@ internal sealed partial class SubmissionValidator5
                 }
                 else
                 {
-                    string expectedFolder = PathOptions.Combine(Frame().xy.sequenceFolder, StringTable.zd(1595471133));
+                    string expectedFolder = PathOptions.Combine(Frame().sequenceInfo.sequenceFolder, StringTable.zd(1595471133));
                     string quotedPath = PathOptions.Combine(regionalFolder, quotedValue);
                     string canonicalQuotedPath = PathOptions.GetCanonicalPath(quotedPath);
                     if (!canonicalQuotedPath.StartsWith(expectedFolder))
@@ -667,7 +667,7 @@ internal sealed partial class SubmissionValidator5
                 }
                 else
                 {
-                    string expectedFolder = PathOptions.Combine(Frame().xy.sequenceFolder, StringTable.zd(1595471503));
+                    string expectedFolder = PathOptions.Combine(Frame().sequenceInfo.sequenceFolder, StringTable.zd(1595471503));
                     string keywordFilePath = PathOptions.Combine(regionalFolder, keywordFileValue);
                     string canonicalKeywordPath = PathOptions.GetCanonicalPath(keywordFilePath);
                     if (!canonicalKeywordPath.StartsWith(expectedFolder))
@@ -773,7 +773,7 @@ internal sealed partial class SubmissionValidator5
                 if (TextOption.IsEmpty(expectedChecksum))
                     continue;
 
-                string fullPath = PathOptions.Combine(Frame().xy.sequenceFolder, fileFolder, fileName);
+                string fullPath = PathOptions.Combine(Frame().sequenceInfo.sequenceFolder, fileFolder, fileName);
                 string relativePath = PathOptions.Combine(fileFolder, fileName);
                 if (FileSystemOptions.VerifyFileExists(fullPath))
                 {
@@ -806,7 +806,7 @@ internal sealed partial class SubmissionValidator5
                 if (TextOption.IsEmpty(expectedChecksum))
                     continue;
 
-                string fullPath = PathOptions.Combine(Frame().xy.sequenceFolder, fileFolder, fileName);
+                string fullPath = PathOptions.Combine(Frame().sequenceInfo.sequenceFolder, fileFolder, fileName);
                 string relativePath = PathOptions.Combine(fileFolder, fileName);
                 bool isSpecialFile = TextOption.TextEquals(fileName, StringTable.zd(1595469984));
                 if (FileSystemOptions.VerifyFileExists(fullPath))
@@ -841,7 +841,7 @@ internal sealed partial class SubmissionValidator5
                 string fileName = XMLQuery.GetAttribute(fileNode, StringTable.zd(1595417269));
                 string fileFolder = XMLQuery.GetAttribute(fileNode, StringTable.zd(1595414385));
                 string expectedChecksum = XMLQuery.GetAttribute(fileNode, StringTable.zd(1595419074));
-                string fullPath = PathOptions.Combine(Frame().xy.sequenceFolder, fileFolder, fileName);
+                string fullPath = PathOptions.Combine(Frame().sequenceInfo.sequenceFolder, fileFolder, fileName);
                 string relativePath = PathOptions.Combine(fileFolder, fileName);
                 string actualChecksum = checksumOptions.GetMD5OfFile(fullPath);
                 string checksumMsg = StringTable.zd(1595470064) + relativePath + StringTable.zd(1595471984) + actualChecksum + StringTable.zd(1595469970) + expectedChecksum + StringTable.zd(1595432681);

@@ -25,7 +25,7 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler {
             // The frame is initialized before the console invoker is built from it.
             // ValidateMD5AsConsole then fills in the leaf checksums that the loop below compares
             // against.
-            Frame().Initialize();
+            Frame().SaveDocument();
             global::Prototype.Business.Val.ConsoleInvoker invoker = new global::Prototype.Business.Val.ConsoleInvoker(Frame());
             invoker.ValidateMD5AsConsole(GetSubmissionFrame().Leaves, GetSubmissionFrame().fileList);
             string fp = global::Prototype.Business.Model.Lib.PathOptions.Combine(GetSubmissionFrame().sequenceFolderPath, StringTable.Get(1595418686));
@@ -233,8 +233,8 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler {
     /// list. Files under the second folder are never checked in either mode.
     /// </summary>
     private int CheckAllowedFileExtensions(System.Xml.XmlNode node, bool eCTDSubmission) {
-        string appFolderM1 = global::Prototype.Business.Model.Lib.PathOptions.Combine(Frame().Sequence.sequenceFolder, StringTable.Get(1595462181));
-        string appFolderM2 = global::Prototype.Business.Model.Lib.PathOptions.Combine(Frame().Sequence.sequenceFolder, StringTable.Get(1595462614));
+        string appFolderM1 = global::Prototype.Business.Model.Lib.PathOptions.Combine(Frame().sequenceInfo.sequenceFolder, StringTable.Get(1595462181));
+        string appFolderM2 = global::Prototype.Business.Model.Lib.PathOptions.Combine(Frame().sequenceInfo.sequenceFolder, StringTable.Get(1595462614));
         // Both sides are lowercased, so the StartsWith prefix tests below ignore case.
         appFolderM1 = appFolderM1.ToLower();
         int i = 0;
@@ -543,14 +543,14 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler {
     }
     private int CheckSequenceNumberMatches(System.Xml.XmlNode node) {
         eCTDQuery ectdquery = new eCTDQuery();
-        System.Collections.Generic.List<string> sequences = ectdquery.Get4DigitSequenceFolders(Frame().Sequence.applicationFolder);
+        System.Collections.Generic.List<string> sequences = ectdquery.Get4DigitSequenceFolders(Frame().sequenceInfo.applicationFolder);
         // Fires only when this sequence is the first 4-digit folder and its number differs from
         // the first-sequence string. The check assumes the list comes back in ascending order.
-        bool f = sequences.Count > 0 && global::Prototype.Business.Model.Lib.TextOption.TextEquals(sequences[0], Frame().Sequence.sequenceNum);
+        bool f = sequences.Count > 0 && global::Prototype.Business.Model.Lib.TextOption.TextEquals(sequences[0], Frame().sequenceInfo.sequenceNum);
         if (f) {
-            bool f2 = !global::Prototype.Business.Model.Lib.TextOption.TextEquals(Frame().Sequence.sequenceNum, StringTable.Get(1595442380));
+            bool f2 = !global::Prototype.Business.Model.Lib.TextOption.TextEquals(Frame().sequenceInfo.sequenceNum, StringTable.Get(1595442380));
             if (f2) {
-                string errmsg = StringTable.Get(1595462591) + Frame().Sequence.sequenceNum;
+                string errmsg = StringTable.Get(1595462591) + Frame().sequenceInfo.sequenceNum;
                 AppendMessage(node, errmsg, MessageSeverity.Error, null);
             }
         }
@@ -558,14 +558,14 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler {
         return result;
     }
     private int CheckPreviousSequenceFolder(System.Xml.XmlNode node) {
-        bool f = !global::Prototype.Business.Model.Lib.TextOption.TextEquals(StringTable.Get(1595442380), Frame().Sequence.sequenceNum);
+        bool f = !global::Prototype.Business.Model.Lib.TextOption.TextEquals(StringTable.Get(1595442380), Frame().sequenceInfo.sequenceNum);
         if (f) {
             // int.Parse throws when the sequence number is not numeric. For "0005" the previous
             // number is 4, and the format string pads it back to four digits.
-            int prevSeqNum = int.Parse(Frame().Sequence.sequenceNum) - 1;
+            int prevSeqNum = int.Parse(Frame().sequenceInfo.sequenceNum) - 1;
             string prevSeqNum2 = prevSeqNum.ToString(StringTable.Get(1595442380));
             eCTDQuery ectdquery = new eCTDQuery();
-            System.Collections.Generic.List<string> sequences = ectdquery.Get4DigitSequenceFolders(Frame().Sequence.applicationFolder);
+            System.Collections.Generic.List<string> sequences = ectdquery.Get4DigitSequenceFolders(Frame().sequenceInfo.applicationFolder);
             // With a single sequence folder present, no gap can be detected, so the search is
             // skipped.
             bool f2 = sequences.Count > 1;
@@ -583,7 +583,7 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler {
                 }
                 bool f4 = !found;
                 if (f4) {
-                    string errmsg = StringTable.Get(1595462418) + Frame().Sequence.sequenceNum + StringTable.Get(1595485384) + prevSeqNum2;
+                    string errmsg = StringTable.Get(1595462418) + Frame().sequenceInfo.sequenceNum + StringTable.Get(1595485384) + prevSeqNum2;
                     AppendMessage(node, errmsg, MessageSeverity.Error, null);
                 }
             }
@@ -593,15 +593,15 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler {
     }
     private int CheckLatestSequenceFolder(System.Xml.XmlNode node) {
         eCTDQuery ectdquery = new eCTDQuery();
-        System.Collections.Generic.List<string> sequences = ectdquery.Get4DigitSequenceFolders(Frame().Sequence.applicationFolder);
+        System.Collections.Generic.List<string> sequences = ectdquery.Get4DigitSequenceFolders(Frame().sequenceInfo.applicationFolder);
         bool f = sequences.Count > 0;
         if (f) {
             // The last entry is taken as the latest sequence, which also assumes the list is
             // ordered.
             string lastSequence = sequences[(sequences.Count - 1)];
-            bool f2 = !global::Prototype.Business.Model.Lib.TextOption.TextEquals(lastSequence, Frame().Sequence.sequenceNum);
+            bool f2 = !global::Prototype.Business.Model.Lib.TextOption.TextEquals(lastSequence, Frame().sequenceInfo.sequenceNum);
             if (f2) {
-                string errmsg = StringTable.Get(1595485335) + Frame().Sequence.sequenceNum + StringTable.Get(1595485250) + lastSequence;
+                string errmsg = StringTable.Get(1595485335) + Frame().sequenceInfo.sequenceNum + StringTable.Get(1595485250) + lastSequence;
                 AppendMessage(node, errmsg, MessageSeverity.Error, null);
             }
         }
@@ -609,7 +609,7 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler {
         return result;
     }
     private int CheckRegionalBackboneValidity(System.Xml.XmlNode node) {
-        string dtdPath = Frame().GetProject().Submission.RegionalBackbonePath;
+        string dtdPath = Frame().GetSubmissionFrame().Submission.RegionalBackbonePath;
         // The backbone is validated against a schema when one is declared, and against its DTD
         // otherwise, never both.
         bool isSchemaused = global::Prototype.Business.Model.Lib.XMLQuery.IsSchemaUsed(dtdPath);

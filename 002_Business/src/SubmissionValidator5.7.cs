@@ -311,7 +311,7 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler
 	private Dictionary<string, string> LoadSequenceFileEntries()
 	{
 		var idMapList = new Dictionary<string, string>();
-		string mapFolder = PathOptions.Combine(this.Frame().xy.sequenceFolder, StringTable.zd(1595471503));
+		string mapFolder = PathOptions.Combine(this.Frame().sequenceInfo.sequenceFolder, StringTable.zd(1595471503));
 		bool exists = FileSystemOptions.VerifyFolderExists(mapFolder);
 		if (exists)
 		{
@@ -738,7 +738,7 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler
 		string href = this.GetSubmissionFrame().Submission.regLeafHref;
 		// expected is lower-cased but href is not, and Contains is ordinal, so the href must
 		// contain the region segment in lower case.
-		string expected = StringTable.zd(1595450345) + this.Frame().xy.appRecord.Region + StringTable.zd(1595420113);
+		string expected = StringTable.zd(1595450345) + this.Frame().sequenceInfo.appRecord.Region + StringTable.zd(1595420113);
 		expected = expected.ToLower();
 		bool test = !href.Contains(expected);
 		if (test)
@@ -752,7 +752,7 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler
 
 	private int ValidateChecksums(XmlNode ParentNode)
 	{
-		string sequenceFolder = PathOptions.PathTrim(this.Frame().xy.sequenceFolder);
+		string sequenceFolder = PathOptions.PathTrim(this.Frame().sequenceInfo.sequenceFolder);
 		XmlDocument checksumList = this.GetSettingsFrame().GetChecksumListXML();
 		var submission = this.GetSubmissionFrame().Submission;
 		XmlNode regionNode = XMLQuery.GetSingleChildWithAttribute(checksumList.DocumentElement, StringTable.zd(1595422936), StringTable.zd(1595417269), submission.RegionCode);

@@ -22,7 +22,7 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler
 	/// </summary>
 	private Int32 ValidateRegionFiles(XmlNode errorLog)
     {
-        String rootPath = PO.PathTrim(Frame().xy.sequenceFolder);
+        String rootPath = PO.PathTrim(Frame().sequenceInfo.sequenceFolder);
 
         /// 1) Build allowed files
 
@@ -151,9 +151,9 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler
 	/// </summary>
 	private Int32 CheckFilesNotListed(XmlNode errorLog)
 	{
-		String checkPath = PO.Combine(Frame().xy.sequenceFolder, XMLGlobal.s_NODE_MODULE_CHECKSUM);
+		String checkPath = PO.Combine(Frame().sequenceInfo.sequenceFolder, XMLGlobal.s_NODE_MODULE_CHECKSUM);
 		checkPath = PO.PathTrim(checkPath );
-		String rootPath = PO.PathTrim(Frame().xy.sequenceFolder);
+		String rootPath = PO.PathTrim(Frame().sequenceInfo.sequenceFolder);
 
 		/// 1) Build allowed files
 		XmlDocument chkDoc = GetSettingsFrame().GetChecksumListXML();
@@ -249,7 +249,7 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler
 	/// </summary>
 	private Int32 CheckSubFolders(XmlNode errorLog)
     {
-        String rootPath = PO.Combine(Frame().xy.sequenceFolder, XMLGlobal.s_NODE_MODULE_MODULE_1);
+        String rootPath = PO.Combine(Frame().sequenceInfo.sequenceFolder, XMLGlobal.s_NODE_MODULE_MODULE_1);
 
         Boolean pathExists = FO.VerifyFolderExists(rootPath);
 
@@ -291,7 +291,7 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler
         for (Int32 i = 0; i < errors.Length; i++)
         {
             String messageSz = errors[i].Trim();
-            String lowestKey = PO.GetLowestPathEntry(Frame().xy.applicationFolder);
+            String lowestKey = PO.GetLowestPathEntry(Frame().sequenceInfo.applicationFolder);
             messageSz = StringTable.Get(1595464781) + messageSz + CON.s_IS_INVALID + PO.GetFilePathStartingFromSubFolder(xmlFilePath, lowestKey) ;
 
             Boolean result2 = errors[i].Trim() != String.Empty;
@@ -329,7 +329,7 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler
         for (Int32 i = 0; i < errors.Length; i++)
         {
             String messageSz = errors[i].Trim();
-            String lowestKey = PO.GetLowestPathEntry(Frame().xy.applicationFolder);
+            String lowestKey = PO.GetLowestPathEntry(Frame().sequenceInfo.applicationFolder);
             messageSz = StringTable.Get(1595464781) + messageSz + CON.s_IS_INVALID + PO.GetFilePathStartingFromSubFolder(xmlFilePath, lowestKey);
 
             Boolean result2 = errors[i].Trim() != String.Empty;
@@ -428,7 +428,7 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler
     /// </summary>
     private Int32 CheckSequenceFolderExists(XmlNode errorLog)
     {
-        String rootPath = PO.Combine(Frame().xy.sequenceFolder, XMLGlobal.s_NODE_MODULE_MODULE_1);
+        String rootPath = PO.Combine(Frame().sequenceInfo.sequenceFolder, XMLGlobal.s_NODE_MODULE_MODULE_1);
         Boolean pathExists = FO.VerifyFolderExists(rootPath);
 
         if (!pathExists)
@@ -448,7 +448,7 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler
     /// </summary>
     private Int32 CheckSequenceFileExists(XmlNode errorLog)
     {
-		String path = PO.Combine(Frame().xy.sequenceFolder, XMLGlobal.s_NODE_MODULE_PATH_B1_B2_DP);
+		String path = PO.Combine(Frame().sequenceInfo.sequenceFolder, XMLGlobal.s_NODE_MODULE_PATH_B1_B2_DP);
         Boolean pathExists = FO.VerifyFileExists(path);
 
         if (!pathExists)
@@ -464,7 +464,7 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler
 
     private Int32 CheckCommonFolderExists(XmlNode errorLog)
     {
-		String path = PO.Combine(Frame().xy.sequenceFolder, XMLGlobal.s_NODE_MODULE_1);
+		String path = PO.Combine(Frame().sequenceInfo.sequenceFolder, XMLGlobal.s_NODE_MODULE_1);
         Boolean pathExists = FO.VerifyFolderExists(path);
 
         if (!pathExists)
@@ -481,7 +481,7 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler
 
     private Int32 CheckWorkFolderExists(XmlNode errorLog)
     {
-		String path = PO.Combine(Frame().xy.sequenceFolder, XMLGlobal.s_NODE_MODULE_CHECKSUM);
+		String path = PO.Combine(Frame().sequenceInfo.sequenceFolder, XMLGlobal.s_NODE_MODULE_CHECKSUM);
         Boolean pathExists = FO.VerifyFolderExists(path);
 
         if (!pathExists)

@@ -190,7 +190,7 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler
                     // A result of -1 or 0 reports the same error node with different messages. Any
                     // other result is treated as a located target, and targetLeaf and targetPath
                     // are filled through the refs.
-                    int lookupResult = GetMainFrame().asl().fj(GetSubmissionFrame().Leaves[i].IsRegionalLeaf(), modifiedFile, ref targetLeaf, ref targetPath);
+                    int lookupResult = GetMainFrame().GetSubmissionObserver().FindRegionalNode(GetSubmissionFrame().Leaves[i].IsRegionalLeaf(), modifiedFile, ref targetLeaf, ref targetPath);
                     if (lookupResult == -1)
                     {
                         string errmsg = StringTable.zd(1595468940) + modifiedFile + StringTable.zd(1595443591);
@@ -257,7 +257,7 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler
                             // This overload takes the normalized value and reports through
                             // resolvedPath, which is included in the message when it returns
                             // false.
-                            bool isResolved = GetMainFrame().asl().fj(GetSubmissionFrame().Leaves[i].IsRegionalLeaf(), normalizedModifiedFile, out resolvedPath);
+                            bool isResolved = GetMainFrame().GetSubmissionObserver().HasEntryInSequence(GetSubmissionFrame().Leaves[i].IsRegionalLeaf(), normalizedModifiedFile, out resolvedPath);
                             if (isResolved == false)
                             {
                                 string errmsg = StringTable.zd(1595469171) + resolvedPath + StringTable.zd(1595469070) + modifiedFile + StringTable.zd(1595443591);
@@ -283,11 +283,11 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler
                     // under the sequence folder.
                     if (isRegionalLeaf)
                     {
-                        fullHref = GetMainFrame().xy.sequenceNum + StringTable.zd(1595443625) + GetMainFrame().xy.appRecord.Region.ToLower() + StringTable.zd(1595420113) + fullHref;
+                        fullHref = GetMainFrame().sequenceInfo.sequenceNum + StringTable.zd(1595443625) + GetMainFrame().sequenceInfo.appRecord.Region.ToLower() + StringTable.zd(1595420113) + fullHref;
                     }
                     else
                     {
-                        fullHref = GetMainFrame().xy.sequenceNum + StringTable.zd(1595420113) + fullHref;
+                        fullHref = GetMainFrame().sequenceInfo.sequenceNum + StringTable.zd(1595420113) + fullHref;
                     }
 
                     // The message reports both the actual length and the configured maximum.
@@ -675,7 +675,7 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler
                     bool hasFormField = false;
                     try
                     {
-                        XPDFDocument document = new XPDFDocument(leafPath, leafHref, emptyElement, GetMainFrame().xy.applicationFolder, GetMainFrame().xy.sequenceNum);
+                        XPDFDocument document = new XPDFDocument(leafPath, leafHref, emptyElement, GetMainFrame().sequenceInfo.applicationFolder, GetMainFrame().sequenceInfo.sequenceNum);
                         hasFormField = document.IsFormFieldExists();
                     }
                     catch

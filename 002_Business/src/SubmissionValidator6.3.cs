@@ -283,7 +283,7 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler
         GetSubmissionFrame().envelopeApplicationType = Type;
         GetSubmissionFrame().envelopeSubmissionType = submissionType;
 
-        string appNN = GetMainFrame().xy.sequenceNum;
+        string appNN = GetMainFrame().sequenceInfo.sequenceNum;
         // This is a plain string comparison, so a null appNumber never matches a non-null sequence
         // number.
         if (appNN != appNumber)
@@ -307,7 +307,7 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler
         if (isAppNumberWellFormed)
         {
             string seriesYear = null;
-            if (GetContextFrame().fj(appNumber, out seriesYear))
+            if (GetContextFrame().FindSequenceByLeafTitle(appNumber, out seriesYear))
             {
                 string errMsg = StringTable.zd(1595483996) + seriesYear + StringTable.zd(1595443591);
                 AppendMessage(error_AppNumberYearInvalid, errMsg);
@@ -366,7 +366,7 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler
         string path;
         // A non-null document here is compared by version with this submission's region document.
         // Null skips the check.
-        XmlDocument targetRegion = GetContextFrame().fj(true, out path);
+        XmlDocument targetRegion = GetContextFrame().GetLatestLowerDocument(true, out path);
         if (targetRegion != null)
         {
             string verA = XMLQuery.GetAttribute(targetRegion.DocumentElement, StringTable.zd(1595437837));
@@ -383,7 +383,7 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler
         }
 
         string path2;
-        XmlDocument targetRegion2 = GetContextFrame().fk(true, out path2);
+        XmlDocument targetRegion2 = GetContextFrame().GetFirstHigherDocument(true, out path2);
         if (targetRegion2 != null)
         {
             string verA = XMLQuery.GetAttribute(targetRegion2.DocumentElement, StringTable.zd(1595437837));

@@ -206,7 +206,7 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler
                     string operationError = null;
                     // The result is compared with 1; any other value counts as failure and the out
                     // error text leads the message.
-                    int operationResult = GetContextFrame().fj(href, previousId, out operationError);
+                    int operationResult = GetContextFrame().CheckSequenceGap(href, previousId, out operationError);
                     if (operationResult != 1)
                     {
                         string message = operationError + StringTable.zd(1595420121) + leafInfo;
@@ -214,7 +214,7 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler
                     }
                 }
 
-                string filePath = PathOptions.Combine(GetMainFrame().xy.sequenceFolder, href);
+                string filePath = PathOptions.Combine(GetMainFrame().sequenceInfo.sequenceFolder, href);
                 bool fileExists = FileSystemOptions.VerifyFileExists(filePath);
                 bool isValidXml = false;
                 if (fileExists == true)
@@ -405,7 +405,7 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler
                     string otherId = null;
                     string otherSequence = null;
                     string sequenceError = null;
-                    int sequenceResult = GetContextFrame().fj(href, previousId, out sequenceError, out otherSequence, out otherId);
+                    int sequenceResult = GetContextFrame().ValidateSequenceFile(href, previousId, out sequenceError, out otherSequence, out otherId);
                     if (sequenceResult != 1)
                     {
                         string message = sequenceError + StringTable.zd(1595420121) + leafInfo;
@@ -413,7 +413,7 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler
                     }
                     else if (TextOption.TextEqualsWithCase(documentId, otherId) == false)
                     {
-                        string message = StringTable.zd(1595471955) + GetMainFrame().xy.sequenceNum + StringTable.zd(1595471984) + documentId + StringTable.zd(1595432681);
+                        string message = StringTable.zd(1595471955) + GetMainFrame().sequenceInfo.sequenceNum + StringTable.zd(1595471984) + documentId + StringTable.zd(1595432681);
                         message = message + StringTable.zd(1595471997) + otherSequence + StringTable.zd(1595471984) + otherId + StringTable.zd(1595432681);
                         message = message + StringTable.zd(1595420121) + fileInfo;
                         AppendMessage(sequenceIdNode, message);
@@ -663,7 +663,7 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler
                 }
                 else
                 {
-                    string codeRoot = PathOptions.Combine(GetMainFrame().xy.sequenceFolder, StringTable.zd(1595471133));
+                    string codeRoot = PathOptions.Combine(GetMainFrame().sequenceInfo.sequenceFolder, StringTable.zd(1595471133));
                     string codeCombined = PathOptions.Combine(documentFolder, code);
                     string codePath = PathOptions.GetCanonicalPath(codeCombined);
                     // The canonical code path must start with the code root under the sequence
@@ -683,7 +683,7 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler
                 }
                 else
                 {
-                    string referenceRoot = PathOptions.Combine(GetMainFrame().xy.sequenceFolder, StringTable.zd(1595471503));
+                    string referenceRoot = PathOptions.Combine(GetMainFrame().sequenceInfo.sequenceFolder, StringTable.zd(1595471503));
                     string referenceCombined = PathOptions.Combine(documentFolder, documentReference);
                     string referencePath = PathOptions.GetCanonicalPath(referenceCombined);
                     // Same prefix rule as for the code path, and the referenced file must also
@@ -802,7 +802,7 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler
                 {
                     continue;
                 }
-                string fullPath = PathOptions.Combine(GetMainFrame().xy.sequenceFolder, folderName, entryName);
+                string fullPath = PathOptions.Combine(GetMainFrame().sequenceInfo.sequenceFolder, folderName, entryName);
                 string relativePath = PathOptions.Combine(folderName, entryName);
 
                 if (FileSystemOptions.VerifyFileExists(fullPath) == false)
@@ -840,7 +840,7 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler
                 {
                     continue;
                 }
-                string fullPath = PathOptions.Combine(GetMainFrame().xy.sequenceFolder, folderName, entryName);
+                string fullPath = PathOptions.Combine(GetMainFrame().sequenceInfo.sequenceFolder, folderName, entryName);
                 string relativePath = PathOptions.Combine(folderName, entryName);
                 // One named file in the secondary folder may appear in several entries; it counts
                 // as matching if any one of its entries matches.
@@ -883,7 +883,7 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler
                 string specialName = XMLQuery.GetAttribute(lastSpecialEntry, StringTable.zd(1595417269));
                 string specialFolder = XMLQuery.GetAttribute(lastSpecialEntry, StringTable.zd(1595414385));
                 string specialExpected = XMLQuery.GetAttribute(lastSpecialEntry, StringTable.zd(1595419074));
-                string specialPath = PathOptions.Combine(GetMainFrame().xy.sequenceFolder, specialFolder, specialName);
+                string specialPath = PathOptions.Combine(GetMainFrame().sequenceInfo.sequenceFolder, specialFolder, specialName);
                 string specialRelativePath = PathOptions.Combine(specialFolder, specialName);
                 // The checksum is recomputed for the last entry seen; it has already been
                 // confirmed to exist in the loop above.

@@ -462,7 +462,7 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler
         }
         ((XmlElement)parentNode).SetAttribute(StringTable.Get(1595419618), StringTable.Get(1595460622));
         // The document is reset before the console check runs, which this validation depends on.
-        GetMainFrame().ResetDocument();
+        GetMainFrame().SaveDocument();
         ConsoleInvoker consoleApp = new ConsoleInvoker(GetMainFrame());
         XmlDocument validationDoc_1 = consoleApp.ValidateMD5AsConsole(GetSubmissionFrame().Leaves, GetSubmissionFrame().fileList);
         string sequenceMD5Path = PathOptions.Combine(GetSubmissionFrame().sequenceFolderPath, StringTable.Get(1595418686));
@@ -667,7 +667,7 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler
 
     private int AddSequenceFileExtensionErrors(XmlNode parentNode, bool includeAllSequences)
     {
-        string sequencesFolder = PathOptions.Combine(GetMainFrame().Document.sequenceFolder, StringTable.Get(1595462181));
+        string sequencesFolder = PathOptions.Combine(GetMainFrame().sequenceInfo.sequenceFolder, StringTable.Get(1595462181));
         // Both this folder path and each file path are lowercased, so the prefix test ignores
         // case.
         sequencesFolder = sequencesFolder.ToLower();

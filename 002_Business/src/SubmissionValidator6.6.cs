@@ -478,7 +478,7 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler {
     private int CheckRequiredSequenceFile(XmlNode messageNode) {
 
         string xName = StringTable.zd(1595482788);
-        var model = GetMainFrame().ym();
+        var model = GetMainFrame().GetSubmissionFrame();
 
         string filePath = PathOptions.Combine(model.Submission.SequenceFolderPath, xName);
 
@@ -496,7 +496,7 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler {
 
     private int CheckRequiredFileCase(XmlNode messageNode) {
         string xName = StringTable.zd(1595482788);
-        var model = GetMainFrame().ym();
+        var model = GetMainFrame().GetSubmissionFrame();
 
         string filePath = PathOptions.Combine(model.Submission.SequenceFolderPath, xName);
 
@@ -522,14 +522,14 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler {
 
     private int ReportRequiredFileVersion(XmlNode messageNode) {
         string xName = StringTable.zd(1595482788);
-        var model = GetMainFrame().ym();
+        var model = GetMainFrame().GetSubmissionFrame();
 
         string filePath = PathOptions.Combine(model.Submission.SequenceFolderPath, xName);
 
         bool b = FileSystemOptions.VerifyFileExists(filePath);
 
         if (b) {
-            CheckChecksumEntry(messageNode, false, StringTable.zd(1595437778), GetMainFrame().ym().Submission.RegVersion, StringTable.zd(1595482747), xName);
+            CheckChecksumEntry(messageNode, false, StringTable.zd(1595437778), GetMainFrame().GetSubmissionFrame().Submission.RegVersion, StringTable.zd(1595482747), xName);
         }
 
         int retVal = messageNode.ChildNodes.Count;
@@ -539,7 +539,7 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler {
 
     private int CheckOptionalSequenceFile(XmlNode messageNode) {
         string xName = StringTable.zd(1595482657) ;
-        var model = GetMainFrame().ym();
+        var model = GetMainFrame().GetSubmissionFrame();
 
         string filePath = PathOptions.Combine(model.Submission.SequenceFolderPath, xName);
 
@@ -560,7 +560,7 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler {
         string xName = StringTable.zd(1595482657);
 
         string filePath = PathOptions.Combine(
-            GetMainFrame().ym().Submission.SequenceFolderPath, xName);
+            GetMainFrame().GetSubmissionFrame().Submission.SequenceFolderPath, xName);
 
         bool b = FileSystemOptions.VerifyFileExists(filePath);
 
@@ -728,14 +728,14 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler {
 
     private int ReportOptionalFileVersion(XmlNode messageNode) {
         string xName = StringTable.zd(1595482657); ;
-        var model = GetMainFrame().ym();
+        var model = GetMainFrame().GetSubmissionFrame();
 
         string filePath = PathOptions.Combine(model.Submission.SequenceFolderPath, xName);
 
         bool b = FileSystemOptions.VerifyFileExists(filePath);
 
         if (b) {
-            CheckChecksumEntry(messageNode, false, StringTable.zd(1595437778), GetMainFrame().ym().Submission.RegVersion, StringTable.zd(1595483072), xName);
+            CheckChecksumEntry(messageNode, false, StringTable.zd(1595437778), GetMainFrame().GetSubmissionFrame().Submission.RegVersion, StringTable.zd(1595483072), xName);
         }
 
         int retVal = messageNode.ChildNodes.Count;
@@ -747,18 +747,18 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler {
 
         eCTDQuery query = new eCTDQuery();
 
-        List<string> seqList = query.Get4DigitSequenceFolders(GetMainFrame().xy.applicationFolder);
+        List<string> seqList = query.Get4DigitSequenceFolders(GetMainFrame().sequenceInfo.applicationFolder);
 
         // Fires only when exactly one four-digit sequence folder exists, it is the current one,
         // and its number differs from the fixed starting number.
         if (seqList.Count == 1) {
             string num = seqList[0];
 
-            if (TextOption.TextEquals(num, GetMainFrame().xy.sequenceNum)) {
-                bool b = !TextOption.TextEquals(GetMainFrame().xy.sequenceNum, StringTable.zd(1595442380));
+            if (TextOption.TextEquals(num, GetMainFrame().sequenceInfo.sequenceNum)) {
+                bool b = !TextOption.TextEquals(GetMainFrame().sequenceInfo.sequenceNum, StringTable.zd(1595442380));
 
                 if (b) {
-                    string err = StringTable.zd(1595482882) + GetMainFrame().xy.sequenceNum;
+                    string err = StringTable.zd(1595482882) + GetMainFrame().sequenceInfo.sequenceNum;
                     AppendMessageElement(messageNode, err);
                 }
             }
@@ -772,18 +772,18 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler {
 
         // The starting sequence has no predecessor, so it is skipped. For any other sequence the
         // number is parsed as an int; int.Parse throws if sequenceNum is not numeric.
-        bool b1 = !TextOption.TextEquals(StringTable.zd(1595442380), GetMainFrame().xy.sequenceNum);
+        bool b1 = !TextOption.TextEquals(StringTable.zd(1595442380), GetMainFrame().sequenceInfo.sequenceNum);
 
         if (b1) {
 
-            int n = int.Parse(GetMainFrame().xy.sequenceNum) - 1;
+            int n = int.Parse(GetMainFrame().sequenceInfo.sequenceNum) - 1;
             // The format string passed to ToString sets the zero-padding, so that the name matches
             // folder names. For example, with a four-digit pattern, 0005 - 1 = 4 gives "0004".
             string num = n.ToString(StringTable.zd(1595442380));
 
             eCTDQuery query = new eCTDQuery();
 
-            List<string> seqList = query.Get4DigitSequenceFolders(GetMainFrame().xy.applicationFolder);
+            List<string> seqList = query.Get4DigitSequenceFolders(GetMainFrame().sequenceInfo.applicationFolder);
 
             // With only one sequence folder, no predecessor check runs; that case is left to
             // CheckSingleSequenceFolder.
@@ -800,7 +800,7 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler {
                 }
 
                 if (!b) {
-                    string err = StringTable.zd(1595489474) + GetMainFrame().xy.sequenceNum + StringTable.zd(1595489437) + num;
+                    string err = StringTable.zd(1595489474) + GetMainFrame().sequenceInfo.sequenceNum + StringTable.zd(1595489437) + num;
                     AppendMessageElement(messageNode, err);
                 }
             }

@@ -18,7 +18,7 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler
         //
         //  Get bundle root folder
         //
-        string sBundleFolder = PathOptions.PathTrim(this.GetMainFrame().xy.sequenceFolder);
+        string sBundleFolder = PathOptions.PathTrim(this.GetMainFrame().sequenceInfo.sequenceFolder);
 
         //
         //  Load checksum list
@@ -137,12 +137,12 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler
         //
         //  Get backbone folder
         //
-        string sBackboneFolder = PathOptions.Combine(this.GetMainFrame().xy.sequenceFolder, StringTable.zd(1595418954));
+        string sBackboneFolder = PathOptions.Combine(this.GetMainFrame().sequenceInfo.sequenceFolder, StringTable.zd(1595418954));
         sBackboneFolder = PathOptions.PathTrim(sBackboneFolder);
         //
         //  Get bundle root folder
         //
-        string sBundleFolder = PathOptions.PathTrim(this.GetMainFrame().xy.sequenceFolder);
+        string sBundleFolder = PathOptions.PathTrim(this.GetMainFrame().sequenceInfo.sequenceFolder);
 
         //
         //  Load checksum list
@@ -236,7 +236,7 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler
 
         string sDocumentPath = string.Empty;
         string sDocumentReference = string.Empty;
-        string sBaseFolder = this.GetMainFrame().xy.sequenceFolder;
+        string sBaseFolder = this.GetMainFrame().sequenceInfo.sequenceFolder;
         // The expected folder is always built from the sequence folder, even for regional
         // documents. Only the base that the document reference is resolved against changes to the
         // regional backbone folder.
@@ -254,7 +254,7 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler
                 sDocumentPath = ExtractDocumentName2(vDocICH) ?? string.Empty;
             }
         } else {
-            sBaseFolder = this.GetMainFrame().ym().Submission.RegionalBackboneFolder;
+            sBaseFolder = this.GetMainFrame().GetSubmissionFrame().Submission.RegionalBackboneFolder;
             XmlDocument vDocRegion = this.GetSubmissionFrame().Submission.docRegion;
             if (bIsPrimary) {
                 sDocumentPath = ExtractDocumentName(vDocRegion) ?? string.Empty;
@@ -293,13 +293,13 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler
     //
     private int ValidateBackboneFolder(XmlNode nResult) {
 
-        string sBackboneFolder = this.GetMainFrame().ym().Submission.RegionalBackboneFolder;
-        string sRootFolder = PathOptions.Combine(this.GetMainFrame().xy.sequenceFolder, StringTable.zd(1595489373));
+        string sBackboneFolder = this.GetMainFrame().GetSubmissionFrame().Submission.RegionalBackboneFolder;
+        string sRootFolder = PathOptions.Combine(this.GetMainFrame().sequenceInfo.sequenceFolder, StringTable.zd(1595489373));
         // The comparison is between folders only; which backbone file is used is checked
         // separately in ValidateBackboneContents.
         bool b = PathOptions.PathEquals(sBackboneFolder, sRootFolder);
         if (!b) {
-            string sMessage = StringTable.zd(1595489358) + this.GetMainFrame().ym().Submission.regLeafHref + StringTable.zd(1595489384);
+            string sMessage = StringTable.zd(1595489358) + this.GetMainFrame().GetSubmissionFrame().Submission.regLeafHref + StringTable.zd(1595489384);
             AppendMessage(nResult, sMessage);
         }
 
@@ -313,7 +313,7 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler
     //
     private int ValidateBackboneContents(XmlNode nResult) {
 
-        string sBackboneFolder = PathOptions.Combine(this.GetMainFrame().xy.sequenceFolder, StringTable.zd(1595489373));
+        string sBackboneFolder = PathOptions.Combine(this.GetMainFrame().sequenceInfo.sequenceFolder, StringTable.zd(1595489373));
         DirectoryInfo vDirBackbone = new DirectoryInfo(sBackboneFolder);
         // GetFiles throws when the backbone folder does not exist; the null check does not cover
         // that.
@@ -336,13 +336,13 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler
             }
         }
 
-        string sBackbonePath = this.GetMainFrame().ym().Submission.RegionalBackbonePath;
-        string sRootPath = PathOptions.Combine(this.GetMainFrame().xy.sequenceFolder, StringTable.zd(1595489668));
+        string sBackbonePath = this.GetMainFrame().GetSubmissionFrame().Submission.RegionalBackbonePath;
+        string sRootPath = PathOptions.Combine(this.GetMainFrame().sequenceInfo.sequenceFolder, StringTable.zd(1595489668));
         // This repeats the folder check with the full backbone path and uses the same message, so
         // a misplaced backbone may be reported twice.
         bool bPath = !PathOptions.PathEquals(sBackbonePath, sRootPath);
         if (bPath) {
-            string sMessage = StringTable.zd(1595489358) + this.GetMainFrame().ym().Submission.regLeafHref + StringTable.zd(1595489384);
+            string sMessage = StringTable.zd(1595489358) + this.GetMainFrame().GetSubmissionFrame().Submission.regLeafHref + StringTable.zd(1595489384);
             AppendMessage(nResult, sMessage);
         }
 
@@ -398,7 +398,7 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler
     //
     private int ValidateSequenceFolderEntries(XmlNode nResult) {
 
-        DirectoryInfo vDirBundleRoot = new DirectoryInfo(this.GetMainFrame().xy.sequenceFolder);
+        DirectoryInfo vDirBundleRoot = new DirectoryInfo(this.GetMainFrame().sequenceInfo.sequenceFolder);
         FileInfo[] vFiles = vDirBundleRoot.GetFiles();
         if (vFiles != null) {
             for (int iCounter = 0; iCounter < vFiles.Length; iCounter++) {

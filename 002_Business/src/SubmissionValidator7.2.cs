@@ -96,8 +96,8 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
                     {
                         XPDFDocument packageDocument = new XPDFDocument(packagePath,
                                 packageFileName, docInfo,
-                                GetContext().ApplicationConfig.applicationFolder,
-                                GetContext().ApplicationConfig.sequenceNum);
+                                GetContext().sequenceInfo.applicationFolder,
+                                GetContext().sequenceInfo.sequenceNum);
                         isFormExist = packageDocument.IsFormFieldExists();
                     }
                     catch { }

@@ -232,7 +232,7 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
                     // For the second allowed operation, exactly one earlier file must match this
                     // path and checksum. Zero matches and several matches are both reported, with
                     // the text the lookup returns.
-                    int numFp = GetFrameState().fj(metaLeafPath, metaLeafChecksum, out metaLeafModification);
+                    int numFp = GetFrameState().CheckSequenceGap(metaLeafPath, metaLeafChecksum, out metaLeafModification);
                     if (numFp != 1)
                     {
                         string currentMessage = metaLeafModification + StringTable.zd(1595420121) + logMessageExpanded;
@@ -244,7 +244,7 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
 
                 // The leaf path is relative to the sequence folder. The manifest's own references
                 // are resolved later against this file's folder.
-                string seqInFile = PathOptions.Combine(GetContext().xy.sequenceFolder, metaLeafPath);
+                string seqInFile = PathOptions.Combine(GetContext().sequenceInfo.sequenceFolder, metaLeafPath);
 
                 bool seqInFileExists = FileSystemOptions.VerifyFileExists(seqInFile);
                 bool xmlFileDtd = false;
@@ -501,7 +501,7 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
                     string attSeqNum = null;
                     string attSeqNumPath = null;
                     string attSeqNumText = null;
-                    int numFp = GetFrameState().fj(metaLeafPath, metaLeafChecksum, out attSeqNumPath, out attSeqNum, out attSeqNumText);
+                    int numFp = GetFrameState().ValidateSequenceFile(metaLeafPath, metaLeafChecksum, out attSeqNumPath, out attSeqNum, out attSeqNumText);
                     if (numFp != 1)
                     {
                         string lsmlathdAttSeqNumLog = attSeqNumPath + StringTable.zd(1595420121) + logMessageExpanded;
@@ -511,7 +511,7 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
                     {
                         if (!TextOption.TextEqualsWithCase(innerTextOper, attSeqNumText))
                         {
-                            string lsmlathdAttSeqIdNotMatchLog = StringTable.zd(1595471955) + GetContext().xy.sequenceNum + StringTable.zd(1595471984) + innerTextOper + StringTable.zd(1595432681);
+                            string lsmlathdAttSeqIdNotMatchLog = StringTable.zd(1595471955) + GetContext().sequenceInfo.sequenceNum + StringTable.zd(1595471984) + innerTextOper + StringTable.zd(1595432681);
                             lsmlathdAttSeqIdNotMatchLog += StringTable.zd(1595471997) + attSeqNum + StringTable.zd(1595471984) + attSeqNumText + StringTable.zd(1595432681);
                             lsmlathdAttSeqIdNotMatchLog += StringTable.zd(1595420121) + logMessageShortened;
                             AppendMessageIfNotNull(sequenceSeq, lsmlathdAttSeqIdNotMatchLog, MessageSeverity.Error, metaLeafID);
@@ -809,7 +809,7 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
                     // canonicalised, so ".." cannot escape the check. The result must start with
                     // its expected root under the sequence folder. StartsWith here is ordinal and
                     // case-sensitive.
-                    string firstRoot = PathOptions.Combine(GetContext().xy.sequenceFolder, StringTable.zd(1595471133));
+                    string firstRoot = PathOptions.Combine(GetContext().sequenceInfo.sequenceFolder, StringTable.zd(1595471133));
                     string firstCombined = PathOptions.Combine(inputFolder, firstSegment);
                     string firstCanon = PathOptions.GetCanonicalPath(firstCombined);
                     if (!firstCanon.StartsWith(firstRoot))
@@ -826,7 +826,7 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
                 }
                 else
                 {
-                    string segmentRoot = PathOptions.Combine(GetContext().xy.sequenceFolder, StringTable.zd(1595471503));
+                    string segmentRoot = PathOptions.Combine(GetContext().sequenceInfo.sequenceFolder, StringTable.zd(1595471503));
                     string segmentCombined = PathOptions.Combine(inputFolder, segmentAfterTag);
                     string segmentCanon = PathOptions.GetCanonicalPath(segmentCombined);
                     if (!segmentCanon.StartsWith(segmentRoot))
@@ -944,7 +944,7 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
                 // skipped silently. Mismatches are notices only.
                 if (TextOption.IsEmpty(attValue)) continue;
 
-                string pathCombined = PathOptions.Combine(GetContext().xy.sequenceFolder, attPath, attPropType);
+                string pathCombined = PathOptions.Combine(GetContext().sequenceInfo.sequenceFolder, attPath, attPropType);
                 string pathCombined2 = PathOptions.Combine(attPath, attPropType);
                 bool pathCombinedCheck = FileSystemOptions.VerifyFileExists(pathCombined);
                 if (pathCombinedCheck)
@@ -985,7 +985,7 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
                 }
                 else
                 {
-                    pathCombined = PathOptions.Combine(GetContext().xy.sequenceFolder, attPath, attPropType);
+                    pathCombined = PathOptions.Combine(GetContext().sequenceInfo.sequenceFolder, attPath, attPropType);
                     pathCombined2 = PathOptions.Combine(attPath, attPropType);
                 }
 
@@ -1033,7 +1033,7 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
                 string attPath = XMLQuery.GetAttribute(repositoryChildNode2, StringTable.zd(1595414385));
                 string attValue = XMLQuery.GetAttribute(repositoryChildNode2, StringTable.zd(1595419074));
 
-                string pathCombinedPage = PathOptions.Combine(GetContext().xy.sequenceFolder, attPath, attPropType);
+                string pathCombinedPage = PathOptions.Combine(GetContext().sequenceInfo.sequenceFolder, attPath, attPropType);
                 string pathCombinedPage2 = PathOptions.Combine(attPath, attPropType);
 
                 string checkSumMD5 = checksumOptions.GetMD5OfFile(pathCombinedPage);

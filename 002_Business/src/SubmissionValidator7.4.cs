@@ -513,7 +513,7 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler {
         else
         {
             ((XmlElement)parent).SetAttribute(StringTable.zd(1595419618), StringTable.zd(1595460622));
-            this.GetContext().yp();
+            this.GetContext().SaveDocument();
 
             ConsoleInvoker validator = new ConsoleInvoker(this.GetContext());
             // The console MD5 run comes before the leaf checksum loop. The loop below reads

@@ -14,13 +14,13 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
     /// </summary>
     private int ValidateSequenceFolder(XmlNode node)
     {
-        if (TextOption.TextEquals("0000", this.GetContext().ExtSum.sequenceNum) == false)
+        if (TextOption.TextEquals("0000", this.GetContext().sequenceInfo.sequenceNum) == false)
         {
-            int seqBefore = int.Parse(this.GetContext().ExtSum.sequenceNum) - 1;
+            int seqBefore = int.Parse(this.GetContext().sequenceInfo.sequenceNum) - 1;
             // The "0000" format keeps the zero padding, so 4 - 1 formats to "0003".
             string seqBeforeString = seqBefore.ToString("0000");
             eCTDQuery queryTask = new eCTDQuery();
-            List<string> list = queryTask.Get4DigitSequenceFolders(this.GetContext().ExtSum.applicationFolder);
+            List<string> list = queryTask.Get4DigitSequenceFolders(this.GetContext().sequenceInfo.applicationFolder);
             if (list.Count > 1)
             {
                 bool foundSeq = false;
@@ -35,7 +35,7 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
                 }
                 if (foundSeq == false)
                 {
-                    string message = "Sequence 00" + this.GetContext().ExtSum.sequenceNum + " is submitted, but sequence 00" + seqBeforeString;
+                    string message = "Sequence 00" + this.GetContext().sequenceInfo.sequenceNum + " is submitted, but sequence 00" + seqBeforeString;
                     this.AppendMessageElement(node, message, MessageSeverity.Error, null);
                 }
             }
@@ -428,7 +428,7 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
     private Dictionary<string, string> LoadFileAttributeMap()
     {
         Dictionary<string, string> lookupDic = new Dictionary<string, string>();
-        string fileLocation = PathOptions.Combine(this.GetContext().ExtSum.sequenceFolder, "m1.headings.xml");
+        string fileLocation = PathOptions.Combine(this.GetContext().sequenceInfo.sequenceFolder, "m1.headings.xml");
         bool fileExist = FileSystemOptions.VerifyFolderExists(fileLocation);
         if (fileExist)
         {
@@ -883,7 +883,7 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
         // The region is lower-cased after building the path, so for Region "CA" the href must
         // contain "us/ca/". This is a Contains check anywhere in the href, not only at its start.
         // A null href throws.
-        string moduleRegion = "us/" + this.GetContext().ExtSum.appRecord.Region + "/";
+        string moduleRegion = "us/" + this.GetContext().sequenceInfo.appRecord.Region + "/";
         moduleRegion = moduleRegion.ToLower();
         bool invalideffect = !atthref.Contains(moduleRegion);
         if (invalideffect)

@@ -19,9 +19,9 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
     {
         // Regional files are resolved against the regional backbone folder and all others against
         // the sequence folder. Both are joined with the same fileName.
-        string pathPlain = PathOptions.Combine(GetContext().core.sequenceFolder, fileName);
+        string pathPlain = PathOptions.Combine(GetContext().sequenceInfo.sequenceFolder, fileName);
         if (isReg)
-            pathPlain = PathOptions.Combine(GetContext().GetModel().Submission.RegionalBackboneFolder, fileName);
+            pathPlain = PathOptions.Combine(GetContext().GetSubmissionFrame().Submission.RegionalBackboneFolder, fileName);
 
         XmlDocument checksums = GetSettingsFrame().GetChecksumListXML();
         XmlNode xprojectNode = XMLQuery.GetSingleChildWithAttribute(checksums.DocumentElement,
@@ -68,9 +68,9 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
     /// </summary>
     int CheckModuleChecksums(XmlNode problems)
     {
-        string pathPlain = PathOptions.Combine(GetContext().core.sequenceFolder, BZUti.ACRONYM_REG);
+        string pathPlain = PathOptions.Combine(GetContext().sequenceInfo.sequenceFolder, BZUti.ACRONYM_REG);
         pathPlain = PathOptions.PathTrim(pathPlain);
-        string xpath = PathOptions.PathTrim(GetContext().core.sequenceFolder);
+        string xpath = PathOptions.PathTrim(GetContext().sequenceInfo.sequenceFolder);
 
         XmlDocument checksums = GetSettingsFrame().GetChecksumListXML();
         XmlNode xprojectNode = XMLQuery.GetSingleChildWithAttribute(checksums.DocumentElement,
@@ -169,9 +169,9 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
     /// </summary>
     int CheckListedFileChecksums(XmlNode problems)
     {
-        string pathPlain = PathOptions.Combine(GetContext().core.sequenceFolder, BZUti.ACRONYM_REG);
+        string pathPlain = PathOptions.Combine(GetContext().sequenceInfo.sequenceFolder, BZUti.ACRONYM_REG);
         pathPlain = PathOptions.PathTrim(pathPlain);
-        string xpath = PathOptions.PathTrim(GetContext().core.sequenceFolder);
+        string xpath = PathOptions.PathTrim(GetContext().sequenceInfo.sequenceFolder);
 
         XmlDocument checksums = GetSettingsFrame().GetChecksumListXML();
         XmlNode xprojectNode = XMLQuery.GetSingleChildWithAttribute(checksums.DocumentElement,
@@ -299,9 +299,9 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
     /// </summary>
     int CheckUnlistedFiles(XmlNode problems)
     {
-        string pathPlain = PathOptions.Combine(GetContext().core.sequenceFolder, BZUti.ACRONYM_REG);
+        string pathPlain = PathOptions.Combine(GetContext().sequenceInfo.sequenceFolder, BZUti.ACRONYM_REG);
         pathPlain = PathOptions.PathTrim(pathPlain);
-        string xpath = PathOptions.PathTrim(GetContext().core.sequenceFolder);
+        string xpath = PathOptions.PathTrim(GetContext().sequenceInfo.sequenceFolder);
 
         XmlDocument checksums = GetSettingsFrame().GetChecksumListXML();
         XmlNode xprojectNode = XMLQuery.GetSingleChildWithAttribute(checksums.DocumentElement,
@@ -412,8 +412,8 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
     {
         string folder = string.Empty;
         string sub = string.Empty;
-        string xfolder = GetContext().core.sequenceFolder;
-        string versionNode = PathOptions.Combine(GetContext().core.sequenceFolder, BZUti.ACRONYM_REG);
+        string xfolder = GetContext().sequenceInfo.sequenceFolder;
+        string versionNode = PathOptions.Combine(GetContext().sequenceInfo.sequenceFolder, BZUti.ACRONYM_REG);
 
         string msgPrepend = string.Empty;
         if (!isReg)
@@ -435,7 +435,7 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
         }
         else
         {
-            xfolder = GetContext().GetModel().Submission.RegionalBackboneFolder;
+            xfolder = GetContext().GetSubmissionFrame().Submission.RegionalBackboneFolder;
             XmlDocument xdoc = GetSubmissionFrame().Submission.docRegion;
             if (isOldSTF)
             {
@@ -464,11 +464,11 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
 
     int CheckBackbonePath(XmlNode problems)
     {
-        string fullPath = GetContext().GetModel().Submission.RegionalBackboneFolder;
-        string parent = PathOptions.Combine(GetContext().core.sequenceFolder, StringTable.zd(1595488113));
+        string fullPath = GetContext().GetSubmissionFrame().Submission.RegionalBackboneFolder;
+        string parent = PathOptions.Combine(GetContext().sequenceInfo.sequenceFolder, StringTable.zd(1595488113));
         if (!PathOptions.PathEquals(fullPath, parent))
         {
-            string msg = BZUti.ALERT_MSG_BACKBONENOTPERREG + GetContext().GetModel().Submission.regLeafHref +
+            string msg = BZUti.ALERT_MSG_BACKBONENOTPERREG + GetContext().GetSubmissionFrame().Submission.regLeafHref +
                                         BZUti.ALERT_MSG_BACKBONENOTPERREG2;
             AppendMessageIfNotNull(problems, msg, MessageSeverity.NONE, null);
         }
@@ -492,7 +492,7 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
         while (k < errMsgs.Length)
         {
             string msgT = errMsgs[k].Trim();
-            string xpathB = PathOptions.GetLowestPathEntry(GetContext().core.applicationFolder);
+            string xpathB = PathOptions.GetLowestPathEntry(GetContext().sequenceInfo.applicationFolder);
             msgT = "DTD error for XML file " + msgT + " in folder " +
                    PathOptions.GetFilePathStartingFromSubFolder(fileEvaluate, xpathB);
             if (errMsgs[k].Trim() != string.Empty)
@@ -519,7 +519,7 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
     /// </summary>
     int CheckBackboneFolder(XmlNode problems)
     {
-        string regBackFolderName = PathOptions.Combine(GetContext().core.sequenceFolder, StringTable.zd(1595488113));
+        string regBackFolderName = PathOptions.Combine(GetContext().sequenceInfo.sequenceFolder, StringTable.zd(1595488113));
         DirectoryInfo regBackFolder = new DirectoryInfo(regBackFolderName);
         FileInfo[] stfFiles = regBackFolder.GetFiles();
         if (stfFiles != null)
@@ -541,11 +541,11 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
             }
         }
 
-        regBackFolderName = GetContext().GetModel().Submission.RegionalBackbonePath;
-        string fullPath = PathOptions.Combine(GetContext().core.sequenceFolder, BZUti.eCTD_REGIONAL_DTD_ROOT);
+        regBackFolderName = GetContext().GetSubmissionFrame().Submission.RegionalBackbonePath;
+        string fullPath = PathOptions.Combine(GetContext().sequenceInfo.sequenceFolder, BZUti.eCTD_REGIONAL_DTD_ROOT);
         if (!PathOptions.PathEquals(regBackFolderName, fullPath))
         {
-            string msg = BZUti.ALERT_MSG_BACKBONENOTPERREG + GetContext().GetModel().Submission.regLeafHref + BZUti.ALERT_MSG_BACKBONENOTPERREG2;
+            string msg = BZUti.ALERT_MSG_BACKBONENOTPERREG + GetContext().GetSubmissionFrame().Submission.regLeafHref + BZUti.ALERT_MSG_BACKBONENOTPERREG2;
             AppendMessageIfNotNull(problems, msg, MessageSeverity.NONE, null);
         }
 
@@ -606,7 +606,7 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
     /// </summary>
     int CheckSingleFileName(XmlNode problems)
     {
-        DirectoryInfo backFolder = new DirectoryInfo(GetContext().core.sequenceFolder);
+        DirectoryInfo backFolder = new DirectoryInfo(GetContext().sequenceInfo.sequenceFolder);
         FileInfo[] flist = backFolder.GetFiles();
         if (flist != null)
         {

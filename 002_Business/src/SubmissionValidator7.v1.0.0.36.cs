@@ -150,7 +150,7 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler {
                     // be resolved. A result of 0 means no target leaf was matched, so the leaf's
                     // own position is checked. Any other value means a target leaf was matched,
                     // and that leaf's section and operation are compared.
-                    int lookupResult = GetContext().asl().fj(leafInfo.IsRegionalLeaf(), modifiedFile, ref targetLeaf, ref targetInfo);
+                    int lookupResult = GetContext().GetSubmissionObserver().FindRegionalNode(leafInfo.IsRegionalLeaf(), modifiedFile, ref targetLeaf, ref targetInfo);
                     if (lookupResult == -1) {
                         if (unresolvedModifiedFileCheck != null) {
                             string message = StringTable.zd(1595468940) + modifiedFile + StringTable.zd(1595443591);
@@ -213,7 +213,7 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler {
                             string expectedTarget;
                             // This overload reports whether the file resolves to the expected
                             // target. On a mismatch, the expected target is put into the message.
-                            bool targetMatches = GetContext().asl().fj(leafInfo.IsRegionalLeaf(), normalizedModifiedFile, out expectedTarget);
+                            bool targetMatches = GetContext().GetSubmissionObserver().HasEntryInSequence(leafInfo.IsRegionalLeaf(), normalizedModifiedFile, out expectedTarget);
                             if (!targetMatches) {
                                 string message = StringTable.zd(1595469171) + expectedTarget + StringTable.zd(1595469070) + modifiedFile + StringTable.zd(1595443591);
                                 AppendLeafMetadataElement(modifiedFileTargetCheck, leafInfo, message);
@@ -236,9 +236,9 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler {
                     // joined.
                     fullPath = fullPath.TrimStart(new char[] { '/' });
                     if (isRegional) {
-                        fullPath = GetContext().xy.sequenceNum + StringTable.zd(1595443625) + GetContext().xy.appRecord.Region.ToLower() + StringTable.zd(1595420113) + fullPath;
+                        fullPath = GetContext().sequenceInfo.sequenceNum + StringTable.zd(1595443625) + GetContext().sequenceInfo.appRecord.Region.ToLower() + StringTable.zd(1595420113) + fullPath;
                     } else {
-                        fullPath = GetContext().xy.sequenceNum + StringTable.zd(1595420113) + fullPath;
+                        fullPath = GetContext().sequenceInfo.sequenceNum + StringTable.zd(1595420113) + fullPath;
                     }
                     if (fullPath.Length > GetSettingsFrame().MaxLengthHref) {
                         string message = StringTable.zd(1595469550) + fullPath.Length.ToString() + StringTable.zd(1595443591);
