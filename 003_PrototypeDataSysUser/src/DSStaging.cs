@@ -1,5 +1,4 @@
 using Prototype.Business.Model.Data;
-using Prototype.Business.Model.Layer;
 using Prototype.Business.Model.Lib;
 using System;
 using System.Collections.Generic;

@@ -119,7 +119,7 @@ namespace Prototype.Business.Config
                 string dbCommon = ConfigUtil.GetDBCommonDatabase();
                 string connURL = DatabaseFactory.GetMSAccessConnectionURL(dbCommon);
 
-                objDB = DatabaseFactory.GetDatabaseInstance(null, DatabaseProvider.MSACCESS, connURL);
+                objDB = DatabaseFactory.GetDatabaseInstance(null, DatabaseProvider.MicrosoftAccess, connURL);
                 objDB.OpenConnection();
                 Val_1_DBConnected = true; // common db is connected
 
@@ -307,7 +307,7 @@ namespace Prototype.Business.Config
         {
             string datastoreFile = ConfigUtil.GetDatastoreData(datastoreFolder);
             string connURL = DatabaseFactory.GetMSAccessConnectionURL(datastoreFile);
-            IDatabase db = DatabaseFactory.GetDatabaseInstance(request.session, DatabaseProvider.MSACCESS, connURL);
+            IDatabase db = DatabaseFactory.GetDatabaseInstance(request.session, DatabaseProvider.MicrosoftAccess, connURL);
             db.OpenConnection();
             return db;
         }
@@ -320,7 +320,7 @@ namespace Prototype.Business.Config
         {
             string datastoreFile = ConfigUtil.GetDatastoreDOC(datastoreFolder);
             string connURL = DatabaseFactory.GetMSAccessConnectionURL(datastoreFile);
-            IDatabase db = DatabaseFactory.GetDatabaseInstance(request.session, DatabaseProvider.MSACCESS, connURL);
+            IDatabase db = DatabaseFactory.GetDatabaseInstance(request.session, DatabaseProvider.MicrosoftAccess, connURL);
             return db;
         }
 
@@ -360,7 +360,7 @@ namespace Prototype.Business.Config
                 string datastoreFile = ConfigUtil.GetDatastoreData(datastoreFolder);
 
                 string connURL =  DatabaseFactory.GetMSAccessConnectionURL(datastoreFile);
-                datastoreDB = DatabaseFactory.GetDatabaseInstance(session, DatabaseProvider.MSACCESS, connURL);
+                datastoreDB = DatabaseFactory.GetDatabaseInstance(session, DatabaseProvider.MicrosoftAccess, connURL);
                 datastoreDB.OpenConnection();
             }
             return datastoreDB;

@@ -440,7 +440,7 @@ namespace Prototype.Business.Controller
                 string dbPathCommon = ConfigUtil.GetDBCommonDatabase();
                 string commonConnString = DatabaseFactory.GetMSAccessConnectionURL(dbPathCommon);
                 IDatabase dbCommon = DatabaseFactory.GetDatabaseInstance(request.session,
-                                                DatabaseProvider.Microsoft, commonConnString);
+                                                DatabaseProvider.MicrosoftAccess, commonConnString);
                 dbCommon.OpenConnection();
                 request.CommonDB = dbCommon;
 
