@@ -125,7 +125,7 @@ internal sealed class FileArchiver
             ((System.IDisposable)_algorithm).Dispose();
         }
     }
-    private void decrypt(string input_path, string out_path)
+    internal void decrypt(string input_path, string out_path)
     {
         int saltingNum = 20454545;
         byte[] _saltValueBytes = System.Text.Encoding.Unicode.GetBytes(saltingNum.ToString());        

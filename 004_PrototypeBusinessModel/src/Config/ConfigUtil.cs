@@ -662,11 +662,11 @@ namespace Prototype.Business.Model.Config
             bool bIsEncryptedFile = IsFileEncrypted(filePath);
             if (bIsEncryptedFile)
             {
-                FileEncrypt FileEnt = new FileEncrypt();
+                FileArchiver FileEnt = new FileArchiver();
                 // The decrypted copy goes to a GUID name under the system temp path and is deleted
                 // after reading. If decryption or reading throws, the copy stays behind.
                 string strTempPath = PathOptions.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString());
-                FileEnt.DecryptFile(filePath, strTempPath);
+                FileEnt.decrypt(filePath, strTempPath);
                 string contents = FileSystemOptions.GetFileContents(strTempPath);
                 FileSystemOptions.DeleteFile(strTempPath);
                 doc.LoadXml(contents);
@@ -684,9 +684,9 @@ namespace Prototype.Business.Model.Config
             string contents;
             if (bIsEncryptedFile)
             {
-                FileEncrypt FileEnt = new FileEncrypt();
+                FileArchiver FileEnt = new FileArchiver();
                 string strTempPath = PathOptions.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString());
-                FileEnt.DecryptFile(filePath, strTempPath);
+                FileEnt.decrypt(filePath, strTempPath);
                 contents = FileSystemOptions.GetFileContents(strTempPath);
                 FileSystemOptions.DeleteFile(strTempPath);
             }

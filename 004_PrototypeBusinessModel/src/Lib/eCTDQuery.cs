@@ -111,9 +111,9 @@ namespace Prototype.Business.Model.Lib
          for (int i = 0; i < sequences.Count; i++)
          {
             string seq = sequences[i];
-            string sequenceFolder = FileSystem.PathOptions.Combine(appFolder, seq);
-            string ichFile = FileSystem.PathOptions.Combine(sequenceFolder, "index.xml");
-            bool exists = FileSystem.FileSystemOptions.VerifyFileExists(ichFile);
+            string sequenceFolder = PathOptions.Combine(appFolder, seq);
+            string ichFile = PathOptions.Combine(sequenceFolder, "index.xml");
+            bool exists = FileSystemOptions.VerifyFileExists(ichFile);
             if (exists)
             {
                fourdigitList.Add(seq);
@@ -140,8 +140,8 @@ namespace Prototype.Business.Model.Lib
             List<string> list = TextOption.ParseStringComponentsFromDelimeter(codeFile, "::", false);
             string code = list[0];
             string backboneFile = list[1];
-            string filePath = FileSystem.PathOptions.Combine(sequenceFolder, backboneFile);
-            bool exists = FileSystem.FileSystemOptions.VerifyFileExists(filePath);
+            string filePath = PathOptions.Combine(sequenceFolder, backboneFile);
+            bool exists = FileSystemOptions.VerifyFileExists(filePath);
             if (exists)
             {
                regionCode = code;
@@ -201,8 +201,8 @@ namespace Prototype.Business.Model.Lib
          bool detected = false;
          if (list.Count > 0)
          {
-            string file = FileSystem.PathOptions.Combine(folder, list[0], "index.xml");
-            bool exists = FileSystem.FileSystemOptions.VerifyFileExists(file);
+            string file = PathOptions.Combine(folder, list[0], "index.xml");
+            bool exists = FileSystemOptions.VerifyFileExists(file);
             if (exists)
                detected = true;
          }
@@ -212,8 +212,8 @@ namespace Prototype.Business.Model.Lib
       public bool IseCTDSubmissionFolder(string folder)
       {
          bool detected = false; 
-         string indexpath = FileSystem.PathOptions.Combine(folder, "index.xml");
-         bool exists = FileSystem.FileSystemOptions.VerifyFileExists(indexpath);
+         string indexpath = PathOptions.Combine(folder, "index.xml");
+         bool exists = FileSystemOptions.VerifyFileExists(indexpath);
          if (exists)
             detected = true;
          return detected;
@@ -261,16 +261,16 @@ namespace Prototype.Business.Model.Lib
       public string GetSTFVersionFromFolder(string sequenceFolder)
       {
          string stfVersion = string.Empty;
-         string filePath_14_2 = FileSystem.PathOptions.Combine(sequenceFolder, "stf-r2.xml");
-         string filePath_14_0 = FileSystem.PathOptions.Combine(sequenceFolder, "stf-v4.xml");
-         bool exists = FileSystem.FileSystemOptions.VerifyFileExists(filePath_14_2);
+         string filePath_14_2 = PathOptions.Combine(sequenceFolder, "stf-r2.xml");
+         string filePath_14_0 = PathOptions.Combine(sequenceFolder, "stf-v4.xml");
+         bool exists = FileSystemOptions.VerifyFileExists(filePath_14_2);
          if (exists)
          {
             stfVersion = "STF-v4";
          }
          else
          {
-            exists = FileSystem.FileSystemOptions.VerifyFileExists(filePath_14_0);
+            exists = FileSystemOptions.VerifyFileExists(filePath_14_0);
             if (exists)
             {
                stfVersion = "STF_R2";
