@@ -198,7 +198,7 @@ namespace Prototype.Data.SysUser
 
             //Query
             List<DatabaseParameter> dbParams = new List<DatabaseParameter>();
-            string databaseQuery = SysQueries.GetApplicationQuery();
+            string databaseQuery = SysQueries.GetApplicationByIDQuery();
             dbParams.Add(new DatabaseParameter("@appid", appID));
 
             DataRow rs = dbConnection.GetTableDataRecord(databaseQuery, dbParams);

@@ -254,7 +254,7 @@ namespace Prototype.Data.SysUser
             dbParams.Add(new DatabaseParameter("@IsActive", TextOption.GetStringFromBool(isActive)));
             dbParams.Add(new DatabaseParameter("@IsExpired", "Y"));
             dbParams.Add(new DatabaseParameter("@PasswordDate", dt, DatabaseParamType.IsDateTime));
-            dbParams.Add(new DatabaseParameter("@PwdFailCounter", "Y"));
+            dbParams.Add(new DatabaseParameter("@PwdFailCounter", "0"));
             dbParams.Add(new DatabaseParameter("@RoleID", roleID));
             dbParams.Add(new DatabaseParameter("@IsModuleVal", TextOption.GetStringFromBool(bValidator)));
             dbParams.Add(new DatabaseParameter("@IsModulePub", TextOption.GetStringFromBool(bPublisher)));

@@ -156,6 +156,10 @@ namespace Prototype.Business.Model.Lib
             return retVal;
         }
 
+        // The text the data layer stores for a Yes/No flag, as GetStringFromBool writes it.
+        public const string DB_Bool_Yes = "Y";
+        public const string DB_Bool_No = "N";
+
         /// <summary>
         /// gets the Y or N representation of the boolean value
         /// </summary>

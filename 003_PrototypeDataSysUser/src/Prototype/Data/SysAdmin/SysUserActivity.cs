@@ -126,13 +126,13 @@ namespace Prototype.Data.SysAdmin
             List<DatabaseParameter> paraList = new List<DatabaseParameter>();
             paraList.Add(new DatabaseParameter("@AID", activityID));
             paraList.Add(new DatabaseParameter("@UID", userID));
+            paraList.Add(new DatabaseParameter("@STS", d, DatabaseParamType.DateTime));
             paraList.Add(new DatabaseParameter("@IPA", ipAddress));
             paraList.Add(new DatabaseParameter("@MID", machineID));
             // IsActive is stored as text, so the bool goes through TextOption rather than being
             // sent as a bit.
             paraList.Add(new DatabaseParameter("@IsA", TextOption.GetStringFromBool(isActive)));
             paraList.Add(new DatabaseParameter("@CrBy", createdUser));
-            paraList.Add(new DatabaseParameter("@STS", d, DatabaseParamType.DateTime));
             paraList.Add(new DatabaseParameter("@CrTS", d, DatabaseParamType.DateTime));
             paraList.Add(new DatabaseParameter("@MTS", d, DatabaseParamType.DateTime));
             paraList.Add(new DatabaseParameter("@LATS", d, DatabaseParamType.DateTime));
