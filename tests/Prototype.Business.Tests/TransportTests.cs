@@ -1,13 +1,47 @@
+using Prototype.Business.Model.Transport;
 using Xunit;
 
 namespace Prototype.Business.Tests
 {
-    public class BuildTests
+    public class TransportTests
     {
         [Fact]
-        public void LibraryLoads()
+        public void RequestAnsweredThroughItsResponseReadsBack()
         {
-            Assert.Equal("Prototype.Business", typeof(Prototype.Business.Model.Lib.TextOption).Assembly.GetName().Name);
+            RequestGenerator generator = new RequestGenerator(PrototypeModules.AUTHENTICATE, PrototypeAction.DO, "SignIn");
+            generator.AddItem("appName", "APP-1");
+            generator.AddItem("seqNum", "0003");
+
+            RequestReader request = new RequestReader(generator.GetRequestXML());
+            Assert.Equal(PrototypeModules.Configuration, request.module);
+            Assert.Equal(PrototypeAction.Special, request.action);
+            Assert.Equal("APP-1", request.GetAttributeValue("appName"));
+
+            request.Response.SetRecordsAffected(2);
+            request.Response.SetStatusAsSuccess("<result/>", "data one");
+            ResponseReader response = new ResponseReader(request.Response.GetResponseXML());
+
+            Assert.True(response.IsSuccess);
+            Assert.Equal(PrototypeModules.Configuration, response.module);
+            Assert.Equal(PrototypeAction.Special, response.action);
+            Assert.Equal("SignIn", response.eventName);
+            Assert.Equal("0003", response.GetAttributeValue("seqNum"));
+            Assert.Equal("<result/>", response.Response);
+            Assert.Equal("data one", response.Data1);
+            Assert.Equal(2, response.RecordsAffected);
+        }
+
+        [Fact]
+        public void FailureCarriesItsCodeAndKind()
+        {
+            RequestReader request = new RequestReader(new RequestGenerator(PrototypeModules.Admin, PrototypeAction.Read, "x").GetRequestXML());
+            request.Response.SetStatusAsFailure("200", "session ended", "details");
+            ResponseReader response = new ResponseReader(request.Response.GetResponseXML());
+
+            Assert.False(response.IsSuccess);
+            Assert.True(response.IsSessionException);
+            Assert.False(response.IsBusinessException);
+            Assert.Equal("session ended", response.ErrorMessage);
         }
     }
 }

@@ -1,0 +1,89 @@
+-- The data store's data database (Data/CommonData, request.DatastoreDB): the tables the DS*
+-- classes read and write, and the saved queries they run by name (kept in MSysQueries).
+
+CREATE TABLE MSysQueries (Name TEXT(64) PRIMARY KEY, SQL TEXT NOT NULL);
+
+CREATE TABLE tblSystemRole (RoleID TEXT(64) PRIMARY KEY, RoleName TEXT(255), BAGroupID TEXT(64), IsAdmin TEXT(1), ModuleVal TEXT(1),
+    ModulePub TEXT(1), ModuleView TEXT(1), ModuleTools TEXT(1), CreatedTS DATETIME, CreatedBy TEXT(255), ModifiedTS DATETIME, ModifiedBy TEXT(255));
+
+CREATE TABLE SysUser (UserID TEXT(64) PRIMARY KEY, UserName TEXT(255) COLLATE NOCASE UNIQUE, Password TEXT(255), FirstName TEXT(255), LastName TEXT(255),
+    Email TEXT(255), Phone TEXT(64), Department TEXT(255), Title TEXT(255), Comments MEMO, IsActive TEXT(1), IsLocked TEXT(1) DEFAULT 'N',
+    IsExpired TEXT(1), PasswordDate DATETIME, PwdFailCounter INTEGER DEFAULT 0, RoleID TEXT(64),
+    IsModuleVal TEXT(1), IsModulePub TEXT(1), IsModuleView TEXT(1), CreatedTS DATETIME, CreatedBy TEXT(255), ModifiedTS DATETIME, ModifiedBy TEXT(255));
+
+CREATE TABLE tbSysUserGroup (groupID TEXT(64) PRIMARY KEY, groupName TEXT(255), description MEMO, createdBy TEXT(255), createdTS DATETIME,
+    modifiedBy TEXT(255), modifiedTS DATETIME);
+
+CREATE TABLE DSUserGroups (GroupID TEXT(64), UserID TEXT(64));
+
+CREATE TABLE tbSysUserActivity (activityID TEXT(64) PRIMARY KEY, userID TEXT(64), ipAddress TEXT(64), machineID TEXT(255), isActive TEXT(1),
+    startTS DATETIME, endTS DATETIME, lastActivityTS DATETIME, createdBy TEXT(255), createdTS DATETIME, modifiedBy TEXT(255), modifiedTS DATETIME);
+
+CREATE TABLE tblSystemSecurityLog (EntryID TEXT(64) PRIMARY KEY, IpAddress TEXT(64), MachineID TEXT(255), UserID TEXT(64), UserName TEXT(255),
+    ActivityTime DATETIME, ActionType TEXT(64), Remarks MEMO, CreatedTS DATETIME, CreatedBy TEXT(255), ModifiedTS DATETIME, ModifiedBy TEXT(255));
+
+CREATE TABLE Event (EventID TEXT(64) PRIMARY KEY, UserID TEXT(64), UserName TEXT(255), IpAddress TEXT(64), ActivityID TEXT(64), StartTS DATETIME,
+    EndTS DATETIME, Module TEXT(255), Action TEXT(255), EntityType TEXT(255), EntityValue MEMO, Status TEXT(64), Remarks MEMO, ObjectID TEXT(64),
+    SubmissionID TEXT(64), AppID TEXT(64), CreatedTS DATETIME, CreatedBy TEXT(255), ModifiedTS DATETIME, ModifiedBy TEXT(255));
+
+CREATE TABLE EventDetails (EventDetailID TEXT(64) PRIMARY KEY, EventID TEXT(64) REFERENCES Event (EventID), AttributeName TEXT(255),
+    OldValue MEMO, CurrentValue MEMO, CreatedTS DATETIME, CreatedBy TEXT(255), ModifiedTS DATETIME, ModifiedBy TEXT(255));
+
+CREATE TABLE DSBA_Sections (SectionKey TEXT(64) PRIMARY KEY, SectionName TEXT(255), SectionIndex INTEGER);
+
+CREATE TABLE DSBA_Group (GroupID TEXT(64) PRIMARY KEY, GroupName TEXT(255), Sections MEMO, Description MEMO, CreatedTS DATETIME,
+    CreatedBy TEXT(255), ModifiedTS DATETIME, ModifiedBy TEXT(255));
+
+CREATE TABLE ECTD_Region (RegID TEXT(64) PRIMARY KEY, RegCode TEXT(16), RegName TEXT(255));
+
+CREATE TABLE Sys_STGING (StageID TEXT(64) PRIMARY KEY, StageName TEXT(255), StagePath MEMO, IsActive TEXT(1), StageType TEXT(64),
+    AuthMode TEXT(64), CreatedTS DATETIME, CreatedBy TEXT(255), ModifiedTS DATETIME, ModifiedBy TEXT(255));
+
+CREATE TABLE Sys_PROP (PropID TEXT(64) PRIMARY KEY, PropName TEXT(255), PropValue MEMO, Category TEXT(255), CreatedTS DATETIME,
+    CreatedBy TEXT(255), ModifiedTS DATETIME, ModifiedBy TEXT(255));
+
+CREATE TABLE sys_product_family (pf_id TEXT(64) PRIMARY KEY, pf_name TEXT(255), created_ts DATETIME, created_by TEXT(255),
+    modified_ts DATETIME, modified_by TEXT(255));
+
+CREATE TABLE sys_product_family_map (pfmap_id TEXT(64) PRIMARY KEY, pf_id TEXT(64) REFERENCES sys_product_family (pf_id), product_id TEXT(64),
+    created_ts DATETIME, created_by TEXT(255), modified_ts DATETIME, modified_by TEXT(255));
+
+CREATE TABLE sys_product_ind_map (pimap_id TEXT(64) PRIMARY KEY, product_id TEXT(64), ind_id TEXT(64), created_ts DATETIME,
+    created_by TEXT(255), modified_ts DATETIME, modified_by TEXT(255));
+
+CREATE TABLE Sys_APP (AppID TEXT(64) PRIMARY KEY, AppName TEXT(255), AppNumber TEXT(64), Region TEXT(16), RepoID TEXT(64), RelPath MEMO,
+    PfID TEXT(64), ProdID TEXT(64), IndID TEXT(64), IsActive TEXT(1), IsAllowRule TEXT(1) DEFAULT 'N', IsObjectWrite TEXT(1), Notes MEMO,
+    CreatedTS DATETIME, CreatedBy TEXT(255), ModifiedTS DATETIME, ModifiedBy TEXT(255));
+
+CREATE TABLE Sys_APPUSERS (MapID TEXT(64) PRIMARY KEY, UserID TEXT(64), AppID TEXT(64) REFERENCES Sys_APP (AppID), CreatedTS DATETIME,
+    CreatedBy TEXT(255), ModifiedTS DATETIME, ModifiedBy TEXT(255));
+
+CREATE TABLE DSAppGroups (MapID TEXT(64) PRIMARY KEY, GroupID TEXT(64), ApplicationID TEXT(64) REFERENCES Sys_APP (AppID), CreatedBy TEXT(255),
+    CreatedTS DATETIME, ModifiedBy TEXT(255), ModifiedTS DATETIME);
+
+CREATE TABLE FavRecord (ID TEXT(64) PRIMARY KEY, UserID TEXT(64), AppID TEXT(64), SubNumber TEXT(64), FavName TEXT(255), SerialNum INTEGER,
+    CreatedTS DATETIME, CreatedBy TEXT(255), ModifiedTS DATETIME, ModifiedBy TEXT(255));
+
+CREATE TABLE SeqMetadataExcipient (RecordID TEXT(64) PRIMARY KEY, SequenceID TEXT(64), SerialNum INTEGER, FolderName TEXT(255), Excipient MEMO,
+    CreatedTS DATETIME, CreatedBy TEXT(255), ModifiedTS DATETIME, ModifiedBy TEXT(255));
+
+CREATE TABLE SeqMetadataIndication (RecordID TEXT(64) PRIMARY KEY, SequenceID TEXT(64), SerialNum INTEGER, FolderName TEXT(255), Indication MEMO,
+    CreatedTS DATETIME, CreatedBy TEXT(255), ModifiedTS DATETIME, ModifiedBy TEXT(255));
+
+CREATE TABLE SeqMetadataProduct (RecordID TEXT(64) PRIMARY KEY, SequenceID TEXT(64), SerialNum INTEGER, FolderName TEXT(255), ProductName TEXT(255),
+    DosageForm TEXT(255), Manufacturer TEXT(255), ExcpList MEMO, CreatedTS DATETIME, CreatedBy TEXT(255), ModifiedTS DATETIME, ModifiedBy TEXT(255));
+
+CREATE TABLE SeqMetadataSubstance (RecordID TEXT(64) PRIMARY KEY, SequenceID TEXT(64), SerialNum INTEGER, FolderName TEXT(255), Substance MEMO,
+    Manufacturer TEXT(255), CreatedTS DATETIME, CreatedBy TEXT(255), ModifiedTS DATETIME, ModifiedBy TEXT(255));
+
+INSERT INTO MSysQueries (Name, SQL) VALUES ('usp_GetSysUserInfo', 'SELECT * FROM SysUser WHERE UserID = @UserID');
+INSERT INTO MSysQueries (Name, SQL) VALUES ('usp_GetSysUserInfoAll', 'SELECT * FROM SysUser ORDER BY UserName');
+INSERT INTO MSysQueries (Name, SQL) VALUES ('usp_GetSysUserInfoFromUserName', 'SELECT * FROM SysUser WHERE UserName = @UserName');
+INSERT INTO MSysQueries (Name, SQL) VALUES ('usp_InsertSysUser', 'INSERT INTO SysUser (UserID, UserName, Password, FirstName, LastName, Email, Phone, Department, Title, Comments, IsActive, IsExpired, PasswordDate, PwdFailCounter, RoleID, IsModuleVal, IsModulePub, IsModuleView, CreatedTS, CreatedBy, ModifiedTS, ModifiedBy) VALUES (@UserID, @UserName, @Password, @FirstName, @LastName, @Email, @Phone, @Department, @Title, @Comments, @IsActive, @IsExpired, @PasswordDate, @PwdFailCounter, @RoleID, @IsModuleVal, @IsModulePub, @IsModuleView, @CreatedTS, @CreatedBy, @ModifiedTS, @ModifiedBy)');
+INSERT INTO MSysQueries (Name, SQL) VALUES ('usp_EditSysUser', 'UPDATE SysUser SET UserName = @UserName, FirstName = @FirstName, LastName = @LastName, Email = @Email, Phone = @Phone, Department = @Department, Title = @Title, Comments = @Comments, IsActive = @IsActive, RoleID = @RoleID, IsModuleVal = @IsModuleVal, IsModulePub = @IsModulePub, IsModuleView = @IsModuleView, ModifiedTS = @ModifiedTS, ModifiedBy = @ModifiedBy WHERE UserID = @UserID');
+INSERT INTO MSysQueries (Name, SQL) VALUES ('usp_UpdateSysUserPassword', 'UPDATE SysUser SET Password = @Password, IsActive = @IsActive, IsExpired = @IsExpired, PasswordDate = @PasswordDate WHERE UserID = @UserID');
+INSERT INTO MSysQueries (Name, SQL) VALUES ('usp_UpdateSysUserPwdFailCounter', 'UPDATE SysUser SET PwdFailCounter = @PwdFailCounter WHERE UserID = @UserID');
+INSERT INTO MSysQueries (Name, SQL) VALUES ('usp_UpdateSysUserPasswordDate', 'UPDATE SysUser SET PasswordDate = @PasswordDate WHERE UserID = @UserID');
+INSERT INTO MSysQueries (Name, SQL) VALUES ('usp_UpdateSysUserIsLocked', 'UPDATE SysUser SET IsLocked = ''Y'', IsExpired = @IsExpired WHERE UserID = @UserID');
+INSERT INTO MSysQueries (Name, SQL) VALUES ('usp_UpdateSysUserIsExpired', 'UPDATE SysUser SET IsExpired = ''Y'', IsActive = @IsActive WHERE UserID = @UserID');
+INSERT INTO MSysQueries (Name, SQL) VALUES ('usp_DeleteSysUser', 'DELETE FROM SysUser WHERE UserID = @UserID');
