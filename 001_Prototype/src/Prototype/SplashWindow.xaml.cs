@@ -109,7 +109,7 @@ namespace Prototype
 
         private void timerSplashWindow_Tick(object sender, EventArgs e)
         {
-            // At zero the countdown behaves like a button press. Close then opens MainWindow only
+            // At zero the countdown behaves like a button press. Close then opens the next window only
             // if DoWork has already set _continueExecution. Otherwise the window just closes.
             if (buttonCommitSequence <= 0)
             {
@@ -137,7 +137,7 @@ namespace Prototype
             {
                 // The handler is added to a static event and is never removed, so it keeps this
                 // window reachable from ConfigUtil.
-                ConfigUtil.removeMethod += new ConfigUtil.removeOldTempFilesEvent(AddMessageToLog);
+                ConfigUtil.removeMethod += new ConfigUtil.removeOldTempFilesEvent(SetClientFiles);
                 ConfigUtil.ValidateClientSideFilesAndPermissions(false);
             }
             catch (Exception ex)
@@ -165,7 +165,7 @@ namespace Prototype
             this.Dispatcher.Invoke(loggedMessageEvent, MainWindow.GetResourceString("Words_57"));
 
             // Set on the worker thread and read by window_Closing on the UI thread. If this is
-            // false, no MainWindow is ever opened from this splash.
+            // false, no further window is ever opened from this splash.
             _continueExecution = AppState.ValidateClientServerVersions();
 
             if (!_continueExecution)
@@ -186,7 +186,7 @@ namespace Prototype
             Hide();
 
             // Set before Shutdown so that window_Closing, which runs as the window closes, returns
-            // early and does not open MainWindow.
+            // early and does not open the next window.
             IsShuttingDown = true;
             MessageDialog.ShowProductMessage(resultMessage);
             Application.Current.Shutdown();
@@ -223,14 +223,14 @@ namespace Prototype
             {
             }
 
-            // Shutdown paths return here, so MainWindow can be created only after validation
+            // Shutdown paths return here, so the next window can be created only after validation
             // succeeded.
             if (IsShuttingDown)
                 return;
 
             if (_continueExecution)
             {
-                MainWindow myWindow = new MainWindow();
+                ConfigureWindow myWindow = new ConfigureWindow(serviceRequestHandler);
                 myWindow.Show();
             }
         }
@@ -243,6 +243,16 @@ namespace Prototype
             if (processes != null && processes.Length > 1)
                 alreadyRun = true;
             return alreadyRun;
+        }
+
+        /// <summary>
+        /// Given the config and document archives of the installation, unpacks each where it is
+        /// new or changed.
+        /// </summary>
+        private void SetClientFiles(string path, string pathDoc)
+        {
+            SetClientFilesFromServer(path, ConfigUtil.BaseConfigFolder);
+            SetClientDocumentFilesFromServer(pathDoc);
         }
 
         void SetClientFilesFromServer(string fileClientJson, string baseConfigFolder)
