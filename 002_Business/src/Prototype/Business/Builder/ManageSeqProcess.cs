@@ -8,8 +8,8 @@ using Prototype.Business.Val;
 using Prototype.Data.SysUser;
 using Prototype.Business.CV;
 using System.Diagnostics;
-using Prototype.Business.Model.Metadata;
-using Prototype.Business.Model.Metadata.Cluster;
+//REMOVED using Prototype.Business.Model.Metadata;
+//REMOVED using Prototype.Business.Model.Metadata.Cluster;
 
 
 namespace Prototype.Business.Builder
@@ -245,42 +245,42 @@ namespace Prototype.Business.Builder
                 for (int i = 0; i < theList.Count; i++)
                 {
                     String value1 = theList[i];
-                    dsLckProd.InsertRecord(value1);
+                    dsLckSub.InsertRecord(value1);
                 }
 
                 theList = excipientIden;
                 for (int i = 0; i < theList.Count; i++)
                 {
                     String value1 = theList[i];
-                    dsLckSub.InsertRecord(value1);
+                    dsLckExcip.InsertRecord(value1);
                 }
 
                 theList = indication;
                 for (int i = 0; i < theList.Count; i++)
                 {
                     String value1 = theList[i];
-                    dsLckManu.InsertRecord(value1);
+                    dsLckInd.InsertRecord(value1);
                 }
 
                 theList = dosage;
                 for (int i = 0; i < theList.Count; i++)
                 {
                     String value1 = theList[i];
-                    dsLckInd.InsertRecord(value1);
+                    dsLckDosag.InsertRecord(value1);
                 }
                 
                 theList = prodImp;
                 for (int i = 0; i < theList.Count; i++)
                 {
                     String value1 = theList[i];
-                    dsLckExcip.InsertRecord(value1);
+                    dsLckProd.InsertRecord(value1);
                 }
                 
                 theList = manuInfo;
                 for (int i = 0; i < theList.Count; i++)
                 {
                     String value1 = theList[i];
-                    dsLckDosag.InsertRecord(value1);
+                    dsLckManu.InsertRecord(value1);
                 }
 
             }

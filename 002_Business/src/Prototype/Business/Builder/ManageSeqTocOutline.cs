@@ -129,8 +129,9 @@ namespace Prototype.Business.Builder
         /// Getting Lock and Return the Regional Backbnone file
         /// </summary>
         /// <returns></returns>
-        public XmlDocument GetRegionalBackboneWithLock(RequestReader request, ref XmlNamespaceManager nsmgr)
+        public XmlDocument GetRegionalBackboneWithLock(RequestReader request, out XmlNamespaceManager nsmgr)
         {
+            nsmgr = null;
             XmlDocument doc = new XmlDocument();
             // Region "EU " gives the file name "eu-regional.xml".
             String region = appInfo.Application.Region.ToLower().Trim();

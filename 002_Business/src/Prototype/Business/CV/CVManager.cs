@@ -6,13 +6,13 @@ using System.IO;
 using System.Xml;
 using Prototype.Business.Controller;
 using Prototype.Business.GlobalSettings;
-using Prototype.Business.Export;
+//REMOVED using Prototype.Business.Export;
 using Prototype.Business.Model;
 using Prototype.Business.Model.Data;
 using Prototype.Business.Model.Lib;
-using Prototype.Business.Model.Lib.RegionHandler;
+//REMOVED using Prototype.Business.Model.Lib.RegionHandler;
 using Prototype.Business.Model.Transport;
-using Prototype.Business.Model.Validate;
+//REMOVED using Prototype.Business.Model.Validate;
 using Prototype.Business.Util;
 
 namespace Prototype.Business.CV

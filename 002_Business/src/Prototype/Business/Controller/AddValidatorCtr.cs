@@ -1,6 +1,6 @@
 using Prototype.Business.Model.Data;
 using Prototype.Business.Model.Lib;
-using Prototype.Business.Model.Mapping;
+//REMOVED using Prototype.Business.Model.Mapping;
 using Prototype.Business.Model.Transport;
 using Prototype.Data.SysUser;
 using System;

@@ -2,7 +2,7 @@ using System;
 using Prototype.Business.Model.Entity;
 using Prototype.Business.Model.Lib;
 using Prototype.Business.Model.Transport;
-using Prototype.Data.Repository;
+//REMOVED using Prototype.Data.Repository;
 
 namespace Prototype.Business.Controller
 {

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Prototype.Business.Model.Builder;
+//REMOVED using Prototype.Business.Model.Builder;
 using Prototype.Business.Model.Transport;
 using Prototype.Business.Model.Entity;
 using Prototype.Business.Model.Lib;

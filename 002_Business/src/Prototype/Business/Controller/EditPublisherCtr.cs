@@ -1,5 +1,5 @@
 using System;
-using Prototype.Business.Model.Builder;
+//REMOVED using Prototype.Business.Model.Builder;
 using Prototype.Business.Model.Transport;
 using Prototype.Business.Model.Entity;
 using Prototype.Business.Model.Lib;

@@ -7,6 +7,7 @@ using Prototype.Business.Model.Transport;
 using Prototype.Business.Config;
 using Prototype.Data.SysAdmin;
 using Prototype.Business.Model.Common;
+using Prototype.Business.Module.Mgmt.Security;
 
 namespace Prototype.Business.Controller
 {

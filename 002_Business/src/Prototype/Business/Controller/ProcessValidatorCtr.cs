@@ -7,8 +7,8 @@ using Prototype.Business.Model.Common;
 using Prototype.Business.Model.Lib;
 using Prototype.Business.Model.Transport;
 
-using Prototype.Data.Base;
-using Prototype.Data.MediaStream;
+//REMOVED using Prototype.Data.Base;
+//REMOVED using Prototype.Data.MediaStream;
 
 namespace Prototype.Business.Controller
 {

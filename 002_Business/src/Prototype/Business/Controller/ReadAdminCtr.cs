@@ -1,6 +1,8 @@
 using Prototype.Business.Model.Lib;
 
+using Prototype.Data.SysAdmin;
 using Prototype.Data.SysUser;
+using Prototype.Business.Module.Mgmt.User;
 using System.Collections.Generic;
 using System.Xml;
 using Prototype.Business.Model.Transport;

@@ -3,6 +3,7 @@ using Prototype.Business.Model.Transport;
 using Prototype.Data;
 using Prototype.Data.SysAdmin;
 using Prototype.Business.Config;
+using Prototype.Business.Model;
 using Prototype.Business.Model.Config;
 using System;
 using System.Collections.Generic;

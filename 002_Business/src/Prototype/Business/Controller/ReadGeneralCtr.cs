@@ -4,6 +4,7 @@ using System.Xml;
 using System.Collections.Generic;
 
 using Prototype.Business.Model;
+using Prototype.Business.Model.Common;
 using Prototype.Business.Model.Lib;
 using Prototype.Business.Model.Config;
 using Prototype.Business.Model.Transport;

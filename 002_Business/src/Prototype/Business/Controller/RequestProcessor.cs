@@ -5,6 +5,7 @@ using Prototype.Business.Model.Data;
 using Prototype.Business.Model.Lib;
 using Prototype.Business.Model.Logger;
 using Prototype.Business.Model.Transport;
+using Prototype.Business.Module.Mgmt.Common;
 using Prototype.Data;
 using Prototype.Data.SysAdmin;
 using Prototype.Data.SysUser;
@@ -495,11 +496,11 @@ namespace Prototype.Business.Controller
             {
                 if (isSpecialType)
                 {
-                    if (TextOption.TextEquals(request.eventName, "UNREADABLE_EVENT_1"))
+                    if (TextOption.TextEquals(request.eventName, EventString.U_LOGIN))
                     {
                         bIsExempt = true;
                     }
-                    else if (TextOption.TextEquals(request.eventName, "UNREADABLE_EVENT_2"))
+                    else if (TextOption.TextEquals(request.eventName, StringTable.zd(1595436633)))
                     {
                         bIsExempt = true;
                     }

@@ -1,17 +1,17 @@
 using System;
 using Prototype.Business.CV;
 using Prototype.Business.DocUtil;
-using Prototype.Business.Export;
+//REMOVED using Prototype.Business.Export;
 using Prototype.Business.GlobalSettings;
 using Prototype.Business.Model;
 using Prototype.Business.Model.Data;
 using Prototype.Business.Model.Lib;
-using Prototype.Business.Model.Logging;
+//REMOVED using Prototype.Business.Model.Logging;
 using Prototype.Business.Model.Transport;
-using Prototype.Business.Model.Validate;
+//REMOVED using Prototype.Business.Model.Validate;
 using Prototype.Business.Util;
-using Prototype.Business.Util.eDocReplacement;
-using Prototype.ECUpload;
+//REMOVED using Prototype.Business.Util.eDocReplacement;
+//REMOVED using Prototype.ECUpload;
 
 namespace Prototype.Business.Controller
 {

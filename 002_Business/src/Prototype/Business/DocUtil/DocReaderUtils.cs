@@ -4,7 +4,7 @@ using Prototype.Business.GlobalSettings;
 using Prototype.Business.Model;
 using Prototype.Business.Model.Data;
 using Prototype.Business.Model.Lib;
-using Prototype.Business.Model.Logging;
+//REMOVED using Prototype.Business.Model.Logging;
 using Prototype.Business.Model.Transport;
 
 namespace Prototype.Business.DocUtil

@@ -1,6 +1,6 @@
 using Prototype.Business.Model.Lib;
-using Prototype.Business.Model.Lib.RegionHandler;
-using Prototype.Business.Model.Logging;
+//REMOVED using Prototype.Business.Model.Lib.RegionHandler;
+//REMOVED using Prototype.Business.Model.Logging;
 
 namespace Prototype.Business.GlobalSettings
 {

@@ -3,11 +3,11 @@ using System.Collections.Concurrent;
 using System.Xml;
 
 using Prototype.Business.Model.Lib;
-using Prototype.Business.Model.Validate;
+//REMOVED using Prototype.Business.Model.Validate;
 
-using Aspose.Pdf;
-using Aspose.Pdf.Text;
-using Aspose.Pdf.Facades;
+//REMOVED using Aspose.Pdf;
+//REMOVED using Aspose.Pdf.Text;
+//REMOVED using Aspose.Pdf.Facades;
 
 
 namespace Prototype.Business.Util

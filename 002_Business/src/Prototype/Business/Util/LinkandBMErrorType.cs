@@ -1,5 +1,5 @@
-using Prototype.Data.Repository;
-using Prototype.Model;
+//REMOVED using Prototype.Data.Repository;
+//REMOVED using Prototype.Model;
 
 namespace Prototype.Business.Util
 {

@@ -2,13 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Xml;
 
-using Prototype.Model;
+//REMOVED using Prototype.Model;
 using Prototype.Data;
 using Prototype.Business.CV;
 using Prototype.Business.Model.Logger;
 using Prototype.Business.Model.Lib;
-using Prototype.Business.Model.Lib.Adapters;
-using Prototype.Business.Model.Lib.Common;
+//REMOVED using Prototype.Business.Model.Lib.Adapters;
+//REMOVED using Prototype.Business.Model.Lib.Common;
 
 namespace Prototype.Business.Val
 {

@@ -1,0 +1,12 @@
+using System;
+
+namespace Prototype.Business.Model
+{
+    /// <summary>
+    /// Failure codes of the viewer requests.
+    /// </summary>
+    public static class _ECTDRequestErrors
+    {
+        public const string REQUEST_FileSystemError = "REQUEST_FileSystemError";
+    }
+}
