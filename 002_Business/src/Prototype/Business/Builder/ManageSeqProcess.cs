@@ -2,14 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Xml;
 using Prototype.Business.Model.Lib;
+using Prototype.Business.Model.Metadata;
 using Prototype.Business.Model.Logger;
 using Prototype.Business.Model.Data;
 using Prototype.Business.Val;
 using Prototype.Data.SysUser;
 using Prototype.Business.CV;
 using System.Diagnostics;
-//REMOVED using Prototype.Business.Model.Metadata;
-//REMOVED using Prototype.Business.Model.Metadata.Cluster;
 
 
 namespace Prototype.Business.Builder

@@ -398,7 +398,7 @@ namespace Prototype.Business.Builder
             else
             {
                 XmlDocument dictDoc = cTOCOutline.GetRegionalDictionary(request);
-                XmlDocument xdoc = cTOCOutline.GetRegionalBackboneWithLock(request, ref result);
+                XmlDocument xdoc = cTOCOutline.GetRegionalBackboneWithLock(request, out result);
                 siblingNode = InsertRegionalNodes(xdoc, listNodes, docTemplate, dictDoc);
             }
 
@@ -453,7 +453,7 @@ namespace Prototype.Business.Builder
             }
             else
             {
-                XmlDocument xdoc = cTOCOutline.GetRegionalBackboneWithLock(request, ref result);
+                XmlDocument xdoc = cTOCOutline.GetRegionalBackboneWithLock(request, out result);
                 xmlNode = GetRegionalParentNode(xdoc, listNodes);
             }
 

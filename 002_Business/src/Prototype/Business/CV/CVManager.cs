@@ -6,13 +6,11 @@ using System.IO;
 using System.Xml;
 using Prototype.Business.Controller;
 using Prototype.Business.GlobalSettings;
-//REMOVED using Prototype.Business.Export;
 using Prototype.Business.Model;
 using Prototype.Business.Model.Data;
 using Prototype.Business.Model.Lib;
-//REMOVED using Prototype.Business.Model.Lib.RegionHandler;
+using Prototype.Business.Model.Validate;
 using Prototype.Business.Model.Transport;
-//REMOVED using Prototype.Business.Model.Validate;
 using Prototype.Business.Util;
 
 namespace Prototype.Business.CV

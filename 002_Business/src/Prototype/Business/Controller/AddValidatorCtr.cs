@@ -1,6 +1,5 @@
 using Prototype.Business.Model.Data;
 using Prototype.Business.Model.Lib;
-//REMOVED using Prototype.Business.Model.Mapping;
 using Prototype.Business.Model.Transport;
 using Prototype.Data.SysUser;
 using System;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Prototype.Business.Model.Entity;
 using Prototype.Business.Model.Lib;
 using Prototype.Business.Model.Transport;
-//REMOVED using Prototype.Data.Repository;
 
 namespace Prototype.Business.Controller
 {

@@ -2,7 +2,6 @@ using System;
 using Prototype.Business.Model.Entity;
 using Prototype.Business.Model.Lib;
 using Prototype.Business.Model.Transport;
-//REMOVED using Prototype.Data.Repository;
 
 namespace Prototype.Business.Controller
 {

@@ -1,6 +1,5 @@
 using System;
 using Prototype.Business.Builder;
-//REMOVED using Prototype.Business.Model.Builder;
 using Prototype.Business.Model.Entity;
 using Prototype.Business.Model.Lib;
 using Prototype.Business.Model.Logger;

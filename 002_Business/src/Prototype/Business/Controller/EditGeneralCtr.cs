@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-//REMOVED using Prototype.Business.Model.Builder;
 using Prototype.Business.Model.Transport;
 using Prototype.Business.Model.Entity;
 using Prototype.Business.Model.Lib;

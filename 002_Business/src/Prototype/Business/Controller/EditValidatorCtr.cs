@@ -1,5 +1,4 @@
 using System;
-//REMOVED using Prototype.Business.Model.Builder;
 using Prototype.Business.Model.Transport;
 using Prototype.Business.Model.Entity;
 using Prototype.Business.Model.Lib;

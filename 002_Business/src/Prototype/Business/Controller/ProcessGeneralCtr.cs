@@ -7,8 +7,6 @@ using Prototype.Business.Model.Common;
 using Prototype.Business.Model.Lib;
 using Prototype.Business.Model.Transport;
 
-//REMOVED using Prototype.Data.Base;
-//REMOVED using Prototype.Data.MediaStream;
 
 namespace Prototype.Business.Controller
 {

@@ -9,6 +9,9 @@ namespace Prototype.Business.Controller
 {
    public class RecentSeqList
     {
+        // The source names a recent entry is saved under by the publisher.
+        public static readonly string[] actionValues = { "open_publisher_published_sequence" };
+
         private RequestReader request;
 
         #region Constructor

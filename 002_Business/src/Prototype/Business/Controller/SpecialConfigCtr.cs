@@ -4,15 +4,12 @@ using Prototype.Business.Model.Lib;
 using Prototype.Business.Model.Config;
 using Prototype.Business.Model.Transport;
 using Prototype.Business.Module.Mgmt.Common;
-//REMOVED using Prototype.Business.Module.Mgmt.Config;
 using Prototype.Data.SysAdmin;
 using Prototype.Business.Module.Mgmt.User;
 using Prototype.Data.SysUser;
 using Prototype.Business.Module.Mgmt.Security;
 using Prototype.Business.Config;
-//REMOVED using Prototype.Business.Compo;
 using Prototype.Business.Module.Mgmt.Event;
-//REMOVED using Prototype.Business.Session;
 
 namespace Prototype.Business.Controller
 {

@@ -1,17 +1,13 @@
 using System;
 using Prototype.Business.CV;
 using Prototype.Business.DocUtil;
-//REMOVED using Prototype.Business.Export;
 using Prototype.Business.GlobalSettings;
 using Prototype.Business.Model;
 using Prototype.Business.Model.Data;
 using Prototype.Business.Model.Lib;
-//REMOVED using Prototype.Business.Model.Logging;
+using Prototype.Business.Model.Validate;
 using Prototype.Business.Model.Transport;
-//REMOVED using Prototype.Business.Model.Validate;
 using Prototype.Business.Util;
-//REMOVED using Prototype.Business.Util.eDocReplacement;
-//REMOVED using Prototype.ECUpload;
 
 namespace Prototype.Business.Controller
 {

@@ -7,7 +7,6 @@ using Prototype.Business.Model;
 using Prototype.Business.Model.Lib;
 using Prototype.Business.Model.Transport;
 using Prototype.Business.Model.Data;
-//REMOVED using Prototype.Business.Model.Export;
 using System.Threading;
 
 namespace Prototype.Business.DocUtil

@@ -4,7 +4,6 @@ using Prototype.Business.GlobalSettings;
 using Prototype.Business.Model;
 using Prototype.Business.Model.Data;
 using Prototype.Business.Model.Lib;
-//REMOVED using Prototype.Business.Model.Logging;
 using Prototype.Business.Model.Transport;
 
 namespace Prototype.Business.DocUtil

@@ -1,6 +1,4 @@
 using Prototype.Business.Model.Lib;
-//REMOVED using Prototype.Business.Model.Lib.RegionHandler;
-//REMOVED using Prototype.Business.Model.Logging;
 
 namespace Prototype.Business.GlobalSettings
 {

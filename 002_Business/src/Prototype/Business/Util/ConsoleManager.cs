@@ -3,11 +3,8 @@ using System.Collections.Concurrent;
 using System.Xml;
 
 using Prototype.Business.Model.Lib;
-//REMOVED using Prototype.Business.Model.Validate;
+using Prototype.Business.Model.Validate;
 
-//REMOVED using Aspose.Pdf;
-//REMOVED using Aspose.Pdf.Text;
-//REMOVED using Aspose.Pdf.Facades;
 
 
 namespace Prototype.Business.Util

@@ -1,5 +1,3 @@
-//REMOVED using Prototype.Data.Repository;
-//REMOVED using Prototype.Model;
 
 namespace Prototype.Business.Util
 {

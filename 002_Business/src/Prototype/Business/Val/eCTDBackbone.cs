@@ -2,13 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Xml;
 
-//REMOVED using Prototype.Model;
 using Prototype.Data;
 using Prototype.Business.CV;
 using Prototype.Business.Model.Logger;
 using Prototype.Business.Model.Lib;
-//REMOVED using Prototype.Business.Model.Lib.Adapters;
-//REMOVED using Prototype.Business.Model.Lib.Common;
 
 namespace Prototype.Business.Val
 {

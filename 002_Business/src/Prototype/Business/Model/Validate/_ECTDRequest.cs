@@ -1,6 +1,6 @@
 using System;
 
-namespace Prototype.Business.Model
+namespace Prototype.Business.Model.Validate
 {
     /// <summary>
     /// Request items and the element and attribute names of the folder and file XML of the viewer.

@@ -1,6 +1,6 @@
 using System;
 
-namespace Prototype.Business.Model
+namespace Prototype.Business.Model.Validate
 {
     /// <summary>
     /// Events of the viewer special controller.

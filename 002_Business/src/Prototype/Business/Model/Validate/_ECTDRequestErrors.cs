@@ -1,6 +1,6 @@
 using System;
 
-namespace Prototype.Business.Model
+namespace Prototype.Business.Model.Validate
 {
     /// <summary>
     /// Failure codes of the viewer requests.
