@@ -25,11 +25,10 @@ namespace Infragistics.Windows.DataPresenter
 		{
 			AutoGenerateColumns = false;
 			IsReadOnly = true;
-			FieldLayouts = new ObservableCollection<FieldLayout>();
 			FieldLayoutSettings = new FieldLayoutSettings();
 		}
 
-		public ObservableCollection<FieldLayout> FieldLayouts { get; private set; }
+		public ObservableCollection<FieldLayout> FieldLayouts { get; } = new ObservableCollection<FieldLayout>();
 
 		public FieldLayoutSettings FieldLayoutSettings
 		{
@@ -125,12 +124,7 @@ namespace Infragistics.Windows.DataPresenter
 
 	public class FieldLayout
 	{
-		public FieldLayout()
-		{
-			Fields = new ObservableCollection<Field>();
-		}
-
-		public ObservableCollection<Field> Fields { get; private set; }
+		public ObservableCollection<Field> Fields { get; } = new ObservableCollection<Field>();
 	}
 
 	public class Field
