@@ -16,7 +16,7 @@ using Prototype.Business.Model.Transport;
 namespace Prototype {
     public sealed partial class DlgNewValidation : Window {
 
-        private ObservableCollection<ListItem>
+        private ObservableCollection<LookupItem>
          validatorItems = null;
         private ObservableCollection<MdCriteriaRecord>
          allCriteria = null;
@@ -47,7 +47,7 @@ namespace Prototype {
             workspace = validatorWorkspace;
             allCriteria = new ObservableCollection<MdCriteriaRecord>();
             shownCriteria = new ObservableCollection<MdCriteriaRecord>();
-            validatorItems = new ObservableCollection<ListItem>();
+            validatorItems = new ObservableCollection<LookupItem>();
             filterCheckBoxes = new List<CheckBox>();
             criteriaItems = new List<CriteriaItem>();
             filterCheckBoxes.Add(FilterCheckBox1);
@@ -116,7 +116,7 @@ namespace Prototype {
              templateDoc.DocumentElement, ResourceStrings.GetString(-20691248));
             for (int i = 0; i < validatorNodes.Count; i++) {
                 XmlNode validatorNode = validatorNodes[i];
-                ListItem item = new ListItem();
+                LookupItem item = new LookupItem();
                 item.
                  SetNode(validatorNode);
                 item.Text = XMLQuery.GetAttribute(validatorNode, ResourceStrings.GetString(-20661767));
@@ -193,7 +193,7 @@ namespace Prototype {
              numbered = new ObservableCollection<MdCriteriaRecord>();
             allCriteria.Clear();
             shownCriteria.Clear();
-            ListItem selected = (ListItem)ValidatorComboBox.
+            LookupItem selected = (LookupItem)ValidatorComboBox.
              SelectedItem;
             if (selected == null) {
                 return;
@@ -273,7 +273,7 @@ namespace Prototype {
             // failure path below re-enables it.
             ValidateButton.IsEnabled = false;
             if (shownCriteria.Count <= 0) {
-                Notifier.ShowInformation(ResourceStrings.GetString(-20691173));
+                MessageDialog.ShowInformation(ResourceStrings.GetString(-20691173));
                 // Focus goes to the first filter box only when it is visible, because a collapsed
                 // control cannot take focus.
                 if (FilterCheckBox1.Visibility == Visibility.Visible) {
@@ -307,7 +307,7 @@ namespace Prototype {
             // The criteria XML is built from the checked source types at click time, the same
             // filter that produced shownCriteria.
             string critListXmlStr = BuildCriteriaListXml(guid, requiredCri, res);
-            ListItem map = (ListItem)ValidatorComboBox.
+            LookupItem map = (LookupItem)ValidatorComboBox.
              SelectedItem;
             // Reports the shown count against the total. For example, 12 shown of 40 loaded gives
             // "12" and "40" in the text.

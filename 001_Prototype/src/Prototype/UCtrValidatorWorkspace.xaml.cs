@@ -1233,7 +1233,7 @@ namespace Prototype
 			Button button = (Button)sender;
 			// The button's DataContext is the Infragistics DataRecord, not the item itself; the
 			// bound object is read from its DataItem.
-			MdCriteriaRecordErrorDetail detail = (MdCriteriaRecordErrorDetail)(object)((Infragistics.Windows.DataPresenter.DataRecord)button.DataContext).DataItem;
+			MdCriteriaRecord detail = (MdCriteriaRecord)((Infragistics.Windows.DataPresenter.DataRecord)button.DataContext).DataItem;
 			string strCategory = detail.Category;
 			// These categories, and an empty category, have no target and show an information
 			// message instead of navigating.

@@ -11,14 +11,10 @@ using System.Xml;
 using System.Xml.Xsl;
 using Prototype.Business;
 using Prototype.Business.CV;
-using Prototype.Business.CV.Model;
-using Prototype.Business.CV.Lib;
 using Prototype.Business.Controller;
 using Prototype.Business.Model.Config;
 using Prototype.Business.Model.Lib;
 using Prototype.Business.Model.Transport;
-using Prototype.Business.Model.Model;
-using Prototype.Business.Model.Model.Enum;
 using ExtenXML = Prototype.Business.Model.Lib.XMLQuery;
 
 namespace Prototype
@@ -599,7 +595,7 @@ namespace Prototype
             // The TOC string is copied out above, then cleared on the reader.
             reader.Response = string.Empty;
 
-            string strAdminInfo = reader.GetAttributeValue(ResponseAttribute.Data3);
+            string strAdminInfo = reader.GetAttributeValue(StringTable.zd(1595425206));
 
             //Set Admin Info
             mxmlAdmin.LoadXml(strAdminInfo);

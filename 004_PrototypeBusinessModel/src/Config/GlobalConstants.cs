@@ -9,7 +9,7 @@ namespace Prototype.Business.Model.Config
     /// Product-wide constants. The edition defaults to Desktop, and SetDesktopEdition also resets
     /// appShortFolder, which names the per-user folder used by ConfigUtil.
     /// </summary>
-    public class GlobalConstants
+    public partial class GlobalConstants
     {
         public const int MAX_VALIDATION_HISTORY_COUNT = 7;
 
