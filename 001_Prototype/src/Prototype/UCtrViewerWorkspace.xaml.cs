@@ -12,6 +12,7 @@ using System.Xml.Xsl;
 using Prototype.Business;
 using Prototype.Business.CV;
 using Prototype.Business.Controller;
+using Prototype.Business.Model;
 using Prototype.Business.Model.Config;
 using Prototype.Business.Model.Lib;
 using Prototype.Business.Model.Transport;
@@ -450,7 +451,7 @@ namespace Prototype
         {
             TreeNode2 node = (TreeNode2)submissionTree.SelectedItem;
 
-            if (node.NodeType == NodeKind.Document)
+            if (node.NodeType() == NodeKind.Document)
             {
                 OpenMetaDataFile(node, true);
             }
@@ -460,7 +461,7 @@ namespace Prototype
         {
             TreeNode2 node = (TreeNode2)sequenceTree.SelectedItem;
 
-            if (node.NodeType == NodeKind.Document)
+            if (node.NodeType() == NodeKind.Document)
             {
                 OpenMetaDataFile(node, true);
             }
@@ -470,7 +471,7 @@ namespace Prototype
         {
             TreeNode2 node = (TreeNode2)applicationTree.SelectedItem;
 
-            if (node.NodeType == NodeKind.Document)
+            if (node.NodeType() == NodeKind.Document)
             {
                 OpenMetaDataFile(node, true);
             }
@@ -638,12 +639,12 @@ namespace Prototype
             TreeNode2 wsItem1 = new TreeNode2(xndTOCNode, NodeLevel.Application, this);
             mobsvTreeInput.Add(wsItem1);
             wsItem1.Text = submissionInput.AppName + GlobalConstants.ES_FORWARDSLASHASCIICHAR + submissionInput.AppNumber;
-            wsItem1.Owner = null;
+            wsItem1.Owner(null);
 
             TreeNode2 wsItemSeq1 = new TreeNode2(xndTOCNode, NodeLevel.Application, this);
             mobsvTreeSequence.Add(wsItemSeq1);
             wsItemSeq1.Text = wsItem1.Text;
-            wsItemSeq1.Owner = null;
+            wsItemSeq1.Owner(null);
 
             //Add the remainder of the nodes
 
@@ -686,10 +687,10 @@ namespace Prototype
             }
             else
             {
-                if (wsItem.Editable)
+                if (wsItem.Editable())
                 {
                     wsItemParent.ChildList.Add(wsItem);
-                    wsItem.Owner = wsItemParent;
+                    wsItem.Owner(wsItemParent);
                 }
                 else
                 {
@@ -704,17 +705,17 @@ namespace Prototype
 
             wsItemLeaf = new TreeNode2(xndTOCNode, NodeLevel.Submission, this);
 
-            wsItemLeaf.Parent = wsItemHidden;
+            wsItemLeaf.Parent(wsItemHidden);
 
             if (wsItemHidden != null)
             {
-                wsItemHidden.Parent = wsItemLeaf;
+                wsItemHidden.Parent(wsItemLeaf);
             }
 
             // Registration happens before children are added, so a parent document is in mhtLeaves
             // before its children. Caption lookups in RegisterLeaf only find leaves registered
             // earlier in document order.
-            if (wsItemLeaf.NodeType == NodeKind.Document)
+            if (wsItemLeaf.NodeType() == NodeKind.Document)
             {
                 RegisterLeaf(wsItemLeaf);
             }
@@ -726,7 +727,7 @@ namespace Prototype
             else
             {
                 wsItemSeqParent.ChildList.Add(wsItemLeaf);
-                wsItemLeaf.Owner = wsItemSeqParent;
+                wsItemLeaf.Owner(wsItemSeqParent);
             }
 
 
@@ -753,7 +754,7 @@ namespace Prototype
         /// </summary>
         private void RemoveBlankPathNode(TreeNode2 wsItemJParent, List<TreeNode2> lstNode, List<TreeNode2> lstPathResolved)
         {
-            if (wsItemJParent.NodeType == NodeKind.Document)
+            if (wsItemJParent.NodeType() == NodeKind.Document)
             {
                 TreeNode2 wsItemContainer = FindContainer(wsItemJParent);
                 MarkResolvedPath(wsItemContainer, lstPathResolved);
@@ -775,11 +776,11 @@ namespace Prototype
         /// </summary>
         private TreeNode2 FindContainer(TreeNode2 wsItem)
         {
-            TreeNode2 wsItemOwner = wsItem.Owner;
+            TreeNode2 wsItemOwner = wsItem.Owner();
 
-            while (wsItemOwner.NodeType == NodeKind.Document)
+            while (wsItemOwner.NodeType() == NodeKind.Document)
             {
-                wsItemOwner = wsItemOwner.Owner;
+                wsItemOwner = wsItemOwner.Owner();
             }
 
             return wsItemOwner;
@@ -792,7 +793,7 @@ namespace Prototype
         private void MarkResolvedPath(TreeNode2 wsItem, List<TreeNode2> lstPathResolved)
         {
             //Walk up to the root, stop at the first item already resolved
-            while (wsItem.NodeType != NodeKind.Root)
+            while (wsItem.NodeType() != NodeKind.Root)
             {
                 if (!lstPathResolved.Contains(wsItem))
                 {
@@ -803,7 +804,7 @@ namespace Prototype
                     break;
                 }
 
-                wsItem = wsItem.Owner;
+                wsItem = wsItem.Owner();
             }
         }
 
@@ -823,7 +824,7 @@ namespace Prototype
 
                 if (bNotResolved)
                 {
-                    wsItemNodeI.Owner.ChildList.Remove(wsItemNodeI);
+                    wsItemNodeI.Owner().ChildList.Remove(wsItemNodeI);
                 }
             }
         }
@@ -852,7 +853,7 @@ namespace Prototype
             // again.
             sequenceSelector.Tag = ExtenXML.GetAttribute(xndTOCNode, WorkspaceAttribute.FileName);
             SelectComboBox(ExtenXML.GetAttribute(xndTOCNode, WorkspaceAttribute.FileName));
-            wsItem.Owner = null;
+            wsItem.Owner(null);
 
             //Add the remainder of the nodes
             for (int i = 0; i < xndTOCNode.ChildNodes.Count; i++)
@@ -890,17 +891,17 @@ namespace Prototype
             else
             {
                 wsItemParent.ChildList.Add(wsItem);
-                wsItem.Owner = wsItemParent;
+                wsItem.Owner(wsItemParent);
 
                 // Only sequence-tree documents are marked and collected for relocation. Studies
                 // are kept for highlighting only.
-                if (wsItem.NodeType == NodeKind.Document)
+                if (wsItem.NodeType() == NodeKind.Document)
                 {
                     mlstRefLeaves.Add(wsItem);
                     MarkCrossReference(wsItem);
                     CollectReference(wsItem);
                 }
-                else if (wsItem.NodeType == NodeKind.Study)
+                else if (wsItem.NodeType() == NodeKind.Study)
                 {
                     mlstRefLeaves.Add(wsItem);
                 }
@@ -930,7 +931,7 @@ namespace Prototype
         {
             mhtLeaves.Add(wsItemLeaf.Key, wsItemLeaf);
 
-            string strHref = wsItemLeaf.ImageSource;
+            string strHref = wsItemLeaf.ImageSource();
 
             if (TextOption.IsEmpty(strHref))
                 return;
@@ -943,11 +944,11 @@ namespace Prototype
             //Leaves outside of the application are cross references
             if (!strHref.StartsWith(strAppPrefix))
             {
-                wsItemLeaf.CrossRefEnabled = true;
+                wsItemLeaf.CrossRefEnabled(true);
 
-                if (wsItemLeaf.Parent != null)
+                if (wsItemLeaf.Parent() != null)
                 {
-                    wsItemLeaf.Parent.CrossRefEnabled = true;
+                    wsItemLeaf.Parent().CrossRefEnabled(true);
                 }
             }
 
@@ -970,11 +971,11 @@ namespace Prototype
                     mhtValidLeavesWithDuplicates.Add(strHref, lstDuplicates);
                     lstDuplicates.Add(wsItemFirst);
 
-                    wsItemFirst.CrossRefEnabled = true;
+                    wsItemFirst.CrossRefEnabled(true);
 
-                    if (wsItemFirst.Parent != null)
+                    if (wsItemFirst.Parent() != null)
                     {
-                        wsItemFirst.Parent.CrossRefEnabled = true;
+                        wsItemFirst.Parent().CrossRefEnabled(true);
                     }
                 }
                 else
@@ -982,24 +983,24 @@ namespace Prototype
                     lstDuplicates = mhtValidLeavesWithDuplicates[strHref];
                 }
 
-                wsItemLeaf.CrossRefEnabled = true;
+                wsItemLeaf.CrossRefEnabled(true);
 
-                if (wsItemLeaf.Parent != null)
+                if (wsItemLeaf.Parent() != null)
                 {
-                    wsItemLeaf.Parent.CrossRefEnabled = true;
+                    wsItemLeaf.Parent().CrossRefEnabled(true);
                 }
 
                 lstDuplicates.Add(wsItemLeaf);
             }
 
-            string strIcon = wsItemLeaf.IconSource;
+            string strIcon = wsItemLeaf.IconSource();
 
             // Only leaves whose icon is not the "new" icon link back to a predecessor. The Caption
             // must equal the Key of a leaf registered earlier; later leaves are not found here
             // because lookup happens during registration.
             if (!TextOption.TextEquals(strIcon, GlobalConstants.ICON_LEAFNEW))
             {
-                string strCaption = wsItemLeaf.Caption;
+                string strCaption = wsItemLeaf.Caption();
 
                 if (!TextOption.IsEmpty(strCaption))
                 {
@@ -1032,7 +1033,7 @@ namespace Prototype
         /// </summary>
         private void MarkCrossReference(TreeNode2 wsItem)
         {
-            string strHref = wsItem.ImageSource;
+            string strHref = wsItem.ImageSource();
 
             if (TextOption.IsEmpty(strHref))
                 return;
@@ -1042,11 +1043,11 @@ namespace Prototype
 
             if (!strHref.StartsWith(strAppPrefix))
             {
-                wsItem.CrossRefEnabled = true;
+                wsItem.CrossRefEnabled(true);
             }
             else if (mhtValidLeavesWithDuplicates.ContainsKey(strHref))
             {
-                wsItem.CrossRefEnabled = true;
+                wsItem.CrossRefEnabled(true);
             }
         }
 
@@ -1061,10 +1062,10 @@ namespace Prototype
         private string GetNormalizedPath(TreeNode2 wsItem)
         {
             bool bRegional = wsItem.Key.Contains(GlobalConstants.REGIONMARKER);
-            string strPath = wsItem.ImageSource;
+            string strPath = wsItem.ImageSource();
             strPath = strPath.Trim().ToLower();
 
-            string strBase = submissionInput.AppFolderName.ToLower() + GlobalConstants.ES_FORWARDSLASHASCIICHAR + wsItem.ItemName;
+            string strBase = submissionInput.AppFolderName.ToLower() + GlobalConstants.ES_FORWARDSLASHASCIICHAR + wsItem.ItemName();
 
             // Leaves whose Key carries the region marker live under the regional sub-folder, so
             // the region code is appended before the href.
@@ -1090,7 +1091,7 @@ namespace Prototype
         /// </summary>
         private void CollectReference(TreeNode2 wsItem)
         {
-            string strIcon = wsItem.IconSource;
+            string strIcon = wsItem.IconSource();
 
             if (!TextOption.TextEquals(strIcon, GlobalConstants.ICON_LEAFREFERENCE))
                 return;
@@ -1098,7 +1099,7 @@ namespace Prototype
             if (wsItem.Key.Contains(GlobalConstants.REGIONMARKER))
                 return;
 
-            string strModuleCode = GetModuleCode(wsItem.Source);
+            string strModuleCode = GetModuleCode(wsItem.Source());
 
             if (!TextOption.TextEquals(strModuleCode, GlobalConstants.CROSSREFMODULECODE1) && !TextOption.TextEquals(strModuleCode, GlobalConstants.CROSSREFMODULECODE2))
                 return;
@@ -1116,7 +1117,7 @@ namespace Prototype
             for (int i = 0; i < mlstRefs.Count; i++)
             {
                 TreeNode2 wsItemRef = mlstRefs[i];
-                string strCaption = wsItemRef.Caption;
+                string strCaption = wsItemRef.Caption();
 
                 if (!mhtLeaves.ContainsKey(strCaption))
                     continue;
@@ -1124,23 +1125,23 @@ namespace Prototype
                 TreeNode2 wsItemTarget = mhtLeaves[strCaption];
                 TreeNode2 wsItemContainer = FindContainer(wsItemTarget);
 
-                if (wsItemContainer.NodeType == NodeKind.Module || wsItemContainer.NodeType == NodeKind.SubModule)
+                if (wsItemContainer.NodeType() == NodeKind.Module || wsItemContainer.NodeType() == NodeKind.SubModule)
                 {
                     TreeNode2 wsItemGrand = null;
                     TreeNode2 wsItemModule = null;
                     TreeNode2 wsItemSub = null;
 
-                    if (wsItemContainer.NodeType == NodeKind.SubModule)
+                    if (wsItemContainer.NodeType() == NodeKind.SubModule)
                     {
                         wsItemSub = wsItemContainer;
-                        wsItemModule = wsItemSub.Owner;
+                        wsItemModule = wsItemSub.Owner();
                     }
                     else
                     {
                         wsItemModule = wsItemContainer;
                     }
 
-                    wsItemGrand = wsItemModule.Owner;
+                    wsItemGrand = wsItemModule.Owner();
                     RelocateReference(wsItemRef, wsItemGrand, wsItemModule, wsItemSub);
                 }
             }
@@ -1154,13 +1155,13 @@ namespace Prototype
         /// </summary>
         private void RelocateReference(TreeNode2 wsItemRef, TreeNode2 wsItemGrand, TreeNode2 wsItemModule, TreeNode2 wsItemSub)
         {
-            TreeNode2 wsItemOwner = wsItemRef.Owner;
+            TreeNode2 wsItemOwner = wsItemRef.Owner();
             TreeNode2 wsItemGrandCopy = FindMatchingChild(wsItemOwner, wsItemGrand);
 
             if (wsItemGrandCopy == null)
             {
                 wsItemGrandCopy = wsItemGrand.Clone();
-                wsItemGrandCopy.Owner = wsItemOwner;
+                wsItemGrandCopy.Owner(wsItemOwner);
                 int iIndex = wsItemOwner.ChildList.IndexOf(wsItemRef);
                 wsItemOwner.ChildList.Insert(iIndex, wsItemGrandCopy);
             }
@@ -1170,7 +1171,7 @@ namespace Prototype
             if (wsItemModuleCopy == null)
             {
                 wsItemModuleCopy = wsItemModule.Clone();
-                wsItemModuleCopy.Owner = wsItemGrandCopy;
+                wsItemModuleCopy.Owner(wsItemGrandCopy);
                 wsItemGrandCopy.ChildList.Add(wsItemModuleCopy);
             }
 
@@ -1186,7 +1187,7 @@ namespace Prototype
                 if (wsItemSubCopy == null)
                 {
                     wsItemSubCopy = wsItemSub.Clone();
-                    wsItemSubCopy.Owner = wsItemModuleCopy;
+                    wsItemSubCopy.Owner(wsItemModuleCopy);
                     wsItemModuleCopy.ChildList.Add(wsItemSubCopy);
                 }
 
@@ -1241,7 +1242,7 @@ namespace Prototype
                 {
                     TreeNode2 wsChild = wsItemParent.ChildList[i];
 
-                    if (wsItemTemplate.NodeType == wsChild.NodeType)
+                    if (wsItemTemplate.NodeType() == wsChild.NodeType())
                     {
                         if (TextOption.TextEquals(wsItemTemplate.Key, wsChild.Key))
                         {
@@ -1307,7 +1308,7 @@ namespace Prototype
         //Section to promote selection of items
         public void SelectNode(TreeNode2 node)
         {
-            if (node.NodeType != NodeKind.Study)
+            if (node.NodeType() != NodeKind.Study)
             {
                 DisplayProperty(node);
             }
@@ -1322,7 +1323,7 @@ namespace Prototype
         /// <param name="node"></param>
         public void DisplayProperty(TreeNode2 node)
         {
-            if (node.Owner == null)
+            if (node.Owner() == null)
             {
                 htmlTab.Visibility = Visibility.Visible;
                 propertiesTab.Visibility = Visibility.Collapsed;
@@ -1340,7 +1341,7 @@ namespace Prototype
 
                 ObservableCollection<AttributeRow> lstProperties = new ObservableCollection<AttributeRow>();
 
-                XmlNode xndItem = node.Source;
+                XmlNode xndItem = node.Source();
 
                 if (xndItem.Attributes.Count > 0)
                 {
@@ -1357,7 +1358,7 @@ namespace Prototype
                         lstProperties.Add(newProNode);
                     }
 
-                    if (node.NodeType == NodeKind.Document)
+                    if (node.NodeType() == NodeKind.Document)
                     {
                         ConstructProperyCollection(lstProperties);
                     }
@@ -1388,7 +1389,7 @@ namespace Prototype
 
             ObservableCollection<ChangeEntry> obsvLc = new ObservableCollection<ChangeEntry>();
 
-            if (node.NodeType == NodeKind.Document)
+            if (node.NodeType() == NodeKind.Document)
             {
                 // Sequence-tree and application-tree nodes are separate objects. The Key lookup
                 // swaps in the submission-tree leaf, which is the one whose Caption chain and
@@ -1400,7 +1401,7 @@ namespace Prototype
 
                 while (true)
                 {
-                    string strKey = node.Caption;
+                    string strKey = node.Caption();
 
                     TreeNode2 nodeParent = null;
 
@@ -1465,7 +1466,7 @@ namespace Prototype
 
                 SortLCCollection(obsvLc);
             }
-            else if (node.NodeType == NodeKind.Study)
+            else if (node.NodeType() == NodeKind.Study)
             {
                 DisplayStudyLC(node, obsvLc);
             }
@@ -1482,8 +1483,8 @@ namespace Prototype
         /// </summary>
         public void DisplayStudyLC(TreeNode2 node, ObservableCollection<ChangeEntry> lstLC)
         {
-            string strQSegmentNum = ExtenXML.GetAttribute(node.Source, WorkspaceAttribute.SegmentNumber);
-            string strCode = ExtenXML.GetAttribute(node.Source, WorkspaceAttribute.ModuleCode);
+            string strQSegmentNum = ExtenXML.GetAttribute(node.Source(), WorkspaceAttribute.SegmentNumber);
+            string strCode = ExtenXML.GetAttribute(node.Source(), WorkspaceAttribute.ModuleCode);
 
             XmlNodeList lstNodes = mxmlAdmin.SelectNodes(GlobalConstants.SELECTREGIONADMINSTUDYCLIENTID);
             List<XmlNode> lstMatchingFiles = new List<XmlNode>();
@@ -1505,7 +1506,7 @@ namespace Prototype
 
                 string strModuleRef = ExtenXML.GetAttribute(xndSeqInfo.ParentNode, WorkspaceAttribute.SegmentNumber);
 
-                if (node.Mode == NodeLevel.Sequence)
+                if (node.Mode() == NodeLevel.Sequence)
                 {
                     if (TextOption.TextEquals(this.submissionInput.SubNumber, strModuleRef))
                     {
@@ -1623,9 +1624,9 @@ namespace Prototype
 
             ObservableCollection<ChangeEntry> obsvCrossRef = new ObservableCollection<ChangeEntry>();
 
-            if (leaf.NodeType == NodeKind.Document)
+            if (leaf.NodeType() == NodeKind.Document)
             {
-                string strHref = leaf.ImageSource;
+                string strHref = leaf.ImageSource();
 
                 if (!TextOption.IsEmpty(strHref))
                 {
@@ -1807,8 +1808,8 @@ namespace Prototype
         public void ChangeSequence(string targetSEQ)
         {
             RequestGenerator ctsh = new RequestGenerator(PrototypeModules.ViewerDataStore, PrototypeAction.GetTOCForTargetSeq, GlobalConstants.Blank);
-            ctsh.AddItem(RequestAttribute.ApplicationID, submissionInput.AppID);
-            ctsh.AddItem(RequestAttribute.SeqKey, targetSEQ);
+            ctsh.AddItem(Constants.Attributes.ApplicationId, submissionInput.AppID);
+            ctsh.AddItem(Constants.Attributes.SequenceNumber, targetSEQ);
 
             ResponseReader response = null;
 
@@ -1891,7 +1892,7 @@ namespace Prototype
                 sequenceSelector.Items.Clear();
 
                 RequestGenerator reqConstruct = new RequestGenerator(PrototypeModules.ClientViewer, PrototypeAction.GetLocalCopyList, GlobalConstants.Blank);
-                reqConstruct.AddItem(RequestAttribute.ApplicationID, submissionInput.AppID);
+                reqConstruct.AddItem(Constants.Attributes.ApplicationId, submissionInput.AppID);
                 reqConstruct.AddItem("ApplicationFolderPath", submissionInput.FolderPathApplication);
 
                 ResponseReader response = null;
@@ -1950,7 +1951,7 @@ namespace Prototype
 
             // Mode records which tree built the node, so the matching tab is brought forward.
             // Anything other than Sequence or Application is treated as the submission tree.
-            if (wsItem.Mode == NodeLevel.Sequence)
+            if (wsItem.Mode() == NodeLevel.Sequence)
             {
                 if (!wsItem.IsSelected)
                 {
@@ -1959,7 +1960,7 @@ namespace Prototype
                 }
                 sequenceTab.IsSelected = true;
             }
-            else if (wsItem.Mode == NodeLevel.Application)
+            else if (wsItem.Mode() == NodeLevel.Application)
             {
                 if (!wsItem.IsSelected)
                 {
@@ -1993,7 +1994,7 @@ namespace Prototype
 
             LoadLeafTreeItemInLocalCopyTree(wsItem);
 
-            if (wsItem.Mode == NodeLevel.Sequence)
+            if (wsItem.Mode() == NodeLevel.Sequence)
             {
                 if (!wsItem.IsSelected)
                 {
@@ -2002,7 +2003,7 @@ namespace Prototype
                 }
                 sequenceTab.IsSelected = true;
             }
-            else if (wsItem.Mode == NodeLevel.Application)
+            else if (wsItem.Mode() == NodeLevel.Application)
             {
                 if (!wsItem.IsSelected)
                 {
@@ -2030,7 +2031,7 @@ namespace Prototype
         /// </summary>
         private void LoadLeafTreeItemInLocalCopyTree(TreeNode2 wsItem)
         {
-            wsItem = wsItem.Owner;
+            wsItem = wsItem.Owner();
 
             while (wsItem != null)
             {
@@ -2039,7 +2040,7 @@ namespace Prototype
                     wsItem.IsExpanded = true;
                 }
 
-                wsItem = wsItem.Owner;
+                wsItem = wsItem.Owner();
             }
         }
 
@@ -2072,12 +2073,12 @@ namespace Prototype
         /// </summary>
         private void OpenMetaDataFile(TreeNode2 wsItem, bool bOpenDirect)
         {
-            string strHref = wsItem.ImageSource;
+            string strHref = wsItem.ImageSource();
 
             if (TextOption.IsEmpty(strHref))
                 return;
 
-            string strFolder = wsItem.ItemName;
+            string strFolder = wsItem.ItemName();
 
             if (TextOption.TextEquals(wsItem.FindSectionCode(), GlobalConstants.REGIONALSECTIONCODE))
             {
@@ -2101,12 +2102,12 @@ namespace Prototype
                     }
                     else
                     {
-                        LaunchFileInFileSystem(strPathTemp, false, wsItem.DisplayText);
+                        LaunchFileInFileSystem(strPathTemp, false, wsItem.DisplayText());
                     }
                 }
                 else
                 {
-                    LaunchFileInFileSystem(strPathTemp, false, wsItem.DisplayText);
+                    LaunchFileInFileSystem(strPathTemp, false, wsItem.DisplayText());
                 }
             }
             else
@@ -2127,11 +2128,11 @@ namespace Prototype
 
                 if (!bOpenDirect)
                 {
-                    LaunchFileInFileSystem(strFile, true, wsItem.DisplayText);
+                    LaunchFileInFileSystem(strFile, true, wsItem.DisplayText());
                 }
                 else
                 {
-                    LaunchFileInFileSystem(strFile, true, wsItem.DisplayText);
+                    LaunchFileInFileSystem(strFile, true, wsItem.DisplayText());
                 }
             }
         }
@@ -2209,7 +2210,7 @@ namespace Prototype
                 if (tvItem.Header is TreeNode2)
                 {
                     TreeNode2 wsitem = (TreeNode2)tvItem.Header;
-                    if (wsitem.NodeType == NodeKind.Document)
+                    if (wsitem.NodeType() == NodeKind.Document)
                     {
                         OpenMetaDataFile(wsitem, false);
                     }
@@ -2254,7 +2255,7 @@ namespace Prototype
         /// </summary>
         private ResponseReader ExecuteLocalCopyList(RequestReader request)
         {
-            string appPath = request.GetAttributeValue(RequestAttribute.ApplicationFolderPath);
+            string appPath = request.GetAttributeValue(Constants.Attributes.ApplicationFolder);
 
             eCTDQuery eCTD = new eCTDQuery();
 
@@ -2307,13 +2308,13 @@ namespace Prototype
                 htMenuItems[GlobalConstants.SEQPROPEXPANDMENUITEM].Visibility = Visibility.Visible;
                 htMenuItems[GlobalConstants.SEQPROPCOLLAPSEMENUITEM].Visibility = Visibility.Visible;
 
-                if (node.NodeType == NodeKind.Document)
+                if (node.NodeType() == NodeKind.Document)
                 {
                     htSeparators[GlobalConstants.SEQPROPMENUSEPARATOR].Visibility = Visibility.Visible;
                     htMenuItems[GlobalConstants.SEQPROPOPENFILEMENUITEM].Visibility = Visibility.Visible;
                 }
                 // The validator entry is offered only on the Root-typed node.
-                if (node.NodeType == NodeKind.Root)
+                if (node.NodeType() == NodeKind.Root)
                 {
                     htSeparators[GlobalConstants.VALIDATORMENUSEPARATOR].Visibility = Visibility.Visible;
                     htMenuItems[GlobalConstants.LOGREQUESTMENUTOOLSITEM].Visibility = Visibility.Visible;
@@ -2341,7 +2342,7 @@ namespace Prototype
                 htMenuItems[GlobalConstants.OPENDOCUMENTMENUITEM].Visibility = Visibility.Visible;
                 htMenuItems[GlobalConstants.OPENDOCUMENTCOLLAPSEMENUITEM].Visibility = Visibility.Visible;
 
-                if (node.NodeType == NodeKind.Document)
+                if (node.NodeType() == NodeKind.Document)
                 {
                     htSeparators[GlobalConstants.OPENFILEMENUSEPARATOR].Visibility = Visibility.Visible;
                     htMenuItems[GlobalConstants.OPENFILEDOCUMENTMENUITEM].Visibility = Visibility.Visible;
@@ -2372,7 +2373,7 @@ namespace Prototype
                 htMenuItems[GlobalConstants.CROSSREFEXPANDMENUITEM].Visibility = Visibility.Visible;
                 htMenuItems[GlobalConstants.CROSSREFCOLLAPSEMENUITEM].Visibility = Visibility.Visible;
 
-                if (node.NodeType == NodeKind.Document)
+                if (node.NodeType() == NodeKind.Document)
                 {
                     htSeparators[GlobalConstants.CROSSREFMENUSEPARATOR].Visibility = Visibility.Visible;
                     htMenuItems[GlobalConstants.CROSSREFOPENFILEMENUITEM].Visibility = Visibility.Visible;
@@ -2505,7 +2506,7 @@ namespace Prototype
                 if (iType == 1)
                 {
 
-                    string strConstructPath = wsItemLeaf.Hint;
+                    string strConstructPath = wsItemLeaf.Hint();
 
                     if (TextOption.TextEquals(strConstructPath, input))
                     {
@@ -2522,7 +2523,7 @@ namespace Prototype
                     {
                         if (input.Trim().Length > 0)
                         {
-                            string strConstructPath = PathOptions.Combine(submissionInput.FolderPathSequence, wsItemLeaf.ImageSource);
+                            string strConstructPath = PathOptions.Combine(submissionInput.FolderPathSequence, wsItemLeaf.ImageSource());
                             strConstructPath = PathOptions.GetPathKey(strConstructPath);
 
                             if (TextOption.TextEquals(strAppPath, strConstructPath) || TextOption.TextEquals(strSeqPath, strConstructPath))
