@@ -1,0 +1,68 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Prototype.Business.Model.Data;
+using Prototype.Data;
+using Prototype.Data.SysUser;
+using Xunit;
+
+namespace Prototype.Business.Tests
+{
+    public class DataLayerTests
+    {
+        // A fresh copy of the data store template the build made from the shipped schema.
+        private static IDatabase OpenDatastore()
+        {
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            File.Copy(Path.Combine(AppContext.BaseDirectory, "Data", "CommonData"), file);
+            IDatabase db = DatabaseFactory.GetDatabaseInstance(null, DatabaseProvider.MicrosoftAccess, DatabaseFactory.GetMSAccessConnectionURL(file));
+            db.OpenConnection();
+            return db;
+        }
+
+        [Fact]
+        public void InsertedUserLoadsByIdAndName()
+        {
+            IDatabase db = OpenDatastore();
+            DSUser users = new DSUser(db);
+
+            int rows = users.InsertRecord("U1", "jdoe", "secret", "Jane", "Doe", "j@x.org", "1", "QA", "Dr", "", true, "R1", true, false, true, "admin");
+            DSUser byId = users.Load("U1");
+            DSUser byName = users.LoadFromUserName("JDOE");
+
+            Assert.Equal(1, rows);
+            Assert.Equal("jdoe", byId.UserName);
+            Assert.Equal("Doe", byId.LastName);
+            Assert.True(byId.IsActive && byId.IsModulePub && byId.IsModuleView && !byId.IsModuleVal);
+            Assert.Equal(0, byId.PwdFailCounter);
+            Assert.NotNull(byId.CreatedTS);
+            Assert.Equal("U1", byName.UserID);
+            Assert.Null(users.Load("U2"));
+            db.CloseConnection();
+        }
+
+        [Fact]
+        public void FailedWorkRollsBackAndRelatedRecordsAreReported()
+        {
+            IDatabase db = OpenDatastore();
+            List<DatabaseParameter> app = new List<DatabaseParameter>();
+            app.Add(new DatabaseParameter("@id", "A1"));
+            db.Execute("INSERT INTO [Sys_APP] (AppID) VALUES (?)", app);
+
+            // A failed ExecuteWithTransaction rolls back, so the connection's next statement
+            // runs outside any transaction and is seen at once by another connection.
+            Exception duplicate = Assert.ThrowsAny<Exception>(() => db.ExecuteWithTransaction("INSERT INTO [Sys_APP] (AppID) VALUES (?)", app));
+            Assert.False(db.IsRelatedRecordsException(duplicate));
+            db.Execute("INSERT INTO [Sys_APPUSERS] (MapID, AppID) VALUES ('M1', @a)", app);
+            IDatabase other = db.GetDuplicateConnectionObject();
+            other.OpenConnection();
+            Assert.Equal("1", other.GetTableDataColumn("SELECT COUNT(*) FROM [Sys_APPUSERS]"));
+            other.CloseConnection();
+
+            Exception related = Assert.ThrowsAny<Exception>(() => db.ExecuteWithTransaction("DELETE FROM [Sys_APP] WHERE AppID = ?", app));
+            Assert.True(db.IsRelatedRecordsException(related));
+            Assert.Equal("A1", db.GetTableDataColumn("SELECT TOP 1 AppID FROM [Sys_APP]"));
+            db.CloseConnection();
+        }
+    }
+}
