@@ -9,9 +9,9 @@ namespace Prototype
 		/// Selection passed in by the owner; OK writes to these same objects, so the owner sees the
 		/// changes without copying back.
 		/// </summary>
-		private List<SequenceEntry> entries = null;
+		private List<SequenceInfo> entries = null;
 		private AdmManageSEQ manageWindow = null;
-		public AdmChooseMetadata(AdmManageSEQ owner, List<SequenceEntry> selectedEntries) : base()
+		public AdmChooseMetadata(AdmManageSEQ owner, List<SequenceInfo> selectedEntries) : base()
 		{
 			this.InitializeComponent();
 			this.Owner = owner;
@@ -30,7 +30,7 @@ namespace Prototype
 			bool allUnlocked = true;
 			for (int index = 0; index < this.entries.Count; index++)
 			{
-				SequenceEntry entry = this.entries[index];
+				SequenceInfo entry = this.entries[index];
 				allWritable = allWritable && entry.Writable;
 				allUnlocked = allUnlocked && !entry.Locked;
 			}
@@ -51,7 +51,7 @@ namespace Prototype
 			{
 				for (int index = 0; index < this.entries.Count; index++)
 				{
-					SequenceEntry entry = this.entries[index];
+					SequenceInfo entry = this.entries[index];
 					// Compared against true so an unset radio counts as false.
 					entry.Writable = (this.WritableRadio.IsChecked == new bool?(true));
 					entry.Locked = (this.LockedRadio.IsChecked == new bool?(true));

@@ -14,14 +14,14 @@ namespace Prototype
 		/// last server copy used for change detection and Revert.
 		/// </summary>
 		public bool HasChanges = false;
-		internal SettingsReader RuleSet = null;
+		internal AddressRuleSet RuleSet = null;
 		private CurstomDateTimeConverter dateTimeConverter = null;
 		public AdmFirewallSettings() : base()
 		{
 			this.InitializeComponent();
 			this.Owner = MainWindow.Instance;
 			this.ResizeMode = ResizeMode.NoResize;
-			this.RuleSet = new SettingsReader();
+			this.RuleSet = new AddressRuleSet();
 			this.dateTimeConverter = (CurstomDateTimeConverter)this.Resources["DateTimeConverter"];
 			this.Initialize();
 		}
@@ -103,7 +103,7 @@ namespace Prototype
 		{
 			if (this.PrimaryList.SelectedIndex < 0)
 			{
-				Notifier.ShowInformation("MSG_Firewall_Setting_1005");
+				MessageDialog.ShowInformation("MSG_Firewall_Setting_1005");
 			}
 			else
 			{
@@ -138,7 +138,7 @@ namespace Prototype
 		{
 			if (this.PrimaryList.SelectedIndex < 0)
 			{
-				Notifier.ShowInformation("MSG_Firewall_Setting_1005");
+				MessageDialog.ShowInformation("MSG_Firewall_Setting_1005");
 			}
 			else
 			{
@@ -173,7 +173,7 @@ namespace Prototype
 		{
 			if (this.SecondaryList.SelectedIndex < 0)
 			{
-				Notifier.ShowInformation("MSG_Firewall_Setting_1005");
+				MessageDialog.ShowInformation("MSG_Firewall_Setting_1005");
 			}
 			else
 			{
@@ -206,7 +206,7 @@ namespace Prototype
 		{
 			if (this.SecondaryList.SelectedIndex < 0)
 			{
-				Notifier.ShowInformation("MSG_Firewall_Setting_1005");
+				MessageDialog.ShowInformation("MSG_Firewall_Setting_1005");
 			}
 			else
 			{
@@ -312,7 +312,7 @@ namespace Prototype
 			this.RuleSet.InboundAddresses().Clear();
 			this.RuleSet.OutboundAddresses().Clear();
 			RequestGenerator request = new RequestGenerator(PrototypeModules.Adm_Client, PrototypeAction.Adm_Client_Firewall_Setting, "CMD_Firewall_Setting_000");
-			RequestSender sender = new RequestSender();
+			ServiceRequestHandler sender = new ServiceRequestHandler();
 			ResponseReader response = sender.SendRequest(request, true);
 			if (response.IsSuccess)
 			{
@@ -361,7 +361,7 @@ namespace Prototype
 			this.RequestButton.IsEnabled = false;
 			base.Cursor = Cursors.AppStarting;
 			RequestGenerator request = this.BuildRequest();
-			RequestSender requestSender = new RequestSender();
+			ServiceRequestHandler requestSender = new ServiceRequestHandler();
 			// On success the server reply reloads both copies; on failure Apply is enabled again
 			// so the same changes can be resent.
 			ResponseReader response = requestSender.SendRequest(request, true);

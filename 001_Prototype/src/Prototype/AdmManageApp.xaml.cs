@@ -276,7 +276,7 @@ namespace Prototype
                 repo.Text = XMLQuery.GetAttribute(node, "ClientDateTime");
                 // Each entry keeps the server time as Key and the client time as Text. Its
                 // friendly name joins the two with spaces and ends in a trailing space.
-                repo.SetFriendlyName(repo.Key + " " + repo.Text + " ");
+                repo.SetExtraText(repo.Key + " " + repo.Text + " ");
                 Model.GetServerDateTimes().Add(repo);
             }
         }

@@ -11,11 +11,7 @@ using System.Windows.Controls.Primitives;
 using System.Xml;
 
 using Prototype.Business.Model.Lib;
-using Prototype.Business.Model.Lib.DataTypes;
-using Prototype.Business.Model.Lib.Controller;
-using Prototype.Business.Model.Lib.Objects;
 using Prototype.Business.Model.Transport;
-using Prototype.Model;
 
 namespace Prototype
 {
@@ -233,7 +229,7 @@ namespace Prototype
                 item.Text = XMLQuery.GetAttribute(node, EPConstants.SPF_TEXT);
                 // The display text is the key, the parameter separator, the text and the directory
                 // constant joined in that order.
-                item.SetDisplayText(item.Key + EPConstants.SPF_PARAMETER_SEPARATOR + item.Text + EPConstants.SPF_DIRECTORY);
+                item.SetExtraText(item.Key + EPConstants.SPF_PARAMETER_SEPARATOR + item.Text + EPConstants.SPF_DIRECTORY);
 
                 this.DataModel.GetLookupItems().Add(item);
             }

@@ -8,16 +8,7 @@ using Prototype.Business.Model.Lib;
 using System.Windows.Controls;
 using Microsoft.Win32;
 
-using Prototype.Business.Model.Client.Gateway;
-using Prototype.Business.Model.Client.Gateway.Services.SQLCommand;
 
-using Prototype.Model.Client.Program;
-using Prototype.Model.Data;
-using Prototype.Business.Model.Application;
-using Prototype.Business.Model.Metadata;
-using Prototype.Business.Model.Responses;
-using Prototype.Model;
-using Prototype.Business.Model.Gateway.Services.WCF;
 
 using Prototype.Business.Model.Transport;
 

@@ -15,14 +15,14 @@ namespace Prototype
         /// window.
         /// </summary>
         public Boolean HasChanges = false;
-        internal SettingsReader Model = null;
+        internal AddressRuleSet Model = null;
         CurstomDateTimeConverter csdt = null;
         public AdmUserManagement()
         {
             InitializeComponent();
             this.Owner = MainWindow.Instance;
             this.ResizeMode = ResizeMode.NoResize;
-            this.Model = new SettingsReader();
+            this.Model = new AddressRuleSet();
             this.csdt = (CurstomDateTimeConverter)this.Resources[CD.stf];
             LoadComponents();
         }
@@ -71,7 +71,7 @@ namespace Prototype
             this.Model.GF_GET_ListOf_UserGroups().Clear();
             this.Model.GF_GET_ListOf_Users().Clear();
             RequestGenerator _reqResponse = new RequestGenerator(PrototypeModules._CommonDataServices, PrototypeAction._Create, CD.gusr);
-            RequestSender _execDet = new RequestSender();
+            ServiceRequestHandler _execDet = new ServiceRequestHandler();
             ResponseReader _responseData = _execDet.SendRequest(_reqResponse, true);
             if (_responseData.IsSuccess == true)
             {
@@ -96,7 +96,7 @@ namespace Prototype
             UserGroupsGrid.ItemsSource = this.Model.GF_GET_ListOf_UserGroups();
             UsersGrid.ItemsSource = this.Model.GF_GET_ListOf_Users();
             // The key list, business-area groups, roles and user groups are parsed before users,
-            // so every lookup table on Model is already filled when each UserEntry is built with
+            // so every lookup table on Model is already filled when each UserRecord is built with
             // that Model.
             GF_Parse_Key(_responseKey);
             GF_Parse_DataCur1(_DataCur1);
@@ -134,7 +134,7 @@ namespace Prototype
             for (int i = 0; i < _TS.ChildNodes.Count; i++)
             {
                 XmlNode _TBL = _TS.ChildNodes[i];
-                UserEntry _SUser = new UserEntry(_TBL, this.Model);
+                UserRecord _SUser = new UserRecord(_TBL, this.Model);
                 this.Model.GF_GET_ListOf_Users().Add(_SUser);
             }
         }
@@ -149,7 +149,7 @@ namespace Prototype
             for (int i = 0; i < _TS.ChildNodes.Count; i++)
             {
                 XmlNode _TBL = _TS.ChildNodes[i];
-                UserGroup _SURGroup = new UserGroup(_TBL);
+                SequenceGroup _SURGroup = new SequenceGroup(_TBL);
                 this.Model.GF_GET_ListOf_UserGroups().Add(_SURGroup);
                 this.Model.HashUserGroupName.Add(_SURGroup.GetId().ToLower().Trim(), _SURGroup.GroupName);
             }
@@ -253,7 +253,7 @@ namespace Prototype
             // safely even if a button is enabled while nothing is selected.
             if (BusinessAreaGroupsGrid.SelectedItem == null)
             {
-                Notifier.ShowInformation(CD.NoItemToView);
+                MessageDialog.ShowInformation(CD.NoItemToView);
                 return;
             }
             SectionGroup _SBAGroup = (SectionGroup)BusinessAreaGroupsGrid.SelectedItem;
@@ -264,7 +264,7 @@ namespace Prototype
         {
             if (RolesGrid.SelectedItem == null)
             {
-                Notifier.ShowInformation(CD.NoItemToView);
+                MessageDialog.ShowInformation(CD.NoItemToView);
                 return;
             }
             RolePermission _SRole = (RolePermission)RolesGrid.SelectedItem;
@@ -275,15 +275,15 @@ namespace Prototype
         {
             if (UserGroupsGrid.SelectedItem == null)
             {
-                Notifier.ShowInformation(CD.NoItemToView);
+                MessageDialog.ShowInformation(CD.NoItemToView);
                 return;
             }
-            UserGroup _SUL = (UserGroup)UserGroupsGrid.SelectedItem;
+            SequenceGroup _SUL = (SequenceGroup)UserGroupsGrid.SelectedItem;
             // The group's key is fetched from the service first and stored on the selected item.
             // The edit dialog opens only if that request succeeds; otherwise nothing is shown.
             RequestGenerator _reqResponse = new RequestGenerator(PrototypeModules._CommonDataServices, PrototypeAction._Create, CD.gusgi);
             _reqResponse.AddItem(CD.gusg_GroupID, _SUL.GetId());
-            RequestSender _execDet = new RequestSender();
+            ServiceRequestHandler _execDet = new ServiceRequestHandler();
             ResponseReader _responseData = _execDet.SendRequest(_reqResponse, true);
             if (_responseData.IsSuccess == true)
             {
@@ -296,10 +296,10 @@ namespace Prototype
         {
             if (UsersGrid.SelectedItem == null)
             {
-                Notifier.ShowInformation(CD.NoItemToView);
+                MessageDialog.ShowInformation(CD.NoItemToView);
                 return;
             }
-            UserEntry _SUser = (UserEntry)UsersGrid.SelectedItem;
+            UserRecord _SUser = (UserRecord)UsersGrid.SelectedItem;
             DlgAddEditUser _DlgAddEditUAcc = new DlgAddEditUser(this, _SUser);
             _DlgAddEditUAcc.ShowDialog();
         }
@@ -309,14 +309,14 @@ namespace Prototype
             String _DeleteWarn = null;
             if (RolesGrid.SelectedItem == null)
             {
-                Notifier.ShowInformation(CD.NoItemToView);
+                MessageDialog.ShowInformation(CD.NoItemToView);
                 return;
             }
             _SUser = (RolePermission)RolesGrid.SelectedItem;
             // The confirmation text is built from the message constants with the item's name
             // placed between them.
             _DeleteWarn = CD.UserRoleDel_W01 + _SUser.RoleName + CD.OnetimeResume;
-            if (Notifier.ConfirmYesNo(_DeleteWarn) == true)
+            if (MessageDialog.ConfirmYesNo(_DeleteWarn) == true)
             {
                 GF_RemoveRole(_SUser);
             }
@@ -329,7 +329,7 @@ namespace Prototype
             {
                 RequestGenerator _reqResponse = new RequestGenerator(PrototypeModules._CommonDataServices, PrototypeAction._Delete, CD.grls);
                 _reqResponse.AddItem(CD.gusg_Key, _SUser.GetRoleId());
-                RequestSender _transDet = new RequestSender();
+                ServiceRequestHandler _transDet = new ServiceRequestHandler();
                 ResponseReader _reqData = _transDet.SendRequest(_reqResponse, true);
                 if (_reqData.IsSuccess == true)
                 {
@@ -354,12 +354,12 @@ namespace Prototype
             String _DeleteWarn = null;
             if (BusinessAreaGroupsGrid.SelectedItem == null)
             {
-                Notifier.ShowInformation(CD.NoItemToView);
+                MessageDialog.ShowInformation(CD.NoItemToView);
                 return;
             }
             _SBAGroup = (SectionGroup)BusinessAreaGroupsGrid.SelectedItem;
             _DeleteWarn = CD.BAGroupDel_W01 + _SBAGroup.GroupName + CD.OnetimeResume;
-            if (Notifier.ConfirmYesNo(_DeleteWarn) == true)
+            if (MessageDialog.ConfirmYesNo(_DeleteWarn) == true)
             {
                 GF_RemoveBAGroup(_SBAGroup);
             }
@@ -372,7 +372,7 @@ namespace Prototype
             {
                 RequestGenerator _reqResponse = new RequestGenerator(PrototypeModules._CommonDataServices, PrototypeAction._Delete, CD.gbagd);
                 _reqResponse.AddItem(CD.gusg_GroupID, _SBAGroup.GetSectionId());
-                RequestSender _transDet = new RequestSender();
+                ServiceRequestHandler _transDet = new ServiceRequestHandler();
                 ResponseReader _reqData = _transDet.SendRequest(_reqResponse, true);
                 if (_reqData.IsSuccess == true)
                 {
@@ -390,21 +390,21 @@ namespace Prototype
         }
         private void mnuUserGrpsDel_Click(System.Object sender, System.Windows.RoutedEventArgs e)
         {
-            UserGroup _SUser = null;
+            SequenceGroup _SUser = null;
             String _DeleteWarn = null;
             if (UserGroupsGrid.SelectedItem == null)
             {
-                Notifier.ShowInformation(CD.NoItemToView);
+                MessageDialog.ShowInformation(CD.NoItemToView);
                 return;
             }
-            _SUser = (UserGroup)UserGroupsGrid.SelectedItem;
+            _SUser = (SequenceGroup)UserGroupsGrid.SelectedItem;
             _DeleteWarn = CD.UserGroupsDel_W01 + _SUser.GroupName + CD.OnetimeResume;
-            if(Notifier.ConfirmYesNo(_DeleteWarn) == true)
+            if(MessageDialog.ConfirmYesNo(_DeleteWarn) == true)
             {
                 GF_RemoveUSERGROUPS(_SUser);
             }
         }
-        private void GF_RemoveUSERGROUPS(UserGroup _SUser)
+        private void GF_RemoveUSERGROUPS(SequenceGroup _SUser)
         {
             DeleteBusinessAreaGroupButton.IsEnabled = false;
             this.Cursor = System.Windows.Input.Cursors.AppStarting;
@@ -412,7 +412,7 @@ namespace Prototype
             {
                 RequestGenerator _reqResponse = new RequestGenerator(PrototypeModules._CommonDataServices, PrototypeAction._Delete, CD.gusgd);
                 _reqResponse.AddItem(CD.gusg_Key, _SUser.GetId());
-                RequestSender _transDet = new RequestSender();
+                ServiceRequestHandler _transDet = new ServiceRequestHandler();
                 ResponseReader _reqData = _transDet.SendRequest(_reqResponse, true);
                 if (_reqData.IsSuccess == true)
                 {
@@ -430,44 +430,44 @@ namespace Prototype
         }
         private void mnuUserDel_Click(System.Object sender, System.Windows.RoutedEventArgs e)
         {
-            UserEntry _SUser = null;
+            UserRecord _SUser = null;
             String _DeleteWarn = null;
             if (UsersGrid.SelectedItem == null)
             {
-                Notifier.ShowInformation(CD.NoItemToView);
+                MessageDialog.ShowInformation(CD.NoItemToView);
                 return;
             }
-            _SUser = (UserEntry)UsersGrid.SelectedItem;
+            _SUser = (UserRecord)UsersGrid.SelectedItem;
             // The signed-in user cannot delete their own account. The ids are compared with
             // TextOption.TextEquals.
             if(TextOption.TextEquals(_SUser.GetUserId(), Prototype.Business.Model.Transport.ActiveSession.Instance.Session.UserID))
             {
-                Notifier.ShowInformation(CD.UserAccessDel_W02);
+                MessageDialog.ShowInformation(CD.UserAccessDel_W02);
                 return;
             }
             _DeleteWarn = CD.UserAccessDel_W1 + _SUser.UserName + CD.OnetimeResume;
-            if (Notifier.ConfirmYesNo(_DeleteWarn) == true)
+            if (MessageDialog.ConfirmYesNo(_DeleteWarn) == true)
             {
                 GF_RemoveUSERACC(_SUser);
             }
         }
         private void mnuUserInActive_Click(System.Object sender, System.Windows.RoutedEventArgs e)
         {
-            UserEntry _SUser = null;
+            UserRecord _SUser = null;
             String _InActiveWarn = null;
             if (UsersGrid.SelectedItem == null)
             {
-                Notifier.ShowInformation(CD.NoItemToView);
+                MessageDialog.ShowInformation(CD.NoItemToView);
                 return;
             }
-            _SUser = (UserEntry)UsersGrid.SelectedItem;
+            _SUser = (UserRecord)UsersGrid.SelectedItem;
             _InActiveWarn = CD.UserAccessInActive_W1 + _SUser.UserName + CD.OnetimeResume;
-            if (Notifier.ConfirmYesNo(_InActiveWarn) == true)
+            if (MessageDialog.ConfirmYesNo(_InActiveWarn) == true)
             {
                 GF_InActivateUSERACC(_SUser);
             }
         }
-        private void GF_RemoveUSERACC(UserEntry _SUser)
+        private void GF_RemoveUSERACC(UserRecord _SUser)
         {
             DeleteBusinessAreaGroupButton.IsEnabled = false;
             this.Cursor = System.Windows.Input.Cursors.AppStarting;
@@ -475,7 +475,7 @@ namespace Prototype
             {
                 RequestGenerator _reqResponse = new RequestGenerator(PrototypeModules._CommonDataServices, PrototypeAction._Delete, CD.gus);
                 _reqResponse.AddItem(CD.gusg_Key, _SUser.GetUserId());
-                RequestSender _transDet = new RequestSender();
+                ServiceRequestHandler _transDet = new ServiceRequestHandler();
                 ResponseReader _reqData = _transDet.SendRequest(_reqResponse, true);
                 if (_reqData.IsSuccess == true)
                 {
@@ -491,7 +491,7 @@ namespace Prototype
                 DeleteBusinessAreaGroupButton.IsEnabled = true;
             }
         }
-        private void GF_InActivateUSERACC(UserEntry _SUser)
+        private void GF_InActivateUSERACC(UserRecord _SUser)
         {
             DeleteBusinessAreaGroupButton.IsEnabled = false;
             this.Cursor = System.Windows.Input.Cursors.AppStarting;
@@ -499,7 +499,7 @@ namespace Prototype
             {
                 RequestGenerator _reqResponse = new RequestGenerator(PrototypeModules._CommonDataServices, PrototypeAction._Update, CD.gusi);
                 _reqResponse.AddItem(CD.gusg_Key, _SUser.GetUserId());
-                RequestSender _transDet = new RequestSender();
+                ServiceRequestHandler _transDet = new ServiceRequestHandler();
                 ResponseReader _reqData = _transDet.SendRequest(_reqResponse, true);
                 if (_reqData.IsSuccess == true)
                 {
@@ -507,7 +507,7 @@ namespace Prototype
                     {
                         // The return inside the try still runs the finally block, so the cursor
                         // and button state are restored on this path too.
-                        Notifier.ShowInformation(CD.UserAccessInActive_W2);
+                        MessageDialog.ShowInformation(CD.UserAccessInActive_W2);
                         return;
                     }
                 }

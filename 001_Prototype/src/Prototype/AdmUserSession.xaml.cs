@@ -10,14 +10,14 @@ namespace Prototype
     public partial class AdmUserSession : Window
     {
         public Boolean HasChanges = false;
-        internal SettingsReader Model = null;
+        internal AddressRuleSet Model = null;
         CurstomDateTimeConverter dt = null;
         public AdmUserSession()
         {
             InitializeComponent();
             this.Owner = MainWindow.Instance;
             this.ResizeMode = ResizeMode.NoResize;
-            this.Model = new SettingsReader();
+            this.Model = new AddressRuleSet();
             this.dt = (CurstomDateTimeConverter)this.Resources[CD.stf];
             LoadComponents();
         }
@@ -38,7 +38,7 @@ namespace Prototype
             // Terminate stays disabled after a reload until a row is selected again.
             this.TerminateSessionButton.IsEnabled = false; 
             RequestGenerator _reqResponse = new RequestGenerator(PrototypeModules._CommonDataServices, PrototypeAction._Create, CD.gussm);
-            RequestSender _execDet = new RequestSender();
+            ServiceRequestHandler _execDet = new ServiceRequestHandler();
             ResponseReader _responseData = _execDet.SendRequest(_reqResponse, true);
             if (_responseData.IsSuccess == true)
             {
@@ -84,18 +84,18 @@ namespace Prototype
                 // Exactly one session must be selected before a session can be terminated.
                 if (SessionsGrid.SelectedItems.Count != 1)
                 {
-                    Notifier.ShowInformation(CD.UseTerminate_W3);
+                    MessageDialog.ShowInformation(CD.UseTerminate_W3);
                     return;
                 }
                 UserSession _SLoginSession = (UserSession)SessionsGrid.SelectedItems[0] ;
                 // The signed-in user cannot end their own session.
                 if (TextOption.TextEquals(_SLoginSession.GetUserId(), Prototype.Business.Model.Transport.ActiveSession.Instance.Session.UserID))
                 {
-                    Notifier.ShowInformation(CD.UserTerminate_W2);
+                    MessageDialog.ShowInformation(CD.UserTerminate_W2);
                     return;
                 }
                 String _DeleteWarn = CD.UseTerminate_W1 + _SLoginSession.UserName + CD.OnetimeResume;
-                Boolean _isSuccess = Notifier.ConfirmYesNo(_DeleteWarn);
+                Boolean _isSuccess = MessageDialog.ConfirmYesNo(_DeleteWarn);
                 if (_isSuccess == true)
                 {
                     GF_RemoveSession(_SLoginSession);
@@ -130,7 +130,7 @@ namespace Prototype
             _reqResponse.AddItem(CD.gssm_SessionID, _SLoginSession.GetUserId());
             _reqResponse.AddItem(CD.gssm_UserName, _SLoginSession.UserName);
             _reqResponse.AddItem(CD.gssm_ComputerName, _SLoginSession.GetComputerName());
-            RequestSender _execDet = new RequestSender();
+            ServiceRequestHandler _execDet = new ServiceRequestHandler();
             ResponseReader _responseData = _execDet.SendRequest(_reqResponse, true);
             if (_responseData.IsSuccess == true)
             {

@@ -1,4 +1,3 @@
-using Prototype.Business.Model.BusinessEntity;
 using Prototype.Business.Model.Config;
 using Prototype.Business.Model.Lib;
 using Prototype.Business.Model.Transport;
@@ -371,7 +370,7 @@ namespace Prototype
         #region PRIVATE METHODS
         private RequestGenerator GenerateRequest()
         {
-            RequestGenerator adr = new RequestGenerator(PrototypeModules.Admin, PrototypeAction.SetSupplyChainPartnersGroup, Session.CurrentSessionId);
+            RequestGenerator adr = new RequestGenerator(PrototypeModules.Admin, PrototypeAction.SetSupplyChainPartnersGroup, ActiveSession.Instance.Session.SessionID);
             string supplyChainIds = string.Empty;
 
             for (int i = 0; i < currSelectedBaList.Count; ++i)

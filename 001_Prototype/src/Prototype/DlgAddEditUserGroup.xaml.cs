@@ -19,11 +19,11 @@ namespace Prototype
         /// test to choose its mode. The two collections are the lists bound to the member and
         /// available list boxes.
         /// </summary>
-        UserGroup _admGrp = null;
+        SequenceGroup _admGrp = null;
         AdmUserManagement _MW = null;
-        ObservableCollection<UserEntry> _ResourceUnassigned = null;
-        ObservableCollection<UserEntry> _ResourceAssigned = null;
-        public DlgAddEditUserGroup(AdmUserManagement ownerWindow, UserGroup gp)
+        ObservableCollection<UserRecord> _ResourceUnassigned = null;
+        ObservableCollection<UserRecord> _ResourceAssigned = null;
+        public DlgAddEditUserGroup(AdmUserManagement ownerWindow, SequenceGroup gp)
         {
             InitializeComponent();
             this.Owner = ownerWindow;
@@ -31,8 +31,8 @@ namespace Prototype
 
             _admGrp = gp;
             _MW = ownerWindow;
-            _ResourceUnassigned = new ObservableCollection<UserEntry>();
-            _ResourceAssigned = new ObservableCollection<UserEntry>();
+            _ResourceUnassigned = new ObservableCollection<UserRecord>();
+            _ResourceAssigned = new ObservableCollection<UserRecord>();
 
             bool bAdd = _admGrp == null;
             if (bAdd == true)
@@ -64,7 +64,7 @@ namespace Prototype
                 }
 
                 var req = BuildModificationRequest();
-                RequestSender srv = new RequestSender();
+                ServiceRequestHandler srv = new ServiceRequestHandler();
                 ResponseReader resp = srv.SendRequest(req, true);
                 if (resp.IsSuccess == true)
                 {
@@ -104,7 +104,7 @@ namespace Prototype
             // _ResourceAssigned.
             for (int i = 0; i < _ResourceAssigned.Count; i++)
             {
-                UserEntry rs = _ResourceAssigned[i];
+                UserRecord rs = _ResourceAssigned[i];
                 req.AddItem("resource" + i.ToString(), rs.GetUserId());
             }
             req.AddItem("resourceCount", _ResourceAssigned.Count.ToString());
@@ -127,7 +127,7 @@ namespace Prototype
                 // A new group takes the id the server assigned and is appended to the owner's
                 // group list.
                 string sGrpId = resp.GetAttributeValue("grpId");
-                UserGroup gp = new UserGroup(sGrpId, sGrpName, sDesc);
+                SequenceGroup gp = new SequenceGroup(sGrpId, sGrpName, sDesc);
                 _MW.Model.GetGroups().Add(gp);
             }
             else
@@ -147,7 +147,7 @@ namespace Prototype
             bool b = GroupNameTextBox.Text.Trim().Length <= 0;
             if (b == true)
             {
-                Notifier.ShowInformation("Please enter a unique name for the group first");
+                MessageDialog.ShowInformation("Please enter a unique name for the group first");
                 GroupNameTextBox.Focus();
                 rv = false;
             }
@@ -165,7 +165,7 @@ namespace Prototype
             RemoveAllButton.IsEnabled = false;
             RemoveButton.IsEnabled = false;
 
-            ObservableCollection<UserEntry> main = _MW.Model.GetUsers();
+            ObservableCollection<UserRecord> main = _MW.Model.GetUsers();
             string sGrpResources = string.Empty;
 
             bool bEdit = _admGrp != null;
@@ -185,7 +185,7 @@ namespace Prototype
             }
             for (int i = 0; i < main.Count; i++)
             {
-                UserEntry rsr = main[i];
+                UserRecord rsr = main[i];
                 // The user id is lowercased and trimmed before it is looked up in the key.
                 string rID = (rsr.GetUserId()).ToLower().Trim();
                 string sFind = "|" + rID + "|";
@@ -266,10 +266,10 @@ namespace Prototype
             // The member list is rebuilt from the full user list, so it keeps the model's order
             // rather than the previous order.
             _ResourceAssigned.Clear();
-            ObservableCollection<UserEntry> main = _MW.Model.GetUsers();
+            ObservableCollection<UserRecord> main = _MW.Model.GetUsers();
             for (int i = 0; i < main.Count; i++)
             {
-                UserEntry rsr = main[i];
+                UserRecord rsr = main[i];
                 _ResourceAssigned.Add(rsr);
             }
             _ResourceUnassigned.Clear();
@@ -279,10 +279,10 @@ namespace Prototype
         private void OnRemoveAllButtonClick(object sender, RoutedEventArgs e)
         {
             _ResourceUnassigned.Clear();
-            ObservableCollection<UserEntry> main = _MW.Model.GetUsers();
+            ObservableCollection<UserRecord> main = _MW.Model.GetUsers();
             for (int i = 0; i < main.Count; i++)
             {
-                UserEntry rsr = main[i];
+                UserRecord rsr = main[i];
                 _ResourceUnassigned.Add(rsr);
             }
             _ResourceAssigned.Clear();
@@ -295,38 +295,38 @@ namespace Prototype
             bool b = MemberListBox.SelectedItems.Count <= 0;
             if (b == true)
             {
-                Notifier.ShowInformation("You need to first select some resources, please do so first");
+                MessageDialog.ShowInformation("You need to first select some resources, please do so first");
                 MemberListBox.Focus();
             }
             else
             {
                 // The selection is copied first, because removing items from the bound collection
                 // changes SelectedItems while it is being read.
-                List<UserEntry> toBeRemoved = new List<UserEntry>();
+                List<UserRecord> toBeRemoved = new List<UserRecord>();
                 for (int i = 0; i < MemberListBox.SelectedItems.Count; i++)
                 {
-                    UserEntry res = (UserEntry) MemberListBox.SelectedItems[i];
+                    UserRecord res = (UserRecord) MemberListBox.SelectedItems[i];
                     toBeRemoved.Add(res);
                 }
                 for (int i = 0; i < toBeRemoved.Count; i++)
                 {
-                    UserEntry res = toBeRemoved[i];
+                    UserRecord res = toBeRemoved[i];
                     _ResourceAssigned.Remove(res);
                 }
                 // toBeRemoved is reused as the set of users that belong in the available list: the
                 // just-removed ones plus those already there.
                 for (int i = 0; i < _ResourceUnassigned.Count; i++)
                 {
-                    UserEntry res = _ResourceUnassigned[i];
+                    UserRecord res = _ResourceUnassigned[i];
                     toBeRemoved.Add(res);
                 }
                 // The available list is rebuilt by walking the full user list, so it stays in
                 // model order. Users missing from the model are dropped.
                 _ResourceUnassigned.Clear();
-                ObservableCollection<UserEntry> main = _MW.Model.GetUsers();
+                ObservableCollection<UserRecord> main = _MW.Model.GetUsers();
                 for (int i = 0; i < main.Count; i++)
                 {
-                    UserEntry mainRes = main[i];
+                    UserRecord mainRes = main[i];
                     bool bAdd = toBeRemoved.Contains(mainRes);
                     if (bAdd == true)
                     {
@@ -342,37 +342,37 @@ namespace Prototype
             bool b = AvailableListBox.SelectedItems.Count <= 0;
             if (b == true)
             {
-                Notifier.ShowInformation("You need to first select some resources, please do so first");
+                MessageDialog.ShowInformation("You need to first select some resources, please do so first");
                 AvailableListBox.Focus();
             }
             else
             {
                 // The selection is copied before removal for the same reason as in
                 // OnRemoveResourceFromGroup.
-                List<UserEntry> toBeRemoved = new List<UserEntry>();
+                List<UserRecord> toBeRemoved = new List<UserRecord>();
                 for (int i = 0; i < AvailableListBox.SelectedItems.Count; i++)
                 {
-                    UserEntry res = (UserEntry)AvailableListBox.SelectedItems[i];
+                    UserRecord res = (UserRecord)AvailableListBox.SelectedItems[i];
                     toBeRemoved.Add(res);
                 }
                 for (int i = 0; i < toBeRemoved.Count; i++)
                 {
-                    UserEntry res = toBeRemoved[i];
+                    UserRecord res = toBeRemoved[i];
                     _ResourceUnassigned.Remove(res);
                 }
                 // toBeRemoved now collects everyone who should be a member: the newly selected
                 // users plus the existing members.
                 for (int i = 0; i < _ResourceAssigned.Count; i++)
                 {
-                    UserEntry res = _ResourceAssigned[i];
+                    UserRecord res = _ResourceAssigned[i];
                     toBeRemoved.Add(res);
                 }
                 // The members are rebuilt in model order from the full user list.
                 _ResourceAssigned.Clear();
-                ObservableCollection<UserEntry> main = _MW.Model.GetUsers();
+                ObservableCollection<UserRecord> main = _MW.Model.GetUsers();
                 for (int i = 0; i < main.Count; i++)
                 {
-                    UserEntry mainRes = main[i];
+                    UserRecord mainRes = main[i];
                     bool bAdd = toBeRemoved.Contains(mainRes);
                     if (bAdd == true)
                     {

@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 
 using Prototype.Business.Model.Lib;
-using Prototype.Business.Model.State;
 using Prototype.Business.Model.Transport;
 
 namespace Prototype

@@ -8,8 +8,6 @@ using System.Windows.Input;
 using System.Xml;
 using System.Collections.ObjectModel;
 
-using Prototype.Business.Model.Settings;
-using Prototype.Business.Model.DataUser;
 using Prototype.Business.Model.Lib;
 using Prototype.Business.Model.Transport;
 using Prototype.Business.Model.Config;

@@ -3,7 +3,6 @@ using System.CodeDom.Compiler;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
-using Prototype.Business.Model.Code.Security;
 using Prototype.Business.Model.Lib;
 using Prototype.Business.Model.Transport;
 
