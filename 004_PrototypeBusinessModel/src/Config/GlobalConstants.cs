@@ -20,6 +20,8 @@ namespace Prototype.Business.Model.Config
         public static string appTitleDetailsDesktopEdition = "Northwind Research Standards Compliance Validator";
         public static string appTitleDetailsServerEdition = "Northwind Research Standards Compliance Validation Server";
         public static string appShortFolder = "CYLEBEX";
+        public static string applyUserAccessMandatoryMsg = "Please select a role.";
+        public static string applyStagingMandatoryMsg = "Please select a staging area.";
 
         public static bool IsDesktopValidator = true;
 
