@@ -102,3 +102,7 @@ CREATE TABLE sys_lck_excipient (lck_value TEXT(255) PRIMARY KEY);
 CREATE TABLE sys_lck_indication (lck_value TEXT(255) PRIMARY KEY);
 CREATE TABLE sys_lck_dosage (lck_value TEXT(255) PRIMARY KEY);
 CREATE TABLE sys_lck_manufacturer (lck_value TEXT(255) PRIMARY KEY);
+
+CREATE TABLE DSMessage (MessageID TEXT(64) PRIMARY KEY, MessageCounter INTEGER, MessageType TEXT(64), Subject TEXT(255), MessageBody MEMO,
+    UserName TEXT(255), ActivityTime DATETIME, EntityType TEXT(64), EntityID TEXT(64), EntityInfo MEMO);
+CREATE TABLE DSMessageUser (MessageID TEXT(64), UserID TEXT(64), IsRead TEXT(1));
