@@ -88,21 +88,6 @@ INSERT INTO MSysQueries (Name, SQL) VALUES ('usp_UpdateSysUserIsLocked', 'UPDATE
 INSERT INTO MSysQueries (Name, SQL) VALUES ('usp_UpdateSysUserIsExpired', 'UPDATE SysUser SET IsExpired = ''Y'', IsActive = @IsActive WHERE UserID = @UserID');
 INSERT INTO MSysQueries (Name, SQL) VALUES ('usp_DeleteSysUser', 'DELETE FROM SysUser WHERE UserID = @UserID');
 
-CREATE TABLE sys_firewall (fw_index INTEGER PRIMARY KEY, fw_type TEXT(16), fw_value TEXT(64), created_ts DATETIME, created_by TEXT(255));
-
-CREATE TABLE sys_product (product_id TEXT(64) PRIMARY KEY, product_name TEXT(255), created_ts DATETIME, created_by TEXT(255),
-    modified_ts DATETIME, modified_by TEXT(255));
-
-CREATE TABLE sys_indication (ind_id TEXT(64) PRIMARY KEY, ind_name TEXT(255), created_ts DATETIME, created_by TEXT(255),
-    modified_ts DATETIME, modified_by TEXT(255));
-
-CREATE TABLE sys_lck_product (lck_value TEXT(255) PRIMARY KEY);
-CREATE TABLE sys_lck_substance (lck_value TEXT(255) PRIMARY KEY);
-CREATE TABLE sys_lck_excipient (lck_value TEXT(255) PRIMARY KEY);
-CREATE TABLE sys_lck_indication (lck_value TEXT(255) PRIMARY KEY);
-CREATE TABLE sys_lck_dosage (lck_value TEXT(255) PRIMARY KEY);
-CREATE TABLE sys_lck_manufacturer (lck_value TEXT(255) PRIMARY KEY);
-
 CREATE TABLE DSMessage (MessageID TEXT(64) PRIMARY KEY, MessageCounter INTEGER, MessageType TEXT(64), Subject TEXT(255), MessageBody MEMO,
     UserName TEXT(255), ActivityTime DATETIME, EntityType TEXT(64), EntityID TEXT(64), EntityInfo MEMO);
 CREATE TABLE DSMessageUser (MessageID TEXT(64), UserID TEXT(64), IsRead TEXT(1));
