@@ -1188,7 +1188,7 @@ sealed class BackboneProcessor: IDisposable
             {
                 if (leaf.Attributes.GetNamedItem(StringTable.Get(1595426441)) == null)
                 {
-                    NodeCleaner.Clean(leaf);
+                    NodeCleaner.SetNodeKey(leaf);
                 }
             }
 
