@@ -58,7 +58,7 @@ internal sealed class CodeCatalog
 			string tip = skuType + GlobalText.FORMAT_DASH + skuDescs[skuType] + GlobalText.FORMAT_PERIOD;
 
 			LookupItem option = new LookupItem(skuType, skuType, tip);
-			option.ToolTip(tip);
+			option.SetText(tip);
 			optionTypes.Add(option);
 		}
 		return optionTypes;

@@ -1,4 +1,3 @@
-using Prototype.Model.Model.Submissions;
 using Prototype.Business.Model.Config;
 using Prototype.Business.Model.Lib;
 using Prototype.Business.Model.Transport;
@@ -85,7 +84,7 @@ namespace Prototype
                 string favName = NameTextBox.Text.Trim();
                 if (favName.Length <= 0)
                 {
-                    Notifier.ShowWarning("You need to enter some text name for this favourite");
+                    MessageDialog.ShowWarning("You need to enter some text name for this favourite");
                     NameTextBox.Focus();
                     return;
                 }
@@ -98,7 +97,7 @@ namespace Prototype
                     bool bSkip = _editfav != null;
                     if (bSkip == true)
                     {
-                        bool b = Prototype.Business.Model.Lib.TextOption.TextEquals(fav.GetFavouriteID(), _editfav.GetFavouriteID());
+                        bool b = Prototype.Business.Model.Lib.TextOption.TextEquals(fav.GetIdentifier(), _editfav.GetIdentifier());
                         if (b == true)
                         {
                             continue;
@@ -118,7 +117,7 @@ namespace Prototype
                 if (bFound == true)
                 {
                     string s = "Warning: This name exists already, are you sure you wish to use this?";
-                    bool b = Notifier.ConfirmYesNo(s);
+                    bool b = MessageDialog.ConfirmYesNo(s);
                     if (b == false)
                     {
                         return;
@@ -154,7 +153,7 @@ namespace Prototype
             req.AddItem("subNo", _linkedSub.SubNumber);
             req.AddItem("favName", name);
 
-            RequestSender server = new RequestSender();
+            ServiceRequestHandler server = new ServiceRequestHandler();
             ResponseReader resp = server.SendRequest(req, true);
             bool bSuccess = resp.IsSuccess;
 
@@ -168,10 +167,10 @@ namespace Prototype
         void UpdateFavouriteOnServer(string name)
         {
             RequestGenerator req = new RequestGenerator(PrototypeModules.PACKAGES, PrototypeAction.MODIFY, "ModifyFavourite");
-            req.AddItem("favId", _editfav.GetFavouriteID());
+            req.AddItem("favId", _editfav.GetIdentifier());
             req.AddItem("favName", name);
 
-            RequestSender server = new RequestSender();
+            ServiceRequestHandler server = new ServiceRequestHandler();
             ResponseReader resp = server.SendRequest(req, true);
             bool bSuccess = resp.IsSuccess;
 

@@ -44,7 +44,7 @@ namespace Prototype
         {
             UserSettings            svc         = new UserSettings();
             string                  keystring   = svc.kn;
-            string                  strIndex    = svc.ky(keystring);
+            string                  strIndex    = svc.GetSetting(keystring);
 
             System.Windows.Forms.OpenFileDialog   dlg = new System.Windows.Forms.OpenFileDialog();
             dlg.Filter = StringTable.aip(-20662090);
@@ -63,7 +63,7 @@ namespace Prototype
             {
                 // The new path is saved only when the user confirms; any old hash is cleared
                 // because it belongs to the previous file.
-                svc.ky(keystring, dlg.FileName);
+                svc.SetSetting(keystring, dlg.FileName);
                 FilePathBox.Text = dlg.FileName;
                 HashBox.Text = string.Empty;
             }

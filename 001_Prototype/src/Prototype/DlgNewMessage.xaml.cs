@@ -29,7 +29,7 @@ namespace Prototype
             this.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterOwner;
             this.liAvailUserObjects = liAvailUserObjects;
             MessageList.ItemsSource = liAvailUserObjects;
-            MessageList.DisplayMemberPath = "TargetName";
+            MessageList.DisplayMemberPath = "Text";
         }
         private void window_Loaded(object sender, RoutedEventArgs e)
         {
@@ -72,7 +72,7 @@ namespace Prototype
             for(int i = 0; i < MessageList.SelectedItems.Count; i++)
             {
                 LookupItem aUser = (LookupItem)MessageList.SelectedItems[i];
-                request.AddItem("UDTarget_" + i.ToString(), aUser.AsString());
+                request.AddItem("UDTarget_" + i.ToString(), aUser.Key);
             }
             ServiceRequestHandler ume = new ServiceRequestHandler();
             ResponseReader response = ume.SendRequest(request, true);

@@ -31,16 +31,16 @@ namespace Prototype
             try
             {
                 UserSettings lic = new UserSettings();
-                EmailTextBox.Text = lic.GetValue(lic.EmailKey) ?? string.Empty;
-                CompanyTextBox.Text = lic.GetValue(lic.CompanyKey) ?? string.Empty;
-                ContactNameTextBox.Text = lic.GetValue(lic.ContactNameKey) ?? string.Empty;
-                CityTextBox.Text = lic.GetValue(lic.CityKey) ?? string.Empty;
-                PhoneTextBox.Text = lic.GetValue(lic.PhoneKey) ?? string.Empty;
+                EmailTextBox.Text = lic.GetSetting(lic.EmailKey) ?? string.Empty;
+                CompanyTextBox.Text = lic.GetSetting(lic.CompanyKey) ?? string.Empty;
+                ContactNameTextBox.Text = lic.GetSetting(lic.ContactNameKey) ?? string.Empty;
+                CityTextBox.Text = lic.GetSetting(lic.CityKey) ?? string.Empty;
+                PhoneTextBox.Text = lic.GetSetting(lic.PhoneKey) ?? string.Empty;
 
                 // A stored value that does not parse falls back to index 0, which is the blank
                 // first entry in both lists.
-                RegionComboBox.SelectedIndex = GetIntVal(lic.GetValue(lic.RegionKey) ?? string.Empty);
-                CategoryComboBox.SelectedIndex = GetIntVal(lic.GetValue(lic.CategoryKey) ?? string.Empty);
+                RegionComboBox.SelectedIndex = GetIntVal(lic.GetSetting(lic.RegionKey) ?? string.Empty);
+                CategoryComboBox.SelectedIndex = GetIntVal(lic.GetSetting(lic.CategoryKey) ?? string.Empty);
 
             }
             catch
@@ -100,14 +100,14 @@ namespace Prototype
                 MessageDialog.ShowInformation(StringTable.GetString(-20686204));
 
                 UserSettings lic = new UserSettings();
-                lic.SetValue(lic.StatusKey, StringTable.GetString(-20660004));
-                lic.SetValue(lic.EmailKey, EmailTextBox.Text.Trim());
-                lic.SetValue(lic.CompanyKey, CompanyTextBox.Text.Trim());
-                lic.SetValue(lic.ContactNameKey, ContactNameTextBox.Text.Trim());
-                lic.SetValue(lic.CityKey, CityTextBox.Text.Trim());
-                lic.SetValue(lic.PhoneKey, PhoneTextBox.Text.Trim());
-                lic.SetValue(lic.RegionKey, RegionComboBox.SelectedIndex.ToString());
-                lic.SetValue(lic.CategoryKey, CategoryComboBox.SelectedIndex.ToString());
+                lic.SetSetting(lic.StatusKey, StringTable.GetString(-20660004));
+                lic.SetSetting(lic.EmailKey, EmailTextBox.Text.Trim());
+                lic.SetSetting(lic.CompanyKey, CompanyTextBox.Text.Trim());
+                lic.SetSetting(lic.ContactNameKey, ContactNameTextBox.Text.Trim());
+                lic.SetSetting(lic.CityKey, CityTextBox.Text.Trim());
+                lic.SetSetting(lic.PhoneKey, PhoneTextBox.Text.Trim());
+                lic.SetSetting(lic.RegionKey, RegionComboBox.SelectedIndex.ToString());
+                lic.SetSetting(lic.CategoryKey, CategoryComboBox.SelectedIndex.ToString());
                 Close();
 
             }

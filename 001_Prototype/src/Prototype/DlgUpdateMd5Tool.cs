@@ -44,7 +44,7 @@ namespace Prototype
             // reopens there.
             UserSettings appCfg = new UserSettings();
             string subKeyPath = appCfg.Registry__KeyText;
-            string subKeyVal = appCfg.GetValue(subKeyPath);
+            string subKeyVal = appCfg.GetSetting(subKeyPath);
             System.Windows.Forms.OpenFileDialog dialog = new System.Windows.Forms.OpenFileDialog();
             dialog.Filter = "Zip files (*.zip)|*.zip";
             bool notNull = !TextOption.IsEmpty(subKeyVal);
@@ -58,7 +58,7 @@ namespace Prototype
             bool flag = result == System.Windows.Forms.DialogResult.OK;
             if (flag)
             {
-                appCfg.SetValue(subKeyPath, dialog.FileName);
+                appCfg.SetSetting(subKeyPath, dialog.FileName);
                 this.filePathBox.Text = dialog.FileName;
                 this.resultBox.Text = string.Empty;
             }

@@ -3,7 +3,6 @@ using Prototype.Business;
 using System.Windows;
 using System.Windows.Input;
 using Prototype.Business.Model.Lib;
-using Prototype.Business.Model.Shared;
 using Prototype.Business.Model.Transport;
 
 namespace Prototype
@@ -63,7 +62,7 @@ namespace Prototype
             UserSettings _UseSetting = new UserSettings();
             string _varNameInUserSettings = _UseSetting.BD_VALIDATOR_PATH;
 
-            string LastXmlFile = _UseSetting.GetUserVariable(_varNameInUserSettings);
+            string LastXmlFile = _UseSetting.GetSetting(_varNameInUserSettings);
 
             //configure open file dialog box
             System.Windows.Forms.OpenFileDialog uiSaveFileDialogBox
@@ -87,7 +86,7 @@ namespace Prototype
             // if something was selected save it in user settings
             if(result == System.Windows.Forms.DialogResult.OK)
             {
-                _UseSetting.SetUserVariable(_varNameInUserSettings,
+                _UseSetting.SetSetting(_varNameInUserSettings,
                   uiSaveFileDialogBox.FileName);
 
                 this.FilePathTextBox.Text = uiSaveFileDialogBox.FileName;

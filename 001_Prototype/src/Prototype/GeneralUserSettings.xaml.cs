@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Configuration;
 using Prototype.Business.Model.Lib;
-using Prototype.Business.Model.Shared;
 
 namespace Prototype
 {

@@ -3,7 +3,6 @@ using Prototype.Business;
 using Prototype.Business.Model.Lib;
 using System.Windows;
 using Prototype.Business.Model.Transport;
-using Prototype.Business.Model.Shared;
 using Prototype.Business.Model.Config;
 
 namespace Prototype

@@ -159,7 +159,7 @@ namespace Prototype
                     string key = settings.ApplicationFolderKey;
                     // Runs on every text change, so each typed path that resolves to a valid
                     // folder becomes the remembered choice, not only the one confirmed with OK.
-                    settings.SaveSetting(key, ecfolder);
+                    settings.SetSetting(key, ecfolder);
 
                 }
             }
@@ -220,7 +220,7 @@ namespace Prototype
                 FolderTextBox.Tag = entryFile;
                 // Saved only after the folder is recognised. The message path above returns before
                 // this line.
-                settings.SaveSetting(key, dialog.SelectedPath);
+                settings.SetSetting(key, dialog.SelectedPath);
             }
 
 
@@ -347,7 +347,7 @@ namespace Prototype
                             string key = settings.SubmissionFileKey;
                             // The expanded path including the file name is saved, so the next load
                             // points straight at the file.
-                            settings.SaveSetting(key, filePath);
+                            settings.SetSetting(key, filePath);
 
                         }
                 }
@@ -455,7 +455,7 @@ namespace Prototype
             {
                 // Saved before the fields are filled, whether or not the chosen file sits in a
                 // four-digit folder. OnOkClick checks that later.
-                settings.SaveSetting(key, dialog.FileName);
+                settings.SetSetting(key, dialog.FileName);
 
                 FilePathTextBox.Text = dialog.FileName;
 

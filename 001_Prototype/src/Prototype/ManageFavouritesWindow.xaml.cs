@@ -150,7 +150,7 @@ namespace Prototype
             RequestGenerator requestGenerator = new RequestGenerator(PrototypeModules.Setup, PrototypeAction.Fetch, "Delete Favourites");
 
             requestGenerator.AddItem(StringTable.GetString(-20685365), ActiveSession.Instance.Session.UserID);
-            requestGenerator.AddItem(StringTable.GetString(-20670833), profileInfo.GetID());
+            requestGenerator.AddItem(StringTable.GetString(-20670833), profileInfo.GetIdentifier());
 
             ServiceRequestHandler agent = new ServiceRequestHandler();
 

@@ -2,8 +2,6 @@ using Prototype.Business.Model.Config;
 using Prototype.Business.Model.Entity;
 using Prototype.Business.Model.Lib;
 using Prototype.Business.Model.Transport;
-using Prototype.Business.Model.UI;
-using Prototype.Business.Model.UI.ActionHandler.Workspace;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -63,8 +61,8 @@ namespace Prototype
         {
             RequestGenerator reqGen         = new RequestGenerator(PrototypeModules.WINDOW, PrototypeAction.WORK, OperationRequest.LOGIN);
             DateFormatter secCls            = new DateFormatter();
-            // The password is hashed before it is added to the request.
-            password                        = secCls.GetStrToHash(password);
+            // The password is encrypted as the sign-in encrypts it before it is added to the request.
+            password                        = secCls.Encrypt(password);
 
             reqGen.AddItem(OperationRequest.LoginInfo.PASSWORD, password);
             // The current session id is sent with the request, flagged as a re-login rather than a

@@ -10,9 +10,7 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Documents;
 using System.Xml;
-using Prototype.Business.Model.Lib.XML;
 using Prototype.Business.Model.Entity;
-using Prototype.Business.Model.UI.ActionHandler.Submission.SeqAll;
 
 
 namespace Prototype

@@ -70,7 +70,7 @@ namespace Prototype
                 // We need to start this application only because the FILE IMPORTER was selected. So start and close!!!!!
                 if (TextOption.TextEquals(command, parmStringsList.ssFileImport))
                 {
-                    MainWindow.StartedWithFileImportPropertyFolder = folder;
+                    MainWindow.GLO_PATH_FROM_EXTERNAL_APP = folder;
                     // This is the only difference between the two import commands. The plain file
                     // import asks MainWindow to validate on open, and the document import does
                     // not.
@@ -80,7 +80,7 @@ namespace Prototype
                 }
                 else if (TextOption.TextEquals(command, parmStringsList.ssDocumentFileImport))
                 {
-                    MainWindow.StartedWithFileImportPropertyFolder = folder;
+                    MainWindow.GLO_PATH_FROM_EXTERNAL_APP = folder;
                     MainWindow.ValidateOnOpen = false;
                     this.Close();
                     return;
@@ -118,7 +118,7 @@ namespace Prototype
             }
             else
             {
-                actionButton.Content = MainWindow.GetResourceString("Words_68") + " (" + buttonCommitSequence.ToString() + "s)";
+                actionButton.Content = LocalizationRecords.LocalizationStrings.Get("Words_68") + " (" + buttonCommitSequence.ToString() + "s)";
                 buttonCommitSequence--;
             }
         }
@@ -131,7 +131,7 @@ namespace Prototype
 
         private void DoWork()
         {
-            this.Dispatcher.Invoke(loggedMessageEvent, MainWindow.GetResourceString("Words_16"));
+            this.Dispatcher.Invoke(loggedMessageEvent, LocalizationRecords.LocalizationStrings.Get("Words_16"));
 
             try
             {
@@ -144,7 +144,7 @@ namespace Prototype
             {
                 // Any failure in the local file or permission check stops startup. The message is
                 // shown in a dialog and the application shuts down.
-                resultMessage = MainWindow.GetResourceString("Words_59");
+                resultMessage = LocalizationRecords.LocalizationStrings.Get("Words_59");
                 resultMessage = resultMessage + " - Message: " + ex.Message;
                 this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(DoWorkFinishError));
                 return;
@@ -157,12 +157,12 @@ namespace Prototype
                 serviceRequestHandler = new ServiceRequestHandler();
                 serviceRequestHandler.SetRequestInProgress(true);
                 serviceRequestHandler.SetRemoteCallMade(true);
-                this.Dispatcher.Invoke(loggedMessageEvent, MainWindow.GetResourceString("Words_17"));
+                this.Dispatcher.Invoke(loggedMessageEvent, LocalizationRecords.LocalizationStrings.Get("Words_17"));
                 this.Dispatcher.Invoke(longActionEvent);
             }
 
             this.Dispatcher.Invoke(longActionEvent);
-            this.Dispatcher.Invoke(loggedMessageEvent, MainWindow.GetResourceString("Words_57"));
+            this.Dispatcher.Invoke(loggedMessageEvent, LocalizationRecords.LocalizationStrings.Get("Words_57"));
 
             // Set on the worker thread and read by window_Closing on the UI thread. If this is
             // false, no further window is ever opened from this splash.
