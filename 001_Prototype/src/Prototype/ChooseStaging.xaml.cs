@@ -31,7 +31,7 @@ namespace Prototype
 			_stagings = stagings;
 			_ctrworkspace = ctrworkspace;
 
-			StagingCombo.DisplayMemberPath = @"TrueName";
+			StagingCombo.DisplayMemberPath = @"StagingName";
 			StagingCombo.ItemsSource = stagings;
 		}
 

@@ -459,9 +459,9 @@ namespace Prototype {
             // The collections are bound only after they are filled. From then on every Add, Remove
             // or Clear on them updates the list boxes directly.
             AssignedListBox.ItemsSource = _obsRolesSelected;
-            AssignedListBox.DisplayMemberPath = "Name";
+            AssignedListBox.DisplayMemberPath = "GroupName";
             AvailableListBox.ItemsSource = _obsRolesAvailables;
-            AvailableListBox.DisplayMemberPath = "Name";
+            AvailableListBox.DisplayMemberPath = "GroupName";
             EnableWindow();
         }
     }

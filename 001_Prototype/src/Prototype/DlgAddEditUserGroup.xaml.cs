@@ -212,10 +212,10 @@ namespace Prototype
             // The list boxes are bound to the collections, so later Add, Remove and Clear calls
             // update the UI without rebinding.
             MemberListBox.ItemsSource = _ResourceAssigned;
-            MemberListBox.DisplayMemberPath = "ResourceDescription";
+            MemberListBox.DisplayMemberPath = "UserName";
 
             AvailableListBox.ItemsSource = _ResourceUnassigned;
-            AvailableListBox.DisplayMemberPath = "ResourceDescription";
+            AvailableListBox.DisplayMemberPath = "UserName";
             RefreshViewOfButtons();
         }
         private void OnSelection_Changed(object sender, SelectionChangedEventArgs e)

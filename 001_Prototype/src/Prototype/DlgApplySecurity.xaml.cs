@@ -561,10 +561,10 @@ namespace Prototype
             this.AssignedUsersList.ItemsSource = this.assignedUsers;
             // DisplayMemberPath is a property name read by WPF binding on SequenceGroup. If the
             // property is renamed, the list shows the item's ToString instead.
-            this.AssignedUsersList.DisplayMemberPath = "PageNameDesc";
+            this.AssignedUsersList.DisplayMemberPath = "GroupName";
 
             this.AvailableUsersList.ItemsSource = this.availableUsers;
-            this.AvailableUsersList.DisplayMemberPath = "PageNameDesc";
+            this.AvailableUsersList.DisplayMemberPath = "GroupName";
 
             //Enable controls based on recordcount
             this.UserLatestSelectionChanged();
@@ -637,10 +637,10 @@ namespace Prototype
             }
 
             this.AssignedGroupsList.ItemsSource = this.assignedGroups;
-            this.AssignedGroupsList.DisplayMemberPath = "GroupNameDesc";
+            this.AssignedGroupsList.DisplayMemberPath = "AppName";
 
             this.AvailableGroupsList.ItemsSource = this.availableGroups;
-            this.AvailableGroupsList.DisplayMemberPath = "GroupNameDesc";
+            this.AvailableGroupsList.DisplayMemberPath = "AppName";
 
 
             //Enable controls based on recordcount
@@ -713,10 +713,10 @@ namespace Prototype
             }
 
             this.AssignedRolesList.ItemsSource = this.assignedRoles;
-            this.AssignedRolesList.DisplayMemberPath = "UserNameDesc";
+            this.AssignedRolesList.DisplayMemberPath = "UserName";
 
             this.AvailableRolesList.ItemsSource = this.availableRoles;
-            this.AvailableRolesList.DisplayMemberPath = "UserNameDesc";
+            this.AvailableRolesList.DisplayMemberPath = "UserName";
 
             //Enable controls based on recordcount
             this.RoleLatestSelectionChanged();
