@@ -43,7 +43,7 @@ namespace Prototype
         /// </summary>
         private void propertyInit()
         {
-            SettingsFile.dtn();
+            SettingsFile.ClearAll();
             FirstOptionBox.Tag = -1;
             SecondOptionBox.Tag = -1;
             FormatCombo.Tag = -1;

@@ -38,7 +38,7 @@ namespace Prototype
         }
         private void ConstructForm()
         {
-            Model.CreateUserRole();
+            Model.ClearAll();
             // The window is sized 100 units smaller than the main window's restore size in each
             // dimension.
             this.Width = MainWindow.RestoreWidth - 100;
@@ -107,7 +107,7 @@ namespace Prototype
                     bool deleted = reader.RecordsAffected > 0;
                     if (deleted)
                     {
-                        this.Model.GetBHAppList().Remove(batchdetails);
+                        this.Model.GetApplicationItems().Remove(batchdetails);
                     }
                 }
             }
@@ -157,7 +157,7 @@ namespace Prototype
         private void GetRepositoryList(object sender, RoutedEventArgs e)
         {
             this.Cursor = Cursors.AppStarting;
-            Model.GetBHAppList().Clear();
+            Model.GetApplicationItems().Clear();
             RequestGenerator request = new RequestGenerator(PrototypeModules.BOT_HUB, PrototypeAction.SELECT, "GETAPPS");
             ServiceRequestHandler handler = new ServiceRequestHandler();
             ResponseReader reader = handler.SendRequest(request, true);
@@ -185,8 +185,8 @@ namespace Prototype
         /// </summary>
         private void FillRepositoryList(string metadata)
         {
-            Model.GetRepositoryItems().Clear();
-            Model.RepositoryLookup.Clear();
+            Model.GetNamedItems().Clear();
+            Model.NamedItemNames.Clear();
             XmlDocument document = new XmlDocument { XmlResolver = null };
             document.LoadXml(metadata);
             XmlNode root = document.DocumentElement;
@@ -194,16 +194,16 @@ namespace Prototype
             {
                 XmlNode node = root.ChildNodes[count];
                 NamedItem repo = new NamedItem(node, this.Model);
-                Model.GetRepositoryItems().Add(repo);
+                Model.GetNamedItems().Add(repo);
                 // Lookup keys are lowercased and trimmed, so later lookups must normalise their
                 // keys the same way.
-                Model.RepositoryLookup.Add(repo.GetValue().ToLower().Trim(), repo.Name);
+                Model.NamedItemNames.Add(repo.GetValue().ToLower().Trim(), repo.Name);
             }
         }
         private void FillApplicationGroups(string metadata)
         {
-            Model.GetApplicationGroups().Clear();
-            Model.ApplicationGroupLookup.Clear();
+            Model.GetMembers().Clear();
+            Model.MemberNames.Clear();
             XmlDocument document = new XmlDocument { XmlResolver = null };
             document.LoadXml(metadata);
             XmlNode root = document.DocumentElement;
@@ -211,14 +211,14 @@ namespace Prototype
             {
                 XmlNode node = root.ChildNodes[count];
                 PFMember repo = new PFMember(node, this.Model);
-                Model.GetApplicationGroups().Add(repo);
-                Model.ApplicationGroupLookup.Add(repo.GetIdentifier().ToLower().Trim(), repo.Name);
+                Model.GetMembers().Add(repo);
+                Model.MemberNames.Add(repo.GetIdentifier().ToLower().Trim(), repo.Name);
             }
         }
         private void FillBulkGroups(string metadata)
         {
-            Model.GetBulkGroups().Clear();
-            Model.BulkGroupLookup.Clear();
+            Model.GetProducts().Clear();
+            Model.ProductNames.Clear();
             XmlDocument document = new XmlDocument { XmlResolver = null };
             document.LoadXml(metadata);
             XmlNode root = document.DocumentElement;
@@ -226,14 +226,14 @@ namespace Prototype
             {
                 XmlNode node = root.ChildNodes[count];
                 MemberProduct repo = new MemberProduct(node, this.Model);
-                Model.GetBulkGroups().Add(repo);
-                Model.BulkGroupLookup.Add(repo.GetIdentifier().ToLower().Trim(), repo.Name);
+                Model.GetProducts().Add(repo);
+                Model.ProductNames.Add(repo.GetIdentifier().ToLower().Trim(), repo.Name);
             }
         }
         private void FillRules(string metadata)
         {
-            Model.GetRules().Clear();
-            Model.RuleLookup.Clear();
+            Model.GetRepositories().Clear();
+            Model.RepositoryNames.Clear();
             XmlDocument document = new XmlDocument { XmlResolver = null };
             document.LoadXml(metadata);
             XmlNode root = document.DocumentElement;
@@ -241,16 +241,16 @@ namespace Prototype
             {
                 XmlNode node = root.ChildNodes[count];
                 RepositoryInfo repo = new RepositoryInfo(node, this.Model);
-                Model.GetRules().Add(repo);
-                Model.RuleLookup.Add(repo.GetRepoId().ToLower().Trim(), repo.RepoName);
+                Model.GetRepositories().Add(repo);
+                Model.RepositoryNames.Add(repo.GetRepoId().ToLower().Trim(), repo.RepoName);
             }
         }
         private void FillApplicationList(string metadata)
         {
-            Model.GetBHAppList().Clear();
+            Model.GetApplicationItems().Clear();
             // Binding happens before the items are added. The grid shows the model's collection
             // itself and follows later adds and removes, such as a delete.
-            ApplicationsGrid.ItemsSource = Model.GetBHAppList();
+            ApplicationsGrid.ItemsSource = Model.GetApplicationItems();
             XmlDocument document = new XmlDocument { XmlResolver = null };
             document.LoadXml(metadata);
             XmlNode root = document.DocumentElement;
@@ -258,12 +258,12 @@ namespace Prototype
             {
                 XmlNode node = root.ChildNodes[count];
                 ApplicationItem repo = new ApplicationItem(node, this.Model);
-                Model.GetBHAppList().Add(repo);
+                Model.GetApplicationItems().Add(repo);
             }
         }
         private void UpdateServerDateTime(string metadata)
         {
-            Model.GetServerDateTimes().Clear();
+            Model.GetLookupItems().Clear();
             XmlDocument document = new XmlDocument { XmlResolver = null };
             document.LoadXml(metadata);
             XmlNode root = document.DocumentElement;
@@ -277,7 +277,7 @@ namespace Prototype
                 // Each entry keeps the server time as Key and the client time as Text. Its
                 // friendly name joins the two with spaces and ends in a trailing space.
                 repo.SetExtraText(repo.Key + " " + repo.Text + " ");
-                Model.GetServerDateTimes().Add(repo);
+                Model.GetLookupItems().Add(repo);
             }
         }
         private void ApplicationsGrid_SelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -303,8 +303,8 @@ namespace Prototype
             // The tree is bound to the model's collection before it is cleared and rebuilt.
             // BuildTree fills that same instance, so the tree view picks up the changes without
             // being bound again.
-            SecurityTree.ItemsSource = Model.GetSecurityTree();
-            Model.GetSecurityTree().Clear();
+            SecurityTree.ItemsSource = Model.GetTreeItems();
+            Model.GetTreeItems().Clear();
             RequestGenerator request = new RequestGenerator(PrototypeModules.ADM, PrototypeAction.SELECT, "DELAPPPUB");
             ServiceRequestHandler handler = new ServiceRequestHandler();
             ResponseReader reader = handler.SendRequest(request, true);
@@ -317,13 +317,13 @@ namespace Prototype
         }
         public void BuildTree(string groups)
         {
-            Model.GetSecurityTree().Clear();
+            Model.GetTreeItems().Clear();
             XmlDocument document = new XmlDocument { XmlResolver = null };
             document.LoadXml(groups);
             // A synthetic "DIRECTORY GROUPS" root holds every top-level group from the response.
             // It is expanded only after all its children are added.
             AppCache root = new AppCache("No", "No", "DIRECTORY GROUPS", document.DocumentElement);
-            Model.GetSecurityTree().Add(root);
+            Model.GetTreeItems().Add(root);
             XmlNode rootNode = document.DocumentElement;
             for (int count = 0; count < rootNode.ChildNodes.Count; count++)
             {
@@ -343,7 +343,7 @@ namespace Prototype
             bool noParent = parent == null;
             if (noParent)
             {
-                Model.GetSecurityTree().Add(security);
+                Model.GetTreeItems().Add(security);
             }
             else
             {
@@ -374,9 +374,9 @@ namespace Prototype
         /// </summary>
         private void SetAllExpanded(bool expanded)
         {
-            for (int index = 0; index < Model.GetSecurityTree().Count; index++)
+            for (int index = 0; index < Model.GetTreeItems().Count; index++)
             {
-                AppCache item = Model.GetSecurityTree()[index];
+                AppCache item = Model.GetTreeItems()[index];
                 this.SetExpanded(item, expanded);
             }
         }

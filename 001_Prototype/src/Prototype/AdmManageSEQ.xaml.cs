@@ -57,7 +57,7 @@ namespace Prototype
 
         private void InitializeView()
         {
-            this.DataModel.LoadDefaults();
+            this.DataModel.ClearAll();
             // The size follows the main window's restore size, 200 narrower and 150 lower; no
             // resizing is allowed after this.
             this.Width = MainWindow.RestoreWidth - 200;

@@ -31,7 +31,7 @@ namespace Prototype
         }
         void SetupWindow()
         {
-            Catalog.Initialize();
+            Catalog.ClearAll();
 
 			this.Width = 600;
             // Height follows the main window's restore height; a value at or below 250 gives a
@@ -55,9 +55,9 @@ namespace Prototype
         public void LoadCatalogData()
         {
             this.Cursor = Cursors.AppStarting;
-            Catalog.GetNavigationItems().Clear();
-            Catalog.GetProductItems().Clear();
-            Catalog.GetIndicationItems().Clear();
+            Catalog.GetNamedItems().Clear();
+            Catalog.GetMembers().Clear();
+            Catalog.GetProducts().Clear();
             RequestGenerator rGen = new RequestGenerator(
                 PrototypeModules.Administrant, 
                 PrototypeAction.GetAdmIndProd,
@@ -86,12 +86,12 @@ namespace Prototype
         }
         private void LoadNavigationItems(string xmlPrdtlist)
         {
-            Catalog.GetNavigationItems().Clear();
-            Catalog.NavigationIndex.Clear();
+            Catalog.GetNamedItems().Clear();
+            Catalog.NamedItemNames.Clear();
 
             // The grid is bound before filling, so rows appear as items are added to the
             // collection.
-            NavigationGrid.ItemsSource = Catalog.GetNavigationItems();
+            NavigationGrid.ItemsSource = Catalog.GetNamedItems();
 
             XmlDocument doc = new XmlDocument();
             // A null resolver stops the parser from fetching external DTDs or entities named in
@@ -108,19 +108,19 @@ namespace Prototype
 
                 NamedItem _prdt = new NamedItem(depNode, Catalog);
 
-                Catalog.GetNavigationItems().Add(_prdt);
+                Catalog.GetNamedItems().Add(_prdt);
                 // Dictionary.Add throws on a duplicate key, so two entries with the same value
                 // after lowercasing and trimming abort the load part-way with the grid only partly
                 // filled.
-                Catalog.NavigationIndex.Add((_prdt.GetValue()).ToLower().Trim(), _prdt.Name); //save navigation dictionary
+                Catalog.NamedItemNames.Add((_prdt.GetValue()).ToLower().Trim(), _prdt.Name); //save navigation dictionary
             }
         }
         private void LoadProductItems(string xmlPkgdlist)
         {
-            Catalog.GetProductItems().Clear();
-            Catalog.ProductIndex.Clear();
+            Catalog.GetMembers().Clear();
+            Catalog.MemberNames.Clear();
 
-            ProductGrid.ItemsSource = Catalog.GetProductItems();
+            ProductGrid.ItemsSource = Catalog.GetMembers();
 
             XmlDocument doc = new XmlDocument();
             doc.XmlResolver = null;
@@ -133,16 +133,16 @@ namespace Prototype
 
                 PFMember _pkd = new PFMember(depNode, Catalog);
 
-                Catalog.GetProductItems().Add(_pkd);
-                Catalog.ProductIndex.Add((_pkd.GetIdentifier()).ToLower().Trim(), _pkd.Name); //save Product dictionarys
+                Catalog.GetMembers().Add(_pkd);
+                Catalog.MemberNames.Add((_pkd.GetIdentifier()).ToLower().Trim(), _pkd.Name); //save Product dictionarys
             }
         }
         private void LoadIndicationItems(string xmlIndclist)
         {
-            Catalog.GetIndicationItems().Clear();
-            Catalog.IndicationIndex.Clear();
+            Catalog.GetProducts().Clear();
+            Catalog.ProductNames.Clear();
 
-            IndicationGrid.ItemsSource = Catalog.GetIndicationItems();
+            IndicationGrid.ItemsSource = Catalog.GetProducts();
 
             XmlDocument doc = new XmlDocument();
             doc.XmlResolver = null;
@@ -155,8 +155,8 @@ namespace Prototype
 
                 MemberProduct _alt = new MemberProduct(depNode, Catalog);
 
-                Catalog.GetIndicationItems().Add(_alt);
-                Catalog.IndicationIndex.Add((_alt.GetIdentifier()).ToLower().Trim(), _alt.Name); //save Indication dictionarys
+                Catalog.GetProducts().Add(_alt);
+                Catalog.ProductNames.Add((_alt.GetIdentifier()).ToLower().Trim(), _alt.Name); //save Indication dictionarys
             }
         }
         #endregion
@@ -327,7 +327,7 @@ namespace Prototype
                     // A zero count means nothing was deleted on the back end, so the row is kept
                     // to match it.
                     if (response.RecordsAffected > 0)
-                        Catalog.GetIndicationItems().Remove(_role);
+                        Catalog.GetProducts().Remove(_role);
                 }
             }
             finally
@@ -351,7 +351,7 @@ namespace Prototype
                 if (response.IsSuccess)
                 {
                     if (response.RecordsAffected > 0)
-                        Catalog.GetProductItems().Remove(_role);
+                        Catalog.GetMembers().Remove(_role);
                 }
             }
             finally
@@ -375,7 +375,7 @@ namespace Prototype
                 if (response.IsSuccess)
                 {
                     if (response.RecordsAffected > 0)
-                        Catalog.GetNavigationItems().Remove(_role);
+                        Catalog.GetNamedItems().Remove(_role);
                 }
             }
             finally
@@ -451,29 +451,29 @@ namespace Prototype
 
             // The tree collection is cleared and rebound first so a repeated Load does not stack a
             // second copy of every node.
-            Catalog.GetCatalogTreeItems().Clear();
-            CatalogTree.ItemsSource = Catalog.GetCatalogTreeItems();
+            Catalog.GetTreeItems().Clear();
+            CatalogTree.ItemsSource = Catalog.GetTreeItems();
             Dictionary<string, AppCache> idxProdPP = new Dictionary<string, AppCache>();
             Dictionary<string, List<AppCache>> idxTemplate = new Dictionary<string, List<AppCache>>();
 
              /*---------------process navigation items------------------*/
-            for (int _i = 0; _i < Catalog.GetNavigationItems().Count; _i++)
+            for (int _i = 0; _i < Catalog.GetNamedItems().Count; _i++)
             {
-                NamedItem _prod = Catalog.GetNavigationItems()[_i];
+                NamedItem _prod = Catalog.GetNamedItems()[_i];
                 // Keys carry a prefix and are lowercased and trimmed so that product lists,
                 // normalised the same way, can find their navigation parent.
                 string _pId = Globals.PREFIX_PPM + _prod.GetValue().ToLower().Trim();
                 AppCache _pp = new AppCache(_prod.GetValue(), _prod.Name, Globals.PrdtEx_OBJECT, null);
-                Catalog.GetCatalogTreeItems().Add(_pp);
+                Catalog.GetTreeItems().Add(_pp);
                 // Dictionary.Add throws on a duplicate key, so two navigation entries whose values
                 // differ only in case or surrounding spaces stop the tree build.
                 idxProdPP.Add(_pId, _pp);
                 _pp.IsExpanded = true;
             } 
             /*---------------process product items-----------------*/
-            for (int i = 0; i < Catalog.GetProductItems().Count; i++)
+            for (int i = 0; i < Catalog.GetMembers().Count; i++)
             {
-                PFMember _depmt = Catalog.GetProductItems()[i];
+                PFMember _depmt = Catalog.GetMembers()[i];
                 // The product key is built with the same PREFIX_GDE prefix and normalisation that
                 // the indication pass uses for its lookup, so both sides must change together.
                 string _depId = Globals.PREFIX_GDE + _depmt.GetIdentifier().ToLower().Trim();
@@ -521,9 +521,9 @@ namespace Prototype
                 }
             }
             /*---------------process indication items-----------------*/
-            for (int it = 0; it < Catalog.GetIndicationItems().Count; it++)
+            for (int it = 0; it < Catalog.GetProducts().Count; it++)
             {
-                MemberProduct _hazD = Catalog.GetIndicationItems()[it];
+                MemberProduct _hazD = Catalog.GetProducts()[it];
                 String _div1 = _hazD.GetProdList().ToLower().Trim();
                 _div1 = _div1.Replace(',', '|');
                 _div1 = _div1.Replace(';', '|');
@@ -572,9 +572,9 @@ namespace Prototype
         /// </summary>
         private void BtnEXP_COL(Boolean _IsExpanded)
         {
-            for (int i = 0; i < Catalog.GetCatalogTreeItems().Count; i++)
+            for (int i = 0; i < Catalog.GetTreeItems().Count; i++)
             {
-                AppCache _emt = Catalog.GetCatalogTreeItems()[i];
+                AppCache _emt = Catalog.GetTreeItems()[i];
                 BtnEXP_COL(_emt, _IsExpanded);
             }
         }

@@ -188,7 +188,7 @@ namespace Prototype
 
             // Both lists are cleared before the request, so a failed request leaves both grids
             // empty instead of showing old rows.
-            this.Store.GetAdminRepoList().Clear();
+            this.Store.GetRepositories().Clear();
             this.Store.GetAdminDepotList().Clear();
 
             RequestGenerator gen = new RequestGenerator(PrototypeModules.Admin, PrototypeAction.REST_ADMIN_REPO_DATA_GET, "admrepos");
@@ -213,12 +213,12 @@ namespace Prototype
         /// <param name="data">The data.</param>
         private void LoadRepositories(string data)
         {
-            this.Store.GetAdminRepoList().Clear();
-            this.Store.AdminRepoMap.Clear();
+            this.Store.GetRepositories().Clear();
+            this.Store.RepositoryNames.Clear();
 
             // The grid is bound to the store's list itself, so later changes to that list, such as
             // a removal on delete, show up in the grid.
-            this.RepoGrid.ItemsSource = this.Store.GetAdminRepoList();
+            this.RepoGrid.ItemsSource = this.Store.GetRepositories();
 
             XmlDocument xmlDocument = new XmlDocument();
             xmlDocument.XmlResolver = null;
@@ -230,11 +230,11 @@ namespace Prototype
                 XmlNode nodeArtina = rootNode.ChildNodes[repoCounter];
 
                 RepositoryInfo tempRepo = new RepositoryInfo(nodeArtina, this.Store);
-                this.Store.GetAdminRepoList().Add(tempRepo);
+                this.Store.GetRepositories().Add(tempRepo);
                 // Keys are the repository id, trimmed and lower-cased. Dictionary.Add throws on a
                 // duplicate key, so the server must not send two repositories whose ids match once
                 // normalised.
-                this.Store.AdminRepoMap.Add(tempRepo.GetRepoId().ToLower().Trim(), tempRepo.RepoName);
+                this.Store.RepositoryNames.Add(tempRepo.GetRepoId().ToLower().Trim(), tempRepo.RepoName);
             }
         }
 
@@ -358,7 +358,7 @@ namespace Prototype
                     // message.
                     if (rspReader.RecordsAffected > 0)
                     {
-                        this.Store.GetAdminRepoList().Remove(selection);
+                        this.Store.GetRepositories().Remove(selection);
                     }
                 }
             }

@@ -31,7 +31,7 @@ namespace Prototype
         {
             // Cached model data is cleared before the first load, so the window starts from an
             // empty model.
-            this.Model.CF_ClearAllData();
+            this.Model.ClearAll();
             // The size is derived from the main window's restore size, e.g. a restore size of 1200
             // by 900 gives 1100 by 800.
             this.Width = MainWindow.RestoreWidth - 100d;

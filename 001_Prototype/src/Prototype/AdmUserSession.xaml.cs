@@ -23,7 +23,7 @@ namespace Prototype
         }
         private void LoadComponents()
         {
-            this.Model.CF_ClearAllData();
+            this.Model.ClearAll();
             // The size is derived from the main window's restore size, e.g. a restore size of 1200
             // by 900 gives 950 by 600.
             this.Width = MainWindow.RestoreWidth - 250d;

@@ -132,7 +132,7 @@ namespace Prototype
             // follows GetAllAvailableGroups.
             mMemberGroups.Clear();
 
-            ObservableCollection<SequenceGroup> allGroups = mGroupManagement.GetAllAvailableGroups();
+            ObservableCollection<SequenceGroup> allGroups = mGroupManagement.GF_GET_ListOf_UserGroups();
 
             for (int iLoop = 0; iLoop < allGroups.Count; iLoop++)
             {
@@ -148,7 +148,7 @@ namespace Prototype
         {
             mNonMemberGroups.Clear();
 
-            ObservableCollection<SequenceGroup> allGroups = mGroupManagement.GetAllAvailableGroups();
+            ObservableCollection<SequenceGroup> allGroups = mGroupManagement.GF_GET_ListOf_UserGroups();
 
             for (int iLoop = 0; iLoop < allGroups.Count; iLoop++)
             {
@@ -197,7 +197,7 @@ namespace Prototype
 
                 // The side is rebuilt by walking the full group list so it keeps master-list order
                 // instead of append order; Contains uses SequenceGroup equality.
-                ObservableCollection<SequenceGroup> allGroups = mGroupManagement.GetAllAvailableGroups();
+                ObservableCollection<SequenceGroup> allGroups = mGroupManagement.GF_GET_ListOf_UserGroups();
 
                 for (int iLoop = 0; iLoop < allGroups.Count; iLoop++)
                 {
@@ -243,7 +243,7 @@ namespace Prototype
 
                 mMemberGroups.Clear();
 
-                ObservableCollection<SequenceGroup> allGroups = mGroupManagement.GetAllAvailableGroups();
+                ObservableCollection<SequenceGroup> allGroups = mGroupManagement.GF_GET_ListOf_UserGroups();
 
                 for (int iLoop = 0; iLoop < allGroups.Count; iLoop++)
                 {
@@ -263,7 +263,7 @@ namespace Prototype
             removeAllButton.IsEnabled = false;
             addAllButton.IsEnabled = false;
 
-            ObservableCollection<SequenceGroup> allGroups = mGroupManagement.GetAllAvailableGroups();
+            ObservableCollection<SequenceGroup> allGroups = mGroupManagement.GF_GET_ListOf_UserGroups();
             string removeThisGroup = string.Empty;
 
             // Starting groups are preset only when every user has the same membership string;

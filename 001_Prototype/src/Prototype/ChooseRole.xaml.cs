@@ -36,8 +36,8 @@ namespace Prototype
 
 			_metarolecsvs = metarolecsvs;
 
-			RoleCombo.DisplayMemberPath = @"UserName";
-			RoleCombo.ItemsSource = repor.GetRoles();
+			RoleCombo.DisplayMemberPath = @"RoleName";
+			RoleCombo.ItemsSource = repor.GF_GET_ListOf_UserRoles();
 
 			// The role and access boxes are preset only when every entry agrees; otherwise they
 			// start empty or unchecked.
@@ -58,9 +58,9 @@ namespace Prototype
 
 				if (allMatch)
 				{
-					for (int i = 0; i < this._repor.GetRoles().Count; i++)
+					for (int i = 0; i < this._repor.GF_GET_ListOf_UserRoles().Count; i++)
 					{
-						RolePermission user = _repor.GetRoles()[i];
+						RolePermission user = _repor.GF_GET_ListOf_UserRoles()[i];
 						if (TextOption.TextEquals(user.GetRoleId(), rolecsv.GetRoleKey()))
 						{
 							RoleCombo.SelectedIndex = i;

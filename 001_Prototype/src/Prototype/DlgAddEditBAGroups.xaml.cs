@@ -75,7 +75,7 @@ namespace Prototype
             MoveLeftButton.IsEnabled = false;
             MoveRightButton.IsEnabled = false;
 
-            ObservableCollection<OptionItem> allSupplyBaGroupIds = admUserManagement.Model.GetAllGroups();
+            ObservableCollection<OptionItem> allSupplyBaGroupIds = admUserManagement.Model.GF_GET_ListOf_UserCred();
             string currentBusinessGroupIdsCsv = string.Empty;
 
             //get current selection and related items
@@ -218,7 +218,7 @@ namespace Prototype
 
                 //rebuild the available items
                 currSelectedBaList.Clear();
-                ObservableCollection<OptionItem> supplyPartnersGroups = admUserManagement.Model.GetAllGroups();
+                ObservableCollection<OptionItem> supplyPartnersGroups = admUserManagement.Model.GF_GET_ListOf_UserCred();
 
                 for (int i = 0; i < supplyPartnersGroups.Count; ++i)
                 {
@@ -242,7 +242,7 @@ namespace Prototype
             currSelectedBaList.Clear();
 
             //restore available
-            ObservableCollection<OptionItem> supplyPartnersGroups = admUserManagement.Model.GetAllGroups();
+            ObservableCollection<OptionItem> supplyPartnersGroups = admUserManagement.Model.GF_GET_ListOf_UserCred();
 
             for (int i = 0; i < supplyPartnersGroups.Count; ++i)
             {
@@ -263,7 +263,7 @@ namespace Prototype
             allBaAvailableBaList.Clear();
 
             //restore available
-            ObservableCollection<OptionItem> supplyPartnersGroups = admUserManagement.Model.GetAllGroups();
+            ObservableCollection<OptionItem> supplyPartnersGroups = admUserManagement.Model.GF_GET_ListOf_UserCred();
 
             for (int i = 0; i < supplyPartnersGroups.Count; ++i)
             {
@@ -313,7 +313,7 @@ namespace Prototype
 
                 //rebuild the available items
                 allBaAvailableBaList.Clear();
-                ObservableCollection<OptionItem> supplyPartnersGroups = admUserManagement.Model.GetAllGroups();
+                ObservableCollection<OptionItem> supplyPartnersGroups = admUserManagement.Model.GF_GET_ListOf_UserCred();
 
                 for (int i = 0; i < supplyPartnersGroups.Count; ++i)
                 {
@@ -424,10 +424,10 @@ namespace Prototype
                 string supplyChainPartogid = response.GetAttributeValue(PropertyNames.Operation);
 
                 SectionGroup scPartGrp = new SectionGroup(supplyChainPartogid, groupName, description, supplyChainIds, this.admUserManagement.Model);
-                this.admUserManagement.Model.GetSectionGroups().Add(scPartGrp);
+                this.admUserManagement.Model.GF_GET_ListOf_Groups().Add(scPartGrp);
                 // Dictionary.Add throws if the lower-cased id is already present, so the server
                 // must return an id new to this model.
-                this.admUserManagement.Model.KeysGroupNames.Add(scPartGrp.GetSectionId().ToLower(), scPartGrp.GroupName);
+                this.admUserManagement.Model.HashGroupName.Add(scPartGrp.GetSectionId().ToLower(), scPartGrp.GroupName);
             }
             else
             {

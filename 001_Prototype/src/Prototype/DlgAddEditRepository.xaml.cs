@@ -125,7 +125,7 @@ namespace Prototype
             {
                 string repoid = response.GetAttributeValue(ConstantValue.ACTION_ITEM_REPO_ID);
                 RepositoryInfo tp = new RepositoryInfo(repoid, displayname, path, isActive, this.management.Store);
-                this.management.Store.GetListRepository().Add(tp);
+                this.management.Store.GetRepositories().Add(tp);
             }
             else
             {

@@ -47,8 +47,8 @@ namespace Prototype
         private void InitializeDialog()
         {
             // Auth
-            GroupCombo.ItemsSource = parent.Model.RoleAdministration();
-            GroupCombo.DisplayMemberPath = "rolename";
+            GroupCombo.ItemsSource = parent.Model.GF_GET_ListOf_Groups();
+            GroupCombo.DisplayMemberPath = "GroupName";
 
             if (item == null)
             {
@@ -72,9 +72,9 @@ namespace Prototype
                             // The combo's ItemsSource is this same list, so index i in the list is
                             // index i in the combo. If no section id matches, the combo stays
                             // unselected and IsDataValid will ask for a choice on save.
-                            for (int i = 0; i < parent.Model.RoleAdministration().Count; i++)
+                            for (int i = 0; i < parent.Model.GF_GET_ListOf_Groups().Count; i++)
                             {
-                                string crole = parent.Model.RoleAdministration()[i].GetSectionId();
+                                string crole = parent.Model.GF_GET_ListOf_Groups()[i].GetSectionId();
                                 if (TextOption.TextEquals(crole, item.GetRoleCategory()))
                                 {
                                     GroupCombo.SelectedIndex = i;
@@ -226,14 +226,14 @@ namespace Prototype
                 // The description lookup uses the code lowercased and trimmed; for example " VAL1
                 // " becomes "val1". When no entry matches, the detail stays empty.
                 string code = role_code.ToLower().Trim();
-                if (parent.Model.rol_code_desc.ContainsKey(code))
+                if (parent.Model.HashGroupName.ContainsKey(code))
                 {
-                    roleItem.SetRoleDetail(parent.Model.rol_code_desc[code]);
+                    roleItem.SetRoleDetail(parent.Model.HashGroupName[code]);
                 }
-                parent.Model.roleadmin().Add(roleItem);
+                parent.Model.GF_GET_ListOf_UserRoles().Add(roleItem);
                 // Dictionary.Add throws on a duplicate key. The key is the new role id in
                 // lowercase.
-                parent.Model.role_code_name.Add(roleItem.GetRoleId().ToLower(), roleItem.RoleName);
+                parent.Model.HashRoleName.Add(roleItem.GetRoleId().ToLower(), roleItem.RoleName);
             }
             else
             {
@@ -246,9 +246,9 @@ namespace Prototype
                 item.ModVal = mod_val;
                 item.SetRoleDetail(String.Empty);
                 string code = role_code.ToLower().Trim();
-                if (parent.Model.rol_code_desc.ContainsKey(code))
+                if (parent.Model.HashGroupName.ContainsKey(code))
                 {
-                    item.SetRoleDetail(parent.Model.rol_code_desc[code]);
+                    item.SetRoleDetail(parent.Model.HashGroupName[code]);
                 }
                 item.ModView = mod_tool;
             }

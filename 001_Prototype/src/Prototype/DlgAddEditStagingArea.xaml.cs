@@ -214,7 +214,7 @@ namespace Prototype
             {
                 string uid = responseReader.GetAttributeValue("staging_uid");
                 StagingItem stagingItem = new StagingItem(uid, xname, xpath, xtype, String.Empty, xactive, parent.Store);
-                parent.Store.staginglist().Add(stagingItem);
+                parent.Store.GetAdminDepotList().Add(stagingItem);
             }
             else
             {

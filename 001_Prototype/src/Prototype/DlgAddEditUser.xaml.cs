@@ -42,8 +42,8 @@ namespace Prototype {
         }
 
         private void WindowLoader() {
-            OptionComboBox.ItemsSource = _mainWindow.Model.dth();
-            OptionComboBox.DisplayMemberPath = "Name";
+            OptionComboBox.ItemsSource = _mainWindow.Model.GF_GET_ListOf_UserRoles();
+            OptionComboBox.DisplayMemberPath = "RoleName";
 
             bool isNew = (_user == null);
             if (isNew) {
@@ -70,8 +70,8 @@ namespace Prototype {
                     // nothing matches, the combo stays unselected and validation will then ask for
                     // a status. Any exception during the lookup is swallowed, which also leaves
                     // the combo unselected.
-                    for (int index = 0; index < _mainWindow.Model.dth().Count; index++) {
-                        string id = _mainWindow.Model.dth()[index].GetRoleId();
+                    for (int index = 0; index < _mainWindow.Model.GF_GET_ListOf_UserRoles().Count; index++) {
+                        string id = _mainWindow.Model.GF_GET_ListOf_UserRoles()[index].GetRoleId();
                         bool areEquals = TextOption.TextEquals(id, _user.GetRoleKey());
                         if (areEquals) {
                             OptionComboBox.SelectedIndex = index;
@@ -213,7 +213,7 @@ namespace Prototype {
                 user.SetMemberInput(rolecodes);
                 // Runs after SetRoleKey so the role name is resolved from the key just stored.
                 user.LoadRoleName(_mainWindow.Model);
-                _mainWindow.Model.dtf().Add(user);
+                _mainWindow.Model.GF_GET_ListOf_Users().Add(user);
             } else {
                 UserRecord user = _user;
                 user.UserName = login;
@@ -319,7 +319,7 @@ namespace Prototype {
         /// </summary>
         private void btnAddAll_Click(object sender, RoutedEventArgs args) {
             _obsRolesSelected.Clear();
-            ObservableCollection<SequenceGroup> roles = _mainWindow.Model.dtg();
+            ObservableCollection<SequenceGroup> roles = _mainWindow.Model.GF_GET_ListOf_UserGroups();
             for (int i = 0; i < roles.Count; i++) {
                 SequenceGroup item = roles[i];
                 _obsRolesSelected.Add(item);
@@ -333,7 +333,7 @@ namespace Prototype {
         /// </summary>
         private void btnDelAll_Click(object sender, RoutedEventArgs args) {
             _obsRolesAvailables.Clear();
-            ObservableCollection<SequenceGroup> roles = _mainWindow.Model.dtg();
+            ObservableCollection<SequenceGroup> roles = _mainWindow.Model.GF_GET_ListOf_UserGroups();
             for (int i = 0; i < roles.Count; i++) {
                 SequenceGroup item = roles[i];
                 _obsRolesAvailables.Add(item);
@@ -368,7 +368,7 @@ namespace Prototype {
                 listToAdd.Add(item);
             }
             _obsRolesSelected.Clear();
-            ObservableCollection<SequenceGroup> roles = _mainWindow.Model.dtg();
+            ObservableCollection<SequenceGroup> roles = _mainWindow.Model.GF_GET_ListOf_UserGroups();
             for (int i = 0; i < roles.Count; i++) {
                 SequenceGroup item = roles[i];
                 bool toInclude = listToAdd.Contains(item);
@@ -402,7 +402,7 @@ namespace Prototype {
                 listToAdd.Add(item);
             }
             _obsRolesAvailables.Clear();
-            ObservableCollection<SequenceGroup> roles = _mainWindow.Model.dtg();
+            ObservableCollection<SequenceGroup> roles = _mainWindow.Model.GF_GET_ListOf_UserGroups();
             for (int i = 0; i < roles.Count; i++) {
                 SequenceGroup item = roles[i];
                 bool toInclude = listToAdd.Contains(item);
@@ -423,7 +423,7 @@ namespace Prototype {
             this.AddButton.IsEnabled = false;
             this.RemoveAllButton.IsEnabled = false;
             this.RemoveButton.IsEnabled = false;
-            ObservableCollection<SequenceGroup> roles = _mainWindow.Model.dtg();
+            ObservableCollection<SequenceGroup> roles = _mainWindow.Model.GF_GET_ListOf_UserGroups();
             string rolecodes = string.Empty;
             bool isEdition = _user != null;
             if (isEdition) {

@@ -128,7 +128,7 @@ namespace Prototype
                 // group list.
                 string sGrpId = resp.GetAttributeValue("grpId");
                 SequenceGroup gp = new SequenceGroup(sGrpId, sGrpName, sDesc);
-                _MW.Model.GetGroups().Add(gp);
+                _MW.Model.GF_GET_ListOf_UserGroups().Add(gp);
             }
             else
             {
@@ -165,7 +165,7 @@ namespace Prototype
             RemoveAllButton.IsEnabled = false;
             RemoveButton.IsEnabled = false;
 
-            ObservableCollection<UserRecord> main = _MW.Model.GetUsers();
+            ObservableCollection<UserRecord> main = _MW.Model.GF_GET_ListOf_Users();
             string sGrpResources = string.Empty;
 
             bool bEdit = _admGrp != null;
@@ -266,7 +266,7 @@ namespace Prototype
             // The member list is rebuilt from the full user list, so it keeps the model's order
             // rather than the previous order.
             _ResourceAssigned.Clear();
-            ObservableCollection<UserRecord> main = _MW.Model.GetUsers();
+            ObservableCollection<UserRecord> main = _MW.Model.GF_GET_ListOf_Users();
             for (int i = 0; i < main.Count; i++)
             {
                 UserRecord rsr = main[i];
@@ -279,7 +279,7 @@ namespace Prototype
         private void OnRemoveAllButtonClick(object sender, RoutedEventArgs e)
         {
             _ResourceUnassigned.Clear();
-            ObservableCollection<UserRecord> main = _MW.Model.GetUsers();
+            ObservableCollection<UserRecord> main = _MW.Model.GF_GET_ListOf_Users();
             for (int i = 0; i < main.Count; i++)
             {
                 UserRecord rsr = main[i];
@@ -323,7 +323,7 @@ namespace Prototype
                 // The available list is rebuilt by walking the full user list, so it stays in
                 // model order. Users missing from the model are dropped.
                 _ResourceUnassigned.Clear();
-                ObservableCollection<UserRecord> main = _MW.Model.GetUsers();
+                ObservableCollection<UserRecord> main = _MW.Model.GF_GET_ListOf_Users();
                 for (int i = 0; i < main.Count; i++)
                 {
                     UserRecord mainRes = main[i];
@@ -369,7 +369,7 @@ namespace Prototype
                 }
                 // The members are rebuilt in model order from the full user list.
                 _ResourceAssigned.Clear();
-                ObservableCollection<UserRecord> main = _MW.Model.GetUsers();
+                ObservableCollection<UserRecord> main = _MW.Model.GF_GET_ListOf_Users();
                 for (int i = 0; i < main.Count; i++)
                 {
                     UserRecord mainRes = main[i];
