@@ -389,7 +389,7 @@ namespace Prototype
                 AppCache selected = (AppCache)this.ItemTree.SelectedItem;
                 // Items showing a mode image count as no selection: the labels are cleared and
                 // Refresh stays off.
-                if (selected != null && selected.IsModeImageVisible)
+                if (selected != null && selected.IsModeImageVisible == Visibility.Visible)
                 {
                     selected = null;
                 }
@@ -430,7 +430,7 @@ namespace Prototype
 
             //
             // Content.
-            if (item.IsUserImageVisible)
+            if (item.IsUserImageVisible == Visibility.Visible)
             {
                 this.SelectedTextLabel.Content = item.Text;
 
