@@ -207,7 +207,7 @@ namespace Prototype
         /// </summary>
         private void BuildAuthList(AppCache aNode)
         {
-            if (TextOption.TextEquals(aNode.GetNodeType(), StringTable.GetString(-20645691)))
+            if (TextOption.TextEquals(aNode.GetKind(), StringTable.GetString(-20645691)))
             {
                 ApplicationItem item = new ApplicationItem();
                 item.SetItemId(XMLQuery.GetAttribute(aNode.GetNode(), StringTable.GetString(-20650015)));
