@@ -406,7 +406,7 @@ namespace Prototype
             // opens only on success. It receives the blocked user ids, the blocked group ids, the
             // application id list, the parsed lists and the block/unblock flag.
             RequestGenerator request = new RequestGenerator(PrototypeModules.ADM, PrototypeAction.SELECT, "UPDGRPBLOCK");
-            request.AddItem("GroupSId", selected.GroupSId());
+            request.AddItem("GroupSId", selected.Text);
             ServiceRequestHandler handler = new ServiceRequestHandler();
             ResponseReader reader = handler.SendRequest(request, true);
             bool success = reader.IsSuccess;
@@ -421,11 +421,11 @@ namespace Prototype
                 bool isApplication = TextOption.TextEquals(selected.GroupScope(), "Application");
                 if (isApplication)
                 {
-                    appIDList = appIDList + "|" + selected.GroupSId();
+                    appIDList = appIDList + "|" + selected.Text;
                 }
                 else
                 {
-                    XmlNodeList lst = selected.GetParentNode().SelectNodes("RepoGroup");
+                    XmlNodeList lst = selected.GetNode().ParentNode.SelectNodes("RepoGroup");
                     for (int i = 0; i < lst.Count; i++)
                     {
                         XmlNode nd = lst[i];
@@ -609,7 +609,7 @@ namespace Prototype
             else
             {
                 request = new RequestGenerator(PrototypeModules.ADM, PrototypeAction.SELECT, "GETSECFORADMIN");
-                request.AddItem("GroupSid", selected.GroupSId());
+                request.AddItem("GroupSid", selected.Text);
                 handler = new ServiceRequestHandler();
                 reader = handler.SendRequest(request, true);
                 bool success = reader.IsSuccess;

@@ -706,7 +706,7 @@ namespace Prototype
                 {
                     // Only document items load entries; for other items the grid stays empty and
                     // Save and Edit keep their states.
-                    if (TextOption.TextEquals(selected.GetItemType(), EPConstants.SAR_DOCUMENT))
+                    if (TextOption.TextEquals(selected.GetKind(), EPConstants.SAR_DOCUMENT))
                     {
                         this.LoadSequence(selected);
 
@@ -752,7 +752,7 @@ namespace Prototype
             AppCache selected = (AppCache)this.ItemTree.SelectedItem;
             if (selected != null)
             {
-                if (TextOption.TextEquals(selected.GetItemType(), EPConstants.SAR_DOCUMENT))
+                if (TextOption.TextEquals(selected.GetKind(), EPConstants.SAR_DOCUMENT))
                 {
                     string sequenceId = selected.GetSequenceId();
                     // The version sent is first the parent node's text attribute and is then

@@ -28,9 +28,9 @@ namespace Prototype
         public const string SAR_USER_IMAGE = "SAR_USER_IMAGE";
         public const string SAR_MODE_IMAGE = "SAR_MODE_IMAGE";
 
-        // Tree: the root's label and the item type of a document
+        // Tree: the root's label, and the kind of a document node (the kind AppCache shows with its images)
         public const string SPF_ROOT = "Sequences";
-        public const string SAR_DOCUMENT = "Document";
+        public const string SAR_DOCUMENT = "Template_Publish";
 
         // Display text of a lookup item: key, separator, text, closing mark
         public const string SPF_PARAMETER_SEPARATOR = " (";
