@@ -89,7 +89,7 @@ namespace Prototype
 
             DateFormatter en = new DateFormatter();
             // Only the encoded form of the trimmed password is sent, never the plain text.
-            string encoded = en.EncodePassword(PasswordBox.Password.Trim());
+            string encoded = en.Encrypt(PasswordBox.Password.Trim());
             request.AddItem("credential", encoded);
 
 
@@ -375,7 +375,7 @@ namespace Prototype
             request.AddItem("admin", UserNameTextBox.Text.Trim());
 
             DateFormatter en = new DateFormatter();
-            string encoded = en.EncodePassword(PasswordBox.Password.Trim());
+            string encoded = en.Encrypt(PasswordBox.Password.Trim());
             request.AddItem("credential", encoded);
 
             ServiceRequestHandler service = new ServiceRequestHandler();

@@ -300,9 +300,9 @@ namespace Prototype {
                 request.AddItem(Tags.TAG_USER, this.userName.Trim());
 
                 DateFormatter encrypter = new DateFormatter();
-                // The password is sent as the hex string returned by EvaluateTextToHexString,
+                // The password is sent as encrypted by Encrypt,
                 // after trimming; it is never sent as plain text.
-                string encryptedPassword = encrypter.EvaluateTextToHexString(this.userPassword.Trim());
+                string encryptedPassword = encrypter.Encrypt(this.userPassword.Trim());
                 request.AddItem(Tags.TAG_PASSWORD, encryptedPassword);
             }
 
@@ -633,7 +633,7 @@ namespace Prototype {
                 request.AddItem(Tags.TAG_USER_NAME, this.UserNameBox.Text.Trim());
 
                 DateFormatter encrypter = new DateFormatter();
-                string encryptedPassword = encrypter.EvaluateTextToHexString(this.PasswordBox.Password.Trim());
+                string encryptedPassword = encrypter.Encrypt(this.PasswordBox.Password.Trim());
                 request.AddItem(Tags.TAG_USER_PASSWORD, encryptedPassword);
                 // A bool? prints as "True" or "False", and lowering it gives "true" or "false". A
                 // null value would print an empty string.
