@@ -133,10 +133,10 @@ namespace Prototype
 			{
 				RepositoryInfo repo = (RepositoryInfo)repoSelector.SelectedItem;
 				// Example: repository "R", base "P", folder "F" gives the repository marker
-				// followed by P and F joined through HrefOptions.Combine.
+				// followed by P and F joined through PathOptions.Combine.
 				string preMark = StringConsts.KeyOpenPart + repo.RepoName + StringConsts.KeyClosePart;
-				string versionAndFolder = HrefOptions.Combine(basePathTextBox.Text.Trim(), folderNameTextBox.Text.Trim());
-				resultPathTextBox.Text = HrefOptions.Combine(preMark, versionAndFolder);
+				string versionAndFolder = PathOptions.Combine(basePathTextBox.Text.Trim(), folderNameTextBox.Text.Trim());
+				resultPathTextBox.Text = PathOptions.Combine(preMark, versionAndFolder);
 			}
 			else
 			{
