@@ -55,7 +55,7 @@ namespace Prototype
                 {
 					// The workspace is updated before the dialog closes, so its state is changed
 					// only when the details were obtained.
-					_ctrworkspace.selectStaging(dir,staging);
+					_ctrworkspace.LoadStagingTree(dir,staging);
 					this.Close();
 				}
 			}
