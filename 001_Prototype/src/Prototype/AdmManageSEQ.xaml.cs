@@ -57,7 +57,7 @@ namespace Prototype
 
         private void InitializeView()
         {
-            this.DataModel.LoadDefaults();
+            this.DataModel.ClearAll();
             // The size follows the main window's restore size, 200 narrower and 150 lower; no
             // resizing is allowed after this.
             this.Width = MainWindow.RestoreWidth - 200;
@@ -389,7 +389,7 @@ namespace Prototype
                 AppCache selected = (AppCache)this.ItemTree.SelectedItem;
                 // Items showing a mode image count as no selection: the labels are cleared and
                 // Refresh stays off.
-                if (selected != null && selected.IsModeImageVisible)
+                if (selected != null && selected.IsModeImageVisible == Visibility.Visible)
                 {
                     selected = null;
                 }
@@ -430,7 +430,7 @@ namespace Prototype
 
             //
             // Content.
-            if (item.IsUserImageVisible)
+            if (item.IsUserImageVisible == Visibility.Visible)
             {
                 this.SelectedTextLabel.Content = item.Text;
 
@@ -706,7 +706,7 @@ namespace Prototype
                 {
                     // Only document items load entries; for other items the grid stays empty and
                     // Save and Edit keep their states.
-                    if (TextOption.TextEquals(selected.GetItemType(), EPConstants.SAR_DOCUMENT))
+                    if (TextOption.TextEquals(selected.GetKind(), EPConstants.SAR_DOCUMENT))
                     {
                         this.LoadSequence(selected);
 
@@ -752,7 +752,7 @@ namespace Prototype
             AppCache selected = (AppCache)this.ItemTree.SelectedItem;
             if (selected != null)
             {
-                if (TextOption.TextEquals(selected.GetItemType(), EPConstants.SAR_DOCUMENT))
+                if (TextOption.TextEquals(selected.GetKind(), EPConstants.SAR_DOCUMENT))
                 {
                     string sequenceId = selected.GetSequenceId();
                     // The version sent is first the parent node's text attribute and is then
