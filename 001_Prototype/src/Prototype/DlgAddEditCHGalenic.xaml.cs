@@ -37,21 +37,21 @@ namespace Prototype
             myMainWindow = src;
             myGalenicRuleItemList = rspr;
             FormComboBox.ItemsSource = rspr;
-            FormComboBox.DisplayMemberPath = ItemMsg( ctlUIItem.Ich4AdaGalenicFormDesc );
+            FormComboBox.DisplayMemberPath = MyCommon.UI_LangItem( ctlUIItem.Ich4AdaGalenicFormDesc );
             if ( mySourceGalenicItem == null )
-                Title = ItemMsg( ctlUIItem.Add2 );
+                Title = MyCommon.UI_LangItem( ctlUIItem.Add2 );
             else
             {
-                Title = ItemMsg( ctlUIItem.Edit );
-                NameTextBox.Text = srcLic.GalenicFormCode();
-                ValueTextBox.Text = srcLic.AdministrationMedicineCode();
-                DescriptionTextBox.Text = srcLic.AdministrationVeterinaryCode();
+                Title = MyCommon.UI_LangItem( ctlUIItem.Edit );
+                NameTextBox.Text = srcLic.GetFirst();
+                ValueTextBox.Text = srcLic.GetSecond();
+                DescriptionTextBox.Text = srcLic.GetThird();
 
                 // Preselects the first form whose code matches the stored route code; with no
                 // match the index stays -1 and ValuesOK refuses until one is picked.
                 for ( int i = 0 ; i < myGalenicRuleItemList.Count ; i++ )
                 {
-                    if ( TextOption.TextEquals( myGalenicRuleItemList[ i ].GetIchGalenicFormCode(), srcLic.AdministrationRouteCode() ) )
+                    if ( TextOption.TextEquals( myGalenicRuleItemList[ i ].Key, srcLic.GetFifth() ) )
                     {
                         FormComboBox.SelectedIndex = i;
                         break;
@@ -75,25 +75,25 @@ namespace Prototype
         {
             if ( NameTextBox.Text.Trim().Length <= 0 )
             {
-                MessageDialog.ShowInformation( ItemMsg( ctlUIItem.msg_EditIchGalenicFormCode ) );
+                MessageDialog.ShowInformation( MyCommon.UI_LangItem( ctlUIItem.msg_EditIchGalenicFormCode ) );
                 NameTextBox.Focus();
                 return false;
             }
             if ( ValueTextBox.Text.Trim().Length <= 0 )
             {
-                MessageDialog.ShowInformation( ItemMsg( ctlUIItem.msg_EditIchGalenicFormAuthNumMed ) );
+                MessageDialog.ShowInformation( MyCommon.UI_LangItem( ctlUIItem.msg_EditIchGalenicFormAuthNumMed ) );
                 ValueTextBox.Focus();
                 return false;
             }
             if ( DescriptionTextBox.Text.Trim().Length <= 0 )
             {
-                MessageDialog.ShowInformation( ItemMsg( ctlUIItem.msg_EditIchGalenicFormAuthNumVet ) );
+                MessageDialog.ShowInformation( MyCommon.UI_LangItem( ctlUIItem.msg_EditIchGalenicFormAuthNumVet ) );
                 DescriptionTextBox.Focus();
                 return false;
             }
             if ( FormComboBox.SelectedIndex < 0 )
             {
-                MessageDialog.ShowInformation( ItemMsg( ctlUIItem.msg_EditIchGalenicFormSel ) );
+                MessageDialog.ShowInformation( MyCommon.UI_LangItem( ctlUIItem.msg_EditIchGalenicFormSel ) );
                 FormComboBox.Focus();
                 return false;
             }
@@ -133,13 +133,13 @@ namespace Prototype
             // fetch the values from the controls and fill
             // it into the backed dataclass instance.
 
-            rsprEx.SetGalenicFormCode( NameTextBox.Text.Trim() );
-            rsprEx.SetAdministrationMedicineCode( ValueTextBox.Text.Trim() );
-            rsprEx.SetAdministrationVeterinaryCode( DescriptionTextBox.Text.Trim() );
+            rsprEx.SetFirst( NameTextBox.Text.Trim() );
+            rsprEx.SetSecond( ValueTextBox.Text.Trim() );
+            rsprEx.SetThird( DescriptionTextBox.Text.Trim() );
             // Both description and code come from the selected lookup item, which ValuesOK
             // guarantees is non-null here.
-            rsprEx.SetAdministrationRouteDesc( rspr.Text.Trim() );
-            rsprEx.SetAdministrationRouteCode( rspr.GetIchGalenicFormCode().Trim() );
+            rsprEx.SetFourth( rspr.Text.Trim() );
+            rsprEx.SetFifth( rspr.Key.Trim() );
 
             Close();
         }

@@ -36,10 +36,10 @@ namespace Prototype
 
             LoadExcipientComboBox();
             if ( mySourceIchExcipient == null )
-                Title = ItemMsg( ctlUIItem.Add2 );
+                Title = MyCommon.UI_LangItem( ctlUIItem.Add2 );
             else
             {
-                Title = ItemMsg( ctlUIItem.Edit );
+                Title = MyCommon.UI_LangItem( ctlUIItem.Edit );
                 NameComboBox.Text = srcExc.ExcipientName;
                 FolderTextBox.Text = srcExc.GetNote();
             }
@@ -106,14 +106,14 @@ namespace Prototype
         {
             if ( NameComboBox.Text.Trim().Length <= 0 )
             {
-                MessageDialog.ShowInformation( ItemMsg( ctlUIItem.msg_EditIchExcipient ) );
+                MessageDialog.ShowInformation( MyCommon.UI_LangItem( ctlUIItem.msg_EditIchExcipient ) );
                 NameComboBox.Focus();
                 return false;
             }
             // Names longer than 255 characters after trimming are refused.
             if ( NameComboBox.Text.Trim().Length > 255 )
             {
-                MessageDialog.ShowInformation( ItemMsg( ctlUIItem.msg_ExcipientTextLong ) );
+                MessageDialog.ShowInformation( MyCommon.UI_LangItem( ctlUIItem.msg_ExcipientTextLong ) );
                 NameComboBox.Focus();
                 return false;
             }
@@ -124,7 +124,7 @@ namespace Prototype
             FolderTextBox.Text = qry.Get64BitFolderName( FolderTextBox.Text.Trim() );
             if ( FolderTextBox.Text.Trim().Length <= 0 )
             {
-                MessageDialog.ShowInformation( ItemMsg( ctlUIItem.msg_ExcipientCmdCode ) );
+                MessageDialog.ShowInformation( MyCommon.UI_LangItem( ctlUIItem.msg_ExcipientCmdCode ) );
                 FolderTextBox.Focus();
                 return false;
             }
@@ -151,7 +151,7 @@ namespace Prototype
                 // Checking duplicated Name:
                 if ( TextOption.TextEquals( adai.ExcipientName, info ) )
                 {
-                    MessageDialog.ShowInformation( ItemMsg( ctlUIItem.msg_IchExcipientTxtDouble ) );
+                    MessageDialog.ShowInformation( MyCommon.UI_LangItem( ctlUIItem.msg_IchExcipientTxtDouble ) );
                     NameComboBox.Focus();
                     return false;
                 }

@@ -36,10 +36,10 @@ namespace Prototype
 
             LoadAdditioButtonComboBox();
             if ( mySourceTherapeuticIndication == null )
-                Title = ItemMsg( ctlUIItem.Add2 );
+                Title = MyCommon.UI_LangItem( ctlUIItem.Add2 );
             else
             {
-                Title = ItemMsg( ctlUIItem.Edit );
+                Title = MyCommon.UI_LangItem( ctlUIItem.Edit );
                 NameComboBox.Text = srcTher.GetLevel();
                 FolderTextBox.Text = srcTher.GetFlags();
             }
@@ -105,14 +105,14 @@ namespace Prototype
         {
             if ( NameComboBox.Text.Trim().Length <= 0 )
             {
-                MessageDialog.ShowInformation( ItemMsg( ctlUIItem.msg_IchTherapeuticIndicationText ) );
+                MessageDialog.ShowInformation( MyCommon.UI_LangItem( ctlUIItem.msg_IchTherapeuticIndicationText ) );
                 NameComboBox.Focus();
                 return false;
             }
             // Texts longer than 255 characters after trimming are refused.
             if ( NameComboBox.Text.Trim().Length > 255 )
             {
-                MessageDialog.ShowInformation( ItemMsg( ctlUIItem.msg_IchTherapeuticIndicationTextLong ) );
+                MessageDialog.ShowInformation( MyCommon.UI_LangItem( ctlUIItem.msg_IchTherapeuticIndicationTextLong ) );
                 NameComboBox.Focus();
                 return false;
             }
@@ -123,7 +123,7 @@ namespace Prototype
             FolderTextBox.Text = qry.Get64BitFolderName( FolderTextBox.Text.Trim() );
             if ( FolderTextBox.Text.Trim().Length <= 0 )
             {
-                MessageDialog.ShowInformation( ItemMsg( ctlUIItem.msg_IchTherapeuticIndicationCode ) );
+                MessageDialog.ShowInformation( MyCommon.UI_LangItem( ctlUIItem.msg_IchTherapeuticIndicationCode ) );
                 FolderTextBox.Focus();
                 return false;
             }
@@ -147,7 +147,7 @@ namespace Prototype
                 if ( TextOption.TextEquals( acmc.GetLevel(), info ) )
                 {
                     // This reuses the empty-text message for the duplicate-name case.
-                    MessageDialog.ShowInformation( ItemMsg( ctlUIItem.msg_IchTherapeuticIndicationText ) );
+                    MessageDialog.ShowInformation( MyCommon.UI_LangItem( ctlUIItem.msg_IchTherapeuticIndicationText ) );
                     NameComboBox.Focus();
                     return false;
                 }

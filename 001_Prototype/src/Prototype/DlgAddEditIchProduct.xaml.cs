@@ -62,10 +62,10 @@ namespace Prototype
             LoadProductComboBox();
 
             if ( mySourceProductItem == null )
-                Title = ItemMsg( ctlUIItem.Add );
+                Title = MyCommon.UI_LangItem( ctlUIItem.Add );
             else
             {
-                Title = ItemMsg( ctlUIItem.Edit );
+                Title = MyCommon.UI_LangItem( ctlUIItem.Edit );
                 FirstComboBox.Text = srcPdt.GetTitle();
                 SecondComboBox.Text = srcPdt.GetLink();
                 ThirdComboBox.Text = srcPdt.GetIcon();
@@ -140,7 +140,7 @@ namespace Prototype
         {
             if ( FirstComboBox.Text.Trim().Length <= 0 )
             {
-                MessageDialog.ShowInformation( ItemMsg( ctlUIItem.msg_IchActiveIngerdient ) );
+                MessageDialog.ShowInformation( MyCommon.UI_LangItem( ctlUIItem.msg_IchActiveIngerdient ) );
                 FirstComboBox.Focus();
                 return false;
             }
@@ -148,31 +148,31 @@ namespace Prototype
             // trimming; the first failure focuses its box.
             if ( FirstComboBox.Text.Trim().Length > 255 )
             {
-                MessageDialog.ShowInformation( ItemMsg( ctlUIItem.msg_IchActiveIngerdientTextLong ) );
+                MessageDialog.ShowInformation( MyCommon.UI_LangItem( ctlUIItem.msg_IchActiveIngerdientTextLong ) );
                 FirstComboBox.Focus();
                 return false;
             }
             if ( SecondComboBox.Text.Trim().Length <= 0 )
             {
-                MessageDialog.ShowInformation( ItemMsg( ctlUIItem.msg_IchStrength ) );
+                MessageDialog.ShowInformation( MyCommon.UI_LangItem( ctlUIItem.msg_IchStrength ) );
                 SecondComboBox.Focus();
                 return false;
             }
             if ( SecondComboBox.Text.Trim().Length > 255 )
             {
-                MessageDialog.ShowInformation( ItemMsg( ctlUIItem.msg_IchStrengthTextLong ) );
+                MessageDialog.ShowInformation( MyCommon.UI_LangItem( ctlUIItem.msg_IchStrengthTextLong ) );
                 SecondComboBox.Focus();
                 return false;
             }
             if ( ThirdComboBox.Text.Trim().Length <= 0 )
             {
-                MessageDialog.ShowInformation( ItemMsg( ctlUIItem.msg_IchCompositionDescription ) );
+                MessageDialog.ShowInformation( MyCommon.UI_LangItem( ctlUIItem.msg_IchCompositionDescription ) );
                 ThirdComboBox.Focus();
                 return false;
             }
             if ( ThirdComboBox.Text.Trim().Length > 255 )
             {
-                MessageDialog.ShowInformation( ItemMsg( ctlUIItem.msg_IchCompositionDescriptionTextLong ) );
+                MessageDialog.ShowInformation( MyCommon.UI_LangItem( ctlUIItem.msg_IchCompositionDescriptionTextLong ) );
                 ThirdComboBox.Focus();
                 return false;
             }
@@ -181,7 +181,7 @@ namespace Prototype
             FolderTextBox.Text = qry.Get64BitFolderName( FolderTextBox.Text.Trim() );
             if ( FolderTextBox.Text.Trim().Length <= 0 )
             {
-                MessageDialog.ShowInformation( ItemMsg( ctlUIItem.msg_MlpCmpCodeSpec ) );
+                MessageDialog.ShowInformation( MyCommon.UI_LangItem( ctlUIItem.msg_MlpCmpCodeSpec ) );
                 FolderTextBox.Focus();
                 return false;
             }
@@ -208,7 +208,7 @@ namespace Prototype
                 string pdCmcAI = pdCmc.GetTitle() + CommonHelpers.__DoNotTranslate__ + pdCmc.GetLink() + CommonHelpers.__DoNotTranslate__ + pdCmc.GetIcon();
                 if ( TextOption.TextEquals( pdCmcAI, atecAI ) )
                 {
-                    MessageDialog.ShowInformation( ItemMsg( ctlUIItem.msg_IchActiveIngerdientList ) );
+                    MessageDialog.ShowInformation( MyCommon.UI_LangItem( ctlUIItem.msg_IchActiveIngerdientList ) );
                     FirstComboBox.Focus();
                     return false;
                 }

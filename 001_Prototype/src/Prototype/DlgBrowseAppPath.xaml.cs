@@ -251,7 +251,7 @@ namespace Prototype
 			{
 				// Otherwise, add it to the parent's child member list instead.
 				itemData.Key = parentItem.Key + StringConsts.KeyClosePartSeparator + itemData.Text;
-				itemData.SetParentAndRepo(parentItem);
+				itemData.SetParent(parentItem);
 				// Adding to ChildList shows the node under its parent, because the tree's template
 				// binds to ChildList.
 				parentItem.ChildList.Add(itemData);
@@ -300,7 +300,7 @@ namespace Prototype
                         ParseBrowseConfig(reader.Response, item);
                         // Called only after a successful parse, so a failed request leaves the
                         // branch empty and a later reselect retries it.
-                        item.IncludeChildren();
+                        item.RefreshChildren();
                     }
 				}
 			}

@@ -54,7 +54,7 @@ namespace Prototype
                     break;
                 }
             }
-            this.RepoNameTextBox.Text = myRCode.GetName();
+            this.RepoNameTextBox.Text = myRCode.Text;
             this.NameTextBox.Text = m_IO__Process.AppName;
             this.NumberTextBox.Text = m_IO__Process.AppNumber;
             this.PathTextBox.Text = m_IO__Process.PathDisplayText;

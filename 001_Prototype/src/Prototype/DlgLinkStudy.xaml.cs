@@ -70,7 +70,7 @@ namespace Prototype
                 string name = XMLQuery.GetAttribute(exnode, StringTable.aip(-20666497));
                 string titlename = XMLQuery.GetAttribute(exnode, StringTable.aip(-20645730));
                 LookupItem item = new LookupItem(titlename, titlename, name);
-                item.oy(exnode);
+                item.SetNode(exnode);
                 LeafCombo.Items.Add(item);
             }
             LeafCombo.DisplayMemberPath = StringTable.aip(-20673877);
@@ -96,7 +96,7 @@ namespace Prototype
             {
                 string target = XMLQuery.GetAttribute(m_SourceSchemaNS, StringTable.aip(-20645730));
                 LookupItem item = new LookupItem(target, target, target);
-                item.oy(m_SourceSchemaNS);
+                item.SetNode(m_SourceSchemaNS);
                 StudyCombo.Items.Add(item);
                 StudyCombo.SelectedIndex = 0;
                 StudyCombo.IsEnabled = false;
@@ -120,7 +120,7 @@ namespace Prototype
                     {
                         string target = XMLQuery.GetAttribute(tmpnode.Source(), StringTable.aip(-20645730));
                         LookupItem      soloitem = new LookupItem(target, target,target);
-                        soloitem.oy(tmpnode.Source());
+                        soloitem.SetNode(tmpnode.Source());
                         StudyCombo.Items.Add(soloitem);
                     }
                 }
@@ -180,7 +180,7 @@ namespace Prototype
 
                 LookupItem studyItem = (LookupItem)StudyCombo.SelectedItem;
                 string selecttype = studyItem.Text;
-                XmlNode exnode      = studyItem.oy();
+                XmlNode exnode      = studyItem.GetNode();
 
                 bool isNewStudy = false;
                 XMLPropertyWriter       writer = null;
@@ -189,7 +189,7 @@ namespace Prototype
                 // the study's stored property XML, and the study is marked new.
                 if (exnode == null)
                 {
-                    writer = new XMLPropertyWriter(studyItem.duf());
+                    writer = new XMLPropertyWriter(studyItem.GetExtraText());
                     isNewStudy = true;
                 }
                 else
@@ -251,7 +251,7 @@ namespace Prototype
             string nameSpace = reader.GetProperty(StringTable.aip(-20662231));
 
             LookupItem item = new LookupItem(strIcsrXMLstring, nameSpace, nameSpace);
-            item.oy(m_SourceSchemaNS);
+            item.SetNode(m_SourceSchemaNS);
             StudyCombo.Items.Insert(0, item);
             StudyCombo.SelectedIndex = 0;
         }

@@ -57,7 +57,7 @@ namespace Prototype
 					// Display text comes from "sampleName" and the stored ID from "id". The ID is
 					// what is sent on save.
 					newData.Text = XMLQuery.GetAttribute(item, "sampleName");
-					newData.SetID(XMLQuery.GetAttribute(item, "id"));
+					newData.Key = XMLQuery.GetAttribute(item, "id");
 					thirtyDataList.Add(newData);
 				}
 			}
@@ -70,7 +70,7 @@ namespace Prototype
 			// The screening number is read-only and copied from step one's number, which is also
 			// sent as BulkBatchTestNumber.
 			this.ReferenceTextBox.IsEnabled = false;
-			this.ReferenceTextBox.Text = Context.SequenceDialog.NumberTextBox.Text.Trim();
+			this.ReferenceTextBox.Text = Context.SequenceDialog.SequenceNumberBox.Text.Trim();
 			// Null context values become empty strings so the required-field checks treat them as
 			// missing.
 			this.CodeTextBox.Text = Context.Summary ?? string.Empty;
@@ -143,9 +143,9 @@ namespace Prototype
 
 			// SelectedItem is cast and used without a null check, so this relies on Validated
 			// having required a selection in all three combo boxes.
-			requestG.AddItem(ApplicationConfig.AppResult, item.GetID());
-			requestG.AddItem(ApplicationConfig.AppBackupType, item1.GetID());
-			requestG.AddItem(ApplicationConfig.AppCollDepotType, item2.GetID());
+			requestG.AddItem(ApplicationConfig.AppResult, item.Key);
+			requestG.AddItem(ApplicationConfig.AppBackupType, item1.Key);
+			requestG.AddItem(ApplicationConfig.AppCollDepotType, item2.Key);
 
 			requestG.AddItem(ApplicationConfig.AppSendDate, this.FirstValueTextBox.Text.Trim());
 			requestG.AddItem(ApplicationConfig.AppReceiptDate, this.SecondValueTextBox.Text.Trim());
@@ -166,12 +166,12 @@ namespace Prototype
             // Default Essentials required for the Action
             requestG.AddItem(ApplicationConfig.AppLocation, Context.Identifier);
             requestG.AddItem(ApplicationConfig.AppSubType, Context.Key);
-            requestG.AddItem(ApplicationConfig.BulkBatchTestNumber, Context.SequenceDialog.NumberTextBox.Text.Trim());
+            requestG.AddItem(ApplicationConfig.BulkBatchTestNumber, Context.SequenceDialog.SequenceNumberBox.Text.Trim());
             // SelectedItem.ToString() assumes step one left a selection in each of these combo
             // boxes.
-            requestG.AddItem(ApplicationConfig.BulkBatchTestRC, Context.SequenceDialog.RcComboBox.SelectedItem.ToString());
-            requestG.AddItem(ApplicationConfig.BulkBatchTestYear, Context.SequenceDialog.YearComboBox.SelectedItem.ToString());
-            requestG.AddItem(ApplicationConfig.BulkBatchTestWeek, Context.SequenceDialog.WeekComboBox.SelectedItem.ToString());
+            requestG.AddItem(ApplicationConfig.BulkBatchTestRC, Context.SequenceDialog.SectionCombo.SelectedItem.ToString());
+            requestG.AddItem(ApplicationConfig.BulkBatchTestYear, Context.SequenceDialog.ParentCombo.SelectedItem.ToString());
+            requestG.AddItem(ApplicationConfig.BulkBatchTestWeek, Context.SequenceDialog.ModuleCombo.SelectedItem.ToString());
 
 			this.EvaluateData(requestG);
 
@@ -179,10 +179,10 @@ namespace Prototype
 			string samples = string.Empty; // Samples Given
 			// Each ticked sample box adds its code and a trailing ';'. AddStock plus dbs gives
 			// "1;3;", and nothing ticked sends an empty string.
-			samples = (Context.SequenceDialog.AddStock.IsChecked == true) ? samples += "1;" : samples;
-			samples = (Context.SequenceDialog.urine.IsChecked == true) ? samples += "2;" : samples;
-			samples = (Context.SequenceDialog.dbs.IsChecked == true) ? samples += "3;" : samples;
-			samples = (Context.SequenceDialog.DriedAmnioticFluid.IsChecked == true) ? samples += "4;" : samples;
+			samples = (Context.SequenceDialog.Option1CheckBox.IsChecked == true) ? samples += "1;" : samples;
+			samples = (Context.SequenceDialog.Option2CheckBox.IsChecked == true) ? samples += "2;" : samples;
+			samples = (Context.SequenceDialog.Option3CheckBox.IsChecked == true) ? samples += "3;" : samples;
+			samples = (Context.SequenceDialog.Option4CheckBox.IsChecked == true) ? samples += "4;" : samples;
 			requestG.AddItem(ApplicationConfig.AppSampleSource, samples);
 
 			ObservableCollection<MenuNode> controls = null;

@@ -24,11 +24,11 @@ namespace Prototype
         /// Shared wizard state. It holds the earlier step dialogs and the row collections that
         /// BuildRequest sends.
         /// </summary>
-        internal SequenceContext Context = null;
+        internal SequenceHost Context = null;
 
         CurstomDateTimeConverter ConvertDate = null;
 
-        public DlgNewSequenceStep3AU31(SequenceContext newSequence)
+        public DlgNewSequenceStep3AU31(SequenceHost newSequence)
         {
             InitializeComponent();
 
@@ -48,18 +48,18 @@ namespace Prototype
         /// and the Value attribute as the sent value. A null node gives an empty list, which leaves
         /// that combo with nothing to select.
         /// </summary>
-        private ObservableCollection<ListItem> BuildSource(XmlNode node)
+        private ObservableCollection<LookupItem> BuildSource(XmlNode node)
         {
-            ObservableCollection<ListItem> source = new ObservableCollection<ListItem>();
+            ObservableCollection<LookupItem> source = new ObservableCollection<LookupItem>();
 
             if (node != null)
             {
                 for (int i = 0; i < node.ChildNodes.Count; i++)
                 {
                     XmlNode n = node.ChildNodes[i];
-                    ListItem t = new ListItem();
+                    LookupItem t = new LookupItem();
                     t.Text = XMLQuery.GetAttribute(n, "DisplayName");
-                    t.SetValue(XMLQuery.GetAttribute(n, "Value"));
+                    t.Key = XMLQuery.GetAttribute(n, "Value");
                     source.Add(t);
                 }
             }
@@ -71,18 +71,18 @@ namespace Prototype
         /// Variant for plain strings, where the shown text and the sent value are the same string.
         /// A null list gives an empty collection.
         /// </summary>
-        private ObservableCollection<ListItem> BuildSource(List<string> Texts)
+        private ObservableCollection<LookupItem> BuildSource(List<string> Texts)
         {
-            ObservableCollection<ListItem> source = new ObservableCollection<ListItem>();
+            ObservableCollection<LookupItem> source = new ObservableCollection<LookupItem>();
 
             if (Texts != null)
             {
                 for (int i = 0; i < Texts.Count; i++)
                 {
                     string t = Texts[i];
-                    ListItem v = new ListItem();
+                    LookupItem v = new LookupItem();
                     v.Text = t;
-                    v.SetValue(t);
+                    v.Key = t;
                     source.Add(v);
                 }
             }
@@ -95,7 +95,7 @@ namespace Prototype
             // The model comes from the name chosen in the first wizard step and is shown
             // read-only. It is sent again on its own as "Model".
             ProductIdBox.IsEnabled = false;
-            ProductIdBox.Text = Context.SequenceDialog.cbName.Text.Trim();
+            ProductIdBox.Text = Context.SequenceDialog.SequenceNumberBox.Text.Trim();
             CodeBox.Text = Context.Summary ?? string.Empty;
             NameBox.Text = Context.Tag ?? string.Empty;
 
@@ -113,10 +113,10 @@ namespace Prototype
             XmlNode viscosities = XMLQuery.GetSingleChild(dosageroutePNode, "Viscosities");
             XmlNode surfacetensions = XMLQuery.GetSingleChild(dosageroutePNode, "Surfacetensions");
 
-            ObservableCollection<ListItem> source1 = BuildSource(particleSizeNode);
-            ObservableCollection<ListItem> source2 = BuildSource(formations);
-            ObservableCollection<ListItem> source3 = BuildSource(viscosities);
-            ObservableCollection<ListItem> source4 = BuildSource(surfacetensions);
+            ObservableCollection<LookupItem> source1 = BuildSource(particleSizeNode);
+            ObservableCollection<LookupItem> source2 = BuildSource(formations);
+            ObservableCollection<LookupItem> source3 = BuildSource(viscosities);
+            ObservableCollection<LookupItem> source4 = BuildSource(surfacetensions);
 
             PrimaryCombo.ItemsSource = source1;
             PrimaryCombo.DisplayMemberPath = "Text";
@@ -177,14 +177,14 @@ namespace Prototype
             // These casts and the .Value below depend on IsCheckedValue having run first. It
             // requires a selection in every combo and a date in the picker, so none of these is
             // null here.
-            ListItem particleSize = (ListItem)PrimaryCombo.SelectedItem;
-            ListItem speed = (ListItem)SecondaryCombo.SelectedItem;
-            ListItem density = (ListItem)TertiaryCombo.SelectedItem;
-            ListItem viscosity = (ListItem)QuaternaryCombo.SelectedItem;
-            request.AddItem("Particle_Size", particleSize.GetValue());
-            request.AddItem("Formations", speed.GetValue());
-            request.AddItem("Surfacetensions", density.GetValue());
-            request.AddItem("Viscosity", viscosity.GetValue());
+            LookupItem particleSize = (LookupItem)PrimaryCombo.SelectedItem;
+            LookupItem speed = (LookupItem)SecondaryCombo.SelectedItem;
+            LookupItem density = (LookupItem)TertiaryCombo.SelectedItem;
+            LookupItem viscosity = (LookupItem)QuaternaryCombo.SelectedItem;
+            request.AddItem("Particle_Size", particleSize.Key);
+            request.AddItem("Formations", speed.Key);
+            request.AddItem("Surfacetensions", density.Key);
+            request.AddItem("Viscosity", viscosity.Key);
             request.AddItem("Drug_Cas_Num", FirstValueBox.Text.Trim());
             request.AddItem("Genie_Num", SecondValueBox.Text.Trim());
             request.AddItem(ResourceStrings.Get(-20662835), ThirdValueBox.Text.Trim());
@@ -200,10 +200,10 @@ namespace Prototype
             RequestGenerator request = new RequestGenerator(PrototypeModules.Module6, PrototypeAction.Action2, "SP_SEQUENCECREATESTEP3");
             request.AddItem("Study_Number", Context.Identifier);
             request.AddItem("Route", Context.Key);
-            request.AddItem("DrugName", Context.SequenceDialog.cbName.Text.Trim());
-            request.AddItem("Product", Context.SequenceDialog.cbProduct.SelectedItem.ToString());
-            request.AddItem("Group", Context.SequenceDialog.cbGroup.SelectedItem.ToString());
-            request.AddItem("AppType", Context.SequenceDialog.cbAppType.SelectedItem.ToString());
+            request.AddItem("DrugName", Context.SequenceDialog.SequenceNumberBox.Text.Trim());
+            request.AddItem("Product", Context.SequenceDialog.SectionCombo.SelectedItem.ToString());
+            request.AddItem("Group", Context.SequenceDialog.ParentCombo.SelectedItem.ToString());
+            request.AddItem("AppType", Context.SequenceDialog.ModuleCombo.SelectedItem.ToString());
 
             AddValue(request);
 
@@ -211,19 +211,19 @@ namespace Prototype
             // example, CB1 and CB3 ticked gives "CB1,CB3,", and nothing ticked sends an empty
             // string.
             string productsIdentifiers = "";
-            if (Context.SequenceDialog.CB1.IsChecked == true)
+            if (Context.SequenceDialog.Option1CheckBox.IsChecked == true)
             {
                 productsIdentifiers += "CB1,";
             }
-            if (Context.SequenceDialog.CB2.IsChecked == true)
+            if (Context.SequenceDialog.Option2CheckBox.IsChecked == true)
             {
                 productsIdentifiers += "CB2,";
             }
-            if (Context.SequenceDialog.CB3.IsChecked == true)
+            if (Context.SequenceDialog.Option3CheckBox.IsChecked == true)
             {
                 productsIdentifiers += "CB3,";
             }
-            if (Context.SequenceDialog.CB4.IsChecked == true)
+            if (Context.SequenceDialog.Option4CheckBox.IsChecked == true)
             {
                 productsIdentifiers += "CB4,";
             }
@@ -232,12 +232,12 @@ namespace Prototype
             // The same local is reused for each row collection. Each loop sends keys numbered from
             // 0 and then the row count. Two rows send InputLotName0 and InputLotName1 with
             // InputLotCount "2", and an empty collection sends only a count of "0".
-            ObservableCollection<SequenceRow> controlsList = null;
+            ObservableCollection<MenuNode> controlsList = null;
 
             controlsList = Context.GetColumnItems();
             for (int i = 0; i < controlsList.Count; i++)
             {
-                SequenceRow container = controlsList[i];
+                MenuNode container = controlsList[i];
                 request.AddItem("InputLotName" + i.ToString(), container.GetTitle());
                 request.AddItem("InputLotMain" + i.ToString(), container.GetLink());
                 request.AddItem("InputLotSource" + i.ToString(), container.GetIcon());
@@ -249,7 +249,7 @@ namespace Prototype
             controlsList = Context.GetSecondaryItems();
             for (int i = 0; i < controlsList.Count; i++)
             {
-                SequenceRow container = controlsList[i];
+                MenuNode container = controlsList[i];
                 request.AddItem("CounterionsName" + i.ToString(), container.GetOrder());
                 request.AddItem("CounterionsChkbox" + i.ToString(), container.GetIcon());
                 request.AddItem("CounterionsConcentration" + i.ToString(), container.GetTarget());
@@ -259,7 +259,7 @@ namespace Prototype
             controlsList = Context.GetDefaultItems();
             for (int i = 0; i < controlsList.Count; i++)
             {
-                SequenceRow container = controlsList[i];
+                MenuNode container = controlsList[i];
                 request.AddItem(ResourceStrings.Get(-20662441) + i.ToString(), container.GetLevel());
                 request.AddItem(ResourceStrings.Get(-20662438) + i.ToString(), container.GetFlags());
             }
@@ -269,7 +269,7 @@ namespace Prototype
             controlsList = Context.GetPrimaryItems();
             for (int i = 0; i < controlsList.Count; i++)
             {
-                SequenceRow container = controlsList[i];
+                MenuNode container = controlsList[i];
                 request.AddItem("ExcipientsName" + i.ToString(), container.ExcipientName);
                 request.AddItem(ResourceStrings.Get(-20662353) + i.ToString(), container.GetNote());
             }
@@ -278,7 +278,7 @@ namespace Prototype
             controlsList = Context.GetFilteredItems();
             for (int i = 0; i < controlsList.Count; i++)
             {
-                SequenceRow container = controlsList[i];
+                MenuNode container = controlsList[i];
                 request.AddItem(ResourceStrings.Get(-20662390) + i.ToString(), container.GetPath());
                 request.AddItem(ResourceStrings.Get(-20662297) + i.ToString(), container.GetTitle());
             }

@@ -69,7 +69,7 @@ namespace Prototype
                     var lChild = pListXML.ChildNodes[i];
                     LookupItem lVal = new LookupItem();
                     lVal.Text = Prototype.Business.Model.Lib.XMLQuery.GetAttribute(lChild, Constants.LOOKUP_TEXT_ATTRIBUTE);
-                    lVal.SetValue(Prototype.Business.Model.Lib.XMLQuery.GetAttribute(lChild, Constants.LOOKUP_VALUE_ATTRIBUTE));
+                    lVal.Key = Prototype.Business.Model.Lib.XMLQuery.GetAttribute(lChild, Constants.LOOKUP_VALUE_ATTRIBUTE);
                     lReturn.Add(lVal);
                 }
             }
@@ -93,7 +93,7 @@ namespace Prototype
                     string lChild = pListXML[i];
                     LookupItem lVal = new LookupItem();
                     lVal.Text = lChild;
-                    lVal.SetValue(lChild);
+                    lVal.Key = lChild;
                     lReturn.Add(lVal);
                 }
             }
@@ -109,7 +109,7 @@ namespace Prototype
             TemplateTextBox.IsEnabled = false;
             // The group text from step 1 is shown read-only here and is also sent as the dose
             // unit.
-            TemplateTextBox.Text = Source.SequenceDialog.GroupTextBox.Text.Trim();
+            TemplateTextBox.Text = Source.SequenceDialog.SequenceNumberBox.Text.Trim();
             // Values carried over from earlier steps prefill the code and name, and a null value
             // becomes empty text.
             CodeTextBox.Text = Source.Summary != null ? Source.Summary : string.Empty;
@@ -196,12 +196,12 @@ namespace Prototype
             LookupItem lUnitVal = (LookupItem)PrimaryItemComboBox.SelectedItem;
             LookupItem lQtyVal = (LookupItem)SecondaryComboBox.SelectedItem;
             LookupItem lFormVal = (LookupItem)TertiaryComboBox.SelectedItem;
-            pReq.AddItem(Constants.APP_UNIT_TAG, lUnitVal.GetValue());
-            pReq.AddItem(Constants.APP_QTY_TAG, lQtyVal.GetValue());
-            pReq.AddItem(Constants.APP_FORM_TAG, lFormVal.GetValue());
+            pReq.AddItem(Constants.APP_UNIT_TAG, lUnitVal.Key);
+            pReq.AddItem(Constants.APP_QTY_TAG, lQtyVal.Key);
+            pReq.AddItem(Constants.APP_FORM_TAG, lFormVal.Key);
             // The selected form value is sent twice, under the form tag and under the period type
             // code.
-            pReq.AddItem(Constants.ADD_PERIOD_TYPE_CODE, lFormVal.GetValue());
+            pReq.AddItem(Constants.ADD_PERIOD_TYPE_CODE, lFormVal.Key);
             pReq.AddItem(Constants.ADD_DOSE_UNIT, TemplateTextBox.Text.Trim());
             pReq.AddItem(Constants.ADD_DOSE_LIST, QuantityTextBox.Text.Trim());
             pReq.AddItem(Constants.ADD_PER_HOLD, NotesTextBox.Text.Trim());
@@ -213,30 +213,30 @@ namespace Prototype
             /// now add the required parameter
             lReq.AddItem(AddSequenceProgress.FIELD_USER_AUTH_ID, Source.Identifier);
             lReq.AddItem(AddSequenceProgress.FIELD_ADDSEQ_APPTYPE, Source.Key);
-            lReq.AddItem(AddSequenceProgress.FIELD_ADDSEQ_PERGRP, Source.SequenceDialog.GroupTextBox.Text.Trim());
+            lReq.AddItem(AddSequenceProgress.FIELD_ADDSEQ_PERGRP, Source.SequenceDialog.SequenceNumberBox.Text.Trim());
             // Step 1 must have a selection in the label, status and indicator lists. A null
             // SelectedItem throws here when ToString is called.
-            lReq.AddItem(AddSequenceProgress.FIELD_ADDSEQ_SEQLBL, Source.SequenceDialog.LabelComboBox.SelectedItem.ToString());
-            lReq.AddItem(AddSequenceProgress.FIELD_ADDSEQ_CORRSTATUS, Source.SequenceDialog.StatusComboBox.SelectedItem.ToString());
-            lReq.AddItem(AddSequenceProgress.FIELD_ADDSEQ_ADDTLINDSTATUS, Source.SequenceDialog.IndicatorComboBox.SelectedItem.ToString());
+            lReq.AddItem(AddSequenceProgress.FIELD_ADDSEQ_SEQLBL, Source.SequenceDialog.SectionCombo.SelectedItem.ToString());
+            lReq.AddItem(AddSequenceProgress.FIELD_ADDSEQ_CORRSTATUS, Source.SequenceDialog.ParentCombo.SelectedItem.ToString());
+            lReq.AddItem(AddSequenceProgress.FIELD_ADDSEQ_ADDTLINDSTATUS, Source.SequenceDialog.ModuleCombo.SelectedItem.ToString());
 
             AddBasicItem(lReq);
             // The worklist value starts with the base tag, and one suffix is appended for each
             // checked box in step 1. The order is always request, ship, sample, then assign.
             string lWL = AddSequenceProgress.TAG_WORKLIST_IND;
-            if (Source.SequenceDialog.RequestCheckBox.IsChecked == true)
+            if (Source.SequenceDialog.Option1CheckBox.IsChecked == true)
             {
                 lWL += Constants.ADDTIONAL_WL_REQUEST;
             }
-            if (Source.SequenceDialog.ShipCheckBox.IsChecked == true)
+            if (Source.SequenceDialog.Option2CheckBox.IsChecked == true)
             {
                 lWL += Constants.ADDTIONAL_WL_SHIP;
             }
-            if (Source.SequenceDialog.SampleCheckBox.IsChecked == true)
+            if (Source.SequenceDialog.Option3CheckBox.IsChecked == true)
             {
                 lWL += Constants.ADDTIONAL_WL_SAMPLE;
             }
-            if (Source.SequenceDialog.AssignCheckBox.IsChecked == true)
+            if (Source.SequenceDialog.Option4CheckBox.IsChecked == true)
             {
                 lWL += Constants.ADDTIONAL_WL_ASSIGN;
             }

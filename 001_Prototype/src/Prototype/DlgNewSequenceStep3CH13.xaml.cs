@@ -57,7 +57,7 @@ namespace Prototype
                     var kid = node.ChildNodes[i];
                     LookupItem pair = new LookupItem();
                     pair.Text = XMLQuery.GetAttribute(kid, "name");
-                    pair.SetValueStr(XMLQuery.GetAttribute(kid, "label"));
+                    pair.Key = XMLQuery.GetAttribute(kid, "label");
                     ret.Add(pair);
                 }
             }
@@ -80,7 +80,7 @@ namespace Prototype
                     string kid = list[i];
                     LookupItem pair = new LookupItem();
                     pair.Text = kid;
-                    pair.SetValueStr(kid);
+                    pair.Key = kid;
                     ret.Add(pair);
                 }
             }
@@ -93,7 +93,7 @@ namespace Prototype
             this.ProductCodeTextBox.IsEnabled = false;
             // The product code is filled from step 1's expiry date text and disabled, so the user
             // cannot change it here.
-            this.ProductCodeTextBox.Text = this.editContext.SequenceDialog.TxtDateExpiry.Text.Trim();
+            this.ProductCodeTextBox.Text = this.editContext.SequenceDialog.SequenceNumberBox.Text.Trim();
             this.NumberTextBox.Text = this.editContext.Summary == null ? string.Empty : this.editContext.Summary;
             this.NameTextBox.Text = this.editContext.Tag == null ? string.Empty : this.editContext.Tag;
             // The four numeric fields start with the zero text, so their required checks pass
@@ -170,7 +170,7 @@ namespace Prototype
             // SelectedItem is only non-null here because CheckForError rejects a negative
             // SelectedIndex before the request is built.
             LookupItem p = (LookupItem)this.SubTypeComboBox.SelectedItem;
-            rg.AddItem(RequestParam.API_SEQ_GALENIC_FORM, p.ToValueString());
+            rg.AddItem(RequestParam.API_SEQ_GALENIC_FORM, p.Key);
 
             rg.AddItem(RequestParam.API_SEQ_BATCH, this.BatchTextBox.Text.Trim());
             rg.AddItem(RequestParam.API_SEQ_EXPIRY, this.ExpiryTextBox.Text.Trim());
@@ -198,10 +198,10 @@ namespace Prototype
             for (int i = 0; i < this.editContext.GetGroupItems().Count; i++)
             {
                 GalenicItem item = this.editContext.GetGroupItems()[i];
-                rg.AddItem(RequestParam.API_LAB_OVERAGE_DAYS_VALUE + i, item.GetName());
-                rg.AddItem(RequestParam.API_LAB_OVERAGE_DAYS_ORDER + i, item.GetOrder());
-                rg.AddItem(RequestParam.API_LAB_OVERAGE_DAYS_TEXT + i, item.GetText());
-                rg.AddItem(RequestParam.API_LAB_OVERAGE_DAYS_FUTURE + i, item.GetFuture());
+                rg.AddItem(RequestParam.API_LAB_OVERAGE_DAYS_VALUE + i, item.GetFirst());
+                rg.AddItem(RequestParam.API_LAB_OVERAGE_DAYS_ORDER + i, item.GetSecond());
+                rg.AddItem(RequestParam.API_LAB_OVERAGE_DAYS_TEXT + i, item.GetThird());
+                rg.AddItem(RequestParam.API_LAB_OVERAGE_DAYS_FUTURE + i, item.GetFifth());
             }
 
         }
@@ -215,12 +215,12 @@ namespace Prototype
 
             rg.AddItem(RequestParam.API_SEQ_ID, this.editContext.Identifier);
             rg.AddItem(RequestParam.API_SEQ_PRODUCT_CODE, this.editContext.Key);
-            rg.AddItem(RequestParam.API_SEQ_DATE_EXPIRY, this.editContext.SequenceDialog.TxtDateExpiry.Text.Trim());
+            rg.AddItem(RequestParam.API_SEQ_DATE_EXPIRY, this.editContext.SequenceDialog.SequenceNumberBox.Text.Trim());
             // These reads assume the step 1 combo boxes still hold a selection. Their selected
             // items are sent as their ToString text.
-            rg.AddItem(RequestParam.API_SEQ_LOB_TEST_REQUEST_CODE, this.editContext.SequenceDialog.CmbLOBTestRequest.SelectedItem.ToString());
-            rg.AddItem(RequestParam.API_SEQ_LOB_TEST_REQUEST_TYPE, this.editContext.SequenceDialog.CmbLOBTestRequestType.SelectedItem.ToString());
-            rg.AddItem(RequestParam.API_SEQ_CULTURAL_OPTION, this.editContext.SequenceDialog.cmbCulturalOption.SelectedItem.ToString());
+            rg.AddItem(RequestParam.API_SEQ_LOB_TEST_REQUEST_CODE, this.editContext.SequenceDialog.SectionCombo.SelectedItem.ToString());
+            rg.AddItem(RequestParam.API_SEQ_LOB_TEST_REQUEST_TYPE, this.editContext.SequenceDialog.ParentCombo.SelectedItem.ToString());
+            rg.AddItem(RequestParam.API_SEQ_CULTURAL_OPTION, this.editContext.SequenceDialog.ModuleCombo.SelectedItem.ToString());
 
             this.AddSequenceParameters(rg);
 
@@ -228,19 +228,19 @@ namespace Prototype
             // Each checked flag appends its label plus "|". With alert and low OOS checked the
             // value is alert label + "|" + low OOS label + "|", trailing separator included. With
             // none checked an empty string is sent.
-            if (this.editContext.SequenceDialog.chbAcidAlert.IsChecked == true)
+            if (this.editContext.SequenceDialog.Option1CheckBox.IsChecked == true)
             {
                 strOOSResult += ConstantClass.TEXT_ALERT_LABEL + "|";
             }
-            if (this.editContext.SequenceDialog.chbLowAlert.IsChecked == true)
+            if (this.editContext.SequenceDialog.Option2CheckBox.IsChecked == true)
             {
                 strOOSResult += ConstantClass.TEXT_WARNING_LABEL + "|";
             }
-            if (this.editContext.SequenceDialog.OOSLowResult.IsChecked == true)
+            if (this.editContext.SequenceDialog.Option3CheckBox.IsChecked == true)
             {
                 strOOSResult += ConstantClass.TEXT_LOW_OOS_LABEL + "|";
             }
-            if (this.editContext.SequenceDialog.OOSHighResult.IsChecked == true)
+            if (this.editContext.SequenceDialog.Option4CheckBox.IsChecked == true)
             {
                 strOOSResult += ConstantClass.TEXT_HIGH_OOS_LABEL + "|";
             }
@@ -476,7 +476,7 @@ namespace Prototype
                 }
 
                 // The confirmation names the item. Removal happens only on Yes.
-                string s = ConstantClass.INFO_DELETE_ITEM_BEGIN + item.GetName() + ConstantClass.INFO_DELETE_ITEM_END;
+                string s = ConstantClass.INFO_DELETE_ITEM_BEGIN + item.GetFirst() + ConstantClass.INFO_DELETE_ITEM_END;
                 bool y = MessageDialog.ConfirmYesNo(s);
                 if (y)
                 {

@@ -5,15 +5,15 @@ namespace Prototype {
 
         public bool IsDirty = false;
 
-        internal Prototype.SequenceContext Context = null;
+        internal SequenceHost Context = null;
 
         private Prototype.CurstomDateTimeConverter dateTimeConverter = null;
 
-        private System.Collections.ObjectModel.ObservableCollection<Prototype.ListItem> valueItems = null;
+        private System.Collections.ObjectModel.ObservableCollection<LookupItem> valueItems = null;
 
-        private System.Collections.ObjectModel.ObservableCollection<Prototype.ListItem> stateItems = null;
+        private System.Collections.ObjectModel.ObservableCollection<LookupItem> stateItems = null;
 
-        public DlgNewSequenceStep3EU301(Prototype.SequenceContext context) {
+        public DlgNewSequenceStep3EU301(SequenceHost context) {
             InitializeComponent();
             this.Owner = Prototype.MainWindow.Instance;
             ResizeMode = System.Windows.ResizeMode.NoResize;
@@ -32,14 +32,14 @@ namespace Prototype {
         /// two attributes; a missing section node gives an empty list and an empty combo instead of
         /// an error.
         /// </summary>
-        private System.Collections.ObjectModel.ObservableCollection<Prototype.ListItem> BuildItems(System.Xml.XmlNode node) {
-            System.Collections.ObjectModel.ObservableCollection<Prototype.ListItem> items = new System.Collections.ObjectModel.ObservableCollection<Prototype.ListItem>();
+        private System.Collections.ObjectModel.ObservableCollection<LookupItem> BuildItems(System.Xml.XmlNode node) {
+            System.Collections.ObjectModel.ObservableCollection<LookupItem> items = new System.Collections.ObjectModel.ObservableCollection<LookupItem>();
             if ((node != null)) {
                 for (int index = 0; (index < node.ChildNodes.Count); index = (index + 1)) {
                     System.Xml.XmlNode child = node.ChildNodes[index];
-                    Prototype.ListItem item = new Prototype.ListItem();
+                    LookupItem item = new LookupItem();
                     item.Text = Prototype.Business.Model.Lib.XMLQuery.GetAttribute(child, ResourceStrings.aip(-20662937));
-                    item.oy(Prototype.Business.Model.Lib.XMLQuery.GetAttribute(child, ResourceStrings.aip(-20645730)));
+                    item.SetExtraText(Prototype.Business.Model.Lib.XMLQuery.GetAttribute(child, ResourceStrings.aip(-20645730)));
                     items.Add(item);
                 }
             }
@@ -50,14 +50,14 @@ namespace Prototype {
         /// Each string serves as both the display text and the value of its item; a null list gives
         /// an empty collection.
         /// </summary>
-        private System.Collections.ObjectModel.ObservableCollection<Prototype.ListItem> BuildItems(System.Collections.Generic.List<string> values) {
-            System.Collections.ObjectModel.ObservableCollection<Prototype.ListItem> items = new System.Collections.ObjectModel.ObservableCollection<Prototype.ListItem>();
+        private System.Collections.ObjectModel.ObservableCollection<LookupItem> BuildItems(System.Collections.Generic.List<string> values) {
+            System.Collections.ObjectModel.ObservableCollection<LookupItem> items = new System.Collections.ObjectModel.ObservableCollection<LookupItem>();
             if ((values != null)) {
                 for (int index = 0; (index < values.Count); index = (index + 1)) {
                     string value = values[index];
-                    ListItem item = new Prototype.ListItem();
+                    LookupItem item = new LookupItem();
                     item.Text = value;
-                    item.oy(value);
+                    item.SetExtraText(value);
                     items.Add(item);
                 }
             }
@@ -76,14 +76,14 @@ namespace Prototype {
             System.Xml.XmlNode typeNode = Prototype.Business.Model.Lib.XMLQuery.GetSingleChild(sectionNode, ResourceStrings.aip(-20688931));
             System.Xml.XmlNode valueNode = Prototype.Business.Model.Lib.XMLQuery.GetSingleChild(sectionNode, ResourceStrings.aip(-20660262));
             System.Xml.XmlNode tertiaryNode = Prototype.Business.Model.Lib.XMLQuery.GetSingleChild(sectionNode, ResourceStrings.aip(-20690466));
-            System.Collections.ObjectModel.ObservableCollection<Prototype.ListItem> primaryItems = BuildItems(primaryNode);
-            System.Collections.ObjectModel.ObservableCollection<Prototype.ListItem> secondaryItems = BuildItems(secondaryNode);
+            System.Collections.ObjectModel.ObservableCollection<LookupItem> primaryItems = BuildItems(primaryNode);
+            System.Collections.ObjectModel.ObservableCollection<LookupItem> secondaryItems = BuildItems(secondaryNode);
             // State and value lists are kept in fields because the member add and edit dialogs
             // receive them later.
             stateItems = BuildItems(stateNode);
-            System.Collections.ObjectModel.ObservableCollection<Prototype.ListItem> typeItems = BuildItems(typeNode);
+            System.Collections.ObjectModel.ObservableCollection<LookupItem> typeItems = BuildItems(typeNode);
             valueItems = BuildItems(valueNode);
-            System.Collections.ObjectModel.ObservableCollection<Prototype.ListItem> tertiaryItems = BuildItems(tertiaryNode);
+            System.Collections.ObjectModel.ObservableCollection<LookupItem> tertiaryItems = BuildItems(tertiaryNode);
             PrimaryComboBox.ItemsSource = primaryItems;
             PrimaryComboBox.DisplayMemberPath = ResourceStrings.aip(-20673877);
             SecondaryComboBox.ItemsSource = secondaryItems;
@@ -138,33 +138,33 @@ namespace Prototype {
         private void AddMembers(Prototype.Business.Model.Transport.RequestGenerator request) {
             request.AddItem(ResourceStrings.aip(-20692932), Context.GetEntryItems().Count.ToString());
             for (int index = 0; (index < Context.GetEntryItems().Count); index = (index + 1)) {
-                Prototype.SequenceMember member = Context.GetEntryItems()[index];
+                EntryItem member = Context.GetEntryItems()[index];
                 // The category combos are read inside the loop, but they are the same for every
                 // member: each member carries the dialog's Primary, Secondary, Tertiary and Type
                 // choice. These casts are null when nothing is selected; ValidateInput runs first
                 // to ensure a selection.
-                Prototype.ListItem primary = ((Prototype.ListItem)(PrimaryComboBox.SelectedItem));
-                Prototype.ListItem secondary = ((Prototype.ListItem)(SecondaryComboBox.SelectedItem));
-                Prototype.ListItem type = ((Prototype.ListItem)(TypeComboBox.SelectedItem));
-                Prototype.ListItem tertiary = ((Prototype.ListItem)(TertiaryComboBox.SelectedItem));
+                LookupItem primary = ((LookupItem)(PrimaryComboBox.SelectedItem));
+                LookupItem secondary = ((LookupItem)(SecondaryComboBox.SelectedItem));
+                LookupItem type = ((LookupItem)(TypeComboBox.SelectedItem));
+                LookupItem tertiary = ((LookupItem)(TertiaryComboBox.SelectedItem));
                 string prefix = ((ResourceStrings.aip(-20692948) 
                             + (index + ResourceStrings.aip(-20654539))));
                 // The sequence name from this dialog is repeated under every member's prefix
                 // rather than sent once.
                 request.AddItem((prefix + ResourceStrings.aip(-20692969)), NameTextBox.Text.Trim());
-                request.AddItem((prefix + ResourceStrings.aip(-20665232)), member.pt().Trim());
-                request.AddItem((prefix + ResourceStrings.aip(-20662865)), member.pr().Trim());
-                request.AddItem((prefix + ResourceStrings.aip(-20670794)), member.ps().Trim());
-                request.AddItem((prefix + ResourceStrings.aip(-20662881)), member.pw().Trim());
-                request.AddItem((prefix + ResourceStrings.aip(-20660262)), member.pp());
-                request.AddItem((prefix + ResourceStrings.aip(-20662948)), primary.duf());
-                request.AddItem((prefix + ResourceStrings.aip(-20688920)), member.pn());
-                request.AddItem((prefix + ResourceStrings.aip(-20688900)), secondary.duf());
-                request.AddItem((prefix + ResourceStrings.aip(-20690466)), tertiary.duf());
-                request.AddItem((prefix + ResourceStrings.aip(-20688931)), type.duf());
-                request.AddItem((prefix + ResourceStrings.aip(-20692966)), member.pu().Trim());
-                request.AddItem((prefix + ResourceStrings.aip(-20692874)), member.pv().Trim());
-                request.AddItem((prefix + ResourceStrings.aip(-20662903)), member.px().Trim());
+                request.AddItem((prefix + ResourceStrings.aip(-20665232)), member.GetValue7().Trim());
+                request.AddItem((prefix + ResourceStrings.aip(-20662865)), member.GetValue5().Trim());
+                request.AddItem((prefix + ResourceStrings.aip(-20670794)), member.GetValue6().Trim());
+                request.AddItem((prefix + ResourceStrings.aip(-20662881)), member.GetValue10().Trim());
+                request.AddItem((prefix + ResourceStrings.aip(-20660262)), member.GetValue3());
+                request.AddItem((prefix + ResourceStrings.aip(-20662948)), primary.GetExtraText());
+                request.AddItem((prefix + ResourceStrings.aip(-20688920)), member.GetValue1());
+                request.AddItem((prefix + ResourceStrings.aip(-20688900)), secondary.GetExtraText());
+                request.AddItem((prefix + ResourceStrings.aip(-20690466)), tertiary.GetExtraText());
+                request.AddItem((prefix + ResourceStrings.aip(-20688931)), type.GetExtraText());
+                request.AddItem((prefix + ResourceStrings.aip(-20692966)), member.GetValue8().Trim());
+                request.AddItem((prefix + ResourceStrings.aip(-20692874)), member.GetValue9().Trim());
+                request.AddItem((prefix + ResourceStrings.aip(-20662903)), member.GetValue11().Trim());
             }
         }
 
@@ -176,35 +176,35 @@ namespace Prototype {
             Prototype.Business.Model.Transport.RequestGenerator request = new Prototype.Business.Model.Transport.RequestGenerator(Prototype.Business.Model.Transport.PrototypeModules.generator, Prototype.Business.Model.Transport.PrototypeAction.save, ResourceStrings.aip(-20662777));
             request.AddItem(ResourceStrings.aip(-20645538), Context.Identifier);
             request.AddItem(ResourceStrings.aip(-20645051), Context.Key);
-            request.AddItem(ResourceStrings.aip(-20662676), Context.SequenceDialog.bxy.Text.Trim());
+            request.AddItem(ResourceStrings.aip(-20662676), Context.SequenceDialog.SequenceNumberBox.Text.Trim());
             // SelectedItem.ToString() throws if nothing is selected in that step's combo; this
             // method does not check it.
-            request.AddItem(ResourceStrings.aip(-20662702), Context.SequenceDialog.bxv.SelectedItem.ToString());
-            request.AddItem(ResourceStrings.aip(-20662720), Context.SequenceDialog.bxw.SelectedItem.ToString());
-            request.AddItem(ResourceStrings.aip(-20662602), Context.SequenceDialog.bxx.SelectedItem.ToString());
+            request.AddItem(ResourceStrings.aip(-20662702), Context.SequenceDialog.SectionCombo.SelectedItem.ToString());
+            request.AddItem(ResourceStrings.aip(-20662720), Context.SequenceDialog.ParentCombo.SelectedItem.ToString());
+            request.AddItem(ResourceStrings.aip(-20662602), Context.SequenceDialog.ModuleCombo.SelectedItem.ToString());
             AddMembers(request);
             // The options value starts from a base string and gets one fixed fragment appended for
             // each checked box, so its content depends on checkbox order as written here.
             string options = ResourceStrings.aip(-20661955);
-            if ((Context.SequenceDialog.bya.IsChecked == true)) {
+            if ((Context.SequenceDialog.Option1CheckBox.IsChecked == true)) {
                 options = (options + ResourceStrings.aip(-20662620));
             }
-            if ((Context.SequenceDialog.byb.IsChecked == true)) {
+            if ((Context.SequenceDialog.Option2CheckBox.IsChecked == true)) {
                 options = (options + ResourceStrings.aip(-20662610));
             }
-            if ((Context.SequenceDialog.byc.IsChecked == true)) {
+            if ((Context.SequenceDialog.Option3CheckBox.IsChecked == true)) {
                 options = (options + ResourceStrings.aip(-20662640));
             }
-            if ((Context.SequenceDialog.byd.IsChecked == true)) {
+            if ((Context.SequenceDialog.Option4CheckBox.IsChecked == true)) {
                 options = (options + ResourceStrings.aip(-20662630));
             }
             request.AddItem(ResourceStrings.aip(-20662644), options);
             // Each row list sends its rows as indexed keys and then a count key after them; the
             // counts here come after the rows, unlike the member count, which comes first.
-            System.Collections.ObjectModel.ObservableCollection<Prototype.SequenceRow> rows = null;
+            System.Collections.ObjectModel.ObservableCollection<MenuNode> rows = null;
             rows = Context.GetColumnItems();
             for (int index = 0; (index < rows.Count); index = (index + 1)) {
-                Prototype.SequenceRow row = rows[index];
+                MenuNode row = rows[index];
                 request.AddItem((ResourceStrings.aip(-20662530) 
                             + index.ToString()), row.GetTitle());
                 request.AddItem((ResourceStrings.aip(-20662558) 
@@ -219,7 +219,7 @@ namespace Prototype {
             request.AddItem(ResourceStrings.aip(-20662494), rows.Count.ToString());
             rows = Context.GetSecondaryItems();
             for (int index = 0; (index < rows.Count); index = (index + 1)) {
-                Prototype.SequenceRow row = rows[index];
+                MenuNode row = rows[index];
                 request.AddItem((ResourceStrings.aip(-20662509) 
                             + index.ToString()), row.GetOrder());
                 request.AddItem((ResourceStrings.aip(-20662522) 
@@ -230,7 +230,7 @@ namespace Prototype {
             request.AddItem(ResourceStrings.aip(-20662427), rows.Count.ToString());
             rows = Context.GetDefaultItems();
             for (int index = 0; (index < rows.Count); index = (index + 1)) {
-                Prototype.SequenceRow row = rows[index];
+                MenuNode row = rows[index];
                 request.AddItem((ResourceStrings.aip(-20662441) 
                             + index.ToString()), row.GetLevel());
                 request.AddItem((ResourceStrings.aip(-20662438) 
@@ -239,7 +239,7 @@ namespace Prototype {
             request.AddItem(ResourceStrings.aip(-20662453), rows.Count.ToString());
             rows = Context.GetPrimaryItems();
             for (int index = 0; (index < rows.Count); index = (index + 1)) {
-                Prototype.SequenceRow row = rows[index];
+                MenuNode row = rows[index];
                 request.AddItem((ResourceStrings.aip(-20662341) 
                             + index.ToString()), row.ExcipientName);
                 request.AddItem((ResourceStrings.aip(-20662353) 
@@ -248,7 +248,7 @@ namespace Prototype {
             request.AddItem(ResourceStrings.aip(-20662375), rows.Count.ToString());
             rows = Context.GetFilteredItems();
             for (int index = 0; (index < rows.Count); index = (index + 1)) {
-                Prototype.SequenceRow row = rows[index];
+                MenuNode row = rows[index];
                 request.AddItem((ResourceStrings.aip(-20662390) 
                             + index.ToString()), row.GetPath());
                 request.AddItem((ResourceStrings.aip(-20662297) 
@@ -334,9 +334,9 @@ namespace Prototype {
             // Only a lone member is checked for an empty value from pn(); with two or more members
             // none of them is checked here.
             if ((Context.GetEntryItems().Count == 1)) {
-                Prototype.SequenceMember member = Context.GetEntryItems()[0];
-                if (Prototype.Business.Model.Lib.TextOption.IsEmpty(member.pn())) {
-                    Prototype.Notifier.ShowInformation((ResourceStrings.aip(-20692638) + member.pq()));
+                EntryItem member = Context.GetEntryItems()[0];
+                if (Prototype.Business.Model.Lib.TextOption.IsEmpty(member.GetValue1())) {
+                    Prototype.Notifier.ShowInformation((ResourceStrings.aip(-20692638) + member.GetValue4()));
                     MembersGrid.Focus();
                     return false;
                 }
@@ -352,7 +352,7 @@ namespace Prototype {
         }
 
         private void EditMemberButton_Click(object sender, System.Windows.RoutedEventArgs e) {
-            Prototype.SequenceMember member = ((Prototype.SequenceMember)(MembersGrid.SelectedItem));
+            EntryItem member = ((EntryItem)(MembersGrid.SelectedItem));
             if ((member == null)) {
                 return;
             }
@@ -362,12 +362,12 @@ namespace Prototype {
 
         private void RemoveMemberButton_Click(object sender, System.Windows.RoutedEventArgs e) {
             try {
-                Prototype.SequenceMember member = ((Prototype.SequenceMember)(MembersGrid.SelectedItem));
+                EntryItem member = ((EntryItem)(MembersGrid.SelectedItem));
                 if ((member == null)) {
                     return;
                 }
                 string question = ((ResourceStrings.aip(-20692552) 
-                            + (member.pq() + ResourceStrings.aip(-20650105))));
+                            + (member.GetValue4() + ResourceStrings.aip(-20650105))));
                 bool confirmed = Prototype.Notifier.ConfirmYesNo(question);
                 if ((confirmed == true)) {
                     // Removal is from the context's collection, which is the grid's ItemsSource,
@@ -389,11 +389,11 @@ namespace Prototype {
                 // The check is "> 0", so an item at index 0 of the type list never reaches the
                 // comparison below.
                 if ((TypeComboBox.SelectedIndex > 0)) {
-                    Prototype.ListItem type = ((Prototype.ListItem)(TypeComboBox.SelectedItem));
+                    LookupItem type = ((LookupItem)(TypeComboBox.SelectedItem));
                     // For the value type the single member is generated from the Value combo, so
                     // removing it by hand is blocked; it is only replaced by changing type or
                     // value.
-                    if (Prototype.Business.Model.Lib.TextOption.TextEquals(type.duf(), ResourceStrings.aip(-20688947))) {
+                    if (Prototype.Business.Model.Lib.TextOption.TextEquals(type.GetExtraText(), ResourceStrings.aip(-20688947))) {
                         RemoveMemberButton.IsEnabled = false;
                     }
                 }
@@ -407,9 +407,9 @@ namespace Prototype {
         private void TypeComboBox_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e) {
             bool showValue = false;
             try {
-                Prototype.ListItem type = ((Prototype.ListItem)(TypeComboBox.SelectedItem));
+                LookupItem type = ((LookupItem)(TypeComboBox.SelectedItem));
                 if ((type != null)) {
-                    string typeValue = type.duf();
+                    string typeValue = type.GetExtraText();
                     if (Prototype.Business.Model.Lib.TextOption.TextEquals(typeValue, ResourceStrings.aip(-20688947))) {
                         showValue = true;
                     }
@@ -441,34 +441,34 @@ namespace Prototype {
                 if ((TypeComboBox.SelectedIndex < 0)) {
                     return;
                 }
-                Prototype.ListItem type = ((Prototype.ListItem)(TypeComboBox.SelectedItem));
-                bool isValueType = Prototype.Business.Model.Lib.TextOption.TextEquals(type.duf(), ResourceStrings.aip(-20688947));
-                bool isFixedType = Prototype.Business.Model.Lib.TextOption.TextEquals(type.duf(), ResourceStrings.aip(-20692601));
+                LookupItem type = ((LookupItem)(TypeComboBox.SelectedItem));
+                bool isValueType = Prototype.Business.Model.Lib.TextOption.TextEquals(type.GetExtraText(), ResourceStrings.aip(-20688947));
+                bool isFixedType = Prototype.Business.Model.Lib.TextOption.TextEquals(type.GetExtraText(), ResourceStrings.aip(-20692601));
                 // These two types own exactly one generated member and the user cannot add more;
                 // every other type starts empty and is filled through the Add dialog.
                 if ((isValueType 
                             || isFixedType)) {
                     AddMemberButton.IsEnabled = false;
                     Context.GetEntryItems().Clear();
-                    Prototype.SequenceMember member = new Prototype.SequenceMember();
+                    EntryItem member = new EntryItem();
                     Context.GetEntryItems().Add(member);
                     if (isFixedType) {
-                        member.pr(ResourceStrings.aip(-20692495));
-                        member.pq(ResourceStrings.aip(-20692495));
+                        member.SetValue5(ResourceStrings.aip(-20692495));
+                        member.SetValue4(ResourceStrings.aip(-20692495));
                     }
                     else {
                         // When the value type is chosen but no value is selected yet, SelectedItem
                         // is null and the next line throws; the empty catch swallows it, leaving
                         // the grid cleared with Add disabled until a value is picked.
-                        Prototype.ListItem value = ((Prototype.ListItem)(ValueComboBox.SelectedItem));
-                        member.pr(value.Text);
-                        member.pq(value.duf());
+                        LookupItem value = ((LookupItem)(ValueComboBox.SelectedItem));
+                        member.SetValue5(value.Text);
+                        member.SetValue4(value.GetExtraText());
                     }
                     // The generated member takes its name text from the earlier wizard step's text
                     // box, so that step must still be alive (hidden, not disposed) when this runs.
-                    member.pt(Context.SequenceDialog.bxy.Text.Trim());
-                    member.pu((Context.Summary ?? string.Empty));
-                    member.ps((Context.Tag ?? string.Empty));
+                    member.SetValue7(Context.SequenceDialog.SequenceNumberBox.Text.Trim());
+                    member.SetValue8((Context.Summary ?? string.Empty));
+                    member.SetValue6((Context.Tag ?? string.Empty));
                 }
                 else {
                     AddMemberButton.IsEnabled = true;

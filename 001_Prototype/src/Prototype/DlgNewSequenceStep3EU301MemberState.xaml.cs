@@ -57,7 +57,7 @@ namespace Prototype
                     XmlNode node = parent.ChildNodes[i];
                     LookupItem item4 = new LookupItem();
                     item4.Text = XMLQuery.GetAttribute(node, "DESCRIPTION");
-                    item4.Value = XMLQuery.GetAttribute(node, "ID");
+                    item4.SetExtraText(XMLQuery.GetAttribute(node, "ID"));
                     items.Add(item4);
                 }
             }
@@ -77,7 +77,7 @@ namespace Prototype
                     string modelclass = values[i];
                     LookupItem item = new LookupItem();
                     item.Text = modelclass;
-                    item.Value = modelclass;
+                    item.SetExtraText(modelclass);
                     items.Add(item);
                 }
             }
@@ -88,7 +88,7 @@ namespace Prototype
             // The user cannot edit this box. It is filled from the sequence dialog's reference
             // field, or from the step's performed time when editing.
             this.ReferenceTextBox.IsEnabled = false;
-            this.ReferenceTextBox.Text = this.Sequence.SequenceDialog.ReferenceTextBox.Text.Trim();
+            this.ReferenceTextBox.Text = this.Sequence.SequenceDialog.SequenceNumberBox.Text.Trim();
 
             // A null Summary or Tag becomes an empty box, so the Trim calls in validation never
             // see null from these defaults.
@@ -105,19 +105,19 @@ namespace Prototype
             // taken from the sequence above.
             if (this.entryItem != null)
             {
-                this.PrimaryTextBox.Text = this.entryItem.Description;
-                this.SecondaryTextBox.Text = this.entryItem.Remark;
-                this.ThirdTextBox.Text = this.entryItem.Method;
-                this.FourthTextBox.Text = this.entryItem.PassingCriteria;
+                this.PrimaryTextBox.Text = this.entryItem.GetValue3();
+                this.SecondaryTextBox.Text = this.entryItem.GetValue6();
+                this.ThirdTextBox.Text = this.entryItem.GetValue8();
+                this.FourthTextBox.Text = this.entryItem.GetValue9();
                 // The stored performed time replaces the reference text copied from the sequence
                 // dialog.
-                this.ReferenceTextBox.Text = this.entryItem.PerformedTime;
-                this.FifthTextBox.Text = this.entryItem.ToolClass;
-                this.LastTextBox.Text = this.entryItem.Operator;
+                this.ReferenceTextBox.Text = this.entryItem.GetValue7();
+                this.FifthTextBox.Text = this.entryItem.GetValue10();
+                this.LastTextBox.Text = this.entryItem.GetValue11();
 
                for (int i = 0; i < this.typeItems.Count; i++)
                 {
-                    if (TextOption.TextEquals(this.typeItems[i].Value, this.entryItem.ResultValue))
+                    if (TextOption.TextEquals(this.typeItems[i].GetExtraText(), this.entryItem.GetValue1()))
                     {
                         this.TypeComboBox.SelectedIndex = i;
                         break;
@@ -128,7 +128,7 @@ namespace Prototype
                // the result list shown in TypeComboBox.
                for (int i = 0; i < this.memberItems.Count; i++)
                 {
-                    if (TextOption.TextEquals(this.memberItems[i].Value, this.entryItem.ActionValue))
+                    if (TextOption.TextEquals(this.memberItems[i].GetExtraText(), this.entryItem.GetValue4()))
                     {
                         this.MemberComboBox.SelectedIndex = i;
                         break;
@@ -172,17 +172,17 @@ namespace Prototype
             // a selection.
             LookupItem item10 = (LookupItem)this.MemberComboBox.SelectedItem;
             LookupItem item11 = (LookupItem)this.TypeComboBox.SelectedItem;
-            db.ActionText = item10.Text;
-            db.ActionValue = item10.Value;
-            db.ResultText = item11.Text;
-            db.ResultValue = item11.Value;
-            db.Description = this.PrimaryTextBox.Text.Trim();
-            db.Remark = this.SecondaryTextBox.Text.Trim();
-            db.Method = this.ThirdTextBox.Text.Trim();
-            db.PassingCriteria = this.FourthTextBox.Text.Trim();
-            db.PerformedTime = this.ReferenceTextBox.Text.Trim();
-            db.ToolClass = this.FifthTextBox.Text.Trim();
-            db.Operator = this.LastTextBox.Text.Trim();
+            db.SetValue5(item10.Text);
+            db.SetValue4(item10.GetExtraText());
+            db.SetValue2(item11.Text);
+            db.SetValue1(item11.GetExtraText());
+            db.SetValue3(this.PrimaryTextBox.Text.Trim());
+            db.SetValue6(this.SecondaryTextBox.Text.Trim());
+            db.SetValue8(this.ThirdTextBox.Text.Trim());
+            db.SetValue9(this.FourthTextBox.Text.Trim());
+            db.SetValue7(this.ReferenceTextBox.Text.Trim());
+            db.SetValue10(this.FifthTextBox.Text.Trim());
+            db.SetValue11(this.LastTextBox.Text.Trim());
             this.OkButton.IsEnabled = true;
             this.Cursor = null;
             this.Close();
@@ -257,7 +257,7 @@ namespace Prototype
                 // An action value of "REMESACRITERIA" is swapped for the prefix "RESULT". For
                 // example, picking action "Open" keeps only result values that start with "OPEN",
                 // such as "OPEN_OK".
-                string str11 = item13.Value.ToUpper();
+                string str11 = item13.GetExtraText().ToUpper();
                 if (TextOption.TextEquals(str11, "REMESACRITERIA"))
                 {
                     str11 = "RESULT";
@@ -266,7 +266,7 @@ namespace Prototype
                 for (int i = 0; i < this.typeItems.Count; i++)
                 {
                     LookupItem item14 = this.typeItems[i];
-                    if (item14.Value.ToUpper().StartsWith(str11))
+                    if (item14.GetExtraText().ToUpper().StartsWith(str11))
                     {
                         _from.Add(item14);
                     }

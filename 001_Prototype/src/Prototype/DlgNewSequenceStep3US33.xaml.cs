@@ -55,7 +55,7 @@ namespace Prototype
             // it always matches the name sent as SEQName.
             ProductTextBox.IsEnabled = false;
 
-            ProductTextBox.Text = Model.SequenceDialog.TB_Name.Text.Trim();
+            ProductTextBox.Text = Model.SequenceDialog.SequenceNumberBox.Text.Trim();
             PostalCodeTextBox.Text = Model.Summary ?? string.Empty;
             CodeTextBox.Text = Model.Tag ?? string.Empty;
 
@@ -90,7 +90,7 @@ namespace Prototype
                     XmlNode nTestSite = nTestSites.ChildNodes[i];
                     LookupItem oLib = new LookupItem();
                     oLib.Text = XMLQuery.GetAttribute(nTestSite, "DefaultValue");
-                    oLib.Tag(XMLQuery.GetAttribute(nTestSite, "DefaultLane"));
+                    oLib.Key = XMLQuery.GetAttribute(nTestSite, "DefaultLane");
 
                     oTestSites.Add(oLib);
                 }
@@ -103,7 +103,7 @@ namespace Prototype
                     XmlNode nUnit = nUnits.ChildNodes[i];
                     LookupItem oLib = new LookupItem();
                     oLib.Text = XMLQuery.GetAttribute(nUnit, "DefaultValue");
-                    oLib.Tag(XMLQuery.GetAttribute(nUnit, "DefaultLane"));
+                    oLib.Key = XMLQuery.GetAttribute(nUnit, "DefaultLane");
 
                     oUnits.Add(oLib);
                 }
@@ -116,7 +116,7 @@ namespace Prototype
                     XmlNode nLine = nLines.ChildNodes[i];
                     LookupItem oLib = new LookupItem();
                     oLib.Text = XMLQuery.GetAttribute(nLine, "DefaultValue");
-                    oLib.Tag(XMLQuery.GetAttribute(nLine, "DefaultLane"));
+                    oLib.Key = XMLQuery.GetAttribute(nLine, "DefaultLane");
 
                     oLines.Add(oLib);
                 }
@@ -129,7 +129,7 @@ namespace Prototype
                     XmlNode nLane = nLanes.ChildNodes[i];
                     LookupItem oLib = new LookupItem();
                     oLib.Text = XMLQuery.GetAttribute(nLane, "DefaultValue");
-                    oLib.Tag(XMLQuery.GetAttribute(nLane, "DefaultLane"));
+                    oLib.Key = XMLQuery.GetAttribute(nLane, "DefaultLane");
 
                     oLanes.Add(oLib);
                 }
@@ -199,20 +199,20 @@ namespace Prototype
             request.AddItem("AppSubTypeCode", Model.Identifier);
             request.AddItem("SEQCode", Model.Key);
 
-            request.AddItem("SEQName", Model.SequenceDialog.TB_Name.Text.Trim());
+            request.AddItem("SEQName", Model.SequenceDialog.SequenceNumberBox.Text.Trim());
             // SelectedItem is dereferenced directly, so each of these step-one combo boxes must
             // hold a selection before saving.
-            request.AddItem("Study", Model.SequenceDialog.CB_Study.SelectedItem.ToString());
-            request.AddItem("Project", Model.SequenceDialog.CB_Project.SelectedItem.ToString());
-            request.AddItem("Phase", Model.SequenceDialog.CB_Phase.SelectedItem.ToString());
+            request.AddItem("Study", Model.SequenceDialog.SectionCombo.SelectedItem.ToString());
+            request.AddItem("Project", Model.SequenceDialog.ParentCombo.SelectedItem.ToString());
+            request.AddItem("Phase", Model.SequenceDialog.ModuleCombo.SelectedItem.ToString());
 
             // Checked types are joined with a leading and a trailing bar, for example A and D give
             // "|A|D|". With nothing checked the value sent is a lone "|".
             string types = "|";
-            if (Model.SequenceDialog.CB_Type_A.IsChecked == true) types += "A|";
-            if (Model.SequenceDialog.CB_Type_AC.IsChecked == true) types += "AC|";
-            if (Model.SequenceDialog.CB_Type_D.IsChecked == true) types += "D|";
-            if (Model.SequenceDialog.CB_Type_DC.IsChecked == true) types += "DC|";
+            if (Model.SequenceDialog.Option1CheckBox.IsChecked == true) types += "A|";
+            if (Model.SequenceDialog.Option2CheckBox.IsChecked == true) types += "AC|";
+            if (Model.SequenceDialog.Option3CheckBox.IsChecked == true) types += "D|";
+            if (Model.SequenceDialog.Option4CheckBox.IsChecked == true) types += "DC|";
             request.AddItem("Type", types);
 
 
@@ -282,12 +282,12 @@ namespace Prototype
             request.AddItem("FullCapLocation", CodeTextBox.Text.Trim());
             request.AddItem("PartCapLocation", DescriptionTextBox.Text.Trim());
             request.AddItem("UnitCode", PostalCodeTextBox.Text.Trim());
-            request.AddItem("EquArea", oCategory.GetValue());
+            request.AddItem("EquArea", oCategory.Key);
             request.AddItem("UnitName", ProductTextBox.Text.Trim());
-            request.AddItem("SourceType", oType.GetValue());
+            request.AddItem("SourceType", oType.Key);
             request.AddItem("UnitCapacity", ReferenceTextBox.Text.Trim());
-            request.AddItem("EquType", oLevel.GetValue());
-            request.AddItem("UnitType", oUnit.GetValue());
+            request.AddItem("EquType", oLevel.Key);
+            request.AddItem("UnitType", oUnit.Key);
 
 
             return request;

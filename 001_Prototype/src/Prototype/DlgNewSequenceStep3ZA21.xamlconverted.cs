@@ -43,7 +43,7 @@ namespace Prototype
             TitleTextBox.IsEnabled = false;
             // The title mirrors the batch ID from step 1 and is read-only, so it always matches
             // the m_DFNumber sent in GenerateRQ.
-            TitleTextBox.Text = editState.SequenceDialog.tbBatchID.Text.Trim();
+            TitleTextBox.Text = editState.SequenceDialog.SequenceNumberBox.Text.Trim();
             CodeTextBox.Text = editState.Summary ?? string.Empty; ;
             NameTextBox.Text = editState.Tag ?? string.Empty; ;
 
@@ -89,7 +89,7 @@ namespace Prototype
 
                     LookupItem item = new LookupItem();
                     item.Text = XMLQuery.GetAttribute(nodeChild, "name");
-                    item.SetSearchID(XMLQuery.GetAttribute(nodeChild, "value1"));
+                    item.Key = XMLQuery.GetAttribute(nodeChild, "value1");
 
                     dbClassCollection.Add(item);
                 }
@@ -114,7 +114,7 @@ namespace Prototype
 
                     LookupItem item = new LookupItem();
                     item.Text = text;
-                    item.SetSearchID(text);
+                    item.Key = text;
 
                     dbClassCollection.Add(item);
                 }
@@ -164,8 +164,8 @@ namespace Prototype
             LookupItem shapeItem = (LookupItem)SecondaryComboBox.SelectedItem;
             // Check has already rejected a negative SelectedIndex, so both items are non-null
             // here. Calling this without Check would throw on an empty selection.
-            Request.AddItem(StringTable.GetString(-20662948), dosageItem.GetSearchID());
-            Request.AddItem("appearance_shape", shapeItem.GetSearchID());
+            Request.AddItem(StringTable.GetString(-20662948), dosageItem.Key);
+            Request.AddItem("appearance_shape", shapeItem.Key);
 
             Request.AddItem(StringTable.GetString(-20691425), OwnerTextBox.Text.Trim());
             Request.AddItem(StringTable.GetString(-20689728), SourceTextBox.Text.Trim());
@@ -181,12 +181,12 @@ namespace Prototype
             Request.AddItem("m_OrganizationID", editState.Identifier);
             Request.AddItem("m_SubTypeID", editState.Key);
 
-            Request.AddItem("m_DFNumber", editState.SequenceDialog.tbBatchID.Text.Trim());
+            Request.AddItem("m_DFNumber", editState.SequenceDialog.SequenceNumberBox.Text.Trim());
             // These values come from step 1. SelectedItem is used without a null check, so each of
             // these boxes must have a selection there.
-            Request.AddItem("DrugName", editState.SequenceDialog.dfbDrugName.SelectedItem.ToString());
-            Request.AddItem("MedicineName", editState.SequenceDialog.dfbMedicineName.SelectedItem.ToString());
-            Request.AddItem("ApplicationName", editState.SequenceDialog.dfbApplicationName.SelectedItem.ToString());
+            Request.AddItem("DrugName", editState.SequenceDialog.SectionCombo.SelectedItem.ToString());
+            Request.AddItem("MedicineName", editState.SequenceDialog.ParentCombo.SelectedItem.ToString());
+            Request.AddItem("ApplicationName", editState.SequenceDialog.ModuleCombo.SelectedItem.ToString());
 
             AddStep3Info(Request);
 
@@ -195,20 +195,20 @@ namespace Prototype
             // One "^-n" marker is appended for each checked status box, in order 1 to 4. For
             // example, boxes 1 and 3 checked give "^-1^-3", and none checked sends an empty
             // string.
-            if (editState.SequenceDialog.cbKey1.IsChecked == true)
+            if (editState.SequenceDialog.Option1CheckBox.IsChecked == true)
             {
                 itemReportStatus += "^-1";
 
             }
-            if (editState.SequenceDialog.cbKey2.IsChecked == true)
+            if (editState.SequenceDialog.Option2CheckBox.IsChecked == true)
             {
                 itemReportStatus += "^-2";
             }
-            if (editState.SequenceDialog.cbKey3.IsChecked == true)
+            if (editState.SequenceDialog.Option3CheckBox.IsChecked == true)
             {
                 itemReportStatus += "^-3";
             }
-            if (editState.SequenceDialog.cbKey4.IsChecked == true)
+            if (editState.SequenceDialog.Option4CheckBox.IsChecked == true)
             {
                 itemReportStatus += "^-4";
             }

@@ -358,12 +358,12 @@ namespace Prototype
             TreeNode2 applicationRoot = new TreeNode2(rootNode, NodeLevel.Application, this);
             applicationNodes.Add(applicationRoot);
             applicationRoot.Text = Submission.AppName + StringTable.aip(-20655259) + Submission.AppNumber;
-            applicationRoot.Owner = null;
+            applicationRoot.Owner(null);
 
             TreeNode2 indexRoot = new TreeNode2(rootNode, NodeLevel.Application, this);
             indexNodes.Add(indexRoot);
             indexRoot.Text = applicationRoot.Text;
-            indexRoot.Owner = null;
+            indexRoot.Owner(null);
 
             for (int i = 0; i < rootNode.ChildNodes.Count; i++)
             {
@@ -392,10 +392,10 @@ namespace Prototype
             {
                 applicationNodes.Add(node);
             }
-            else if (node.Editable)
+            else if (node.Editable())
             {
                 parent.ChildList.Add(node);
-                node.Owner = parent;
+                node.Owner(parent);
             }
             else
             {
@@ -409,13 +409,13 @@ namespace Prototype
             TreeNode2 indexNode = new TreeNode2(xmlNode, NodeLevel.Index, this);
             // The application node and its index twin point at each other through Parent.
             // Flattened elements have no application twin, so their index node's Parent is null.
-            indexNode.Parent = linkedNode;
+            indexNode.Parent(linkedNode);
             if (linkedNode != null)
-                linkedNode.Parent = indexNode;
+                linkedNode.Parent(indexNode);
 
             // Only index nodes are registered, so nodesById and nodesByPath hold index-tree nodes,
             // never application-tree nodes.
-            if (indexNode.NodeType == NodeKind.Leaf)
+            if (indexNode.NodeType() == NodeKind.Leaf)
                 RegisterApplicationLeaf(indexNode);
 
             if (indexParent == null)
@@ -425,7 +425,7 @@ namespace Prototype
             else
             {
                 indexParent.ChildList.Add(indexNode);
-                indexNode.Owner = indexParent;
+                indexNode.Owner(indexParent);
             }
 
             for (int i = 0; i < xmlNode.ChildNodes.Count; i++)
@@ -439,7 +439,7 @@ namespace Prototype
 
         private void CollectLeafAncestors(TreeNode2 node, List<TreeNode2> visited, List<TreeNode2> kept)
         {
-            if (node.NodeType == NodeKind.Leaf)
+            if (node.NodeType() == NodeKind.Leaf)
             {
                 TreeNode2 ancestor = GetNearestNonGroupAncestor(node);
                 AddAncestors(ancestor, kept);
@@ -469,7 +469,7 @@ namespace Prototype
             // container, not the node itself. All three stay false and null is returned when there
             // is no match.
             TreeNode2 vqPDSnode = GetContainingTopNode(value);
-            string vqFingerprint = GetNodeFingerprint(vqPDSnode.Source);
+            string vqFingerprint = GetNodeFingerprint(vqPDSnode.Source());
             bool bhtFingerPrintFound = existingNodes.ContainsKey(vqFingerprint);
 
             if (bhtFingerPrintFound)
@@ -613,17 +613,17 @@ namespace Prototype
                 return;
             }
 
-            bool isLeaf = node.NodeType == NodeKind.Leaf;
+            bool isLeaf = node.NodeType() == NodeKind.Leaf;
             bool isNew = IsNewNode(node);
-            bool isModule = node.NodeType == NodeKind.Module;
-            bool isSection = node.NodeType == NodeKind.Section;
-            bool isSectionContent = node.NodeType == NodeKind.Section || node.NodeType == NodeKind.Heading || node.NodeType == NodeKind.NodeExtension;
+            bool isModule = node.NodeType() == NodeKind.Module;
+            bool isSection = node.NodeType() == NodeKind.Section;
+            bool isSectionContent = node.NodeType() == NodeKind.Section || node.NodeType() == NodeKind.Heading || node.NodeType() == NodeKind.NodeExtension;
 
             // The finally block runs ShowTreeContextMenu even after the early returns, so
             // separators are trimmed and an empty menu is hidden on every path.
             try
             {
-                if (node.NodeType == NodeKind.Root)
+                if (node.NodeType() == NodeKind.Root)
                 {
                     menuItems[StringTable.aip(-20701939)].Visibility = Visibility.Visible;
                     menuItems[StringTable.aip(-20701832)].Visibility = Visibility.Visible;
@@ -648,9 +648,9 @@ namespace Prototype
                         if (HasSiblingOfSameType(node))
                             menuItems[StringTable.aip(-20701722)].Visibility = Visibility.Visible;
                         menuItems[StringTable.aip(-20701730)].Visibility = Visibility.Visible;
-                        if (AccessPolicy.CanPaste(Submission))
+                        if (AccessPolicy.IsSameFolder(Submission))
                             menuItems[StringTable.aip(-20701749)].Visibility = Visibility.Visible;
-                        if (AccessPolicy.CanPasteAsChange(Submission))
+                        if (AccessPolicy.IsSameRegCode(Submission))
                             menuItems[StringTable.aip(-20701663)].Visibility = Visibility.Visible;
                     }
                     return;
@@ -683,7 +683,7 @@ namespace Prototype
                     }
                     menuItems[StringTable.aip(-20701617)].IsEnabled = linkFound;
                     menuItems[StringTable.aip(-20701617)].Visibility = Visibility.Visible;
-                    if (AccessPolicy.CanPaste(Submission))
+                    if (AccessPolicy.IsSameFolder(Submission))
                         menuItems[StringTable.aip(-20701749)].Visibility = Visibility.Visible;
                     menuItems[StringTable.aip(-20701805)].Visibility = Visibility.Visible;
                     if (isModule | isSection)
@@ -714,10 +714,10 @@ namespace Prototype
                 return;
             }
 
-            bool isLeaf = node.NodeType == NodeKind.Leaf;
+            bool isLeaf = node.NodeType() == NodeKind.Leaf;
             try
             {
-                if (node.NodeType == NodeKind.Root)
+                if (node.NodeType() == NodeKind.Root)
                 {
                     menuItems[StringTable.aip(-20704736)].Visibility = Visibility.Visible;
                     menuItems[StringTable.aip(-20704752)].Visibility = Visibility.Visible;
@@ -750,49 +750,49 @@ namespace Prototype
         private bool HasSiblingOfSameType(TreeNode2 value)
         {
             bool ret_val = false;
-            int dataIndex = value.Owner.ChildList.IndexOf(value);
+            int dataIndex = value.Owner().ChildList.IndexOf(value);
 
             bool prev = dataIndex > 0;
-            bool next = dataIndex < (value.Owner.ChildList.Count - 1);
+            bool next = dataIndex < (value.Owner().ChildList.Count - 1);
 
             if (prev)
-                ret_val = ret_val || value.Owner.ChildList[dataIndex - 1].NodeType == value.NodeType;
+                ret_val = ret_val || value.Owner().ChildList[dataIndex - 1].NodeType() == value.NodeType();
             if (next)
-                ret_val = ret_val || value.Owner.ChildList[dataIndex + 1].NodeType == value.NodeType;
+                ret_val = ret_val || value.Owner().ChildList[dataIndex + 1].NodeType() == value.NodeType();
 
             return ret_val;
         }
 
         public TreeNode2 GetNearestNonGroupAncestor(TreeNode2 value)
         {
-            TreeNode2 ret_val = value.Owner;
+            TreeNode2 ret_val = value.Owner();
             // Climbs past leaf owners to the first owner that is not a leaf. Every leaf must have
             // a non-leaf ancestor, or this dereferences null.
-            while (ret_val.NodeType == NodeKind.Leaf)
+            while (ret_val.NodeType() == NodeKind.Leaf)
             {
-                ret_val = ret_val.Owner;
+                ret_val = ret_val.Owner();
             }
             return ret_val;
         }
 
         public TreeNode2 GetNearestNonContainerAncestor(TreeNode2 value)
         {
-            TreeNode2 ret_val = value.Owner;
-            while (ret_val.NodeType == NodeKind.Leaf || ret_val.NodeType == NodeKind.NodeExtension
-                || ret_val.NodeType == NodeKind.Heading || ret_val.NodeType == NodeKind.Section)
+            TreeNode2 ret_val = value.Owner();
+            while (ret_val.NodeType() == NodeKind.Leaf || ret_val.NodeType() == NodeKind.NodeExtension
+                || ret_val.NodeType() == NodeKind.Heading || ret_val.NodeType() == NodeKind.Section)
             {
-                ret_val = ret_val.Owner;
+                ret_val = ret_val.Owner();
             }
             return ret_val;
         }
 
         public TreeNode2 GetNearestTopAncestor(TreeNode2 value)
         {
-            TreeNode2 ret_val = value.Owner;
-            while (ret_val.NodeType == NodeKind.Leaf || ret_val.NodeType == NodeKind.NodeExtension
-               || ret_val.NodeType == NodeKind.Heading || ret_val.NodeType == NodeKind.Section || ret_val.NodeType == NodeKind.Module)
+            TreeNode2 ret_val = value.Owner();
+            while (ret_val.NodeType() == NodeKind.Leaf || ret_val.NodeType() == NodeKind.NodeExtension
+               || ret_val.NodeType() == NodeKind.Heading || ret_val.NodeType() == NodeKind.Section || ret_val.NodeType() == NodeKind.Module)
             {
-                ret_val = ret_val.Owner;
+                ret_val = ret_val.Owner();
             }
             return ret_val;
         }
@@ -804,10 +804,10 @@ namespace Prototype
         private TreeNode2 GetContainingTopNode(TreeNode2 value)
         {
             TreeNode2 ret_val = value;
-            while (ret_val.NodeType == NodeKind.Leaf || ret_val.NodeType == NodeKind.NodeExtension ||
-                ret_val.NodeType == NodeKind.Heading || ret_val.NodeType == NodeKind.Section || ret_val.NodeType == NodeKind.Module)
+            while (ret_val.NodeType() == NodeKind.Leaf || ret_val.NodeType() == NodeKind.NodeExtension ||
+                ret_val.NodeType() == NodeKind.Heading || ret_val.NodeType() == NodeKind.Section || ret_val.NodeType() == NodeKind.Module)
             {
-                ret_val = ret_val.Owner;
+                ret_val = ret_val.Owner();
             }
             return ret_val;
 
@@ -818,7 +818,7 @@ namespace Prototype
 
             // Stops at the root, which is never added. Stops early when a node is already listed,
             // because its ancestors were added by an earlier leaf.
-            while (value.NodeType != NodeKind.Root)
+            while (value.NodeType() != NodeKind.Root)
             {
                 if (!li.Contains(value))
                 {
@@ -828,7 +828,7 @@ namespace Prototype
                 {
                     break;
                 }
-                value = value.Owner;
+                value = value.Owner();
             }
         }
 
@@ -845,7 +845,7 @@ namespace Prototype
 
                 if (vqCut)
                 {
-                    vqValue.Owner.ChildList.Remove(vqValue);
+                    vqValue.Owner().ChildList.Remove(vqValue);
                 }
             }
         }
@@ -873,7 +873,7 @@ namespace Prototype
             TreeNode2 dpRootNode = new TreeNode2(rootNode, NodeLevel.Sequence, this);
             sequenceNodes.Add(dpRootNode);
             dpRootNode.Text = XMLQuery.GetAttribute(rootNode, StringTable.aip(-20706530));
-            dpRootNode.Owner = null;
+            dpRootNode.Owner(null);
 
             for (int i = 0; i < rootNode.ChildNodes.Count; i++)
             {
@@ -898,8 +898,8 @@ namespace Prototype
             else
             {
                 parent.ChildList.Add(node);
-                node.Owner = parent;
-                if (node.NodeType == NodeKind.Leaf)
+                node.Owner(parent);
+                if (node.NodeType() == NodeKind.Leaf)
                 {
                     MarkSequenceLeaf(node);
                     QueueRegionalLeaf(node);
@@ -917,7 +917,7 @@ namespace Prototype
         private void RegisterApplicationLeaf(TreeNode2 node)
         {
             nodesById.Add(node.Key, node);
-            string href = node.ImageSource;
+            string href = node.ImageSource();
             if (TextOption.IsEmpty(href))
                 return;
 
@@ -926,9 +926,9 @@ namespace Prototype
             // A path outside the application's own folder marks the leaf as a cross reference.
             if (!href.StartsWith(appPrefix))
             {
-                node.CrossRefEnabled = true;
-                if (node.Parent != null)
-                    node.Parent.CrossRefEnabled = true;
+                node.CrossRefEnabled(true);
+                if (node.Parent() != null)
+                    node.Parent().CrossRefEnabled(true);
             }
 
             // The first leaf to claim a path is stored in nodesByPath. When a second one arrives,
@@ -947,28 +947,28 @@ namespace Prototype
                     duplicates = new List<TreeNode2>();
                     duplicatesByPath.Add(href, duplicates);
                     duplicates.Add(existing);
-                    existing.CrossRefEnabled = true;
-                    if (existing.Parent != null)
-                        existing.Parent.CrossRefEnabled = true;
+                    existing.CrossRefEnabled(true);
+                    if (existing.Parent() != null)
+                        existing.Parent().CrossRefEnabled(true);
                 }
                 else
                 {
                     duplicates = duplicatesByPath[href];
                 }
 
-                node.CrossRefEnabled = true;
-                if (node.Parent != null)
-                    node.Parent.CrossRefEnabled = true;
+                node.CrossRefEnabled(true);
+                if (node.Parent() != null)
+                    node.Parent().CrossRefEnabled(true);
                 duplicates.Add(node);
             }
 
-            string icon = node.IconSource;
+            string icon = node.IconSource();
             // Leaves whose caption names another registered leaf are recorded as references to
             // that target. A target must be registered before the referring leaf, since nodesById
             // is filled in document order.
             if (!TextOption.TextEquals(icon, StringTable.aip(-20658673)))
             {
-                string caption = node.Caption;
+                string caption = node.Caption();
                 if (!TextOption.IsEmpty(caption) && nodesById.ContainsKey(caption))
                 {
                     TreeNode2 target = nodesById[caption];
@@ -990,7 +990,7 @@ namespace Prototype
 
         private void MarkSequenceLeaf(TreeNode2 node)
         {
-            string href = node.ImageSource;
+            string href = node.ImageSource();
             if (TextOption.IsEmpty(href))
                 return;
 
@@ -999,9 +999,9 @@ namespace Prototype
             // Sequence leaves only read duplicatesByPath. BuildApplicationTree must run first, as
             // it does in LoadSubmission.
             if (!href.StartsWith(appPrefix))
-                node.CrossRefEnabled = true;
+                node.CrossRefEnabled(true);
             else if (duplicatesByPath.ContainsKey(href))
-                node.CrossRefEnabled = true;
+                node.CrossRefEnabled(true);
         }
 
         private string GetLeafPath(TreeNode2 node)
@@ -1009,7 +1009,7 @@ namespace Prototype
             // Regional leaves resolve under an extra region folder named with the submission's
             // region code.
             bool regional = node.Key.Contains(StringTable.aip(-20702288));
-            string href = node.ImageSource;
+            string href = node.ImageSource();
             href = href.Trim().ToLower();
             string folder = Submission.AppFolderName.ToLower() + StringTable.aip(-20655259) + node.ItemName;
             if (regional)
@@ -1031,14 +1031,14 @@ namespace Prototype
         /// </summary>
         private void QueueRegionalLeaf(TreeNode2 node)
         {
-            string icon = node.IconSource;
+            string icon = node.IconSource();
             if (!TextOption.TextEquals(icon, StringTable.aip(-20660923)))
                 return;
 
             if (node.Key.Contains(StringTable.aip(-20702288)))
                 return;
 
-            string moduleCode = GetModuleCode(node.Source);
+            string moduleCode = GetModuleCode(node.Source());
             if (!TextOption.TextEquals(moduleCode, StringTable.aip(-20702290)) && !TextOption.TextEquals(moduleCode, StringTable.aip(-20702313)))
                 return;
 
@@ -1050,7 +1050,7 @@ namespace Prototype
             for (int i = 0; i < pendingLeaves.Count; i++)
             {
                 TreeNode2 leaf = pendingLeaves[i];
-                string caption = leaf.Caption;
+                string caption = leaf.Caption();
                 // Leaves whose caption is not a registered application leaf stay where they are.
                 if (!nodesById.ContainsKey(caption))
                     continue;
@@ -1059,20 +1059,20 @@ namespace Prototype
                 TreeNode2 container = GetNearestNonGroupAncestor(target);
                 // Only leaves whose target sits under a heading or extension are moved; other
                 // targets leave the leaf in place.
-                if (container.NodeType == NodeKind.Heading || container.NodeType == NodeKind.NodeExtension)
+                if (container.NodeType() == NodeKind.Heading || container.NodeType() == NodeKind.NodeExtension)
                 {
                     TreeNode2 heading = null;
                     TreeNode2 extension = null;
-                    if (container.NodeType == NodeKind.NodeExtension)
+                    if (container.NodeType() == NodeKind.NodeExtension)
                     {
                         extension = container;
-                        heading = extension.Owner;
+                        heading = extension.Owner();
                     }
                     else
                     {
                         heading = container;
                     }
-                    TreeNode2 section = heading.Owner;
+                    TreeNode2 section = heading.Owner();
                     MoveLeafUnder(leaf, section, heading, extension);
                 }
             }
@@ -1080,7 +1080,7 @@ namespace Prototype
 
         private void MoveLeafUnder(TreeNode2 leaf, TreeNode2 section, TreeNode2 heading, TreeNode2 extension)
         {
-            TreeNode2 parent = leaf.Owner;
+            TreeNode2 parent = leaf.Owner();
             // Clones of the target's section, heading and extension are built under the leaf's
             // current parent. The section clone goes just before the leaf. Clones are matched by
             // type and key, so later leaves with the same target reuse the same chain.
@@ -1088,7 +1088,7 @@ namespace Prototype
             if (sectionCopy == null)
             {
                 sectionCopy = section.Clone();
-                sectionCopy.Owner = parent;
+                sectionCopy.Owner(parent);
                 int index = parent.ChildList.IndexOf(leaf);
                 parent.ChildList.Insert(index, sectionCopy);
             }
@@ -1097,7 +1097,7 @@ namespace Prototype
             if (headingCopy == null)
             {
                 headingCopy = heading.Clone();
-                headingCopy.Owner = sectionCopy;
+                headingCopy.Owner(sectionCopy);
                 sectionCopy.ChildList.Add(headingCopy);
             }
 
@@ -1112,7 +1112,7 @@ namespace Prototype
                 if (extensionCopy == null)
                 {
                     extensionCopy = extension.Clone();
-                    extensionCopy.Owner = headingCopy;
+                    extensionCopy.Owner(headingCopy);
                     headingCopy.ChildList.Add(extensionCopy);
                 }
                 parent.ChildList.Remove(leaf);
@@ -1152,7 +1152,7 @@ namespace Prototype
                 for (int i = 0; i < parent.ChildList.Count; i++)
                 {
                     TreeNode2 child = parent.ChildList[i];
-                    if (template.NodeType == child.NodeType && TextOption.TextEquals(template.Key, child.Key))
+                    if (template.NodeType() == child.NodeType() && TextOption.TextEquals(template.Key, child.Key))
                     {
                         found = child;
                         break;
@@ -1209,7 +1209,7 @@ namespace Prototype
         public void ShowNodeDetails(TreeNode2 node)
         {
             // Section nodes skip this because LoadSectionRows fills the attribute grid itself.
-            if (node.NodeType != NodeKind.Section)
+            if (node.NodeType() != NodeKind.Section)
                 ShowAttributeGrid(node);
             ShowSectionGrid(node);
             ShowModuleGrid(node);
@@ -1218,7 +1218,7 @@ namespace Prototype
         public void ShowAttributeGrid(TreeNode2 node)
         {
             ObservableCollection<AttributeRow> rows = new ObservableCollection<AttributeRow>();
-            XmlNode source = node.Source;
+            XmlNode source = node.Source();
             if (source.Attributes.Count > 0)
             {
                 for (int i = 0; i < source.Attributes.Count; i++)
@@ -1231,7 +1231,7 @@ namespace Prototype
                     rows.Add(new AttributeRow(name, name, value));
                 }
 
-                if (node.NodeType == NodeKind.Leaf)
+                if (node.NodeType() == NodeKind.Leaf)
                     OrderAttributeRows(rows);
             }
 
@@ -1251,7 +1251,7 @@ namespace Prototype
             }
 
             ObservableCollection<ChangeEntry> rows = new ObservableCollection<ChangeEntry>();
-            if (node.NodeType == NodeKind.Leaf)
+            if (node.NodeType() == NodeKind.Leaf)
             {
                 ObservableCollection<TreeNode2> related = new ObservableCollection<TreeNode2>();
                 related.Add(node);
@@ -1260,7 +1260,7 @@ namespace Prototype
                 // unknown, or points back to the same leaf.
                 while (true)
                 {
-                    string caption = node.Caption;
+                    string caption = node.Caption();
                     if (TextOption.IsEmpty(caption) || !nodesById.ContainsKey(caption))
                         break;
 
@@ -1295,7 +1295,7 @@ namespace Prototype
                 }
                 SortBySequence(rows);
             }
-            else if (node.NodeType == NodeKind.Section)
+            else if (node.NodeType() == NodeKind.Section)
             {
                 LoadSectionRows(node, rows);
             }
@@ -1381,9 +1381,9 @@ namespace Prototype
             }
 
             ObservableCollection<ChangeEntry> rows = new ObservableCollection<ChangeEntry>();
-            if (node.NodeType == NodeKind.Leaf)
+            if (node.NodeType() == NodeKind.Leaf)
             {
-                string href = node.ImageSource;
+                string href = node.ImageSource();
                 if (!TextOption.IsEmpty(href))
                 {
                     bool crossReferenced = false;
@@ -1565,12 +1565,12 @@ namespace Prototype
 
         private void ExpandAncestors(TreeNode2 node)
         {
-            node = node.Owner;
+            node = node.Owner();
             while (node != null)
             {
                 if (!node.IsExpanded)
                     node.IsExpanded = true;
-                node = node.Owner;
+                node = node.Owner();
             }
         }
 
@@ -1584,7 +1584,7 @@ namespace Prototype
             ChooseSEQ dialog = new ChooseSEQ(this, sequenceList);
             if (dialog.ShowDialog() == true)
             {
-                string sequence = dialog.SelectedSequence.GetValue();
+                string sequence = dialog.SelectedSequence.Key;
                 RequestGenerator request = new RequestGenerator(PrototypeModules.Viewer, PrototypeAction.Load, StringTable.aip(-20702121));
                 request.AddItem(StringTable.aip(-20645538), Submission.AppID);
                 request.AddItem(StringTable.aip(-20662676), sequence);
@@ -1653,7 +1653,7 @@ namespace Prototype
                 for (int i = 0; i < sequences.Count; i++)
                 {
                     LookupItem item = new LookupItem();
-                    item.SetValue(sequences[i]);
+                    item.Key = sequences[i];
                     item.Text = sequences[i];
                     sequenceList.Add(item);
                 }
@@ -1735,11 +1735,11 @@ namespace Prototype
 
         private void OpenLeafDocument(TreeNode2 node, bool skipCheck)
         {
-            string href = node.ImageSource;
+            string href = node.ImageSource();
             if (TextOption.IsEmpty(href))
                 return;
 
-            string folder = node.ItemName;
+            string folder = node.ItemName();
             // Leaves under this section code are opened from a subfolder named with the section
             // code and the region code.
             if (TextOption.TextEquals(node.FindSectionCode(), StringTable.aip(-20661955)))
@@ -1754,7 +1754,7 @@ namespace Prototype
                 if (!skipCheck && !FileSystemOptions.VerifyFileExists(fullPath))
                     MessageDialog.ShowWarning(StringTable.aip(-20702135));
                 else
-                    OpenDocument(fullPath, false, node.DisplayText);
+                    OpenDocument(fullPath, false, node.DisplayText());
             }
             else
             {
@@ -1771,7 +1771,7 @@ namespace Prototype
                 string url = proxyUrl.TrimEnd('/') + StringTable.aip(-20655259) + relativePath;
                 // The URL always ends with the separator, even though it points at a file.
                 url = url.TrimEnd('/') + StringTable.aip(-20655259);
-                OpenDocument(url, true, node.DisplayText);
+                OpenDocument(url, true, node.DisplayText());
             }
         }
 
@@ -1813,7 +1813,7 @@ namespace Prototype
             if (item.Header is TreeNode2)
             {
                 TreeNode2 node = (TreeNode2)item.Header;
-                if (node.NodeType == NodeKind.Leaf)
+                if (node.NodeType() == NodeKind.Leaf)
                     OpenLeafDocument(node, false);
             }
             else
@@ -1827,14 +1827,14 @@ namespace Prototype
         private void SequenceOpenFile_Click(object sender, RoutedEventArgs e)
         {
             TreeNode2 node = (TreeNode2)SequenceTree.SelectedItem;
-            if (node.NodeType == NodeKind.Leaf)
+            if (node.NodeType() == NodeKind.Leaf)
                 OpenLeafDocument(node, true);
         }
 
         private void ApplicationOpenFile_Click(object sender, RoutedEventArgs e)
         {
             TreeNode2 node = (TreeNode2)ApplicationTree.SelectedItem;
-            if (node.NodeType == NodeKind.Leaf)
+            if (node.NodeType() == NodeKind.Leaf)
                 OpenLeafDocument(node, true);
         }
 
@@ -1847,7 +1847,7 @@ namespace Prototype
             bool isNew = false;
             if (node != null)
             {
-                XmlNode source = node.Source;
+                XmlNode source = node.Source();
                 string state = XMLQuery.GetAttribute(source, StringTable.aip(-20679996));
                 if (TextOption.TextEquals(state, StringTable.aip(-20654405)))
                     isNew = true;
@@ -1860,7 +1860,7 @@ namespace Prototype
             // Appends shallow copies from the node up to the document root, so the path document
             // is ordered innermost first.
             XmlDocument pathDoc = XMLQuery.GetInitXmlDoc();
-            XmlNode current = node.Source;
+            XmlNode current = node.Source();
             while (current != null)
             {
                 XmlNode copy = current.CloneNode(false);
@@ -1985,9 +1985,9 @@ namespace Prototype
         {
             RequestGenerator request = CreateNodeRequest(PrototypeModules.Builder, PrototypeAction.Update, StringTable.aip(-20705164), node);
             request.AddItem(StringTable.aip(-20705177), flag.ToString());
-            request.AddItem(StringTable.aip(-20705200), node.Source.Name);
+            request.AddItem(StringTable.aip(-20705200), node.Source().Name);
             // Only the target element itself is sent, without its children.
-            request.AddItem(StringTable.aip(-20705216), target.Source.CloneNode(false).OuterXml);
+            request.AddItem(StringTable.aip(-20705216), target.Source().CloneNode(false).OuterXml);
 
             ServiceRequestHandler handler = new ServiceRequestHandler();
             ResponseReader response = handler.SendRequest(request, true);
@@ -2019,13 +2019,13 @@ namespace Prototype
         public bool SubmitNodeCheckin(TreeNode2 node)
         {
             RequestGenerator request = CreateNodeRequest(PrototypeModules.Builder, PrototypeAction.Update, StringTable.aip(-20705111), node);
-            AccessPolicy.AddCopiedItems(request);
+            AccessPolicy.AddSubmissionItems(request);
             ServiceRequestHandler handler = new ServiceRequestHandler();
             ResponseReader response = handler.SendRequest(request, true);
             // The copied items are cleared only after a successful paste, so a failed paste can be
             // retried.
             if (response.IsSuccess)
-                AccessPolicy.ClearCopied();
+                AccessPolicy.Reset();
             ApplyResponseToNode(response, node);
             return response.IsSuccess;
         }
@@ -2033,16 +2033,16 @@ namespace Prototype
         public bool SubmitNodeChange(TreeNode2 node)
         {
             RequestGenerator request = null;
-            if (node.NodeType == NodeKind.Leaf)
+            if (node.NodeType() == NodeKind.Leaf)
                 request = CreateNodeRequest(PrototypeModules.Builder, PrototypeAction.Update, StringTable.aip(-20705150), node);
             else
                 request = CreateNodeRequest(PrototypeModules.Builder, PrototypeAction.Update, StringTable.aip(-20705029), node);
 
-            AccessPolicy.AddCopiedItems(request);
+            AccessPolicy.AddSubmissionItems(request);
             ServiceRequestHandler handler = new ServiceRequestHandler();
             ResponseReader response = handler.SendRequest(request, true);
             if (response.IsSuccess)
-                AccessPolicy.ClearCopied();
+                AccessPolicy.Reset();
             ApplyResponseToNode(response, node);
             return response.IsSuccess;
         }
@@ -2052,7 +2052,7 @@ namespace Prototype
             RequestGenerator request = CreateNodeRequest(PrototypeModules.Builder, PrototypeAction.Update, StringTable.aip(-20704578), node);
             string href = DlgNewLeaf.BuildHrefFromPath(node, Submission.RegCode);
             request.AddItem(StringTable.aip(-20704612), href);
-            request.AddItem(StringTable.aip(-20704524), node.Source.CloneNode(false).OuterXml);
+            request.AddItem(StringTable.aip(-20704524), node.Source().CloneNode(false).OuterXml);
 
             ServiceRequestHandler handler = new ServiceRequestHandler();
             ResponseReader response = handler.SendRequest(request, true);
@@ -2099,7 +2099,7 @@ namespace Prototype
         {
             TreeNode2 node = (TreeNode2)SequenceTree.SelectedItem;
             bool isNew = IsNewNode(node);
-            if (node.NodeType == NodeKind.Leaf && !isNew)
+            if (node.NodeType() == NodeKind.Leaf && !isNew)
             {
                 bool panFound, found, linkFound;
                 XmlNode existing = GetNodeXmlAndFlags(node, out panFound, out found, out linkFound);
@@ -2119,7 +2119,7 @@ namespace Prototype
         private void SequenceNewLeaf_Click(object sender, RoutedEventArgs e)
         {
             TreeNode2 node = (TreeNode2)SequenceTree.SelectedItem;
-            if (node.NodeType != NodeKind.Leaf)
+            if (node.NodeType() != NodeKind.Leaf)
             {
                 bool panFound, found, linkFound;
                 XmlNode existing = GetNodeXmlAndFlags(node, out panFound, out found, out linkFound);
@@ -2144,7 +2144,7 @@ namespace Prototype
                 return;
             }
 
-            if (node.NodeType == NodeKind.Leaf)
+            if (node.NodeType() == NodeKind.Leaf)
             {
                 RequestGenerator request = CreateNodeRequest(PrototypeModules.Builder, PrototypeAction.Update, StringTable.aip(-20704896), node);
                 request.AddItem(StringTable.aip(-20704775), XMLQuery.GetAttribute(node.Source, StringTable.aip(-20661572)));
@@ -2154,7 +2154,7 @@ namespace Prototype
                 {
                     // The node is removed from the tree only after the server confirms the delete.
                     // The response may then rebuild the surrounding part of the tree.
-                    node.Owner.ChildList.Remove(node);
+                    node.Owner().ChildList.Remove(node);
                     ApplyResponseToNode(response, node);
                 }
             }
@@ -2165,7 +2165,7 @@ namespace Prototype
                 ResponseReader response = handler.SendRequest(request, true);
                 if (response.IsSuccess)
                 {
-                    node.Owner.ChildList.Remove(node);
+                    node.Owner().ChildList.Remove(node);
                     ApplyResponseToNode(response, node);
                 }
             }
@@ -2201,9 +2201,9 @@ namespace Prototype
         private void SequenceCopy_Click(object sender, RoutedEventArgs e)
         {
             TreeNode2 node = (TreeNode2)SequenceTree.SelectedItem;
-            XmlNode copy = node.Source.CloneNode(false);
-            AccessPolicy.CopiedNode = copy;
-            AccessPolicy.CopiedSubmission = Submission.Clone();
+            XmlNode copy = node.Source().CloneNode(false);
+            AccessPolicy.CurrentXmlNode = copy;
+            AccessPolicy.CurrentSubmission = Submission.Clone();
         }
 
         private void SequenceCheckin_Click(object sender, RoutedEventArgs e)
@@ -2233,9 +2233,9 @@ namespace Prototype
         private void ApplicationCopy_Click(object sender, RoutedEventArgs e)
         {
             TreeNode2 node = (TreeNode2)ApplicationTree.SelectedItem;
-            XmlNode copy = node.Source.CloneNode(false);
-            AccessPolicy.CopiedNode = copy;
-            AccessPolicy.CopiedSubmission = Submission.Clone();
+            XmlNode copy = node.Source().CloneNode(false);
+            AccessPolicy.CurrentXmlNode = copy;
+            AccessPolicy.CurrentSubmission = Submission.Clone();
         }
 
         private void ApplicationCopyToSequence_Click(object sender, RoutedEventArgs e)
@@ -2407,7 +2407,7 @@ namespace Prototype
                 return;
             }
 
-            if (node.NodeType == NodeKind.Leaf)
+            if (node.NodeType() == NodeKind.Leaf)
             {
                 // The dialog depends on where the file lands. A leaf in the application tree is
                 // replaced as a new leaf. A new sequence leaf is replaced in place. An existing
@@ -2442,7 +2442,7 @@ namespace Prototype
         {
             TreeNode2 node = (TreeNode2)item.DataContext;
             // Dropping several files onto a leaf is ignored without a message.
-            if (node.NodeType == NodeKind.Leaf)
+            if (node.NodeType() == NodeKind.Leaf)
                 return;
 
             bool panFound, found, linkFound;
@@ -2619,7 +2619,7 @@ namespace Prototype
 
             for (int i = 0; i < sections.Count; i++)
             {
-                XmlNode source = sections[i].Source;
+                XmlNode source = sections[i].Source();
                 string candidate = XMLQuery.GetAttribute(source, StringTable.aip(-20702220)) + StringTable.aip(-20704571) + XMLQuery.GetAttribute(source, StringTable.aip(-20679907));
                 if (TextOption.TextEquals(path, candidate))
                 {
@@ -2632,7 +2632,7 @@ namespace Prototype
 
         private void CollectSections(TreeNode2 node, List<TreeNode2> sections)
         {
-            if (node.NodeType == NodeKind.Section)
+            if (node.NodeType() == NodeKind.Section)
                 sections.Add(node);
 
             for (int i = 0; i < node.ChildList.Count; i++)
@@ -2734,14 +2734,14 @@ namespace Prototype
             TreeNode2 found = null;
             while (node != null)
             {
-                XmlNode source = node.Source;
+                XmlNode source = node.Source();
                 string candidate = source.Name + StringTable.aip(-20654842) + XMLQuery.GetAttribute(source, StringTable.aip(-20679907));
                 if (TextOption.TextEquals(candidate, identifier))
                 {
                     found = node;
                     break;
                 }
-                node = node.Owner;
+                node = node.Owner();
             }
             return found;
         }

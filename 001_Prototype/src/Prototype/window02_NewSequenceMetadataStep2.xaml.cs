@@ -13,10 +13,10 @@ namespace Prototype {
 
 		public bool IsDirty = false;
 
-		internal SequenceContext sequence = null;
+		internal SequenceHost sequence = null;
 		private CurstomDateTimeConverter converter = null;
 
-		public DlgNewSequenceStep2(SequenceContext ctx) {
+		public DlgNewSequenceStep2(SequenceHost ctx) {
 
 			InitializeComponent();
 			Owner = MainWindow.Instance;
@@ -92,7 +92,7 @@ namespace Prototype {
 
 		private void btnEditIchIndication_Click(object sender, RoutedEventArgs e) {
 
-			SequenceRow selItem = (SequenceRow) indicationsGrid.SelectedItem;
+			MenuNode selItem = (MenuNode) indicationsGrid.SelectedItem;
 
 			if ( selItem == null )
 				return;
@@ -105,7 +105,7 @@ namespace Prototype {
 
 			try {
 
-				SequenceRow selItem = (SequenceRow) indicationsGrid.SelectedItem;
+				MenuNode selItem = (MenuNode) indicationsGrid.SelectedItem;
 
 				if ( selItem == null )
 					return;
@@ -126,7 +126,7 @@ namespace Prototype {
 
 			try {
 
-				SequenceRow selItem = (SequenceRow) indicationsGrid.SelectedItem;
+				MenuNode selItem = (MenuNode) indicationsGrid.SelectedItem;
 
 				if ( selItem == null )
 					return;
@@ -145,7 +145,7 @@ namespace Prototype {
 
 			try {
 
-				SequenceRow selItem = (SequenceRow) indicationsGrid.SelectedItem;
+				MenuNode selItem = (MenuNode) indicationsGrid.SelectedItem;
 
 				if ( selItem == null )
 					return;
@@ -160,7 +160,7 @@ namespace Prototype {
 
 		private void IchIndicationsHolder_MouseRightButtonDown(object sender, ContextMenuEventArgs e) {
 
-			SequenceRow selItem = ( SequenceRow ) indicationsGrid.SelectedItem;
+			MenuNode selItem = ( MenuNode ) indicationsGrid.SelectedItem;
 			editIndicationMenuItem.IsEnabled = false;
 			deleteIndicationMenuItem.IsEnabled = false;
 
@@ -196,7 +196,7 @@ namespace Prototype {
 
 		private void btnEditIchExcipient_Click(object sender, RoutedEventArgs e) {
 			
-			SequenceRow selItem = ( SequenceRow ) excipientsGrid.SelectedItem;
+			MenuNode selItem = ( MenuNode ) excipientsGrid.SelectedItem;
 
 			if ( selItem == null )
 				return;
@@ -209,7 +209,7 @@ namespace Prototype {
 			
 			try {
 
-				SequenceRow selItem = (SequenceRow) excipientsGrid.SelectedItem;
+				MenuNode selItem = (MenuNode) excipientsGrid.SelectedItem;
 
 				if ( selItem == null )
 					return;
@@ -230,7 +230,7 @@ namespace Prototype {
 			
 			try {
 
-				SequenceRow selItem = (SequenceRow) excipientsGrid.SelectedItem;
+				MenuNode selItem = (MenuNode) excipientsGrid.SelectedItem;
 
 				if ( selItem == null )
 					return;
@@ -247,7 +247,7 @@ namespace Prototype {
 
 			try {
 
-				SequenceRow selItem = (SequenceRow) excipientsGrid.SelectedItem;
+				MenuNode selItem = (MenuNode) excipientsGrid.SelectedItem;
 
 				if ( selItem == null )
 					return;
@@ -262,7 +262,7 @@ namespace Prototype {
 
 		private void mclIchExcipientsHolder_MouseRightDown(object sender, ContextMenuEventArgs e) {
 			
-			SequenceRow selItem = ( SequenceRow ) excipientsGrid.SelectedItem;
+			MenuNode selItem = ( MenuNode ) excipientsGrid.SelectedItem;
 
 			editExcipientMenuItem.IsEnabled = false;
 			deleteExcipientMenuItem.IsEnabled = false;
@@ -295,7 +295,7 @@ namespace Prototype {
 
 		private void btnEditIchSubstance_Click(object sender, RoutedEventArgs e) {
 			
-			SequenceRow selItem = ( SequenceRow ) substancesGrid.SelectedItem;
+			MenuNode selItem = ( MenuNode ) substancesGrid.SelectedItem;
 
 			if ( selItem == null )
 				return;
@@ -308,7 +308,7 @@ namespace Prototype {
 			
 			try {
 
-				SequenceRow selItem = (SequenceRow) substancesGrid.SelectedItem;
+				MenuNode selItem = (MenuNode) substancesGrid.SelectedItem;
 
 				if ( selItem == null )
 					return;
@@ -330,7 +330,7 @@ namespace Prototype {
 
 			try {
 
-				SequenceRow selItem = (SequenceRow) substancesGrid.SelectedItem;
+				MenuNode selItem = (MenuNode) substancesGrid.SelectedItem;
 
 				if ( selItem == null )
 					return;
@@ -346,7 +346,7 @@ namespace Prototype {
 
 			try {
 
-				SequenceRow selItem = (SequenceRow) substancesGrid.SelectedItem;
+				MenuNode selItem = (MenuNode) substancesGrid.SelectedItem;
 
 				if ( selItem == null )
 					return;
@@ -360,7 +360,7 @@ namespace Prototype {
 
 		private void IchSubtancesHold_MouseRightButtonDown(object sender, ContextMenuEventArgs e) {
 			
-			SequenceRow selItem = ( SequenceRow ) substancesGrid.SelectedItem;
+			MenuNode selItem = ( MenuNode ) substancesGrid.SelectedItem;
 			editSubstanceMenuItem.IsEnabled = false;
 			deleteSubstanceMenuItem.IsEnabled = false;
 			moveSubstanceDownMenuItem.IsEnabled = false;
@@ -390,7 +390,7 @@ namespace Prototype {
 
 		private void btnEditIchProduct_Click(object sender, RoutedEventArgs e) {
 			
-			SequenceRow selItem = ( SequenceRow ) productsGrid.SelectedItem;
+			MenuNode selItem = ( MenuNode ) productsGrid.SelectedItem;
 
 			if ( selItem == null )
 				return;
@@ -403,7 +403,7 @@ namespace Prototype {
 			
 			try {
 
-				SequenceRow selItem = (SequenceRow) productsGrid.SelectedItem;
+				MenuNode selItem = (MenuNode) productsGrid.SelectedItem;
 
 				if ( selItem == null )
 					return;
@@ -425,7 +425,7 @@ namespace Prototype {
 			
 			try {
 
-				SequenceRow selItem = (SequenceRow) productsGrid.SelectedItem;
+				MenuNode selItem = (MenuNode) productsGrid.SelectedItem;
 
 				if ( selItem == null )
 					return;
@@ -442,7 +442,7 @@ namespace Prototype {
 
 			try {
 
-				SequenceRow selItem = (SequenceRow) productsGrid.SelectedItem;
+				MenuNode selItem = (MenuNode) productsGrid.SelectedItem;
 
 				if ( selItem == null )
 					return;
@@ -457,7 +457,7 @@ namespace Prototype {
 
 		private void IchProductsHolder_MouseRightButtonDown(object sender, ContextMenuEventArgs e) {
 			
-			SequenceRow selItem = ( SequenceRow ) productsGrid.SelectedItem;
+			MenuNode selItem = ( MenuNode ) productsGrid.SelectedItem;
 			editProductMenuItem.IsEnabled = false;
 			deleteProductMenuItem.IsEnabled = false;
 			moveProductDownMenuItem.IsEnabled = false;
@@ -547,7 +547,7 @@ namespace Prototype {
 			this.sequence.GetPrimaryItems().Clear();
 			this.sequence.GetDefaultItems().Clear();
 
-			Dictionary<string, SequenceRow> substDictLink = new Dictionary<string, SequenceRow>();
+			Dictionary<string, MenuNode> substDictLink = new Dictionary<string, MenuNode>();
 
 			// Two passes over the children: excipients are read first so that products later in
 			// the same loop can resolve their excipient links, whatever order the server sent the
@@ -559,7 +559,7 @@ namespace Prototype {
 
 				if (TextOption.TextEquals(nmNode.Name, "excipient"))
 				{
-					SequenceRow _ind = new SequenceRow();
+					MenuNode _ind = new MenuNode();
 					string nId = XMLQuery.GetAttribute(nmNode, "id");
 					_ind.ExcipientName = XMLQuery.GetAttribute(nmNode, "excipient");
 					// Each parsed row gets a folder name derived from its display text.
@@ -579,7 +579,7 @@ namespace Prototype {
 
 				if (TextOption.TextEquals(nmNode.Name, "indication"))
 				{
-					SequenceRow _ind = new SequenceRow();
+					MenuNode _ind = new MenuNode();
 					_ind.SetLevel(XMLQuery.GetAttribute(nmNode, "indication"));
 					_ind.SetFlags(_bro.Get64BitFolderName(_ind.GetLevel()));
 					this.sequence.GetDefaultItems().Add(_ind);
@@ -587,7 +587,7 @@ namespace Prototype {
 
 				else if (TextOption.TextEquals(nmNode.Name, "substance"))
 				{
-					SequenceRow _subst = new SequenceRow();
+					MenuNode _subst = new MenuNode();
 					_subst.SetOrder(XMLQuery.GetAttribute(nmNode, "atc"));
 					_subst.SetIcon(XMLQuery.GetAttribute(nmNode, "substance"));
 					// The folder key is built from the code and name joined by '('. For example,
@@ -599,7 +599,7 @@ namespace Prototype {
 
 				else if (TextOption.TextEquals(nmNode.Name, "product"))
 				{
-					SequenceRow _prod = new SequenceRow();
+					MenuNode _prod = new MenuNode();
 					_prod.SetTitle(XMLQuery.GetAttribute(nmNode, "productcode"));
 					_prod.SetLink(XMLQuery.GetAttribute(nmNode, "productname"));
 					_prod.SetIcon(XMLQuery.GetAttribute(nmNode, "substance"));
@@ -607,7 +607,7 @@ namespace Prototype {
 					var stringSplitter = XMLQuery.GetAttribute(nmNode, "linkexcipient");
 					// The link attribute holds excipient ids joined by '*'.
 					var linkEscepints = TextOption.ParseStringComponentsFromDelimeter(stringSplitter, "*", true);
-					_prod.SetChildren(new List<SequenceRow>());
+					_prod.SetChildren(new List<MenuNode>());
 
 					for (int l = 0; l < linkEscepints.Count; l++)
 					{

@@ -1,0 +1,10 @@
+namespace Prototype.Business.Model.Code.PasswordGeneration
+{
+    /// <summary>
+    /// Key of the publishing note sent with an application record.
+    /// </summary>
+    public static class DateValidation
+    {
+        public const string DisplayMember = "publishkey";
+    }
+}
