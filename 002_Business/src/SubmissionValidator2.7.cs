@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Xml;
-using Prototype.Business.Model.Domain;
 using Prototype.Business.Model.Lib;
-using Prototype.Business.Bll.Processes.Conversion.SpSipOps;
-using Prototype.Business.Bll.Common;
 using Prototype.Business.Val;
 
 internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
@@ -15,7 +12,7 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
     /// </summary>
     private int CheckFileChecksums(XmlNode errors)
     {
-        string folderBase = PathOptions.PathTrim(GetContext().xy.sequenceFolder);
+        string folderBase = PathOptions.PathTrim(GetContext().sequenceInfo.sequenceFolder);
         XmlDocument checksumsDoc = GetSettingsFrame().GetChecksumListXML();
         XmlNode regCategory = XMLQuery.GetSingleChildWithAttribute(checksumsDoc.DocumentElement, "ParentNode", "Name", GetSubmissionFrame().Submission.RegionCode);
         XmlNode ichCategory = XMLQuery.GetSingleChildWithAttribute(checksumsDoc.DocumentElement, "ParentNode", "Name", DataKeys.ICH);
@@ -78,7 +75,7 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
     /// </summary>
     private int CheckMissingFiles(XmlNode errors)
     {
-        string folderBase = PathOptions.PathTrim(GetContext().xy.sequenceFolder);
+        string folderBase = PathOptions.PathTrim(GetContext().sequenceInfo.sequenceFolder);
         XmlDocument checksumsDoc = GetSettingsFrame().GetChecksumListXML();
         XmlNode regCategory = XMLQuery.GetSingleChildWithAttribute(checksumsDoc.DocumentElement, "ParentNode", "Name", GetSubmissionFrame().Submission.RegionCode);
         XmlNode ichCategory = XMLQuery.GetSingleChildWithAttribute(checksumsDoc.DocumentElement, "ParentNode", "Name", DataKeys.ICH);
@@ -181,9 +178,9 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
     /// </summary>
     private int CheckExtraFiles(XmlNode errors)
     {
-        string seqFolder = PathOptions.Combine(GetContext().xy.sequenceFolder, StringTable.zd(1595418954));
+        string seqFolder = PathOptions.Combine(GetContext().sequenceInfo.sequenceFolder, StringTable.zd(1595418954));
         seqFolder = PathOptions.PathTrim(seqFolder);
-        string folderBase = PathOptions.PathTrim(GetContext().xy.sequenceFolder);
+        string folderBase = PathOptions.PathTrim(GetContext().sequenceInfo.sequenceFolder);
         XmlDocument checksumsDoc = GetSettingsFrame().GetChecksumListXML();
         XmlNode regCategory = XMLQuery.GetSingleChildWithAttribute(checksumsDoc.DocumentElement, "ParentNode", "Name", GetSubmissionFrame().Submission.RegionCode);
         XmlNode ichCategory = XMLQuery.GetSingleChildWithAttribute(checksumsDoc.DocumentElement, "ParentNode", "Name", DataKeys.ICH);
@@ -268,7 +265,7 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
     /// </summary>
     private int CheckRegionFileName(XmlNode errors)
     {
-        System.IO.DirectoryInfo di = new System.IO.DirectoryInfo(GetContext().xy.sequenceFolder);
+        System.IO.DirectoryInfo di = new System.IO.DirectoryInfo(GetContext().sequenceInfo.sequenceFolder);
         System.IO.FileInfo[] filenames = di.GetFiles();
         if (filenames != null)
         {
@@ -300,7 +297,7 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
     /// </summary>
     private int CheckRegionalBackbonePath(XmlNode errors)
     {
-        string seqS = GetContext().xy.sequenceFolder;
+        string seqS = GetContext().sequenceInfo.sequenceFolder;
         string regBackboneFolder = PathOptions.Combine(seqS, TH.Core.Tables.Folders.RegionalBackbone);
         System.IO.DirectoryInfo di = new System.IO.DirectoryInfo(regBackboneFolder);
         System.IO.FileInfo[] filenames = di.GetFiles();
@@ -325,14 +322,14 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
             }
         }
 
-        seqS = GetContext().ym().Submission.RegionalBackbonePath;
-        string regBackboneFile = PathOptions.Combine(GetContext().xy.sequenceFolder, StringTable.zd(1595476929));
+        seqS = GetContext().GetSubmissionFrame().Submission.RegionalBackbonePath;
+        string regBackboneFile = PathOptions.Combine(GetContext().sequenceInfo.sequenceFolder, StringTable.zd(1595476929));
         // An error is added when the paths differ, though the variable is named as if the check
         // passed.
         bool backboneOk = !PathOptions.PathEquals(seqS, regBackboneFile);
         if (backboneOk)
         {
-            string error = "The submission backbone file element at " + GetContext().ym().Submission.regLeafHref + StringTable.zd(1595476989);
+            string error = "The submission backbone file element at " + GetContext().GetSubmissionFrame().Submission.regLeafHref + StringTable.zd(1595476989);
             AddErrorNode(errors, error);
         }
 
@@ -344,12 +341,12 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
     /// </summary>
     private int CheckRegionalBackboneFolder(XmlNode errors)
     {
-        string seqS = GetContext().ym().Submission.RegionalBackboneFolder;
-        string regBackboneFile = PathOptions.Combine(GetContext().xy.sequenceFolder, TH.Core.Tables.Folders.RegionalBackbone);
+        string seqS = GetContext().GetSubmissionFrame().Submission.RegionalBackboneFolder;
+        string regBackboneFile = PathOptions.Combine(GetContext().sequenceInfo.sequenceFolder, TH.Core.Tables.Folders.RegionalBackbone);
         bool backboneOk = !PathOptions.PathEquals(seqS,regBackboneFile);
         if (backboneOk)
         {
-            string error = "The submission backbone file element at " + GetContext().ym().Submission.regLeafHref + StringTable.zd(1595476989);
+            string error = "The submission backbone file element at " + GetContext().GetSubmissionFrame().Submission.regLeafHref + StringTable.zd(1595476989);
             AddErrorNode(errors, error);
         }
 

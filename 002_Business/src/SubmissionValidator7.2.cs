@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Xml;
 using Prototype.Business.Util;
 using Prototype.Business.Model.Lib;
-using Prototype.Business.Constants;
 
 internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
 {
@@ -97,8 +96,8 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
                     {
                         XPDFDocument packageDocument = new XPDFDocument(packagePath,
                                 packageFileName, docInfo,
-                                GetContext().ApplicationConfig.applicationFolder,
-                                GetContext().ApplicationConfig.sequenceNum);
+                                GetContext().sequenceInfo.applicationFolder,
+                                GetContext().sequenceInfo.sequenceNum);
                         isFormExist = packageDocument.IsFormFieldExists();
                     }
                     catch { }
