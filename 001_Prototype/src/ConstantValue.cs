@@ -1,4 +1,4 @@
-namespace Prototype.Business.Model.Blocks
+namespace Prototype
 {
     /// <summary>
     /// Request names, request keys, list separators and texts of the product, registered product

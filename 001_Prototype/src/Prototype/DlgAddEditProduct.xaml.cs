@@ -1,6 +1,5 @@
 namespace Prototype
 {
-    using Business.Model.Blocks;
     using Business.Model.Lib;
     using Business.Model.Logger;
     using Business.Model.Transport;

@@ -243,7 +243,7 @@ namespace Prototype
 				// Top-level keys start from the hosted-environment marker and repository title;
 				// every child key extends its parent's key, so a key is the full path from the
 				// root.
-				string repo = StringConsts.KeyHostedEnvironment + XMLQuery.GetAttribute(elementNode, ServiceConsts.repo) + StringConsts.KeyClosePart;
+				string repo = StringConsts.KeyOpenPart + XMLQuery.GetAttribute(elementNode, ServiceConsts.repo) + StringConsts.KeyClosePart;
 				itemData.Key = repo + StringConsts.KeyClosePartSeparator + itemData.Text;
 				_treeViewItemCollection.Add(itemData);
 			}

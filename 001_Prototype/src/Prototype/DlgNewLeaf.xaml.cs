@@ -10,6 +10,7 @@ using System.Collections.ObjectModel;
 
 using Prototype.Business.Model.Config;
 using Prototype.Business.Model.Lib;
+using Prototype.Model.Constants;
 
 /////////////////
 // This form is used for both adding a new leaf, as well as showing properties for an existing leaf and modifying it

@@ -9,6 +9,7 @@ using Prototype.Business.Model.Lib;
 using Prototype.Business.Model.Transport;
 using System.Windows.Controls;
 using Prototype.Business.Model.Config;
+using Prototype.Model.Constants;
 
 namespace Prototype
 {

@@ -13,6 +13,10 @@ namespace Prototype
         public const string CombineRepoNameVersion = "RepoName";
         public const string KeyOpenPart = "[";
         public const string KeyClosePart = "]";
+        public const string KeyClosePartSeparator = "/";
+        public const string AppPathRepoAnchorToken = "/";
+        public const string WindowTitleSelectTargetPath = "Select Application Path";
+        public const string ErrorNoPathSelected = "Please select a path.";
     }
 
     /// <summary>

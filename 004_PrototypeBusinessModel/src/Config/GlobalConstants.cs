@@ -22,6 +22,10 @@ namespace Prototype.Business.Model.Config
         public static string appShortFolder = "CYLEBEX";
         public static string applyUserAccessMandatoryMsg = "Please select a role.";
         public static string applyStagingMandatoryMsg = "Please select a staging area.";
+        public static string curatorChooseSEQMandatoryMsg = "Please select a sequence.";
+        public static string applyRepoMapMandatoryMsg = "Please select a product family.";
+        public static string applyRepoMandatoryMsg = "Please select a product.";
+        public static string applyRepoEntityMandatoryMsg = "Please select an indication.";
 
         public static bool IsDesktopValidator = true;
 
