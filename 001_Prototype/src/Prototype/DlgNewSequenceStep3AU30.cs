@@ -94,11 +94,11 @@ namespace Prototype
 
 			// Populate the combo boxes
             this.TypeComboBox.ItemsSource = backupTypes;
-			this.TypeComboBox.DisplayMemberPath = XMLQuery.ItemList;
+			this.TypeComboBox.DisplayMemberPath = StringTable.aip(-20673877);
             this.SubTypeComboBox.ItemsSource = resampleTypes;
-			this.SubTypeComboBox.DisplayMemberPath = XMLQuery.ItemList;
+			this.SubTypeComboBox.DisplayMemberPath = StringTable.aip(-20673877);
             this.CategoryComboBox.ItemsSource = collectionDepot;
-			this.CategoryComboBox.DisplayMemberPath = XMLQuery.ItemList;
+			this.CategoryComboBox.DisplayMemberPath = StringTable.aip(-20673877);
 		}
 
 		void CancelCloseButton_Click(object sender, RoutedEventArgs e)

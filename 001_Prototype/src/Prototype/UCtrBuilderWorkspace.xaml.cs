@@ -1011,7 +1011,7 @@ namespace Prototype
             bool regional = node.Key.Contains(StringTable.aip(-20702288));
             string href = node.ImageSource();
             href = href.Trim().ToLower();
-            string folder = Submission.AppFolderName.ToLower() + StringTable.aip(-20655259) + node.ItemName;
+            string folder = Submission.AppFolderName.ToLower() + StringTable.aip(-20655259) + node.ItemName();
             if (regional)
                 folder = folder + StringTable.aip(-20702277) + Submission.RegCode.ToLower();
 
@@ -1305,8 +1305,8 @@ namespace Prototype
 
         public void LoadSectionRows(TreeNode2 node, ObservableCollection<ChangeEntry> rows)
         {
-            string title = XMLQuery.GetAttribute(node.Source, StringTable.aip(-20645730));
-            string sectionId = XMLQuery.GetAttribute(node.Source, StringTable.aip(-20702220));
+            string title = XMLQuery.GetAttribute(node.Source(), StringTable.aip(-20645730));
+            string sectionId = XMLQuery.GetAttribute(node.Source(), StringTable.aip(-20702220));
             XmlNodeList sections = submissionInfoDoc.SelectNodes(StringTable.aip(-20702215));
             List<XmlNode> matches = new List<XmlNode>();
             XmlNode current = null;
@@ -2147,7 +2147,7 @@ namespace Prototype
             if (node.NodeType() == NodeKind.Leaf)
             {
                 RequestGenerator request = CreateNodeRequest(PrototypeModules.Builder, PrototypeAction.Update, StringTable.aip(-20704896), node);
-                request.AddItem(StringTable.aip(-20704775), XMLQuery.GetAttribute(node.Source, StringTable.aip(-20661572)));
+                request.AddItem(StringTable.aip(-20704775), XMLQuery.GetAttribute(node.Source(), StringTable.aip(-20661572)));
                 ServiceRequestHandler handler = new ServiceRequestHandler();
                 ResponseReader response = handler.SendRequest(request, true);
                 if (response.IsSuccess)
@@ -2609,7 +2609,7 @@ namespace Prototype
             TreeNode2 found = null;
             // Sections match on two attributes joined with a separator, compared by TextEquals.
             // The first matching section in tree order is returned, or null.
-            string path = XMLQuery.GetAttribute(node.Source, StringTable.aip(-20702220)) + StringTable.aip(-20704571) + XMLQuery.GetAttribute(node.Source, StringTable.aip(-20679907));
+            string path = XMLQuery.GetAttribute(node.Source(), StringTable.aip(-20702220)) + StringTable.aip(-20704571) + XMLQuery.GetAttribute(node.Source(), StringTable.aip(-20679907));
 
             List<TreeNode2> sections = new List<TreeNode2>();
             for (int i = 0; i < sequenceNodes.Count; i++)
@@ -2643,8 +2643,8 @@ namespace Prototype
 
         public XmlNode GetSectionXmlNode(TreeNode2 node)
         {
-            string title = XMLQuery.GetAttribute(node.Source, StringTable.aip(-20645730));
-            string sectionId = XMLQuery.GetAttribute(node.Source, StringTable.aip(-20702220));
+            string title = XMLQuery.GetAttribute(node.Source(), StringTable.aip(-20645730));
+            string sectionId = XMLQuery.GetAttribute(node.Source(), StringTable.aip(-20702220));
             XmlNodeList sections = submissionInfoDoc.SelectNodes(StringTable.aip(-20702215));
             List<XmlNode> matches = new List<XmlNode>();
 
