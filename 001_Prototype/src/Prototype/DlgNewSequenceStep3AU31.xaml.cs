@@ -187,9 +187,9 @@ namespace Prototype
             request.AddItem("Viscosity", viscosity.Key);
             request.AddItem("Drug_Cas_Num", FirstValueBox.Text.Trim());
             request.AddItem("Genie_Num", SecondValueBox.Text.Trim());
-            request.AddItem(ResourceStrings.Get(-20662835), ThirdValueBox.Text.Trim());
+            request.AddItem(StringTable.Get(-20662835), ThirdValueBox.Text.Trim());
             request.AddItem("Pin", FourthValueBox.Text.Trim());
-            request.AddItem(ResourceStrings.Get(-20690415), AmountBox.Text.Trim());
+            request.AddItem(StringTable.Get(-20690415), AmountBox.Text.Trim());
             // Month, day and two-digit year. The '/' in a custom format string is the current
             // culture's date separator, so the sent text follows the machine's culture.
             request.AddItem("Drm_Start_Dt", EffectiveDatePicker.SelectedDate.Value.ToString("MM/dd/yy"));
@@ -260,10 +260,10 @@ namespace Prototype
             for (int i = 0; i < controlsList.Count; i++)
             {
                 MenuNode container = controlsList[i];
-                request.AddItem(ResourceStrings.Get(-20662441) + i.ToString(), container.GetLevel());
-                request.AddItem(ResourceStrings.Get(-20662438) + i.ToString(), container.GetFlags());
+                request.AddItem(StringTable.Get(-20662441) + i.ToString(), container.GetLevel());
+                request.AddItem(StringTable.Get(-20662438) + i.ToString(), container.GetFlags());
             }
-            request.AddItem(ResourceStrings.Get(-20662453), controlsList.Count.ToString());
+            request.AddItem(StringTable.Get(-20662453), controlsList.Count.ToString());
 
             // Excipients
             controlsList = Context.GetPrimaryItems();
@@ -271,7 +271,7 @@ namespace Prototype
             {
                 MenuNode container = controlsList[i];
                 request.AddItem("ExcipientsName" + i.ToString(), container.ExcipientName);
-                request.AddItem(ResourceStrings.Get(-20662353) + i.ToString(), container.GetNote());
+                request.AddItem(StringTable.Get(-20662353) + i.ToString(), container.GetNote());
             }
             request.AddItem("ExcipientsCount", controlsList.Count.ToString());
 
@@ -279,10 +279,10 @@ namespace Prototype
             for (int i = 0; i < controlsList.Count; i++)
             {
                 MenuNode container = controlsList[i];
-                request.AddItem(ResourceStrings.Get(-20662390) + i.ToString(), container.GetPath());
-                request.AddItem(ResourceStrings.Get(-20662297) + i.ToString(), container.GetTitle());
+                request.AddItem(StringTable.Get(-20662390) + i.ToString(), container.GetPath());
+                request.AddItem(StringTable.Get(-20662297) + i.ToString(), container.GetTitle());
             }
-            request.AddItem(ResourceStrings.Get(-20662308), controlsList.Count.ToString());
+            request.AddItem(StringTable.Get(-20662308), controlsList.Count.ToString());
 
             return request;
         }
@@ -300,12 +300,12 @@ namespace Prototype
 
             RequestGenerator request = BuildRequest();
 
-            RequestSender sp = new RequestSender();
+            ServiceRequestHandler sp = new ServiceRequestHandler();
             ResponseReader response = sp.SendRequest(request, true);
 
             if (response.IsSuccess)
             {
-                Notifier.ShowInformation("New sequence is generated Successful!");
+                MessageDialog.ShowInformation("New sequence is generated Successful!");
 
                 SaveButton.IsEnabled = true;
                 
@@ -328,77 +328,77 @@ namespace Prototype
         {
             if (NameBox.Text.Trim().Length <= 0)
             {
-                Notifier.ShowInformation("Please assign a value for STUDY DESCRIPTION.");
+                MessageDialog.ShowInformation("Please assign a value for STUDY DESCRIPTION.");
                 NameBox.Focus();
                 return false;
             }
 
             if (CodeBox.Text.Trim().Length <= 0)
             {
-                Notifier.ShowInformation("Please assign a value for STUDY SOP.");
+                MessageDialog.ShowInformation("Please assign a value for STUDY SOP.");
                 CodeBox.Focus();
                 return false;
             }
 
             if (FirstValueBox.Text.Trim().Length <= 0)
             {
-                Notifier.ShowInformation("Please assign a value for DRUG TCN.");
+                MessageDialog.ShowInformation("Please assign a value for DRUG TCN.");
                 FirstValueBox.Focus();
                 return false;
             }
 
             if (SecondValueBox.Text.Trim().Length <= 0)
             {
-                Notifier.ShowInformation("Please assign a value for DRUG GENIE NUMBER.");
+                MessageDialog.ShowInformation("Please assign a value for DRUG GENIE NUMBER.");
                 SecondValueBox.Focus();
                 return false;
             }
 
             if (FourthValueBox.Text.Trim().Length <= 0)
             {
-                Notifier.ShowInformation("Please assign a value for PIN.");
+                MessageDialog.ShowInformation("Please assign a value for PIN.");
                 FourthValueBox.Focus();
                 return false;
             }
 
             if (TertiaryCombo.SelectedIndex < 0)
             {
-                Notifier.ShowInformation("Please assign a value for SURFACE TENSION.");
+                MessageDialog.ShowInformation("Please assign a value for SURFACE TENSION.");
                 TertiaryCombo.Focus();
                 return false;
             }
 
             if (SecondaryCombo.SelectedIndex < 0)
             {
-                Notifier.ShowInformation("Please assign a value for FORMULATION.");
+                MessageDialog.ShowInformation("Please assign a value for FORMULATION.");
                 SecondaryCombo.Focus();
                 return false;
             }
 
             if (PrimaryCombo.SelectedIndex < 0)
             {
-                Notifier.ShowInformation("Please assign a value for PARTICLE SIZE.");
+                MessageDialog.ShowInformation("Please assign a value for PARTICLE SIZE.");
                 PrimaryCombo.Focus();
                 return false;
             }
 
             if (AmountBox.Text.Trim().Length <= 0)
             {
-                Notifier.ShowInformation(ResourceStrings.Get(-20690274));
+                MessageDialog.ShowInformation(StringTable.Get(-20690274));
                 AmountBox.Focus();
                 return false;
             }
 
             if (QuaternaryCombo.SelectedIndex < 0)
             {
-                Notifier.ShowInformation("Please assign a value for VISCOSITY.");
+                MessageDialog.ShowInformation("Please assign a value for VISCOSITY.");
                 QuaternaryCombo.Focus();
                 return false;
             }
 
             if (!EffectiveDatePicker.SelectedDate.HasValue)
             {
-                Notifier.ShowInformation("Please assign a value for CREATED DATE.");
+                MessageDialog.ShowInformation("Please assign a value for CREATED DATE.");
                 EffectiveDatePicker.Focus();
                 return false;
             }
@@ -418,7 +418,7 @@ namespace Prototype
 
             if (!isValidCode)
             {
-                Notifier.ShowInformation(ResourceStrings.Get(-20690666));
+                MessageDialog.ShowInformation(StringTable.Get(-20690666));
                 CodeBox.Focus();
                 return false;
             }

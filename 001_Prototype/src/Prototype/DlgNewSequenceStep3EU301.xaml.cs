@@ -20,7 +20,7 @@ namespace Prototype {
             Context = context;
             // The converter is taken from the window resources declared in XAML; it must be read
             // after InitializeComponent has created them.
-            dateTimeConverter = ((CurstomDateTimeConverter)(this.Resources[ ResourceStrings.aip(-20651576) ]));
+            dateTimeConverter = ((CurstomDateTimeConverter)(this.Resources[ StringTable.aip(-20651576) ]));
             // The width follows the main window's restore width minus 200, so it tracks the main
             // window rather than the content; the height sizes to content.
             this.Width = (Prototype.MainWindow.RestoreWidth - 200);
@@ -38,8 +38,8 @@ namespace Prototype {
                 for (int index = 0; (index < node.ChildNodes.Count); index = (index + 1)) {
                     System.Xml.XmlNode child = node.ChildNodes[index];
                     LookupItem item = new LookupItem();
-                    item.Text = Prototype.Business.Model.Lib.XMLQuery.GetAttribute(child, ResourceStrings.aip(-20662937));
-                    item.SetExtraText(Prototype.Business.Model.Lib.XMLQuery.GetAttribute(child, ResourceStrings.aip(-20645730)));
+                    item.Text = Prototype.Business.Model.Lib.XMLQuery.GetAttribute(child, StringTable.aip(-20662937));
+                    item.SetExtraText(Prototype.Business.Model.Lib.XMLQuery.GetAttribute(child, StringTable.aip(-20645730)));
                     items.Add(item);
                 }
             }
@@ -68,14 +68,14 @@ namespace Prototype {
             System.Xml.XmlDocument lookupDocument = Prototype.Business.Model.Config.ConfigUtil.GetAppSubTypeLookupXML();
             // The lookup section is chosen by Context.Key first and then narrowed to one fixed
             // subsection, so each context key needs its own entry in the lookup XML.
-            System.Xml.XmlNode sectionNode = Prototype.Business.Model.Lib.XMLQuery.GetSingleChildWithAttribute(lookupDocument.DocumentElement, ResourceStrings.aip(-20665316), ResourceStrings.aip(-20668647), Context.Key);
-            sectionNode = Prototype.Business.Model.Lib.XMLQuery.GetSingleChildWithAttribute(sectionNode, ResourceStrings.aip(-20661767), ResourceStrings.aip(-20668647), ResourceStrings.aip(-20688999));
-            System.Xml.XmlNode primaryNode = Prototype.Business.Model.Lib.XMLQuery.GetSingleChild(sectionNode, ResourceStrings.aip(-20689011));
-            System.Xml.XmlNode secondaryNode = Prototype.Business.Model.Lib.XMLQuery.GetSingleChild(sectionNode, ResourceStrings.aip(-20688900));
-            System.Xml.XmlNode stateNode = Prototype.Business.Model.Lib.XMLQuery.GetSingleChild(sectionNode, ResourceStrings.aip(-20688920));
-            System.Xml.XmlNode typeNode = Prototype.Business.Model.Lib.XMLQuery.GetSingleChild(sectionNode, ResourceStrings.aip(-20688931));
-            System.Xml.XmlNode valueNode = Prototype.Business.Model.Lib.XMLQuery.GetSingleChild(sectionNode, ResourceStrings.aip(-20660262));
-            System.Xml.XmlNode tertiaryNode = Prototype.Business.Model.Lib.XMLQuery.GetSingleChild(sectionNode, ResourceStrings.aip(-20690466));
+            System.Xml.XmlNode sectionNode = Prototype.Business.Model.Lib.XMLQuery.GetSingleChildWithAttribute(lookupDocument.DocumentElement, StringTable.aip(-20665316), StringTable.aip(-20668647), Context.Key);
+            sectionNode = Prototype.Business.Model.Lib.XMLQuery.GetSingleChildWithAttribute(sectionNode, StringTable.aip(-20661767), StringTable.aip(-20668647), StringTable.aip(-20688999));
+            System.Xml.XmlNode primaryNode = Prototype.Business.Model.Lib.XMLQuery.GetSingleChild(sectionNode, StringTable.aip(-20689011));
+            System.Xml.XmlNode secondaryNode = Prototype.Business.Model.Lib.XMLQuery.GetSingleChild(sectionNode, StringTable.aip(-20688900));
+            System.Xml.XmlNode stateNode = Prototype.Business.Model.Lib.XMLQuery.GetSingleChild(sectionNode, StringTable.aip(-20688920));
+            System.Xml.XmlNode typeNode = Prototype.Business.Model.Lib.XMLQuery.GetSingleChild(sectionNode, StringTable.aip(-20688931));
+            System.Xml.XmlNode valueNode = Prototype.Business.Model.Lib.XMLQuery.GetSingleChild(sectionNode, StringTable.aip(-20660262));
+            System.Xml.XmlNode tertiaryNode = Prototype.Business.Model.Lib.XMLQuery.GetSingleChild(sectionNode, StringTable.aip(-20690466));
             System.Collections.ObjectModel.ObservableCollection<LookupItem> primaryItems = BuildItems(primaryNode);
             System.Collections.ObjectModel.ObservableCollection<LookupItem> secondaryItems = BuildItems(secondaryNode);
             // State and value lists are kept in fields because the member add and edit dialogs
@@ -85,20 +85,20 @@ namespace Prototype {
             valueItems = BuildItems(valueNode);
             System.Collections.ObjectModel.ObservableCollection<LookupItem> tertiaryItems = BuildItems(tertiaryNode);
             PrimaryComboBox.ItemsSource = primaryItems;
-            PrimaryComboBox.DisplayMemberPath = ResourceStrings.aip(-20673877);
+            PrimaryComboBox.DisplayMemberPath = StringTable.aip(-20673877);
             SecondaryComboBox.ItemsSource = secondaryItems;
-            SecondaryComboBox.DisplayMemberPath = ResourceStrings.aip(-20673877);
+            SecondaryComboBox.DisplayMemberPath = StringTable.aip(-20673877);
             TypeComboBox.ItemsSource = typeItems;
-            TypeComboBox.DisplayMemberPath = ResourceStrings.aip(-20673877);
+            TypeComboBox.DisplayMemberPath = StringTable.aip(-20673877);
             ValueComboBox.ItemsSource = valueItems;
-            ValueComboBox.DisplayMemberPath = ResourceStrings.aip(-20673877);
+            ValueComboBox.DisplayMemberPath = StringTable.aip(-20673877);
             TertiaryComboBox.ItemsSource = tertiaryItems;
-            TertiaryComboBox.DisplayMemberPath = ResourceStrings.aip(-20673877);
+            TertiaryComboBox.DisplayMemberPath = StringTable.aip(-20673877);
             MembersGrid.ItemsSource = Context.GetEntryItems();
             // Binding the type combo last, after the member grid source is set, matters: a type
             // selection fires TypeComboBox_SelectionChanged, which clears and rebuilds Context's
             // entry items.
-            Prototype.ComboBinder.kh(TypeComboBox, typeItems, ResourceStrings.aip(-20688947));
+            Prototype.ComboBinder.kh(TypeComboBox, typeItems, StringTable.aip(-20688947));
         }
 
         private void CancelButton_Click(object sender, System.Windows.RoutedEventArgs e) {
@@ -136,7 +136,7 @@ namespace Prototype {
         /// prefix plus the index, so index 0 and 1 give two distinct key sets.
         /// </summary>
         private void AddMembers(Prototype.Business.Model.Transport.RequestGenerator request) {
-            request.AddItem(ResourceStrings.aip(-20692932), Context.GetEntryItems().Count.ToString());
+            request.AddItem(StringTable.aip(-20692932), Context.GetEntryItems().Count.ToString());
             for (int index = 0; (index < Context.GetEntryItems().Count); index = (index + 1)) {
                 EntryItem member = Context.GetEntryItems()[index];
                 // The category combos are read inside the loop, but they are the same for every
@@ -147,24 +147,24 @@ namespace Prototype {
                 LookupItem secondary = ((LookupItem)(SecondaryComboBox.SelectedItem));
                 LookupItem type = ((LookupItem)(TypeComboBox.SelectedItem));
                 LookupItem tertiary = ((LookupItem)(TertiaryComboBox.SelectedItem));
-                string prefix = ((ResourceStrings.aip(-20692948) 
-                            + (index + ResourceStrings.aip(-20654539))));
+                string prefix = ((StringTable.aip(-20692948) 
+                            + (index + StringTable.aip(-20654539))));
                 // The sequence name from this dialog is repeated under every member's prefix
                 // rather than sent once.
-                request.AddItem((prefix + ResourceStrings.aip(-20692969)), NameTextBox.Text.Trim());
-                request.AddItem((prefix + ResourceStrings.aip(-20665232)), member.GetValue7().Trim());
-                request.AddItem((prefix + ResourceStrings.aip(-20662865)), member.GetValue5().Trim());
-                request.AddItem((prefix + ResourceStrings.aip(-20670794)), member.GetValue6().Trim());
-                request.AddItem((prefix + ResourceStrings.aip(-20662881)), member.GetValue10().Trim());
-                request.AddItem((prefix + ResourceStrings.aip(-20660262)), member.GetValue3());
-                request.AddItem((prefix + ResourceStrings.aip(-20662948)), primary.GetExtraText());
-                request.AddItem((prefix + ResourceStrings.aip(-20688920)), member.GetValue1());
-                request.AddItem((prefix + ResourceStrings.aip(-20688900)), secondary.GetExtraText());
-                request.AddItem((prefix + ResourceStrings.aip(-20690466)), tertiary.GetExtraText());
-                request.AddItem((prefix + ResourceStrings.aip(-20688931)), type.GetExtraText());
-                request.AddItem((prefix + ResourceStrings.aip(-20692966)), member.GetValue8().Trim());
-                request.AddItem((prefix + ResourceStrings.aip(-20692874)), member.GetValue9().Trim());
-                request.AddItem((prefix + ResourceStrings.aip(-20662903)), member.GetValue11().Trim());
+                request.AddItem((prefix + StringTable.aip(-20692969)), NameTextBox.Text.Trim());
+                request.AddItem((prefix + StringTable.aip(-20665232)), member.GetValue7().Trim());
+                request.AddItem((prefix + StringTable.aip(-20662865)), member.GetValue5().Trim());
+                request.AddItem((prefix + StringTable.aip(-20670794)), member.GetValue6().Trim());
+                request.AddItem((prefix + StringTable.aip(-20662881)), member.GetValue10().Trim());
+                request.AddItem((prefix + StringTable.aip(-20660262)), member.GetValue3());
+                request.AddItem((prefix + StringTable.aip(-20662948)), primary.GetExtraText());
+                request.AddItem((prefix + StringTable.aip(-20688920)), member.GetValue1());
+                request.AddItem((prefix + StringTable.aip(-20688900)), secondary.GetExtraText());
+                request.AddItem((prefix + StringTable.aip(-20690466)), tertiary.GetExtraText());
+                request.AddItem((prefix + StringTable.aip(-20688931)), type.GetExtraText());
+                request.AddItem((prefix + StringTable.aip(-20692966)), member.GetValue8().Trim());
+                request.AddItem((prefix + StringTable.aip(-20692874)), member.GetValue9().Trim());
+                request.AddItem((prefix + StringTable.aip(-20662903)), member.GetValue11().Trim());
             }
         }
 
@@ -173,88 +173,88 @@ namespace Prototype {
         /// Context.SequenceDialog, so that dialog must still exist when Save runs.
         /// </summary>
         private Prototype.Business.Model.Transport.RequestGenerator BuildSaveRequest() {
-            Prototype.Business.Model.Transport.RequestGenerator request = new Prototype.Business.Model.Transport.RequestGenerator(Prototype.Business.Model.Transport.PrototypeModules.generator, Prototype.Business.Model.Transport.PrototypeAction.save, ResourceStrings.aip(-20662777));
-            request.AddItem(ResourceStrings.aip(-20645538), Context.Identifier);
-            request.AddItem(ResourceStrings.aip(-20645051), Context.Key);
-            request.AddItem(ResourceStrings.aip(-20662676), Context.SequenceDialog.SequenceNumberBox.Text.Trim());
+            Prototype.Business.Model.Transport.RequestGenerator request = new Prototype.Business.Model.Transport.RequestGenerator(Prototype.Business.Model.Transport.PrototypeModules.generator, Prototype.Business.Model.Transport.PrototypeAction.save, StringTable.aip(-20662777));
+            request.AddItem(StringTable.aip(-20645538), Context.Identifier);
+            request.AddItem(StringTable.aip(-20645051), Context.Key);
+            request.AddItem(StringTable.aip(-20662676), Context.SequenceDialog.SequenceNumberBox.Text.Trim());
             // SelectedItem.ToString() throws if nothing is selected in that step's combo; this
             // method does not check it.
-            request.AddItem(ResourceStrings.aip(-20662702), Context.SequenceDialog.SectionCombo.SelectedItem.ToString());
-            request.AddItem(ResourceStrings.aip(-20662720), Context.SequenceDialog.ParentCombo.SelectedItem.ToString());
-            request.AddItem(ResourceStrings.aip(-20662602), Context.SequenceDialog.ModuleCombo.SelectedItem.ToString());
+            request.AddItem(StringTable.aip(-20662702), Context.SequenceDialog.SectionCombo.SelectedItem.ToString());
+            request.AddItem(StringTable.aip(-20662720), Context.SequenceDialog.ParentCombo.SelectedItem.ToString());
+            request.AddItem(StringTable.aip(-20662602), Context.SequenceDialog.ModuleCombo.SelectedItem.ToString());
             AddMembers(request);
             // The options value starts from a base string and gets one fixed fragment appended for
             // each checked box, so its content depends on checkbox order as written here.
-            string options = ResourceStrings.aip(-20661955);
+            string options = StringTable.aip(-20661955);
             if ((Context.SequenceDialog.Option1CheckBox.IsChecked == true)) {
-                options = (options + ResourceStrings.aip(-20662620));
+                options = (options + StringTable.aip(-20662620));
             }
             if ((Context.SequenceDialog.Option2CheckBox.IsChecked == true)) {
-                options = (options + ResourceStrings.aip(-20662610));
+                options = (options + StringTable.aip(-20662610));
             }
             if ((Context.SequenceDialog.Option3CheckBox.IsChecked == true)) {
-                options = (options + ResourceStrings.aip(-20662640));
+                options = (options + StringTable.aip(-20662640));
             }
             if ((Context.SequenceDialog.Option4CheckBox.IsChecked == true)) {
-                options = (options + ResourceStrings.aip(-20662630));
+                options = (options + StringTable.aip(-20662630));
             }
-            request.AddItem(ResourceStrings.aip(-20662644), options);
+            request.AddItem(StringTable.aip(-20662644), options);
             // Each row list sends its rows as indexed keys and then a count key after them; the
             // counts here come after the rows, unlike the member count, which comes first.
             System.Collections.ObjectModel.ObservableCollection<MenuNode> rows = null;
             rows = Context.GetColumnItems();
             for (int index = 0; (index < rows.Count); index = (index + 1)) {
                 MenuNode row = rows[index];
-                request.AddItem((ResourceStrings.aip(-20662530) 
+                request.AddItem((StringTable.aip(-20662530) 
                             + index.ToString()), row.GetTitle());
-                request.AddItem((ResourceStrings.aip(-20662558) 
+                request.AddItem((StringTable.aip(-20662558) 
                             + index.ToString()), row.GetLink());
-                request.AddItem((ResourceStrings.aip(-20662576) 
+                request.AddItem((StringTable.aip(-20662576) 
                             + index.ToString()), row.GetIcon());
-                request.AddItem((ResourceStrings.aip(-20662585) 
+                request.AddItem((StringTable.aip(-20662585) 
                             + index.ToString()), row.GetGroup());
-                request.AddItem((ResourceStrings.aip(-20662479) 
+                request.AddItem((StringTable.aip(-20662479) 
                             + index.ToString()), row.GetSource());
             }
-            request.AddItem(ResourceStrings.aip(-20662494), rows.Count.ToString());
+            request.AddItem(StringTable.aip(-20662494), rows.Count.ToString());
             rows = Context.GetSecondaryItems();
             for (int index = 0; (index < rows.Count); index = (index + 1)) {
                 MenuNode row = rows[index];
-                request.AddItem((ResourceStrings.aip(-20662509) 
+                request.AddItem((StringTable.aip(-20662509) 
                             + index.ToString()), row.GetOrder());
-                request.AddItem((ResourceStrings.aip(-20662522) 
+                request.AddItem((StringTable.aip(-20662522) 
                             + index.ToString()), row.GetIcon());
-                request.AddItem((ResourceStrings.aip(-20662412) 
+                request.AddItem((StringTable.aip(-20662412) 
                             + index.ToString()), row.GetTarget());
             }
-            request.AddItem(ResourceStrings.aip(-20662427), rows.Count.ToString());
+            request.AddItem(StringTable.aip(-20662427), rows.Count.ToString());
             rows = Context.GetDefaultItems();
             for (int index = 0; (index < rows.Count); index = (index + 1)) {
                 MenuNode row = rows[index];
-                request.AddItem((ResourceStrings.aip(-20662441) 
+                request.AddItem((StringTable.aip(-20662441) 
                             + index.ToString()), row.GetLevel());
-                request.AddItem((ResourceStrings.aip(-20662438) 
+                request.AddItem((StringTable.aip(-20662438) 
                             + index.ToString()), row.GetFlags());
             }
-            request.AddItem(ResourceStrings.aip(-20662453), rows.Count.ToString());
+            request.AddItem(StringTable.aip(-20662453), rows.Count.ToString());
             rows = Context.GetPrimaryItems();
             for (int index = 0; (index < rows.Count); index = (index + 1)) {
                 MenuNode row = rows[index];
-                request.AddItem((ResourceStrings.aip(-20662341) 
+                request.AddItem((StringTable.aip(-20662341) 
                             + index.ToString()), row.ExcipientName);
-                request.AddItem((ResourceStrings.aip(-20662353) 
+                request.AddItem((StringTable.aip(-20662353) 
                             + index.ToString()), row.GetNote());
             }
-            request.AddItem(ResourceStrings.aip(-20662375), rows.Count.ToString());
+            request.AddItem(StringTable.aip(-20662375), rows.Count.ToString());
             rows = Context.GetFilteredItems();
             for (int index = 0; (index < rows.Count); index = (index + 1)) {
                 MenuNode row = rows[index];
-                request.AddItem((ResourceStrings.aip(-20662390) 
+                request.AddItem((StringTable.aip(-20662390) 
                             + index.ToString()), row.GetPath());
-                request.AddItem((ResourceStrings.aip(-20662297) 
+                request.AddItem((StringTable.aip(-20662297) 
                             + index.ToString()), row.GetTitle());
             }
-            request.AddItem(ResourceStrings.aip(-20662308), rows.Count.ToString());
+            request.AddItem(StringTable.aip(-20662308), rows.Count.ToString());
             return request;
         }
 
@@ -271,10 +271,10 @@ namespace Prototype {
             // duplicate save.
             SaveButton.IsEnabled = false;
             Prototype.Business.Model.Transport.RequestGenerator request = BuildSaveRequest();
-            Prototype.RequestSender sender1 = new Prototype.RequestSender();
+            ServiceRequestHandler sender1 = new ServiceRequestHandler();
             Prototype.Business.Model.Transport.ResponseReader response = sender1.SendRequest(request, true);
             if ((response.IsSuccess == true)) {
-                Prototype.Notifier.ShowInformation(ResourceStrings.aip(-20662327));
+                MessageDialog.ShowInformation(StringTable.aip(-20662327));
                 SaveButton.IsEnabled = true;
                 // IsLoaded is set before Close so the Closing handler's EnsureLoaded check sees
                 // the saved state and lets the window close.
@@ -293,12 +293,12 @@ namespace Prototype {
         private bool ValidateInput() {
             // Trim first so a name of only spaces counts as empty.
             if ((NameTextBox.Text.Trim().Length <= 0)) {
-                Prototype.Notifier.ShowInformation(ResourceStrings.aip(-20692891));
+                MessageDialog.ShowInformation(StringTable.aip(-20692891));
                 NameTextBox.Focus();
                 return false;
             }
             if ((TypeComboBox.SelectedIndex < 0)) {
-                Prototype.Notifier.ShowInformation(ResourceStrings.aip(-20692902));
+                MessageDialog.ShowInformation(StringTable.aip(-20692902));
                 TypeComboBox.Focus();
                 return false;
             }
@@ -306,28 +306,28 @@ namespace Prototype {
             // limits to the value type; hidden, any old selection is ignored.
             if ((ValueComboBox.Visibility == System.Windows.Visibility.Visible)) {
                 if ((ValueComboBox.SelectedIndex < 0)) {
-                    Prototype.Notifier.ShowInformation(ResourceStrings.aip(-20692828));
+                    MessageDialog.ShowInformation(StringTable.aip(-20692828));
                     ValueComboBox.Focus();
                     return false;
                 }
             }
             if ((PrimaryComboBox.SelectedIndex < 0)) {
-                Prototype.Notifier.ShowInformation(ResourceStrings.aip(-20692860));
+                MessageDialog.ShowInformation(StringTable.aip(-20692860));
                 PrimaryComboBox.Focus();
                 return false;
             }
             if ((SecondaryComboBox.SelectedIndex < 0)) {
-                Prototype.Notifier.ShowInformation(ResourceStrings.aip(-20692756));
+                MessageDialog.ShowInformation(StringTable.aip(-20692756));
                 SecondaryComboBox.Focus();
                 return false;
             }
             if ((TertiaryComboBox.SelectedIndex < 0)) {
-                Prototype.Notifier.ShowInformation(ResourceStrings.aip(-20692687));
+                MessageDialog.ShowInformation(StringTable.aip(-20692687));
                 TertiaryComboBox.Focus();
                 return false;
             }
             if ((Context.GetEntryItems().Count == 0)) {
-                Prototype.Notifier.ShowInformation(ResourceStrings.aip(-20692711));
+                MessageDialog.ShowInformation(StringTable.aip(-20692711));
                 MembersGrid.Focus();
                 return false;
             }
@@ -336,7 +336,7 @@ namespace Prototype {
             if ((Context.GetEntryItems().Count == 1)) {
                 EntryItem member = Context.GetEntryItems()[0];
                 if (Prototype.Business.Model.Lib.TextOption.IsEmpty(member.GetValue1())) {
-                    Prototype.Notifier.ShowInformation((ResourceStrings.aip(-20692638) + member.GetValue4()));
+                    MessageDialog.ShowInformation((StringTable.aip(-20692638) + member.GetValue4()));
                     MembersGrid.Focus();
                     return false;
                 }
@@ -366,9 +366,9 @@ namespace Prototype {
                 if ((member == null)) {
                     return;
                 }
-                string question = ((ResourceStrings.aip(-20692552) 
-                            + (member.GetValue4() + ResourceStrings.aip(-20650105))));
-                bool confirmed = Prototype.Notifier.ConfirmYesNo(question);
+                string question = ((StringTable.aip(-20692552) 
+                            + (member.GetValue4() + StringTable.aip(-20650105))));
+                bool confirmed = MessageDialog.ConfirmYesNo(question);
                 if ((confirmed == true)) {
                     // Removal is from the context's collection, which is the grid's ItemsSource,
                     // so the row disappears without a refresh.
@@ -393,7 +393,7 @@ namespace Prototype {
                     // For the value type the single member is generated from the Value combo, so
                     // removing it by hand is blocked; it is only replaced by changing type or
                     // value.
-                    if (Prototype.Business.Model.Lib.TextOption.TextEquals(type.GetExtraText(), ResourceStrings.aip(-20688947))) {
+                    if (Prototype.Business.Model.Lib.TextOption.TextEquals(type.GetExtraText(), StringTable.aip(-20688947))) {
                         RemoveMemberButton.IsEnabled = false;
                     }
                 }
@@ -410,7 +410,7 @@ namespace Prototype {
                 LookupItem type = ((LookupItem)(TypeComboBox.SelectedItem));
                 if ((type != null)) {
                     string typeValue = type.GetExtraText();
-                    if (Prototype.Business.Model.Lib.TextOption.TextEquals(typeValue, ResourceStrings.aip(-20688947))) {
+                    if (Prototype.Business.Model.Lib.TextOption.TextEquals(typeValue, StringTable.aip(-20688947))) {
                         showValue = true;
                     }
                 }
@@ -442,8 +442,8 @@ namespace Prototype {
                     return;
                 }
                 LookupItem type = ((LookupItem)(TypeComboBox.SelectedItem));
-                bool isValueType = Prototype.Business.Model.Lib.TextOption.TextEquals(type.GetExtraText(), ResourceStrings.aip(-20688947));
-                bool isFixedType = Prototype.Business.Model.Lib.TextOption.TextEquals(type.GetExtraText(), ResourceStrings.aip(-20692601));
+                bool isValueType = Prototype.Business.Model.Lib.TextOption.TextEquals(type.GetExtraText(), StringTable.aip(-20688947));
+                bool isFixedType = Prototype.Business.Model.Lib.TextOption.TextEquals(type.GetExtraText(), StringTable.aip(-20692601));
                 // These two types own exactly one generated member and the user cannot add more;
                 // every other type starts empty and is filled through the Add dialog.
                 if ((isValueType 
@@ -453,8 +453,8 @@ namespace Prototype {
                     EntryItem member = new EntryItem();
                     Context.GetEntryItems().Add(member);
                     if (isFixedType) {
-                        member.SetValue5(ResourceStrings.aip(-20692495));
-                        member.SetValue4(ResourceStrings.aip(-20692495));
+                        member.SetValue5(StringTable.aip(-20692495));
+                        member.SetValue4(StringTable.aip(-20692495));
                     }
                     else {
                         // When the value type is chosen but no value is selected yet, SelectedItem

@@ -113,7 +113,7 @@ namespace Prototype {
 				// The remove handlers swallow any exception, so a failed confirm or remove leaves
 				// the list unchanged with no message.
 				string msg = "Remove WHO ATC antineoplastic and immunomodulating agents indication" + "\n" + selItem.GetLevel() + "?";
-				bool result = Notifier.ConfirmYesNo(msg);
+				bool result = MessageDialog.ConfirmYesNo(msg);
 				if ( result == true ) {
 					sequence.GetDefaultItems().Remove(selItem);
 				}
@@ -217,7 +217,7 @@ namespace Prototype {
 				// The excipient grid is bound to GetPrimaryItems, so that is the list removed from
 				// here.
 				string msg = "Remove ectd excipiet" + "\n" + selItem.ExcipientName + "?";
-				bool result = Notifier.ConfirmYesNo(msg);
+				bool result = MessageDialog.ConfirmYesNo(msg);
 				if ( result == true ) {
 					sequence.GetPrimaryItems().Remove(selItem);
 				}
@@ -317,7 +317,7 @@ namespace Prototype {
 				// "atc" attribute.
 				string msg = "Remove WHO INN substance" + "\n" + selItem.GetOrder() + "?";
 
-				bool result = Notifier.ConfirmYesNo(msg);
+				bool result = MessageDialog.ConfirmYesNo(msg);
 				if ( result == true ) {
 					sequence.GetSecondaryItems().Remove(selItem);
 				}
@@ -412,7 +412,7 @@ namespace Prototype {
 				// "productcode".
 				string msg = "Remove indication" + "\n" + selItem.GetTitle() + "?";
 
-				bool result = Notifier.ConfirmYesNo(msg);
+				bool result = MessageDialog.ConfirmYesNo(msg);
 				if ( result == true ) {
 					sequence.GetColumnItems().Remove(selItem);
 				}
@@ -497,7 +497,7 @@ namespace Prototype {
 			request.AddItem("email", sequence.Identifier);
 			request.AddItem("pass", sequence.Key);
 			request.AddItem("submissionType", fdSumission.SelectedSeqName);
-			var transport = new RequestSender();
+			var transport = new ServiceRequestHandler();
 			// The call runs on the UI thread, so the window does not respond until the response
 			// arrives. A failed response leaves all four lists unchanged.
 			var response = transport.SendRequest(request, true);
@@ -520,7 +520,7 @@ namespace Prototype {
 			var request = new RequestGenerator(PrototypeModules.Sequences, PrototypeAction.ExportSeqReqData, "Create sequence control settings");
 			request.AddItem("email", sequence.Identifier);
 			request.AddItem("pass", sequence.Key);
-			var transport = new RequestSender();
+			var transport = new ServiceRequestHandler();
 			var response = transport.SendRequest(request, true);
 			if (response.IsSuccess)
 			{
