@@ -42,7 +42,7 @@ namespace Prototype
 
 			// Setting ItemsSource here does not select a product, so VersionCombo stays empty
 			// until a product is selected below or by the user.
-			ProductCombo.ItemsSource = _repor.GetProducts();
+			ProductCombo.ItemsSource = _repor.GetNamedItems();
 			ProductCombo.DisplayMemberPath = @"TrueNameL1";
 
 			try
@@ -72,9 +72,9 @@ namespace Prototype
 
 					if (allMatch)
 					{
-						for (int i = 0; i < this._repor.GetProducts().Count; i++)
+						for (int i = 0; i < this._repor.GetNamedItems().Count; i++)
 						{
-							NamedItem repomap = _repor.GetProducts()[i];
+							NamedItem repomap = _repor.GetNamedItems()[i];
 
 							if (TextOption.TextEquals(repomap.GetValue(), metacsv.GetCategory()))
 							{
@@ -218,7 +218,7 @@ namespace Prototype
 				// "x-ab-y" (tested as "-x-ab-y-") but not "x-abc".
 				string repomapname = @"-" + repomap.GetValue().ToLower().Trim() + @"-";
 
-				System.Collections.ObjectModel.ObservableCollection<PFMember> repos = _repor.GetVersions();
+				System.Collections.ObjectModel.ObservableCollection<PFMember> repos = _repor.GetMembers();
 				for (int id = 0; id < repos.Count; id++)
 				{
 					PFMember repo = repos[id];
@@ -254,7 +254,7 @@ namespace Prototype
 				// against each release's product list.
 				string reponame = @"-" + repo.GetIdentifier().ToLower().Trim() + @"-";
 
-				System.Collections.ObjectModel.ObservableCollection<MemberProduct> repoentities = this._repor.GetReleases();
+				System.Collections.ObjectModel.ObservableCollection<MemberProduct> repoentities = this._repor.GetProducts();
 				for (int id = 0; id < repoentities.Count; id++)
 				{
 					MemberProduct entity = repoentities[id];

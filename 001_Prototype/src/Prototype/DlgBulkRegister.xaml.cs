@@ -64,7 +64,7 @@ namespace Prototype
             DeselectAllButton.IsEnabled = false;
             ViewMetadataButton.IsEnabled = false;
 
-            RepoSelector.ItemsSource = uz_parent.Model.GetListRepoContext();
+            RepoSelector.ItemsSource = uz_parent.Model.GetRepositories();
             RepoSelector.DisplayMemberPath = StringTable.Write(-20666293);
         }
 
@@ -283,9 +283,9 @@ namespace Prototype
 
             // Seeded with the already registered entries, so the later pass catches clashes with
             // existing data.
-            for (int i=0; i < uz_myContext.GetListProdContext().Count; i++)
+            for (int i=0; i < uz_myContext.GetApplicationItems().Count; i++)
             {
-                ApplicationItem d = uz_myContext.GetListProdContext()[i];
+                ApplicationItem d = uz_myContext.GetApplicationItems()[i];
 
                 string appName = d.AppName.ToLower().Trim();
                 // The number is unique only together with its RCode, e.g. "ab" and "12" give

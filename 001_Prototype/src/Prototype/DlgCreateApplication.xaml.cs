@@ -39,8 +39,8 @@ namespace Prototype
 
 		private void LoadResources()
         {
-            this.ProductComboBox.ItemsSource = m_ParentForm.Model.GetProducts();
-            this.RepositoryComboBox.ItemsSource = m_ParentForm.Model.GetRepositories();
+            this.ProductComboBox.ItemsSource = m_ParentForm.Model.GetNamedItems();
+            this.RepositoryComboBox.ItemsSource = m_ParentForm.Model.GetLookupItems();
             
             this.ProductComboBox.DisplayMemberPath = ManageResource.DisplayMemberName;
             this.RepositoryComboBox.DisplayMemberPath = ApplicationResource.Name;
@@ -156,7 +156,7 @@ namespace Prototype
             var appID = reader.GetAttributeValue(ApplicationResource.AppID);
             ApplicationItem myNew = new ApplicationItem(imageRepoPath, path, isActive, appID, appName, appNumber, type, createdBy, image, rCode, true, m_ParentForm.Model);
             // The new item is appended to the shared collection that the parent window shows.
-            m_ParentForm.Model.GetApplications().Add(myNew);
+            m_ParentForm.Model.GetApplicationItems().Add(myNew);
             
         }
 
@@ -214,7 +214,7 @@ namespace Prototype
                 // A type "app" matches a list "tool,app" but not "apps", assuming the delimiter is
                 // the list separator.
                 var filter = HrefOptions.Delimiter + pr.GetValue().Trim().ToLower() + HrefOptions.Delimiter;
-                var all = m_ParentForm.Model.GetModules();
+                var all = m_ParentForm.Model.GetMembers();
                 for (int i = 0; i < all.Count; i++)
                 {
                     var allPr = all[i];
@@ -241,7 +241,7 @@ namespace Prototype
             {
                 var pr = (PFMember)this.ModuleComboBox.SelectedItem;
                 var filter = HrefOptions.Delimiter + pr.GetIdentifier().Trim().ToLower() + HrefOptions.Delimiter;
-                var all = m_ParentForm.Model.GetVersions();
+                var all = m_ParentForm.Model.GetProducts();
                 for (int i = 0; i < all.Count; i++)
                 {
                     var allPr = all[i];

@@ -45,9 +45,9 @@ namespace Prototype
         private void LoadResources()
         {
             LookupItem myRCode = null;
-            for (int i = 0; i < m_ParentForm.Model.GetRepositories().Count; i++)
+            for (int i = 0; i < m_ParentForm.Model.GetLookupItems().Count; i++)
             {
-                var pr = m_ParentForm.Model.GetRepositories()[i];
+                var pr = m_ParentForm.Model.GetLookupItems()[i];
                 if (TextOption.TextEquals(pr.Key, m_IO__Process.RCode) == true)
                 {
                     myRCode = pr;
@@ -67,34 +67,34 @@ namespace Prototype
             var href = tempHRef.Substring(tempHRef.LastIndexOf(FileOptions.FileCommandDirectorySeparatorCharacter));
             href = HrefOptions.PathTrim(href);
             this.FolderTextBox.Text = href;
-            this.ProductComboBox.ItemsSource = m_ParentForm.Model.GetProducts();
+            this.ProductComboBox.ItemsSource = m_ParentForm.Model.GetNamedItems();
             this.ProductComboBox.DisplayMemberPath = ManageResource.DisplayMemberName;
             NamedItem myType = null;
             PFMember mySigner = null;
             MemberProduct myImg = null;
             // The signer and image are found before the type is selected, because selecting the
             // type rebuilds the signer list through cbType_SelectionChanged.
-            for (int i = 0; i < m_ParentForm.Model.GetModules().Count; i++)
+            for (int i = 0; i < m_ParentForm.Model.GetMembers().Count; i++)
             {
-                var pr = m_ParentForm.Model.GetModules()[i];
+                var pr = m_ParentForm.Model.GetMembers()[i];
                 if (TextOption.TextEquals(pr.GetIdentifier(), m_IO__Process.GetSubCategory()) == true)
                 {
                     mySigner = pr;
                     break;
                 }
             }
-            for (int i = 0; i < m_ParentForm.Model.GetVersions().Count; i++)
+            for (int i = 0; i < m_ParentForm.Model.GetProducts().Count; i++)
             {
-                var pr = m_ParentForm.Model.GetVersions()[i];
+                var pr = m_ParentForm.Model.GetProducts()[i];
                 if (TextOption.TextEquals(pr.GetIdentifier(), m_IO__Process.GetSectionCode()) == true)
                 {
                     myImg = pr;
                     break;
                 }
             }
-            for (int i = 0; i < m_ParentForm.Model.GetProducts().Count; i++)
+            for (int i = 0; i < m_ParentForm.Model.GetNamedItems().Count; i++)
             {
-                var pr = m_ParentForm.Model.GetProducts()[i];
+                var pr = m_ParentForm.Model.GetNamedItems()[i];
                 if (TextOption.TextEquals(pr.GetValue(), m_IO__Process.GetCategory()) == true)
                 {
                     myType = pr;
@@ -272,7 +272,7 @@ namespace Prototype
             {
                 var pr = (NamedItem)this.ProductComboBox.SelectedItem;
                 var filter = HrefOptions.Delimiter + pr.GetValue().Trim().ToLower() + HrefOptions.Delimiter;
-                var all = m_ParentForm.Model.GetModules();
+                var all = m_ParentForm.Model.GetMembers();
                 for (int i = 0; i < all.Count; i++)
                 {
                     var allPr = all[i];
@@ -295,7 +295,7 @@ namespace Prototype
             {
                 var pr = (PFMember)this.ModuleComboBox.SelectedItem;
                 var filter = HrefOptions.Delimiter + pr.GetIdentifier().Trim().ToLower() + HrefOptions.Delimiter;
-                var all = m_ParentForm.Model.GetVersions();
+                var all = m_ParentForm.Model.GetProducts();
                 for (int i = 0; i < all.Count; i++)
                 {
                     var allPr = all[i];

@@ -44,7 +44,7 @@ namespace Prototype
         
         void InitItemSource()
         {
-          ApplicationComboBox.ItemsSource = window.Model.GetOrganizations();
+          ApplicationComboBox.ItemsSource = window.Model.GetNamedItems();
           ApplicationComboBox.DisplayMemberPath = StringTable.GetString(-20654439);
         }
 
@@ -155,7 +155,7 @@ namespace Prototype
             bool assigned = Boolean.Parse(rr.GetAttributeValue(StringTable.GetString(-20686352)));
 
             ApplicationItem item = new ApplicationItem(Std, href, IsUserRegistration, id, version, organization, Org, Prod, Ver, launcher, assigned, window.Model);
-            window.Model.GetApplications().Add(item);
+            window.Model.GetApplicationItems().Add(item);
         }
 
 
@@ -223,7 +223,7 @@ namespace Prototype
             {
                 NamedItem ot = (NamedItem)ApplicationComboBox.SelectedItem;
                 String key = StringTable.GetString(-20654842) + ot.GetValue().ToLower().Trim() + StringTable.GetString(-20654842);
-                ObservableCollection<PFMember> productItems = window.Model.GetProducts();
+                ObservableCollection<PFMember> productItems = window.Model.GetMembers();
                 for (int i = 0; i < productItems.Count; i++)
                 {
                     PFMember item = productItems[i];
@@ -255,7 +255,7 @@ namespace Prototype
             {
                 PFMember pro = (PFMember)ProductComboBox.SelectedItem;
                 String pkey = StringTable.GetString(-20654842) + pro.GetIdentifier().ToLower().Trim() + StringTable.GetString(-20654842);
-                ObservableCollection<MemberProduct> vl = window.Model.GetVersions();
+                ObservableCollection<MemberProduct> vl = window.Model.GetProducts();
                 for (int i = 0; i < vl.Count; i++)
                 {
                     MemberProduct item = vl[i];
