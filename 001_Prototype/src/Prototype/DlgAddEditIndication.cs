@@ -138,7 +138,7 @@ namespace Prototype
             {
                 string indId = response.GetAttributeValue(StringTable.GetString(-20675367));
                 MemberProduct obj = new MemberProduct(indId, name, tmp, this.mgmt.Catalog);
-                this.mgmt.Catalog.GetIndications().Add(obj);
+                this.mgmt.Catalog.GetProducts().Add(obj);
             }
             else
             {
@@ -172,7 +172,7 @@ namespace Prototype
             this.RemoveSelectedButton.IsEnabled = false;
             this.AddSelectedButton.IsEnabled = false;
 
-            ObservableCollection<PFMember> indication = this.mgmt.Catalog.GetIndicationItems();
+            ObservableCollection<PFMember> indication = this.mgmt.Catalog.GetMembers();
 
             string dataIndication = string.Empty;
             if (this.data != null)
@@ -247,7 +247,7 @@ namespace Prototype
         private void btnRelaseAll_Click(object sender, RoutedEventArgs e)
         {
             this.availList.Clear();
-            ObservableCollection<PFMember> indication = this.mgmt.Catalog.GetIndicationItems();
+            ObservableCollection<PFMember> indication = this.mgmt.Catalog.GetMembers();
             for (int i = 0; i < indication.Count; i++)
             {
                 PFMember obj = indication[i]; 
@@ -260,7 +260,7 @@ namespace Prototype
         private void btnAssignAll_Click(object sender, RoutedEventArgs e)
         {
             this.selectList.Clear();
-            ObservableCollection<PFMember> indication = this.mgmt.Catalog.GetIndicationItems();
+            ObservableCollection<PFMember> indication = this.mgmt.Catalog.GetMembers();
             for (int i = 0; i < indication.Count; i++)
             {
                 PFMember obj = indication[i];
@@ -306,7 +306,7 @@ namespace Prototype
 
             this.availList.Clear();
 
-            ObservableCollection<PFMember> full = this.mgmt.Catalog.GetIndicationItems();
+            ObservableCollection<PFMember> full = this.mgmt.Catalog.GetMembers();
             for (int i = 0; i < full.Count; i++)
             {
                 PFMember obj = full[i];
@@ -349,7 +349,7 @@ namespace Prototype
             }
 
             this.selectList.Clear();
-            ObservableCollection<PFMember> full = this.mgmt.Catalog.GetIndicationItems();
+            ObservableCollection<PFMember> full = this.mgmt.Catalog.GetMembers();
             for (int i = 0; i < full.Count; i++)
             {
                 PFMember obj = full[i];

@@ -101,10 +101,10 @@ namespace Prototype
             {
                 string id = response.GetAttributeValue(StringTable.GetString(-20675367));
                 NamedItem obj = new NamedItem(id, name, this.mgmt.Catalog);
-                this.mgmt.Catalog.GetPharmaceuticalForms().Add(obj);
+                this.mgmt.Catalog.GetNamedItems().Add(obj);
                 // Dictionary.Add throws if the lowercased value is already a key. This key is also
                 // not trimmed, unlike the key used in edit mode.
-                this.mgmt.Catalog.NavPharmaFormDict.Add(obj.GetValue().ToLower(), obj.Name);
+                this.mgmt.Catalog.NamedItemNames.Add(obj.GetValue().ToLower(), obj.Name);
             }
             else
             {
@@ -112,8 +112,8 @@ namespace Prototype
                 string id = this.data.GetValue().ToLower().Trim();
                 // Removing the old key before adding replaces the name; Add alone would throw on
                 // an existing key.
-                if (this.mgmt.Catalog.NavPharmaFormDict.ContainsKey(id)) this.mgmt.Catalog.NavPharmaFormDict.Remove(id);
-                this.mgmt.Catalog.NavPharmaFormDict.Add(id, name);
+                if (this.mgmt.Catalog.NamedItemNames.ContainsKey(id)) this.mgmt.Catalog.NamedItemNames.Remove(id);
+                this.mgmt.Catalog.NamedItemNames.Add(id, name);
             }
         }
 

@@ -159,10 +159,10 @@ namespace Prototype
             {
                 string prodId = response.GetAttributeValue(ConstantValue.ACTION_ITEM_PROD_ID);
                 PFMember tp = new PFMember(prodId, name, product, this.management.Catalog);
-                this.management.Catalog.GetListProduct().Add(tp);
+                this.management.Catalog.GetMembers().Add(tp);
                 // The lookup is keyed by the lower-cased identifier; Add throws if that key is
                 // already present.
-                this.management.Catalog.lLstProd.Add(tp.GetIdentifier().ToLower(), tp.Name);
+                this.management.Catalog.MemberNames.Add(tp.GetIdentifier().ToLower(), tp.Name);
             }
             else
             {
@@ -171,11 +171,11 @@ namespace Prototype
                 // Editing replaces the entry under the lower-cased, trimmed key so the lookup name
                 // matches the new name.
                 string key = this.editedProduct.GetIdentifier().ToLower().Trim();
-                if (this.management.Catalog.lLstProd.ContainsKey(key))
+                if (this.management.Catalog.MemberNames.ContainsKey(key))
                 {
-                    this.management.Catalog.lLstProd.Remove(key);
+                    this.management.Catalog.MemberNames.Remove(key);
                 }
-                this.management.Catalog.lLstProd.Add(key, name);
+                this.management.Catalog.MemberNames.Add(key, name);
             }
         }
 
@@ -201,7 +201,7 @@ namespace Prototype
             this.RemoveAllButton.IsEnabled = false;
             this.AddSelectedButton.IsEnabled = false;
 
-            ObservableCollection<NamedItem> lst_all = this.management.Catalog.GetListItem();
+            ObservableCollection<NamedItem> lst_all = this.management.Catalog.GetNamedItems();
             
             string cur_prod_list = string.Empty;
             if (this.editedProduct != null)
@@ -295,7 +295,7 @@ namespace Prototype
         {
             this.assignedItems.Clear();
 
-            ObservableCollection<NamedItem> lst_all = this.management.Catalog.GetListItem();
+            ObservableCollection<NamedItem> lst_all = this.management.Catalog.GetNamedItems();
             for (int y = 0; y < lst_all.Count; y++)
             {
                 NamedItem dr = lst_all[y];
@@ -313,7 +313,7 @@ namespace Prototype
         {
             this.availableItems.Clear();
 
-            ObservableCollection<NamedItem> lst_all = this.management.Catalog.GetListItem();
+            ObservableCollection<NamedItem> lst_all = this.management.Catalog.GetNamedItems();
             for (int y = 0; y < lst_all.Count; y++)
             {
                 NamedItem dr = lst_all[y];
@@ -358,7 +358,7 @@ namespace Prototype
             // than selection order.
             this.assignedItems.Clear();
 
-            ObservableCollection<NamedItem> lst_all = this.management.Catalog.GetListItem();
+            ObservableCollection<NamedItem> lst_all = this.management.Catalog.GetNamedItems();
             for (int y = 0; y < lst_all.Count; y++)
             {
                 NamedItem dr = lst_all[y];
@@ -403,7 +403,7 @@ namespace Prototype
             // catalogue positions.
             this.availableItems.Clear();
 
-            ObservableCollection<NamedItem> lst_all = this.management.Catalog.GetListItem();
+            ObservableCollection<NamedItem> lst_all = this.management.Catalog.GetNamedItems();
             for (int y = 0; y < lst_all.Count; y++)
             {
                 NamedItem dr = lst_all[y];
