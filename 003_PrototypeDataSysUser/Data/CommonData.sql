@@ -87,3 +87,7 @@ INSERT INTO MSysQueries (Name, SQL) VALUES ('usp_UpdateSysUserPasswordDate', 'UP
 INSERT INTO MSysQueries (Name, SQL) VALUES ('usp_UpdateSysUserIsLocked', 'UPDATE SysUser SET IsLocked = ''Y'', IsExpired = @IsExpired WHERE UserID = @UserID');
 INSERT INTO MSysQueries (Name, SQL) VALUES ('usp_UpdateSysUserIsExpired', 'UPDATE SysUser SET IsExpired = ''Y'', IsActive = @IsActive WHERE UserID = @UserID');
 INSERT INTO MSysQueries (Name, SQL) VALUES ('usp_DeleteSysUser', 'DELETE FROM SysUser WHERE UserID = @UserID');
+
+CREATE TABLE DSMessage (MessageID TEXT(64) PRIMARY KEY, MessageCounter INTEGER, MessageType TEXT(64), Subject TEXT(255), MessageBody MEMO,
+    UserName TEXT(255), ActivityTime DATETIME, EntityType TEXT(64), EntityID TEXT(64), EntityInfo MEMO);
+CREATE TABLE DSMessageUser (MessageID TEXT(64), UserID TEXT(64), IsRead TEXT(1));
