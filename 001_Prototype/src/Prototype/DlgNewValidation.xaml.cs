@@ -35,8 +35,8 @@ namespace Prototype {
 
         public DlgNewValidation(Window owner, MdLinkedSubmission linkedSubmission, string templateXml, UCtrValidatorWorkspace validatorWorkspace) {
             InitializeComponent();
-            this.Title = ResourceStrings.GetString(-20691208) + linkedSubmission.AppName + ResourceStrings.GetString(-20655259) +
-             linkedSubmission.AppNumber + ResourceStrings.GetString(-20663975) + linkedSubmission.SubNumber;
+            this.Title = StringTable.GetString(-20691208) + linkedSubmission.AppName + StringTable.GetString(-20655259) +
+             linkedSubmission.AppNumber + StringTable.GetString(-20663975) + linkedSubmission.SubNumber;
             this.Width = MainWindow.
              RestoreWidth - 200;
             this.Height = MainWindow.
@@ -113,37 +113,37 @@ namespace Prototype {
             templateDoc.LoadXml(templateXml);
             int selectedIndex = -1;
             List<XmlNode> validatorNodes = XMLQuery.GetMultipleChildren(
-             templateDoc.DocumentElement, ResourceStrings.GetString(-20691248));
+             templateDoc.DocumentElement, StringTable.GetString(-20691248));
             for (int i = 0; i < validatorNodes.Count; i++) {
                 XmlNode validatorNode = validatorNodes[i];
                 LookupItem item = new LookupItem();
                 item.
                  SetNode(validatorNode);
-                item.Text = XMLQuery.GetAttribute(validatorNode, ResourceStrings.GetString(-20661767));
-                item.Key = XMLQuery.GetAttribute(validatorNode, ResourceStrings.GetString(-20691258));
-                string defaultFlag = XMLQuery.GetAttribute(validatorNode, ResourceStrings.GetString(-20691256));
+                item.Text = XMLQuery.GetAttribute(validatorNode, StringTable.GetString(-20661767));
+                item.Key = XMLQuery.GetAttribute(validatorNode, StringTable.GetString(-20691258));
+                string defaultFlag = XMLQuery.GetAttribute(validatorNode, StringTable.GetString(-20691256));
                 // For one registration code, validators are split by key prefix. If the
                 // submission's regional DTD version has the prefix, only keys with it are kept.
                 // Otherwise keys with it are dropped.
-                if (TextOption.TextEquals(submission.RegCode, ResourceStrings.GetString(-20663528))) {
-                    if (submission.TempRegDtdVersion != null && submission.TempRegDtdVersion.StartsWith(ResourceStrings.GetString(-20663756))) {
-                        if (!item.Key.StartsWith(ResourceStrings.GetString(-20663756))) {
+                if (TextOption.TextEquals(submission.RegCode, StringTable.GetString(-20663528))) {
+                    if (submission.TempRegDtdVersion != null && submission.TempRegDtdVersion.StartsWith(StringTable.GetString(-20663756))) {
+                        if (!item.Key.StartsWith(StringTable.GetString(-20663756))) {
                             continue;
                         }
-                    } else if (item.Key.StartsWith(ResourceStrings.GetString(-20663756))) {
+                    } else if (item.Key.StartsWith(StringTable.GetString(-20663756))) {
                         continue;
                     }
                 }
                 // Any of three flag values marks the default. If several validators carry it, the
                 // last one wins.
-                if (TextOption.TextEquals(defaultFlag, ResourceStrings.GetString(-20657201)) || TextOption.TextEquals(defaultFlag, ResourceStrings.GetString(-20651086)) ||
-                 TextOption.TextEquals(defaultFlag, ResourceStrings.GetString(-20660004))) {
+                if (TextOption.TextEquals(defaultFlag, StringTable.GetString(-20657201)) || TextOption.TextEquals(defaultFlag, StringTable.GetString(-20651086)) ||
+                 TextOption.TextEquals(defaultFlag, StringTable.GetString(-20660004))) {
                     selectedIndex = validatorItems.Count;
                 }
                 validatorItems.Add(item);
             }
             ValidatorComboBox.ItemsSource = validatorItems;
-            ValidatorComboBox.DisplayMemberPath = ResourceStrings.GetString(-20673877);
+            ValidatorComboBox.DisplayMemberPath = StringTable.GetString(-20673877);
             // A lone validator is always selected. Otherwise, with no default, the index stays -1,
             // nothing is selected and the grid stays empty.
             if (validatorItems.Count==1){
@@ -165,11 +165,11 @@ namespace Prototype {
         /// </summary>
         public static void ShowForSubmission(MdLinkedSubmission linkedSubmission, UCtrValidatorWorkspace validatorWorkspace) {
             RequestGenerator rg = new RequestGenerator(PrototypeModules.
-             Validator, PrototypeAction.Execute, ResourceStrings.GetString(-20691138));
-            rg.AddItem(ResourceStrings.GetString(-20665316), linkedSubmission.RegCode);
-            rg.AddItem(ResourceStrings.GetString(-20662702), linkedSubmission.TempIchDtdVersion);
-            rg.AddItem(ResourceStrings.GetString(-20662720), linkedSubmission.TempRegDtdVersion);
-            rg.AddItem(ResourceStrings.GetString(-20662602), linkedSubmission.TempStfDtdVersion);
+             Validator, PrototypeAction.Execute, StringTable.GetString(-20691138));
+            rg.AddItem(StringTable.GetString(-20665316), linkedSubmission.RegCode);
+            rg.AddItem(StringTable.GetString(-20662702), linkedSubmission.TempIchDtdVersion);
+            rg.AddItem(StringTable.GetString(-20662720), linkedSubmission.TempRegDtdVersion);
+            rg.AddItem(StringTable.GetString(-20662602), linkedSubmission.TempStfDtdVersion);
             string xe = rg.GetRequestXML();
             RequestReader rd = new RequestReader(xe);
             SpecialValidatorCtr svb = new SpecialValidatorCtr();
@@ -204,10 +204,10 @@ namespace Prototype {
             List<string> sourceTypes = new List<string>();
             criteriaItems.Clear();
             List<XmlNode> sourceNodes = XMLQuery.GetMultipleChildren(node,
-             ResourceStrings.GetString(-20667886));
+             StringTable.GetString(-20667886));
             for (int i = 0; i < sourceNodes.Count; i++) {
                 XmlNode sourceNode = sourceNodes[i];
-                string sourceType = XMLQuery.GetAttribute(sourceNode, ResourceStrings.GetString(-20654795));
+                string sourceType = XMLQuery.GetAttribute(sourceNode, StringTable.GetString(-20654795));
                 CriteriaItem criteriaItem = new CriteriaItem(sourceNode);
                 criteriaItems.Add(criteriaItem);
                 sourceTypes.Add(sourceType.ToUpper().Trim());
@@ -257,7 +257,7 @@ namespace Prototype {
             for (int i = 0; i < allCriteria.Count; i++) {
                 MdCriteriaRecord cri = allCriteria[i];
                 string soureType = XMLQuery.GetAttribute(cri.SourceNode.ParentNode,
-                 ResourceStrings.GetString(-20654795));
+                 StringTable.GetString(-20654795));
                 soureType = soureType.Trim().ToUpper();
                 if (checkedTypes.Contains(soureType)) {
                     cri.Num = count;
@@ -273,7 +273,7 @@ namespace Prototype {
             // failure path below re-enables it.
             ValidateButton.IsEnabled = false;
             if (shownCriteria.Count <= 0) {
-                MessageDialog.ShowInformation(ResourceStrings.GetString(-20691173));
+                MessageDialog.ShowInformation(StringTable.GetString(-20691173));
                 // Focus goes to the first filter box only when it is visible, because a collapsed
                 // control cannot take focus.
                 if (FilterCheckBox1.Visibility == Visibility.Visible) {
@@ -285,19 +285,19 @@ namespace Prototype {
 
             string requiredCri = string.Empty;
             if (OptionCheckBox1.IsChecked == true) {
-                requiredCri += ResourceStrings.GetString(-20691104);
+                requiredCri += StringTable.GetString(-20691104);
             }
             if (OptionCheckBox2.IsChecked == true) {
-                requiredCri += ResourceStrings.GetString(-20662620);
+                requiredCri += StringTable.GetString(-20662620);
             }
             if (OptionCheckBox3.IsChecked == true) {
-                requiredCri += ResourceStrings.GetString(-20662610);
+                requiredCri += StringTable.GetString(-20662610);
             }
             if (OptionCheckBox4.IsChecked == true) {
-                requiredCri += ResourceStrings.GetString(-20662640);
+                requiredCri += StringTable.GetString(-20662640);
             }
             if (OptionCheckBox5.IsChecked == true) {
-                requiredCri += ResourceStrings.GetString(-20662630);
+                requiredCri += StringTable.GetString(-20662630);
             }
             // Each option string is appended as is, and leading and trailing commas are stripped
             // afterwards. No options gives an empty string.
@@ -311,43 +311,43 @@ namespace Prototype {
              SelectedItem;
             // Reports the shown count against the total. For example, 12 shown of 40 loaded gives
             // "12" and "40" in the text.
-            string titleText = ResourceStrings.GetString(-20691094) + shownCriteria.Count.ToString() + ResourceStrings.GetString(-20655259) +
-             allCriteria.Count.ToString() + ResourceStrings.GetString(-20691118);
-            string fullText = ResourceStrings.GetString(-20691110) + titleText;
+            string titleText = StringTable.GetString(-20691094) + shownCriteria.Count.ToString() + StringTable.GetString(-20655259) +
+             allCriteria.Count.ToString() + StringTable.GetString(-20691118);
+            string fullText = StringTable.GetString(-20691110) + titleText;
             bool isEmptyCriteria = TextOption.IsEmpty(requiredCri) &&
              res == false;
             // A plain run, with no options, no force and no filtering, gets its own lead-in text.
             // Anything else lists the options and the force flag.
             if (isEmptyCriteria && allCriteria.Count == shownCriteria.Count) {
-                fullText = ResourceStrings.GetString(-20691127) + titleText;
+                fullText = StringTable.GetString(-20691127) + titleText;
             } else {
                 if (TextOption.IsEmpty(requiredCri) == false) {
-                    fullText += ResourceStrings.GetString(-20691011) + requiredCri;
+                    fullText += StringTable.GetString(-20691011) + requiredCri;
                 }
                 if (res == true) {
-                    fullText += ResourceStrings.GetString(-20691049);
+                    fullText += StringTable.GetString(-20691049);
                 }
             }
             RequestGenerator rg = new RequestGenerator(PrototypeModules.
-             Validator, PrototypeAction.Execute, ResourceStrings.GetString(-20691062));
-            rg.AddItem(ResourceStrings.GetString(-20690965), guid);
-            rg.AddItem(ResourceStrings.GetString(-20691008), map.Text);
-            rg.AddItem(ResourceStrings.GetString(-20645538), submission.AppID);
-            rg.AddItem(ResourceStrings.GetString(-20662676), submission.SubNumber);
-            rg.AddItem(ResourceStrings.GetString(-20665316), submission.RegCode);
-            rg.AddItem(ResourceStrings.GetString(-20686797), submission.FolderPathRepository);
-            rg.AddItem(ResourceStrings.GetString(-20686806), submission.FolderPathApplication);
-            rg.AddItem(ResourceStrings.GetString(-20686821), submission.FolderPathApplication);
-            rg.AddItem(ResourceStrings.GetString(-20686735), submission.FolderPathSequence);
-            rg.AddItem(ResourceStrings.GetString(-20667074),
+             Validator, PrototypeAction.Execute, StringTable.GetString(-20691062));
+            rg.AddItem(StringTable.GetString(-20690965), guid);
+            rg.AddItem(StringTable.GetString(-20691008), map.Text);
+            rg.AddItem(StringTable.GetString(-20645538), submission.AppID);
+            rg.AddItem(StringTable.GetString(-20662676), submission.SubNumber);
+            rg.AddItem(StringTable.GetString(-20665316), submission.RegCode);
+            rg.AddItem(StringTable.GetString(-20686797), submission.FolderPathRepository);
+            rg.AddItem(StringTable.GetString(-20686806), submission.FolderPathApplication);
+            rg.AddItem(StringTable.GetString(-20686821), submission.FolderPathApplication);
+            rg.AddItem(StringTable.GetString(-20686735), submission.FolderPathSequence);
+            rg.AddItem(StringTable.GetString(-20667074),
              CommentTextBox.Text.Trim());
-            rg.AddItem(ResourceStrings.GetString(-20686737), requiredCri.Trim());
-            rg.AddItem(ResourceStrings.GetString(-20686779), critListXmlStr);
-            rg.AddItem(ResourceStrings.GetString(-20686672), shownCriteria.Count.ToString());
-            rg.AddItem(ResourceStrings.GetString(-20686675), fullText);
+            rg.AddItem(StringTable.GetString(-20686737), requiredCri.Trim());
+            rg.AddItem(StringTable.GetString(-20686779), critListXmlStr);
+            rg.AddItem(StringTable.GetString(-20686672), shownCriteria.Count.ToString());
+            rg.AddItem(StringTable.GetString(-20686675), fullText);
             ResponseReader response = null;
             // A local external submission is validated in-process, and its errors are shown here.
-            // Otherwise the request goes through RequestSender.
+            // Otherwise the request goes through ServiceRequestHandler.
             if (submission.IsLocalExternalSubmission) {
                 string rxml = rg.GetRequestXML();
                 RequestReader dd = new RequestReader(rxml);
@@ -357,12 +357,12 @@ namespace Prototype {
                 response = new
                  ResponseReader(responseX);
                 if (response.IsSuccess == false) {
-                    RequestSender rem = new
-                     RequestSender();
+                    ServiceRequestHandler rem = new
+                     ServiceRequestHandler();
                     rem.ShowResponseError(response);
                 }
             } else {
-                RequestSender sender2 = new RequestSender();
+                ServiceRequestHandler sender2 = new ServiceRequestHandler();
                 response = sender2.SendRequest(rg, true);
             }
             if (response.IsSuccess) {
@@ -390,21 +390,21 @@ namespace Prototype {
             dw.RunWorkerCompleted += new RunWorkerCompletedEventHandler(this.Worker_RunWorkerCompleted);
             // The template and type of validation come from the start response and are passed on
             // unchanged to the second request. The same guid ties both requests together.
-            string template = startResponse.GetAttributeValue(ResourceStrings.GetString(-20686695));
-            string typeOfval = startResponse.GetAttributeValue(ResourceStrings.GetString(-20686608));
+            string template = startResponse.GetAttributeValue(StringTable.GetString(-20686695));
+            string typeOfval = startResponse.GetAttributeValue(StringTable.GetString(-20686608));
             RequestGenerator rg = new RequestGenerator(PrototypeModules.
              Validator, PrototypeAction.
-             Execute, ResourceStrings.GetString(-20686636));
-            rg.AddItem(ResourceStrings.GetString(-20690965), guid);
-            rg.AddItem(ResourceStrings.GetString(-20645538), submission.AppID);
-            rg.AddItem(ResourceStrings.GetString(-20662676), submission.SubNumber);
-            rg.AddItem(ResourceStrings.GetString(-20665316), submission.RegCode);
-            rg.AddItem(ResourceStrings.GetString(-20686797), submission.FolderPathRepository);
-            rg.AddItem(ResourceStrings.GetString(-20686806), submission.FolderPathApplication);
-            rg.AddItem(ResourceStrings.GetString(-20686821), submission.FolderPathApplication);
-            rg.AddItem(ResourceStrings.GetString(-20686735), submission.FolderPathSequence);
-            rg.AddItem(ResourceStrings.GetString(-20686695), template);
-            rg.AddItem(ResourceStrings.GetString(-20686608), typeOfval);
+             Execute, StringTable.GetString(-20686636));
+            rg.AddItem(StringTable.GetString(-20690965), guid);
+            rg.AddItem(StringTable.GetString(-20645538), submission.AppID);
+            rg.AddItem(StringTable.GetString(-20662676), submission.SubNumber);
+            rg.AddItem(StringTable.GetString(-20665316), submission.RegCode);
+            rg.AddItem(StringTable.GetString(-20686797), submission.FolderPathRepository);
+            rg.AddItem(StringTable.GetString(-20686806), submission.FolderPathApplication);
+            rg.AddItem(StringTable.GetString(-20686821), submission.FolderPathApplication);
+            rg.AddItem(StringTable.GetString(-20686735), submission.FolderPathSequence);
+            rg.AddItem(StringTable.GetString(-20686695), template);
+            rg.AddItem(StringTable.GetString(-20686608), typeOfval);
             dw.RunWorkerAsync(rg);
         }
 
@@ -413,17 +413,17 @@ namespace Prototype {
         /// </summary>
         private string BuildCriteriaListXml(string guid, string requiredCriteria, bool force) {
             XmlDocument xd = XMLQuery.GetInitXmlDoc();
-            xd.DocumentElement.SetAttribute(ResourceStrings.GetString(-20686556), guid);
-            xd.DocumentElement.SetAttribute(ResourceStrings.GetString(-20686737),
+            xd.DocumentElement.SetAttribute(StringTable.GetString(-20686556), guid);
+            xd.DocumentElement.SetAttribute(StringTable.GetString(-20686737),
              requiredCriteria);
-            xd.DocumentElement.SetAttribute(ResourceStrings.GetString(-20686571), force.ToString());
+            xd.DocumentElement.SetAttribute(StringTable.GetString(-20686571), force.ToString());
 
             List<XmlNode> selectedNodes = new List<XmlNode>();
             List<string> checkedTypes = GetCheckedFilterTypes();
             for (int i = 0; i < criteriaItems.Count; i++) {
                 CriteriaItem criteriaItem = criteriaItems[i];
                 string soureType = XMLQuery.GetAttribute(criteriaItem.GetNode(),
-                 ResourceStrings.GetString(-20654795));
+                 StringTable.GetString(-20654795));
                 soureType = soureType.Trim().ToUpper();
                 if (checkedTypes.Contains(soureType)) {
                     selectedNodes.Add(criteriaItem.GetNode());
@@ -437,7 +437,7 @@ namespace Prototype {
                 node2 = xd.ImportNode(node2, true);
                 xd.DocumentElement.AppendChild(node2);
             }
-            xd.DocumentElement.SetAttribute(ResourceStrings.GetString(-20686585), string.Empty);
+            xd.DocumentElement.SetAttribute(StringTable.GetString(-20686585), string.Empty);
             string listXml = xd.OuterXml;
             return listXml;
         }
@@ -458,7 +458,7 @@ namespace Prototype {
                 ResponseReader response = new ResponseReader(responseX);
                 bwx.ReportProgress(100, response);
             } else {
-                RequestSender requestSender = new RequestSender();
+                ServiceRequestHandler requestSender = new ServiceRequestHandler();
                 ResponseReader response = requestSender.SendRequest(
                  rg, true);
                 bwx.ReportProgress(100, response);
@@ -472,8 +472,8 @@ namespace Prototype {
                 ResponseReader response = (ResponseReader)e.UserState;
                 if (submission.IsLocalExternalSubmission) {
                     if (response.IsSuccess == false) {
-                        RequestSender rem = new
-                         RequestSender();
+                        ServiceRequestHandler rem = new
+                         ServiceRequestHandler();
                         rem.ShowResponseError(response);
                     }
                 }

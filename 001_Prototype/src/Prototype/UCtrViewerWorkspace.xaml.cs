@@ -1796,7 +1796,7 @@ namespace Prototype
 
             if (result.HasValue && result.Value == true)
             {
-                string myString = csfrm.SelectedSequence.GetValue();
+                string myString = csfrm.SelectedSequence.GetExtraText();
                 ChangeSequence(myString);
             }
         }
@@ -1922,7 +1922,7 @@ namespace Prototype
                         string seqNo = lstSeqNums[i];
 
                         LookupItem newItem = new LookupItem();
-                        newItem.ChoiceValue = seqNo;
+                        newItem.SetExtraText(seqNo);
                         newItem.Text = seqNo;
 
 
