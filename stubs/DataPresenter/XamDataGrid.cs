@@ -73,7 +73,6 @@ namespace Infragistics.Windows.DataPresenter
 		private void LoadRecords()
 		{
 			List<DataRecord> records = dataSource == null ? new List<DataRecord>() : dataSource.Cast<object>().Select(item => new DataRecord(item)).ToList();
-			Columns.Clear();
 			List<Field> fields = FieldLayouts.SelectMany(layout => layout.Fields).ToList();
 			if (fieldLayoutSettings.AutoGenerateFields && records.Count > 0)
 			{
@@ -83,8 +82,13 @@ namespace Infragistics.Windows.DataPresenter
 						fields.Add(new Field { Name = property.Name });
 				}
 			}
-			foreach (Field field in fields)
-				Columns.Add(CreateColumn(field));
+			// The columns are made again only when the fields change, not for every new row.
+			if (Columns.Count != fields.Count)
+			{
+				Columns.Clear();
+				foreach (Field field in fields)
+					Columns.Add(CreateColumn(field));
+			}
 			ItemsSource = records;
 		}
 
