@@ -62,9 +62,10 @@ namespace Prototype.Business.Model.Lib
             }
         }
 
-        /// <summary>Copies the file over any file of that name.</summary>
+        /// <summary>Copies the file over any file of that name, making the target folder if needed.</summary>
         public static void CopyFile(string sourcePath, string targetPath)
         {
+            CreateFolder(Path.GetDirectoryName(targetPath));
             File.Copy(sourcePath, targetPath, true);
         }
 

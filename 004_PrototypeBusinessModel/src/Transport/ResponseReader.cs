@@ -3,6 +3,7 @@ namespace Prototype.Business.Model.Transport
     using System;
 
     using Prototype.Business.Model.Lib;
+    using Prototype.Business.Module.Mgmt.Common;
 
     using ICSharpCode.SharpZipLib.Zip;
 
@@ -11,6 +12,18 @@ namespace Prototype.Business.Model.Transport
     /// <summary>Reads the Prototype Response XML</summary>
     public class ResponseReader
     {
+        // Sign-in keys: each is the name the server's sign-in reads (request items, which come
+        // back in the response) or writes (response properties).
+        public const string USERNAME = RequestVars.U_USER_AUTH_USERNAME;
+        public const string USERPASSWD = RequestVars.U_USER_AUTH_PASSWORD;
+        public const string APPID = RequestVars.U_USER_AUTH_MACHINE_ID;
+        public const string USERLEVEL = "USERLEVEL";
+        public const string SESSIONID = ResponseVars.P_DATASTORE_ID;
+        public const string EMPID = ResponseVars.P_USER_ID;
+        public const string ACTIVITYACCEPTANCE = ResponseVars.P_ACTIVITY_ID;
+        public const string LOGINSTATUS = ResponseVars.P_SERVER_INSTANCE_ID;
+        public const string IPADDRESS = ResponseVars.P_USER_IP_ADDRESS;
+
         /// <summary>Session object. Hold UserSessionInfo</summary>
         public UserSessionInfo session = null;
 
