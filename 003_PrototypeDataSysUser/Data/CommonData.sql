@@ -42,14 +42,6 @@ CREATE TABLE Sys_STGING (StageID TEXT(64) PRIMARY KEY, StageName TEXT(255), Stag
 CREATE TABLE Sys_PROP (PropID TEXT(64) PRIMARY KEY, PropName TEXT(255), PropValue MEMO, Category TEXT(255), CreatedTS DATETIME,
     CreatedBy TEXT(255), ModifiedTS DATETIME, ModifiedBy TEXT(255));
 
-CREATE TABLE sys_firewall (fw_index INTEGER PRIMARY KEY, fw_type TEXT(64), fw_value TEXT(255), created_ts DATETIME, created_by TEXT(255));
-
-CREATE TABLE sys_product (product_id TEXT(64) PRIMARY KEY, product_name TEXT(255), created_ts DATETIME, created_by TEXT(255),
-    modified_ts DATETIME, modified_by TEXT(255));
-
-CREATE TABLE sys_indication (ind_id TEXT(64) PRIMARY KEY, ind_name TEXT(255), created_ts DATETIME, created_by TEXT(255),
-    modified_ts DATETIME, modified_by TEXT(255));
-
 CREATE TABLE sys_product_family (pf_id TEXT(64) PRIMARY KEY, pf_name TEXT(255), created_ts DATETIME, created_by TEXT(255),
     modified_ts DATETIME, modified_by TEXT(255));
 
@@ -58,13 +50,6 @@ CREATE TABLE sys_product_family_map (pfmap_id TEXT(64) PRIMARY KEY, pf_id TEXT(6
 
 CREATE TABLE sys_product_ind_map (pimap_id TEXT(64) PRIMARY KEY, product_id TEXT(64), ind_id TEXT(64), created_ts DATETIME,
     created_by TEXT(255), modified_ts DATETIME, modified_by TEXT(255));
-
-CREATE TABLE sys_lck_product (lck_value TEXT(255) PRIMARY KEY);
-CREATE TABLE sys_lck_substance (lck_value TEXT(255) PRIMARY KEY);
-CREATE TABLE sys_lck_excipient (lck_value TEXT(255) PRIMARY KEY);
-CREATE TABLE sys_lck_indication (lck_value TEXT(255) PRIMARY KEY);
-CREATE TABLE sys_lck_dosage (lck_value TEXT(255) PRIMARY KEY);
-CREATE TABLE sys_lck_manufacturer (lck_value TEXT(255) PRIMARY KEY);
 
 CREATE TABLE Sys_APP (AppID TEXT(64) PRIMARY KEY, AppName TEXT(255), AppNumber TEXT(64), Region TEXT(16), RepoID TEXT(64), RelPath MEMO,
     PfID TEXT(64), ProdID TEXT(64), IndID TEXT(64), IsActive TEXT(1), IsAllowRule TEXT(1) DEFAULT 'N', IsObjectWrite TEXT(1), Notes MEMO,
@@ -102,3 +87,22 @@ INSERT INTO MSysQueries (Name, SQL) VALUES ('usp_UpdateSysUserPasswordDate', 'UP
 INSERT INTO MSysQueries (Name, SQL) VALUES ('usp_UpdateSysUserIsLocked', 'UPDATE SysUser SET IsLocked = ''Y'', IsExpired = @IsExpired WHERE UserID = @UserID');
 INSERT INTO MSysQueries (Name, SQL) VALUES ('usp_UpdateSysUserIsExpired', 'UPDATE SysUser SET IsExpired = ''Y'', IsActive = @IsActive WHERE UserID = @UserID');
 INSERT INTO MSysQueries (Name, SQL) VALUES ('usp_DeleteSysUser', 'DELETE FROM SysUser WHERE UserID = @UserID');
+
+CREATE TABLE sys_firewall (fw_index INTEGER PRIMARY KEY, fw_type TEXT(16), fw_value TEXT(64), created_ts DATETIME, created_by TEXT(255));
+
+CREATE TABLE sys_product (product_id TEXT(64) PRIMARY KEY, product_name TEXT(255), created_ts DATETIME, created_by TEXT(255),
+    modified_ts DATETIME, modified_by TEXT(255));
+
+CREATE TABLE sys_indication (ind_id TEXT(64) PRIMARY KEY, ind_name TEXT(255), created_ts DATETIME, created_by TEXT(255),
+    modified_ts DATETIME, modified_by TEXT(255));
+
+CREATE TABLE sys_lck_product (lck_value TEXT(255) PRIMARY KEY);
+CREATE TABLE sys_lck_substance (lck_value TEXT(255) PRIMARY KEY);
+CREATE TABLE sys_lck_excipient (lck_value TEXT(255) PRIMARY KEY);
+CREATE TABLE sys_lck_indication (lck_value TEXT(255) PRIMARY KEY);
+CREATE TABLE sys_lck_dosage (lck_value TEXT(255) PRIMARY KEY);
+CREATE TABLE sys_lck_manufacturer (lck_value TEXT(255) PRIMARY KEY);
+
+CREATE TABLE DSMessage (MessageID TEXT(64) PRIMARY KEY, MessageCounter INTEGER, MessageType TEXT(64), Subject TEXT(255), MessageBody MEMO,
+    UserName TEXT(255), ActivityTime DATETIME, EntityType TEXT(64), EntityID TEXT(64), EntityInfo MEMO);
+CREATE TABLE DSMessageUser (MessageID TEXT(64), UserID TEXT(64), IsRead TEXT(1));

@@ -12,8 +12,6 @@ namespace Prototype.Business.Model.Config
     public partial class GlobalConstants
     {
         public const int MAX_VALIDATION_HISTORY_COUNT = 7;
-        /// <summary>The data store's subfolder of its database files (as ConfigUtil.GetDatastoreData names it).</summary>
-        public const string DOCSDATASTORE_FOLDER = "Data";
 
         internal enum eEdition { Desktop, Server };
         internal static eEdition mEdition = eEdition.Desktop;
