@@ -80,11 +80,11 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
         string strId = XMLQuery.GetAttribute(xNode, StringTable.zd(1595446822));
         if (TextOption.TextEquals(sType, StringTable.zd(1595446829)))
         {
-            nIR = ProcessFileNode(xNode);
+            nIR = GetErrors_Seq_14(xNode);
         }
         else if (TextOption.TextEquals(sType, StringTable.zd(1595447233)))
         {
-            nIR = ProcessTextNode(xNode);
+            nIR = GetErrors_Seq_1(xNode);
         }
         else if (TextOption.TextEquals(sType, StringTable.zd(1595442586)))
         {
@@ -98,23 +98,23 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
         }
         else if (TextOption.TextEquals(sType, StringTable.zd(1595447273)))
         {
-            nIR = ProcessObjectNode(xNode);
+            nIR = GetErrors_Seq_3(xNode);
         }
         else if (TextOption.TextEquals(sType, StringTable.zd(1595447197)))
         {
-            nIR = ProcessExportNode(xNode);
+            nIR = GetErrors_FileNoExtension(xNode);
         }
         else if (TextOption.TextEquals(sType, StringTable.zd(1595447217)))
         {
-            nIR = ProcessCreateElementNode(xNode);
+            nIR = GetErrors_FolderNameLength(xNode);
         }
         else if (TextOption.TextEquals(sType, StringTable.zd(1595447205)))
         {
-            nIR = ProcessGuid(xNode);
+            nIR = GetErrors_FileSize(xNode);
         }
         else if (TextOption.TextEquals(sType, StringTable.zd(1595447129)))
         {
-            nIR = ProcessDatabaseValueNode(xNode);
+            nIR = GetErrors_Seq_5(xNode);
         }
         else if (TextOption.TextEquals(sType, StringTable.zd(1595447117)))
         {
@@ -132,7 +132,7 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
         }
         else if (TextOption.TextEquals(sType, StringTable.zd(1595445377)))
         {
-            nIR = ProcessApplyXpathNode(xNode);
+            nIR = GetErrors_Seq_19(xNode);
         }
         else if (TextOption.TextEquals(sType, StringTable.zd(1595447137)))
         {
