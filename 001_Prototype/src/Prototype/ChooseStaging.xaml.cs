@@ -31,7 +31,7 @@ namespace Prototype
 			_stagings = stagings;
 			_ctrworkspace = ctrworkspace;
 
-			StagingCombo.DisplayMemberPath = @"TrueName";
+			StagingCombo.DisplayMemberPath = @"StagingName";
 			StagingCombo.ItemsSource = stagings;
 		}
 
@@ -55,7 +55,7 @@ namespace Prototype
                 {
 					// The workspace is updated before the dialog closes, so its state is changed
 					// only when the details were obtained.
-					_ctrworkspace.selectStaging(dir,staging);
+					_ctrworkspace.LoadStagingTree(dir,staging);
 					this.Close();
 				}
 			}
