@@ -1,6 +1,6 @@
 using System;
 
-namespace Prototype.Business.Model.Validate
+namespace Prototype.Business.Model
 {
     /// <summary>
     /// Events of the viewer special controller.
