@@ -205,7 +205,7 @@ namespace Prototype.Business.CV
                 else                                                            /// if theres previous metadata, merge the sequence backbone into it
                 {
                     NodeCleaner cVBoneBuilder           = new NodeCleaner(this.mData);
-                    cVBoneBuilder.gb(CVBone);
+                    cVBoneBuilder.Merge(CVBone);
                     cVBoneBuilder.Dispose();
                 }
             }

@@ -8,6 +8,8 @@ namespace Prototype.Business.Model.Config
     {
         public static readonly string SPLITOR = StringTable.aip(-20654842);
 
+        public const string DOCSDATASTORE_FOLDER = "Data";
+
         public const string LocalMessageDocName = "LocalMessage.xml";
 
         public const string flagICHSpecialRegionalModule = "ICHSpecialRegionalModule";
