@@ -3,7 +3,7 @@
 /// </summary>
 internal static class ICSecKeywords
 {
-	public static readonly string COMMAChar = ",";
+	public const char COMMAChar = ',';
 	public static readonly string EmptyStr = StringTable.zd(1595418969);
 	public static readonly string FileNameMessageId = "FileNameMessageId";
 	public static readonly string FileNameMessageMiddle = "FileNameMessageMiddle";

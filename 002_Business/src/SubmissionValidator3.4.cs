@@ -361,7 +361,7 @@ internal sealed partial class SubmissionValidator3 : IXmlNodeHandler
 						continue;
 					}
 
-					bool nodeSubVal = HasBothValues(modified_XMLHeaderAttribute, modified_SubSequenceOperationAttribute, modified_SubSequenceNum);
+					bool nodeSubVal = AreAllNonEmpty(modified_XMLHeaderAttribute, modified_SubSequenceOperationAttribute, modified_SubSequenceNum);
 
 					if (!(nodeSubVal))
 					{

@@ -397,7 +397,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
     if (isSequenceNumValid)
     {
       string sequenceFolder = null;
-      GetSequenceLookup().TryFindSequence(sequenceNum, out sequenceFolder);
+      _DocumentLocator.FindSequenceByLeafTitle(sequenceNum, out sequenceFolder);
     }
     foreach (string docString in docEnvelopDocList)
     {

@@ -19,7 +19,7 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler
         // Every check below is looked up by key here. A null result means that check is not among
         // the requested error nodes, so the null guards that follow switch each check off on its
         // own.
-        Dictionary<string, XmlNode> errNodes = AnyItemEmpty(onErrors);
+        Dictionary<string, XmlNode> errNodes = BuildNodeDictionary(onErrors);
 
         XmlNode operationInvalid = FindAndMarkNode(errNodes, StringTable.zd(1595442594));
         XmlNode checksumTypeInvalid = FindAndMarkNode(errNodes, StringTable.zd(1595442518));
@@ -522,7 +522,7 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler
     /// <param name="onErrors"></param>
     public void ValidateStructure(List<XmlNode> onErrors)
     {
-        Dictionary<string, XmlNode> errNodes = AnyItemEmpty(onErrors);
+        Dictionary<string, XmlNode> errNodes = BuildNodeDictionary(onErrors);
 
         XmlNode titleEmpty = FindAndMarkNode(errNodes, StringTable.zd(1595441558));
         XmlNode nodeExtensionUsed = FindAndMarkNode(errNodes, StringTable.zd(1595441634));
@@ -572,7 +572,7 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler
     /// <param name="onErrors"></param>
     public void ValidateDtd(List<XmlNode> onErrors)
     {
-        Dictionary<string, XmlNode> errNodes = AnyItemEmpty(onErrors);
+        Dictionary<string, XmlNode> errNodes = BuildNodeDictionary(onErrors);
 
         XmlNode formFieldMissing = FindAndMarkNode(errNodes, StringTable.zd(1595441490));
         XmlNode hrefNotAllowed = FindAndMarkNode(errNodes, StringTable.zd(1595441478));

@@ -11,7 +11,7 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler
     public void RemoveDuplicates(List<XmlNode> nodes)
     {
         // This is a lookup of rule nodes by key, used only to resolve the rule nodes below.
-        Dictionary<string, XmlNode> nodes_lookup = AnyItemEmpty(nodes);
+        Dictionary<string, XmlNode> nodes_lookup = BuildNodeDictionary(nodes);
 
         XmlDocument region_doc = GetSubmissionFrame().Submission.docRegion;
 

@@ -8,7 +8,7 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler
 {
     public void SortNodes(List<XmlNode> nodes)
     {
-        Dictionary<string, XmlNode> nodeMap = AnyItemEmpty(nodes);
+        Dictionary<string, XmlNode> nodeMap = BuildNodeDictionary(nodes);
 
         XmlNode missingVersionNode = FindAndMarkNode(nodeMap, StringTable.zd(1595448186));
         XmlNode versionTypeNode = FindAndMarkNode(nodeMap, StringTable.zd(1595448118));
@@ -357,7 +357,7 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler
                         continue;
                     }
 
-                    bool isValidAttribute = AreBothNonEmpty(documentType, attributeType, attributeValue);
+                    bool isValidAttribute = AreBothNonEmpty2(documentType, attributeType, attributeValue);
                     if (isValidAttribute == false)
                     {
                         string message = StringTable.zd(1595473916) + attributeValue + StringTable.zd(1595473823) + attributeType + StringTable.zd(1595473535) + href + StringTable.zd(1595432681);

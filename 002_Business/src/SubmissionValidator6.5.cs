@@ -13,7 +13,7 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler
 {
     public void ApplyDefaults(List<XmlNode> nodes)
     {
-        Dictionary<string, XmlNode> rules = GetRules(nodes);
+        Dictionary<string, XmlNode> rules = BuildNodeDictionary(nodes);
 
         XmlNode rule_3700001 = FindAndMarkNode(rules, StringTable.Get(1595469915));
         XmlNode rule_3700003 = FindAndMarkNode(rules, StringTable.Get(1595469903));
