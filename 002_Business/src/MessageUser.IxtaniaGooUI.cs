@@ -24,7 +24,7 @@ internal sealed class MessageRepository
 
         string exec = RallaNorSQLFetcher.SELECT (enmRallaNorSQL.MessageDSMessage);
         // The new identifier is one more than the current maximum counter.
-        int persistentID = idGenerator.GetMaxCounter (enmDSIdCounterField.DSMessageQueue) + 1;
+        int persistentID = idGenerator.GetMaxCounter (enmDSIdCounterField.DS_MESSAGE_COUNTER) + 1;
 
         List<DatabaseParameter> queryParams = new List<DatabaseParameter> ();
         queryParams.Add (new DatabaseParameter ("MessageID", "MessageIDAlpha"));
