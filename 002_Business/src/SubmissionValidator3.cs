@@ -148,13 +148,13 @@ internal sealed partial class SubmissionValidator3 : IXmlNodeHandler
     bool isFileExtensions = Prototype.Business.Model.Lib.TextOption.TextEquals(checkType, StringTable.zd(1595464230));
     if(isFileExtensions)
     {
-      return this.ValidateFileExtensions(node, false);
+      return this.IsLegacyCheck(node, false);
     }
     
     bool isFileExtensionsStrict = Prototype.Business.Model.Lib.TextOption.TextEquals(checkType, StringTable.zd(1595464666));
     if(isFileExtensionsStrict)
     {
-      return this.ValidateFileExtensions(node, true);
+      return this.IsLegacyCheck(node, true);
     }
     
     bool isUnreferencedFiles = Prototype.Business.Model.Lib.TextOption.TextEquals(checkType, StringTable.zd(1595447137));
