@@ -3,8 +3,6 @@ using System.Xml;
 using Prototype.Model;
 using Prototype.Business.Model.Lib;
 using System.Windows;
-using Prototype.Business.Control.WizardControl;
-using Prototype.Business.Control.Templates.Models;
 
 // -----------------------------------------------------
 // Application Model

@@ -4,9 +4,7 @@ using System.ComponentModel;
 using System.Xml;
 using Prototype;
 using Prototype.Business.Model.Lib;
-using Prototype.Business.Model.FILE;
 using Prototype.Business.Model.Transport;
-using Prototype.Business.Model.MD;
 
 /// <summary>
 /// Object for navigation bar

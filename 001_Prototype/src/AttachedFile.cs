@@ -1,5 +1,4 @@
 using System.ComponentModel;
-using Prototype.Business.Control.Ich.Source;
 using Prototype.Business.Model;
 using Prototype.Business.Model.Lib;
 using System;

@@ -1,11 +1,8 @@
 using System;
 using System.ComponentModel;
-using Prototype.Business.Control.Docs;
-using Prototype.DataLayer;
 using Prototype.Model;
 using Prototype.Business.Model.Lib;
 using System.Collections.ObjectModel;
-using Prototype.Business.Control.Ich.Source;
 using System.Windows;
 
 // This object is used to store information about

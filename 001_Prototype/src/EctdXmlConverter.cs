@@ -11,7 +11,6 @@ using System.Xml;
 using System.Runtime.InteropServices;
 using System.Security.Cryptography.X509Certificates;
 
-using Prototype.Business.Properties;
 
 using Prototype.Business.Model.Config;
 using Prototype.Business.Model.Lib;

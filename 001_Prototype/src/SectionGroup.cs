@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using Prototype;
 using Prototype.Business.Model.Lib;
-using Prototype.Business.Model.MD;
 
 /// <summary>
 /// Object for view window

@@ -1,13 +1,9 @@
 using System;
 using System.ComponentModel;
 using System.Xml;
-using Prototype.Business.Control.Docs;
-using Prototype.DataLayer;
 using Prototype.Model;
 using Prototype.Business.Model.Lib;
-using Prototype.Business.Control.Ich.Source;
 using System.Windows;
-using Prototype.Business.Control.WizardControl;
 
 // -----------------------------------------------------
 //! SequenceInfo

@@ -1,4 +1,4 @@
-using Prototype.Business.Model;
+using Prototype.Business.Model.Validate;
 
 /// <summary>
 /// Events of the main window's requests, each the event name of the handler that serves it, and

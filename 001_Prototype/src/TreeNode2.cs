@@ -119,15 +119,15 @@ public sealed class TreeNode2 : INotifyPropertyChanged
             // A WithDrawn attribute makes the leaf read-only.
             if (obj.Attributes.GetNamedItem("WithDrawn") != null) editable = false;
 
-            if (TextOption.TextEquals(nodeOperationType, pdf.aje))
+            if (TextOption.TextEquals(nodeOperationType, GlobalConstants.ICON_LEAFNEW))
             {
                 this.operationImage = "../Images/plus-sign-icon_standard_13x13.png";
             }
-            else if (TextOption.TextEquals(nodeOperationType, tmp.aje))
+            else if (TextOption.TextEquals(nodeOperationType, "replace"))
             {
                 this.operationImage = "../Images/pen-icon_standard_15x15.png";
             }
-            else if (TextOption.TextEquals(nodeOperationType, trash.aje))
+            else if (TextOption.TextEquals(nodeOperationType, "delete"))
             {
                 this.operationImage = "minusicon.PNG";
             }

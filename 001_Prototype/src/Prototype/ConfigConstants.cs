@@ -8,5 +8,6 @@ namespace Prototype.Business.Model.Config
     {
         public const string csdelimgroup = "|";
         public const string keyResgex = "|";
+        public const string VIEWER = "PdfViewer";
     }
 }

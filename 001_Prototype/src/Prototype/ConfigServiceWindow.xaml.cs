@@ -217,7 +217,7 @@ namespace Prototype
                 // With no resolver, Load fetches no external DTDs or entities referenced by the
                 // config file.
                 doc.XmlResolver = null;
-                doc.Load(AppDomain.CurrentDomain.SetupInformation.ConfigurationFile);
+                doc.Load(System.Configuration.ConfigurationManager.OpenExeConfiguration(System.Configuration.ConfigurationUserLevel.None).FilePath);
 
                 System.Xml.XmlNode applicationSettingsNode = Prototype.Business.Model.Lib.XMLQuery.GetSingleChild(doc.DocumentElement, "userSettings");
 
@@ -229,7 +229,7 @@ namespace Prototype
                     {
                         Prototype.Business.Model.Lib.XMLQuery.SetAttribute(serialzerNode, "value", ServiceRequestHandler.GetServiceUrl());
 
-                        doc.Save(AppDomain.CurrentDomain.SetupInformation.ConfigurationFile);
+                        doc.Save(System.Configuration.ConfigurationManager.OpenExeConfiguration(System.Configuration.ConfigurationUserLevel.None).FilePath);
                         resultOk = true;
                     }
                     else
@@ -240,7 +240,7 @@ namespace Prototype
                         Prototype.Business.Model.Lib.XMLQuery.SetAttribute(serialzerNode, "name", "Setting");
                         Prototype.Business.Model.Lib.XMLQuery.SetAttribute(serialzerNode, "value", ServiceRequestHandler.GetServiceUrl());
 
-                        doc.Save(AppDomain.CurrentDomain.SetupInformation.ConfigurationFile);
+                        doc.Save(System.Configuration.ConfigurationManager.OpenExeConfiguration(System.Configuration.ConfigurationUserLevel.None).FilePath);
                         resultOk = true;
                     }
                 }

@@ -4,6 +4,7 @@ using Prototype.Business.Model.Lib;
 using System.Windows;
 using Prototype.Business.Model.Transport;
 using Prototype.Business.Model.Config;
+using Prototype.Business.Module.Mgmt.Common;
 
 namespace Prototype
 {
@@ -148,15 +149,15 @@ namespace Prototype
                 PrototypeAction.DO,
                 "SessionDetails");
 
-            request.AddItem(ResponseReader.USERNAME, userName);
+            request.AddItem(RequestVars.U_USER_AUTH_USERNAME, userName);
 
             // encrypt the details.
             DateFormatter _encrypt = new DateFormatter();
             passwd = _encrypt.Encrypt(passwd);
 
-            request.AddItem(ResponseReader.USERPASSWD, passwd);
-            request.AddItem(ResponseReader.APPID, AppState._VersionInfo);
-            request.AddItem(ResponseReader.USERLEVEL, "JUST_REMOVE_THIS");
+            request.AddItem(RequestVars.U_USER_AUTH_PASSWORD, passwd);
+            request.AddItem(RequestVars.U_USER_AUTH_MACHINE_ID, AppState._VersionInfo);
+            request.AddItem("USERLEVEL", "JUST_REMOVE_THIS");
 
             // Perform the request
             ServiceRequestHandler http = new ServiceRequestHandler();
@@ -236,19 +237,19 @@ namespace Prototype
           ResponseReader response)
         {
           String  _sessionID      = response.GetAttributeValue(
-            ResponseReader.SESSIONID);
+            ResponseVars.P_DATASTORE_ID);
           String _empId           = response.GetAttributeValue(
-            ResponseReader.EMPID);
+            ResponseVars.P_USER_ID);
           String _userName        = response.GetAttributeValue(
-            ResponseReader.USERNAME);
+            RequestVars.U_USER_AUTH_USERNAME);
           String _appIdValue      = response.GetAttributeValue(
-            ResponseReader.APPID);
+            RequestVars.U_USER_AUTH_MACHINE_ID);
           String _activityAccept  = response.GetAttributeValue(
-            ResponseReader.ACTIVITYACCEPTANCE);
+            ResponseVars.P_ACTIVITY_ID);
           String _ipAddressQry    = response.GetAttributeValue(
-            ResponseReader.IPADDRESS);
+            ResponseVars.P_USER_IP_ADDRESS);
           String _loginStatus     = response.GetAttributeValue(
-            ResponseReader.LOGINSTATUS);
+            ResponseVars.P_SERVER_INSTANCE_ID);
 
           bool isSysAdminGp = TextOption.TextEquals(_userName, "SysAdmins");
 

@@ -13,15 +13,26 @@ namespace Prototype.ServerProxyService {
         }
         
         public PrototypeServicesClient(string endpointConfigurationName) : 
-                base(endpointConfigurationName) {
+                base(GetBinding(endpointConfigurationName), new System.ServiceModel.EndpointAddress(ServiceRequestHandler.GetServiceUrl())) {
         }
         
         public PrototypeServicesClient(string endpointConfigurationName, string remoteAddress) : 
-                base(endpointConfigurationName, remoteAddress) {
+                base(GetBinding(endpointConfigurationName), new System.ServiceModel.EndpointAddress(remoteAddress)) {
         }
         
         public PrototypeServicesClient(string endpointConfigurationName, System.ServiceModel.EndpointAddress remoteAddress) : 
-                base(endpointConfigurationName, remoteAddress) {
+                base(GetBinding(endpointConfigurationName), remoteAddress) {
+        }
+        
+        /// <summary>
+        /// The binding an endpoint configuration name stands for: the WS binding for the https
+        /// endpoint, the basic HTTP binding otherwise (this edition reads no endpoint configuration).
+        /// </summary>
+        private static System.ServiceModel.Channels.Binding GetBinding(string endpointConfigurationName) {
+            if (endpointConfigurationName.StartsWith("WSHttpBinding")) {
+                return new System.ServiceModel.WSHttpBinding(System.ServiceModel.SecurityMode.Transport);
+            }
+            return new System.ServiceModel.BasicHttpBinding();
         }
         
         public PrototypeServicesClient(System.ServiceModel.Channels.Binding binding, System.ServiceModel.EndpointAddress remoteAddress) : 
