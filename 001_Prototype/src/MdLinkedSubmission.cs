@@ -62,6 +62,14 @@ public sealed class MdLinkedSubmission
 	public string TempRegDtdVersion { get; set; }
 	public string TempStfDtdVersion { get; set; }
 
+	/// <summary>
+	/// A copy of this submission, kept apart from the tab's own (as when a node is copied).
+	/// </summary>
+	public MdLinkedSubmission Clone()
+	{
+		return (MdLinkedSubmission)MemberwiseClone();
+	}
+
 	public bool IsViewer()
 	{
 		return TextOption.TextEquals(Mode, ModeViewer);

@@ -51,4 +51,19 @@ internal sealed class Shared
 	public const string Applicant = "Applicant";
 	public const string RoundedClose = ")";
 	public const string TypeObserver = "Observer";
+
+	// Leaf attributes the attribute editor treats apart (AttributeEditor).
+	public const string FormType = "operation";
+	public const string FormTypeInternalLink = "application-version";
+	public const string FormTypeDDMMUnique = "ID";
+	public const string FormTypeSEQUnique = "checksum";
+	public const string FormTypeNoChangeUnique = "checksum-type";
+	public const string FormTypeAutoGenClass = "modified-file";
+	public const string FormTypeBulletinBoard = "xlink:href";
+	public const string FormTypeSubType = "keywords";
+	public const string FormTypeAutoGenTextVisualized = "(set when the sequence is built)";
+	public const string FormTypeBulletinBoardDefaultText = "(the leaf's file)";
+	public const string SubNoNewText = "md5";
+	public const string TypeApplication = "m1";
+	public const string TypeModule = "m2";
 }

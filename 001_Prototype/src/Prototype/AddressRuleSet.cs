@@ -59,6 +59,7 @@ public sealed class AddressRuleSet
     public ObservableCollection<AppCache> GetTreeItems() { return treeItems; }
     public ObservableCollection<AppCache> GetReportNodes() { return reportNodes; }
     public ObservableCollection<SecurityLogEntry> GetSecurityLogList() { return securityLogs; }
+    public ObservableCollection<AttributeRow> GetModeTypes() { return new DocumentLauncher().BuildMenuItems(); }
     #endregion
 
     #region Names the item classes look up
