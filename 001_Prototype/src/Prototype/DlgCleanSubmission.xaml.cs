@@ -1,4 +1,3 @@
-using Prototype.Business.Model.Settings;
 using Prototype.Business.Model.Transport;
 using System;
 using System.Collections.ObjectModel;

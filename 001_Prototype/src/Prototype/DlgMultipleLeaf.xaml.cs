@@ -9,12 +9,7 @@ using Prototype.Business;
 using Prototype.Business.Model.Lib;
 using Prototype.Business.Model.Config;
 using Prototype.Business.Controller;
-using Prototype.Business.Controller.NodeView;
-using Prototype.Business.Model.NodeView;
 using Prototype.Business.Model;
-using Prototype.Business.Controller.Config;
-using Prototype.Business.Controller.Lib;
-using Prototype.Model.NodeView;
 
 namespace Prototype
 {

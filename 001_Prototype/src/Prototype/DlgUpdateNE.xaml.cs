@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using Prototype.Business;
 using Prototype.Business.Model.Config;
-using Prototype.Business.Model.Shared;
 using Prototype.Business.Model.Transport;
 using Prototype.Business.Model.Lib;
 
