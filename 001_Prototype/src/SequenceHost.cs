@@ -155,7 +155,7 @@ public sealed class SequenceHost
         if (name.StartsWith(StringTable.aip(-20663528)))
         {
             if (name.Contains(StringTable.aip(-20692045)))
-                StepDialog = new DlgNewSequenceStep3US201(this);
+                StepDialog = null; // no US 2.01 step dialog in this code: shown as unsupported below
             else if (name.Contains(StringTable.aip(-20691794)))
                 StepDialog = new DlgNewSequenceStep3US33(this);
         }
@@ -184,7 +184,7 @@ public sealed class SequenceHost
         else if (name.StartsWith(StringTable.aip(-20678947)))
         {
             if (name.Contains(StringTable.aip(-20692255)))
-                StepDialog = new DlgNewSequenceStep3GC11(this);
+                StepDialog = null; // no GCC 1.1 step dialog in this code: shown as unsupported below
         }
         else if (name.StartsWith(StringTable.aip(-20678970)))
         {
