@@ -1,3 +1,4 @@
+using Prototype.Business.Model;
 using Prototype.Business.Model.Validate;
 
 /// <summary>
