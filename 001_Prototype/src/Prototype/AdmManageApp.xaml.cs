@@ -128,7 +128,7 @@ namespace Prototype
             else
             {
                 ApplicationItem application = (ApplicationItem)ApplicationsGrid.SelectedItem;
-                DlgEditApplication dialog = new DlgEditApplication((Window)this, application);
+                DlgEditApplication dialog = new DlgEditApplication(this, application);
                 dialog.ShowDialog();
             }
         }

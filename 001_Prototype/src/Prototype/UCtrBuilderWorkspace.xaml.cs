@@ -1323,7 +1323,7 @@ namespace Prototype
                 string sequence = XMLQuery.GetAttribute(section.ParentNode, StringTable.aip(-20645730));
                 // The entry belonging to the open submission's sequence is preferred. Failing
                 // that, the last match is used.
-                if (isMatch && node.Mode == NodeLevel.Sequence && TextOption.TextEquals(Submission.SubNumber, sequence))
+                if (isMatch && node.Mode() == NodeLevel.Sequence && TextOption.TextEquals(Submission.SubNumber, sequence))
                     current = section.FirstChild;
             }
 
@@ -1510,7 +1510,7 @@ namespace Prototype
             ChangeEntry entry = (ChangeEntry)row.Item;
             TreeNode2 node = entry.GetSource();
             ExpandAncestors(node);
-            if (node.Mode == NodeLevel.Sequence)
+            if (node.Mode() == NodeLevel.Sequence)
             {
                 if (!node.IsSelected)
                 {
@@ -1522,7 +1522,7 @@ namespace Prototype
                 }
                 SectionTab.IsSelected = true;
             }
-            else if (node.Mode == NodeLevel.Application)
+            else if (node.Mode() == NodeLevel.Application)
             {
                 if (!node.IsSelected)
                 {
@@ -1540,7 +1540,7 @@ namespace Prototype
             ChangeEntry entry = (ChangeEntry)row.Item;
             TreeNode2 node = entry.GetSource();
             ExpandAncestors(node);
-            if (node.Mode == NodeLevel.Sequence)
+            if (node.Mode() == NodeLevel.Sequence)
             {
                 if (!node.IsSelected)
                 {
@@ -1551,7 +1551,7 @@ namespace Prototype
                 }
                 SectionTab.IsSelected = true;
             }
-            else if (node.Mode == NodeLevel.Application)
+            else if (node.Mode() == NodeLevel.Application)
             {
                 if (!node.IsSelected)
                 {
@@ -2678,7 +2678,7 @@ namespace Prototype
             // New nodes and non-sequence nodes always trigger a full rebuild. Otherwise only the
             // children of the matching ancestor are replaced. If no ancestor matches, both the
             // staging XML and the tree are rebuilt from the response.
-            if (node.Mode == NodeLevel.Sequence && !isNew)
+            if (node.Mode() == NodeLevel.Sequence && !isNew)
             {
                 targetXml = BuildResponseTree(response, doc);
                 target = FindAncestorByIdentifier(targetXml, node);
