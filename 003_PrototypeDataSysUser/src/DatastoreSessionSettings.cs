@@ -16,7 +16,7 @@ namespace Prototype.Data.SysUser
         public const string ATTR_EVT_STATUS_END_DT = "toDate";
         public const string ATTR_EVT_STATUS_MODULE = "userName";
         public const string ATTR_EVT_STATUS_START_DT = "fromDate";
-        public const string ATTR_USER_GROUP_ID = "ATTR_USER_GROUP_ID";
+        public const string ATTR_USER_GROUP_ID = "gusg_GroupID";
         public const string EVENT_FORCE_SIGNOFF = "EVENT_FORCE_SIGNOFF";
         public const string EVENT_SUCCESS = "EVENT_SUCCESS";
         public const string EVENT_TYPE_US_SIGNOFF = "EVENT_TYPE_US_SIGNOFF";
@@ -26,7 +26,7 @@ namespace Prototype.Data.SysUser
         public const string GET_MONITOR_EVENT_LIST = "GET_AUDIT_TRAIL";
         public const string GET_SECURITY_EVENT_LIST = "admseclogget";
         public const string GET_SINGLE_EVENT_DETAIL = "GET_PUNCH";
-        public const string GET_USER = "GET_USER";
+        public const string GET_USER = "gusr";
         public const string GET_USER_DEFINITION = "GET_USER_DEFINITION";
         public const string PASSWORD_POLICY = "CMD_Firewall_Setting_001";
         public const string READ_APPLICATION = "GETAPPS";
@@ -36,7 +36,7 @@ namespace Prototype.Data.SysUser
         public const string READ_LU_REPOSITORY = "admrepos";
         public const string READ_ROLE_LIST = "READ_ROLE_LIST";
         public const string READ_USER_GROUP = "READ_USER_GROUP";
-        public const string READ_USER_GROUP_MEMBERS = "READ_USER_GROUP_MEMBERS";
+        public const string READ_USER_GROUP_MEMBERS = "gusgi";
         public const string READ_WG_FIREWALL = "CMD_Firewall_Setting_000";
         public const string RESET_MONITOR_ACTIVITY_LOG = "RESET_MONITOR_ACTIVITY_LOG";
         public const string RESET_MONITOR_EVENT_LIST = "RESET_MONITOR_EVENT_LIST";
@@ -60,8 +60,8 @@ namespace Prototype.Data.SysUser
         public const string RESP_ATTR_EVT_STATUS_MODULE = "RESP_ATTR_EVT_STATUS_MODULE";
         public const string RESP_ATTR_EVT_STATUS_STATUS = "RESP_ATTR_EVT_STATUS_STATUS";
         public const string RESP_ATTR_EVT_STATUS_USER_NAME = "RESP_ATTR_EVT_STATUS_USER_NAME";
-        public const string RESP_ATTR_EVT_USER_ID = "RESP_ATTR_EVT_USER_ID";
-        public const string RESP_ATTR_EVT_USER_NAME = "RESP_ATTR_EVT_USER_NAME";
+        public const string RESP_ATTR_EVT_USER_ID = "gssm_SessionID";
+        public const string RESP_ATTR_EVT_USER_NAME = "gssm_UserName";
         public const string RESP_ATTR_EVT_USER_SYSTEMID = "RESP_ATTR_EVT_USER_SYSTEMID";
         public const string RESP_ATTR_NEW_EVT_COUNT = "RESP_ATTR_NEW_EVT_COUNT";
         public const string RESP_NODE_ALLOWED = "RESP_NODE_ALLOWED";
@@ -80,12 +80,12 @@ namespace Prototype.Data.SysUser
         public const string RESP_NODE_RESTRICT_IP = "P_Firewall_Setting_IPOut";
         public const string RESP_NODE_RESTRICT_IP_COUNT = "P_Firewall_Setting_002";
         public const string RESP_NODE_RESTRICT_RANGE = "RESP_NODE_RESTRICT_RANGE";
-        public const string RESP_NODE_SECTIONS = "RESP_NODE_SECTIONS";
+        public const string RESP_NODE_SECTIONS = "gusg_KeyList";
         public const string RESP_NODE_START = "RESP_NODE_START";
         public const string RESP_NODE_THERA_AREA = "BatchRules";
-        public const string SIGN_OFF_USER = "SIGN_OFF_USER";
-        public const string USER_LIST = "USER_LIST";
-        public const string VIEW_USER_ACTIVITY_LIST = "VIEW_USER_ACTIVITY_LIST";
+        public const string SIGN_OFF_USER = "glssp";
+        public const string USER_LIST = "gusg_DataCR1";
+        public const string VIEW_USER_ACTIVITY_LIST = "gussm";
         // Names of the settings rows
         public const string PROP_SESSION_HOUR = "SessionHour";
         public const string PROP_SESSION_MIN = "SessionMin";

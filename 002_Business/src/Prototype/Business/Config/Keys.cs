@@ -20,17 +20,17 @@ namespace Prototype.Business.Config
         }
         public static class KW_DATASTORE
         {
-            public const string AUTH_MODE = "AUTH_MODE";
-            public const string COMMENTS = "COMMENTS";
-            public const string DSTORE_CODE = "DSTORE_CODE";
-            public const string DSTORE_ID = "DSTORE_ID";
-            public const string DSTORE_NAME = "DSTORE_NAME";
-            public const string DSTORE_PATH = "DSTORE_PATH";
+            public const string AUTH_MODE = "AliasUpperCase";
+            public const string COMMENTS = "TaxIdentifier";
+            public const string DSTORE_CODE = "Value";
+            public const string DSTORE_ID = "Id";
+            public const string DSTORE_NAME = "Number";
+            public const string DSTORE_PATH = "CorporateName";
             public const string INS_ID = "INS_ID";
-            public const string LDAP_ADMIN_USR = "LDAP_ADMIN_USR";
-            public const string LDAP_CONTEXT = "archive";
-            public const string LDAP_PORT = "file";
-            public const string LDAP_SERVER = "location";
+            public const string LDAP_ADMIN_USR = "LastUsedNumberSizes";
+            public const string LDAP_CONTEXT = "LastCompanyNumberSizes";
+            public const string LDAP_PORT = "LastUsedNumber";
+            public const string LDAP_SERVER = "LastCompanyNumber";
         }
         public static class KW_GET_CHECK_VALID_FILES
         {
@@ -42,7 +42,7 @@ namespace Prototype.Business.Config
         }
         public static class KW_READ_DSTORE
         {
-            public const string EVENT = "KW_READ_DSTORE";
+            public const string EVENT = "Base";
         }
         public static class KW_RETRIEVE_REPO
         {

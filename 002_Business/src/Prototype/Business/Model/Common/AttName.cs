@@ -7,24 +7,24 @@ namespace Prototype.Business.Model.Common
     /// </summary>
     public static class AttName
     {
-        public const string fDid = "fDid";
-        public const string fDname = "fDname";
-        public const string fDpath = "fDpath";
-        public const string fDpubid = "location";
-        public const string fDpwdhash = "file";
-        public const string fDpwdsalt = "archive";
-        public const string fDtype = "fDtype";
-        public const string fDuname = "fDuname";
-        public const string fScustomattributes = "fScustomattributes";
-        public const string fSpleresult = "fSpleresult";
-        public const string fSpluoperator = "fSpluoperator";
-        public const string fSprefixpl = "fSprefixpl";
-        public const string fSpreprefix = "fSpreprefix";
-        public const string fSpreupdown = "fSpreupdown";
-        public const string fSsearchperitems = "fSsearchperitems";
-        public const string fSsearchresults = "fSsearchresults";
-        public const string fSsearchresultscount = "fSsearchresultscount";
-        public const string fSsearchresultspp = "fSsearchresultspp";
-        public const string fSsufsuffix = "fSsufsuffix";
+        public const string fDid = "Id";
+        public const string fDname = "Number";
+        public const string fDpath = "CorporateName";
+        public const string fDpubid = "LastCompanyNumber";
+        public const string fDpwdhash = "LastUsedNumber";
+        public const string fDpwdsalt = "LastCompanyNumberSizes";
+        public const string fDtype = "AliasUpperCase";
+        public const string fDuname = "LastUsedNumberSizes";
+        public const string fScustomattributes = "UserName";
+        public const string fSpleresult = "UserName";
+        public const string fSpluoperator = "Admin";
+        public const string fSprefixpl = "Credentials";
+        public const string fSpreprefix = "FirstName";
+        public const string fSpreupdown = "LastName";
+        public const string fSsearchperitems = "LastName";
+        public const string fSsearchresults = "Credentials";
+        public const string fSsearchresultscount = "FirstName";
+        public const string fSsearchresultspp = "Admin";
+        public const string fSsufsuffix = "UserPassword";
     }
 }

@@ -8,6 +8,6 @@ namespace Prototype.Business.Model.Common
     public static class SysConstants
     {
         public const string eSave = "eSave";
-        public const string eWorkspace = "eWorkspace";
+        public const string eWorkspace = "Yes";
     }
 }

@@ -28,7 +28,7 @@ namespace Prototype.Business.Model.Entity
         public const string Att_Is_HouseKeeping = "Att_Is_HouseKeeping";
         public const string Att_Is_ReportOnly = "Att_Is_ReportOnly";
         public const string Att_Is_Unique = "Att_Is_Unique";
-        public const string Att_Sequence_Data_XML = "Att_Sequence_Data_XML";
+        public const string Att_Sequence_Data_XML = "SAR_GENERIC_RESPONSE";
         public const string Att_Sequence_Number = "Att_Sequence_Number";
         public const string Att_Source_Doc_Assoc_File = "Att_Source_Doc_Assoc_File";
         public const string Att_Source_Doc_Is_Fork = "Att_Source_Doc_Is_Fork";

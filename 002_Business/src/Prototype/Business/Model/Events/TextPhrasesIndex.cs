@@ -50,12 +50,12 @@ namespace Prototype.Business.Model.Events
         public const string ADMIN_EVENT_DEL_INDICATION = "Delete Exs Indication ";
         public const string ADMIN_EVENT_DEL_PRODUCT = "Delete Exs Package ";
         public const string ADMIN_EVENT_DEL_P_FAMILY = "Delete Existing Product ";
-        public const string ADMIN_EVENT_DEL_USER = "ADMIN_EVENT_DEL_USER";
-        public const string ADMIN_EVENT_DEL_USER_GROUP = "ADMIN_EVENT_DEL_USER_GROUP";
-        public const string ADMIN_EVENT_DLT_BA_GROUP = "ADMIN_EVENT_DLT_BA_GROUP";
+        public const string ADMIN_EVENT_DEL_USER = "gus";
+        public const string ADMIN_EVENT_DEL_USER_GROUP = "gusgd";
+        public const string ADMIN_EVENT_DLT_BA_GROUP = "gbagd";
         public const string ADMIN_EVENT_DLT_REPO = "admrepodelete";
-        public const string ADMIN_EVENT_DLT_ROLE = "ADMIN_EVENT_DLT_ROLE";
-        public const string ADMIN_EVENT_INACTIVATE_USER = "ADMIN_EVENT_INACTIVATE_USER";
+        public const string ADMIN_EVENT_DLT_ROLE = "grls";
+        public const string ADMIN_EVENT_INACTIVATE_USER = "gusi";
         public const string ADMIN_EVENT_DLT_STAGING = "admdepotdelete";
         public const string ATRAIL_EVM_DELETED = "ATRAIL_EVM_DELETED";
     }
