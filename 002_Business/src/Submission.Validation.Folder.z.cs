@@ -178,17 +178,17 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
 		string leafPath = href ?? string.Empty;
 		string parentName = XMLQuery.GetEctdLogicalParentName(leaf);
 		// The expected folder comes from the leaf's logical parent element name.
-		string expectedFolder = GetSubmissionFrame().amd().anj(true, parentName);
+		string expectedFolder = GetSubmissionFrame().GetStructure().GetExpectedFolder(true, parentName);
 		string leafFolder = PathOptions.GetFolderPath(leafPath);
 		bool isValidFolder = false;
 		// A folder is accepted in three cases: it equals the expected folder, the expected folder
-		// lies beneath it, or dz accepts the folder.
+		// lies beneath it, or the structure knows the folder.
 		if (PathOptions.PathEquals(leafFolder, expectedFolder))
 			isValidFolder = true;
 		else if (PathOptions.PathStartsWith(expectedFolder, leafFolder))
 			isValidFolder = true;
 		else
-			isValidFolder = GetSubmissionFrame().amd().dz(leafFolder);
+			isValidFolder = GetSubmissionFrame().GetStructure().IsKnownFolder(leafFolder);
 
 		if (!isValidFolder)
 		{
@@ -241,7 +241,7 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
 
 		// The placeholders are filled only when the ancestor attributes supplied a value.
 		// Otherwise the placeholder text stays in the expected folder and in any message.
-		string expectedFolder = GetSubmissionFrame().amd().dz(false, parentName, isSubstance, isProduct, out fileNamePattern);
+		string expectedFolder = GetSubmissionFrame().GetStructure().GetExpectedFolder(false, parentName, isSubstance, isProduct, out fileNamePattern);
 		if (!TextOption.IsEmpty(substance))
 			expectedFolder = expectedFolder.Replace(ICSecKeywords.SubstancePlaceholder, substance);
 		if (!TextOption.IsEmpty(manufacturer))
@@ -254,7 +254,7 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
 		else if (PathOptions.PathStartsWith(expectedFolder, leafFolder))
 			isValidFolder = true;
 		else
-			isValidFolder = GetSubmissionFrame().amd().dz(leafFolder);
+			isValidFolder = GetSubmissionFrame().GetStructure().IsKnownFolder(leafFolder);
 
 		if (!isValidFolder)
 		{
@@ -282,7 +282,7 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
 		}
 
 		string fileName = Path.GetFileName(leafPath);
-		// fileNamePattern must have been set by dz here. When substance is null, Replace with null
+		// fileNamePattern must have been set by GetExpectedFolder here. When substance is null, Replace with null
 		// removes the placeholder, which leaves a shorter prefix.
 		string patterns = fileNamePattern.Replace(ICSecKeywords.SubstancePlaceholder, substance);
 		// The pattern holds '|'-separated alternatives. Each alternative is reduced to a literal

@@ -36,7 +36,7 @@ internal sealed partial class SubmissionValidator : IXmlNodeHandler
 
         string leafPath = hrefValue ?? string.Empty;
         string parentName = XMLQuery.GetEctdLogicalParentName(leaf);
-        string moduleName = GetSubmissionFrame().amd().anj(true, parentName);
+        string moduleName = GetSubmissionFrame().GetStructure().GetExpectedFolder(true, parentName);
         string folderPath = PathOptions.GetFolderPath(leafPath);
         bool processFolderPath = false;
 
@@ -60,7 +60,7 @@ internal sealed partial class SubmissionValidator : IXmlNodeHandler
             }
             else
             {
-                processFolderPath = GetSubmissionFrame().amd().dz(folderPath);
+                processFolderPath = GetSubmissionFrame().GetStructure().IsKnownFolder(folderPath);
             }
         }
 

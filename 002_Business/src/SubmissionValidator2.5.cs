@@ -116,9 +116,9 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
 		}
 		string referencePath = reference ?? string.Empty;
 		string logicalParentName = XMLQuery.GetEctdLogicalParentName(leaf);
-		string expectedFolder = GetSubmissionFrame().amd().anj(true, logicalParentName);
+		string expectedFolder = GetSubmissionFrame().GetStructure().GetExpectedFolder(true, logicalParentName);
 		// There are three ways to accept the folder: an exact match, the expected folder lying
-		// below the referenced folder, or the folder being accepted by dz.
+		// below the referenced folder, or the folder being accepted by the structure.
 		bool isInExpectedFolder = false;
 		if (PathOptions.PathEquals(PathOptions.GetFolderPath(referencePath), expectedFolder))
 		{
@@ -130,7 +130,7 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
 		}
 		else
 		{
-			isInExpectedFolder = GetSubmissionFrame().amd().dz(PathOptions.GetFolderPath(referencePath));
+			isInExpectedFolder = GetSubmissionFrame().GetStructure().IsKnownFolder(PathOptions.GetFolderPath(referencePath));
 		}
 		if (!isInExpectedFolder)
 		{
@@ -188,7 +188,7 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
 			parentName = FindLogicalParentName(leaf, out firstAttributeValue, out secondAttributeValue);
 			isSecondSpecialSection = true;
 		}
-		expectedFolder = GetSubmissionFrame().amd().dz(false, parentName, isFirstSpecialSection, isSecondSpecialSection, out var fileNamePattern);
+		expectedFolder = GetSubmissionFrame().GetStructure().GetExpectedFolder(false, parentName, isFirstSpecialSection, isSecondSpecialSection, out var fileNamePattern);
 		// Placeholders in the expected folder are replaced with the attribute values collected
 		// above. An empty or null value leaves its placeholder in place.
 		if (!TextOption.IsEmpty(firstAttributeValue))
@@ -211,7 +211,7 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
 		}
 		else
 		{
-			isInExpectedFolder = GetSubmissionFrame().amd().dz(folderPath);
+			isInExpectedFolder = GetSubmissionFrame().GetStructure().IsKnownFolder(folderPath);
 		}
 		if (!isInExpectedFolder)
 		{

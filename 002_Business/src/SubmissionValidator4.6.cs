@@ -95,7 +95,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
 
     /// <summary>
     /// A link is accepted when its folder equals the expected folder, when it is a prefix of the
-    /// expected folder, or when dz accepts it. If all three fail, a second try strips a prefix from
+    /// expected folder, or when the structure knows it. If all three fail, a second try strips a prefix from
     /// the expected folder. Leaves in the skipped module, and leaves with no link, are never
     /// checked.
     /// </summary>
@@ -116,7 +116,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
         }
         string linkText = link ?? string.Empty;
         string parentName = XMLQuery.GetEctdLogicalParentName(leaf);
-        string expectedFolder = _ValidationFrame.amd().anj(true, parentName);
+        string expectedFolder = _ValidationFrame.GetStructure().GetExpectedFolder(true, parentName);
         string folder = PathOptions.GetFolderPath(linkText);
         CBoolean isValid = false;
         CBoolean sameFolder = PathOptions.PathEquals(folder, expectedFolder);
@@ -135,7 +135,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
             }
             else
             {
-                isValid = _ValidationFrame.amd().dz(folder);
+                isValid = _ValidationFrame.GetStructure().IsKnownFolder(folder);
             }
         }
 

@@ -135,14 +135,14 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler {
         string fileRef = xref ?? string.Empty;
 
         string parentName = XMLQuery.GetEctdLogicalParentName(leaf);
-        string parentPath = GetSubmissionFrame().amd().anj(true, parentName);
+        string parentPath = GetSubmissionFrame().GetStructure().GetExpectedFolder(true, parentName);
 
         string folderPath = PathOptions.GetFolderPath(fileRef);
 
         bool b = false;
 
         // The folder is accepted if it equals the parent path, if the parent path starts with it,
-        // or if amd().dz accepts it. Only when all three fail does the fallback below run.
+        // or if the structure knows it. Only when all three fail does the fallback below run.
         if(PathOptions.PathEquals(folderPath, parentPath)) {
             b = true;
         }
@@ -150,7 +150,7 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler {
             b = true;
         }        
         else {
-            b = GetSubmissionFrame().amd().dz(folderPath);
+            b = GetSubmissionFrame().GetStructure().IsKnownFolder(folderPath);
         }
 
         if (!b) {
@@ -592,7 +592,7 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler {
 
         if (att != null) {
 
-            string regionName = ExtractDocumentName(doc) ?? string.Empty;
+            string regionName = ExtractCodeFromXml(doc) ?? string.Empty;
 
             bool rule1 = regionName.EndsWith(StringTable.zd(1595483062));
 
@@ -619,7 +619,7 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler {
         string att = XMLQuery.GetOriginalAttribute(doc.DocumentElement, StringTable.zd(1595437837));
 
         if (att != null) {
-            string regionName = ExtractDocumentName(doc);
+            string regionName = ExtractCodeFromXml(doc);
 
             bool b = !TextOption.IsEmpty(regionName);
             
@@ -649,7 +649,7 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler {
         var model = GetSubmissionFrame();
         XmlDocument doc = model.Submission.docRegion;
 
-        string baseName = ExtractDocumentTitle(doc) ?? string.Empty;
+        string baseName = ExtractReferenceFromXml(doc) ?? string.Empty;
 
         bool rule1 = baseName.EndsWith(StringTable.zd(1595483048));
 
@@ -670,7 +670,7 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler {
         string att = XMLQuery.GetOriginalAttribute(doc.DocumentElement, StringTable.zd(1595437837));
 
         if (att != null) {
-            string baseName = ExtractDocumentTitle(doc);
+            string baseName = ExtractReferenceFromXml(doc);
             
             bool b = !TextOption.IsEmpty(baseName);
             

@@ -257,10 +257,10 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler
             sBaseFolder = this.GetMainFrame().GetSubmissionFrame().Submission.RegionalBackboneFolder;
             XmlDocument vDocRegion = this.GetSubmissionFrame().Submission.docRegion;
             if (bIsPrimary) {
-                sDocumentPath = ExtractDocumentName(vDocRegion) ?? string.Empty;
+                sDocumentPath = ExtractCodeFromXml(vDocRegion) ?? string.Empty;
                 sExpectedFolder = PathOptions.Combine(sExpectedFolder, StringTable.zd(1595438202));
             } else {
-                sDocumentPath = ExtractDocumentTitle(vDocRegion) ?? string.Empty;
+                sDocumentPath = ExtractReferenceFromXml(vDocRegion) ?? string.Empty;
                 sExpectedFolder = PathOptions.Combine(sExpectedFolder, StringTable.zd(1595456955));
             }
         }

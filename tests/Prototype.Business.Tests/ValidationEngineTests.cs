@@ -1,7 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Xml;
+using Prototype.Business.Controller;
+using Prototype.Business.Model;
 using Prototype.Business.Model.Data;
+using Prototype.Business.Model.Transport;
+using Prototype.Business.Val;
 using Prototype.Data;
 using Prototype.Data.SysUser;
 using Xunit;
@@ -42,6 +49,49 @@ namespace Prototype.Business.Tests
             Assert.Contains(StringTable.aip(-20681999) + "=\"False\"", exported);
             Assert.DoesNotContain("Run 1", exported);
             db.CloseConnection();
+        }
+
+        // A gb sequence goes to the gb handler, and the handler's run of a rule over it writes that
+        // rule's findings. The runner's constructor reads its criteria through a hidden XPath that
+        // the string stand-in turns into a number (SequenceRunner: SelectNodes(GetTag(1595413191))),
+        // so the runner is given its frames as its constructor gives them, through its setters.
+        [Fact]
+        public void GbSequenceGoesToItsHandlerWhichReportsFilesNoLeafReferences()
+        {
+            string appFolder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            string seqFolder = Path.Combine(appFolder, "0000");
+            Directory.CreateDirectory(Path.Combine(seqFolder, "m1", "gb"));
+            Directory.CreateDirectory(Path.Combine(seqFolder, "m2"));
+            File.WriteAllText(Path.Combine(seqFolder, "index.xml"),
+                "<ectd xmlns:xlink=\"http://www.w3.org/1999/xlink\" ich-ectd-version=\"3.2\"><m1-administrative-information>" +
+                "<leaf operation=\"new\" xlink:href=\"m1/gb/gb-regional.xml\"/></m1-administrative-information></ectd>");
+            File.WriteAllText(Path.Combine(seqFolder, "m1", "gb", "gb-regional.xml"), "<gb-backbone version=\"1.0\"/>");
+            File.WriteAllText(Path.Combine(seqFolder, "m2", "orphan.pdf"), "%PDF-1.4");
+
+            RequestGenerator generator = new RequestGenerator(PrototypeModules.Validator, PrototypeAction.Special, "ValidateStart");
+            generator.AddItem(Constants.Attributes.ApplicationFolder, appFolder);
+            generator.AddItem(Constants.Attributes.SequenceNumber, "0000");
+            SequenceBasicDbInfo sequenceInfo = new SequenceBasicDbInfo(new RequestReader(generator.GetRequestXML()));
+            sequenceInfo.appRecord.Region = "GB";
+
+            SequenceRunner runner = (SequenceRunner)RuntimeHelpers.GetUninitializedObject(typeof(SequenceRunner));
+            runner.sequenceInfo = sequenceInfo;
+            ValSubmissionFrame frame = new ValSubmissionFrame(sequenceInfo.sequenceFolder);
+            XmlDocument criteria = new XmlDocument();
+            criteria.LoadXml("<criteria xmlns:xlink=\"http://www.w3.org/1999/xlink\" xlink:href=\"m1/gb/gb-regional.xml\"/>");
+            frame.NaviageSectionsLeaves();
+            frame.ReadFileList(criteria);
+            runner.SetSubmissionFrame(frame);
+            runner.SetSettingsFrame(new ValSettingsFrame(frame.Submission));
+
+            IXmlNodeHandler handler = RegionHandlerFactory.CreateRegionalHandler(runner, sequenceInfo);
+            XmlElement rule = criteria.CreateElement("rule");
+            rule.SetAttribute(StringTable.zd(1595425052), StringTable.zd(1595447137));
+            int count = handler.GetNodeIndex(rule);
+
+            Assert.IsType<SubmissionValidator3>(handler);
+            Assert.Equal(rule.ChildNodes.Count, count);
+            Assert.Contains(rule.ChildNodes.Cast<XmlElement>(), m => m.GetAttribute(StringTable.zd(1595464287)).Contains("orphan.pdf"));
         }
     }
 }
