@@ -51,26 +51,21 @@ namespace Prototype.Business.Tests
             db.CloseConnection();
         }
 
-        // A gb sequence goes to the gb handler, and the handler's run of a rule over it writes that
-        // rule's findings. The runner's constructor reads its criteria through a hidden XPath that
-        // the string stand-in turns into a number (SequenceRunner: SelectNodes(GetTag(1595413191))),
-        // so the runner is given its frames as its constructor gives them, through its setters.
-        [Fact]
-        public void GbSequenceGoesToItsHandlerWhichReportsFilesNoLeafReferences()
+        // The runner's constructor reads its criteria through a hidden XPath that the string
+        // stand-in turns into a number (SequenceRunner: SelectNodes(GetTag(1595413191))), so the
+        // runner is given its frames as its constructor gives them, through its setters.
+        private static IXmlNodeHandler HandlerForGbSequence(string seqFolder)
         {
-            string appFolder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-            string seqFolder = Path.Combine(appFolder, "0000");
+            string appFolder = Path.GetDirectoryName(seqFolder);
             Directory.CreateDirectory(Path.Combine(seqFolder, "m1", "gb"));
-            Directory.CreateDirectory(Path.Combine(seqFolder, "m2"));
             File.WriteAllText(Path.Combine(seqFolder, "index.xml"),
                 "<ectd xmlns:xlink=\"http://www.w3.org/1999/xlink\" ich-ectd-version=\"3.2\"><m1-administrative-information>" +
                 "<leaf operation=\"new\" xlink:href=\"m1/gb/gb-regional.xml\"/></m1-administrative-information></ectd>");
             File.WriteAllText(Path.Combine(seqFolder, "m1", "gb", "gb-regional.xml"), "<gb-backbone version=\"1.0\"/>");
-            File.WriteAllText(Path.Combine(seqFolder, "m2", "orphan.pdf"), "%PDF-1.4");
 
             RequestGenerator generator = new RequestGenerator(PrototypeModules.Validator, PrototypeAction.Special, "ValidateStart");
             generator.AddItem(Constants.Attributes.ApplicationFolder, appFolder);
-            generator.AddItem(Constants.Attributes.SequenceNumber, "0000");
+            generator.AddItem(Constants.Attributes.SequenceNumber, Path.GetFileName(seqFolder));
             SequenceBasicDbInfo sequenceInfo = new SequenceBasicDbInfo(new RequestReader(generator.GetRequestXML()));
             sequenceInfo.appRecord.Region = "GB";
 
@@ -83,15 +78,43 @@ namespace Prototype.Business.Tests
             frame.ReadFileList(criteria);
             runner.SetSubmissionFrame(frame);
             runner.SetSettingsFrame(new ValSettingsFrame(frame.Submission));
+            return RegionHandlerFactory.CreateRegionalHandler(runner, sequenceInfo);
+        }
 
-            IXmlNodeHandler handler = RegionHandlerFactory.CreateRegionalHandler(runner, sequenceInfo);
-            XmlElement rule = criteria.CreateElement("rule");
-            rule.SetAttribute(StringTable.zd(1595425052), StringTable.zd(1595447137));
+        private static List<string> RunRule(IXmlNodeHandler handler, int ruleKey)
+        {
+            XmlElement rule = new XmlDocument().CreateElement("rule");
+            rule.SetAttribute(StringTable.zd(1595425052), StringTable.zd(ruleKey));
             int count = handler.GetNodeIndex(rule);
+            Assert.Equal(rule.ChildNodes.Count, count);
+            return rule.ChildNodes.Cast<XmlElement>().Select(m => m.GetAttribute(StringTable.zd(1595464287))).ToList();
+        }
+
+        // A gb sequence goes to the gb handler, whose run of the unreferenced-files rule names a
+        // file no leaf points to.
+        [Fact]
+        public void GbSequenceGoesToItsHandlerWhichReportsFilesNoLeafReferences()
+        {
+            string seqFolder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "0000");
+            Directory.CreateDirectory(Path.Combine(seqFolder, "m2"));
+            File.WriteAllText(Path.Combine(seqFolder, "m2", "orphan.pdf"), "%PDF-1.4");
+            IXmlNodeHandler handler = HandlerForGbSequence(seqFolder);
 
             Assert.IsType<SubmissionValidator3>(handler);
-            Assert.Equal(rule.ChildNodes.Count, count);
-            Assert.Contains(rule.ChildNodes.Cast<XmlElement>(), m => m.GetAttribute(StringTable.zd(1595464287)).Contains("orphan.pdf"));
+            Assert.Contains(RunRule(handler, 1595447137), m => m.Contains("orphan.pdf"));
+        }
+
+        // The checksum file must hold the backbone's MD5 alone: a trailing newline is reported as
+        // a wrong length, a missing file as missing.
+        [Fact]
+        public void GbChecksumFileOfWrongLengthOrMissingIsReported()
+        {
+            string seqFolder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "0000");
+            IXmlNodeHandler missing = HandlerForGbSequence(seqFolder);
+            Assert.Equal(new List<string> { StringTable.zd(1595460668) }, RunRule(missing, 1595447285));
+
+            File.WriteAllText(Path.Combine(seqFolder, StringTable.zd(1595418686)), new string('a', 32) + "\n");
+            Assert.Equal(new List<string> { StringTable.zd(1595460559) + "33" + StringTable.zd(1595460581) }, RunRule(missing, 1595445790));
         }
     }
 }
