@@ -370,7 +370,6 @@ namespace Prototype
                 rg.AddItem("HasMemory", QuaternaryCheck.IsChecked.ToString());
                 rg.AddItem("HasDisk", RangeCheck.IsChecked.ToString());
                 rg.AddItem("HasRAID", ExtraCheck.IsChecked.ToString());
-                rg.AddItem("UseSDF_InMS", "Yes");
 
 
 

@@ -98,7 +98,7 @@ namespace Prototype
             try
             {
                 RequestGenerator request = new RequestGenerator(PrototypeModules.BOT_HUB, PrototypeAction.DELETE, "DELETEBHAPP");
-                request.AddItem("SAAPPID", batchdetails.GetItemId());
+                request.AddItem("ID", batchdetails.GetItemId());
                 ServiceRequestHandler handler = new ServiceRequestHandler();
                 ResponseReader reader = handler.SendRequest(request, true);
                 bool success = reader.IsSuccess;

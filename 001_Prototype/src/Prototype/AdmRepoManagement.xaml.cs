@@ -348,7 +348,7 @@ namespace Prototype
             {
                 RequestGenerator gen = new RequestGenerator(PrototypeModules.Admin, PrototypeAction.REST_ADMIN_REPO_DATA_DELETE, "admrepodelete");
                 // The repository id is sent under the key "RepoName".
-                gen.AddItem("RepoName", selection.GetRepoId());
+                gen.AddItem("ID", selection.GetRepoId());
                 ServiceRequestHandler requestHandler = new ServiceRequestHandler();
                 ResponseReader rspReader = requestHandler.SendRequest(gen, true);
                 if (rspReader.IsSuccess)
@@ -439,7 +439,7 @@ namespace Prototype
                 RequestGenerator gen = new RequestGenerator(PrototypeModules.Admin, PrototypeAction.REST_ADMIN_REPO_DATA_DELETE, "admdepotdelete");
                 // The staging item id is sent under "RepoName", the same key the repository delete
                 // uses.
-                gen.AddItem("RepoName", selection.GetItemId());
+                gen.AddItem("ID", selection.GetItemId());
                 ServiceRequestHandler requestHandler = new ServiceRequestHandler();
                 ResponseReader rspReader = requestHandler.SendRequest(gen, true);
                 if (rspReader.IsSuccess)

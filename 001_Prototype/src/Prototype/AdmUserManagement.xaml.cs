@@ -371,7 +371,7 @@ namespace Prototype
             try
             {
                 RequestGenerator _reqResponse = new RequestGenerator(PrototypeModules._CommonDataServices, PrototypeAction._Delete, CD.gbagd);
-                _reqResponse.AddItem(CD.gusg_GroupID, _SBAGroup.GetSectionId());
+                _reqResponse.AddItem(CD.gusg_Key, _SBAGroup.GetSectionId());
                 ServiceRequestHandler _transDet = new ServiceRequestHandler();
                 ResponseReader _reqData = _transDet.SendRequest(_reqResponse, true);
                 if (_reqData.IsSuccess == true)

@@ -74,12 +74,12 @@ namespace Prototype
             DateFormatter utilCase = new DateFormatter();
 
             RequestGenerator generator = new RequestGenerator(PrototypeModules.SECURITY_SETTINGS, PrototypeAction.GET, "GET_AUDIT_TRAIL");
-            generator.AddItem("FROM", utilCase.FormatFromDate(fromDatePicker.SelectedDate.Value));
+            generator.AddItem("fromDate", utilCase.FormatFromDate(fromDatePicker.SelectedDate.Value));
             // The To date goes through the end-of-day conversion and From through the start-of-day
             // one, so a single-day range covers that whole day.
-            generator.AddItem("TO", utilCase.FormatToDate(toDatePicker.SelectedDate.Value));
+            generator.AddItem("toDate", utilCase.FormatToDate(toDatePicker.SelectedDate.Value));
             // An empty employee box is sent as an empty code rather than left out.
-            generator.AddItem("EMP_CODE", searchComboBox.Text.Trim());
+            generator.AddItem("userName", searchComboBox.Text.Trim());
             
             ServiceRequestHandler transportClient = new ServiceRequestHandler();
             ResponseReader response = transportClient.SendRequest(generator, true);

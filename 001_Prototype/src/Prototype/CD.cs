@@ -23,7 +23,7 @@ namespace Prototype
         public const string gusg_KeyList = "gusg_KeyList";
         public const string gusg_DataCR1 = "gusg_DataCR1";
         public const string gusg_GroupID = "gusg_GroupID";
-        public const string gusg_Key = "gusg_Key";
+        public const string gusg_Key = "ID";
         public const string gssm_SessionID = "gssm_SessionID";
         public const string gssm_UserName = "gssm_UserName";
         public const string gssm_ComputerName = "gssm_ComputerName";
