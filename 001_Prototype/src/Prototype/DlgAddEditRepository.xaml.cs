@@ -83,7 +83,7 @@ namespace Prototype
 
         private RequestGenerator BuildRequest()
         {
-            RequestGenerator response = new RequestGenerator(PrototypeModules.ADM, PrototypeAction.SAVE, ConstantValue.MODULE_NAME_REPOSITORY);
+            RequestGenerator response = new RequestGenerator(PrototypeModules.ADMINISTRATOR, PrototypeAction.POST, ConstantValue.MODULE_NAME_REPOSITORY);
 
             if (this.editedRepository == null)
             {
