@@ -180,14 +180,14 @@ namespace Prototype.Data.SysUser
 			{
 				DSStaging dsStaging = results[i];
 				XmlNode row = xmldoc.CreateElement("row");
-				XMLQuery.SetAttribute( row, "stage_id", dsStaging.StageID );
-				XMLQuery.SetAttribute( row, "stage_name", dsStaging.StageName );
-				XMLQuery.SetAttribute( row, "stage_path", dsStaging.StagePath );
-				XMLQuery.SetAttribute( row, "stage_type", dsStaging.StageType );
-				XMLQuery.SetAttribute( row, "auth_mode", dsStaging.AuthMode );
+				XMLQuery.SetAttribute( row, "Id", dsStaging.StageID );
+				XMLQuery.SetAttribute( row, "StagingName", dsStaging.StageName );
+				XMLQuery.SetAttribute( row, "Path", dsStaging.StagePath );
+				XMLQuery.SetAttribute( row, "FileGroupId", dsStaging.StageType );
+				XMLQuery.SetAttribute( row, "Action", dsStaging.AuthMode );
 				// Written with Boolean.ToString, so the export holds True or False rather than the
 				// stored text form.
-				XMLQuery.SetAttribute( row, "active", dsStaging.IsActive.ToString() );
+				XMLQuery.SetAttribute( row, "IsActive", dsStaging.IsActive.ToString() );
 				xmldoc.DocumentElement.AppendChild(row);
 			}
 

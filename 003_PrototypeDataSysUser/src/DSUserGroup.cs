@@ -91,10 +91,10 @@ namespace Prototype.Data.SysUser
             parameters.Add(new DatabaseParameter("groupID", groupID));
             parameters.Add(new DatabaseParameter("groupName", groupName));
             parameters.Add(new DatabaseParameter("description", Description));
-            parameters.Add(new DatabaseParameter("createdTS", dateTimeNow, DatabaseParamType.DB_PARAM_DATETIME));
             parameters.Add(new DatabaseParameter("createdBy", createdUser));
-            parameters.Add(new DatabaseParameter("modifiedTS", dateTimeNow, DatabaseParamType.DB_PARAM_DATETIME));
+            parameters.Add(new DatabaseParameter("createdTS", dateTimeNow, DatabaseParamType.DB_PARAM_DATETIME));
             parameters.Add(new DatabaseParameter("modifiedBy", createdUser));
+            parameters.Add(new DatabaseParameter("modifiedTS", dateTimeNow, DatabaseParamType.DB_PARAM_DATETIME));
 
             int recordEffected = m_DatabaseImpl.Execute(sqlCommand, parameters);
             return recordEffected;

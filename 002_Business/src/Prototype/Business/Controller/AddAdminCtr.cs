@@ -48,11 +48,263 @@ namespace Prototype.Business.Controller
             {
                 this.UpdateApplication(request);
             }
+            else if (TextOption.TextEquals(eventName, "Role"))
+            {
+                this.SaveRole(request);
+            }
+            else if (TextOption.TextEquals(eventName, "Staging"))
+            {
+                this.SaveStaging(request);
+            }
+            else if (TextOption.TextEquals(eventName, "Repository"))
+            {
+                this.SaveRepository(request);
+            }
+            else if (TextOption.TextEquals(eventName, "ModifyGroup"))
+            {
+                this.SaveUserGroup(request);
+            }
+            else if (TextOption.TextEquals(eventName, "Registro de Usuarios"))
+            {
+                this.SaveUser(request);
+            }
+            else if (TextOption.TextEquals(eventName, request.session.SessionID))
+            {
+                // DlgAddEditBAGroups names its request after the session it is sent in.
+                this.SaveBAGroup(request);
+            }
+            else if (TextOption.IsEmpty(eventName))
+            {
+                // DlgBulkUser's create request names no event.
+                this.AddUserList(request);
+            }
             else
             {
                 // To prompt to user that the requested operation cannot be completed
                 throw new Exception("Event not supported");
             }
+        }
+
+        /// <summary>
+        /// Runs the work in one transaction of the data store and answers the records it affected.
+        /// </summary>
+        private void Save(RequestReader request, Func<int> work)
+        {
+            int rdx = 0;
+            try
+            {
+                request.DatastoreDB.StartTransaction();
+                rdx = work();
+                request.DatastoreDB.CommitTransaction();
+            }
+            catch (Exception)
+            {
+                request.DatastoreDB.RollbackTransaction();
+                throw;
+            }
+            request.Response.SetRecordsAffected(rdx);
+            request.Response.SetStatusAsSuccess(string.Empty);
+        }
+
+        /// <summary>
+        /// The id a dialog sends, or for an add a new one, written back under the same key.
+        /// </summary>
+        private string GetRecordID(RequestReader request, string idKey, bool isAdd)
+        {
+            if (!isAdd)
+            {
+                return request.GetAttributeValue(idKey);
+            }
+            string id = TextOption.Get34BitGUID();
+            // The response holds the request's properties under their lower-case names.
+            request.Response.ReplaceProperty(idKey.ToLower(), id);
+            return id;
+        }
+
+        /// <summary>
+        /// DlgAddEditRole: adds or edits a role.
+        /// </summary>
+        private void SaveRole(RequestReader request)
+        {
+            bool isAdd = TextOption.TextEquals(request.GetAttributeValue("action"), "add");
+            string roleID = GetRecordID(request, "role_uid", isAdd);
+            string roleName = request.GetAttributeValue("role_name");
+            string baGroupID = request.GetAttributeValue("role_code");
+            bool isAdmin = bool.Parse(request.GetAttributeValue("role_admin"));
+            string val = request.GetAttributeValue("mod_val");
+            string pub = request.GetAttributeValue("mod_pub");
+            string view = request.GetAttributeValue("mod_view");
+            string tools = request.GetAttributeValue("mod_tool");
+            DSRole dsRole = new DSRole(request.DatastoreDB);
+            Save(request, () => isAdd
+                ? dsRole.InsertRecord(roleID, roleName, baGroupID, isAdmin, val, pub, view, tools, request.session.UserName)
+                : dsRole.EditRecord(roleID, roleName, baGroupID, isAdmin, val, pub, view, tools, request.session.UserName));
+        }
+
+        /// <summary>
+        /// DlgAddEditStagingArea: adds or edits a staging area. The store keeps no cloud keys.
+        /// </summary>
+        private void SaveStaging(RequestReader request)
+        {
+            bool isAdd = TextOption.TextEquals(request.GetAttributeValue("action"), "add");
+            string stageID = GetRecordID(request, "staging_uid", isAdd);
+            string stageName = request.GetAttributeValue("staging_name");
+            string stagePath = request.GetAttributeValue("path");
+            string stageType = request.GetAttributeValue("type");
+            bool isActive = bool.Parse(request.GetAttributeValue("active"));
+            DSStaging dsStaging = new DSStaging(request.DatastoreDB);
+            Save(request, () => isAdd
+                ? dsStaging.InsertRecord(stageID, stageName, stagePath, isActive, stageType, string.Empty, request.session.UserName)
+                : dsStaging.EditRecord(stageID, stageName, stagePath, isActive, stageType, string.Empty, request.session.UserName));
+        }
+
+        /// <summary>
+        /// DlgAddEditRepository: adds or edits a repository.
+        /// </summary>
+        private void SaveRepository(RequestReader request)
+        {
+            bool isAdd = TextOption.TextEquals(request.GetAttributeValue("AddEdit"), "Add");
+            string repoID = GetRecordID(request, "RepoID", isAdd);
+            string repoName = request.GetAttributeValue("RepoName");
+            string repoPath = request.GetAttributeValue("Path");
+            bool isActive = bool.Parse(request.GetAttributeValue("IsActive"));
+            DSRepository dsRepository = new DSRepository(request.DatastoreDB);
+            Save(request, () => isAdd
+                ? dsRepository.InsertRecord(repoID, repoName, repoPath, isActive, request.session.UserName)
+                : dsRepository.EditRecord(repoID, repoName, repoPath, isActive, request.session.UserName));
+        }
+
+        /// <summary>
+        /// DlgAddEditUserGroup: adds (flag 0) or edits a user group and sets its members.
+        /// </summary>
+        private void SaveUserGroup(RequestReader request)
+        {
+            bool isAdd = TextOption.TextEquals(request.GetAttributeValue("flag"), "0");
+            string groupID = GetRecordID(request, "grpId", isAdd);
+            string groupName = request.GetAttributeValue("grpName");
+            string description = request.GetAttributeValue("grpDesc");
+            int count = int.Parse(request.GetAttributeValue("resourceCount"));
+            DSUserGroup dsUserGroup = new DSUserGroup(request.DatastoreDB);
+            DSUserGroupMembers dsMembers = new DSUserGroupMembers(request.DatastoreDB);
+            Save(request, () =>
+            {
+                int rdx = isAdd
+                    ? dsUserGroup.InsertRecord(groupID, groupName, description, request.session.UserName)
+                    : dsUserGroup.EditRecord(groupID, groupName, description, request.session.UserName);
+                if (!isAdd)
+                {
+                    dsMembers.DeleteByGroupID(groupID);
+                }
+                for (int i = 0; i < count; i++)
+                {
+                    dsMembers.InsertRecord(groupID, request.GetAttributeValue("resource" + i.ToString()), request.session.UserName);
+                }
+                return rdx;
+            });
+        }
+
+        /// <summary>
+        /// DlgAddEditBAGroups: adds or edits a business access group with its sections.
+        /// </summary>
+        private void SaveBAGroup(RequestReader request)
+        {
+            bool isAdd = TextOption.TextEquals(request.GetAttributeValue("Key"), "Add");
+            string groupID = GetRecordID(request, "Operation", isAdd);
+            string groupName = request.GetAttributeValue("GroupName");
+            string description = request.GetAttributeValue("Text");
+            string sections = request.GetAttributeValue("SupplyChainGroupId");
+            DSBAGroup dsBAGroup = new DSBAGroup(request.DatastoreDB);
+            Save(request, () => isAdd
+                ? dsBAGroup.InsertRecord(groupID, groupName, sections, description, request.session.UserName)
+                : dsBAGroup.EditRecord(groupID, groupName, sections, description, request.session.UserName));
+        }
+
+        /// <summary>
+        /// DlgAddEditUser: adds or edits a user and sets the groups the user belongs to. The
+        /// dialog sends no password; a new user is stored without one.
+        /// </summary>
+        private void SaveUser(RequestReader request)
+        {
+            bool isAdd = TextOption.TextEquals(request.GetAttributeValue("AbdH1W6Fk6AhRqW5"), "ARZAEwEYD9Uf3_y8");
+            string userID = isAdd ? TextOption.Get34BitGUID() : request.GetAttributeValue("EvX1Hq2W8XOWwWKY");
+            if (isAdd)
+            {
+                // The dialog reads a new user's id back under the add/edit key.
+                request.Response.ReplaceProperty("abdh1w6fk6ahrqw5", userID);
+            }
+            string userName = request.GetAttributeValue("EvX1Hq2W8XOWwWKz");
+            string firstName = request.GetAttributeValue("EvX1Hq2W8XOWwWKh");
+            string lastName = request.GetAttributeValue("EvX1Hq2W8XOWwWKK");
+            string title = request.GetAttributeValue("EvX1Hq2W8XOWwWMf");
+            string comments = request.GetAttributeValue("EvX1Hq2W8XOWw6Ea");
+            string phone = request.GetAttributeValue("EvX1Hq2W8XOWr6Qy");
+            string department = request.GetAttributeValue("EvX1Hq2W8XOWr2Nj");
+            string email = request.GetAttributeValue("EvX1Hq2W8XOWr6QF");
+            string roleID = request.GetAttributeValue("Co1EH93lc7IcyhzZ");
+            bool isActive = bool.Parse(request.GetAttributeValue("EvX1Hq2W8XOSwWsR"));
+            bool isView = bool.Parse(request.GetAttributeValue("EvX1Hq2W8XOSwWuH"));
+            bool isVal = bool.Parse(request.GetAttributeValue("EvX1Hq2W8XOSwWtX"));
+            bool isPub = bool.Parse(request.GetAttributeValue("EvX1Hq2W8XOSwWtw"));
+            int count = int.Parse(request.GetAttributeValue("EvX1Hq2W8XOWwWK2"));
+            DSUser dsUser = new DSUser(request.DatastoreDB);
+            DSUserGroupMembers dsMembers = new DSUserGroupMembers(request.DatastoreDB);
+            Save(request, () =>
+            {
+                int rdx = isAdd
+                    ? dsUser.InsertRecord(userID, userName, string.Empty, firstName, lastName, email, phone, department, title, comments,
+                        isActive, roleID, isPub, isVal, isView, request.session.UserName)
+                    : dsUser.EditRecord(userID, userName, firstName, lastName, email, phone, department, title, comments,
+                        isActive, roleID, isPub, isVal, isView, request.session.UserName);
+                if (!isAdd)
+                {
+                    dsMembers.DeleteByUserID(userID);
+                }
+                for (int i = 0; i < count; i++)
+                {
+                    dsMembers.InsertRecord(request.GetAttributeValue("EvX1Hq2W8XOWw6Eb" + i.ToString()), userID, request.session.UserName);
+                }
+                return rdx;
+            });
+        }
+
+        /// <summary>
+        /// DlgBulkUser: adds each user of the list on its own, the password stored as sign-in
+        /// compares it; "status-n" answers "success" or why the user was not added.
+        /// </summary>
+        private void AddUserList(RequestReader request)
+        {
+            int recordCount = TextOption.GetIntFromText(request.GetAttributeValue("recordCount"));
+            int successCount = 0;
+            DSUser dsUser = new DSUser(request.DatastoreDB);
+            for (int i = 0; i < recordCount; i++)
+            {
+                string suffix = "-" + i.ToString();
+                string status = "success";
+                try
+                {
+                    request.DatastoreDB.StartTransaction();
+                    dsUser.InsertRecord(TextOption.Get34BitGUID(), request.GetAttributeValue("userName" + suffix),
+                        new TextCryptoHelper().ComputeChecksum(request.GetAttributeValue("password" + suffix)),
+                        request.GetAttributeValue("firstName" + suffix), request.GetAttributeValue("lastName" + suffix),
+                        request.GetAttributeValue("email" + suffix), request.GetAttributeValue("phone" + suffix),
+                        request.GetAttributeValue("department" + suffix), request.GetAttributeValue("title" + suffix),
+                        request.GetAttributeValue("comments" + suffix), bool.Parse(request.GetAttributeValue("active" + suffix)),
+                        request.GetAttributeValue("name" + suffix), bool.Parse(request.GetAttributeValue("isDesigner" + suffix)),
+                        bool.Parse(request.GetAttributeValue("isEmployee" + suffix)), bool.Parse(request.GetAttributeValue("isPreview" + suffix)),
+                        request.session.UserName);
+                    request.DatastoreDB.CommitTransaction();
+                    successCount++;
+                }
+                catch (Exception ex)
+                {
+                    request.DatastoreDB.RollbackTransaction();
+                    status = ex.Message;
+                }
+                request.Response.SetProperty("status" + suffix, status);
+            }
+            // The dialog reads the count back as "RecordCount", which the request already carries.
+            request.Response.SetRecordsAffected(successCount);
+            request.Response.SetStatusAsSuccess(string.Empty);
         }
 
         /// <summary>

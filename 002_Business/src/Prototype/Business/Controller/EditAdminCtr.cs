@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Prototype.Business.Model.Transport;
 using Prototype.Data.SysUser;
 using Prototype.Business.Model.Lib;
@@ -7,10 +8,59 @@ using Prototype.Business.Model.Events;
 namespace Prototype.Business.Controller
 {
     /// <summary>
-    /// Handles the administrative update events (Admin/Update): setting a user account inactive.
+    /// Handles the administrative update events (Admin/Update): setting a user account inactive,
+    /// saving the general system settings.
     /// </summary>
     public class EditAdminCtr : IRequestProcessor
     {
+        /// <summary>The general system settings AdmGenSettings reads and saves, kept in one category of Sys_PROP.</summary>
+        private const string GEN_SYS_SETTINGS = "GenSysSettings";
+        private static readonly string[] GenSysSettingNames = { "HasPC", "HasOS", "HasDriver", "HasMemory", "HasDisk", "HasRAID",
+            "UseSDF_InMS", "PCPollingTimeInMinute", "OSDiskVolumeFullAlert", "OSTemperatureAlert", "RAIDPollingTimeInHour",
+            "IOTAvailabilityPollingTimeInHour", "IOTAvailabilityFailureCount", "LoggingTimeInHour", "TimeZone", "TimeZoneLog", "DataFormat" };
+
+        /// <summary>
+        /// The saved general settings as the property XML AdmGenSettings reads under "FilePath".
+        /// </summary>
+        public static void SetGenSysSettings(RequestReader request)
+        {
+            XMLPropertyWriter properties = new XMLPropertyWriter();
+            List<DSSettings> settings = new DSSettings(request.DatastoreDB).LoadAllSettings();
+            for (int i = 0; i < settings.Count; i++)
+            {
+                if (TextOption.TextEquals(settings[i].Category, GEN_SYS_SETTINGS))
+                {
+                    properties.AddProperty(settings[i].PropName, settings[i].PropValue);
+                }
+            }
+            request.Response.SetProperty("FilePath", properties.GetXMLString());
+        }
+
+        /// <summary>
+        /// Replaces the general settings with those sent and answers them as read back.
+        /// </summary>
+        private void SaveGenSysSettings(RequestReader request)
+        {
+            DSSettings dss = new DSSettings(request.DatastoreDB);
+            try
+            {
+                request.DatastoreDB.StartTransaction();
+                dss.DeleteCatogoryEntries(GEN_SYS_SETTINGS);
+                for (int i = 0; i < GenSysSettingNames.Length; i++)
+                {
+                    dss.InsertRecord(GenSysSettingNames[i], request.GetAttributeValue(GenSysSettingNames[i]), GEN_SYS_SETTINGS, request.session.UserName);
+                }
+                request.DatastoreDB.CommitTransaction();
+            }
+            catch (Exception)
+            {
+                request.DatastoreDB.RollbackTransaction();
+                throw;
+            }
+            SetGenSysSettings(request);
+            request.Response.SetStatusAsSuccess(string.Empty);
+        }
+
         public void ProcessRequest(RequestReader request)
         {
             string eName = request.eventName;
@@ -18,6 +68,11 @@ namespace Prototype.Business.Controller
             if (TextOption.TextEquals(eName, TextPhrasesIndex.ADMIN_EVENT_INACTIVATE_USER))
             {
                 InactivateUser(request);
+                return;
+            }
+            if (TextOption.TextEquals(eName, "SaveGenSysSettingsInXML"))
+            {
+                SaveGenSysSettings(request);
                 return;
             }
 

@@ -159,6 +159,11 @@ namespace Prototype.Business.Controller
                 request.Response.SetProperty(DatastoreSessionSettings.RESP_NODE_ECTD_REGION, ectdRegionResponse);
                 request.Response.SetStatusAsSuccess(applicationResponse);
             }
+            else if (TextOption.TextEquals(request.eventName, "ReadGenSysSettingsInXML10"))
+            {
+                EditAdminCtr.SetGenSysSettings(request);
+                request.Response.SetStatusAsSuccess(string.Empty);
+            }
             else
             {
                 if (!TextOption.TextEquals(request.eventName, DatastoreSessionSettings.PASSWORD_POLICY))

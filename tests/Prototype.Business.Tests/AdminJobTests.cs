@@ -1,0 +1,227 @@
+using System;
+using System.IO;
+using System.Xml;
+using Prototype.Business.Config;
+using Prototype.Business.Controller;
+using Prototype.Business.Model.Config;
+using Prototype.Business.Model.Data;
+using Prototype.Business.Model.Lib;
+using Prototype.Business.Model.Transport;
+using Prototype.Data;
+using Prototype.Data.SysAdmin;
+using Prototype.Data.SysUser;
+using Xunit;
+
+namespace Prototype.Business.Tests
+{
+    // The administration windows' requests, built as each window builds them and run as
+    // ServiceRequestHandler's desktop path runs them: RequestProcessor over a RequestReader.
+    public class AdminJobTests
+    {
+        private static IDatabase Open(string file)
+        {
+            IDatabase db = DatabaseFactory.GetDatabaseInstance(null, DatabaseProvider.MicrosoftAccess, DatabaseFactory.GetMSAccessConnectionURL(file));
+            db.OpenConnection();
+            return db;
+        }
+
+        // The state SpecialConfigCtr.UserSignIn leaves: a data store registered in db.mdb, the
+        // user in it, an open activity for the session.
+        private static IDatabase SignIn()
+        {
+            string built = Path.Combine(AppContext.BaseDirectory, "Data");
+            string root = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            string store = Path.Combine(root, "Store");
+            Directory.CreateDirectory(Path.Combine(root, "Data"));
+            Directory.CreateDirectory(Path.Combine(store, "Data"));
+            File.Copy(Path.Combine(built, "db.mdb"), Path.Combine(root, "Data", "db.mdb"));
+            File.Copy(Path.Combine(built, "CommonData"), Path.Combine(store, "Data", "CommonData"));
+            File.Copy(Path.Combine(built, "CommonDoc"), Path.Combine(store, "Data", "CommonDoc"));
+            ConfigUtil.DataFolder = Path.Combine(root, "Data");
+            ConfigUtil.bIsServer = false; // as MainWindow starts the desktop client
+
+            IDatabase common = Open(ConfigUtil.GetDBCommonDatabase());
+            new SysDatastore(common).InsertRecord("DS1", "Store", store, string.Empty, string.Empty, "admin", null, null, null, null);
+            common.CloseConnection();
+            IDatabase ds = Open(Path.Combine(store, "Data", "CommonData"));
+            new DSUser(ds).InsertRecord("U1", "admin", "pw", "Ada", "Min", "a@x.org", "1", "IT", "Ms", "", true, "R1", true, true, true, "admin");
+            ActiveSession.Instance.Session = new UserSessionInfo("DS1", "U1", "admin", "M1", "ACT1", string.Empty, false, string.Empty);
+            return ds;
+        }
+
+        private static readonly string[] Modules = { "Admin", "Config", "General", "Publisher", "Validator", "Viewer" };
+        private static readonly string[] Actions = { "Add", "Edit", "Read", "Process", "Delete", "Special" };
+
+        // ServiceRequestHandler's desktop path up to RequestProcessor's dispatch: the reader over the
+        // request XML, the databases opened as OpenDBConnections opens them, the controller its
+        // Execute*ModuleCommands picks for module and action. Its Authenticate is left out: the
+        // session record it reads (DSUserActivity.Load) is SQL that Access rejects, kept as given.
+        private static ResponseReader Send(RequestGenerator request)
+        {
+            RequestReader reader = new RequestReader(request.GetRequestXML());
+            reader.CommonDB = Open(ConfigUtil.GetDBCommonDatabase());
+            reader.DatastoreDB = BasicConfig.GetDatastoreDB(reader);
+            string name = "Prototype.Business.Controller." + Actions[(int)reader.action] + Modules[(int)reader.module] + "Ctr";
+            IRequestProcessor controller = (IRequestProcessor)Activator.CreateInstance(typeof(RequestProcessor).Assembly.GetType(name));
+            try
+            {
+                controller.ProcessRequest(reader);
+            }
+            catch (Exception ex)
+            {
+                reader.Response.SetStatusAsFailure("999", ex.Message, ex.ToString());
+            }
+            finally
+            {
+                reader.CloseDBConnections();
+            }
+            return new ResponseReader(reader.Response.GetResponseXML());
+        }
+
+        private static XmlNodeList Rows(string xml)
+        {
+            XmlDocument doc = new XmlDocument();
+            doc.LoadXml(xml);
+            return doc.DocumentElement.ChildNodes;
+        }
+
+        private static RequestGenerator Request(PrototypeModules module, PrototypeAction action, string eventName, params string[] items)
+        {
+            RequestGenerator request = new RequestGenerator(module, action, eventName);
+            for (int i = 0; i < items.Length; i += 2)
+            {
+                request.AddItem(items[i], items[i + 1]);
+            }
+            return request;
+        }
+
+        [Fact]
+        public void UsersAreAddedAndInactivated()
+        {
+            SignIn();
+            // DlgAddEditUser, a new user in no group.
+            ResponseReader added = Send(Request(PrototypeModules.Administration, PrototypeAction.ManageUser, "Registro de Usuarios",
+                "EvX1Hq2W8XOWwWKY", "", "AbdH1W6Fk6AhRqW5", "ARZAEwEYD9Uf3_y8", "EvX1Hq2W8XOWwWKz", "jdoe", "EvX1Hq2W8XOWwWKh", "Jane",
+                "EvX1Hq2W8XOWwWKK", "Doe", "EvX1Hq2W8XOWwWMf", "Dr", "EvX1Hq2W8XOWw6Ea", "", "EvX1Hq2W8XOWr6Qy", "1", "EvX1Hq2W8XOWr2Nj", "QA",
+                "EvX1Hq2W8XOWr6QF", "j@x.org", "Co1EH93lc7IcyhzZ", "R1", "EvX1Hq2W8XOSwWsR", "True", "EvX1Hq2W8XOSwWuH", "True",
+                "EvX1Hq2W8XOSwWtX", "False", "EvX1Hq2W8XOSwWtw", "True", "EvX1Hq2W8XOWwWK2", "0"));
+            Assert.True(added.IsSuccess, added.ErrorMessage);
+            Assert.Equal(1, added.RecordsAffected);
+            string userID = added.GetAttributeValue("AbdH1W6Fk6AhRqW5");
+            Assert.Equal("jdoe", added.GetAttributeValue("EvX1Hq2W8XOWwWKz"));
+
+            // AdmUserManagement's inactivation. (Its list and delete reach DSUserGroupMembers,
+            // whose table name proto_prod.prototype_tbl_sys_user_map is SQL Access rejects.)
+            ResponseReader inactivated = Send(Request(PrototypeModules._CommonDataServices, PrototypeAction._Update, "gusi", "ID", userID));
+            Assert.Equal(1, inactivated.RecordsAffected);
+        }
+
+        [Fact]
+        public void RolesAndGroupsAreAddedAndDeleted()
+        {
+            SignIn();
+            // DlgAddEditBAGroups names its request after the session.
+            ResponseReader group = Send(Request(PrototypeModules.Admin, PrototypeAction.SetSupplyChainPartnersGroup, "ACT1",
+                "Operation", "", "Key", "Add", "GroupName", "EU", "Text", "Europe", "SupplyChainGroupId", "|S1|"));
+            Assert.True(group.IsSuccess, group.ErrorMessage);
+            string groupID = group.GetAttributeValue("Operation");
+            Assert.False(string.IsNullOrEmpty(groupID));
+
+            ResponseReader role = Send(Request(PrototypeModules.ADMINISTRATOR, PrototypeAction.POST, "Role", "role_uid", "", "action", "add",
+                "role_name", "Reviewer", "role_admin", "False", "role_code", groupID, "mod_pub", "<NULL>", "mod_tool", "<NULL>", "mod_val", "<NULL>", "mod_view", "<NULL>"));
+            Assert.Equal(1, role.RecordsAffected);
+            Assert.False(bool.Parse(role.GetAttributeValue("role_admin")));
+
+            ResponseReader userGroup = Send(Request(PrototypeModules.SECURITY, PrototypeAction.ADD, "ModifyGroup",
+                "grpId", "", "flag", "0", "grpName", "Team", "grpDesc", "QA team", "resourceCount", "0"));
+            Assert.Equal(1, userGroup.RecordsAffected);
+
+            // AdmUserManagement's deletes: the role first, then the group it no longer holds.
+            Assert.Equal(1, Send(Request(PrototypeModules._CommonDataServices, PrototypeAction._Delete, "grls", "ID", role.GetAttributeValue("role_uid"))).RecordsAffected);
+            Assert.Equal(1, Send(Request(PrototypeModules._CommonDataServices, PrototypeAction._Delete, "gbagd", "ID", groupID)).RecordsAffected);
+            Assert.Equal(1, Send(Request(PrototypeModules._CommonDataServices, PrototypeAction._Delete, "gusgd", "ID", userGroup.GetAttributeValue("grpId"))).RecordsAffected);
+        }
+
+        [Fact]
+        public void FirewallSavesShowInTheAuditTrailAndItsDetail()
+        {
+            SignIn();
+            ResponseReader saved = Send(Request(PrototypeModules.Adm_Client, PrototypeAction.Adm_Client_Firewall_Setting, "CMD_Firewall_Setting_001",
+                "P_Firewall_Setting_000", "False", "P_Firewall_Setting_001", "1", "P_Firewall_Setting_002", "0", "P_Firewall_Setting_IPIn0", "10.0.0.1"));
+            ResponseReader read = Send(Request(PrototypeModules.Adm_Client, PrototypeAction.Adm_Client_Firewall_Setting, "CMD_Firewall_Setting_000"));
+            Assert.True(saved.IsSuccess, saved.ErrorMessage);
+            XMLPropertyReader settings = new XMLPropertyReader(read.Response);
+            Assert.False(bool.Parse(settings.GetProperty("P_Firewall_Setting_000")));
+            Assert.Equal("10.0.0.1", settings.GetProperty("P_Firewall_Setting_IPIn0"));
+
+            // AuditTrail: today's events, then the selected one's detail.
+            string day = DateTime.Now.ToString("dd-MM-yyyy");
+            ResponseReader trail = Send(Request(PrototypeModules.SECURITY_SETTINGS, PrototypeAction.GET, "GET_AUDIT_TRAIL",
+                "fromDate", day + " 00:00:00", "toDate", day + " 23:59:59", "userName", ""));
+            Assert.True(trail.IsSuccess, trail.ErrorMessage);
+            XmlNode entry = Rows(trail.Response)[0];
+            Assert.Equal("admin", XMLQuery.GetAttribute(entry, DatastoreSessionSettings.RESP_ATTR_EVT_STATUS_USER_NAME));
+            ResponseReader detail = Send(Request(PrototypeModules.SECURITY_SETTINGS, PrototypeAction.GET, "GET_PUNCH",
+                "PUNCH", XMLQuery.GetAttribute(entry, DatastoreSessionSettings.RESP_ATTR_EVENT_ID)));
+            Assert.Contains("10.0.0.1", detail.Response);
+
+            // AdmSecurityLogs over the same days.
+            ResponseReader log = Send(Request(PrototypeModules.Admin, PrototypeAction.REST_ADMIN_REPO_DATA_GET, "admseclogget",
+                "fromDate", day + " 00:00:00", "toDate", day + " 23:59:59", "userName", ""));
+            Assert.True(log.IsSuccess, log.ErrorMessage);
+        }
+
+        [Fact]
+        public void GeneralSettingsAreRead()
+        {
+            SignIn();
+            ResponseReader read = Send(Request(PrototypeModules.AdmGenSettings, PrototypeAction.ReadGenSysSettingsInXML, "ReadGenSysSettingsInXML10"));
+            Assert.True(read.IsSuccess, read.ErrorMessage);
+            Assert.False(new XMLPropertyReader(read.GetAttributeValue("FilePath")).ContainsKey("TimeZone"));
+        }
+
+        [Fact]
+        public void RepositoriesAndStagingAreasAreAddedAndListed()
+        {
+            SignIn();
+            ResponseReader repo = Send(Request(PrototypeModules.ADMINISTRATOR, PrototypeAction.POST, "Repository",
+                "RepoID", "", "AddEdit", "Add", "RepoName", "Main", "Path", "/data/main", "IsActive", "True"));
+            Assert.Equal(1, repo.RecordsAffected);
+            ResponseReader stage = Send(Request(PrototypeModules.ADMINISTRATOR, PrototypeAction.POST, "Staging",
+                "staging_uid", "", "action", "add", "staging_name", "Drop", "path", "/data/drop", "type", "local", "active", "True"));
+            Assert.Equal(1, stage.RecordsAffected);
+
+            // AdmRepoManagement's list: repositories in Response, staging areas in Data1.
+            ResponseReader list = Send(Request(PrototypeModules.Admin, PrototypeAction.REST_ADMIN_REPO_DATA_GET, "admrepos"));
+            Assert.True(list.IsSuccess, list.ErrorMessage);
+            Assert.Equal("/data/main", XMLQuery.GetAttribute(Rows(list.Response)[0], "path"));
+            Assert.Equal("Drop", XMLQuery.GetAttribute(Rows(list.Data1)[0], "StagingName"));
+
+            // The staging area's delete (DSStaging.DeleteRecord: "delete [Sys_STGING] where") is SQL Access rejects.
+            Assert.Equal(1, Send(Request(PrototypeModules.Admin, PrototypeAction.REST_ADMIN_REPO_DATA_DELETE, "admrepodelete", "ID", repo.GetAttributeValue("RepoID"))).RecordsAffected);
+        }
+
+        [Fact]
+        public void ProductsAndApplicationsAreListed()
+        {
+            SignIn();
+            ResponseReader catalog = Send(Request(PrototypeModules.Administrant, PrototypeAction.GetAdmIndProd, "Refresh All From Main "));
+            Assert.True(catalog.IsSuccess, catalog.ErrorMessage);
+            Assert.Equal(0, Rows(catalog.Response).Count);
+            ResponseReader apps = Send(Request(PrototypeModules.BOT_HUB, PrototypeAction.SELECT, "GETAPPS"));
+            Assert.True(apps.IsSuccess, apps.ErrorMessage);
+            Assert.Equal(0, Rows(apps.GetAttributeValue("Repository")).Count);
+        }
+
+        [Fact]
+        public void DatastoreSettingsAreRead()
+        {
+            SignIn();
+            ResponseReader read = Send(Request(PrototypeModules.MODULE_SYS_ADMIN, PrototypeAction.ACTION_INFO_COMPANIES, "Base"));
+            Assert.True(read.IsSuccess, read.ErrorMessage);
+            XmlNode store = Rows(read.Response)[0];
+            Assert.Equal("DS1", XMLQuery.GetAttribute(store, "Id"));
+            Assert.Equal("Store", XMLQuery.GetAttribute(store, "Number"));
+        }
+    }
+}
