@@ -106,3 +106,11 @@ CREATE TABLE sys_lck_manufacturer (lck_value TEXT(255) PRIMARY KEY);
 CREATE TABLE DSMessage (MessageID TEXT(64) PRIMARY KEY, MessageCounter INTEGER, MessageType TEXT(64), Subject TEXT(255), MessageBody MEMO,
     UserName TEXT(255), ActivityTime DATETIME, EntityType TEXT(64), EntityID TEXT(64), EntityInfo MEMO);
 CREATE TABLE DSMessageUser (MessageID TEXT(64), UserID TEXT(64), IsRead TEXT(1));
+
+CREATE TABLE sys_repo (repo_id TEXT(64) PRIMARY KEY, repo_name TEXT(255), repo_path MEMO, is_act TEXT(1), created_ts DATETIME, created_by TEXT(255),
+    modified_ts DATETIME, modified_by TEXT(255));
+INSERT INTO MSysQueries (Name, SQL) VALUES ('sel_repo_list', 'SELECT * FROM sys_repo ORDER BY repo_name');
+INSERT INTO MSysQueries (Name, SQL) VALUES ('sel_repo', 'SELECT * FROM sys_repo WHERE repo_id = @repo_id');
+INSERT INTO MSysQueries (Name, SQL) VALUES ('ins_repo', 'INSERT INTO sys_repo (repo_id, repo_name, repo_path, is_act, created_ts, created_by, modified_ts, modified_by) VALUES (@repo_id, @repo_name, @repo_path, @is_act, @created_ts, @created_by, @modified_ts, @modified_by)');
+INSERT INTO MSysQueries (Name, SQL) VALUES ('upd_repo', 'UPDATE sys_repo SET repo_name = @repo_name, repo_path = @repo_path, is_act = @is_act, modified_ts = @modified_ts, modified_by = @modified_by WHERE repo_id = @repo_id');
+INSERT INTO MSysQueries (Name, SQL) VALUES ('del_repo', 'DELETE FROM sys_repo WHERE repo_id = @repo_id');

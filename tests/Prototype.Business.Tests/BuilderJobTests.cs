@@ -1,0 +1,106 @@
+using System;
+using System.IO;
+using Prototype.Business.Config;
+using Prototype.Business.Controller;
+using Prototype.Business.Model.Config;
+using Prototype.Business.Model.Data;
+using Prototype.Business.Model.Entity;
+using Prototype.Business.Model.Lib;
+using Prototype.Business.Model.Transport;
+using Prototype.Data;
+using Prototype.Data.SysAdmin;
+using Prototype.Data.SysUser;
+using Xunit;
+
+namespace Prototype.Business.Tests
+{
+    // Each builder job: the request built as its dialog builds it, run as ServiceRequestHandler's
+    // desktop path runs it, and read as the dialog reads the answer.
+    public class BuilderJobTests
+    {
+        private string repo;
+
+        private static IDatabase Open(string file)
+        {
+            IDatabase db = DatabaseFactory.GetDatabaseInstance(null, DatabaseProvider.MicrosoftAccess, DatabaseFactory.GetMSAccessConnectionURL(file));
+            db.OpenConnection();
+            return db;
+        }
+
+        // A data store with one repository folder, and a session of one of its users.
+        public BuilderJobTests()
+        {
+            string built = Path.Combine(AppContext.BaseDirectory, "Data");
+            string root = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            string store = Path.Combine(root, "Store");
+            repo = Path.Combine(root, "Repo");
+            Directory.CreateDirectory(Path.Combine(root, "Data"));
+            Directory.CreateDirectory(Path.Combine(store, "Data"));
+            Directory.CreateDirectory(repo);
+            File.Copy(Path.Combine(built, "db.mdb"), Path.Combine(root, "Data", "db.mdb"));
+            File.Copy(Path.Combine(built, "CommonData"), Path.Combine(store, "Data", "CommonData"));
+            File.Copy(Path.Combine(built, "CommonDoc"), Path.Combine(store, "Data", "CommonDoc"));
+            ConfigUtil.DataFolder = Path.Combine(root, "Data");
+            ConfigUtil.bIsServer = false;
+
+            IDatabase common = Open(ConfigUtil.GetDBCommonDatabase());
+            new SysDatastore(common).InsertRecord("DS1", "Store", store, string.Empty, string.Empty, "admin", null, null, null, null);
+            common.CloseConnection();
+            IDatabase data = Open(Path.Combine(store, "Data", "CommonData"));
+            new DSRepository(data).InsertRecord("R1", "Repo", repo, true, "admin");
+            data.CloseConnection();
+            ActiveSession.Instance.Session = new UserSessionInfo("DS1", "U1", "admin", "M1", "ACT1", string.Empty, false, string.Empty);
+        }
+
+        // RequestProcessor's session check fails on DSUserActivity's SELECT (SQL Access rejects),
+        // so the request runs from there on as RequestProcessor runs it: the databases opened as
+        // OpenDBConnections opens them, and the controller its dispatch picks for the module and
+        // action the request arrives with.
+        private static ResponseReader Send(RequestGenerator request, PrototypeModules module, PrototypeAction action, IRequestProcessor controller)
+        {
+            RequestReader reader = new RequestReader(request.GetRequestXML());
+            Assert.Equal(module, reader.module);
+            Assert.Equal(action, reader.action);
+            reader.CommonDB = Open(ConfigUtil.GetDBCommonDatabase());
+            reader.DatastoreDB = BasicConfig.GetDatastoreDB(reader);
+            controller.ProcessRequest(reader);
+            ResponseReader response = new ResponseReader(reader.Response.GetResponseXML());
+            reader.CloseDBConnections();
+            return response;
+        }
+
+        // DlgCreateApplication.GenerateRequest with the repository, path, name and number picked.
+        private ResponseReader CreateApplication(string folder)
+        {
+            RequestGenerator request = new RequestGenerator(PrototypeModules.Administrator, PrototypeAction.Create, "btnADD");
+            request.AddItem("txtAppName", "eu");
+            request.AddItem("txtAppNumber", "Aspirin");
+            request.AddItem("txtPGPath", "EMEA/H/C/0001");
+            request.AddItem("slctIndication", "PF1");
+            request.AddItem("slctRepo", "P1");
+            request.AddItem("slctProdFamily", "I1");
+            request.AddItem("slctProd", "R1");
+            request.AddItem("cboxCreateFolder", folder);
+            request.AddItem("slctActive", true.ToString());
+            request.AddItem("publishkey", string.Empty);
+            return Send(request, PrototypeModules.Admin, PrototypeAction.New, new AddAdminCtr());
+        }
+
+        [Fact]
+        public void CreateApplicationStoresTheRecordAndMakesTheFolder()
+        {
+            ResponseReader response = CreateApplication("app1");
+
+            Assert.True(response.IsSuccess, response.Response);
+            Assert.Equal(1, response.RecordsAffected);
+            Assert.True(Directory.Exists(Path.Combine(repo, "app1")));
+            string id = response.GetAttributeValue("pk");
+            IDatabase data = Open(Path.Combine(Path.GetDirectoryName(repo), "Store", "Data", "CommonData"));
+            DSApplication app = new DSApplication(data).LoadRecord(id);
+            data.CloseConnection();
+            Assert.Equal("eu", app.Region);
+            Assert.Equal("app1", app.RelPath);
+            Assert.Equal("R1", app.RepoID);
+        }
+    }
+}
