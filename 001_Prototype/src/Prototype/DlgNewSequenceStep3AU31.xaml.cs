@@ -197,10 +197,10 @@ namespace Prototype
 
         private RequestGenerator BuildRequest()
         {
-            RequestGenerator request = new RequestGenerator(PrototypeModules.Module6, PrototypeAction.Action2, "SP_SEQUENCECREATESTEP3");
-            request.AddItem("Study_Number", Context.Identifier);
+            RequestGenerator request = new RequestGenerator(PrototypeModules.Module6, PrototypeAction.Action2, "AddNewSequence");
+            request.AddItem("appNo", Context.Identifier);
             request.AddItem("Route", Context.Key);
-            request.AddItem("DrugName", Context.SequenceDialog.SequenceNumberBox.Text.Trim());
+            request.AddItem("Att_Sequence_Number", Context.SequenceDialog.SequenceNumberBox.Text.Trim());
             request.AddItem("Product", Context.SequenceDialog.SectionCombo.SelectedItem.ToString());
             request.AddItem("Group", Context.SequenceDialog.ParentCombo.SelectedItem.ToString());
             request.AddItem("AppType", Context.SequenceDialog.ModuleCombo.SelectedItem.ToString());

@@ -52,7 +52,7 @@ namespace Prototype
             this.Height = MainWindow.RestoreHeight - 190;
 
             // The product field is read-only and is copied from the name entered in step one, so
-            // it always matches the name sent as SEQName.
+            // it always matches the name sent as Att_Sequence_Number.
             ProductTextBox.IsEnabled = false;
 
             ProductTextBox.Text = Model.SequenceDialog.SequenceNumberBox.Text.Trim();
@@ -194,12 +194,12 @@ namespace Prototype
 
         private RequestGenerator CreateRequest()
         {
-            RequestGenerator request = new RequestGenerator(PrototypeModules.BusinessStructure, PrototypeAction.UpdateData, "SEQ/SaveSEQUS33");
+            RequestGenerator request = new RequestGenerator(PrototypeModules.BusinessStructure, PrototypeAction.UpdateData, "AddNewSequence");
 
-            request.AddItem("AppSubTypeCode", Model.Identifier);
+            request.AddItem("appNo", Model.Identifier);
             request.AddItem("SEQCode", Model.Key);
 
-            request.AddItem("SEQName", Model.SequenceDialog.SequenceNumberBox.Text.Trim());
+            request.AddItem("Att_Sequence_Number", Model.SequenceDialog.SequenceNumberBox.Text.Trim());
             // SelectedItem is dereferenced directly, so each of these step-one combo boxes must
             // hold a selection before saving.
             request.AddItem("Study", Model.SequenceDialog.SectionCombo.SelectedItem.ToString());

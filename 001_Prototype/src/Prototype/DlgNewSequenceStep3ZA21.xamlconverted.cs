@@ -42,7 +42,7 @@ namespace Prototype
         {
             TitleTextBox.IsEnabled = false;
             // The title mirrors the batch ID from step 1 and is read-only, so it always matches
-            // the m_DFNumber sent in GenerateRQ.
+            // the Att_Sequence_Number sent in GenerateRQ.
             TitleTextBox.Text = editState.SequenceDialog.SequenceNumberBox.Text.Trim();
             CodeTextBox.Text = editState.Summary ?? string.Empty; ;
             NameTextBox.Text = editState.Tag ?? string.Empty; ;
@@ -174,14 +174,14 @@ namespace Prototype
 
         private RequestGenerator GenerateRQ()
         {
-            RequestGenerator Request = new RequestGenerator(PrototypeModules.ADMIN_MANAGE_SEQUENCE, PrototypeAction.SUBMIT, "UPDATE_Step3");
+            RequestGenerator Request = new RequestGenerator(PrototypeModules.ADMIN_MANAGE_SEQUENCE, PrototypeAction.SUBMIT, "AddNewSequence");
 
-            // These organization and subtype IDs identify which record the UPDATE_Step3 action
+            // These organization and subtype IDs identify which record the AddNewSequence request
             // applies to.
-            Request.AddItem("m_OrganizationID", editState.Identifier);
+            Request.AddItem("appNo", editState.Identifier);
             Request.AddItem("m_SubTypeID", editState.Key);
 
-            Request.AddItem("m_DFNumber", editState.SequenceDialog.SequenceNumberBox.Text.Trim());
+            Request.AddItem("Att_Sequence_Number", editState.SequenceDialog.SequenceNumberBox.Text.Trim());
             // These values come from step 1. SelectedItem is used without a null check, so each of
             // these boxes must have a selection there.
             Request.AddItem("DrugName", editState.SequenceDialog.SectionCombo.SelectedItem.ToString());
