@@ -8,9 +8,9 @@ namespace Prototype
         public const string APP_MODULE_ID = "AddNewSequence";
 
         // host and first step
-        public const string FIELD_USER_AUTH_ID = "FIELD_USER_AUTH_ID";
+        public const string FIELD_USER_AUTH_ID = "appNo";
         public const string FIELD_ADDSEQ_APPTYPE = "FIELD_ADDSEQ_APPTYPE";
-        public const string FIELD_ADDSEQ_PERGRP = "FIELD_ADDSEQ_PERGRP";
+        public const string FIELD_ADDSEQ_PERGRP = "Att_Sequence_Number";
         public const string FIELD_ADDSEQ_SEQLBL = "FIELD_ADDSEQ_SEQLBL";
         public const string FIELD_ADDSEQ_CORRSTATUS = "FIELD_ADDSEQ_CORRSTATUS";
         public const string FIELD_ADDSEQ_ADDTLINDSTATUS = "FIELD_ADDSEQ_ADDTLINDSTATUS";

@@ -10,9 +10,9 @@ namespace Prototype.Business.Model.AU30
         public const string AppInitBulkBatch = "AddNewSequence";
 
         // host and first step
-        public const string AppLocation = "AppLocation";
+        public const string AppLocation = "appNo";
         public const string AppSubType = "AppSubType";
-        public const string BulkBatchTestNumber = "BulkBatchTestNumber";
+        public const string BulkBatchTestNumber = "Att_Sequence_Number";
         public const string BulkBatchTestRC = "BulkBatchTestRC";
         public const string BulkBatchTestYear = "BulkBatchTestYear";
         public const string BulkBatchTestWeek = "BulkBatchTestWeek";

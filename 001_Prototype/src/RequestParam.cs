@@ -7,9 +7,9 @@ namespace Prototype.Business.Model.Reporting
     public static class RequestParam
     {
         // host and first step
-        public const string API_SEQ_ID = "API_SEQ_ID";
+        public const string API_SEQ_ID = "appNo";
         public const string API_SEQ_PRODUCT_CODE = "API_SEQ_PRODUCT_CODE";
-        public const string API_SEQ_DATE_EXPIRY = "API_SEQ_DATE_EXPIRY";
+        public const string API_SEQ_DATE_EXPIRY = "Att_Sequence_Number";
         public const string API_SEQ_LOB_TEST_REQUEST_CODE = "API_SEQ_LOB_TEST_REQUEST_CODE";
         public const string API_SEQ_LOB_TEST_REQUEST_TYPE = "API_SEQ_LOB_TEST_REQUEST_TYPE";
         public const string API_SEQ_CULTURAL_OPTION = "API_SEQ_CULTURAL_OPTION";

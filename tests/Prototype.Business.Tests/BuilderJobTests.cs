@@ -70,10 +70,10 @@ namespace Prototype.Business.Tests
         }
 
         // DlgCreateApplication.GenerateRequest with the repository, path, name and number picked.
-        private ResponseReader CreateApplication(string folder)
+        private ResponseReader CreateApplication(string region, string folder)
         {
             RequestGenerator request = new RequestGenerator(PrototypeModules.Administrator, PrototypeAction.Create, "btnADD");
-            request.AddItem("txtAppName", "eu");
+            request.AddItem("txtAppName", region);
             request.AddItem("txtAppNumber", "Aspirin");
             request.AddItem("txtPGPath", "EMEA/H/C/0001");
             request.AddItem("slctIndication", "PF1");
@@ -89,7 +89,7 @@ namespace Prototype.Business.Tests
         [Fact]
         public void CreateApplicationStoresTheRecordAndMakesTheFolder()
         {
-            ResponseReader response = CreateApplication("app1");
+            ResponseReader response = CreateApplication("eu", "app1");
 
             Assert.True(response.IsSuccess, response.Response);
             Assert.Equal(1, response.RecordsAffected);
@@ -101,6 +101,25 @@ namespace Prototype.Business.Tests
             Assert.Equal("eu", app.Region);
             Assert.Equal("app1", app.RelPath);
             Assert.Equal("R1", app.RepoID);
+        }
+    
+        // DlgNewSequenceStep3AU30.prepareRequest for sequence 0000 of an AU application whose
+        // sequence folder already exists.
+        [Fact]
+        public void NewSequenceReachesAddNewSequenceAndRefusesAnExistingSequence()
+        {
+            string appID = CreateApplication("au", "app2").GetAttributeValue("pk");
+            Directory.CreateDirectory(Path.Combine(repo, "app2", "0000"));
+            RequestGenerator request = new RequestGenerator(PrototypeModules.TDV_APPSTOCK, PrototypeAction.TDV_EMAIL, "AddNewSequence");
+            request.AddItem("appNo", appID);
+            request.AddItem("AppSubType", "3.1");
+            request.AddItem("Att_Sequence_Number", "0000");
+            request.AddItem("sequence-number", "0000");
+
+            ResponseReader response = Send(request, PrototypeModules.General, PrototypeAction.Update, new EditGeneralCtr());
+
+            Assert.False(response.IsSuccess);
+            Assert.Equal(PRNSeqCaption.Err_Sequence_Records_Found, response.ErrorCode);
         }
     }
 }
