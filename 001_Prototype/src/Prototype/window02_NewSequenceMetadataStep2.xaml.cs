@@ -494,7 +494,7 @@ namespace Prototype {
 				chooseSubmissionButton.IsEnabled = false;
 			Cursor = Cursors.AppStarting;
 			var request = new RequestGenerator(PrototypeModules.Sequences, PrototypeAction.ExportSeqReqData, "Create sequence control settings");
-			request.AddItem("email", sequence.Identifier);
+			request.AddItem("AppID", sequence.Identifier);
 			request.AddItem("pass", sequence.Key);
 			request.AddItem("submissionType", fdSumission.SelectedSeqName);
 			var transport = new ServiceRequestHandler();
@@ -517,8 +517,8 @@ namespace Prototype {
 			// it is never re-enabled.
 			requestButton.IsEnabled = false;
 			Cursor = Cursors.AppStarting;
-			var request = new RequestGenerator(PrototypeModules.Sequences, PrototypeAction.ExportSeqReqData, "Create sequence control settings");
-			request.AddItem("email", sequence.Identifier);
+			var request = new RequestGenerator(PrototypeModules.Sequences, PrototypeAction.ExportSeqReqData, "LOAD_SEQUENCE_DUPLICATE_INFO");
+			request.AddItem("AppID", sequence.Identifier);
 			request.AddItem("pass", sequence.Key);
 			var transport = new ServiceRequestHandler();
 			var response = transport.SendRequest(request, true);
