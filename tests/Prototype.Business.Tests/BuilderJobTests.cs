@@ -121,5 +121,28 @@ namespace Prototype.Business.Tests
             Assert.False(response.IsSuccess);
             Assert.Equal(PRNSeqCaption.Err_Sequence_Records_Found, response.ErrorCode);
         }
+    
+        // DlgNewSequenceStep2.BtnExportSubmissionClick for a sequence that exists, and for one
+        // that does not.
+        [Fact]
+        public void MetadataExtractionReadsTheChosenSequence()
+        {
+            string appID = CreateApplication("eu", "app3").GetAttributeValue("pk");
+            Directory.CreateDirectory(Path.Combine(repo, "app3", "0000"));
+            ResponseReader found = Send(Step2Request(appID, "0000"), PrototypeModules.General, PrototypeAction.Read, new ReadGeneralCtr());
+            ResponseReader missing = Send(Step2Request(appID, "0001"), PrototypeModules.General, PrototypeAction.Read, new ReadGeneralCtr());
+
+            Assert.True(found.IsSuccess, found.ErrorMessage);
+            Assert.False(missing.IsSuccess);
+        }
+
+        private static RequestGenerator Step2Request(string appID, string sequence)
+        {
+            RequestGenerator request = new RequestGenerator(PrototypeModules.Sequences, PrototypeAction.ExportSeqReqData, "Create sequence control settings");
+            request.AddItem("AppID", appID);
+            request.AddItem("pass", "3.1");
+            request.AddItem("submissionType", sequence);
+            return request;
+        }
     }
 }

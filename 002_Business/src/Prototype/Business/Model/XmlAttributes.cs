@@ -44,7 +44,7 @@ namespace Prototype.Business.Model
         public const string STFVersions = "STFVersions";
         public const string SWID = "SWID";
         public const string SearchText = "GroupSId";
-        public const string SeqNumber = "SeqNumber";
+        public const string SeqNumber = "submissionType";
         public const string SubstanceXML = "SubstanceXML";
         public const string TrackBy = "TrackBy";
         public static readonly string UID = StringTable.GetString(-20685365);
