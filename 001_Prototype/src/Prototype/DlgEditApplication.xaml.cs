@@ -174,7 +174,7 @@ namespace Prototype
             RequestGenerator generator = new RequestGenerator(
                 PrototypeModules.Administrator,
                 PrototypeAction.Create,
-                ManageSchema.Application);
+                "btnUPDATE");
 
             NamedItem iO__RCodeImage = (NamedItem)this.ProductComboBox.SelectedItem;
             PFMember iO__RCodeSigner = (PFMember)this.ModuleComboBox.SelectedItem;
