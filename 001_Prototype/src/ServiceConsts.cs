@@ -10,12 +10,12 @@ namespace Prototype.Business.Model.State
 
         // request keys
         public const string repo = "repo";
-        public const string version = "version";
-        public const string path = "path";
+        public const string version = "PATH";
+        public const string path = "PREFIX";
 
         // folder entry attributes
-        public const string name = "name";
-        public const string type = "type";
-        public const string sub = "sub";
+        public const string name = "favName";
+        public const string type = "ECTD_APP_FOLDER";
+        public const string sub = "RECORDCOUNT";
     }
 }

@@ -144,5 +144,56 @@ namespace Prototype.Business.Tests
             request.AddItem("submissionType", sequence);
             return request;
         }
+    
+        // DlgEditApplication.GenerateRequest: name, number, family, product and indication
+        // changed; the edit keeps the region and repository.
+        [Fact]
+        public void EditApplicationChangesTheStoredValues()
+        {
+            string appID = CreateApplication("eu", "app4").GetAttributeValue("pk");
+            RequestGenerator request = new RequestGenerator(PrototypeModules.Administrator, PrototypeAction.Create, "btnUPDATE");
+            request.AddItem("pk", appID);
+            request.AddItem("txtAppNumber", "Aspirin Forte");
+            request.AddItem("txtPGPath", "EMEA/H/C/0002");
+            request.AddItem("slctIndication", "PF2");
+            request.AddItem("slctRepo", "P2");
+            request.AddItem("slctProdFamily", "I2");
+            request.AddItem("cboxCreateFolder", "app4");
+            request.AddItem("slctActive", true.ToString());
+            request.AddItem("publishkey", string.Empty);
+
+            ResponseReader response = Send(request, PrototypeModules.Admin, PrototypeAction.New, new AddAdminCtr());
+
+            Assert.True(response.IsSuccess, response.ErrorMessage);
+            Assert.Equal(1, response.RecordsAffected);
+            IDatabase data = Open(Path.Combine(Path.GetDirectoryName(repo), "Store", "Data", "CommonData"));
+            DSApplication app = new DSApplication(data).LoadRecord(appID);
+            data.CloseConnection();
+            Assert.Equal("Aspirin Forte", app.AppName);
+            Assert.Equal("EMEA/H/C/0002", app.AppNumber);
+            Assert.Equal("eu", app.Region);
+        }
+
+        // DlgBrowseAppPath.GenerateRequest at the repository's top level: one entry per folder,
+        // with its name and its number of sub-folders, as ParseBrowseConfig reads them.
+        [Fact]
+        public void BrowseListsTheRepositoryFolders()
+        {
+            Directory.CreateDirectory(Path.Combine(repo, "app5", "0000"));
+            RequestGenerator request = new RequestGenerator(PrototypeModules.FileSystem, PrototypeAction.Browse, "browseapp");
+            request.AddItem("repo", "Repo");
+            request.AddItem("PATH", "R1");
+            request.AddItem("PREFIX", string.Empty);
+
+            ResponseReader response = Send(request, PrototypeModules.General, PrototypeAction.Read, new ReadGeneralCtr());
+
+            Assert.True(response.IsSuccess, response.ErrorMessage);
+            Assert.Equal("Repo", response.GetAttributeValue("repo"));
+            System.Xml.XmlDocument doc = new System.Xml.XmlDocument();
+            doc.LoadXml(response.Response);
+            System.Xml.XmlElement entry = (System.Xml.XmlElement)doc.DocumentElement.FirstChild;
+            Assert.Equal("app5", entry.GetAttribute("favName"));
+            Assert.Equal("1", entry.GetAttribute("RECORDCOUNT"));
+        }
     }
 }
