@@ -1887,7 +1887,7 @@ namespace Prototype
             TreeNode2 node = (TreeNode2)SequenceTree.SelectedItem;
             if (IsNewNode(node))
             {
-                RequestGenerator request = CreateNodeRequest(PrototypeModules.Builder, PrototypeAction.Update, StringTable.aip(-20701984), node);
+                RequestGenerator request = CreateNodeRequest(PrototypeModules.Builder, PrototypeAction.New, StringTable.aip(-20701984), node);
                 // For local external submissions no request is sent, so undo has no effect.
                 if (!Submission.IsLocalExternalSubmission)
                 {
@@ -1900,7 +1900,7 @@ namespace Prototype
 
         public bool SubmitNewNode(TreeNode2 node, Dictionary<string, string> values, AttachedFile file)
         {
-            RequestGenerator request = CreateNodeRequest(PrototypeModules.Builder, PrototypeAction.Update, StringTable.aip(-20701427), node);
+            RequestGenerator request = CreateNodeRequest(PrototypeModules.Builder, PrototypeAction.New, StringTable.aip(-20701427), node);
             List<string> keys = TextOption.GetStringKeys(values);
             for (int i = 0; i < keys.Count; i++)
             {
@@ -1923,7 +1923,7 @@ namespace Prototype
 
         public bool SubmitBatchNodes(TreeNode2 node, List<Dictionary<string, string>> leaves, List<AttachedFile> files, Dictionary<string, string> common)
         {
-            RequestGenerator request = CreateNodeRequest(PrototypeModules.Builder, PrototypeAction.Update, StringTable.aip(-20701374), node);
+            RequestGenerator request = CreateNodeRequest(PrototypeModules.Builder, PrototypeAction.New, StringTable.aip(-20701374), node);
             int commonCount = 0;
             if (common != null && common.Count > 0)
             {
@@ -1968,9 +1968,9 @@ namespace Prototype
         {
             RequestGenerator request = null;
             if (!includeChildren)
-                request = CreateNodeRequest(PrototypeModules.Builder, PrototypeAction.Update, StringTable.aip(-20705230), node);
+                request = CreateNodeRequest(PrototypeModules.Builder, PrototypeAction.New, StringTable.aip(-20705230), node);
             else
-                request = CreateNodeRequest(PrototypeModules.Builder, PrototypeAction.Update, StringTable.aip(-20705241), node);
+                request = CreateNodeRequest(PrototypeModules.Builder, PrototypeAction.New, StringTable.aip(-20705241), node);
 
             request.AddItem(StringTable.aip(-20705259), name.Trim());
             request.AddItem(StringTable.aip(-20705276), value.Trim());
@@ -1983,7 +1983,7 @@ namespace Prototype
 
         public bool SubmitNodeMove(TreeNode2 node, TreeNode2 target, bool flag)
         {
-            RequestGenerator request = CreateNodeRequest(PrototypeModules.Builder, PrototypeAction.Update, StringTable.aip(-20705164), node);
+            RequestGenerator request = CreateNodeRequest(PrototypeModules.Builder, PrototypeAction.New, StringTable.aip(-20705164), node);
             request.AddItem(StringTable.aip(-20705177), flag.ToString());
             request.AddItem(StringTable.aip(-20705200), node.Source().Name);
             // Only the target element itself is sent, without its children.
@@ -1997,7 +1997,7 @@ namespace Prototype
 
         public bool SubmitNodeEdit(TreeNode2 node, Dictionary<string, string> values, AttachedFile file)
         {
-            RequestGenerator request = CreateNodeRequest(PrototypeModules.Builder, PrototypeAction.Update, StringTable.aip(-20705102), node);
+            RequestGenerator request = CreateNodeRequest(PrototypeModules.Builder, PrototypeAction.New, StringTable.aip(-20705102), node);
             List<string> keys = TextOption.GetStringKeys(values);
             for (int i = 0; i < keys.Count; i++)
             {
@@ -2018,7 +2018,7 @@ namespace Prototype
 
         public bool SubmitNodeCheckin(TreeNode2 node)
         {
-            RequestGenerator request = CreateNodeRequest(PrototypeModules.Builder, PrototypeAction.Update, StringTable.aip(-20705111), node);
+            RequestGenerator request = CreateNodeRequest(PrototypeModules.Builder, PrototypeAction.New, StringTable.aip(-20705111), node);
             AccessPolicy.AddSubmissionItems(request);
             ServiceRequestHandler handler = new ServiceRequestHandler();
             ResponseReader response = handler.SendRequest(request, true);
@@ -2034,9 +2034,9 @@ namespace Prototype
         {
             RequestGenerator request = null;
             if (node.NodeType() == NodeKind.Leaf)
-                request = CreateNodeRequest(PrototypeModules.Builder, PrototypeAction.Update, StringTable.aip(-20705150), node);
+                request = CreateNodeRequest(PrototypeModules.Builder, PrototypeAction.New, StringTable.aip(-20705150), node);
             else
-                request = CreateNodeRequest(PrototypeModules.Builder, PrototypeAction.Update, StringTable.aip(-20705029), node);
+                request = CreateNodeRequest(PrototypeModules.Builder, PrototypeAction.New, StringTable.aip(-20705029), node);
 
             AccessPolicy.AddSubmissionItems(request);
             ServiceRequestHandler handler = new ServiceRequestHandler();
@@ -2049,7 +2049,7 @@ namespace Prototype
 
         public bool SubmitNodeCopy(TreeNode2 node)
         {
-            RequestGenerator request = CreateNodeRequest(PrototypeModules.Builder, PrototypeAction.Update, StringTable.aip(-20704578), node);
+            RequestGenerator request = CreateNodeRequest(PrototypeModules.Builder, PrototypeAction.New, StringTable.aip(-20704578), node);
             string href = DlgNewLeaf.BuildHrefFromPath(node, Submission.RegCode);
             request.AddItem(StringTable.aip(-20704612), href);
             request.AddItem(StringTable.aip(-20704524), node.Source().CloneNode(false).OuterXml);
@@ -2146,7 +2146,7 @@ namespace Prototype
 
             if (node.NodeType() == NodeKind.Leaf)
             {
-                RequestGenerator request = CreateNodeRequest(PrototypeModules.Builder, PrototypeAction.Update, StringTable.aip(-20704896), node);
+                RequestGenerator request = CreateNodeRequest(PrototypeModules.Builder, PrototypeAction.New, StringTable.aip(-20704896), node);
                 request.AddItem(StringTable.aip(-20704775), XMLQuery.GetAttribute(node.Source(), StringTable.aip(-20661572)));
                 ServiceRequestHandler handler = new ServiceRequestHandler();
                 ResponseReader response = handler.SendRequest(request, true);
@@ -2160,7 +2160,7 @@ namespace Prototype
             }
             else
             {
-                RequestGenerator request = CreateNodeRequest(PrototypeModules.Builder, PrototypeAction.Update, StringTable.aip(-20704791), node);
+                RequestGenerator request = CreateNodeRequest(PrototypeModules.Builder, PrototypeAction.New, StringTable.aip(-20704791), node);
                 ServiceRequestHandler handler = new ServiceRequestHandler();
                 ResponseReader response = handler.SendRequest(request, true);
                 if (response.IsSuccess)
@@ -2666,7 +2666,7 @@ namespace Prototype
             if (!response.IsSuccess)
                 return;
 
-            string xml = response.GetAttributeValue(StringTable.aip(-20704566));
+            string xml = response.GetAttributeValue("backboneView");
             if (xml == null)
                 return;
 
@@ -2710,7 +2710,7 @@ namespace Prototype
             if (!response.IsSuccess)
                 return;
 
-            string xml = response.GetAttributeValue(StringTable.aip(-20704566));
+            string xml = response.GetAttributeValue("backboneView");
             if (xml != null)
             {
                 EctdXmlConverter converter = new EctdXmlConverter();
