@@ -114,3 +114,16 @@ INSERT INTO MSysQueries (Name, SQL) VALUES ('sel_repo', 'SELECT * FROM sys_repo 
 INSERT INTO MSysQueries (Name, SQL) VALUES ('ins_repo', 'INSERT INTO sys_repo (repo_id, repo_name, repo_path, is_act, created_ts, created_by, modified_ts, modified_by) VALUES (@repo_id, @repo_name, @repo_path, @is_act, @created_ts, @created_by, @modified_ts, @modified_by)');
 INSERT INTO MSysQueries (Name, SQL) VALUES ('upd_repo', 'UPDATE sys_repo SET repo_name = @repo_name, repo_path = @repo_path, is_act = @is_act, modified_ts = @modified_ts, modified_by = @modified_by WHERE repo_id = @repo_id');
 INSERT INTO MSysQueries (Name, SQL) VALUES ('del_repo', 'DELETE FROM sys_repo WHERE repo_id = @repo_id');
+
+CREATE TABLE sys_submission (z3seq_id0s TEXT(64) PRIMARY KEY, z3app_id0s TEXT(64), z2seq_num TEXT(16), z3ich_dtd TEXT(64), z3reg_dtd TEXT(64),
+    z3stf_dtd TEXT(64), z1isslgcy TEXT(1), z1is_wrbl TEXT(1), z1is_lock TEXT(1), z1statxxx TEXT(64), z3mdvich0 TEXT(64), z3mdvreg0 TEXT(64),
+    z5lckmods MEMO, z2serlnum INTEGER, z2sub_dat DATETIME, z5reg_appt TEXT(255), z5reg_appn TEXT(255), crt__dts0 DATETIME, crt__usr0 TEXT(255),
+    mod__dts0 DATETIME, mod__usr0 TEXT(255));
+INSERT INTO MSysQueries (Name, SQL) VALUES ('st_sp_data_submission_selall', 'SELECT * FROM sys_submission WHERE z3app_id0s = @z3app_id ORDER BY z2serlnum');
+INSERT INTO MSysQueries (Name, SQL) VALUES ('st_sp_data_submission_selone', 'SELECT * FROM sys_submission WHERE z3app_id0s = @z3app_id AND z2seq_num = @z2seq_num');
+INSERT INTO MSysQueries (Name, SQL) VALUES ('st_sp_data_submission_sel', 'SELECT * FROM sys_submission WHERE z3seq_id0s = @z3seq_id');
+INSERT INTO MSysQueries (Name, SQL) VALUES ('st_sp_data_submission_getmxn', 'SELECT MAX(z2serlnum) FROM sys_submission WHERE z3app_id0s = @z3app_id');
+INSERT INTO MSysQueries (Name, SQL) VALUES ('st_sp_data_submission_ins', 'INSERT INTO sys_submission (z3seq_id0s, z3app_id0s, z2seq_num, z3ich_dtd, z3reg_dtd, z3stf_dtd, z1isslgcy, z1is_wrbl, z1is_lock, z1statxxx, z3mdvich0, z3mdvreg0, z5lckmods, z2serlnum, z2sub_dat, z5reg_appt, z5reg_appn, crt__dts0, crt__usr0, mod__dts0, mod__usr0) VALUES (@z3seq_id, @z3app_id, @z2seq_num, @z3ich_dtd, @z3reg_dtd, @z3stf_dtd, @z1isslgcy, @z1is_wrbl, @z1is_lock, @z1statxxx, @z3mdvich0, @z3mdvreg0, @z5lckmods, @z2serlnum, @z2sub_dat, @z5reg_appt, @z5reg_appn, @crt__dts0, @crt__usr0, @mod__dts0, @mod__usr0)');
+INSERT INTO MSysQueries (Name, SQL) VALUES ('st_sp_data_submission_upd', 'UPDATE sys_submission SET z1isslgcy = @z1isslgcy, z1is_wrbl = @z1is_wrbl, z1is_lock = @z1is_lock, z1statxxx = @z1statxxx, z2serlnum = @z2serlnum, mod__dts0 = @mod__dts0, mod__usr0 = @mod__usr0 WHERE z3seq_id0s = @z3seq_id');
+INSERT INTO MSysQueries (Name, SQL) VALUES ('st_sp_data_submission_delall', 'DELETE FROM sys_submission WHERE z3app_id0s = @z3app_id');
+INSERT INTO MSysQueries (Name, SQL) VALUES ('st_sp_data_submission_del', 'DELETE FROM sys_submission WHERE z3seq_id0s = @z3seq_id');

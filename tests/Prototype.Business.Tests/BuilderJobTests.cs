@@ -63,7 +63,14 @@ namespace Prototype.Business.Tests
             Assert.Equal(action, reader.action);
             reader.CommonDB = Open(ConfigUtil.GetDBCommonDatabase());
             reader.DatastoreDB = BasicConfig.GetDatastoreDB(reader);
-            controller.ProcessRequest(reader);
+            try
+            {
+                controller.ProcessRequest(reader);
+            }
+            catch (Exception ex)
+            {
+                reader.Response.SetStatusAsFailure("999", ex.Message, ex.ToString());
+            }
             ResponseReader response = new ResponseReader(reader.Response.GetResponseXML());
             reader.CloseDBConnections();
             return response;
@@ -194,6 +201,33 @@ namespace Prototype.Business.Tests
             System.Xml.XmlElement entry = (System.Xml.XmlElement)doc.DocumentElement.FirstChild;
             Assert.Equal("app5", entry.GetAttribute("favName"));
             Assert.Equal("1", entry.GetAttribute("RECORDCOUNT"));
+        }
+    
+        // UCtrBuilderWorkspace.SequenceDelete_Click on a leaf: CreateNodeRequest's keys (the
+        // application, the sequence, the path from the leaf up to the root) and the leaf's ID.
+        [Fact]
+        public void DeleteLeafRemovesItFromTheBackbone()
+        {
+            string appID = CreateApplication("eu", "app6").GetAttributeValue("pk");
+            string sequence = Path.Combine(repo, "app6", "0000");
+            Directory.CreateDirectory(sequence);
+            File.WriteAllText(Path.Combine(sequence, "index.xml"), "<?xml version=\"1.0\"?><!DOCTYPE ectd [<!ELEMENT ectd (m1-section)>"
+                + "<!ELEMENT m1-section (leaf*)><!ELEMENT leaf (title)><!ELEMENT title (#PCDATA)><!ATTLIST ectd ID CDATA #IMPLIED>"
+                + "<!ATTLIST m1-section ID CDATA #IMPLIED><!ATTLIST leaf ID CDATA #IMPLIED>]>"
+                + "<ectd ID=\"E1\"><m1-section ID=\"S1\"><leaf ID=\"L1\"><title>Cover</title></leaf><leaf ID=\"L2\"><title>Form</title></leaf></m1-section></ectd>");
+            RequestGenerator request = new RequestGenerator(PrototypeModules.Builder, PrototypeAction.New, StringTable.aip(-20704896));
+            request.AddItem(StringTable.aip(-20645538), appID);
+            request.AddItem(StringTable.aip(-20662676), "0000");
+            request.AddItem(StringTable.aip(-20702010), "<dt:xml xmlns:dt=\"ABIXXML\"><leaf ID=\"L1\" /><m1-section ID=\"S1\" /><ectd ID=\"E1\" /></dt:xml>");
+            request.AddItem(StringTable.aip(-20704775), "L1");
+
+            // The answer's backbone view (InlcudeSequenceView) needs the installation's Config/EU files,
+            // which only ConfigUtil.SetInstallationExecutablePath finds; the backbone is read instead.
+            Send(request, PrototypeModules.Publisher, PrototypeAction.New, new AddPublisherCtr());
+
+            string backbone = File.ReadAllText(Path.Combine(sequence, "index.xml"));
+            Assert.DoesNotContain("L1", backbone);
+            Assert.Contains("L2", backbone);
         }
     }
 }

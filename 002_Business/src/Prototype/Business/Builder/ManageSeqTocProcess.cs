@@ -54,7 +54,7 @@ namespace Prototype.Business.Builder
         /// <param name="request">request</param>
         public void EditLeaf(RequestReader request)
         {
-            string xPath = request.GetAttributeValue("XPath");
+            string xPath = request.GetAttributeValue(StringTable.aip(-20702010));
             XmlDocument xDoc = new XmlDocument();
             xDoc.XmlResolver = null;
             xDoc.LoadXml(xPath);
@@ -89,7 +89,7 @@ namespace Prototype.Business.Builder
                 xmlDocument = this.manageSeqTocOutline.GetIchBackboneWithLock(request);
             }
 
-            node = XMLQuery.XSelectSingleNode(xmlDocument, "//*[@ID=" + lastHref + "]", xN);
+            node = XMLQuery.XSelectSingleNode(xmlDocument, "//*[@ID='" + lastHref + "']", xN);
             List<string> currentArrayList = new List<string>();
             for (int i = 0; i < node.Attributes.Count; i++)
             {
@@ -170,7 +170,7 @@ namespace Prototype.Business.Builder
         /// <param name="request">request</param>
         public void DeleteLeaf(RequestReader request)
         {
-            string xPath = request.GetAttributeValue("XPath");
+            string xPath = request.GetAttributeValue(StringTable.aip(-20702010));
             XmlDocument xDoc = new XmlDocument();
             xDoc.XmlResolver = null;
             xDoc.LoadXml(xPath);
@@ -184,7 +184,7 @@ namespace Prototype.Business.Builder
 
             string type = nodes[1].Name.Substring(0, 2);
             bool isRegional = TextOption.TextEquals(type, "r_");
-            string sectionId = request.GetAttributeValue("SectionId");
+            string sectionId = request.GetAttributeValue(StringTable.aip(-20704775));
             XmlNode nodeRef = null;
             XmlDocument xmlDocument = null;
             XmlNamespaceManager namespaceManager = null;
@@ -197,7 +197,7 @@ namespace Prototype.Business.Builder
                 xmlDocument = this.manageSeqTocOutline.GetRegionalBackboneWithLock(request, out namespaceManager);
             }
 
-            nodeRef = XMLQuery.XSelectSingleNode(xmlDocument, "//*[@ID=" + sectionId + "]", namespaceManager);
+            nodeRef = XMLQuery.XSelectSingleNode(xmlDocument, "//*[@ID='" + sectionId + "']", namespaceManager);
             nodeRef.ParentNode.RemoveChild(nodeRef);
             if (!isRegional)
             {
@@ -220,7 +220,7 @@ namespace Prototype.Business.Builder
         {
             ManageSeqTocSection manageSeqTocSection = new ManageSeqTocSection(request, this.manageSeqTocOutline);
             XmlNode node = manageSeqTocSection.GetParentSection(request);
-            string xPath = request.GetAttributeValue("XPath");
+            string xPath = request.GetAttributeValue(StringTable.aip(-20702010));
             XmlDocument xDoc = new XmlDocument();
             xDoc.XmlResolver = null;
             xDoc.LoadXml(xPath);
@@ -257,7 +257,7 @@ namespace Prototype.Business.Builder
         {
             ManageSeqTocSection manageSeqTocSection = new ManageSeqTocSection(request, this.manageSeqTocOutline);
             XmlNode node = manageSeqTocSection.GetParentSection(request);
-            string xPath = request.GetAttributeValue("XPath");
+            string xPath = request.GetAttributeValue(StringTable.aip(-20702010));
             XmlDocument xDoc = new XmlDocument();
             xDoc.XmlResolver = null;
             xDoc.LoadXml(xPath);
@@ -745,7 +745,7 @@ namespace Prototype.Business.Builder
         public void IncludeSectionOrLeafFromTemplate(RequestReader request)
         {
             ManageSeqTocSection manageSeqTocSection = new ManageSeqTocSection(request, this.manageSeqTocOutline);
-            string xPath = request.GetAttributeValue("XPath");
+            string xPath = request.GetAttributeValue(StringTable.aip(-20702010));
             XmlDocument xDoc = new XmlDocument();
             xDoc.XmlResolver = null;
             xDoc.LoadXml(xPath);
@@ -786,7 +786,7 @@ namespace Prototype.Business.Builder
         /// <param name="request">request</param>
         public void UpdateIndex(RequestReader request)
         {
-            string xPath = request.GetAttributeValue("XPath");
+            string xPath = request.GetAttributeValue(StringTable.aip(-20702010));
             XmlDocument xDoc = new XmlDocument();
             xDoc.XmlResolver = null;
             xDoc.LoadXml(xPath);
@@ -802,7 +802,7 @@ namespace Prototype.Business.Builder
             string type = nodes[1].Name.Substring(0, 2);
             bool isRegional = TextOption.TextEquals(type, "r_");
             bool isUp = TextOption.TextEquals(request.GetAttributeValue("Action"), "top");
-            string sourceId = request.GetAttributeValue("SectionId");
+            string sourceId = request.GetAttributeValue(StringTable.aip(-20705200));
             string targetId = request.GetAttributeValue("TargetSectionId");
             XmlNode leafRef = null;
             XmlNamespaceManager xN = null;
@@ -823,8 +823,8 @@ namespace Prototype.Business.Builder
             string nodeIdOne = XMLQuery.GetAttribute(parentNode, "ID");
             string nodeIdtwo = XMLQuery.GetAttribute(replaceLeaf, "ID");
             XmlNode targetNode = null;
-            leafRef = XMLQuery.XSelectSingleNode(xmlDocument, "//*[@ID=" + nodeIdOne + "]", xN);
-            targetNode = XMLQuery.XSelectSingleNode(xmlDocument, "//*[@ID=" + nodeIdtwo + "]", xN);
+            leafRef = XMLQuery.XSelectSingleNode(xmlDocument, "//*[@ID='" + nodeIdOne + "']", xN);
+            targetNode = XMLQuery.XSelectSingleNode(xmlDocument, "//*[@ID='" + nodeIdtwo + "']", xN);
             XmlNode outlineTocParent = targetNode.ParentNode;
             bool atTocParent = outlineTocParent.Equals(leafRef.ParentNode);
             if (atTocParent)
@@ -859,7 +859,7 @@ namespace Prototype.Business.Builder
         /// <param name="request">Request</param>
         public void PasteHrefOnLeaf(RequestReader request)
         {
-            string xPath = request.GetAttributeValue("XPath");
+            string xPath = request.GetAttributeValue(StringTable.aip(-20702010));
             XmlDocument xDoc = new XmlDocument();
             xDoc.XmlResolver = null;
             xDoc.LoadXml(xPath);
@@ -897,7 +897,7 @@ namespace Prototype.Business.Builder
             XmlNode leafSource = xpathLeafSource.DocumentElement;
             string hrefSourceLeaf = XMLQuery.GetEctdLeafHref(leafSource);
             string nodeId = XMLQuery.GetAttribute(parentNode, "ID");
-            nodeRef = XMLQuery.XSelectSingleNode(xmlDocument, "//*[@ID=" + nodeId + "]", xN);
+            nodeRef = XMLQuery.XSelectSingleNode(xmlDocument, "//*[@ID='" + nodeId + "']", xN);
             XMLQuery.SetAttribute((XmlElement)nodeRef, "x_href", hrefSourceLeaf);
             if (!isRegional)
             {
@@ -918,7 +918,7 @@ namespace Prototype.Business.Builder
         /// <param name="request">Request</param>
         public void PasteLeafOnLeaf(RequestReader request)
         {
-            string xPath = request.GetAttributeValue("XPath");
+            string xPath = request.GetAttributeValue(StringTable.aip(-20702010));
             XmlDocument xDoc = new XmlDocument();
             xDoc.XmlResolver = null;
             xDoc.LoadXml(xPath);
@@ -956,7 +956,7 @@ namespace Prototype.Business.Builder
             XmlNode leafSource = xpathLeafSource.DocumentElement;
             string tttLSource = XMLQuery.GetAttribute(leafSource, "x_title");
             string nodeId = XMLQuery.GetAttribute(parentNode, "ID");
-            nodeRef = XMLQuery.XSelectSingleNode(xmlDocument, "//*[@ID=" + nodeId + "]", xN);
+            nodeRef = XMLQuery.XSelectSingleNode(xmlDocument, "//*[@ID='" + nodeId + "']", xN);
             XMLQuery.SetEctdLeafTitle(nodeRef, tttLSource);
             List<string> attributesArray = new List<string>();
             for (int i = 0; i < nodeRef.Attributes.Count; i++)

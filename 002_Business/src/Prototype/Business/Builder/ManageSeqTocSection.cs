@@ -345,7 +345,7 @@ namespace Prototype.Business.Builder
         public XmlNode AddParentSectionIfNotExists(RequestReader request)
         {
             // 1. load the thelast child element name into xml document
-            string refspec = request.GetAttributeValue(StringTable.zd(1595418577));
+            string refspec = request.GetAttributeValue(StringTable.aip(-20702010));
 
             XmlDocument refSpecDoc = new XmlDocument();
             refSpecDoc.LoadXml(refspec);
@@ -414,7 +414,7 @@ namespace Prototype.Business.Builder
             XmlNode xmlNode = null;
 
             // 1. load the thelast child element name into xml document
-            string refspec = request.GetAttributeValue(StringTable.zd(1595418577));
+            string refspec = request.GetAttributeValue(StringTable.aip(-20702010));
             XmlDocument refSpecDoc = new XmlDocument();
             refSpecDoc.LoadXml(refspec);
             XmlNode thelastChild = refSpecDoc.DocumentElement;

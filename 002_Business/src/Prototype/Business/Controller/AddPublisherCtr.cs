@@ -33,56 +33,56 @@ namespace Prototype.Business.Controller
                 procStatus = "success";
                 request.Response.SetStatusAsSuccess(procStatus);
             }
-            else if (TextOption.TextEquals(eventName, "btnUPDATENODE"))
+            else if (TextOption.TextEquals(eventName, StringTable.aip(-20705102)))
             {
                 msToc = new Builder.ManageSeqTocProcess(request);
                 msToc.EditLeaf(request);
                 procStatus = "success";
                 request.Response.SetStatusAsSuccess(procStatus);
             }
-            else if (TextOption.TextEquals(eventName, "btnADDLEAF"))
+            else if (TextOption.TextEquals(eventName, StringTable.aip(-20701427)))
             {
                 msToc = new Builder.ManageSeqTocProcess(request);
                 msToc.AddLeaf(request);
                 procStatus = "success";
                 request.Response.SetStatusAsSuccess(procStatus);
             }
-            else if (TextOption.TextEquals(eventName, "btnADDMULTIPLE"))
+            else if (TextOption.TextEquals(eventName, StringTable.aip(-20701374)))
             {
                 msToc = new Builder.ManageSeqTocProcess(request);
                 msToc.AddMultipleLeaf(request);
                 procStatus = "success";
                 request.Response.SetStatusAsSuccess(procStatus);
             }
-            else if (TextOption.TextEquals(eventName, "btnDELETELEAF"))
+            else if (TextOption.TextEquals(eventName, StringTable.aip(-20704896)))
             {
                 msToc = new Builder.ManageSeqTocProcess(request);
                 msToc.DeleteLeaf(request);
                 procStatus = "success";
                 request.Response.SetStatusAsSuccess(procStatus);
             }
-            else if (TextOption.TextEquals(eventName, "btnDELETENODE"))
+            else if (TextOption.TextEquals(eventName, StringTable.aip(-20704791)))
             {
                 msToc = new Builder.ManageSeqTocProcess(request);
                 msToc.DeleteSection(request);
                 procStatus = "success";
                 request.Response.SetStatusAsSuccess(procStatus);
             }
-            else if (TextOption.TextEquals(eventName, "btnUPDATENODEEXT"))
+            else if (TextOption.TextEquals(eventName, StringTable.aip(-20705241)))
             {
                 msToc = new Builder.ManageSeqTocProcess(request);
                 msToc.EditNodeExtension(request);
                 procStatus = "success";
                 request.Response.SetStatusAsSuccess(procStatus);
             }
-            else if (TextOption.TextEquals(eventName, "btnADDNODEEXT"))
+            else if (TextOption.TextEquals(eventName, StringTable.aip(-20705230)))
             {
                 msToc = new Builder.ManageSeqTocProcess(request);
                 msToc.AddNodeExtension(request);
                 procStatus = "success";
                 request.Response.SetStatusAsSuccess(procStatus);
             }
-            else if (TextOption.TextEquals(eventName, "btnSAVE"))
+            else if (TextOption.TextEquals(eventName, StringTable.aip(-20705164)))
             {
                 msToc = new Builder.ManageSeqTocProcess(request);
                 msToc.UpdateIndex(request);
@@ -96,7 +96,7 @@ namespace Prototype.Business.Controller
                 procStatus = "success";
                 request.Response.SetStatusAsSuccess(procStatus);
             }
-            else if (TextOption.TextEquals(eventName, "btnPASTELEAF"))
+            else if (TextOption.TextEquals(eventName, StringTable.aip(-20705150)))
             {
                 msToc = new Builder.ManageSeqTocProcess(request);
                 msToc.PasteLeafOnLeaf(request);
@@ -110,7 +110,7 @@ namespace Prototype.Business.Controller
                 procStatus = "success";
                 request.Response.SetStatusAsSuccess(procStatus);
             }
-            else if (TextOption.TextEquals(eventName, "btnPASTENODE"))
+            else if (TextOption.TextEquals(eventName, StringTable.aip(-20705029)))
             {
                 msToc = new Builder.ManageSeqTocProcess(request);
                 // The paste-section event calls SetToDeleteOperation on the builder.
