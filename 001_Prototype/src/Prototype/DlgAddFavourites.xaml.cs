@@ -148,7 +148,7 @@ namespace Prototype
         }
         void AddFavouriteToServer(string name)
         {
-            RequestGenerator req = new RequestGenerator(PrototypeModules.PACKAGES, PrototypeAction.ADD, "AddFavourite");
+            RequestGenerator req = new RequestGenerator(PrototypeModules.PACKAGES, PrototypeAction.EDIT, "SaveFavToDatabase");
             req.AddItem("appNo", _linkedSub.AppID);
             req.AddItem("subNo", _linkedSub.SubNumber);
             req.AddItem("favName", name);
