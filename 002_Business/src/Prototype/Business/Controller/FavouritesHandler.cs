@@ -101,12 +101,12 @@ namespace Prototype.Business.Controller
                     DSApplication aApp = dicApp[strAppID];
 
                     XMLQuery.SetAttribute(favNode, PRNSeqCaption.Att_FAV_Record_ID, aRecord.ID);
-                    XMLQuery.SetAttribute(favNode, PRNSeqCaption.Att_App_ID, aRecord.AppID);
+                    XMLQuery.SetAttribute(favNode, PRNSeqCaption.Att_FAV_App_ID, aRecord.AppID);
                     XMLQuery.SetAttribute(favNode, PRNSeqCaption.Att_FAV_FAVNAME, aRecord.FavName);
                     XMLQuery.SetAttribute(favNode, PRNSeqCaption.Att_App_Number, aApp.AppNumber);
                     XMLQuery.SetAttribute(favNode, PRNSeqCaption.Att_App_Region, aApp.Region);
                     XMLQuery.SetAttribute(favNode, PRNSeqCaption.Att_App_Name, aApp.AppName);
-                    XMLQuery.SetAttribute(favNode, PRNSeqCaption.Att_SubNumber, aRecord.SubNumber);
+                    XMLQuery.SetAttribute(favNode, PRNSeqCaption.Att_FAV_SubNumber, aRecord.SubNumber);
 
 
                     xmlDoc.DocumentElement.AppendChild(favNode);

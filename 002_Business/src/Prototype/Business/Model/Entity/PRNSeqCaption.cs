@@ -20,7 +20,9 @@ namespace Prototype.Business.Model.Entity
         public const string Att_Excipient = "Att_Excipient";
         public const string Att_Excipient_Name = "Att_Excipient_Name";
         public const string Att_FAV_FAVNAME = "FavouriteName";
-        public const string Att_FAV_Record_ID = "Att_FAV_Record_ID";
+        public const string Att_FAV_Record_ID = "KeyName";
+        public const string Att_FAV_App_ID = "Key";
+        public const string Att_FAV_SubNumber = "SubNum";
         public const string Att_FavName = "favName";
         public const string Att_ID = "Att_ID";
         public const string Att_Indication = "Att_Indication";

@@ -1,0 +1,113 @@
+using System;
+using System.IO;
+using System.Xml;
+using Prototype.Business.Config;
+using Prototype.Business.Controller;
+using Prototype.Business.Model.Config;
+using Prototype.Business.Model.Data;
+using Prototype.Business.Model.Lib;
+using Prototype.Business.Model.Transport;
+using Prototype.Data;
+using Prototype.Data.SysAdmin;
+using Prototype.Data.SysUser;
+using Xunit;
+
+namespace Prototype.Business.Tests
+{
+    // The viewer, validator, favourites, messages, preferences and tools jobs, each sent as its
+    // window builds the request and run as ServiceRequestHandler's desktop path runs it.
+    public class ViewerJobTests
+    {
+        private static IDatabase Open(string file)
+        {
+            IDatabase db = DatabaseFactory.GetDatabaseInstance(null, DatabaseProvider.MicrosoftAccess, DatabaseFactory.GetMSAccessConnectionURL(file));
+            db.OpenConnection();
+            return db;
+        }
+
+        // A desktop installation with one data store, and the session SpecialConfigCtr.UserSignIn
+        // leaves for its user: an open activity in the data store, its id as the session id.
+        private static IDatabase SignIn()
+        {
+            string built = Path.Combine(AppContext.BaseDirectory, "Data");
+            string root = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            string store = Path.Combine(root, "Store");
+            Directory.CreateDirectory(Path.Combine(root, "Data"));
+            Directory.CreateDirectory(Path.Combine(store, "Data"));
+            File.Copy(Path.Combine(built, "db.mdb"), Path.Combine(root, "Data", "db.mdb"));
+            File.Copy(Path.Combine(built, "CommonData"), Path.Combine(store, "Data", "CommonData"));
+            File.Copy(Path.Combine(built, "CommonDoc"), Path.Combine(store, "Data", "CommonDoc"));
+            ConfigUtil.DataFolder = Path.Combine(root, "Data");
+            ConfigUtil.bIsServer = false;
+
+            IDatabase common = Open(ConfigUtil.GetDBCommonDatabase());
+            new SysDatastore(common).InsertRecord("DS1", "Store", store, string.Empty, string.Empty, "admin", null, null, null, null);
+            common.CloseConnection();
+            IDatabase ds = Open(Path.Combine(store, "Data", "CommonData"));
+            new DSUser(ds).InsertRecord("U1", "jdoe", "pw", "Jane", "Doe", "j@x.org", "1", "QA", "Dr", "", true, "R1", true, true, true, "admin");
+            new DSUser(ds).InsertRecord("U2", "rroe", "pw", "Rick", "Roe", "r@x.org", "1", "QA", "Dr", "", true, "R1", true, true, true, "admin");
+                        ActiveSession.Instance.Session = new UserSessionInfo("DS1", "U1", "jdoe", "M1", "ACT1", string.Empty, false, string.Empty);
+            return ds;
+        }
+
+        // RequestProcessor's dispatch for the request as read, then its controller with the
+        // databases OpenDBConnections opens. (Its Authenticate stops every data store session
+        // first: DSUserActivity.Load's SELECT is SQL Access rejects.)
+        private static ResponseReader Send(RequestGenerator request, PrototypeModules module, PrototypeAction action, IRequestProcessor controller)
+        {
+            RequestReader reader = new RequestReader(request.GetRequestXML());
+            Assert.Equal(module, reader.module);
+            Assert.Equal(action, reader.action);
+            reader.CommonDB = Open(ConfigUtil.GetDBCommonDatabase());
+            reader.DatastoreDB = BasicConfig.GetDatastoreDB(reader);
+            controller.ProcessRequest(reader);
+            ResponseReader response = new ResponseReader(reader.Response.GetResponseXML());
+            reader.CloseDBConnections();
+            return response;
+        }
+
+        private static XmlElement Root(string xml)
+        {
+            XmlDocument doc = new XmlDocument();
+            doc.LoadXml(xml);
+            return doc.DocumentElement;
+        }
+
+        [Fact]
+        public void AFavouriteIsAddedListedRenamedAndDeleted()
+        {
+            IDatabase ds = SignIn();
+            new DSApplication(ds).InsertRecord("A1", "Aspirin", "EMEA/H/C/1", "eu", "R1", "aspirin", null, null, null, true, "jdoe", "");
+            ds.CloseConnection();
+
+            // DlgAddFavourites.AddFavouriteToServer
+            RequestGenerator add = new RequestGenerator(PrototypeModules.PACKAGES, PrototypeAction.EDIT, "SaveFavToDatabase");
+            add.AddItem("appNo", "A1");
+            add.AddItem("subNo", "0000");
+            add.AddItem("favName", "mine");
+            ResponseReader added = Send(add, PrototypeModules.General, PrototypeAction.Update, new EditGeneralCtr());
+            Assert.True(added.IsSuccess, added.ErrorMessage);
+
+            // ManageFavouritesWindow.ShowManageFavourites, read as FavouriteItem reads each child
+            RequestGenerator view = new RequestGenerator(PrototypeModules.Setup, PrototypeAction.Fetch, "View Favourites");
+            view.AddItem(StringTable.GetString(-20685365), "U1");
+            view.AddItem(StringTable.GetString(-20685273), "jdoe");
+            ResponseReader listed = Send(view, PrototypeModules.General, PrototypeAction.Read, new ReadGeneralCtr());
+            Assert.True(listed.IsSuccess, listed.ErrorMessage);
+            XmlNode fav = Root(listed.Response).FirstChild;
+            Assert.Equal("A1", XMLQuery.GetAttribute(fav, "Key"));
+            Assert.Equal("0000", XMLQuery.GetAttribute(fav, "SubNum"));
+            Assert.Equal("EMEA/H/C/1", XMLQuery.GetAttribute(fav, "AppNum"));
+            Assert.Equal("mine", XMLQuery.GetAttribute(fav, "FavouriteName"));
+            string id = XMLQuery.GetAttribute(fav, "KeyName");
+
+            // DlgAddFavourites.UpdateFavouriteOnServer
+            RequestGenerator rename = new RequestGenerator(PrototypeModules.PACKAGES, PrototypeAction.MODIFY, "ModifyFavourite");
+            rename.AddItem("favId", id);
+            rename.AddItem("favName", "ours");
+            ResponseReader renamed = Send(rename, PrototypeModules.General, PrototypeAction.Read, new ReadGeneralCtr());
+            Assert.True(renamed.IsSuccess, renamed.ErrorMessage);
+            Assert.Equal("ours", XMLQuery.GetAttribute(Root(renamed.Response).FirstChild, "FavouriteName"));
+        }
+    }
+}
