@@ -261,8 +261,7 @@ namespace Prototype
 			var _deleteCounter = 0;
 
 			// Flagged items are gathered by header and deleted through MainWindow. Only unflagged
-			// items go into the request as ID keys, numbered by selection index, so the numbers
-			// can skip values where flagged items were left out.
+			// items go into the request as ID keys, numbered 0..TotalCount-1 as the server reads them.
 			for (var i = 0; i < this.MessageGrid.SelectedItems.Count; ++i)
 			{
 				var _msg = (NotificationItem)this.MessageGrid.SelectedItems[i];
@@ -273,7 +272,7 @@ namespace Prototype
 					continue;
 				}
 
-				_req.AddItem("ID" + i.ToString(), _msg.GetHeader());
+				_req.AddItem("ID" + _deleteCounter.ToString(), _msg.GetHeader());
 				_deleteCounter++;
 			}
 
