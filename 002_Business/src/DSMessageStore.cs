@@ -14,6 +14,18 @@ namespace Prototype.Data.SysUser
             m_databaseImpl = databaseImpl;
         }
 
+        /// <summary>
+        /// Marks one message read for one of its receivers.
+        /// </summary>
+        public int UpdateReadStatus(string messageID, string userID)
+        {
+            List<DatabaseParameter> parameterList = new List<DatabaseParameter>();
+            parameterList.Add(new DatabaseParameter("IsRead", TextOption.GetStringFromBool(true)));
+            parameterList.Add(new DatabaseParameter("MessageID", messageID));
+            parameterList.Add(new DatabaseParameter("UserID", userID));
+            return m_databaseImpl.Execute("update DSMessageUser set IsRead = ? where MessageID = ? and UserID = ?", parameterList);
+        }
+
         IDatabase m_databaseImpl = null;
     }
 

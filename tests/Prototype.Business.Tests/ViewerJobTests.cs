@@ -27,11 +27,13 @@ namespace Prototype.Business.Tests
 
         // A desktop installation with one data store, and the session SpecialConfigCtr.UserSignIn
         // leaves for its user: an open activity in the data store, its id as the session id.
+        private static string Store;
+
         private static IDatabase SignIn()
         {
             string built = Path.Combine(AppContext.BaseDirectory, "Data");
             string root = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-            string store = Path.Combine(root, "Store");
+            string store = Store = Path.Combine(root, "Store");
             Directory.CreateDirectory(Path.Combine(root, "Data"));
             Directory.CreateDirectory(Path.Combine(store, "Data"));
             File.Copy(Path.Combine(built, "db.mdb"), Path.Combine(root, "Data", "db.mdb"));
@@ -108,6 +110,44 @@ namespace Prototype.Business.Tests
             ResponseReader renamed = Send(rename, PrototypeModules.General, PrototypeAction.Read, new ReadGeneralCtr());
             Assert.True(renamed.IsSuccess, renamed.ErrorMessage);
             Assert.Equal("ours", XMLQuery.GetAttribute(Root(renamed.Response).FirstChild, "FavouriteName"));
+        }
+
+        [Fact]
+        public void AMessageIsSentListedAndMarkedRead()
+        {
+            SignIn().CloseConnection();
+
+            // UCtrMessage.btnSendClick: the users a message can go to
+            RequestGenerator users = new RequestGenerator(PrototypeModules.Esb, PrototypeAction.InitializeMessage, "可發訊息清單");
+            ResponseReader listedUsers = Send(users, PrototypeModules.General, PrototypeAction.Read, new ReadGeneralCtr());
+            Assert.True(listedUsers.IsSuccess, listedUsers.ErrorMessage);
+            Assert.Equal("rroe", Root(listedUsers.Response).SelectSingleNode("result[@userID='U2']/@userName").Value);
+
+            // DlgNewMessage.btnCreate_Click, to both users
+            RequestGenerator create = new RequestGenerator(PrototypeModules.UserManagement, PrototypeAction.Create, "UDMessage");
+            create.AddItem("UDMessageTitle", "Run 2");
+            create.AddItem("UDMessage", "Validation failed");
+            create.AddItem("UDTargetCount", "2");
+            create.AddItem("UDTarget_0", "U1");
+            create.AddItem("UDTarget_1", "U2");
+            ResponseReader created = Send(create, PrototypeModules.General, PrototypeAction.New, new AddGeneralCtr());
+            Assert.True(created.IsSuccess, created.ErrorMessage);
+
+            // UCtrMessage.btnRefreshClick (the names are the key texts of the string stand-in,
+            // which XML cannot parse back, so the list is read as text)
+            RequestGenerator refresh = new RequestGenerator(PrototypeModules.Esb, PrototypeAction.RefreshMessage, "用戶手動刷新");
+            ResponseReader listed = Send(refresh, PrototypeModules.General, PrototypeAction.Special, new SpecialGeneralCtr());
+            Assert.True(listed.IsSuccess, listed.ErrorMessage);
+            Assert.Contains(StringTable.aip(-20677803) + "=\"Run 2\"", listed.Response);
+            Assert.Contains(StringTable.aip(-20681999) + "=\"False\"", listed.Response);
+            string id = new DSMessage(Open(Path.Combine(Store, "Data", "CommonData"))).LoadRecords("U1")[0].MessageID;
+
+            // UCtrMessage.UpdateMessageReadStatus
+            RequestGenerator read = new RequestGenerator(PrototypeModules.Esb, PrototypeAction.RefreshMessage, "Update read status");
+            read.AddItem("ID", id);
+            ResponseReader marked = Send(read, PrototypeModules.General, PrototypeAction.Special, new SpecialGeneralCtr());
+            Assert.True(marked.IsSuccess, marked.ErrorMessage);
+            Assert.Contains(StringTable.aip(-20681999) + "=\"True\"", Send(refresh, PrototypeModules.General, PrototypeAction.Special, new SpecialGeneralCtr()).Response);
         }
     }
 }

@@ -23,7 +23,7 @@ namespace Prototype.Business.Controller
             string procStatus = null;
             string eventName = request.eventName;
 
-            if (TextOption.TextEquals(eventName, "btnPUBLISH"))
+            if (TextOption.TextEquals(eventName, "UDMessage"))
             {
                 this.SendNotificationAnnouncement(request);
             }
@@ -35,24 +35,24 @@ namespace Prototype.Business.Controller
         }
 
         /// <summary>
-        /// Stores one announcement from "Admin" to the users listed in the toUser-0 .. toUser-(n-1)
+        /// Stores one announcement from "Admin" to the users listed in the UDTarget_0 .. UDTarget_(n-1)
         /// fields.
         /// </summary>
         private void SendNotificationAnnouncement(RequestReader request)
         {
             // Get Message Details
-            string messageSubject = request.GetAttributeValue("txtSubject");
-            string messageBody = request.GetAttributeValue("taMessage");
-            int toocunt = TextOption.GetIntFromText(request.GetAttributeValue("tooCount"));
+            string messageSubject = request.GetAttributeValue("UDMessageTitle");
+            string messageBody = request.GetAttributeValue("UDMessage");
+            int toocunt = TextOption.GetIntFromText(request.GetAttributeValue("UDTargetCount"));
 
             // Instantiate Holder
             List<string> toUsers = new List<string>();
             // Fields that are absent are still added as-is, so the recipient list always holds
-            // tooCount entries, including empty or duplicate IDs.
+            // UDTargetCount entries, including empty or duplicate IDs.
             for (int i = 0; i < toocunt; i++)
             {
                 // Get Attribute Value
-                string toUserID = request.GetAttributeValue("toUser-" + i.ToString());
+                string toUserID = request.GetAttributeValue("UDTarget_" + i.ToString());
 
                 // Add to holder
                 toUsers.Add(toUserID);

@@ -3,6 +3,7 @@ using System;
 using Prototype.Business;
 using Prototype.Business.Model;
 using Prototype.Data;
+using Prototype.Data.SysUser;
 using Prototype.Business.Util;
 using Prototype.Business.Model.Lib;
 using Prototype.Business.Model.Transport;
@@ -38,13 +39,18 @@ namespace Prototype.Business.Controller
                 request.Response.SetStatusAsSuccess(String.Empty);
             }
 
-            else if (TextOption.TextEquals(eventName, "retrieve_discussion_from_database"))
+            else if (TextOption.TextEquals(eventName, "用戶手動刷新"))
             {
                 MessageRepository sysgendocDL = new MessageRepository(request.DatastoreDB);
                 string GenDocIssueNum1 = sysgendocDL.ExportMessagesAsXml(request.session.UserID);
                 // The exported XML travels as the success status text rather than as a named
                 // property.
                 request.Response.SetStatusAsSuccess(GenDocIssueNum1);
+            }
+            else if (TextOption.TextEquals(eventName, "Update read status"))
+            {
+                new DSMessageUser(request.DatastoreDB).UpdateReadStatus(request.GetAttributeValue("ID"), request.session.UserID);
+                request.Response.SetStatusAsSuccess(String.Empty);
             }
             else if (TextOption.TextEquals(eventName, "add_general_user"))
             {
