@@ -1807,7 +1807,7 @@ namespace Prototype
         /// <param name="targetSEQ"></param>
         public void ChangeSequence(string targetSEQ)
         {
-            RequestGenerator ctsh = new RequestGenerator(PrototypeModules.ViewerDataStore, PrototypeAction.GetTOCForTargetSeq, GlobalConstants.Blank);
+            RequestGenerator ctsh = new RequestGenerator(PrototypeModules.ViewerDataStore, PrototypeAction.GetTOCForTargetSeq, _eCTDDOCActionType.DoCVData);
             ctsh.AddItem(Constants.Attributes.ApplicationId, submissionInput.AppID);
             ctsh.AddItem(Constants.Attributes.SequenceNumber, targetSEQ);
 
