@@ -3,6 +3,9 @@ using System.IO;
 using System.Xml;
 using Prototype.Business.Config;
 using Prototype.Business.Controller;
+using Prototype.Business.CV;
+using Prototype.Business.Model;
+using Prototype.Business.Model.Common;
 using Prototype.Business.Model.Config;
 using Prototype.Business.Model.Data;
 using Prototype.Business.Model.Lib;
@@ -148,6 +151,50 @@ namespace Prototype.Business.Tests
             ResponseReader marked = Send(read, PrototypeModules.General, PrototypeAction.Special, new SpecialGeneralCtr());
             Assert.True(marked.IsSuccess, marked.ErrorMessage);
             Assert.Contains(StringTable.aip(-20681999) + "=\"True\"", Send(refresh, PrototypeModules.General, PrototypeAction.Special, new SpecialGeneralCtr()).Response);
+        }
+
+        // A local application folder with one sequence, 0000, as the viewer and validator open it.
+        private static string Application()
+        {
+            string app = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "aspirin");
+            string seq = Path.Combine(app, "0000");
+            Directory.CreateDirectory(Path.Combine(seq, "m1", "eu"));
+            Directory.CreateDirectory(Path.Combine(seq, "m2"));
+            File.WriteAllText(Path.Combine(seq, "index.xml"),
+                "<ectd xmlns:xlink=\"http://www.w3.org/1999/xlink\" ich-ectd-version=\"3.2\"><m1-administrative-information>" +
+                "<leaf operation=\"new\" xlink:href=\"m1/eu/eu-regional.xml\"/></m1-administrative-information>" +
+                "<m2-common-technical-document-summaries><leaf operation=\"new\" xlink:href=\"m2/summary.pdf\"><title>Summary</title></leaf>" +
+                "</m2-common-technical-document-summaries></ectd>");
+            File.WriteAllText(Path.Combine(seq, "m1", "eu", "eu-regional.xml"), "<eu-backbone/>");
+            File.WriteAllText(Path.Combine(seq, "m2", "summary.pdf"), "%PDF-1.4");
+            return app;
+        }
+
+        // The viewer's folder drill-down and sequence statistics. (Opening its TOC, MainWindow.LoadLocalSubmission / SpecialViewerCtr, reads
+        // the encrypted Config/EU files, which the code does not ship.)
+        [Fact]
+        public void TheViewerDrillsFoldersAndCountsFiles()
+        {
+            SignIn().CloseConnection();
+            string app = Application();
+
+            // TreeNode.LoadChildren
+            RequestGenerator drill = new RequestGenerator(PrototypeModules.FOLDER_MIGRATION, PrototypeAction.FETCH, "drill_file");
+            drill.AddItem("is_file", false.ToString());
+            drill.AddItem("local_path", Path.Combine(app, "0000"));
+            ResponseReader drilled = Send(drill, PrototypeModules.Viewer, PrototypeAction.Special, new SpecialViewerCtr());
+            Assert.True(drilled.IsSuccess, drilled.ErrorMessage);
+            Assert.Contains("m2", drilled.Response);
+
+            // SEQStatistics.button1_Click, read as LoadStatistics reads it
+            RequestGenerator stats = new RequestGenerator(PrototypeModules.SUBMISSION, PrototypeAction.LOAD_DETAILS, EventName.LOAD_STATISTICAL_DATA);
+            stats.AddItem(XmlAttributes.AppID, Path.Combine(app, "0000"));
+            ResponseReader counted = Send(stats, PrototypeModules.General, PrototypeAction.Read, new ReadGeneralCtr());
+            Assert.True(counted.IsSuccess, counted.ErrorMessage);
+            XmlElement root = Root(counted.Response);
+            Assert.Equal("3", root.GetAttribute("fileCnt"));
+            Assert.Equal("1", ((XmlElement)root.SelectSingleNode("fileEx[@value='.pdf']")).GetAttribute("fileOccurances"));
+            double.Parse(root.GetAttribute("fileSize"));
         }
     }
 }

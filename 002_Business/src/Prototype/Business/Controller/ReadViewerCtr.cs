@@ -1,4 +1,7 @@
 using System;
+using System.Collections.Generic;
+using Prototype.Business.Model;
+using Prototype.Business.Model.Config;
 using Prototype.Business.Model.Lib;
 using Prototype.Business.Model.Transport;
 
@@ -26,6 +29,19 @@ namespace Prototype.Business.Controller
             {                
                 requestXML = "GetViewerFileList.do";
                 request.Response.SetStatusAsSuccess(requestXML);
+            }
+            else if (TextOption.TextEquals(eventName, GlobalConstants.Blank))
+            {
+                // The application's sequence folders, joined by pipes, as the client's
+                // ExecuteLocalCopyList lists a local application's.
+                SequenceBasicDbInfo seqInfo = new SequenceBasicDbInfo(request, request.GetAttributeValue(Constants.Attributes.ApplicationId), string.Empty);
+                if (seqInfo.IsError)
+                {
+                    return;
+                }
+                List<string> folders = new eCTDQuery().Get4DigitSequenceFolders(seqInfo.applicationFolder);
+                request.Response.SetRecordsAffected(folders.Count);
+                request.Response.SetStatusAsSuccess(string.Join(GlobalConstants.DELIMITER_PIPE, folders));
             }
             else
             {
