@@ -495,7 +495,7 @@ namespace Prototype
 			//
 			this.Cursor = Cursors.AppStarting;
 			MainWindow.Instance.Cursor = Cursors.AppStarting;
-			RequestGenerator request = new RequestGenerator(PrototypeModules.Validator, PrototypeAction.Process, StringTable.Get(-20703477));
+			RequestGenerator request = new RequestGenerator(PrototypeModules.Validator, PrototypeAction.Special, StringTable.Get(-20703477));
 			request.AddItem(StringTable.Get(-20645538), vrLinkedSubmission.AppID);
 			request.AddItem(StringTable.Get(-20662676), vrLinkedSubmission.SubNumber);
 			request.AddItem(StringTable.Get(-20686806), vrLinkedSubmission.FolderPathApplication);
@@ -549,7 +549,7 @@ namespace Prototype
 			this.Cursor = Cursors.AppStarting;
 			MainWindow.Instance.Cursor = Cursors.AppStarting;
 			StepRecord record = (StepRecord)RecordGrid.SelectedItem;
-			RequestGenerator request = new RequestGenerator(PrototypeModules.Validator, PrototypeAction.Process, StringTable.Get(-20699084));
+			RequestGenerator request = new RequestGenerator(PrototypeModules.Validator, PrototypeAction.Special, StringTable.Get(-20699084));
 			request.AddItem(StringTable.Get(-20645538), vrLinkedSubmission.AppID);
 			request.AddItem(StringTable.Get(-20662676), vrLinkedSubmission.SubNumber);
 			request.AddItem(StringTable.Get(-20686806), vrLinkedSubmission.FolderPathApplication);
@@ -668,7 +668,7 @@ namespace Prototype
 		private void StopVerification(StepRecord record)
 		{
 			this.Cursor = Cursors.AppStarting;
-			RequestGenerator request = new RequestGenerator(PrototypeModules.Validator, PrototypeAction.Process, StringTable.Get(-20699014));
+			RequestGenerator request = new RequestGenerator(PrototypeModules.Validator, PrototypeAction.Special, StringTable.Get(-20699014));
 			request.AddItem(StringTable.Get(-20645538), vrLinkedSubmission.AppID);
 			request.AddItem(StringTable.Get(-20662676), vrLinkedSubmission.SubNumber);
 			request.AddItem(StringTable.Get(-20686806), vrLinkedSubmission.FolderPathApplication);
@@ -711,7 +711,7 @@ namespace Prototype
 		private void DeleteRecord(StepRecord record)
 		{
 			this.Cursor = Cursors.AppStarting;
-			RequestGenerator request = new RequestGenerator(PrototypeModules.Validator, PrototypeAction.Process, StringTable.Get(-20699049));
+			RequestGenerator request = new RequestGenerator(PrototypeModules.Validator, PrototypeAction.Special, StringTable.Get(-20699049));
 			request.AddItem(StringTable.Get(-20645538), vrLinkedSubmission.AppID);
 			request.AddItem(StringTable.Get(-20662676), vrLinkedSubmission.SubNumber);
 			request.AddItem(StringTable.Get(-20686806), vrLinkedSubmission.FolderPathApplication);
@@ -757,7 +757,7 @@ namespace Prototype
 		{
 			this.Cursor = Cursors.AppStarting;
 			MainWindow.Instance.Cursor = Cursors.AppStarting;
-			RequestGenerator request = new RequestGenerator(PrototypeModules.Validator, PrototypeAction.Process, StringTable.Get(-20703477));
+			RequestGenerator request = new RequestGenerator(PrototypeModules.Validator, PrototypeAction.Special, StringTable.Get(-20703477));
 			request.AddItem(StringTable.Get(-20645538), vrLinkedSubmission.AppID);
 			request.AddItem(StringTable.Get(-20662676), vrLinkedSubmission.SubNumber);
 			request.AddItem(StringTable.Get(-20686806), vrLinkedSubmission.FolderPathApplication);
@@ -1116,7 +1116,7 @@ namespace Prototype
 			this.Cursor = Cursors.AppStarting;
 			MainWindow.Instance.Cursor = Cursors.AppStarting;
 			StepRecord record = (StepRecord)RecordGrid.SelectedItem;
-			RequestGenerator request = new RequestGenerator(PrototypeModules.Validator, PrototypeAction.Process, StringTable.Get(-20703266));
+			RequestGenerator request = new RequestGenerator(PrototypeModules.Validator, PrototypeAction.Special, StringTable.Get(-20703266));
 			request.AddItem(StringTable.Get(-20645538), vrLinkedSubmission.AppID);
 			request.AddItem(StringTable.Get(-20662676), vrLinkedSubmission.SubNumber);
 			request.AddItem(StringTable.Get(-20686806), vrLinkedSubmission.FolderPathApplication);
@@ -1164,7 +1164,7 @@ namespace Prototype
 		{
 			object[] arguments = (object[])e.Argument;
 			string strRecordId = (string)arguments[0];
-			RequestGenerator request = new RequestGenerator(PrototypeModules.Validator, PrototypeAction.Process, StringTable.Get(-20699131));
+			RequestGenerator request = new RequestGenerator(PrototypeModules.Validator, PrototypeAction.Special, StringTable.Get(-20699131));
 			request.AddItem(StringTable.Get(-20690965), strRecordId);
 			request.AddItem(StringTable.Get(-20645538), vrLinkedSubmission.AppID);
 			request.AddItem(StringTable.Get(-20662676), vrLinkedSubmission.SubNumber);
