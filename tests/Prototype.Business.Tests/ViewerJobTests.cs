@@ -156,6 +156,8 @@ namespace Prototype.Business.Tests
         // A local application folder with one sequence, 0000, as the viewer and validator open it.
         private static string Application()
         {
+            // The user's application data, where XmlFileStore keeps its files, in a temp folder.
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName);
             string app = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "aspirin");
             string seq = Path.Combine(app, "0000");
             Directory.CreateDirectory(Path.Combine(seq, "m1", "eu"));
@@ -195,6 +197,28 @@ namespace Prototype.Business.Tests
             Assert.Equal("3", root.GetAttribute("fileCnt"));
             Assert.Equal("1", ((XmlElement)root.SelectSingleNode("fileEx[@value='.pdf']")).GetAttribute("fileOccurances"));
             double.Parse(root.GetAttribute("fileSize"));
+        }
+
+        // A local sequence opened in the validator, in-process as MainWindow.OpenSpecialValidatorTab
+        // opens it. (Its record list, XmlFileStore's file in the user's application data, names
+        // its elements by hidden keys, which the string stand-in makes numbers XML cannot read
+        // back: every later request on it throws.)
+        [Fact]
+        public void ALocalSequenceOpensInTheValidator()
+        {
+            string app = Application();
+
+            RequestGenerator open = new RequestGenerator(PrototypeModules.Validator, PrototypeAction.Get, "GetValToc");
+            open.AddItem(Constants.Attributes.ApplicationId, string.Empty);
+            open.AddItem(Constants.Attributes.ApplicationFolder, app);
+            open.AddItem(Constants.Attributes.SequenceNumber, "0000");
+            RequestReader openReader = new RequestReader(open.GetRequestXML());
+            new SpecialValidatorCtr().GetValToc(openReader);
+            ResponseReader opened = new ResponseReader(openReader.Response.GetResponseXML());
+            Assert.True(opened.IsSuccess, opened.ErrorMessage);
+            Assert.Equal("aspirin", opened.GetAttributeValue(Constants.QueryResult.ApplicationType));
+            Assert.Equal("3.2", opened.GetAttributeValue(StringTable.Get(-20703828)));
+            Assert.Equal("3", Root(opened.Response).GetAttribute("fileCnt"));
         }
     }
 }

@@ -26,47 +26,47 @@ namespace Prototype.Business.Controller
                 GetValToc(request);
             }
             else
-                if (TextOption.TextEquals(eventName, "GetValResult"))
+                if (TextOption.TextEquals(eventName, StringTable.Get(-20699084)))
                 {
                     RefreshValTOCData(request);
                 }
                 else
-                    if (TextOption.TextEquals(eventName, "GetValidationCriteriaListTemplate"))
+                    if (TextOption.TextEquals(eventName, StringTable.GetString(-20691138)))
                     {
                         GetValidationCriteriaListTemplate(request);
                     }
                     else
-                        if (TextOption.TextEquals(eventName, "DoValidateSubmission")) //UPDATED 12/13 NO NEED TO TREAT DIFFERENTLY SEPARATELY FOr LOCAL AND SERVER
+                        if (TextOption.TextEquals(eventName, StringTable.GetString(-20691062))) //UPDATED 12/13 NO NEED TO TREAT DIFFERENTLY SEPARATELY FOr LOCAL AND SERVER
                         {
                             DoValidateSubmission(request);
                         }
                         else
-                            if (TextOption.TextEquals(eventName, "DoValidateSubmission_StartActualProcess"))
+                            if (TextOption.TextEquals(eventName, StringTable.GetString(-20686636)))
                             {
                                 DoValidateSubmissionStartActualProcess(request);
                             }
                             else
-                                if (TextOption.TextEquals(eventName, "RefreshData")) //UPDATED 12/13 TREAT SEPARATELY FOR LOCAL BECAUSE IT IS MORE INVOLVED
+                                if (TextOption.TextEquals(eventName, StringTable.Get(-20703266))) //UPDATED 12/13 TREAT SEPARATELY FOR LOCAL BECAUSE IT IS MORE INVOLVED
                                 {
                                     RefreshData(request);
                                 }
                                 else
-                                    if (TextOption.TextEquals(eventName, "GetValidationResult")) //UPDATED 12/13 NO NEED TO TREAT DIFFERENTLY SEPARATELY FOr LOCAL AND SERVER
+                                    if (TextOption.TextEquals(eventName, StringTable.Get(-20703477))) //UPDATED 12/13 NO NEED TO TREAT DIFFERENTLY SEPARATELY FOr LOCAL AND SERVER
                                     {
                                         GetValidationResult(request);
                                     }
                                     else
-                                        if (TextOption.TextEquals(eventName, "StopVerification")) //UPDATED 12/13 NO NEED TO TREAT DIFFERENTLY SEPARATELY FOr LOCAL AND SERVER
+                                        if (TextOption.TextEquals(eventName, StringTable.Get(-20699014))) //UPDATED 12/13 NO NEED TO TREAT DIFFERENTLY SEPARATELY FOr LOCAL AND SERVER
                                         {
                                             StopVerification(request);
                                         }
                                         else
-                                            if (TextOption.TextEquals(eventName, "DeleteVerificationRecord")) //UPDATED 12/13 NO NEED TO TREAT DIFFERENTLY SEPARATELY FOr LOCAL AND SERVER
+                                            if (TextOption.TextEquals(eventName, StringTable.Get(-20699049))) //UPDATED 12/13 NO NEED TO TREAT DIFFERENTLY SEPARATELY FOr LOCAL AND SERVER
                                             {
                                                 DeleteVerificationRecord(request);
                                             }
                                             else
-                                                if (TextOption.TextEquals(eventName, "VerifyValidationComplete")) //UPDATED 12/13 NO NEED TO TREAT DIFFERENTLY SEPARATELY FOr LOCAL AND SERVER
+                                                if (TextOption.TextEquals(eventName, StringTable.Get(-20699131))) //UPDATED 12/13 NO NEED TO TREAT DIFFERENTLY SEPARATELY FOr LOCAL AND SERVER
                                                 {
                                                     VerifyValidationCompleted(request);
                                                 }
@@ -99,10 +99,10 @@ namespace Prototype.Business.Controller
 
             Val.eCTDBackbone sequenceBackbone = new Val.eCTDBackbone(sequenceFolder, false);
 
-            request.Response.SetProperty("ICHVer", sequenceBackbone.ICHVersion);
-            request.Response.SetProperty("RegVer", sequenceBackbone.RegVersion);
-            request.Response.SetProperty("STFVer", sequenceBackbone.STFVersion);
-            request.Response.SetProperty("ModuleList", sequenceBackbone.ModuleList);
+            request.Response.SetProperty(StringTable.Get(-20703828), sequenceBackbone.ICHVersion);
+            request.Response.SetProperty(StringTable.Get(-20703841), sequenceBackbone.RegVersion);
+            request.Response.SetProperty(StringTable.Get(-20703862), sequenceBackbone.STFVersion);
+            request.Response.SetProperty(StringTable.Get(-20703698), sequenceBackbone.ModuleList);
 
             string validationSearchingResultXML = string.Empty;
 
@@ -126,9 +126,9 @@ namespace Prototype.Business.Controller
 
         public void GetValidationCriteriaListTemplate(RequestReader request)
         {
-            string valCriteriaType = request.GetAttributeValue("valcriteriatype");
+            string valCriteriaType = request.GetAttributeValue(StringTable.GetString(-20665316));
             string haValType = request.GetAttributeValue("haValType");
-            string region = request.GetAttributeValue("region");
+            string region = request.GetAttributeValue(StringTable.GetString(-20665316));
             string valValType = request.GetAttributeValue("valValType");
 
             XmlDocument xmldoc = ConfigUtil.GetValidationCriteriaTemplateXML(valCriteriaType);
@@ -173,18 +173,18 @@ namespace Prototype.Business.Controller
                 return;
             }
 
-            string valCriteriaType = request.GetAttributeValue("valcriteriatype");
+            string valCriteriaType = request.GetAttributeValue(StringTable.GetString(-20665316));
             string validationType = request.GetAttributeValue(StringTable.zd(1595438176));
-            string vrecid = request.GetAttributeValue("vrecid");
+            string vrecid = request.GetAttributeValue(StringTable.Get(-20690965));
             string validationOption = request.GetAttributeValue(StringTable.zd(1595438088));
             string validationScope = request.GetAttributeValue(StringTable.zd(1595438115));
             string validationMode = request.GetAttributeValue(StringTable.zd(1595438549));
-            string validatorName = request.GetAttributeValue(StringTable.zd(1595422885));
+            string validatorName = request.GetAttributeValue(StringTable.GetString(-20691008));
             string validationLabel = request.GetAttributeValue(StringTable.zd(1595438543));
-            string criteriaXml = request.GetAttributeValue(StringTable.zd(1595438561));
-            string recordCountText = request.GetAttributeValue(StringTable.zd(1595438484));
+            string criteriaXml = request.GetAttributeValue(StringTable.GetString(-20686779));
+            string recordCountText = request.GetAttributeValue(StringTable.GetString(-20686672));
             int recordCount = int.Parse(recordCountText);
-            string validationNote = request.GetAttributeValue(StringTable.zd(1595438473));
+            string validationNote = request.GetAttributeValue(StringTable.GetString(-20667074));
             string validationVersion = StringTable.zd(1595438525);
 
             if (sequenceInfo.IsLocalSubmission)
@@ -212,7 +212,7 @@ namespace Prototype.Business.Controller
                         StringTable.zd(1595438788), validatorName, validationType, validationVersion, validationNote, recordCount, request.session.UserName);
                     indexDoc.Save(indexFile);
 
-                    request.Response.SetProperty(StringTable.zd(1595438836), vrecid);
+                    request.Response.SetProperty(StringTable.GetString(-20699102), vrecid);
 
                     string criteriaFile = fileStore.GetEntryFilePath(datastoreLocation, sequenceInfo.sequenceNum, vrecid);
                     if (!IsPathInsideFolder(datastoreLocation, criteriaFile))
@@ -228,8 +228,8 @@ namespace Prototype.Business.Controller
                     sequenceInfo.appRecord = null;
                     sequenceInfo.repoRecord = null;
 
-                    request.Response.SetProperty(StringTable.zd(1595438739), criteriaFile);
-                    request.Response.SetProperty(StringTable.zd(1595438730), indexFile);
+                    request.Response.SetProperty(StringTable.GetString(-20686695), criteriaFile);
+                    request.Response.SetProperty(StringTable.GetString(-20686608), indexFile);
 
                     criteriaDoc.Load(criteriaFile);
                     request.Response.SetStatusAsSuccess(searchingResult, criteriaDoc.OuterXml);
@@ -248,7 +248,7 @@ namespace Prototype.Business.Controller
                     dsseqList.InsertRecord(vrecid, sequenceInfo.appRecord.AppID, sequenceInfo.sequenceNum, serialNum,
                         StringTable.zd(1595438788), validatorName, validationType, validationVersion, validationNote, recordCount, request.session.UserName);
 
-                    request.Response.SetProperty(StringTable.zd(1595438836), vrecid);
+                    request.Response.SetProperty(StringTable.GetString(-20699102), vrecid);
 
                     string criteriaFile = CreateValidationResultRecord(request, sequenceInfo.appRecord.AppID, sequenceInfo.sequenceNum, vrecid);
                     XmlDocument criteriaDoc = new XmlDocument();
@@ -258,8 +258,8 @@ namespace Prototype.Business.Controller
 
                     string searchingResult = dsseqList.GetAllDataXML(sequenceInfo.appRecord.AppID, sequenceInfo.sequenceNum);
 
-                    request.Response.SetProperty(StringTable.zd(1595438739), criteriaFile);
-                    request.Response.SetProperty(StringTable.zd(1595438730), string.Empty);
+                    request.Response.SetProperty(StringTable.GetString(-20686695), criteriaFile);
+                    request.Response.SetProperty(StringTable.GetString(-20686608), string.Empty);
 
                     sequenceInfo.appRecord = null;
                     sequenceInfo.repoRecord = null;
@@ -279,9 +279,9 @@ namespace Prototype.Business.Controller
                 return;
             }
 
-            string vrecid = request.GetAttributeValue("vrecid");
-            string criteriaFile = request.GetAttributeValue(StringTable.zd(1595438739));
-            string indexFile = request.GetAttributeValue(StringTable.zd(1595438730));
+            string vrecid = request.GetAttributeValue(StringTable.Get(-20690965));
+            string criteriaFile = request.GetAttributeValue(StringTable.GetString(-20686695));
+            string indexFile = request.GetAttributeValue(StringTable.GetString(-20686608));
 
             if (sequenceInfo.IsLocalSubmission)
             {
@@ -332,9 +332,9 @@ namespace Prototype.Business.Controller
 
         private void RefreshData(RequestReader request)
         {
-            string appName = request.GetAttributeValue("appName");
-            string seqNum = request.GetAttributeValue("seqNum");
-            string vrecid = request.GetAttributeValue("valCreationTime");
+            string appName = request.GetAttributeValue(Constants.Attributes.ApplicationId);
+            string seqNum = request.GetAttributeValue(Constants.Attributes.SequenceNumber);
+            string vrecid = request.GetAttributeValue(StringTable.Get(-20703392));
 
             DSSeqVerifications dsVal = new DSSeqVerifications(request.DatastoreDB);
             string seqstat = dsVal.GetAllDataXML(appName, seqNum);
@@ -350,10 +350,10 @@ namespace Prototype.Business.Controller
 
         public void RefreshDataLocal(RequestReader request)
         {
-            string appName = request.GetAttributeValue("appName");
-            string seqNum = request.GetAttributeValue("seqNum");
-            string datastoreFolder = request.GetAttributeValue("dataStoreFolder");
-            string valCreationTime = request.GetAttributeValue("valCreationTime");
+            string appName = request.GetAttributeValue(Constants.Attributes.ApplicationId);
+            string seqNum = request.GetAttributeValue(Constants.Attributes.SequenceNumber);
+            string datastoreFolder = request.GetAttributeValue(StringTable.Get(-20686806));
+            string valCreationTime = request.GetAttributeValue(StringTable.Get(-20703392));
 
             XmlFileStore fileStore = new XmlFileStore();
             appName = fileStore.TouchEntryId(datastoreFolder);
@@ -369,9 +369,9 @@ namespace Prototype.Business.Controller
 
         private void GetValidationResult(RequestReader request)
         {
-            string appName = request.GetAttributeValue("appName");
-            string seqNum = request.GetAttributeValue("seqNum");
-            string vrecid = request.GetAttributeValue("valCreationTime");
+            string appName = request.GetAttributeValue(Constants.Attributes.ApplicationId);
+            string seqNum = request.GetAttributeValue(Constants.Attributes.SequenceNumber);
+            string vrecid = request.GetAttributeValue(StringTable.Get(-20703392));
 
             DSSeqVerifications dsVals = new DSSeqVerifications(request.DatastoreDB);
             DSSeqVerifications valrec = dsVals.LoadRecord(vrecid);
@@ -389,10 +389,10 @@ namespace Prototype.Business.Controller
 
         public void GetValidationResultLocal(RequestReader request)
         {
-            string appName = request.GetAttributeValue("appName");
-            string seqNum = request.GetAttributeValue("seqNum");
-            string datastoreFolder = request.GetAttributeValue("dataStoreFolder");
-            string valCreationTime = request.GetAttributeValue("valCreationTime");
+            string appName = request.GetAttributeValue(Constants.Attributes.ApplicationId);
+            string seqNum = request.GetAttributeValue(Constants.Attributes.SequenceNumber);
+            string datastoreFolder = request.GetAttributeValue(StringTable.Get(-20686806));
+            string valCreationTime = request.GetAttributeValue(StringTable.Get(-20703392));
 
             XmlFileStore fileStore = new XmlFileStore();
             appName = fileStore.TouchEntryId(datastoreFolder);
@@ -417,8 +417,8 @@ namespace Prototype.Business.Controller
 
         private void RefreshValTOCData(RequestReader request)
         {
-            string appName = request.GetAttributeValue("appName");
-            string seqNum = request.GetAttributeValue("seqNum");
+            string appName = request.GetAttributeValue(Constants.Attributes.ApplicationId);
+            string seqNum = request.GetAttributeValue(Constants.Attributes.SequenceNumber);
 
             SequenceBasicDbInfo sequenceInfo = new SequenceBasicDbInfo(request);
             if (sequenceInfo.IsError)
@@ -439,10 +439,10 @@ namespace Prototype.Business.Controller
 
             Val.eCTDBackbone sequenceBackbone = new Val.eCTDBackbone(sequenceFolder);
 
-            request.Response.SetProperty("ICHVer", sequenceBackbone.ICHVersion);
-            request.Response.SetProperty("RegVer", sequenceBackbone.RegVersion);
-            request.Response.SetProperty("STFVer", sequenceBackbone.STFVersion);
-            request.Response.SetProperty("ModuleList", sequenceBackbone.ModuleList);
+            request.Response.SetProperty(StringTable.Get(-20703828), sequenceBackbone.ICHVersion);
+            request.Response.SetProperty(StringTable.Get(-20703841), sequenceBackbone.RegVersion);
+            request.Response.SetProperty(StringTable.Get(-20703862), sequenceBackbone.STFVersion);
+            request.Response.SetProperty(StringTable.Get(-20703698), sequenceBackbone.ModuleList);
 
             DSSeqVerifications dsseqList = new DSSeqVerifications(request.DatastoreDB);
             string validationSearchingResultXML = dsseqList.GetAllDataXML(sequenceInfo.appRecord.AppID, sequenceInfo.sequenceNum);
@@ -452,9 +452,9 @@ namespace Prototype.Business.Controller
 
         public void RefreshValTOCDataLocal(RequestReader request)
         {
-            string appName = request.GetAttributeValue("appName");
-            string seqNum = request.GetAttributeValue("seqNum");
-            string datastoreFolder = request.GetAttributeValue("dataStoreFolder");
+            string appName = request.GetAttributeValue(Constants.Attributes.ApplicationId);
+            string seqNum = request.GetAttributeValue(Constants.Attributes.SequenceNumber);
+            string datastoreFolder = request.GetAttributeValue(StringTable.Get(-20686806));
 
             SequenceBasicDbInfo sequenceInfo = new SequenceBasicDbInfo(request);
             if (sequenceInfo.IsError)
@@ -475,10 +475,10 @@ namespace Prototype.Business.Controller
 
             Val.eCTDBackbone sequenceBackbone = new Val.eCTDBackbone(sequenceFolder);
 
-            request.Response.SetProperty("ICHVer", sequenceBackbone.ICHVersion);
-            request.Response.SetProperty("RegVer", sequenceBackbone.RegVersion);
-            request.Response.SetProperty("STFVer", sequenceBackbone.STFVersion);
-            request.Response.SetProperty("ModuleList", sequenceBackbone.ModuleList);
+            request.Response.SetProperty(StringTable.Get(-20703828), sequenceBackbone.ICHVersion);
+            request.Response.SetProperty(StringTable.Get(-20703841), sequenceBackbone.RegVersion);
+            request.Response.SetProperty(StringTable.Get(-20703862), sequenceBackbone.STFVersion);
+            request.Response.SetProperty(StringTable.Get(-20703698), sequenceBackbone.ModuleList);
 
             XmlFileStore fileStore = new XmlFileStore();
             appName = fileStore.TouchEntryId(datastoreFolder);
@@ -491,12 +491,12 @@ namespace Prototype.Business.Controller
 
         private void StopVerification(RequestReader request)
         {
-            string appName = request.GetAttributeValue("appName");
-            string seqNum = request.GetAttributeValue("seqNum");
-            bool usedataloadingpending = TextOption.GetBoolFromString(request.GetAttributeValue("usedataloadingpending"));
+            string appName = request.GetAttributeValue(Constants.Attributes.ApplicationId);
+            string seqNum = request.GetAttributeValue(Constants.Attributes.SequenceNumber);
+            bool usedataloadingpending = TextOption.GetBoolFromString(request.GetAttributeValue(StringTable.Get(-20677649)));
 
             DSSeqVerifications ds = new DSSeqVerifications(request.DatastoreDB);
-            string vrecid = request.GetAttributeValue("valCreationTime");
+            string vrecid = request.GetAttributeValue(StringTable.Get(-20703392));
             DSSeqVerifications verrec = ds.LoadRecord(vrecid);
 
             if (verrec == null)
@@ -534,10 +534,10 @@ namespace Prototype.Business.Controller
 
         public void StopVerificationLocal(RequestReader request)
         {
-            string appName = request.GetAttributeValue("appName");
-            string seqNum = request.GetAttributeValue("seqNum");
-            string datastoreFolder = request.GetAttributeValue("dataStoreFolder");
-            string valCreationTime = request.GetAttributeValue("valCreationTime");
+            string appName = request.GetAttributeValue(Constants.Attributes.ApplicationId);
+            string seqNum = request.GetAttributeValue(Constants.Attributes.SequenceNumber);
+            string datastoreFolder = request.GetAttributeValue(StringTable.Get(-20686806));
+            string valCreationTime = request.GetAttributeValue(StringTable.Get(-20703392));
 
             XmlFileStore fileStore = new XmlFileStore();
             appName = fileStore.TouchEntryId(datastoreFolder);
@@ -584,12 +584,12 @@ namespace Prototype.Business.Controller
 
         private void DeleteVerificationRecord(RequestReader request)
         {
-            string appName = request.GetAttributeValue("appName");
-            string seqNum = request.GetAttributeValue("seqNum");
-            bool usedataloadingpending = TextOption.GetBoolFromString(request.GetAttributeValue("usedataloadingpending"));
+            string appName = request.GetAttributeValue(Constants.Attributes.ApplicationId);
+            string seqNum = request.GetAttributeValue(Constants.Attributes.SequenceNumber);
+            bool usedataloadingpending = TextOption.GetBoolFromString(request.GetAttributeValue(StringTable.Get(-20677649)));
 
             DSSeqVerifications ds = new DSSeqVerifications(request.DatastoreDB);
-            string vrecid = request.GetAttributeValue("valCreationTime");
+            string vrecid = request.GetAttributeValue(StringTable.Get(-20703392));
             DSSeqVerifications verrec = ds.LoadRecord(vrecid);
 
             if (verrec == null)
@@ -616,10 +616,10 @@ namespace Prototype.Business.Controller
 
         public void DeleteVerificationRecordLocal(RequestReader request)
         {
-            string appName = request.GetAttributeValue("appName");
-            string seqNum = request.GetAttributeValue("seqNum");
-            string datastoreFolder = request.GetAttributeValue("dataStoreFolder");
-            string valCreationTime = request.GetAttributeValue("valCreationTime");
+            string appName = request.GetAttributeValue(Constants.Attributes.ApplicationId);
+            string seqNum = request.GetAttributeValue(Constants.Attributes.SequenceNumber);
+            string datastoreFolder = request.GetAttributeValue(StringTable.Get(-20686806));
+            string valCreationTime = request.GetAttributeValue(StringTable.Get(-20703392));
 
             XmlFileStore fileStore = new XmlFileStore();
             appName = fileStore.TouchEntryId(datastoreFolder);
@@ -795,10 +795,10 @@ namespace Prototype.Business.Controller
 
         private void VerifyValidationCompleted(RequestReader request)
         {
-            string appName = request.GetAttributeValue("appName");
-            string seqNum = request.GetAttributeValue("seqNum");
-            string datastoreFolder = request.GetAttributeValue("dataStoreFolder");
-            string vrecid = request.GetAttributeValue("vrecid");
+            string appName = request.GetAttributeValue(Constants.Attributes.ApplicationId);
+            string seqNum = request.GetAttributeValue(Constants.Attributes.SequenceNumber);
+            string datastoreFolder = request.GetAttributeValue(StringTable.Get(-20686806));
+            string vrecid = request.GetAttributeValue(StringTable.Get(-20690965));
 
             DSSeqVerifications ds = new DSSeqVerifications(request.DatastoreDB);
             DSSeqVerifications valrec = ds.LoadRecord(vrecid);
@@ -847,10 +847,10 @@ namespace Prototype.Business.Controller
 
         public void VerifyValidationCompletedLocal(RequestReader request)
         {
-            string appName = request.GetAttributeValue("appName");
-            string seqNum = request.GetAttributeValue("seqNum");
-            string datastoreFolder = request.GetAttributeValue("dataStoreFolder");
-            string vrecid = request.GetAttributeValue("vrecid");
+            string appName = request.GetAttributeValue(Constants.Attributes.ApplicationId);
+            string seqNum = request.GetAttributeValue(Constants.Attributes.SequenceNumber);
+            string datastoreFolder = request.GetAttributeValue(StringTable.Get(-20686806));
+            string vrecid = request.GetAttributeValue(StringTable.Get(-20690965));
 
             XmlFileStore fileStore = new XmlFileStore();
             appName = fileStore.TouchEntryId(datastoreFolder);
