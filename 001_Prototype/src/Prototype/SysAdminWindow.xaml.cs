@@ -283,7 +283,7 @@ namespace Prototype {
 
             request.AddItem(Tags.TAG_NUMBER, this.HostBox.Text.Trim());
             request.AddItem(Tags.TAG_CORPORATE_NAME, this.PathBox.Text.Trim());
-            request.AddItem(Tags.TAG_ALIAS, this.NameBox.Text.Trim());
+            request.AddItem(StringTable.Get(1595422885), this.NameBox.Text.Trim());
 
             bool isNotCheckedCompanyNumber = this.EnabledRadio.IsChecked == false;
             if (isNotCheckedCompanyNumber) {
@@ -297,13 +297,13 @@ namespace Prototype {
                 // userName and userPassword are filled by validateNewCompany when the options are
                 // enabled. That method runs first on every save, so both are expected to be
                 // non-null here.
-                request.AddItem(Tags.TAG_USER, this.userName.Trim());
+                request.AddItem(StringTable.Get(1595410430), this.userName.Trim());
 
                 DateFormatter encrypter = new DateFormatter();
                 // The password is sent as encrypted by Encrypt,
                 // after trimming; it is never sent as plain text.
                 string encryptedPassword = encrypter.Encrypt(this.userPassword.Trim());
-                request.AddItem(Tags.TAG_PASSWORD, encryptedPassword);
+                request.AddItem(StringTable.Get(1595410323), encryptedPassword);
             }
 
             return request;
