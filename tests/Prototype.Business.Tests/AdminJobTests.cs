@@ -29,21 +29,20 @@ namespace Prototype.Business.Tests
         // user in it, an open activity for the session.
         private static IDatabase SignIn()
         {
-            string built = Path.Combine(AppContext.BaseDirectory, "Data");
+            // The installation as the client's start sets it up, and a data store made as
+            // ProcessConfigCtr makes one.
             string root = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
             string store = Path.Combine(root, "Store");
             Directory.CreateDirectory(Path.Combine(root, "Data"));
-            Directory.CreateDirectory(Path.Combine(store, "Data"));
-            File.Copy(Path.Combine(built, "db.mdb"), Path.Combine(root, "Data", "db.mdb"));
-            File.Copy(Path.Combine(built, "CommonData"), Path.Combine(store, "Data", "CommonData"));
-            File.Copy(Path.Combine(built, "CommonDoc"), Path.Combine(store, "Data", "CommonDoc"));
-            ConfigUtil.DataFolder = Path.Combine(root, "Data");
-            ConfigUtil.bIsServer = false; // as MainWindow starts the desktop client
+            foreach (string file in new string[] { "db.mdb", "CommonData", "CommonDoc" })
+                File.Copy(Path.Combine(AppContext.BaseDirectory, "Data", file), Path.Combine(root, "Data", file));
+            ConfigUtil.SetInstallationExecutablePath(Path.Combine(root, "Prototype.exe"), false);
+            BasicConfig.CopyNecessaryFilesToDatatstore(store);
 
             IDatabase common = Open(ConfigUtil.GetDBCommonDatabase());
             new SysDatastore(common).InsertRecord("DS1", "Store", store, string.Empty, string.Empty, "admin", null, null, null, null);
             common.CloseConnection();
-            IDatabase ds = Open(Path.Combine(store, "Data", "CommonData"));
+            IDatabase ds = Open(ConfigUtil.GetDatastoreData(store));
             new DSUser(ds).InsertRecord("U1", "admin", "pw", "Ada", "Min", "a@x.org", "1", "IT", "Ms", "", true, "R1", true, true, true, "admin");
             ActiveSession.Instance.Session = new UserSessionInfo("DS1", "U1", "admin", "M1", "ACT1", string.Empty, false, string.Empty);
             return ds;
@@ -214,14 +213,31 @@ namespace Prototype.Business.Tests
         }
 
         [Fact]
-        public void DatastoreSettingsAreRead()
+        public void DatastoreAndMailSettingsAreSavedAndRead()
         {
             SignIn();
             ResponseReader read = Send(Request(PrototypeModules.MODULE_SYS_ADMIN, PrototypeAction.ACTION_INFO_COMPANIES, "Base"));
             Assert.True(read.IsSuccess, read.ErrorMessage);
             XmlNode store = Rows(read.Response)[0];
             Assert.Equal("DS1", XMLQuery.GetAttribute(store, "Id"));
-            Assert.Equal("Store", XMLQuery.GetAttribute(store, "Number"));
+            string path = XMLQuery.GetAttribute(store, "CorporateName");
+
+            // SysAdminWindow saves the data store it shows: validated first, then saved.
+            string[] items = { "Id", "DS1", "Number", "Renamed", "CorporateName", path, StringTable.Get(1595422885), "Main store", "AliasUpperCase", "No" };
+            ResponseReader validated = Send(Request(PrototypeModules.MODULE_SYS_ADMIN, PrototypeAction.ACTION_INFO_COMPANIES_RECORD, "SaveOneCredentialData", items));
+            Assert.True(validated.IsSuccess, validated.ErrorMessage);
+            ResponseReader saved = Send(Request(PrototypeModules.MODULE_SYS_ADMIN, PrototypeAction.ACTION_INFO_COMPANIES_RECORD, "SaveOne", items));
+            Assert.True(saved.IsSuccess, saved.ErrorMessage);
+            ResponseReader mail = Send(Request(PrototypeModules.MODULE_SYS_ADMIN, PrototypeAction.ACTION_INFO_COMPANIES_RECORD, "SaveForOption", "Credentials", "false"));
+            Assert.True(mail.IsSuccess, mail.ErrorMessage);
+
+            read = Send(Request(PrototypeModules.MODULE_SYS_ADMIN, PrototypeAction.ACTION_INFO_COMPANIES, "Base"));
+            store = Rows(read.Response)[0];
+            Assert.Equal("Renamed", XMLQuery.GetAttribute(store, "Number"));
+            Assert.Equal("Main store", XMLQuery.GetAttribute(store, "TaxIdentifier"));
+            XmlDocument settings = new XmlDocument();
+            settings.LoadXml(read.Data1);
+            Assert.Equal("false", TextOption.GetDictionaryText(XMLQuery.GetDictionary(settings.DocumentElement, "Number", "Value"), "Credentials"));
         }
     }
 }

@@ -276,8 +276,8 @@ namespace Prototype.Business.Config
             try
             {
                 List<string> lstFilenames = new List<string>();
-                lstFilenames.Add("Data-DB-v1.0.mdb");
-                lstFilenames.Add("Doc-DB-v1.0.mdb");
+                lstFilenames.Add("CommonData");
+                lstFilenames.Add("CommonDoc");
 
                 for (int i = 0; i < lstFilenames.Count; i++)
                 {
