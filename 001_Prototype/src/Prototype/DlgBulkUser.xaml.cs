@@ -11,6 +11,8 @@ using System.Collections.ObjectModel;
 using Prototype.Business.Model.Lib;
 using Prototype.Business.Model.Transport;
 using Prototype.Business.Model.Config;
+using Prototype.Business.Config;
+using Prototype.Business.Model.Common;
 
 namespace Prototype
 {
@@ -51,7 +53,7 @@ namespace Prototype
 
             this.SetReportVisibility(false);
 
-            RequestGenerator request = new RequestGenerator(PrototypeModules.USER, PrototypeAction.GetBulkUserTemplateProperties, string.Empty);
+            RequestGenerator request = new RequestGenerator(PrototypeModules.USER, PrototypeAction.GetBulkUserTemplateProperties, Keys.KW_LOAD_CONFIG.EVENT);
             ServiceRequestHandler service = new ServiceRequestHandler();
 
             // If the template properties cannot be fetched, the fields stay empty and
@@ -60,9 +62,9 @@ namespace Prototype
 
             if (reader.IsSuccess)
             {
-                HostTextBox.Text = reader.GetAttributeValue("location");
-                PortTextBox.Text = reader.GetAttributeValue("file");
-                SchemaTextBox.Text = reader.GetAttributeValue("archive");
+                HostTextBox.Text = reader.GetAttributeValue(Keys.KW_DATASTORE.LDAP_SERVER);
+                PortTextBox.Text = reader.GetAttributeValue(Keys.KW_DATASTORE.LDAP_PORT);
+                SchemaTextBox.Text = reader.GetAttributeValue(Keys.KW_DATASTORE.LDAP_CONTEXT);
                 // Under an override session the admin name is left for the administrator to type.
                 if (!ActiveSession.Instance.Session.OverrideSession)
                     UserNameTextBox.Text = ActiveSession.Instance.Session.UserName;
@@ -81,21 +83,21 @@ namespace Prototype
             ImportButton.IsEnabled = false;
             this.Cursor = Cursors.AppStarting;
 
-            RequestGenerator request = new RequestGenerator(PrototypeModules.USER, PrototypeAction.Execute, string.Empty);
-            request.AddItem("location", HostTextBox.Text.Trim());
-            request.AddItem("file", PortTextBox.Text.Trim());
-            request.AddItem("archive", SchemaTextBox.Text.Trim());
-            request.AddItem("admin", UserNameTextBox.Text.Trim());
+            RequestGenerator request = new RequestGenerator(PrototypeModules.USER, PrototypeAction.PROCESS, EventName.eName002);
+            request.AddItem(AttName.fDpubid, HostTextBox.Text.Trim());
+            request.AddItem(AttName.fDpwdhash, PortTextBox.Text.Trim());
+            request.AddItem(AttName.fDpwdsalt, SchemaTextBox.Text.Trim());
+            request.AddItem(StringTable.Get(1595410430), UserNameTextBox.Text.Trim());
 
             DateFormatter en = new DateFormatter();
             // Only the encoded form of the trimmed password is sent, never the plain text.
             string encoded = en.Encrypt(PasswordBox.Password.Trim());
-            request.AddItem("credential", encoded);
+            request.AddItem(StringTable.Get(1595410323), encoded);
 
 
-            request.AddItem("fileLayout", RoleComboBox.Text.Trim());
-            request.AddItem("hasHeader", GroupComboBox.Text.Trim());
-            request.AddItem("fileSource", ExtraTextBox.Text.Trim());
+            request.AddItem(StringTable.Get(1595415581), RoleComboBox.Text.Trim());
+            request.AddItem(StringTable.Get(1595415655), GroupComboBox.Text.Trim());
+            request.AddItem(StringTable.Get(1595415615), ExtraTextBox.Text.Trim());
 
             ServiceRequestHandler service = new ServiceRequestHandler();
             ResponseReader reader = service.SendRequest(request, true);
@@ -104,7 +106,7 @@ namespace Prototype
             {
                 // The count comes from the response attribute and is shown before the list is
                 // parsed, so it reflects the server's figure.
-                int counter = TextOption.GetIntFromText(reader.GetAttributeValue("RecordCount"));
+                int counter = TextOption.GetIntFromText(reader.GetAttributeValue(StringTable.Get(1595415937)));
                 MessageDialog.ShowInformation("Total number of user records is " + counter.ToString());
                 string list = reader.Response;
                 LoadUserList(list);
@@ -368,15 +370,15 @@ namespace Prototype
             ConnectButton.IsEnabled = false;
             this.Cursor = Cursors.AppStarting;
 
-            RequestGenerator request = new RequestGenerator(PrototypeModules.USER, PrototypeAction.Execute, string.Empty);
-            request.AddItem("location", HostTextBox.Text.Trim());
-            request.AddItem("file", PortTextBox.Text.Trim());
-            request.AddItem("archive", SchemaTextBox.Text.Trim());
-            request.AddItem("admin", UserNameTextBox.Text.Trim());
+            RequestGenerator request = new RequestGenerator(PrototypeModules.USER, PrototypeAction.PROCESS, EventName.eName001);
+            request.AddItem(AttName.fDpubid, HostTextBox.Text.Trim());
+            request.AddItem(AttName.fDpwdhash, PortTextBox.Text.Trim());
+            request.AddItem(AttName.fDpwdsalt, SchemaTextBox.Text.Trim());
+            request.AddItem(StringTable.Get(1595410430), UserNameTextBox.Text.Trim());
 
             DateFormatter en = new DateFormatter();
             string encoded = en.Encrypt(PasswordBox.Password.Trim());
-            request.AddItem("credential", encoded);
+            request.AddItem(StringTable.Get(1595410323), encoded);
 
             ServiceRequestHandler service = new ServiceRequestHandler();
             ResponseReader reader = service.SendRequest(request, true);
@@ -394,18 +396,18 @@ namespace Prototype
 
                 // Layouts and record names arrive as numbered attributes with no separator, e.g.
                 // fileLayout0, fileLayout1.
-                int recordCount = TextOption.GetIntFromText(reader.GetAttributeValue("layoutRecordCount"));
-                int templateCount = TextOption.GetIntFromText(reader.GetAttributeValue("fileRecordCount"));
+                int recordCount = TextOption.GetIntFromText(reader.GetAttributeValue(StringTable.Get(1595415671)));
+                int templateCount = TextOption.GetIntFromText(reader.GetAttributeValue(StringTable.Get(1595415641)));
                 RoleComboBox.Items.Clear();
                 for (int n = 0; n < recordCount; n++)
                 {
-                    string layout = reader.GetAttributeValue("fileLayout" + n.ToString());
+                    string layout = reader.GetAttributeValue(StringTable.Get(1595415624) + n.ToString());
                     RoleComboBox.Items.Add(layout);
                 }
                 GroupComboBox.Items.Clear();
                 for (int n = 0; n < templateCount; n++)
                 {
-                    string layout = reader.GetAttributeValue("recordName" + n.ToString());
+                    string layout = reader.GetAttributeValue(StringTable.Get(1595415635) + n.ToString());
                     GroupComboBox.Items.Add(layout);
                 }
                 // Test stays disabled after success until a login field changes.
