@@ -5,6 +5,7 @@ using Prototype.Business.Config;
 using Prototype.Business.Controller;
 using Prototype.Business.Model.Config;
 using Prototype.Business.Model.Data;
+using Prototype.Business.Model.Events;
 using Prototype.Business.Model.Lib;
 using Prototype.Business.Model.Transport;
 using Prototype.Data;
@@ -113,6 +114,17 @@ namespace Prototype.Business.Tests
             // whose table name proto_prod.prototype_tbl_sys_user_map is SQL Access rejects.)
             ResponseReader inactivated = Send(Request(PrototypeModules._CommonDataServices, PrototypeAction._Update, "gusi", "ID", userID));
             Assert.Equal(1, inactivated.RecordsAffected);
+
+            // DlgBulkUser: its defaults, then the list it creates.
+            ResponseReader defaults = Send(Request(PrototypeModules.USER, PrototypeAction.GetBulkUserTemplateProperties, Keys.KW_LOAD_CONFIG.EVENT));
+            Assert.True(defaults.IsSuccess, defaults.ErrorMessage);
+            ResponseReader bulk = Send(Request(PrototypeModules.ACCOUNT, PrototypeAction.BulkCreateUserList, string.Empty, "recordCount", "1",
+                "userName-0", "rroe", "firstName-0", "Rick", "lastName-0", "Roe", "title-0", "", "comments-0", "", "phone-0", "", "department-0", "",
+                "email-0", "", "name-0", "R1", "active-0", "True", "isEmployee-0", "True", "isDesigner-0", "False", "isPreview-0", "True", "password-0", "pass1"));
+            Assert.Equal(1, bulk.RecordsAffected);
+            Assert.Equal("1", bulk.GetAttributeValue("RecordCount"));
+            Assert.Equal("success", bulk.GetAttributeValue("status-0"));
+
         }
 
         [Fact]
@@ -201,15 +213,46 @@ namespace Prototype.Business.Tests
         }
 
         [Fact]
-        public void ProductsAndApplicationsAreListed()
+        public void ProductsAndApplicationsAreListedAndDeleted()
         {
-            SignIn();
+            IDatabase ds = SignIn();
+            new DSApplication(ds).InsertRecord("A1", "App", "123", "eu", "R1", "app", "", "", "", true, "admin", "");
             ResponseReader catalog = Send(Request(PrototypeModules.Administrant, PrototypeAction.GetAdmIndProd, "Refresh All From Main "));
             Assert.True(catalog.IsSuccess, catalog.ErrorMessage);
             Assert.Equal(0, Rows(catalog.Response).Count);
             ResponseReader apps = Send(Request(PrototypeModules.BOT_HUB, PrototypeAction.SELECT, "GETAPPS"));
             Assert.True(apps.IsSuccess, apps.ErrorMessage);
-            Assert.Equal(0, Rows(apps.GetAttributeValue("Repository")).Count);
+            Assert.Equal(1, Rows(apps.Response).Count);
+
+            Assert.Equal(1, Send(Request(PrototypeModules.BOT_HUB, PrototypeAction.DELETE, "DELETEBHAPP", "ID", "A1")).RecordsAffected);
+            ResponseReader product = Send(Request(PrototypeModules.Administrant, PrototypeAction.DelExistingProduct, "Delete Exs Package ", "ID", "P404"));
+            Assert.Equal(ResponseEventIndex.RES_RECORD_NOT_FOUND, product.ErrorCode);
+        }
+
+        [Fact]
+        public void AnApplicationWithUsersIsNotDeleted()
+        {
+            IDatabase ds = SignIn();
+            new DSApplication(ds).InsertRecord("A1", "App", "123", "eu", "R1", "app", "", "", "", true, "admin", "");
+            new DSAppUsers(ds).InsertRecord("U1", "A1", "admin");
+
+            ResponseReader deleted = Send(Request(PrototypeModules.BOT_HUB, PrototypeAction.DELETE, "DELETEBHAPP", "ID", "A1"));
+
+            Assert.Equal(ResponseEventIndex.RES_RELATED_RECORDS, deleted.ErrorCode);
+            Assert.NotNull(new DSApplication(ds).LoadRecord("A1"));
+        }
+
+        [Fact]
+        public void TheFirewallRefusesAnAddressItDoesNotAllow()
+        {
+            IDatabase ds = SignIn();
+            Send(Request(PrototypeModules.Adm_Client, PrototypeAction.Adm_Client_Firewall_Setting, "CMD_Firewall_Setting_001",
+                "P_Firewall_Setting_000", "True", "P_Firewall_Setting_001", "0", "P_Firewall_Setting_002", "1", "P_Firewall_Setting_IPOut0", "10.0.0.9"));
+
+            DSFirewall firewall = new DSFirewall(ds);
+            firewall.ReadRecord();
+            Assert.False(firewall.IsIPAddressCanBeAllowed("10.0.0.9"));
+            Assert.True(firewall.IsIPAddressCanBeAllowed("10.0.0.8"));
         }
 
         [Fact]
