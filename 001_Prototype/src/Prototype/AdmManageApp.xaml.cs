@@ -271,7 +271,7 @@ namespace Prototype
             {
                 XmlNode node = root.ChildNodes[count];
                 LookupItem repo = new LookupItem();
-                repo.SetOffset(XMLQuery.GetAttribute(node, "Offset"));
+                repo.SetNode(node);
                 repo.Key = XMLQuery.GetAttribute(node, "ServerDateTime");
                 repo.Text = XMLQuery.GetAttribute(node, "ClientDateTime");
                 // Each entry keeps the server time as Key and the client time as Text. Its
@@ -418,7 +418,7 @@ namespace Prototype
                 // For an application-scoped node the id list holds only the node's own GroupSId.
                 // For any other node it holds the SAAPPID of every RepoGroup child of the node's
                 // parent XML element.
-                bool isApplication = TextOption.TextEquals(selected.GroupScope(), "Application");
+                bool isApplication = TextOption.TextEquals(selected.GetKind(), "Application");
                 if (isApplication)
                 {
                     appIDList = appIDList + "|" + selected.Text;
@@ -572,7 +572,7 @@ namespace Prototype
                 if (hasSelection)
                 {
                     // Details are loaded only for nodes whose GroupScope equals "Application".
-                    bool isApplication = TextOption.TextEquals(selected.GroupScope(), "Application");
+                    bool isApplication = TextOption.TextEquals(selected.GetKind(), "Application");
                     if (isApplication)
                     {
                         this.LoadBlockUser(selected);
@@ -595,7 +595,7 @@ namespace Prototype
             if (imageNotVisible)
             {
                 NodeTitleLabel.Content = selected.Text;
-                bool isFeature = selected.IsFeature();
+                bool isFeature = selected.HasUserImage();
                 if (isFeature)
                 {
                     NodeStatusLabel.Content = "FEATURE NAME:";
@@ -618,7 +618,7 @@ namespace Prototype
                     string xml = reader.Response;
                     this.FillBlockUser(xml, reader.Data1);
                     NodeTitleLabel.Content = selected.Text;
-                    bool isFeature = selected.IsFeature();
+                    bool isFeature = selected.HasUserImage();
                     if (isFeature)
                     {
                         NodeStatusLabel.Content = "FEATURE NAME:";

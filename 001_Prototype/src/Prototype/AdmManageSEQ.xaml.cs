@@ -224,7 +224,7 @@ namespace Prototype
                 XmlNode node = root.ChildNodes[index];
 
                 LookupItem item = new LookupItem();
-                item.SetCondition(XMLQuery.GetAttribute(node, EPConstants.SPF_WHERE));
+                item.SetNode(node);
                 item.Key = XMLQuery.GetAttribute(node, EPConstants.SPF_KEY);
                 item.Text = XMLQuery.GetAttribute(node, EPConstants.SPF_TEXT);
                 // The display text is the key, the parameter separator, the text and the directory
@@ -407,7 +407,7 @@ namespace Prototype
                     // item.
                     this.OwnerLabel.Content = XMLQuery.GetAttribute(selected.GetNode().ParentNode, EPConstants.SPF_TEXT);
 
-                    if (selected.IsForAll())
+                    if (selected.IsPublished())
                     {
                         this.ModeLabel.Content = EPConstants.ALL;
                     }
@@ -434,7 +434,7 @@ namespace Prototype
             {
                 this.SelectedTextLabel.Content = item.Text;
 
-                if (item.IsForAll())
+                if (item.IsPublished())
                 {
                     this.ModeLabel.Content = EPConstants.ALL;
                 }
@@ -444,7 +444,7 @@ namespace Prototype
                 }
 
                 RequestGenerator request = new RequestGenerator(PrototypeModules.Repository, PrototypeAction.Get, EPConstants.SEQ_BY_SEQUENCE);
-                request.AddItem(EPConstants.SEQ_SEQUENCE, item.GetSequenceId());
+                request.AddItem(EPConstants.SEQ_SEQUENCE, item.GetPath());
 
                 ServiceRequestHandler handler = new ServiceRequestHandler();
                 ResponseReader response = handler.SendRequest(request, true);
@@ -452,13 +452,13 @@ namespace Prototype
                 {
                     // selectedSequence is set only on success, so after a failed request Save and
                     // Edit see no sequence.
-                    this.selectedSequence = item.GetSequenceId();
+                    this.selectedSequence = item.GetPath();
 
                     // Data1 is passed on, but LoadEntries does not read its second argument.
                     this.LoadEntries(response.Response, response.Data1);
                     this.SelectedTextLabel.Content = item.Text;
 
-                    if (item.IsForAll())
+                    if (item.IsPublished())
                     {
                         this.ModeLabel.Content = EPConstants.ALL;
                     }
@@ -569,7 +569,7 @@ namespace Prototype
                 AppCache selected = (AppCache)this.ItemTree.SelectedItem;
                 // This assumes a tree item is still selected; the save button is enabled only
                 // after a document was refreshed or metadata was picked.
-                selected.SetWritable(writable);
+                selected.SetPublished(writable);
 
                 this.EditEntryButton.IsEnabled = true;
 
@@ -683,7 +683,7 @@ namespace Prototype
                 try
                 {
                     AppCache selected = (AppCache)this.ItemTree.SelectedItem;
-                    selected.SetWritable(writable);
+                    selected.SetPublished(writable);
                 }
                 catch { }
             }
@@ -754,7 +754,7 @@ namespace Prototype
             {
                 if (TextOption.TextEquals(selected.GetKind(), EPConstants.SAR_DOCUMENT))
                 {
-                    string sequenceId = selected.GetSequenceId();
+                    string sequenceId = selected.GetPath();
                     // The version sent is first the parent node's text attribute and is then
                     // replaced by the version in the reply.
                     string version = XMLQuery.GetAttribute(selected.GetNode().ParentNode, EPConstants.SPF_TEXT);

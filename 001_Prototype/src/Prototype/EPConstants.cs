@@ -22,7 +22,6 @@ namespace Prototype
         public const string SPF_TYPE = "SPF_TYPE";
         public const string SPF_GROUP_BY = "SPF_GROUP_BY";
         public const string SPF_I18N = "SPF_I18N";
-        public const string SPF_WHERE = "SPF_WHERE";
         public const string SPF_KEY = "SPF_KEY";
         public const string SPF_TEXT = "SPF_TEXT";
         public const string SAR_USER_IMAGE = "SAR_USER_IMAGE";
