@@ -209,16 +209,9 @@ namespace Prototype.Business.Tests
         public void DeleteLeafRemovesItFromTheBackbone()
         {
             string appID = CreateApplication("eu", "app6").GetAttributeValue("pk");
-            string sequence = Path.Combine(repo, "app6", "0000");
-            Directory.CreateDirectory(sequence);
-            File.WriteAllText(Path.Combine(sequence, "index.xml"), "<?xml version=\"1.0\"?><!DOCTYPE ectd [<!ELEMENT ectd (m1-section)>"
-                + "<!ELEMENT m1-section (leaf*)><!ELEMENT leaf (title)><!ELEMENT title (#PCDATA)><!ATTLIST ectd ID CDATA #IMPLIED>"
-                + "<!ATTLIST m1-section ID CDATA #IMPLIED><!ATTLIST leaf ID CDATA #IMPLIED>]>"
-                + "<ectd ID=\"E1\"><m1-section ID=\"S1\"><leaf ID=\"L1\"><title>Cover</title></leaf><leaf ID=\"L2\"><title>Form</title></leaf></m1-section></ectd>");
+            string sequence = Sequence("app6");
             RequestGenerator request = new RequestGenerator(PrototypeModules.Builder, PrototypeAction.New, StringTable.aip(-20704896));
-            request.AddItem(StringTable.aip(-20645538), appID);
-            request.AddItem(StringTable.aip(-20662676), "0000");
-            request.AddItem(StringTable.aip(-20702010), "<dt:xml xmlns:dt=\"ABIXXML\"><leaf ID=\"L1\" /><m1-section ID=\"S1\" /><ectd ID=\"E1\" /></dt:xml>");
+            NodeKeys(request, appID);
             request.AddItem(StringTable.aip(-20704775), "L1");
 
             // The answer's backbone view (InlcudeSequenceView) needs the installation's Config/EU files,
@@ -228,6 +221,46 @@ namespace Prototype.Business.Tests
             string backbone = File.ReadAllText(Path.Combine(sequence, "index.xml"));
             Assert.DoesNotContain("L1", backbone);
             Assert.Contains("L2", backbone);
+        }
+    
+        // UCtrBuilderWorkspace.SubmitNodeMove from DlgUpdateIndex: the first leaf placed after the
+        // second.
+        [Fact]
+        public void UpdateIndexMovesTheLeafAfterTheTarget()
+        {
+            string appID = CreateApplication("eu", "app7").GetAttributeValue("pk");
+            string sequence = Sequence("app7");
+            RequestGenerator request = new RequestGenerator(PrototypeModules.Builder, PrototypeAction.New, StringTable.aip(-20705164));
+            NodeKeys(request, appID);
+            request.AddItem(StringTable.aip(-20705177), true.ToString());
+            request.AddItem(StringTable.aip(-20705200), "leaf");
+            request.AddItem(StringTable.aip(-20705216), "<leaf ID=\"L2\" />");
+
+            Send(request, PrototypeModules.Publisher, PrototypeAction.New, new AddPublisherCtr());
+
+            string backbone = File.ReadAllText(Path.Combine(sequence, "index.xml"));
+            Assert.True(backbone.IndexOf("L2") < backbone.IndexOf("L1"));
+        }
+
+        // Sequence 0000 of an application folder, its backbone declaring its own DTD.
+        private string Sequence(string folder)
+        {
+            string sequence = Path.Combine(repo, folder, "0000");
+            Directory.CreateDirectory(sequence);
+            File.WriteAllText(Path.Combine(sequence, "index.xml"), "<?xml version=\"1.0\"?><!DOCTYPE ectd [<!ELEMENT ectd (m1-section)>"
+                + "<!ELEMENT m1-section (leaf*)><!ELEMENT leaf (title)><!ELEMENT title (#PCDATA)><!ATTLIST ectd ID CDATA #IMPLIED>"
+                + "<!ATTLIST m1-section ID CDATA #IMPLIED><!ATTLIST leaf ID CDATA #IMPLIED>]>"
+                + "<ectd ID=\"E1\"><m1-section ID=\"S1\"><leaf ID=\"L1\"><title>Cover</title></leaf><leaf ID=\"L2\"><title>Form</title></leaf></m1-section></ectd>");
+            return sequence;
+        }
+
+        // CreateNodeRequest's keys for the first leaf: the application, the sequence, and the path
+        // from the leaf up to the root as AddNodePath writes it.
+        private static void NodeKeys(RequestGenerator request, string appID)
+        {
+            request.AddItem(StringTable.aip(-20645538), appID);
+            request.AddItem(StringTable.aip(-20662676), "0000");
+            request.AddItem(StringTable.aip(-20702010), "<dt:xml xmlns:dt=\"ABIXXML\"><leaf ID=\"L1\" /><m1-section ID=\"S1\" /><ectd ID=\"E1\" /></dt:xml>");
         }
     }
 }

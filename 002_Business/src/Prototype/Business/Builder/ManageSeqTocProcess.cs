@@ -68,11 +68,11 @@ namespace Prototype.Business.Builder
             string type = nodes[1].Name.Substring(0, 2);
             bool isRegional = TextOption.TextEquals(type, "r_");
             Dictionary<string, string> transportArray = new Dictionary<string, string>();
-            int count = int.Parse(request.GetAttributeValue("Count"));
+            int count = int.Parse(request.GetAttributeValue(StringTable.aip(-20651438)));
             for (int i = 0; i < count; i++)
             {
-                string index = request.GetAttributeValue("Index" + i.ToString());
-                string x = request.GetAttributeValue("Param" + i.ToString());
+                string index = request.GetAttributeValue(StringTable.aip(-20701317) + i.ToString());
+                string x = request.GetAttributeValue(StringTable.aip(-20701331) + i.ToString());
                 transportArray.Add(index, x);
             }
 
@@ -136,7 +136,7 @@ namespace Prototype.Business.Builder
                 this.manageSeqTocOutline.SaveRegionalFile(xmlDocument);
             }
 
-            string tmpPath = request.GetAttributeValue("TmpPath");
+            string tmpPath = request.GetAttributeValue(StringTable.aip(-20701353));
             bool copyFile = !TextOption.IsEmpty(tmpPath);
             if (copyFile)
             {
@@ -275,7 +275,7 @@ namespace Prototype.Business.Builder
             bool editTitle = TextOption.TextEquals(node.Name, "x_content");
             if (editTitle)
             {
-                node.FirstChild.InnerText = request.GetAttributeValue("CtTitle");
+                node.FirstChild.InnerText = request.GetAttributeValue(StringTable.aip(-20705259));
             }
 
             if (!isRegional)
@@ -309,8 +309,8 @@ namespace Prototype.Business.Builder
             attributes.Add("x_title", "create");
             attributes.Add("command-exec", "true");
             attributes.Add("ID", TextOption.Get34BitGUID());
-            string ctTitle = request.GetAttributeValue("CtTitle");
-            string ctUrl = request.GetAttributeValue("CtUrl");
+            string ctTitle = request.GetAttributeValue(StringTable.aip(-20705259));
+            string ctUrl = request.GetAttributeValue(StringTable.aip(-20705276));
             bool IsNamespaceSchema = XMLQuery.IsSchemaUsed(node.OwnerDocument);
             XmlElement contextNode = node.OwnerDocument.CreateElement("x_content");
             XmlElement titleNode = node.OwnerDocument.CreateElement("x_title");
@@ -370,11 +370,11 @@ namespace Prototype.Business.Builder
             ManageSeqTocSection manageSeqTocSection = new ManageSeqTocSection(request, this.manageSeqTocOutline);
             XmlNode node = manageSeqTocSection.AddParentSectionIfNotExists(request);
             Dictionary<string, string> ssMsg = new Dictionary<string, string>();
-            int count = int.Parse(request.GetAttributeValue("Count"));
+            int count = int.Parse(request.GetAttributeValue(StringTable.aip(-20651438)));
             for (int i = 0; i < count; i++)
             {
-                string att = request.GetAttributeValue("Index" + i.ToString());
-                string val = request.GetAttributeValue("Param" + i.ToString());
+                string att = request.GetAttributeValue(StringTable.aip(-20701317) + i.ToString());
+                string val = request.GetAttributeValue(StringTable.aip(-20701331) + i.ToString());
                 bool substr = TextOption.TextEquals(att, "ID");
                 if (substr)
                 {
@@ -428,7 +428,7 @@ namespace Prototype.Business.Builder
                 this.manageSeqTocOutline.SaveRegionalFile(node.OwnerDocument);
             }
 
-            string tmpPath = request.GetAttributeValue("TmpPath");
+            string tmpPath = request.GetAttributeValue(StringTable.aip(-20701353));
             bool copyFile = !TextOption.IsEmpty(tmpPath);
             if (copyFile)
             {
@@ -651,24 +651,24 @@ namespace Prototype.Business.Builder
         {
             ManageSeqTocSection manageSeqTocSection = new ManageSeqTocSection(request, this.manageSeqTocOutline);
             XmlNode node = manageSeqTocSection.AddParentSectionIfNotExists(request);
-            int XCount = int.Parse(request.GetAttributeValue("X_Count"));
-            int mainCount = int.Parse(request.GetAttributeValue("Count"));
+            int XCount = int.Parse(request.GetAttributeValue(StringTable.aip(-20701246)));
+            int mainCount = int.Parse(request.GetAttributeValue(StringTable.aip(-20701287)));
             Dictionary<string, string> transport = new Dictionary<string, string>();
             for (int i = 0; i < mainCount; i++)
             {
-                string att = request.GetAttributeValue("ssIndex" + i.ToString());
-                string val = request.GetAttributeValue("ssParam" + i.ToString());
+                string att = request.GetAttributeValue(StringTable.aip(-20701254) + i.ToString());
+                string val = request.GetAttributeValue(StringTable.aip(-20701271) + i.ToString());
                 transport.Add(att, val);
             }
 
             for (int j = 0; j < XCount; j++)
             {
                 Dictionary<string, string> ssMsg = new Dictionary<string, string>();
-                int count = int.Parse(request.GetAttributeValue(j.ToString() + "_ssCount"));
+                int count = int.Parse(request.GetAttributeValue(j.ToString() + StringTable.aip(-20701209)));
                 for (int i = 0; i < count; i++)
                 {
-                    string att = request.GetAttributeValue(j.ToString() + "_ssIndex" + i.ToString());
-                    string val = request.GetAttributeValue(j.ToString() + "_ssParam" + i.ToString());
+                    string att = request.GetAttributeValue(j.ToString() + StringTable.aip(-20701303) + i.ToString());
+                    string val = request.GetAttributeValue(j.ToString() + StringTable.aip(-20701188) + i.ToString());
                     bool substr = TextOption.TextEquals(att, "ID");
                     if (substr)
                     {
@@ -705,7 +705,7 @@ namespace Prototype.Business.Builder
                 }
 
                 XMLQuery.AppendEctdLeafUnderSection(node, (XmlNode)att2);
-                string tmpPath = request.GetAttributeValue(j.ToString() + "_tmpPath");
+                string tmpPath = request.GetAttributeValue(j.ToString() + StringTable.aip(-20701226));
                 bool copyFile = !TextOption.IsEmpty(tmpPath);
                 if (copyFile)
                 {
@@ -801,9 +801,9 @@ namespace Prototype.Business.Builder
             XmlNode parentNode = nodes[nodes.Count - 1];
             string type = nodes[1].Name.Substring(0, 2);
             bool isRegional = TextOption.TextEquals(type, "r_");
-            bool isUp = TextOption.TextEquals(request.GetAttributeValue("Action"), "top");
+            bool isUp = TextOption.TextEquals(request.GetAttributeValue(StringTable.aip(-20705177)), true.ToString());
             string sourceId = request.GetAttributeValue(StringTable.aip(-20705200));
-            string targetId = request.GetAttributeValue("TargetSectionId");
+            string targetId = request.GetAttributeValue(StringTable.aip(-20705216));
             XmlNode leafRef = null;
             XmlNamespaceManager xN = null;
             XmlDocument xmlDocument = null;
