@@ -2018,7 +2018,7 @@ namespace Prototype
 
         public bool SubmitNodeCheckin(TreeNode2 node)
         {
-            RequestGenerator request = CreateNodeRequest(PrototypeModules.Builder, PrototypeAction.New, StringTable.aip(-20705111), node);
+            RequestGenerator request = CreateNodeRequest(PrototypeModules.Builder, PrototypeAction.New, node.NodeType() == NodeKind.Leaf ? "btnPASTELINK" : "btnPASTELEAFONNODE", node);
             AccessPolicy.AddSubmissionItems(request);
             ServiceRequestHandler handler = new ServiceRequestHandler();
             ResponseReader response = handler.SendRequest(request, true);
