@@ -242,6 +242,26 @@ namespace Prototype.Business.Tests
             Assert.True(backbone.IndexOf("L2") < backbone.IndexOf("L1"));
         }
 
+        // UCtrBuilderWorkspace.SubmitNodeCheckin on a leaf: a leaf copied elsewhere (AccessPolicy's
+        // items) pasted as a link onto the first leaf.
+        [Fact]
+        public void PasteOnALeafTakesTheCopiedLeafsHref()
+        {
+            string appID = CreateApplication("eu", "app8").GetAttributeValue("pk");
+            string sequence = Sequence("app8");
+            RequestGenerator request = new RequestGenerator(PrototypeModules.Builder, PrototypeAction.New, "btnPASTELINK");
+            NodeKeys(request, appID);
+            request.AddItem("AppID", appID);
+            request.AddItem("SubmissionNum", "0001");
+            request.AddItem("AppFolderName", "app8");
+            request.AddItem("FolderPath", Path.Combine(repo, "app8"));
+            request.AddItem("Property", "<leaf ID=\"X1\" xlink:href=\"../0001/m1/eu/cover.pdf\" xmlns:xlink=\"http://www.w3c.org/1999/xlink\" />");
+
+            Send(request, PrototypeModules.Publisher, PrototypeAction.New, new AddPublisherCtr());
+
+            Assert.Contains("<leaf ID=\"L1\" x_href=\"../0001/m1/eu/cover.pdf\">", File.ReadAllText(Path.Combine(sequence, "index.xml")));
+        }
+
         // Sequence 0000 of an application folder, its backbone declaring its own DTD.
         private string Sequence(string folder)
         {
@@ -249,7 +269,7 @@ namespace Prototype.Business.Tests
             Directory.CreateDirectory(sequence);
             File.WriteAllText(Path.Combine(sequence, "index.xml"), "<?xml version=\"1.0\"?><!DOCTYPE ectd [<!ELEMENT ectd (m1-section)>"
                 + "<!ELEMENT m1-section (leaf*)><!ELEMENT leaf (title)><!ELEMENT title (#PCDATA)><!ATTLIST ectd ID CDATA #IMPLIED>"
-                + "<!ATTLIST m1-section ID CDATA #IMPLIED><!ATTLIST leaf ID CDATA #IMPLIED>]>"
+                + "<!ATTLIST m1-section ID CDATA #IMPLIED><!ATTLIST leaf ID CDATA #IMPLIED x_href CDATA #IMPLIED>]>"
                 + "<ectd ID=\"E1\"><m1-section ID=\"S1\"><leaf ID=\"L1\"><title>Cover</title></leaf><leaf ID=\"L2\"><title>Form</title></leaf></m1-section></ectd>");
             return sequence;
         }

@@ -878,7 +878,7 @@ namespace Prototype.Business.Builder
             string tempId = request.GetAttributeValue("TemplateId");
             string originType = request.GetAttributeValue("OriginType");
             string originNode = request.GetAttributeValue("OriginNode");
-            string originXPath = request.GetAttributeValue("OriginXPath");
+            string originXPath = request.GetAttributeValue("Property");
             XmlNode nodeRef = null;
             XmlNamespaceManager xN = null;
             XmlDocument xmlDocument = null;
@@ -937,7 +937,7 @@ namespace Prototype.Business.Builder
             string tempId = request.GetAttributeValue("TemplateId");
             string originType = request.GetAttributeValue("OriginType");
             string originNode = request.GetAttributeValue("OriginNode");
-            string originXPath = request.GetAttributeValue("OriginXPath");
+            string originXPath = request.GetAttributeValue("Property");
             XmlNode nodeRef = null;
             XmlNamespaceManager xN = null;
             XmlDocument xmlDocument = null;
@@ -1015,7 +1015,7 @@ namespace Prototype.Business.Builder
             string tempId = request.GetAttributeValue("TemplateId");
             string originType = request.GetAttributeValue("OriginType");
             string originNode = request.GetAttributeValue("OriginNode");
-            string originXPath = request.GetAttributeValue("OriginXPath");
+            string originXPath = request.GetAttributeValue("Property");
             XmlDocument xLeafSource = new XmlDocument();
             xLeafSource.XmlResolver = null;
             xLeafSource.LoadXml(originXPath);
@@ -1073,7 +1073,7 @@ namespace Prototype.Business.Builder
         {
             ManageSeqTocSection manageSeqTocSection = new ManageSeqTocSection(request, this.manageSeqTocOutline);
             XmlNode node = manageSeqTocSection.AddParentSectionIfNotExists(request);
-            string originName = request.GetAttributeValue("OriginSectionName");
+            string originName = request.GetAttributeValue("Property");
             string originXPath = request.GetAttributeValue("OriginSectionXPath");
             XmlDocument xLeafSource = new XmlDocument();
             xLeafSource.XmlResolver = null;
