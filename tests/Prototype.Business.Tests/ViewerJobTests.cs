@@ -220,5 +220,46 @@ namespace Prototype.Business.Tests
             Assert.Equal("3.2", opened.GetAttributeValue(StringTable.Get(-20703828)));
             Assert.Equal("3", Root(opened.Response).GetAttribute("fileCnt"));
         }
+
+        // DlgMd5CompareTool.ComputeButton_Click: the file's MD5 as the dialog shows it.
+        [Fact]
+        public void TheMd5ToolShowsAFilesChecksum()
+        {
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".pdf");
+            File.WriteAllText(file, "%PDF-1.4");
+
+            Assert.Equal(Convert.ToHexString(System.Security.Cryptography.MD5.HashData(File.ReadAllBytes(file))).ToLowerInvariant(),
+                new ChecksumOptions().GetMD5OfFile(file).ToLowerInvariant());
+        }
+
+        // DlgXmlValidatorTool.Button_Validate_Click: a file with no default namespace is checked
+        // against its DTD, one with a default namespace against its schema.
+        [Fact]
+        public void TheXmlToolValidatesAgainstTheDtdOrSchema()
+        {
+            string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
+            File.WriteAllText(Path.Combine(folder, "note.dtd"), "<!ELEMENT note (to)><!ELEMENT to (#PCDATA)>");
+            string valid = Path.Combine(folder, "valid.xml");
+            string invalid = Path.Combine(folder, "invalid.xml");
+            File.WriteAllText(valid, "<!DOCTYPE note SYSTEM \"note.dtd\"><note><to>EMA</to></note>");
+            File.WriteAllText(invalid, "<!DOCTYPE note SYSTEM \"note.dtd\"><note><from>EMA</from></note>");
+            File.WriteAllText(Path.Combine(folder, "note.xsd"), "<xs:schema xmlns:xs=\"http://www.w3.org/2001/XMLSchema\" targetNamespace=\"urn:note\" elementFormDefault=\"qualified\">" +
+                "<xs:element name=\"note\"><xs:complexType><xs:sequence><xs:element name=\"to\" type=\"xs:string\"/></xs:sequence></xs:complexType></xs:element></xs:schema>");
+            string schemaInvalid = Path.Combine(folder, "schema.xml");
+            File.WriteAllText(schemaInvalid, "<note xmlns=\"urn:note\" xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xsi:schemaLocation=\"urn:note note.xsd\"><from>EMA</from></note>");
+
+            string schemaValid = Path.Combine(folder, "schemavalid.xml");
+            File.WriteAllText(schemaValid, "<note xmlns=\"urn:note\" xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xsi:schemaLocation=\"urn:note note.xsd\"><to>EMA</to></note>");
+
+            XMLValidator validator = new XMLValidator();
+            Assert.True(validator.ValidateXMLConfirmsToSchema(schemaValid), validator.validationError);
+            Assert.False(XMLQuery.IsSchemaUsed(valid));
+            Assert.True(validator.ValidateXMLConfirmsToDTD(valid), validator.validationError);
+            Assert.False(validator.ValidateXMLConfirmsToDTD(invalid));
+            Assert.Contains("from", validator.validationError);
+            Assert.True(XMLQuery.IsSchemaUsed(schemaInvalid));
+            Assert.False(validator.ValidateXMLConfirmsToSchema(schemaInvalid));
+            Assert.Contains("from", validator.validationError);
+        }
     }
 }

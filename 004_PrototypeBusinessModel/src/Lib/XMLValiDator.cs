@@ -91,6 +91,8 @@ namespace Prototype.Business.Model.Lib
 			{
 				vr = new XmlValidatingReader(new XmlTextReader(XMLFilePath));
 				vr.ValidationType = ValidationType.DTD;
+				// This platform's readers resolve no external DTD unless given a resolver.
+				vr.XmlResolver = new XmlUrlResolver();
 				vr.ValidationEventHandler += new ValidationEventHandler(OnDTDValidationEvent);
 
 				// Read XML data
