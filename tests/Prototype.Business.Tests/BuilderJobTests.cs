@@ -1,0 +1,233 @@
+using System;
+using System.IO;
+using Prototype.Business.Config;
+using Prototype.Business.Controller;
+using Prototype.Business.Model.Config;
+using Prototype.Business.Model.Data;
+using Prototype.Business.Model.Entity;
+using Prototype.Business.Model.Lib;
+using Prototype.Business.Model.Transport;
+using Prototype.Data;
+using Prototype.Data.SysAdmin;
+using Prototype.Data.SysUser;
+using Xunit;
+
+namespace Prototype.Business.Tests
+{
+    // Each builder job: the request built as its dialog builds it, run as ServiceRequestHandler's
+    // desktop path runs it, and read as the dialog reads the answer.
+    public class BuilderJobTests
+    {
+        private string repo;
+
+        private static IDatabase Open(string file)
+        {
+            IDatabase db = DatabaseFactory.GetDatabaseInstance(null, DatabaseProvider.MicrosoftAccess, DatabaseFactory.GetMSAccessConnectionURL(file));
+            db.OpenConnection();
+            return db;
+        }
+
+        // A data store with one repository folder, and a session of one of its users.
+        public BuilderJobTests()
+        {
+            string built = Path.Combine(AppContext.BaseDirectory, "Data");
+            string root = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            string store = Path.Combine(root, "Store");
+            repo = Path.Combine(root, "Repo");
+            Directory.CreateDirectory(Path.Combine(root, "Data"));
+            Directory.CreateDirectory(Path.Combine(store, "Data"));
+            Directory.CreateDirectory(repo);
+            File.Copy(Path.Combine(built, "db.mdb"), Path.Combine(root, "Data", "db.mdb"));
+            File.Copy(Path.Combine(built, "CommonData"), Path.Combine(store, "Data", "CommonData"));
+            File.Copy(Path.Combine(built, "CommonDoc"), Path.Combine(store, "Data", "CommonDoc"));
+            ConfigUtil.DataFolder = Path.Combine(root, "Data");
+            ConfigUtil.bIsServer = false;
+
+            IDatabase common = Open(ConfigUtil.GetDBCommonDatabase());
+            new SysDatastore(common).InsertRecord("DS1", "Store", store, string.Empty, string.Empty, "admin", null, null, null, null);
+            common.CloseConnection();
+            IDatabase data = Open(Path.Combine(store, "Data", "CommonData"));
+            new DSRepository(data).InsertRecord("R1", "Repo", repo, true, "admin");
+            data.CloseConnection();
+            ActiveSession.Instance.Session = new UserSessionInfo("DS1", "U1", "admin", "M1", "ACT1", string.Empty, false, string.Empty);
+        }
+
+        // RequestProcessor's session check fails on DSUserActivity's SELECT (SQL Access rejects),
+        // so the request runs from there on as RequestProcessor runs it: the databases opened as
+        // OpenDBConnections opens them, and the controller its dispatch picks for the module and
+        // action the request arrives with.
+        private static ResponseReader Send(RequestGenerator request, PrototypeModules module, PrototypeAction action, IRequestProcessor controller)
+        {
+            RequestReader reader = new RequestReader(request.GetRequestXML());
+            Assert.Equal(module, reader.module);
+            Assert.Equal(action, reader.action);
+            reader.CommonDB = Open(ConfigUtil.GetDBCommonDatabase());
+            reader.DatastoreDB = BasicConfig.GetDatastoreDB(reader);
+            try
+            {
+                controller.ProcessRequest(reader);
+            }
+            catch (Exception ex)
+            {
+                reader.Response.SetStatusAsFailure("999", ex.Message, ex.ToString());
+            }
+            ResponseReader response = new ResponseReader(reader.Response.GetResponseXML());
+            reader.CloseDBConnections();
+            return response;
+        }
+
+        // DlgCreateApplication.GenerateRequest with the repository, path, name and number picked.
+        private ResponseReader CreateApplication(string region, string folder)
+        {
+            RequestGenerator request = new RequestGenerator(PrototypeModules.Administrator, PrototypeAction.Create, "btnADD");
+            request.AddItem("txtAppName", region);
+            request.AddItem("txtAppNumber", "Aspirin");
+            request.AddItem("txtPGPath", "EMEA/H/C/0001");
+            request.AddItem("slctIndication", "PF1");
+            request.AddItem("slctRepo", "P1");
+            request.AddItem("slctProdFamily", "I1");
+            request.AddItem("slctProd", "R1");
+            request.AddItem("cboxCreateFolder", folder);
+            request.AddItem("slctActive", true.ToString());
+            request.AddItem("publishkey", string.Empty);
+            return Send(request, PrototypeModules.Admin, PrototypeAction.New, new AddAdminCtr());
+        }
+
+        [Fact]
+        public void CreateApplicationStoresTheRecordAndMakesTheFolder()
+        {
+            ResponseReader response = CreateApplication("eu", "app1");
+
+            Assert.True(response.IsSuccess, response.Response);
+            Assert.Equal(1, response.RecordsAffected);
+            Assert.True(Directory.Exists(Path.Combine(repo, "app1")));
+            string id = response.GetAttributeValue("pk");
+            IDatabase data = Open(Path.Combine(Path.GetDirectoryName(repo), "Store", "Data", "CommonData"));
+            DSApplication app = new DSApplication(data).LoadRecord(id);
+            data.CloseConnection();
+            Assert.Equal("eu", app.Region);
+            Assert.Equal("app1", app.RelPath);
+            Assert.Equal("R1", app.RepoID);
+        }
+    
+        // DlgNewSequenceStep3AU30.prepareRequest for sequence 0000 of an AU application whose
+        // sequence folder already exists.
+        [Fact]
+        public void NewSequenceReachesAddNewSequenceAndRefusesAnExistingSequence()
+        {
+            string appID = CreateApplication("au", "app2").GetAttributeValue("pk");
+            Directory.CreateDirectory(Path.Combine(repo, "app2", "0000"));
+            RequestGenerator request = new RequestGenerator(PrototypeModules.TDV_APPSTOCK, PrototypeAction.TDV_EMAIL, "AddNewSequence");
+            request.AddItem("appNo", appID);
+            request.AddItem("AppSubType", "3.1");
+            request.AddItem("Att_Sequence_Number", "0000");
+            request.AddItem("sequence-number", "0000");
+
+            ResponseReader response = Send(request, PrototypeModules.General, PrototypeAction.Update, new EditGeneralCtr());
+
+            Assert.False(response.IsSuccess);
+            Assert.Equal(PRNSeqCaption.Err_Sequence_Records_Found, response.ErrorCode);
+        }
+    
+        // DlgNewSequenceStep2.BtnExportSubmissionClick for a sequence that exists, and for one
+        // that does not.
+        [Fact]
+        public void MetadataExtractionReadsTheChosenSequence()
+        {
+            string appID = CreateApplication("eu", "app3").GetAttributeValue("pk");
+            Directory.CreateDirectory(Path.Combine(repo, "app3", "0000"));
+            ResponseReader found = Send(Step2Request(appID, "0000"), PrototypeModules.General, PrototypeAction.Read, new ReadGeneralCtr());
+            ResponseReader missing = Send(Step2Request(appID, "0001"), PrototypeModules.General, PrototypeAction.Read, new ReadGeneralCtr());
+
+            Assert.True(found.IsSuccess, found.ErrorMessage);
+            Assert.False(missing.IsSuccess);
+        }
+
+        private static RequestGenerator Step2Request(string appID, string sequence)
+        {
+            RequestGenerator request = new RequestGenerator(PrototypeModules.Sequences, PrototypeAction.ExportSeqReqData, "Create sequence control settings");
+            request.AddItem("AppID", appID);
+            request.AddItem("pass", "3.1");
+            request.AddItem("submissionType", sequence);
+            return request;
+        }
+    
+        // DlgEditApplication.GenerateRequest: name, number, family, product and indication
+        // changed; the edit keeps the region and repository.
+        [Fact]
+        public void EditApplicationChangesTheStoredValues()
+        {
+            string appID = CreateApplication("eu", "app4").GetAttributeValue("pk");
+            RequestGenerator request = new RequestGenerator(PrototypeModules.Administrator, PrototypeAction.Create, "btnUPDATE");
+            request.AddItem("pk", appID);
+            request.AddItem("txtAppNumber", "Aspirin Forte");
+            request.AddItem("txtPGPath", "EMEA/H/C/0002");
+            request.AddItem("slctIndication", "PF2");
+            request.AddItem("slctRepo", "P2");
+            request.AddItem("slctProdFamily", "I2");
+            request.AddItem("cboxCreateFolder", "app4");
+            request.AddItem("slctActive", true.ToString());
+            request.AddItem("publishkey", string.Empty);
+
+            ResponseReader response = Send(request, PrototypeModules.Admin, PrototypeAction.New, new AddAdminCtr());
+
+            Assert.True(response.IsSuccess, response.ErrorMessage);
+            Assert.Equal(1, response.RecordsAffected);
+            IDatabase data = Open(Path.Combine(Path.GetDirectoryName(repo), "Store", "Data", "CommonData"));
+            DSApplication app = new DSApplication(data).LoadRecord(appID);
+            data.CloseConnection();
+            Assert.Equal("Aspirin Forte", app.AppName);
+            Assert.Equal("EMEA/H/C/0002", app.AppNumber);
+            Assert.Equal("eu", app.Region);
+        }
+
+        // DlgBrowseAppPath.GenerateRequest at the repository's top level: one entry per folder,
+        // with its name and its number of sub-folders, as ParseBrowseConfig reads them.
+        [Fact]
+        public void BrowseListsTheRepositoryFolders()
+        {
+            Directory.CreateDirectory(Path.Combine(repo, "app5", "0000"));
+            RequestGenerator request = new RequestGenerator(PrototypeModules.FileSystem, PrototypeAction.Browse, "browseapp");
+            request.AddItem("repo", "Repo");
+            request.AddItem("PATH", "R1");
+            request.AddItem("PREFIX", string.Empty);
+
+            ResponseReader response = Send(request, PrototypeModules.General, PrototypeAction.Read, new ReadGeneralCtr());
+
+            Assert.True(response.IsSuccess, response.ErrorMessage);
+            Assert.Equal("Repo", response.GetAttributeValue("repo"));
+            System.Xml.XmlDocument doc = new System.Xml.XmlDocument();
+            doc.LoadXml(response.Response);
+            System.Xml.XmlElement entry = (System.Xml.XmlElement)doc.DocumentElement.FirstChild;
+            Assert.Equal("app5", entry.GetAttribute("favName"));
+            Assert.Equal("1", entry.GetAttribute("RECORDCOUNT"));
+        }
+    
+        // UCtrBuilderWorkspace.SequenceDelete_Click on a leaf: CreateNodeRequest's keys (the
+        // application, the sequence, the path from the leaf up to the root) and the leaf's ID.
+        [Fact]
+        public void DeleteLeafRemovesItFromTheBackbone()
+        {
+            string appID = CreateApplication("eu", "app6").GetAttributeValue("pk");
+            string sequence = Path.Combine(repo, "app6", "0000");
+            Directory.CreateDirectory(sequence);
+            File.WriteAllText(Path.Combine(sequence, "index.xml"), "<?xml version=\"1.0\"?><!DOCTYPE ectd [<!ELEMENT ectd (m1-section)>"
+                + "<!ELEMENT m1-section (leaf*)><!ELEMENT leaf (title)><!ELEMENT title (#PCDATA)><!ATTLIST ectd ID CDATA #IMPLIED>"
+                + "<!ATTLIST m1-section ID CDATA #IMPLIED><!ATTLIST leaf ID CDATA #IMPLIED>]>"
+                + "<ectd ID=\"E1\"><m1-section ID=\"S1\"><leaf ID=\"L1\"><title>Cover</title></leaf><leaf ID=\"L2\"><title>Form</title></leaf></m1-section></ectd>");
+            RequestGenerator request = new RequestGenerator(PrototypeModules.Builder, PrototypeAction.New, StringTable.aip(-20704896));
+            request.AddItem(StringTable.aip(-20645538), appID);
+            request.AddItem(StringTable.aip(-20662676), "0000");
+            request.AddItem(StringTable.aip(-20702010), "<dt:xml xmlns:dt=\"ABIXXML\"><leaf ID=\"L1\" /><m1-section ID=\"S1\" /><ectd ID=\"E1\" /></dt:xml>");
+            request.AddItem(StringTable.aip(-20704775), "L1");
+
+            // The answer's backbone view (InlcudeSequenceView) needs the installation's Config/EU files,
+            // which only ConfigUtil.SetInstallationExecutablePath finds; the backbone is read instead.
+            Send(request, PrototypeModules.Publisher, PrototypeAction.New, new AddPublisherCtr());
+
+            string backbone = File.ReadAllText(Path.Combine(sequence, "index.xml"));
+            Assert.DoesNotContain("L1", backbone);
+            Assert.Contains("L2", backbone);
+        }
+    }
+}
