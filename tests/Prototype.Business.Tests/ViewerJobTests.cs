@@ -172,13 +172,25 @@ namespace Prototype.Business.Tests
             return app;
         }
 
-        // The viewer's folder drill-down and sequence statistics. (Opening its TOC, MainWindow.LoadLocalSubmission / SpecialViewerCtr, reads
+        // The viewer's sequence list, folder drill-down and statistics for an application in a
+        // repository. (Opening its TOC, MainWindow.LoadLocalSubmission / SpecialViewerCtr, reads
         // the encrypted Config/EU files, which the code does not ship.)
         [Fact]
-        public void TheViewerDrillsFoldersAndCountsFiles()
+        public void TheViewerListsSequencesDrillsFoldersAndCountsFiles()
         {
-            SignIn().CloseConnection();
+            IDatabase ds = SignIn();
             string app = Application();
+            new DSRepository(ds).InsertRecord("R1", "Main", Path.GetDirectoryName(app), true, "jdoe");
+            new DSApplication(ds).InsertRecord("A1", "Aspirin", "EMEA/H/C/1", "eu", "R1", "aspirin", null, null, null, true, "jdoe", "");
+            ds.CloseConnection();
+
+            // UCtrViewerWorkspace.SetRegionalSpecificInfo
+            RequestGenerator list = new RequestGenerator(PrototypeModules.ClientViewer, PrototypeAction.GetLocalCopyList, GlobalConstants.Blank);
+            list.AddItem(Constants.Attributes.ApplicationId, "A1");
+            list.AddItem("ApplicationFolderPath", string.Empty);
+            ResponseReader listed = Send(list, PrototypeModules.Viewer, PrototypeAction.Read, new ReadViewerCtr());
+            Assert.True(listed.IsSuccess, listed.ErrorMessage);
+            Assert.Equal("0000", listed.Response);
 
             // TreeNode.LoadChildren
             RequestGenerator drill = new RequestGenerator(PrototypeModules.FOLDER_MIGRATION, PrototypeAction.FETCH, "drill_file");
