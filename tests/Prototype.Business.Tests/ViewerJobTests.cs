@@ -172,13 +172,25 @@ namespace Prototype.Business.Tests
             return app;
         }
 
-        // The viewer's folder drill-down and sequence statistics. (Opening its TOC, MainWindow.LoadLocalSubmission / SpecialViewerCtr, reads
+        // The viewer's sequence list, folder drill-down and statistics for an application in a
+        // repository. (Opening its TOC, MainWindow.LoadLocalSubmission / SpecialViewerCtr, reads
         // the encrypted Config/EU files, which the code does not ship.)
         [Fact]
-        public void TheViewerDrillsFoldersAndCountsFiles()
+        public void TheViewerListsSequencesDrillsFoldersAndCountsFiles()
         {
-            SignIn().CloseConnection();
+            IDatabase ds = SignIn();
             string app = Application();
+            new DSRepository(ds).InsertRecord("R1", "Main", Path.GetDirectoryName(app), true, "jdoe");
+            new DSApplication(ds).InsertRecord("A1", "Aspirin", "EMEA/H/C/1", "eu", "R1", "aspirin", null, null, null, true, "jdoe", "");
+            ds.CloseConnection();
+
+            // UCtrViewerWorkspace.SetRegionalSpecificInfo
+            RequestGenerator list = new RequestGenerator(PrototypeModules.ClientViewer, PrototypeAction.GetLocalCopyList, GlobalConstants.Blank);
+            list.AddItem(Constants.Attributes.ApplicationId, "A1");
+            list.AddItem("ApplicationFolderPath", string.Empty);
+            ResponseReader listed = Send(list, PrototypeModules.Viewer, PrototypeAction.Read, new ReadViewerCtr());
+            Assert.True(listed.IsSuccess, listed.ErrorMessage);
+            Assert.Equal("0000", listed.Response);
 
             // TreeNode.LoadChildren
             RequestGenerator drill = new RequestGenerator(PrototypeModules.FOLDER_MIGRATION, PrototypeAction.FETCH, "drill_file");
@@ -219,6 +231,47 @@ namespace Prototype.Business.Tests
             Assert.Equal("aspirin", opened.GetAttributeValue(Constants.QueryResult.ApplicationType));
             Assert.Equal("3.2", opened.GetAttributeValue(StringTable.Get(-20703828)));
             Assert.Equal("3", Root(opened.Response).GetAttribute("fileCnt"));
+        }
+
+        // DlgMd5CompareTool.ComputeButton_Click: the file's MD5 as the dialog shows it.
+        [Fact]
+        public void TheMd5ToolShowsAFilesChecksum()
+        {
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".pdf");
+            File.WriteAllText(file, "%PDF-1.4");
+
+            Assert.Equal(Convert.ToHexString(System.Security.Cryptography.MD5.HashData(File.ReadAllBytes(file))).ToLowerInvariant(),
+                new ChecksumOptions().GetMD5OfFile(file).ToLowerInvariant());
+        }
+
+        // DlgXmlValidatorTool.Button_Validate_Click: a file with no default namespace is checked
+        // against its DTD, one with a default namespace against its schema.
+        [Fact]
+        public void TheXmlToolValidatesAgainstTheDtdOrSchema()
+        {
+            string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
+            File.WriteAllText(Path.Combine(folder, "note.dtd"), "<!ELEMENT note (to)><!ELEMENT to (#PCDATA)>");
+            string valid = Path.Combine(folder, "valid.xml");
+            string invalid = Path.Combine(folder, "invalid.xml");
+            File.WriteAllText(valid, "<!DOCTYPE note SYSTEM \"note.dtd\"><note><to>EMA</to></note>");
+            File.WriteAllText(invalid, "<!DOCTYPE note SYSTEM \"note.dtd\"><note><from>EMA</from></note>");
+            File.WriteAllText(Path.Combine(folder, "note.xsd"), "<xs:schema xmlns:xs=\"http://www.w3.org/2001/XMLSchema\" targetNamespace=\"urn:note\" elementFormDefault=\"qualified\">" +
+                "<xs:element name=\"note\"><xs:complexType><xs:sequence><xs:element name=\"to\" type=\"xs:string\"/></xs:sequence></xs:complexType></xs:element></xs:schema>");
+            string schemaInvalid = Path.Combine(folder, "schema.xml");
+            File.WriteAllText(schemaInvalid, "<note xmlns=\"urn:note\" xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xsi:schemaLocation=\"urn:note note.xsd\"><from>EMA</from></note>");
+
+            string schemaValid = Path.Combine(folder, "schemavalid.xml");
+            File.WriteAllText(schemaValid, "<note xmlns=\"urn:note\" xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xsi:schemaLocation=\"urn:note note.xsd\"><to>EMA</to></note>");
+
+            XMLValidator validator = new XMLValidator();
+            Assert.True(validator.ValidateXMLConfirmsToSchema(schemaValid), validator.validationError);
+            Assert.False(XMLQuery.IsSchemaUsed(valid));
+            Assert.True(validator.ValidateXMLConfirmsToDTD(valid), validator.validationError);
+            Assert.False(validator.ValidateXMLConfirmsToDTD(invalid));
+            Assert.Contains("from", validator.validationError);
+            Assert.True(XMLQuery.IsSchemaUsed(schemaInvalid));
+            Assert.False(validator.ValidateXMLConfirmsToSchema(schemaInvalid));
+            Assert.Contains("from", validator.validationError);
         }
     }
 }
