@@ -115,14 +115,6 @@ CREATE TABLE DSMessage (MessageID TEXT(64) PRIMARY KEY, MessageCounter INTEGER, 
     UserName TEXT(255), ActivityTime DATETIME, EntityType TEXT(64), EntityID TEXT(64), EntityInfo MEMO);
 CREATE TABLE DSMessageUser (MessageID TEXT(64), UserID TEXT(64), IsRead TEXT(1));
 
-CREATE TABLE sys_repo (repo_id TEXT(64) PRIMARY KEY, repo_name TEXT(255), repo_path MEMO, is_act TEXT(1), created_ts DATETIME, created_by TEXT(255),
-    modified_ts DATETIME, modified_by TEXT(255));
-INSERT INTO MSysQueries (Name, SQL) VALUES ('sel_repo_list', 'SELECT * FROM sys_repo ORDER BY repo_name');
-INSERT INTO MSysQueries (Name, SQL) VALUES ('sel_repo', 'SELECT * FROM sys_repo WHERE repo_id = @repo_id');
-INSERT INTO MSysQueries (Name, SQL) VALUES ('ins_repo', 'INSERT INTO sys_repo (repo_id, repo_name, repo_path, is_act, created_ts, created_by, modified_ts, modified_by) VALUES (@repo_id, @repo_name, @repo_path, @is_act, @created_ts, @created_by, @modified_ts, @modified_by)');
-INSERT INTO MSysQueries (Name, SQL) VALUES ('upd_repo', 'UPDATE sys_repo SET repo_name = @repo_name, repo_path = @repo_path, is_act = @is_act, modified_ts = @modified_ts, modified_by = @modified_by WHERE repo_id = @repo_id');
-INSERT INTO MSysQueries (Name, SQL) VALUES ('del_repo', 'DELETE FROM sys_repo WHERE repo_id = @repo_id');
-
 CREATE TABLE sys_submission (z3seq_id0s TEXT(64) PRIMARY KEY, z3app_id0s TEXT(64), z2seq_num TEXT(16), z3ich_dtd TEXT(64), z3reg_dtd TEXT(64),
     z3stf_dtd TEXT(64), z1isslgcy TEXT(1), z1is_wrbl TEXT(1), z1is_lock TEXT(1), z1statxxx TEXT(64), z3mdvich0 TEXT(64), z3mdvreg0 TEXT(64),
     z5lckmods MEMO, z2serlnum INTEGER, z2sub_dat DATETIME, z5reg_appt TEXT(255), z5reg_appn TEXT(255), crt__dts0 DATETIME, crt__usr0 TEXT(255),
