@@ -36,6 +36,9 @@ CREATE TABLE DSBA_Group (GroupID TEXT(64) PRIMARY KEY, GroupName TEXT(255), Sect
 
 CREATE TABLE ECTD_Region (RegID TEXT(64) PRIMARY KEY, RegCode TEXT(16), RegName TEXT(255));
 
+CREATE TABLE sys_repo (repo_id TEXT(64) PRIMARY KEY, repo_name TEXT(255), repo_path MEMO, is_act TEXT(1), created_ts DATETIME,
+    created_by TEXT(255), modified_ts DATETIME, modified_by TEXT(255));
+
 CREATE TABLE Sys_STGING (StageID TEXT(64) PRIMARY KEY, StageName TEXT(255), StagePath MEMO, IsActive TEXT(1), StageType TEXT(64),
     AuthMode TEXT(64), CreatedTS DATETIME, CreatedBy TEXT(255), ModifiedTS DATETIME, ModifiedBy TEXT(255));
 
@@ -87,6 +90,11 @@ INSERT INTO MSysQueries (Name, SQL) VALUES ('usp_UpdateSysUserPasswordDate', 'UP
 INSERT INTO MSysQueries (Name, SQL) VALUES ('usp_UpdateSysUserIsLocked', 'UPDATE SysUser SET IsLocked = ''Y'', IsExpired = @IsExpired WHERE UserID = @UserID');
 INSERT INTO MSysQueries (Name, SQL) VALUES ('usp_UpdateSysUserIsExpired', 'UPDATE SysUser SET IsExpired = ''Y'', IsActive = @IsActive WHERE UserID = @UserID');
 INSERT INTO MSysQueries (Name, SQL) VALUES ('usp_DeleteSysUser', 'DELETE FROM SysUser WHERE UserID = @UserID');
+INSERT INTO MSysQueries (Name, SQL) VALUES ('sel_repo_list', 'SELECT * FROM sys_repo ORDER BY repo_name');
+INSERT INTO MSysQueries (Name, SQL) VALUES ('sel_repo', 'SELECT * FROM sys_repo WHERE repo_id = @repo_id');
+INSERT INTO MSysQueries (Name, SQL) VALUES ('ins_repo', 'INSERT INTO sys_repo (repo_id, repo_name, repo_path, is_act, created_ts, created_by, modified_ts, modified_by) VALUES (@repo_id, @repo_name, @repo_path, @is_act, @created_ts, @created_by, @modified_ts, @modified_by)');
+INSERT INTO MSysQueries (Name, SQL) VALUES ('upd_repo', 'UPDATE sys_repo SET repo_name = @repo_name, repo_path = @repo_path, is_act = @is_act, modified_ts = @modified_ts, modified_by = @modified_by WHERE repo_id = @repo_id');
+INSERT INTO MSysQueries (Name, SQL) VALUES ('del_repo', 'DELETE FROM sys_repo WHERE repo_id = @repo_id');
 
 CREATE TABLE sys_firewall (fw_index INTEGER PRIMARY KEY, fw_type TEXT(16), fw_value TEXT(64), created_ts DATETIME, created_by TEXT(255));
 
