@@ -62,8 +62,7 @@ namespace Prototype.Data.SysUser
             parameters.Add(new DatabaseParameter("ipAddress", ipAddress));
             parameters.Add(new DatabaseParameter("machineID", machineID));
             // isActive is stored as a text flag; LoadSessionByStatus and the close methods match
-            // it against the literals "T" and "F", so the conversion must keep producing those
-            // values.
+            // it against TextOption's DB_Bool_Yes and DB_Bool_No, the values this conversion gives.
             parameters.Add(new DatabaseParameter("isActive", TextOption.GetStringFromBool(isActive)));
             parameters.Add(new DatabaseParameter("createdBy", createdUser));
 
@@ -124,15 +123,14 @@ namespace Prototype.Data.SysUser
             parameters.Add(new DatabaseParameter("userID", userID));
 
             DataTable tableData;
-            // The flag is passed as the literal "T" or "F" rather than through TextOption, so it
-            // must stay in step with what InsertRecord writes.
+            // The flag must stay in step with what InsertRecord writes.
             if (loadActiveSessions == true)
             {
-                parameters.Add(new DatabaseParameter("isActive", "T"));
+                parameters.Add(new DatabaseParameter("isActive", TextOption.DB_Bool_Yes));
             }
             else
             {
-                parameters.Add(new DatabaseParameter("isActive", "F"));
+                parameters.Add(new DatabaseParameter("isActive", TextOption.DB_Bool_No));
             }
             tableData = m_DatabaseImpl.GetTableData(sqlCommand, parameters);
 
@@ -160,7 +158,7 @@ namespace Prototype.Data.SysUser
             string sqlCommand = "SELECT activityID, userID, startTS, endTS, lastActivityTS, " + LoadBasicFields() + " FROM tbSysUserActivity WHERE isActive = @isActive";
 
             List<DatabaseParameter> parameters = new List<DatabaseParameter>();
-            parameters.Add(new DatabaseParameter("isActive", "T"));
+            parameters.Add(new DatabaseParameter("isActive", TextOption.DB_Bool_Yes));
             DataTable tableData = m_DatabaseImpl.GetTableData(sqlCommand, parameters);
 
             if (tableData != null)
@@ -204,7 +202,7 @@ namespace Prototype.Data.SysUser
 
         /// <summary>
         /// Closes every active session of the user, not just one. The SET value and the WHERE value
-        /// use different parameter names because both refer to isActive but carry "F" and "T".
+        /// use different parameter names because both refer to isActive but carry "N" and "Y".
         /// </summary>
         public int CloseActivity(string userID, string modifiedUserName)
         {
@@ -218,20 +216,20 @@ namespace Prototype.Data.SysUser
                                     + "WHERE userID = @userID AND isActive = @whereIsActive";
 
             List<DatabaseParameter> parameters = new List<DatabaseParameter>();
-            parameters.Add(new DatabaseParameter("isActive", "F"));
+            parameters.Add(new DatabaseParameter("isActive", TextOption.DB_Bool_No));
             parameters.Add(new DatabaseParameter("modifiedBy", modifiedUserName));
             parameters.Add(new DatabaseParameter("modifiedTS", dateTimeNow, DatabaseParamType.DB_PARAM_DATETIME));
             parameters.Add(new DatabaseParameter("userID", userID));
             // Restricting to active rows leaves modifiedBy and modifiedTS untouched on sessions
             // that were already closed, and makes a repeated call return 0.
-            parameters.Add(new DatabaseParameter("whereIsActive", "T"));
+            parameters.Add(new DatabaseParameter("whereIsActive", TextOption.DB_Bool_Yes));
 
             int recordEffected = m_DatabaseImpl.Execute(sqlCommand, parameters);
             return recordEffected;
         }
 
         /// <summary>
-        /// Runs the same statement as CloseActivity: every active row of the user is set to "F".
+        /// Runs the same statement as CloseActivity: every active row of the user is set to "N".
         /// </summary>
         public int CloseAllActiveActivities(string userID, string modifiedUserName)
         {
@@ -245,11 +243,11 @@ namespace Prototype.Data.SysUser
                                     + "WHERE userID = @userID AND isActive = @whereIsActive";
 
             List<DatabaseParameter> parameters = new List<DatabaseParameter>();
-            parameters.Add(new DatabaseParameter("isActive", "F"));
+            parameters.Add(new DatabaseParameter("isActive", TextOption.DB_Bool_No));
             parameters.Add(new DatabaseParameter("modifiedBy", modifiedUserName));
             parameters.Add(new DatabaseParameter("modifiedTS", dateTimeNow, DatabaseParamType.DB_PARAM_DATETIME));
             parameters.Add(new DatabaseParameter("userID", userID));
-            parameters.Add(new DatabaseParameter("whereIsActive", "T"));
+            parameters.Add(new DatabaseParameter("whereIsActive", TextOption.DB_Bool_Yes));
 
             int recordEffected = m_DatabaseImpl.Execute(sqlCommand, parameters);
             return recordEffected;

@@ -7,6 +7,7 @@ using Prototype.Business.Model.Config;
 using Prototype.Business.Model.Data;
 using Prototype.Business.Model.Lib;
 using Prototype.Business.Model.Transport;
+using Prototype.Business.Module.Mgmt.Common;
 using Prototype.Data;
 using Prototype.Data.SysAdmin;
 using Prototype.Data.SysUser;
@@ -92,7 +93,34 @@ namespace Prototype.Business.Tests
             return new ResponseReader(new RequestProcessor().ProcessRequest(new RequestReader(request.GetRequestXML())));
         }
 
-        [Fact(Skip = "Fails at DSUserActivity.LoadActiveSessions: its SELECT (LoadBasicFields' #type#(...) columns) is SQL Access rejects, kept as given")]
+        private const string DSActivitySql = "Fails at DSUserActivity's SELECT: LoadBasicFields' columns #type#(tblUserActivity.<col>, 21), a style-21 type conversion (SQL Server's CONVERT) Access rejects, kept as given";
+        private const string SysActivitySql = "Fails at SysUserActivity's SELECT: GetDateTimeSelectStringSuffix's CONVERT(varchar(19), <col>, 120) columns, SQL Server's CONVERT that Access rejects, kept as given";
+
+        // The common account: no record class or first-run code writes one, so the test does.
+        private static void SysAdmins(string password)
+        {
+            IDatabase common = Open(ConfigUtil.GetDBCommonDatabase());
+            List<DatabaseParameter> values = new List<DatabaseParameter>();
+            values.Add(new DatabaseParameter("@id", "S1"));
+            values.Add(new DatabaseParameter("@name", RequestVars.U_LOGIN_COMMON));
+            values.Add(new DatabaseParameter("@pwd", Checksum(password)));
+            common.Execute("INSERT INTO SysUser (UserID, UserName, Password) VALUES (@id, @name, @pwd)", values);
+            common.CloseConnection();
+        }
+
+        [Fact(Skip = SysActivitySql)]
+        public void SysAdminsSignsIn()
+        {
+            Install().CloseConnection();
+            SysAdmins("admin1");
+            ResponseReader response = SignIn("SysAdmins", "admin1");
+
+            Assert.True(response.IsSuccess, response.ErrorMessage);
+            Assert.Equal("", response.GetAttributeValue(ResponseReader.SESSIONID));
+            Assert.Equal("S1", response.GetAttributeValue(ResponseReader.EMPID));
+        }
+
+        [Fact(Skip = DSActivitySql)]
         public void DatastoreUserSignsIn()
         {
             IDatabase db = Install();
@@ -126,6 +154,10 @@ namespace Prototype.Business.Tests
             // Once locked, the right password is refused too.
             Assert.Equal("ERR_SIGN_IN_LOCKED", SignIn("jdoe", "pass1").ErrorCode);
 
+            // The common account counts nothing: a wrong password is refused as such.
+            SysAdmins("admin1");
+            Assert.Equal("ERR_SIGN_IN_ACCESS_DENIED", SignIn("SysAdmins", "nope").ErrorCode);
+
             // ChangePWDWindow's request, sent with no signed-in session: refused by the session check.
             RequestGenerator change = new RequestGenerator(PrototypeModules.SECURITY_AUTHENTICATION, PrototypeAction.SAVE, "CHANGE_PASSWORD");
             change.AddItem("PSOLD", Encrypt("pass1"));
@@ -133,6 +165,64 @@ namespace Prototype.Business.Tests
             ResponseReader refused = Send(change);
             Assert.Equal("200", refused.ErrorCode);
             Assert.True(refused.IsSessionException);
+            db.CloseConnection();
+        }
+
+        // The session LoginWindow.AssignSessionInfo keeps after jdoe's sign-in, its activity open.
+        private static void SignedIn(IDatabase db)
+        {
+            new DSUserActivity(db).InsertRecord("ACT1", "U1", null, "1.0", true, "jdoe");
+            ActiveSession.Instance.Session = new UserSessionInfo("DS1", "U1", "jdoe", "1.0", "ACT1", "", false, "");
+        }
+
+        [Fact(Skip = DSActivitySql)]
+        public void ReSignInAfterASessionException()
+        {
+            IDatabase db = Install();
+            SignedIn(db);
+            // As ReLoginWindow.ReLogin builds it.
+            RequestGenerator request = new RequestGenerator(PrototypeModules.WINDOW, PrototypeAction.WORK, StringTable.zd(1595436633));
+            request.AddItem(RequestVars.U_USER_AUTH_PASSWORD, Encrypt("pass1"));
+            request.AddItem(RequestVars.U_USER_AUTH_MACHINE_ID, "1.0");
+            request.AddItem("ORIGINAL_ACTION", "RELOGIN");
+            ResponseReader response = Send(request);
+
+            Assert.True(response.IsSuccess, response.ErrorMessage);
+            Assert.Equal("ACT1", response.GetAttributeValue(ResponseVars.P_ACTIVITY_ID));
+            db.CloseConnection();
+        }
+
+        [Fact]
+        public void SignOutClosesTheSessionsActivity()
+        {
+            IDatabase db = Install();
+            SignedIn(db);
+            // No window sends the sign-out: built as SpecialConfigCtr.UserSignOut reads it.
+            RequestGenerator request = new RequestGenerator(PrototypeModules.Configuration, PrototypeAction.Special, EventString.U_SIGN_OUT);
+            request.AddItem(RequestVars.U_USER_AUTH_USERNAME, "jdoe");
+            request.AddItem(RequestVars.U_SESSION_ID, "ACT1");
+            ResponseReader response = Send(request);
+
+            Assert.True(response.IsSuccess, response.ErrorMessage);
+            List<DatabaseParameter> values = new List<DatabaseParameter>();
+            values.Add(new DatabaseParameter("@id", "ACT1"));
+            Assert.Equal("N", db.GetTableDataRecord("SELECT isActive FROM tbSysUserActivity WHERE activityID = @id", values)["isActive"].ToString());
+            db.CloseConnection();
+        }
+
+        [Fact(Skip = DSActivitySql)]
+        public void ChangePassword()
+        {
+            IDatabase db = Install();
+            SignedIn(db);
+            // As ChangePWDWindow.ChangePassword builds it.
+            RequestGenerator request = new RequestGenerator(PrototypeModules.SECURITY_AUTHENTICATION, PrototypeAction.SAVE, "CHANGE_PASSWORD");
+            request.AddItem("PSOLD", Encrypt("pass1"));
+            request.AddItem("PSNEW", Encrypt("pass2"));
+            ResponseReader response = Send(request);
+
+            Assert.True(response.IsSuccess, response.ErrorMessage);
+            Assert.Equal(Checksum("pass2"), new DSUser(db).Load("U1").Password);
             db.CloseConnection();
         }
     }

@@ -504,7 +504,7 @@ namespace Prototype.Business.Controller
                     {
                         bIsExempt = true;
                     }
-                    else if (TextOption.TextEquals(request.eventName, "UNREADABLE_EVENT_3"))
+                    else if (TextOption.TextEquals(request.eventName, EventString.U_SIGN_OUT))
                     {
                         bIsExempt = true;
                     }

@@ -91,7 +91,7 @@ namespace Prototype.Business.Controller
 
             SysUserActivity activity = null;
             CommonSessionSettings param = new CommonSessionSettings(request.CommonDB);
-            int totalSessionHours = param.GetSessionHour();
+            int totalSessionHours = param.GetSessionTimeoutValue();
             for (int i = 0; i < activities.Count; i++)
             {
                 SysUserActivity act = activities[i];
@@ -312,7 +312,7 @@ namespace Prototype.Business.Controller
             List<DSUserActivity> activities = userActivity.LoadActiveSessions(user.UserID);
 
             DSUserActivity activity = null;
-            int totalSessionHours = secSetting.GetSessionHour();
+            int totalSessionHours = secSetting.GetSessionTimeoutValue();
             for (int i = 0; i < activities.Count; i++)
             {
                 DSUserActivity act = activities[i];
@@ -530,7 +530,7 @@ namespace Prototype.Business.Controller
             }
 
             CommonSessionSettings param = new CommonSessionSettings(request.CommonDB);
-            int totalSessionHours = param.GetSessionHour();
+            int totalSessionHours = param.GetSessionTimeoutValue();
             for (int i = 0; i < activities.Count; i++)
             {
                 SysUserActivity act = activities[i];
@@ -693,7 +693,7 @@ namespace Prototype.Business.Controller
                 }
             }
 
-            int totalSessionHours = secSetting.GetSessionHour();
+            int totalSessionHours = secSetting.GetSessionTimeoutValue();
             for (int i = 0; i < activities.Count; i++)
             {
                 DSUserActivity act = activities[i];
@@ -862,7 +862,7 @@ namespace Prototype.Business.Controller
             try
             {
                 request.CommonDB.StartTransaction();
-                int val = activity.CloseActivity(activityID, username);
+                int val = activity.CloseActivity(request.session.UserID, username);
                 request.CommonDB.CommitTransaction();
             }
             catch (Exception ex) { request.CommonDB.RollbackTransaction(); throw ex; }
@@ -879,7 +879,7 @@ namespace Prototype.Business.Controller
             try
             {
                 request.DatastoreDB.StartTransaction();
-                int val = activity.CloseActivity(activityID, username);
+                int val = activity.CloseActivity(request.session.UserID, username);
                 request.DatastoreDB.CommitTransaction();
             }
             catch (Exception ex) { request.DatastoreDB.RollbackTransaction(); throw ex; }
