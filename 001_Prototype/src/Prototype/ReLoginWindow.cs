@@ -2,6 +2,7 @@ using Prototype.Business.Model.Config;
 using Prototype.Business.Model.Entity;
 using Prototype.Business.Model.Lib;
 using Prototype.Business.Model.Transport;
+using Prototype.Business.Module.Mgmt.Common;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -65,9 +66,9 @@ namespace Prototype
             password                        = secCls.Encrypt(password);
 
             reqGen.AddItem(OperationRequest.LoginInfo.PASSWORD, password);
-            // The current session id is sent with the request, flagged as a re-login rather than a
-            // fresh login.
-            reqGen.AddItem(OperationRequest.LoginInfo.SESSION_ID, AppState.SessionId);
+            // The current session id travels in the request's session and comes back as the
+            // response's SESSION_ID; the machine id is the one the sign-in sent.
+            reqGen.AddItem(RequestVars.U_USER_AUTH_MACHINE_ID, AppState._VersionInfo);
             reqGen.AddItem(OperationRequest.LoginInfo.ORIGINAL_ACTION, OperationRequest.LoginInfo.ORIGINAL_ACTION_RELOGIN);
 
             ServiceRequestHandler transporter   = new ServiceRequestHandler();
@@ -93,8 +94,8 @@ namespace Prototype
 
         private void RegNewUser(ResponseReader response)
         {
-            string userName                 = response.GetAttributeValue(OperationRequest.LoginInfo.USER_NAME);
-            ActiveSession.Instance.Session.SessionID = userName;
+            string sessionId                = response.GetAttributeValue(OperationRequest.LoginInfo.SESSION_ID);
+            ActiveSession.Instance.Session.SessionID = sessionId;
         }
 
         private void window1_Loaded(object sender, RoutedEventArgs e)
