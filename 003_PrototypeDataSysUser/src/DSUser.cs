@@ -299,8 +299,8 @@ namespace Prototype.Data.SysUser
         }
 
         /// <summary>
-        /// Storing a new password also sets the user active and resets PasswordDate to the current
-        /// UTC time.
+        /// Storing a new password also sets the user active, clears its expired mark and resets
+        /// PasswordDate to the current UTC time.
         /// </summary>
         public int UpdatePassword(string userID, string password)
         {
@@ -308,7 +308,7 @@ namespace Prototype.Data.SysUser
             List<DatabaseParameter> dbParams = new List<DatabaseParameter>();
             dbParams.Add(new DatabaseParameter("@Password", password));
             dbParams.Add(new DatabaseParameter("@IsActive", "Y"));
-            dbParams.Add(new DatabaseParameter("@IsExpired", "Y"));
+            dbParams.Add(new DatabaseParameter("@IsExpired", "N"));
             dbParams.Add(new DatabaseParameter("@PasswordDate", DateTime.UtcNow, DatabaseParamType.IsDateTime));
             dbParams.Add(new DatabaseParameter("@UserID", userID));
 

@@ -222,7 +222,10 @@ namespace Prototype.Business.Tests
             ResponseReader response = Send(request);
 
             Assert.True(response.IsSuccess, response.ErrorMessage);
-            Assert.Equal(Checksum("pass2"), new DSUser(db).Load("U1").Password);
+            DSUser user = new DSUser(db).Load("U1");
+            Assert.Equal(Checksum("pass2"), user.Password);
+            // A new user's password is marked expired (a change is forced); a changed one is not.
+            Assert.False(user.IsExpired);
             db.CloseConnection();
         }
     }
