@@ -228,5 +228,21 @@ namespace Prototype.Business.Tests
             Assert.False(user.IsExpired);
             db.CloseConnection();
         }
+
+        [Fact(Skip = DSActivitySql)]
+        public void TheSessionCheckPassesASignedInSessionAndRefusesASignedOutOne()
+        {
+            IDatabase db = Install();
+            SignedIn(db);
+            // UCtrMessage's refresh, as the window builds it: a request that needs a session.
+            RequestGenerator request = new RequestGenerator(PrototypeModules.Esb, PrototypeAction.RefreshMessage, "用戶手動刷新");
+            Assert.True(Send(request).IsSuccess);
+
+            new DSUserActivity(db).CloseActivity("U1", "jdoe");
+            ResponseReader refused = Send(request);
+            Assert.Equal("200", refused.ErrorCode);
+            Assert.True(refused.IsSessionException);
+            db.CloseConnection();
+        }
     }
 }
