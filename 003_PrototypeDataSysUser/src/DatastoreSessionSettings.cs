@@ -27,7 +27,7 @@ namespace Prototype.Data.SysUser
         public const string GET_SECURITY_EVENT_LIST = "admseclogget";
         public const string GET_SINGLE_EVENT_DETAIL = "GET_PUNCH";
         public const string GET_USER = "gusr";
-        public const string GET_USER_DEFINITION = "GET_USER_DEFINITION";
+        public const string GET_USER_DEFINITION = "GETDIRGROUPS";
         public const string PASSWORD_POLICY = "CMD_Firewall_Setting_001";
         public const string READ_APPLICATION = "GETAPPS";
         public const string READ_BA_GROUP = "READ_BA_GROUP";
