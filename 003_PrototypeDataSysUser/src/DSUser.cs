@@ -492,18 +492,19 @@ namespace Prototype.Data.SysUser
             {
                 DSUser item = list[i];
                 XmlNode node = doc.CreateElement("result");
-                XMLQuery.SetAttribute(node, "userID", item.UserID);
-                XMLQuery.SetAttribute(node, "userName", item.UserName);
-                XMLQuery.SetAttribute(node, "firstName", item.FirstName);
-                XMLQuery.SetAttribute(node, "lastName", item.LastName);
-                XMLQuery.SetAttribute(node, "title", item.Title);
-                XMLQuery.SetAttribute(node, "comments", item.Comments);
-                XMLQuery.SetAttribute(node, "phone", item.Phone);
-                XMLQuery.SetAttribute(node, "department", item.Department);
-                XMLQuery.SetAttribute(node, "email", item.Email);
-                XMLQuery.SetAttribute(node, "roleID", item.RoleID);
-                XMLQuery.SetAttribute(node, "isActive", item.IsActive.ToString());
-                XMLQuery.SetAttribute(node, "isLocked", item.IsLocked.ToString());
+                XMLQuery.SetAttribute(node, "AdminUserId", item.UserID);
+                XMLQuery.SetAttribute(node, "UserName", item.UserName);
+                XMLQuery.SetAttribute(node, "FirstName", item.FirstName);
+                XMLQuery.SetAttribute(node, "LastName", item.LastName);
+                XMLQuery.SetAttribute(node, "Title", item.Title);
+                XMLQuery.SetAttribute(node, "Comments", item.Comments);
+                XMLQuery.SetAttribute(node, "Phone", item.Phone);
+                XMLQuery.SetAttribute(node, "Department", item.Department);
+                XMLQuery.SetAttribute(node, "Email", item.Email);
+                // UserRecord reads the role under "Password".
+                XMLQuery.SetAttribute(node, "Password", item.RoleID);
+                XMLQuery.SetAttribute(node, "Active", item.IsActive.ToString());
+                XMLQuery.SetAttribute(node, "Locked", item.IsLocked.ToString());
 
                 string moduleAccess = string.Empty;
                 if (item.IsModuleView) { moduleAccess = "MTG, "; }
@@ -516,7 +517,7 @@ namespace Prototype.Data.SysUser
                     moduleAccess = "ALL";
                 }
                 moduleAccess = moduleAccess.Trim(',').Trim();
-                XMLQuery.SetAttribute(node, "moduleaccess", moduleAccess);
+                XMLQuery.SetAttribute(node, "Module", moduleAccess);
 
 
                 // Users with no membership entry get an empty string rather than "||".
@@ -534,7 +535,7 @@ namespace Prototype.Data.SysUser
                     groups = "|" + groups + "|";
                 }
 
-                XMLQuery.SetAttribute(node, "groups", groups);
+                XMLQuery.SetAttribute(node, "RoleListText", groups);
 
                 doc.DocumentElement.AppendChild(node);
             }

@@ -127,6 +127,16 @@ namespace Prototype.Business.Tests
 
         }
 
+        [Fact(Skip = "SQL Access rejects, kept as given: DSUser.GetAllDataXML reads DSUserGroupMembers (FROM proto_prod.prototype_tbl_sys_user_map); the sessions' DSUserActivity.LoadBasicFields (#type#(...))")]
+        public void UsersAndSessionsAreListed()
+        {
+            SignIn();
+            ResponseReader users = Send(Request(PrototypeModules._CommonDataServices, PrototypeAction._Create, "gusr"));
+            Assert.Equal("admin", XMLQuery.GetAttribute(Rows(users.GetAttributeValue("gusg_DataCR1"))[0], "UserName"));
+            ResponseReader sessions = Send(Request(PrototypeModules._CommonDataServices, PrototypeAction._Create, "gussm"));
+            Assert.True(sessions.IsSuccess, sessions.ErrorMessage);
+        }
+
         [Fact]
         public void RolesAndGroupsAreAddedAndDeleted()
         {

@@ -49,7 +49,7 @@ namespace Prototype.Business.Model
         public const string TrackBy = "TrackBy";
         public static readonly string UID = StringTable.GetString(-20685365);
         public const string UserApp = "UserApp";
-        public const string UserGrpID = "UserGrpID";
-        public const string UserID = "UserID";
+        public const string UserGrpID = "groupID";
+        public const string UserID = "AdminUserId";
     }
 }
