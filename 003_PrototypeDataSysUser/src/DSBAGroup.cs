@@ -236,12 +236,10 @@ namespace Prototype.Data.SysUser
             {
                 DSBAGroup thisData = DataList[i];
                 System.Xml.XmlNode nodeData = docDataList.CreateElement("Data");
-                Business.Model.Lib.XMLQuery.SetAttribute(nodeData, "GroupID", thisData.GroupID);
-                // GroupName is written under the attribute name "Region"; consumers of this XML
-                // read the group name from that attribute.
-                Business.Model.Lib.XMLQuery.SetAttribute(nodeData, "Region", thisData.GroupName);
+                Business.Model.Lib.XMLQuery.SetAttribute(nodeData, "AssomAppName", thisData.GroupID);
+                Business.Model.Lib.XMLQuery.SetAttribute(nodeData, "GroupName", thisData.GroupName);
                 Business.Model.Lib.XMLQuery.SetAttribute(nodeData, "Description", thisData.Description);
-                Business.Model.Lib.XMLQuery.SetAttribute(nodeData, "Sections", thisData.Sections);
+                Business.Model.Lib.XMLQuery.SetAttribute(nodeData, "SectionKey", thisData.Sections);
 
                 docDataList.DocumentElement.AppendChild(nodeData);
             }

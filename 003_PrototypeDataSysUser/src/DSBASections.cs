@@ -81,10 +81,10 @@ namespace Prototype.Data.SysUser
             {
                 DSBASections thisData = DataList[i];
                 System.Xml.XmlNode nodeData = docDataList.CreateElement("Data");
-                Business.Model.Lib.XMLQuery.SetAttribute(nodeData, "SectionKey", thisData.SectionKey);
-                Business.Model.Lib.XMLQuery.SetAttribute(nodeData, "SectionName", thisData.SectionName);
+                Business.Model.Lib.XMLQuery.SetAttribute(nodeData, "Key", thisData.SectionKey);
+                Business.Model.Lib.XMLQuery.SetAttribute(nodeData, "Text", thisData.SectionName);
                 // The index is written as its integer text, for example 3 becomes "3".
-                Business.Model.Lib.XMLQuery.SetAttribute(nodeData, "SectionIndex", thisData.SectionIndex.ToString());
+                Business.Model.Lib.XMLQuery.SetAttribute(nodeData, "Num", thisData.SectionIndex.ToString());
 
                 docDataList.DocumentElement.AppendChild(nodeData);
             }
