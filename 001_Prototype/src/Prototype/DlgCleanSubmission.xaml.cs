@@ -124,7 +124,7 @@ namespace Prototype
 
             try
             {
-                RequestGenerator request = new RequestGenerator(PrototypeModules.BUILDER, PrototypeAction.Execute, string.Empty);
+                RequestGenerator request = new RequestGenerator(PrototypeModules.BUILDER, PrototypeAction.Process, Prototype.Business.Model.Common.EventName.eName017);
                 // IsChecked is nullable; each option is sent as its string form, "True" or "False"
                 // for a two-state box.
                 request.AddItem("processInfo", DeleteUsersCheckBox.IsChecked.ToString());

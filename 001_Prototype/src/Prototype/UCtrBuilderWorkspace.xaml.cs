@@ -2066,7 +2066,7 @@ namespace Prototype
 
         public ResponseReader RequestSubmissionInfo()
         {
-            RequestGenerator request = new RequestGenerator(PrototypeModules.Builder, PrototypeAction.Get, StringTable.aip(-20704537));
+            RequestGenerator request = new RequestGenerator(PrototypeModules.Builder, PrototypeAction.Process, StringTable.aip(-20704537));
             request.AddItem(StringTable.aip(-20645538), Submission.AppID);
             request.AddItem(StringTable.aip(-20662676), Submission.SubNumber);
             ServiceRequestHandler handler = new ServiceRequestHandler();
