@@ -95,8 +95,8 @@ namespace Prototype
 
                 if (data.IsSuccess)
                 {
-                    int totalSucceeded = Prototype.Business.Model.Lib.TextOption.GetIntFromText(data.GetAttributeValue(StringTable.Write(-20665637)));
-                    int totalOthers = Prototype.Business.Model.Lib.TextOption.GetIntFromText(data.GetAttributeValue(StringTable.Write(-20665545)));
+                    int totalSucceeded = Prototype.Business.Model.Lib.TextOption.GetIntFromText(data.GetAttributeValue("successCount"));
+                    int totalOthers = Prototype.Business.Model.Lib.TextOption.GetIntFromText(data.GetAttributeValue("failedCount"));
 
                     // Message choice: all succeeded gives information, a mix gives a warning, and
                     // none succeeded with some failures gives a warning. Zero of both shows no
@@ -167,7 +167,7 @@ namespace Prototype
                 string tagProduk = StringTable.Write(-20654539) + i;
                 // bool.Parse throws unless the value is "True" or "False" in any letter case, so
                 // every sent index must come back with a status attribute.
-                bool status = bool.Parse(reader.GetAttributeValue(StringTable.Write(-20665275) + tagProduk));
+                bool status = bool.Parse(reader.GetAttributeValue("status" + tagProduk));
 
                 if (status)
                 {
@@ -177,7 +177,7 @@ namespace Prototype
                 {
                     // The error code is shown only for failed rows; successful rows get the fixed
                     // success text.
-                    string erorCode = reader.GetAttributeValue(StringTable.Write(-20654969) + tagProduk);
+                    string erorCode = reader.GetAttributeValue("error" + tagProduk);
                     targetItem.Status = StringTable.Write(-20665154) + erorCode;
                 }
             }
