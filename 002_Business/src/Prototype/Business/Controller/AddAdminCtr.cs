@@ -40,7 +40,7 @@ namespace Prototype.Business.Controller
             {
                 this.AddMultipleApplication(request);
             }
-            else if (TextOption.TextEquals(eventName, "btnADDLIST"))
+            else if (TextOption.TextEquals(eventName, StringTable.Write(-20665284)))
             {
                 this.AddApplicationList(request);
             }
@@ -294,7 +294,7 @@ namespace Prototype.Business.Controller
         private void AddApplicationList(RequestReader request)
         {
             // Number of applications sent
-            int appCount = TextOption.GetIntFromText(request.GetAttributeValue("appCount"));
+            int appCount = TextOption.GetIntFromText(request.GetAttributeValue(StringTable.Write(-20665259)));
             int successCount = 0;
             int failedCount = 0;
 
@@ -311,7 +311,7 @@ namespace Prototype.Business.Controller
                     failedCount++;
                 }
 
-                string suffix = "_" + i.ToString();
+                string suffix = StringTable.Write(-20654539) + i.ToString();
                 // The per-item status is "True" or "False", using bool.ToString.
                 request.Response.SetProperty("status" + suffix, added.ToString());
             }
@@ -333,7 +333,7 @@ namespace Prototype.Business.Controller
         private bool AddApplicationItem(RequestReader request, int index)
         {
             bool added = false;
-            string suffix = "_" + index.ToString();
+            string suffix = StringTable.Write(-20654539) + index.ToString();
 
             try
             {
@@ -342,16 +342,16 @@ namespace Prototype.Business.Controller
                 request.Response.SetProperty("pk" + suffix, nPK);
 
                 // Get Attribute Value
-                string appName = request.GetAttributeValue("txtAppName" + suffix);
-                string appNumber = request.GetAttributeValue("txtAppNumber" + suffix);
-                string relPath = request.GetAttributeValue("txtPGPath" + suffix);
-                string indicationID = request.GetAttributeValue("slctIndication" + suffix);
-                string repoID = request.GetAttributeValue("slctRepo" + suffix);
-                string prodFamilyID = request.GetAttributeValue("slctProdFamily" + suffix);
-                string prodID = request.GetAttributeValue("slctProd" + suffix);
-                string createFolder = request.GetAttributeValue("cboxCreateFolder" + suffix);
+                string appName = request.GetAttributeValue(StringTable.Write(-20665316) + suffix);
+                string appNumber = request.GetAttributeValue(StringTable.Write(-20665343) + suffix);
+                string relPath = request.GetAttributeValue(StringTable.Write(-20665232) + suffix);
+                string indicationID = request.GetAttributeValue(StringTable.Write(-20668970) + suffix);
+                string repoID = request.GetAttributeValue(StringTable.Write(-20668757) + suffix);
+                string prodFamilyID = request.GetAttributeValue(StringTable.Write(-20669140) + suffix);
+                string prodID = request.GetAttributeValue(StringTable.Write(-20672472) + suffix);
+                string createFolder = request.GetAttributeValue(StringTable.Write(-20665242) + suffix);
                 createFolder = HrefOptions.PathTrim(createFolder);
-                bool activeVal = bool.Parse(request.GetAttributeValue("slctActive" + suffix));
+                bool activeVal = bool.Parse(request.GetAttributeValue(StringTable.Write(-20672386) + suffix));
                 // Batch items are always stored with an empty publish key.
                 string pbkey = string.Empty;
 
