@@ -262,6 +262,32 @@ namespace Prototype.Business.Tests
             Assert.Contains("<leaf ID=\"L1\" x_href=\"../0001/m1/eu/cover.pdf\">", File.ReadAllText(Path.Combine(sequence, "index.xml")));
         }
 
+        // DlgAddEditNavPF.GetRequest: a product family added, then renamed under the id returned.
+        [Fact]
+        public void ProductFamilyIsAddedAndRenamed()
+        {
+            ResponseReader added = Send(ProductFamilyRequest(string.Empty, StringTable.GetString(-20649621), "Analgesics"), PrototypeModules.Admin, PrototypeAction.Update, new EditAdminCtr());
+            string id = added.GetAttributeValue(StringTable.GetString(-20675367));
+            ResponseReader renamed = Send(ProductFamilyRequest(id, StringTable.GetString(-20675443), "Pain relief"), PrototypeModules.Admin, PrototypeAction.Update, new EditAdminCtr());
+
+            Assert.Equal(1, added.RecordsAffected);
+            Assert.Equal(1, renamed.RecordsAffected);
+            Assert.Equal("Pain relief", renamed.GetAttributeValue(StringTable.GetString(-20668966)));
+            IDatabase data = Open(Path.Combine(Path.GetDirectoryName(repo), "Store", "Data", "CommonData"));
+            DSProductFamily family = new DSProductFamily(data).LoadRecord(id);
+            data.CloseConnection();
+            Assert.Equal("Pain relief", family.ProdFamilyName);
+        }
+
+        private static RequestGenerator ProductFamilyRequest(string id, string mode, string name)
+        {
+            RequestGenerator request = new RequestGenerator(PrototypeModules.SOM_Module, PrototypeAction.Edit, StringTable.GetString(-20668941));
+            request.AddItem(StringTable.GetString(-20668970), id);
+            request.AddItem(StringTable.GetString(-20675432), mode);
+            request.AddItem(StringTable.GetString(-20668966), name);
+            return request;
+        }
+
         // Sequence 0000 of an application folder, its backbone declaring its own DTD.
         private string Sequence(string folder)
         {

@@ -7,7 +7,8 @@ using Prototype.Business.Model.Events;
 namespace Prototype.Business.Controller
 {
     /// <summary>
-    /// Handles the administrative update events (Admin/Update): setting a user account inactive.
+    /// Handles the administrative update events (Admin/Update): setting a user account inactive,
+    /// saving a product family.
     /// </summary>
     public class EditAdminCtr : IRequestProcessor
     {
@@ -18,6 +19,11 @@ namespace Prototype.Business.Controller
             if (TextOption.TextEquals(eName, TextPhrasesIndex.ADMIN_EVENT_INACTIVATE_USER))
             {
                 InactivateUser(request);
+                return;
+            }
+            if (TextOption.TextEquals(eName, StringTable.GetString(-20668941)))
+            {
+                SaveProductFamily(request);
                 return;
             }
 
@@ -54,6 +60,43 @@ namespace Prototype.Business.Controller
                 throw;
             }
 
+            request.Response.SetRecordsAffected(rdx);
+            request.Response.SetStatusAsSuccess(string.Empty);
+        }
+
+        /// <summary>
+        /// Adds a product family under a new id, or renames the one sent, as the navigation
+        /// product family dialog asks; the id goes back under the dialog's id key.
+        /// </summary>
+        private void SaveProductFamily(RequestReader request)
+        {
+            string pfID = request.GetAttributeValue(StringTable.GetString(-20668970));
+            string pfName = request.GetAttributeValue(StringTable.GetString(-20668966));
+            bool isAdd = TextOption.TextEquals(request.GetAttributeValue(StringTable.GetString(-20675432)), StringTable.GetString(-20649621));
+            DSProductFamily dsp = new DSProductFamily(request.DatastoreDB);
+
+            int rdx = 0;
+            try
+            {
+                request.DatastoreDB.StartTransaction();
+                if (isAdd)
+                {
+                    pfID = TextOption.Get34BitGUID();
+                    rdx = dsp.InsertRecord(pfID, pfName, request.session.UserName);
+                }
+                else
+                {
+                    rdx = dsp.EditRecord(pfID, pfName, request.session.UserName);
+                }
+                request.DatastoreDB.CommitTransaction();
+            }
+            catch (Exception)
+            {
+                request.DatastoreDB.RollbackTransaction();
+                throw;
+            }
+
+            request.Response.SetProperty(StringTable.GetString(-20675367), pfID);
             request.Response.SetRecordsAffected(rdx);
             request.Response.SetStatusAsSuccess(string.Empty);
         }
