@@ -288,6 +288,29 @@ namespace Prototype.Business.Tests
             return request;
         }
 
+        // DlgAddEditIndication.GetRequest: an indication added for one product.
+        [Fact]
+        public void IndicationIsAddedForItsProducts()
+        {
+            RequestGenerator request = new RequestGenerator(PrototypeModules.SOM_Module, PrototypeAction.Edit, StringTable.GetString(-20669238));
+            request.AddItem(StringTable.GetString(-20669140), string.Empty);
+            request.AddItem(StringTable.GetString(-20675432), StringTable.GetString(-20649621));
+            request.AddItem(StringTable.GetString(-20669167), "Headache");
+            request.AddItem(StringTable.GetString(-20669184) + "0", "P1");
+            request.AddItem(StringTable.GetString(-20669065), "1");
+
+            ResponseReader response = Send(request, PrototypeModules.Admin, PrototypeAction.Update, new EditAdminCtr());
+
+            Assert.Equal(1, response.RecordsAffected);
+            string id = response.GetAttributeValue(StringTable.GetString(-20675367));
+            IDatabase data = Open(Path.Combine(Path.GetDirectoryName(repo), "Store", "Data", "CommonData"));
+            DSIndication indication = new DSIndication(data).LoadRecord(id);
+            int members = new DSProductMembers(data).LoadRecordByIndicationID(id).Count;
+            data.CloseConnection();
+            Assert.Equal("Headache", indication.IndicationName);
+            Assert.Equal(1, members);
+        }
+
         // Sequence 0000 of an application folder, its backbone declaring its own DTD.
         private string Sequence(string folder)
         {

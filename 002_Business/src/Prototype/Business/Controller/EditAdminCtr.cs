@@ -9,7 +9,7 @@ namespace Prototype.Business.Controller
 {
     /// <summary>
     /// Handles the administrative update events (Admin/Update): setting a user account inactive,
-    /// saving the general system settings, saving a product family.
+    /// saving the general system settings, saving a product family or an indication.
     /// </summary>
     public class EditAdminCtr : IRequestProcessor
     {
@@ -78,6 +78,11 @@ namespace Prototype.Business.Controller
             if (TextOption.TextEquals(eName, StringTable.GetString(-20668941)))
             {
                 SaveProductFamily(request);
+                return;
+            }
+            if (TextOption.TextEquals(eName, StringTable.GetString(-20669238)))
+            {
+                SaveIndication(request);
                 return;
             }
 
@@ -151,6 +156,50 @@ namespace Prototype.Business.Controller
             }
 
             request.Response.SetProperty(StringTable.GetString(-20675367), pfID);
+            request.Response.SetRecordsAffected(rdx);
+            request.Response.SetStatusAsSuccess(string.Empty);
+        }
+
+        /// <summary>
+        /// Adds an indication under a new id, or renames the one sent, and maps it to the products
+        /// sent in place of those it had; the id goes back under the dialog's id key.
+        /// </summary>
+        private void SaveIndication(RequestReader request)
+        {
+            string indID = request.GetAttributeValue(StringTable.GetString(-20669140));
+            string indName = request.GetAttributeValue(StringTable.GetString(-20669167));
+            bool isAdd = TextOption.TextEquals(request.GetAttributeValue(StringTable.GetString(-20675432)), StringTable.GetString(-20649621));
+            int count = TextOption.GetIntFromText(request.GetAttributeValue(StringTable.GetString(-20669065)));
+            DSIndication dsi = new DSIndication(request.DatastoreDB);
+            DSProductMembers members = new DSProductMembers(request.DatastoreDB);
+
+            int rdx = 0;
+            try
+            {
+                request.DatastoreDB.StartTransaction();
+                if (isAdd)
+                {
+                    indID = TextOption.Get34BitGUID();
+                    rdx = dsi.InsertRecord(indID, indName, request.session.UserName);
+                }
+                else
+                {
+                    rdx = dsi.EditRecord(indID, indName, request.session.UserName);
+                    members.DeleteByIndicationID(indID);
+                }
+                for (int i = 0; i < count; i++)
+                {
+                    members.InsertRecord(request.GetAttributeValue(StringTable.GetString(-20669184) + i.ToString()), indID, request.session.UserName);
+                }
+                request.DatastoreDB.CommitTransaction();
+            }
+            catch (Exception)
+            {
+                request.DatastoreDB.RollbackTransaction();
+                throw;
+            }
+
+            request.Response.SetProperty(StringTable.GetString(-20675367), indID);
             request.Response.SetRecordsAffected(rdx);
             request.Response.SetStatusAsSuccess(string.Empty);
         }
