@@ -157,7 +157,7 @@ namespace Prototype
 
             if (this.editedProduct == null)
             {
-                string prodId = response.GetAttributeValue(ConstantValue.ACTION_ITEM_PROD_ID);
+                string prodId = response.GetAttributeValue(StringTable.GetString(-20675367));
                 PFMember tp = new PFMember(prodId, name, product, this.management.Catalog);
                 this.management.Catalog.GetMembers().Add(tp);
                 // The lookup is keyed by the lower-cased identifier; Add throws if that key is
