@@ -311,6 +311,31 @@ namespace Prototype.Business.Tests
             Assert.Equal(1, members);
         }
 
+        // DlgAddEditProduct.BuildRequest: a product added to one product family.
+        [Fact]
+        public void ProductIsAddedToItsFamilies()
+        {
+            string family = Send(ProductFamilyRequest(string.Empty, StringTable.GetString(-20649621), "Analgesics"), PrototypeModules.Admin, PrototypeAction.Update, new EditAdminCtr()).GetAttributeValue(StringTable.GetString(-20675367));
+            RequestGenerator request = new RequestGenerator(PrototypeModules.ADM, PrototypeAction.SAVE, "RegProduct");
+            request.AddItem("ProdID", string.Empty);
+            request.AddItem("AddEdit", "Add");
+            request.AddItem("Name", "Aspirin 100 mg");
+            request.AddItem("Vendor0", family);
+            request.AddItem("VendorCount", "1");
+
+            ResponseReader response = Send(request, PrototypeModules.General, PrototypeAction.Special, new SpecialGeneralCtr());
+
+            Assert.True(response.IsSuccess, response.ErrorMessage);
+            Assert.Equal(1, response.RecordsAffected);
+            string id = response.GetAttributeValue(StringTable.GetString(-20675367));
+            IDatabase data = Open(Path.Combine(Path.GetDirectoryName(repo), "Store", "Data", "CommonData"));
+            DSProduct product = new DSProduct(data).LoadRecord(id);
+            int members = new DSProductFamilyMembers(data).LoadRecordByProductID(id).Count;
+            data.CloseConnection();
+            Assert.Equal("Aspirin 100 mg", product.ProdName);
+            Assert.Equal(1, members);
+        }
+
         // Sequence 0000 of an application folder, its backbone declaring its own DTD.
         private string Sequence(string folder)
         {

@@ -11,8 +11,8 @@ using Prototype.Business.Model.Transport;
 namespace Prototype.Business.Controller
 {
     /// <summary>
-    /// Routes discussion-message events for the current session user; every branch reads or writes
-    /// messages keyed by session UserID.
+    /// Routes discussion-message events for the current session user, which read or write
+    /// messages keyed by session UserID, and saves a product.
     /// </summary>
     public class SpecialGeneralCtr : IRequestProcessor
     {
@@ -61,6 +61,10 @@ namespace Prototype.Business.Controller
                 sysgendocDL.InsertMessage(lastMessage, request.session.UserID, request.session.UserName);
                 request.Response.SetStatusAsSuccess(String.Empty);
             }
+            else if (TextOption.TextEquals(eventName, "RegProduct"))
+            {
+                SaveProduct(request);
+            }
             else
             {
                 // Any event name not matched above fails the whole request by throwing instead of
@@ -70,5 +74,50 @@ namespace Prototype.Business.Controller
         }
 
         #endregion
+
+        /// <summary>
+        /// Adds a product under a new id, or renames the one sent, and puts it in the product
+        /// families sent in place of those it had; the id goes back as the family and indication
+        /// dialogs read theirs.
+        /// </summary>
+        private void SaveProduct(RequestReader request)
+        {
+            string prodID = request.GetAttributeValue("ProdID");
+            string prodName = request.GetAttributeValue("Name");
+            bool isAdd = TextOption.TextEquals(request.GetAttributeValue("AddEdit"), "Add");
+            int count = TextOption.GetIntFromText(request.GetAttributeValue("VendorCount"));
+            DSProduct dsp = new DSProduct(request.DatastoreDB);
+            DSProductFamilyMembers members = new DSProductFamilyMembers(request.DatastoreDB);
+
+            int rdx = 0;
+            try
+            {
+                request.DatastoreDB.StartTransaction();
+                if (isAdd)
+                {
+                    prodID = TextOption.Get34BitGUID();
+                    rdx = dsp.InsertRecord(prodID, prodName, request.session.UserName);
+                }
+                else
+                {
+                    rdx = dsp.EditRecord(prodID, prodName, request.session.UserName);
+                    members.DeleteByProductID(prodID);
+                }
+                for (int i = 0; i < count; i++)
+                {
+                    members.InsertRecord(request.GetAttributeValue("Vendor" + i.ToString()), prodID, request.session.UserName);
+                }
+                request.DatastoreDB.CommitTransaction();
+            }
+            catch (Exception)
+            {
+                request.DatastoreDB.RollbackTransaction();
+                throw;
+            }
+
+            request.Response.SetProperty(StringTable.GetString(-20675367), prodID);
+            request.Response.SetRecordsAffected(rdx);
+            request.Response.SetStatusAsSuccess(String.Empty);
+        }
     }
 }
