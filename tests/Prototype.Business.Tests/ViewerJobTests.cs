@@ -273,5 +273,43 @@ namespace Prototype.Business.Tests
             Assert.False(validator.ValidateXMLConfirmsToSchema(schemaInvalid));
             Assert.Contains("from", validator.validationError);
         }
+
+        // DlgNewValidation.ValidateButton_Click for a repository application: the run is recorded
+        // and its criteria stored for StartValidation. (StartValidation's request then builds a
+        // SequenceRunner, whose constructor selects its criteria by a hidden XPath that the string
+        // stand-in makes a number: XPathException.)
+        [Fact]
+        public void ANewValidationIsRecordedForItsSequence()
+        {
+            IDatabase ds = SignIn();
+            string app = Application();
+            new DSRepository(ds).InsertRecord("R1", "Main", Path.GetDirectoryName(app), true, "jdoe");
+            new DSApplication(ds).InsertRecord("A1", "Aspirin", "EMEA/H/C/1", "eu", "R1", "aspirin", null, null, null, true, "jdoe", "");
+            ds.CloseConnection();
+
+            string guid = Guid.NewGuid().ToString();
+            RequestGenerator rg = new RequestGenerator(PrototypeModules.Validator, PrototypeAction.Execute, StringTable.GetString(-20691062));
+            rg.AddItem(StringTable.GetString(-20690965), guid);
+            rg.AddItem(StringTable.GetString(-20691008), "EU 3.1");
+            rg.AddItem(StringTable.GetString(-20645538), "A1");
+            rg.AddItem(StringTable.GetString(-20662676), "0000");
+            rg.AddItem(StringTable.GetString(-20665316), "eu");
+            rg.AddItem(StringTable.GetString(-20686797), Path.GetDirectoryName(app));
+            rg.AddItem(StringTable.GetString(-20686806), app);
+            rg.AddItem(StringTable.GetString(-20686821), app);
+            rg.AddItem(StringTable.GetString(-20686735), Path.Combine(app, "0000"));
+            rg.AddItem(StringTable.GetString(-20667074), "first run");
+            rg.AddItem(StringTable.GetString(-20686737), string.Empty);
+            rg.AddItem(StringTable.GetString(-20686779), "<rules id=\"" + guid + "\"><rule/></rules>");
+            rg.AddItem(StringTable.GetString(-20686672), "1");
+            rg.AddItem(StringTable.GetString(-20686675), "all criteria");
+            ResponseReader started = Send(rg, PrototypeModules.Validator, PrototypeAction.Special, new SpecialValidatorCtr());
+
+            Assert.True(started.IsSuccess, started.ErrorMessage);
+            Assert.Equal(guid, started.GetAttributeValue(StringTable.GetString(-20699102)));
+            Assert.True(File.Exists(started.GetAttributeValue(StringTable.GetString(-20686695))));
+            Assert.Equal(guid, Root(started.Data1).GetAttribute("id"));
+            Assert.Contains(guid, started.Response);
+        }
     }
 }
