@@ -65,6 +65,7 @@ namespace Prototype.Business.Tests
             Assert.Equal(action, reader.action);
             reader.CommonDB = Open(ConfigUtil.GetDBCommonDatabase());
             reader.DatastoreDB = BasicConfig.GetDatastoreDB(reader);
+            reader.LockDocsDB = BasicConfig.GetLockDocsDB(reader, reader.DatastoreLocation);
             controller.ProcessRequest(reader);
             ResponseReader response = new ResponseReader(reader.Response.GetResponseXML());
             reader.CloseDBConnections();
@@ -310,6 +311,29 @@ namespace Prototype.Business.Tests
             Assert.True(File.Exists(started.GetAttributeValue(StringTable.GetString(-20686695))));
             Assert.Equal(guid, Root(started.Data1).GetAttribute("id"));
             Assert.Contains(guid, started.Response);
+
+            // UCtrValidatorWorkspace.LoadRecordResult: the run's record and its criteria
+            RequestGenerator result = new RequestGenerator(PrototypeModules.Validator, PrototypeAction.Special, StringTable.Get(-20703477));
+            result.AddItem(StringTable.Get(-20645538), "A1");
+            result.AddItem(StringTable.Get(-20662676), "0000");
+            result.AddItem(StringTable.Get(-20686806), app);
+            result.AddItem(StringTable.Get(-20703392), guid);
+            ResponseReader loaded = Send(result, PrototypeModules.Validator, PrototypeAction.Special, new SpecialValidatorCtr());
+            Assert.True(loaded.IsSuccess, loaded.ErrorMessage);
+            Assert.Contains(guid, loaded.Response);
+            Assert.Equal(guid, Root(loaded.Data1).GetAttribute("id"));
+
+            // UCtrValidatorWorkspace.DeleteRecord: a run not yet finished stays, with a warning
+            RequestGenerator delete = new RequestGenerator(PrototypeModules.Validator, PrototypeAction.Special, StringTable.Get(-20699049));
+            delete.AddItem(StringTable.Get(-20645538), "A1");
+            delete.AddItem(StringTable.Get(-20662676), "0000");
+            delete.AddItem(StringTable.Get(-20686806), app);
+            delete.AddItem(StringTable.Get(-20677649), false.ToString());
+            delete.AddItem(StringTable.Get(-20703392), guid);
+            ResponseReader deleted = Send(delete, PrototypeModules.Validator, PrototypeAction.Special, new SpecialValidatorCtr());
+            Assert.True(deleted.IsSuccess, deleted.ErrorMessage);
+            Assert.True(deleted.ContainsGeneralWarning);
+            Assert.Contains(guid, deleted.Response);
         }
     }
 }
