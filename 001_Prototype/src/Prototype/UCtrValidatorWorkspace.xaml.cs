@@ -553,6 +553,7 @@ namespace Prototype
 			request.AddItem(StringTable.Get(-20645538), vrLinkedSubmission.AppID);
 			request.AddItem(StringTable.Get(-20662676), vrLinkedSubmission.SubNumber);
 			request.AddItem(StringTable.Get(-20686806), vrLinkedSubmission.FolderPathApplication);
+			request.AddItem(FldHdr.FLD_PATH, vrLinkedSubmission.FolderPathApplication);
 			request.AddItem(StringTable.Get(-20677649), vrLinkedSubmission.IsLocalExternalSubmission.ToString());
 			// An empty start text is sent when nothing is selected.
 			if (record == null)
