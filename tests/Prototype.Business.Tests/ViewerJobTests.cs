@@ -114,6 +114,14 @@ namespace Prototype.Business.Tests
             ResponseReader renamed = Send(rename, PrototypeModules.General, PrototypeAction.Read, new ReadGeneralCtr());
             Assert.True(renamed.IsSuccess, renamed.ErrorMessage);
             Assert.Equal("ours", XMLQuery.GetAttribute(Root(renamed.Response).FirstChild, "FavouriteName"));
+
+            // ManageFavouritesWindow.DeleteFavourites
+            RequestGenerator delete = new RequestGenerator(PrototypeModules.Setup, PrototypeAction.Fetch, "Delete Favourites");
+            delete.AddItem(StringTable.GetString(-20685365), "U1");
+            delete.AddItem(StringTable.GetString(-20670833), id);
+            ResponseReader deleted = Send(delete, PrototypeModules.General, PrototypeAction.Read, new ReadGeneralCtr());
+            Assert.True(deleted.IsSuccess, deleted.ErrorMessage);
+            Assert.Equal(0, Root(deleted.Response).ChildNodes.Count);
         }
 
         [Fact]

@@ -1179,7 +1179,8 @@ namespace Prototype.Business.Controller
         private void LoadDeletFromFav(RequestReader req)
         {
             string userID = req.GetAttributeValue(XmlAttributes.UID);
-            string entryID = req.GetAttributeValue(XmlAttributes.CID);
+            // ManageFavouritesWindow.DeleteFavourites sends the id under its own name for it.
+            string entryID = req.GetAttributeValue(StringTable.GetString(-20670833));
             
             FavouritesHandler favouriteHandler = new FavouritesHandler(req);
             favouriteHandler.DeleteRecord(entryID);
