@@ -65,6 +65,7 @@ namespace Prototype.Business.Tests
             Assert.Equal(action, reader.action);
             reader.CommonDB = Open(ConfigUtil.GetDBCommonDatabase());
             reader.DatastoreDB = BasicConfig.GetDatastoreDB(reader);
+            reader.LockDocsDB = BasicConfig.GetLockDocsDB(reader, reader.DatastoreLocation);
             controller.ProcessRequest(reader);
             ResponseReader response = new ResponseReader(reader.Response.GetResponseXML());
             reader.CloseDBConnections();
@@ -113,6 +114,14 @@ namespace Prototype.Business.Tests
             ResponseReader renamed = Send(rename, PrototypeModules.General, PrototypeAction.Read, new ReadGeneralCtr());
             Assert.True(renamed.IsSuccess, renamed.ErrorMessage);
             Assert.Equal("ours", XMLQuery.GetAttribute(Root(renamed.Response).FirstChild, "FavouriteName"));
+
+            // ManageFavouritesWindow.DeleteFavourites
+            RequestGenerator delete = new RequestGenerator(PrototypeModules.Setup, PrototypeAction.Fetch, "Delete Favourites");
+            delete.AddItem(StringTable.GetString(-20685365), "U1");
+            delete.AddItem(StringTable.GetString(-20670833), id);
+            ResponseReader deleted = Send(delete, PrototypeModules.General, PrototypeAction.Read, new ReadGeneralCtr());
+            Assert.True(deleted.IsSuccess, deleted.ErrorMessage);
+            Assert.Equal(0, Root(deleted.Response).ChildNodes.Count);
         }
 
         [Fact]
@@ -272,6 +281,67 @@ namespace Prototype.Business.Tests
             Assert.True(XMLQuery.IsSchemaUsed(schemaInvalid));
             Assert.False(validator.ValidateXMLConfirmsToSchema(schemaInvalid));
             Assert.Contains("from", validator.validationError);
+        }
+
+        // DlgNewValidation.ValidateButton_Click for a repository application: the run is recorded
+        // and its criteria stored for StartValidation. (StartValidation's request then builds a
+        // SequenceRunner, whose constructor selects its criteria by a hidden XPath that the string
+        // stand-in makes a number: XPathException.)
+        [Fact]
+        public void ANewValidationIsRecordedForItsSequence()
+        {
+            IDatabase ds = SignIn();
+            string app = Application();
+            new DSRepository(ds).InsertRecord("R1", "Main", Path.GetDirectoryName(app), true, "jdoe");
+            new DSApplication(ds).InsertRecord("A1", "Aspirin", "EMEA/H/C/1", "eu", "R1", "aspirin", null, null, null, true, "jdoe", "");
+            ds.CloseConnection();
+
+            string guid = Guid.NewGuid().ToString();
+            RequestGenerator rg = new RequestGenerator(PrototypeModules.Validator, PrototypeAction.Execute, StringTable.GetString(-20691062));
+            rg.AddItem(StringTable.GetString(-20690965), guid);
+            rg.AddItem(StringTable.GetString(-20691008), "EU 3.1");
+            rg.AddItem(StringTable.GetString(-20645538), "A1");
+            rg.AddItem(StringTable.GetString(-20662676), "0000");
+            rg.AddItem(StringTable.GetString(-20665316), "eu");
+            rg.AddItem(StringTable.GetString(-20686797), Path.GetDirectoryName(app));
+            rg.AddItem(StringTable.GetString(-20686806), app);
+            rg.AddItem(StringTable.GetString(-20686821), app);
+            rg.AddItem(StringTable.GetString(-20686735), Path.Combine(app, "0000"));
+            rg.AddItem(StringTable.GetString(-20667074), "first run");
+            rg.AddItem(StringTable.GetString(-20686737), string.Empty);
+            rg.AddItem(StringTable.GetString(-20686779), "<rules id=\"" + guid + "\"><rule/></rules>");
+            rg.AddItem(StringTable.GetString(-20686672), "1");
+            rg.AddItem(StringTable.GetString(-20686675), "all criteria");
+            ResponseReader started = Send(rg, PrototypeModules.Validator, PrototypeAction.Special, new SpecialValidatorCtr());
+
+            Assert.True(started.IsSuccess, started.ErrorMessage);
+            Assert.Equal(guid, started.GetAttributeValue(StringTable.GetString(-20699102)));
+            Assert.True(File.Exists(started.GetAttributeValue(StringTable.GetString(-20686695))));
+            Assert.Equal(guid, Root(started.Data1).GetAttribute("id"));
+            Assert.Contains(guid, started.Response);
+
+            // UCtrValidatorWorkspace.LoadRecordResult: the run's record and its criteria
+            RequestGenerator result = new RequestGenerator(PrototypeModules.Validator, PrototypeAction.Special, StringTable.Get(-20703477));
+            result.AddItem(StringTable.Get(-20645538), "A1");
+            result.AddItem(StringTable.Get(-20662676), "0000");
+            result.AddItem(StringTable.Get(-20686806), app);
+            result.AddItem(StringTable.Get(-20703392), guid);
+            ResponseReader loaded = Send(result, PrototypeModules.Validator, PrototypeAction.Special, new SpecialValidatorCtr());
+            Assert.True(loaded.IsSuccess, loaded.ErrorMessage);
+            Assert.Contains(guid, loaded.Response);
+            Assert.Equal(guid, Root(loaded.Data1).GetAttribute("id"));
+
+            // UCtrValidatorWorkspace.DeleteRecord: a run not yet finished stays, with a warning
+            RequestGenerator delete = new RequestGenerator(PrototypeModules.Validator, PrototypeAction.Special, StringTable.Get(-20699049));
+            delete.AddItem(StringTable.Get(-20645538), "A1");
+            delete.AddItem(StringTable.Get(-20662676), "0000");
+            delete.AddItem(StringTable.Get(-20686806), app);
+            delete.AddItem(StringTable.Get(-20677649), false.ToString());
+            delete.AddItem(StringTable.Get(-20703392), guid);
+            ResponseReader deleted = Send(delete, PrototypeModules.Validator, PrototypeAction.Special, new SpecialValidatorCtr());
+            Assert.True(deleted.IsSuccess, deleted.ErrorMessage);
+            Assert.True(deleted.ContainsGeneralWarning);
+            Assert.Contains(guid, deleted.Response);
         }
     }
 }
