@@ -87,7 +87,7 @@ internal sealed class FileArchiver
             }
         }
     }
-    private void encrypt(string input_path, string out_path)
+    internal void encrypt(string input_path, string out_path)
     {
         int saltingNum = 20454545;
         byte[] _saltValueBytes = System.Text.Encoding.Unicode.GetBytes(saltingNum.ToString());
