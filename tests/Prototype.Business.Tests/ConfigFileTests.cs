@@ -1,0 +1,77 @@
+using System;
+using System.IO;
+using System.Xml;
+using ICSharpCode.SharpZipLib.Zip;
+using Prototype.Business.Controller;
+using Prototype.Business.CV;
+using Prototype.Business.Model;
+using Prototype.Business.Model.Config;
+using Prototype.Business.Model.Transport;
+using Prototype.Business.Model.Validate;
+using Xunit;
+
+namespace Prototype.Business.Tests
+{
+    // The installation's config files as the build makes them, read as the viewer reads them.
+    public class ConfigFileTests
+    {
+        // The client's start: the installation folder (the build's output) checked by
+        // SplashWindow, its config archive unpacked into the user's Config folder as
+        // SplashWindow.SetClientFilesFromServer unpacks it.
+        private static void Start()
+        {
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName);
+            ConfigUtil.SetInstallationExecutablePath(Path.Combine(AppContext.BaseDirectory, "Prototype.exe"), false);
+            ConfigUtil.removeMethod = (config, doc) => new FastZip().ExtractZip(config, ConfigUtil.BaseConfigFolder, null);
+            ConfigUtil.ValidateClientSideFilesAndPermissions(false);
+            ConfigUtil.removeMethod = null;
+        }
+
+        [Fact]
+        public void TheViewerOpensALocalSequenceFolder()
+        {
+            Start();
+            string app = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "aspirin");
+            Directory.CreateDirectory(Path.Combine(app, "0000", "m1", "eu"));
+            Directory.CreateDirectory(Path.Combine(app, "0000", "m2"));
+            File.WriteAllText(Path.Combine(app, "0000", "index.xml"),
+                "<ectd xmlns:xlink=\"http://www.w3.org/1999/xlink\" ich-ectd-version=\"3.2\"><m1-administrative-information>" +
+                "<leaf operation=\"new\" xlink:href=\"m1/eu/eu-regional.xml\"/></m1-administrative-information><m2-common-technical-document-summaries>" +
+                "<leaf operation=\"new\" xlink:href=\"m2/summary.pdf\"><title>Summary</title></leaf></m2-common-technical-document-summaries></ectd>");
+            File.WriteAllText(Path.Combine(app, "0000", "m1", "eu", "eu-regional.xml"), "<eu-backbone/>");
+            File.WriteAllText(Path.Combine(app, "0000", "m2", "summary.pdf"), "%PDF-1.4");
+
+            // MainWindow.StartRequestWithFolder, then LoadLocalSubmission
+            RequestGenerator request = new RequestGenerator(PrototypeModules.Operation, PrototypeAction.Get, _eCTDDOCActionType.DoeCTDCVTOC);
+            request.AddItem(Constants.Attributes.ApplicationId, string.Empty);
+            request.AddItem(Constants.Attributes.ApplicationFolder, app);
+            request.AddItem(Constants.Attributes.SequenceNumber, "0000");
+            RequestReader reader = new RequestReader(request.GetRequestXML());
+            SequenceBasicDbInfo info = new SequenceBasicDbInfo(reader);
+            Assert.False(info.IsError);
+            info.IncludeSubmissionInfoInResponse(reader);
+            new CVManager(reader, info).GetCVTOC(false, null);
+            ResponseReader response = new ResponseReader(reader.Response.GetResponseXML());
+
+            // Past the config read (DatastoreManager.InitRegister): the backbone is looked for
+            // under its hidden name (BackboneProcessor, StringTable.Get(1595419090)), which the
+            // sequence's index.xml is not.
+            Assert.False(response.IsSuccess);
+            Assert.Contains(_Prototype.eCTD_ErrorNoValidBackboneM1 + "0000", response.ErrorMessage);
+        }
+
+        [Fact]
+        public void TheNewValidationDialogGetsItsCriteriaTemplate()
+        {
+            Start();
+            // DlgNewValidation.ShowForSubmission, for an application of region EU
+            RequestGenerator request = new RequestGenerator(PrototypeModules.Validator, PrototypeAction.Execute, StringTable.GetString(-20691138));
+            request.AddItem(StringTable.GetString(-20665316), "EU");
+            RequestReader reader = new RequestReader(request.GetRequestXML());
+            new SpecialValidatorCtr().GetValidationCriteriaListTemplate(reader);
+            ResponseReader response = new ResponseReader(reader.Response.GetResponseXML());
+            Assert.True(response.IsSuccess, response.ErrorMessage);
+            Assert.Equal("rules", new XmlDocument { InnerXml = response.Response }.DocumentElement.Name);
+        }
+    }
+}
