@@ -1,17 +1,15 @@
 using System;
-using System.IO;
 using System.Xml;
 using Prototype.Business.Config;
-using Prototype.Business.Controller;
 using Prototype.Business.Model.Config;
 using Prototype.Business.Model.Data;
 using Prototype.Business.Model.Events;
 using Prototype.Business.Model.Lib;
 using Prototype.Business.Model.Transport;
-using Prototype.Data;
 using Prototype.Data.SysAdmin;
 using Prototype.Data.SysUser;
 using Xunit;
+using static Prototype.Business.Tests.TestInstallation;
 
 namespace Prototype.Business.Tests
 {
@@ -19,80 +17,13 @@ namespace Prototype.Business.Tests
     // ServiceRequestHandler's desktop path runs them: RequestProcessor over a RequestReader.
     public class AdminJobTests
     {
-        private static IDatabase Open(string file)
-        {
-            IDatabase db = DatabaseFactory.GetDatabaseInstance(null, DatabaseProvider.MicrosoftAccess, DatabaseFactory.GetMSAccessConnectionURL(file));
-            db.OpenConnection();
-            return db;
-        }
-
         // The state SpecialConfigCtr.UserSignIn leaves: a data store registered in db.mdb, the
         // user in it, an open activity for the session.
         private static IDatabase SignIn()
         {
-            // The installation as the client's start sets it up, and a data store made as
-            // ProcessConfigCtr makes one.
-            string root = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-            string store = Path.Combine(root, "Store");
-            Directory.CreateDirectory(Path.Combine(root, "Data"));
-            foreach (string file in new string[] { "db.mdb", "CommonData", "CommonDoc" })
-                File.Copy(Path.Combine(AppContext.BaseDirectory, "Data", file), Path.Combine(root, "Data", file));
-            ConfigUtil.SetInstallationExecutablePath(Path.Combine(root, "Prototype.exe"), false);
-            BasicConfig.CopyNecessaryFilesToDatatstore(store);
-
-            IDatabase common = Open(ConfigUtil.GetDBCommonDatabase());
-            new SysDatastore(common).InsertRecord("DS1", "Store", store, string.Empty, string.Empty, "admin", null, null, null, null);
-            common.CloseConnection();
-            IDatabase ds = Open(ConfigUtil.GetDatastoreData(store));
+            IDatabase ds = Install();
             new DSUser(ds).InsertRecord("U1", "admin", "pw", "Ada", "Min", "a@x.org", "1", "IT", "Ms", "", true, "R1", true, true, true, "admin");
-            ActiveSession.Instance.Session = new UserSessionInfo("DS1", "U1", "admin", "M1", "ACT1", string.Empty, false, string.Empty);
             return ds;
-        }
-
-        private static readonly string[] Modules = { "Admin", "Config", "General", "Publisher", "Validator", "Viewer" };
-        private static readonly string[] Actions = { "Add", "Edit", "Read", "Process", "Delete", "Special" };
-
-        // ServiceRequestHandler's desktop path up to RequestProcessor's dispatch: the reader over the
-        // request XML, the databases opened as OpenDBConnections opens them, the controller its
-        // Execute*ModuleCommands picks for module and action. Its Authenticate is left out: the
-        // session record it reads (DSUserActivity.Load) is SQL that Access rejects, kept as given.
-        private static ResponseReader Send(RequestGenerator request)
-        {
-            RequestReader reader = new RequestReader(request.GetRequestXML());
-            reader.CommonDB = Open(ConfigUtil.GetDBCommonDatabase());
-            reader.DatastoreDB = BasicConfig.GetDatastoreDB(reader);
-            string name = "Prototype.Business.Controller." + Actions[(int)reader.action] + Modules[(int)reader.module] + "Ctr";
-            IRequestProcessor controller = (IRequestProcessor)Activator.CreateInstance(typeof(RequestProcessor).Assembly.GetType(name));
-            try
-            {
-                controller.ProcessRequest(reader);
-            }
-            catch (Exception ex)
-            {
-                reader.Response.SetStatusAsFailure("999", ex.Message, ex.ToString());
-            }
-            finally
-            {
-                reader.CloseDBConnections();
-            }
-            return new ResponseReader(reader.Response.GetResponseXML());
-        }
-
-        private static XmlNodeList Rows(string xml)
-        {
-            XmlDocument doc = new XmlDocument();
-            doc.LoadXml(xml);
-            return doc.DocumentElement.ChildNodes;
-        }
-
-        private static RequestGenerator Request(PrototypeModules module, PrototypeAction action, string eventName, params string[] items)
-        {
-            RequestGenerator request = new RequestGenerator(module, action, eventName);
-            for (int i = 0; i < items.Length; i += 2)
-            {
-                request.AddItem(items[i], items[i + 1]);
-            }
-            return request;
         }
 
         [Fact]
@@ -125,6 +56,25 @@ namespace Prototype.Business.Tests
             Assert.Equal("1", bulk.GetAttributeValue("RecordCount"));
             Assert.Equal("success", bulk.GetAttributeValue("status-0"));
 
+        }
+
+        [Fact]
+        public void InactivatingAUserKeepsTheRestOfTheRecord()
+        {
+            IDatabase ds = Install();
+            new DSUser(ds).InsertRecord("U2", "jdoe", "pw", "Jane", "Doe", "j@x.org", "1", "QA", "Dr", "", true, "R1", true, false, true, "admin");
+            ds.CloseConnection();
+
+            ResponseReader response = Send(Request(PrototypeModules.Admin, PrototypeAction._Update, TextPhrasesIndex.ADMIN_EVENT_INACTIVATE_USER, ReqAttrIndex.GENERIC_GID, "U2"));
+
+            ds = OpenStore();
+            DSUser user = new DSUser(ds).Load("U2");
+            ds.CloseConnection();
+            Assert.True(response.IsSuccess, response.ErrorMessage);
+            Assert.Equal(1, response.RecordsAffected);
+            Assert.False(user.IsActive);
+            Assert.Equal("Doe", user.LastName);
+            Assert.True(user.IsModulePub && user.IsModuleView && !user.IsModuleVal);
         }
 
         [Fact]
@@ -170,7 +120,7 @@ namespace Prototype.Business.Tests
             ResponseReader trail = Send(Request(PrototypeModules.SECURITY_SETTINGS, PrototypeAction.GET, "GET_AUDIT_TRAIL",
                 "fromDate", day + " 00:00:00", "toDate", day + " 23:59:59", "userName", ""));
             Assert.True(trail.IsSuccess, trail.ErrorMessage);
-            XmlNode entry = Rows(trail.Response)[0];
+            XmlNode entry = Root(trail.Response).ChildNodes[0];
             Assert.Equal("admin", XMLQuery.GetAttribute(entry, DatastoreSessionSettings.RESP_ATTR_EVT_STATUS_USER_NAME));
             ResponseReader detail = Send(Request(PrototypeModules.SECURITY_SETTINGS, PrototypeAction.GET, "GET_PUNCH",
                 "PUNCH", XMLQuery.GetAttribute(entry, DatastoreSessionSettings.RESP_ATTR_EVENT_ID)));
@@ -205,8 +155,8 @@ namespace Prototype.Business.Tests
             // AdmRepoManagement's list: repositories in Response, staging areas in Data1.
             ResponseReader list = Send(Request(PrototypeModules.Admin, PrototypeAction.REST_ADMIN_REPO_DATA_GET, "admrepos"));
             Assert.True(list.IsSuccess, list.ErrorMessage);
-            Assert.Equal("/data/main", XMLQuery.GetAttribute(Rows(list.Response)[0], "path"));
-            Assert.Equal("Drop", XMLQuery.GetAttribute(Rows(list.Data1)[0], "StagingName"));
+            Assert.Equal("/data/main", XMLQuery.GetAttribute(Root(list.Response).ChildNodes[0], "path"));
+            Assert.Equal("Drop", XMLQuery.GetAttribute(Root(list.Data1).ChildNodes[0], "StagingName"));
 
             // The staging area's delete (DSStaging.DeleteRecord: "delete [Sys_STGING] where") is SQL Access rejects.
             Assert.Equal(1, Send(Request(PrototypeModules.Admin, PrototypeAction.REST_ADMIN_REPO_DATA_DELETE, "admrepodelete", "ID", repo.GetAttributeValue("RepoID"))).RecordsAffected);
@@ -219,10 +169,10 @@ namespace Prototype.Business.Tests
             new DSApplication(ds).InsertRecord("A1", "App", "123", "eu", "R1", "app", "", "", "", true, "admin", "");
             ResponseReader catalog = Send(Request(PrototypeModules.Administrant, PrototypeAction.GetAdmIndProd, "Refresh All From Main "));
             Assert.True(catalog.IsSuccess, catalog.ErrorMessage);
-            Assert.Equal(0, Rows(catalog.Response).Count);
+            Assert.Equal(0, Root(catalog.Response).ChildNodes.Count);
             ResponseReader apps = Send(Request(PrototypeModules.BOT_HUB, PrototypeAction.SELECT, "GETAPPS"));
             Assert.True(apps.IsSuccess, apps.ErrorMessage);
-            Assert.Equal(1, Rows(apps.Response).Count);
+            Assert.Equal(1, Root(apps.Response).ChildNodes.Count);
 
             Assert.Equal(1, Send(Request(PrototypeModules.BOT_HUB, PrototypeAction.DELETE, "DELETEBHAPP", "ID", "A1")).RecordsAffected);
             ResponseReader product = Send(Request(PrototypeModules.Administrant, PrototypeAction.DelExistingProduct, "Delete Exs Package ", "ID", "P404"));
@@ -261,7 +211,7 @@ namespace Prototype.Business.Tests
             SignIn();
             ResponseReader read = Send(Request(PrototypeModules.MODULE_SYS_ADMIN, PrototypeAction.ACTION_INFO_COMPANIES, "Base"));
             Assert.True(read.IsSuccess, read.ErrorMessage);
-            XmlNode store = Rows(read.Response)[0];
+            XmlNode store = Root(read.Response).ChildNodes[0];
             Assert.Equal("DS1", XMLQuery.GetAttribute(store, "Id"));
             string path = XMLQuery.GetAttribute(store, "CorporateName");
 
@@ -275,7 +225,7 @@ namespace Prototype.Business.Tests
             Assert.True(mail.IsSuccess, mail.ErrorMessage);
 
             read = Send(Request(PrototypeModules.MODULE_SYS_ADMIN, PrototypeAction.ACTION_INFO_COMPANIES, "Base"));
-            store = Rows(read.Response)[0];
+            store = Root(read.Response).ChildNodes[0];
             Assert.Equal("Renamed", XMLQuery.GetAttribute(store, "Number"));
             Assert.Equal("Main store", XMLQuery.GetAttribute(store, "TaxIdentifier"));
             XmlDocument settings = new XmlDocument();

@@ -1,16 +1,13 @@
-using System;
 using System.IO;
-using Prototype.Business.Config;
 using Prototype.Business.Controller;
 using Prototype.Business.Model.Config;
 using Prototype.Business.Model.Data;
 using Prototype.Business.Model.Entity;
-using Prototype.Business.Model.Lib;
 using Prototype.Business.Model.Transport;
-using Prototype.Data;
 using Prototype.Data.SysAdmin;
 using Prototype.Data.SysUser;
 using Xunit;
+using static Prototype.Business.Tests.TestInstallation;
 
 namespace Prototype.Business.Tests
 {
@@ -20,60 +17,14 @@ namespace Prototype.Business.Tests
     {
         private string repo;
 
-        private static IDatabase Open(string file)
-        {
-            IDatabase db = DatabaseFactory.GetDatabaseInstance(null, DatabaseProvider.MicrosoftAccess, DatabaseFactory.GetMSAccessConnectionURL(file));
-            db.OpenConnection();
-            return db;
-        }
-
         // A data store with one repository folder, and a session of one of its users.
         public BuilderJobTests()
         {
-            string built = Path.Combine(AppContext.BaseDirectory, "Data");
-            string root = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-            string store = Path.Combine(root, "Store");
-            repo = Path.Combine(root, "Repo");
-            Directory.CreateDirectory(Path.Combine(root, "Data"));
-            Directory.CreateDirectory(Path.Combine(store, "Data"));
+            IDatabase data = Install();
+            repo = Path.Combine(Path.GetDirectoryName(Store), "Repo");
             Directory.CreateDirectory(repo);
-            File.Copy(Path.Combine(built, "db.mdb"), Path.Combine(root, "Data", "db.mdb"));
-            File.Copy(Path.Combine(built, "CommonData"), Path.Combine(store, "Data", "CommonData"));
-            File.Copy(Path.Combine(built, "CommonDoc"), Path.Combine(store, "Data", "CommonDoc"));
-            ConfigUtil.DataFolder = Path.Combine(root, "Data");
-            ConfigUtil.bIsServer = false;
-
-            IDatabase common = Open(ConfigUtil.GetDBCommonDatabase());
-            new SysDatastore(common).InsertRecord("DS1", "Store", store, string.Empty, string.Empty, "admin", null, null, null, null);
-            common.CloseConnection();
-            IDatabase data = Open(Path.Combine(store, "Data", "CommonData"));
             new DSRepository(data).InsertRecord("R1", "Repo", repo, true, "admin");
             data.CloseConnection();
-            ActiveSession.Instance.Session = new UserSessionInfo("DS1", "U1", "admin", "M1", "ACT1", string.Empty, false, string.Empty);
-        }
-
-        // RequestProcessor's session check fails on DSUserActivity's SELECT (SQL Access rejects),
-        // so the request runs from there on as RequestProcessor runs it: the databases opened as
-        // OpenDBConnections opens them, and the controller its dispatch picks for the module and
-        // action the request arrives with.
-        private static ResponseReader Send(RequestGenerator request, PrototypeModules module, PrototypeAction action, IRequestProcessor controller)
-        {
-            RequestReader reader = new RequestReader(request.GetRequestXML());
-            Assert.Equal(module, reader.module);
-            Assert.Equal(action, reader.action);
-            reader.CommonDB = Open(ConfigUtil.GetDBCommonDatabase());
-            reader.DatastoreDB = BasicConfig.GetDatastoreDB(reader);
-            try
-            {
-                controller.ProcessRequest(reader);
-            }
-            catch (Exception ex)
-            {
-                reader.Response.SetStatusAsFailure("999", ex.Message, ex.ToString());
-            }
-            ResponseReader response = new ResponseReader(reader.Response.GetResponseXML());
-            reader.CloseDBConnections();
-            return response;
         }
 
         // DlgCreateApplication.GenerateRequest with the repository, path, name and number picked.
@@ -90,7 +41,7 @@ namespace Prototype.Business.Tests
             request.AddItem("cboxCreateFolder", folder);
             request.AddItem("slctActive", true.ToString());
             request.AddItem("publishkey", string.Empty);
-            return Send(request, PrototypeModules.Admin, PrototypeAction.New, new AddAdminCtr());
+            return Send(request, PrototypeModules.Admin, PrototypeAction.New);
         }
 
         [Fact]
@@ -102,7 +53,7 @@ namespace Prototype.Business.Tests
             Assert.Equal(1, response.RecordsAffected);
             Assert.True(Directory.Exists(Path.Combine(repo, "app1")));
             string id = response.GetAttributeValue("pk");
-            IDatabase data = Open(Path.Combine(Path.GetDirectoryName(repo), "Store", "Data", "CommonData"));
+            IDatabase data = OpenStore();
             DSApplication app = new DSApplication(data).LoadRecord(id);
             data.CloseConnection();
             Assert.Equal("eu", app.Region);
@@ -123,7 +74,7 @@ namespace Prototype.Business.Tests
             request.AddItem("Att_Sequence_Number", "0000");
             request.AddItem("sequence-number", "0000");
 
-            ResponseReader response = Send(request, PrototypeModules.General, PrototypeAction.Update, new EditGeneralCtr());
+            ResponseReader response = Send(request, PrototypeModules.General, PrototypeAction.Update);
 
             Assert.False(response.IsSuccess);
             Assert.Equal(PRNSeqCaption.Err_Sequence_Records_Found, response.ErrorCode);
@@ -136,8 +87,8 @@ namespace Prototype.Business.Tests
         {
             string appID = CreateApplication("eu", "app3").GetAttributeValue("pk");
             Directory.CreateDirectory(Path.Combine(repo, "app3", "0000"));
-            ResponseReader found = Send(Step2Request(appID, "0000"), PrototypeModules.General, PrototypeAction.Read, new ReadGeneralCtr());
-            ResponseReader missing = Send(Step2Request(appID, "0001"), PrototypeModules.General, PrototypeAction.Read, new ReadGeneralCtr());
+            ResponseReader found = Send(Step2Request(appID, "0000"), PrototypeModules.General, PrototypeAction.Read);
+            ResponseReader missing = Send(Step2Request(appID, "0001"), PrototypeModules.General, PrototypeAction.Read);
 
             Assert.True(found.IsSuccess, found.ErrorMessage);
             Assert.False(missing.IsSuccess);
@@ -169,11 +120,11 @@ namespace Prototype.Business.Tests
             request.AddItem("slctActive", true.ToString());
             request.AddItem("publishkey", string.Empty);
 
-            ResponseReader response = Send(request, PrototypeModules.Admin, PrototypeAction.New, new AddAdminCtr());
+            ResponseReader response = Send(request, PrototypeModules.Admin, PrototypeAction.New);
 
             Assert.True(response.IsSuccess, response.ErrorMessage);
             Assert.Equal(1, response.RecordsAffected);
-            IDatabase data = Open(Path.Combine(Path.GetDirectoryName(repo), "Store", "Data", "CommonData"));
+            IDatabase data = OpenStore();
             DSApplication app = new DSApplication(data).LoadRecord(appID);
             data.CloseConnection();
             Assert.Equal("Aspirin Forte", app.AppName);
@@ -192,7 +143,7 @@ namespace Prototype.Business.Tests
             request.AddItem("PATH", "R1");
             request.AddItem("PREFIX", string.Empty);
 
-            ResponseReader response = Send(request, PrototypeModules.General, PrototypeAction.Read, new ReadGeneralCtr());
+            ResponseReader response = Send(request, PrototypeModules.General, PrototypeAction.Read);
 
             Assert.True(response.IsSuccess, response.ErrorMessage);
             Assert.Equal("Repo", response.GetAttributeValue("repo"));
@@ -215,8 +166,8 @@ namespace Prototype.Business.Tests
             request.AddItem(StringTable.aip(-20704775), "L1");
 
             // The answer's backbone view (InlcudeSequenceView) needs the installation's Config/EU files,
-            // which only ConfigUtil.SetInstallationExecutablePath finds; the backbone is read instead.
-            Send(request, PrototypeModules.Publisher, PrototypeAction.New, new AddPublisherCtr());
+            // which the temp installation lacks; the backbone is read instead.
+            Send(request, PrototypeModules.Publisher, PrototypeAction.New);
 
             string backbone = File.ReadAllText(Path.Combine(sequence, "index.xml"));
             Assert.DoesNotContain("L1", backbone);
@@ -236,7 +187,7 @@ namespace Prototype.Business.Tests
             request.AddItem(StringTable.aip(-20705200), "leaf");
             request.AddItem(StringTable.aip(-20705216), "<leaf ID=\"L2\" />");
 
-            Send(request, PrototypeModules.Publisher, PrototypeAction.New, new AddPublisherCtr());
+            Send(request, PrototypeModules.Publisher, PrototypeAction.New);
 
             string backbone = File.ReadAllText(Path.Combine(sequence, "index.xml"));
             Assert.True(backbone.IndexOf("L2") < backbone.IndexOf("L1"));
@@ -257,7 +208,7 @@ namespace Prototype.Business.Tests
             request.AddItem("FolderPath", Path.Combine(repo, "app8"));
             request.AddItem("Property", "<leaf ID=\"X1\" xlink:href=\"../0001/m1/eu/cover.pdf\" xmlns:xlink=\"http://www.w3c.org/1999/xlink\" />");
 
-            Send(request, PrototypeModules.Publisher, PrototypeAction.New, new AddPublisherCtr());
+            Send(request, PrototypeModules.Publisher, PrototypeAction.New);
 
             Assert.Contains("<leaf ID=\"L1\" x_href=\"../0001/m1/eu/cover.pdf\">", File.ReadAllText(Path.Combine(sequence, "index.xml")));
         }
@@ -266,14 +217,14 @@ namespace Prototype.Business.Tests
         [Fact]
         public void ProductFamilyIsAddedAndRenamed()
         {
-            ResponseReader added = Send(ProductFamilyRequest(string.Empty, StringTable.GetString(-20649621), "Analgesics"), PrototypeModules.Admin, PrototypeAction.Update, new EditAdminCtr());
+            ResponseReader added = Send(ProductFamilyRequest(string.Empty, StringTable.GetString(-20649621), "Analgesics"), PrototypeModules.Admin, PrototypeAction.Update);
             string id = added.GetAttributeValue(StringTable.GetString(-20675367));
-            ResponseReader renamed = Send(ProductFamilyRequest(id, StringTable.GetString(-20675443), "Pain relief"), PrototypeModules.Admin, PrototypeAction.Update, new EditAdminCtr());
+            ResponseReader renamed = Send(ProductFamilyRequest(id, StringTable.GetString(-20675443), "Pain relief"), PrototypeModules.Admin, PrototypeAction.Update);
 
             Assert.Equal(1, added.RecordsAffected);
             Assert.Equal(1, renamed.RecordsAffected);
             Assert.Equal("Pain relief", renamed.GetAttributeValue(StringTable.GetString(-20668966)));
-            IDatabase data = Open(Path.Combine(Path.GetDirectoryName(repo), "Store", "Data", "CommonData"));
+            IDatabase data = OpenStore();
             DSProductFamily family = new DSProductFamily(data).LoadRecord(id);
             data.CloseConnection();
             Assert.Equal("Pain relief", family.ProdFamilyName);
@@ -299,11 +250,11 @@ namespace Prototype.Business.Tests
             request.AddItem(StringTable.GetString(-20669184) + "0", "P1");
             request.AddItem(StringTable.GetString(-20669065), "1");
 
-            ResponseReader response = Send(request, PrototypeModules.Admin, PrototypeAction.Update, new EditAdminCtr());
+            ResponseReader response = Send(request, PrototypeModules.Admin, PrototypeAction.Update);
 
             Assert.Equal(1, response.RecordsAffected);
             string id = response.GetAttributeValue(StringTable.GetString(-20675367));
-            IDatabase data = Open(Path.Combine(Path.GetDirectoryName(repo), "Store", "Data", "CommonData"));
+            IDatabase data = OpenStore();
             DSIndication indication = new DSIndication(data).LoadRecord(id);
             int members = new DSProductMembers(data).LoadRecordByIndicationID(id).Count;
             data.CloseConnection();
@@ -315,7 +266,7 @@ namespace Prototype.Business.Tests
         [Fact]
         public void ProductIsAddedToItsFamilies()
         {
-            string family = Send(ProductFamilyRequest(string.Empty, StringTable.GetString(-20649621), "Analgesics"), PrototypeModules.Admin, PrototypeAction.Update, new EditAdminCtr()).GetAttributeValue(StringTable.GetString(-20675367));
+            string family = Send(ProductFamilyRequest(string.Empty, StringTable.GetString(-20649621), "Analgesics"), PrototypeModules.Admin, PrototypeAction.Update).GetAttributeValue(StringTable.GetString(-20675367));
             RequestGenerator request = new RequestGenerator(PrototypeModules.ADM, PrototypeAction.SAVE, "RegProduct");
             request.AddItem("ProdID", string.Empty);
             request.AddItem("AddEdit", "Add");
@@ -323,12 +274,12 @@ namespace Prototype.Business.Tests
             request.AddItem("Vendor0", family);
             request.AddItem("VendorCount", "1");
 
-            ResponseReader response = Send(request, PrototypeModules.General, PrototypeAction.Special, new SpecialGeneralCtr());
+            ResponseReader response = Send(request, PrototypeModules.General, PrototypeAction.Special);
 
             Assert.True(response.IsSuccess, response.ErrorMessage);
             Assert.Equal(1, response.RecordsAffected);
             string id = response.GetAttributeValue(StringTable.GetString(-20675367));
-            IDatabase data = Open(Path.Combine(Path.GetDirectoryName(repo), "Store", "Data", "CommonData"));
+            IDatabase data = OpenStore();
             DSProduct product = new DSProduct(data).LoadRecord(id);
             int members = new DSProductFamilyMembers(data).LoadRecordByProductID(id).Count;
             data.CloseConnection();

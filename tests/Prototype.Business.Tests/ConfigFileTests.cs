@@ -9,6 +9,7 @@ using Prototype.Business.Model.Config;
 using Prototype.Business.Model.Transport;
 using Prototype.Business.Model.Validate;
 using Xunit;
+using static Prototype.Business.Tests.TestInstallation;
 
 namespace Prototype.Business.Tests
 {
@@ -30,16 +31,8 @@ namespace Prototype.Business.Tests
         [Fact]
         public void TheViewerOpensALocalSequenceFolder()
         {
+            string app = Application();
             Start();
-            string app = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "aspirin");
-            Directory.CreateDirectory(Path.Combine(app, "0000", "m1", "eu"));
-            Directory.CreateDirectory(Path.Combine(app, "0000", "m2"));
-            File.WriteAllText(Path.Combine(app, "0000", "index.xml"),
-                "<ectd xmlns:xlink=\"http://www.w3.org/1999/xlink\" ich-ectd-version=\"3.2\"><m1-administrative-information>" +
-                "<leaf operation=\"new\" xlink:href=\"m1/eu/eu-regional.xml\"/></m1-administrative-information><m2-common-technical-document-summaries>" +
-                "<leaf operation=\"new\" xlink:href=\"m2/summary.pdf\"><title>Summary</title></leaf></m2-common-technical-document-summaries></ectd>");
-            File.WriteAllText(Path.Combine(app, "0000", "m1", "eu", "eu-regional.xml"), "<eu-backbone/>");
-            File.WriteAllText(Path.Combine(app, "0000", "m2", "summary.pdf"), "%PDF-1.4");
 
             // MainWindow.StartRequestWithFolder, then LoadLocalSubmission
             RequestGenerator request = new RequestGenerator(PrototypeModules.Operation, PrototypeAction.Get, _eCTDDOCActionType.DoeCTDCVTOC);

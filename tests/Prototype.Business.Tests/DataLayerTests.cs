@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using Prototype.Business.Model.Data;
-using Prototype.Data;
 using Prototype.Data.SysUser;
 using Xunit;
 
@@ -10,20 +8,10 @@ namespace Prototype.Business.Tests
 {
     public class DataLayerTests
     {
-        // A fresh copy of the data store template the build made from the shipped schema.
-        private static IDatabase OpenDatastore()
-        {
-            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-            File.Copy(Path.Combine(AppContext.BaseDirectory, "Data", "CommonData"), file);
-            IDatabase db = DatabaseFactory.GetDatabaseInstance(null, DatabaseProvider.MicrosoftAccess, DatabaseFactory.GetMSAccessConnectionURL(file));
-            db.OpenConnection();
-            return db;
-        }
-
         [Fact]
         public void InsertedUserLoadsByIdAndName()
         {
-            IDatabase db = OpenDatastore();
+            IDatabase db = TestInstallation.Install();
             DSUser users = new DSUser(db);
 
             int rows = users.InsertRecord("U1", "jdoe", "secret", "Jane", "Doe", "j@x.org", "1", "QA", "Dr", "", true, "R1", true, false, true, "admin");
@@ -44,7 +32,7 @@ namespace Prototype.Business.Tests
         [Fact]
         public void FailedWorkRollsBackAndRelatedRecordsAreReported()
         {
-            IDatabase db = OpenDatastore();
+            IDatabase db = TestInstallation.Install();
             List<DatabaseParameter> app = new List<DatabaseParameter>();
             app.Add(new DatabaseParameter("@id", "A1"));
             db.Execute("INSERT INTO [Sys_APP] (AppID) VALUES (?)", app);

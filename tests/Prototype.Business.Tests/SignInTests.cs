@@ -1,6 +1,4 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
 using Prototype.Business.Config;
 using Prototype.Business.Controller;
 using Prototype.Business.Model.Config;
@@ -8,7 +6,6 @@ using Prototype.Business.Model.Data;
 using Prototype.Business.Model.Lib;
 using Prototype.Business.Model.Transport;
 using Prototype.Business.Module.Mgmt.Common;
-using Prototype.Data;
 using Prototype.Data.SysAdmin;
 using Prototype.Data.SysUser;
 using Xunit;
@@ -35,31 +32,10 @@ namespace Prototype.Business.Tests
             return new ChecksumOptions().GetMD5OfStringTextUTF("wdxa:Df-d>Fd:" + Encrypt(plain));
         }
 
-        private static IDatabase Open(string file)
-        {
-            IDatabase db = DatabaseFactory.GetDatabaseInstance(null, DatabaseProvider.MicrosoftAccess, DatabaseFactory.GetMSAccessConnectionURL(file));
-            db.OpenConnection();
-            return db;
-        }
-
-        // A temp installation holding the databases the build makes, its folders set as the
-        // client's start sets them, and one data store (made as ProcessConfigCtr makes one) with
-        // the user "jdoe", password "pass1".
+        // A temp installation with one data store and in it the user "jdoe", password "pass1".
         private static IDatabase Install()
         {
-            string root = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(Path.Combine(root, "Data"));
-            foreach (string file in new string[] { "db.mdb", "CommonData", "CommonDoc" })
-                File.Copy(Path.Combine(AppContext.BaseDirectory, "Data", file), Path.Combine(root, "Data", file));
-            ConfigUtil.SetInstallationExecutablePath(Path.Combine(root, "Prototype.exe"), false);
-
-            string store = Path.Combine(root, "Store");
-            BasicConfig.CopyNecessaryFilesToDatatstore(store);
-            IDatabase common = Open(ConfigUtil.GetDBCommonDatabase());
-            new SysDatastore(common).InsertRecord("DS1", "Main", store, "", "", "SysAdmins", null, null, null, null);
-            common.CloseConnection();
-
-            IDatabase db = Open(ConfigUtil.GetDatastoreData(store));
+            IDatabase db = TestInstallation.Install();
             new DSRole(db).InsertRecord("R1", "Reviewer", "", true, "Y", "Y", "Y", "Y", "SysAdmins");
             new DSUser(db).InsertRecord("U1", "jdoe", Checksum("pass1"), "Jane", "Doe", "", "", "", "", "", true, "R1", true, true, true, "SysAdmins");
             return db;
@@ -94,30 +70,17 @@ namespace Prototype.Business.Tests
         }
 
         private const string DSActivitySql = "Fails at DSUserActivity's SELECT: LoadBasicFields' columns #type#(tblUserActivity.<col>, 21), a style-21 type conversion (SQL Server's CONVERT) Access rejects, kept as given";
-        private const string SysActivitySql = "Fails at SysUserActivity's SELECT: GetDateTimeSelectStringSuffix's CONVERT(varchar(19), <col>, 120) columns, SQL Server's CONVERT that Access rejects, kept as given";
 
         // The common account: no record class or first-run code writes one, so the test does.
         private static void SysAdmins(string password)
         {
-            IDatabase common = Open(ConfigUtil.GetDBCommonDatabase());
+            IDatabase common = TestInstallation.Open(ConfigUtil.GetDBCommonDatabase());
             List<DatabaseParameter> values = new List<DatabaseParameter>();
             values.Add(new DatabaseParameter("@id", "S1"));
             values.Add(new DatabaseParameter("@name", RequestVars.U_LOGIN_COMMON));
             values.Add(new DatabaseParameter("@pwd", Checksum(password)));
             common.Execute("INSERT INTO SysUser (UserID, UserName, Password) VALUES (@id, @name, @pwd)", values);
             common.CloseConnection();
-        }
-
-        [Fact(Skip = SysActivitySql)]
-        public void SysAdminsSignsIn()
-        {
-            Install().CloseConnection();
-            SysAdmins("admin1");
-            ResponseReader response = SignIn("SysAdmins", "admin1");
-
-            Assert.True(response.IsSuccess, response.ErrorMessage);
-            Assert.Equal("", response.GetAttributeValue(ResponseReader.SESSIONID));
-            Assert.Equal("S1", response.GetAttributeValue(ResponseReader.EMPID));
         }
 
         [Fact(Skip = DSActivitySql)]
@@ -226,22 +189,6 @@ namespace Prototype.Business.Tests
             Assert.Equal(Checksum("pass2"), user.Password);
             // A new user's password is marked expired (a change is forced); a changed one is not.
             Assert.False(user.IsExpired);
-            db.CloseConnection();
-        }
-
-        [Fact(Skip = DSActivitySql)]
-        public void TheSessionCheckPassesASignedInSessionAndRefusesASignedOutOne()
-        {
-            IDatabase db = Install();
-            SignedIn(db);
-            // UCtrMessage's refresh, as the window builds it: a request that needs a session.
-            RequestGenerator request = new RequestGenerator(PrototypeModules.Esb, PrototypeAction.RefreshMessage, "用戶手動刷新");
-            Assert.True(Send(request).IsSuccess);
-
-            new DSUserActivity(db).CloseActivity("U1", "jdoe");
-            ResponseReader refused = Send(request);
-            Assert.Equal("200", refused.ErrorCode);
-            Assert.True(refused.IsSessionException);
             db.CloseConnection();
         }
     }

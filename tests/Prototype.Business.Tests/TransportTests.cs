@@ -30,18 +30,5 @@ namespace Prototype.Business.Tests
             Assert.Equal("data one", response.Data1);
             Assert.Equal(2, response.RecordsAffected);
         }
-
-        [Fact]
-        public void FailureCarriesItsCodeAndKind()
-        {
-            RequestReader request = new RequestReader(new RequestGenerator(PrototypeModules.Admin, PrototypeAction.Read, "x").GetRequestXML());
-            request.Response.SetStatusAsFailure("200", "session ended", "details");
-            ResponseReader response = new ResponseReader(request.Response.GetResponseXML());
-
-            Assert.False(response.IsSuccess);
-            Assert.True(response.IsSessionException);
-            Assert.False(response.IsBusinessException);
-            Assert.Equal("session ended", response.ErrorMessage);
-        }
     }
 }

@@ -9,7 +9,6 @@ using Prototype.Business.Model;
 using Prototype.Business.Model.Data;
 using Prototype.Business.Model.Transport;
 using Prototype.Business.Val;
-using Prototype.Data;
 using Prototype.Data.SysUser;
 using Xunit;
 
@@ -17,20 +16,11 @@ namespace Prototype.Business.Tests
 {
     public class ValidationEngineTests
     {
-        private static IDatabase OpenDatastore()
-        {
-            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-            File.Copy(Path.Combine(AppContext.BaseDirectory, "Data", "CommonData"), file);
-            IDatabase db = DatabaseFactory.GetDatabaseInstance(null, DatabaseProvider.MicrosoftAccess, DatabaseFactory.GetMSAccessConnectionURL(file));
-            db.OpenConnection();
-            return db;
-        }
-
         // The messages the engine sends a user are what the sign-in counts and the message list shows.
         [Fact]
         public void MessagesOfAUserAreCountedAndExportedUnderTheNamesTheClientReads()
         {
-            IDatabase db = OpenDatastore();
+            IDatabase db = TestInstallation.Install();
             DSMessage messages = new DSMessage(db);
             messages.InsertRecord("Info", "Run 1", "Validation done", new List<string> { "U1" }, "admin", "", "", "");
             messages.InsertRecord("Info", "Run 2", "Validation failed", new List<string> { "U1", "U2" }, "admin", "", "", "");

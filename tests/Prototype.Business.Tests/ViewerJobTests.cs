@@ -1,19 +1,17 @@
 using System;
 using System.IO;
 using System.Xml;
-using Prototype.Business.Config;
 using Prototype.Business.Controller;
-using Prototype.Business.CV;
 using Prototype.Business.Model;
 using Prototype.Business.Model.Common;
 using Prototype.Business.Model.Config;
 using Prototype.Business.Model.Data;
 using Prototype.Business.Model.Lib;
 using Prototype.Business.Model.Transport;
-using Prototype.Data;
 using Prototype.Data.SysAdmin;
 using Prototype.Data.SysUser;
 using Xunit;
+using static Prototype.Business.Tests.TestInstallation;
 
 namespace Prototype.Business.Tests
 {
@@ -21,62 +19,14 @@ namespace Prototype.Business.Tests
     // window builds the request and run as ServiceRequestHandler's desktop path runs it.
     public class ViewerJobTests
     {
-        private static IDatabase Open(string file)
-        {
-            IDatabase db = DatabaseFactory.GetDatabaseInstance(null, DatabaseProvider.MicrosoftAccess, DatabaseFactory.GetMSAccessConnectionURL(file));
-            db.OpenConnection();
-            return db;
-        }
-
         // A desktop installation with one data store, and the session SpecialConfigCtr.UserSignIn
-        // leaves for its user: an open activity in the data store, its id as the session id.
-        private static string Store;
-
+        // leaves for its user.
         private static IDatabase SignIn()
         {
-            string built = Path.Combine(AppContext.BaseDirectory, "Data");
-            string root = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-            string store = Store = Path.Combine(root, "Store");
-            Directory.CreateDirectory(Path.Combine(root, "Data"));
-            Directory.CreateDirectory(Path.Combine(store, "Data"));
-            File.Copy(Path.Combine(built, "db.mdb"), Path.Combine(root, "Data", "db.mdb"));
-            File.Copy(Path.Combine(built, "CommonData"), Path.Combine(store, "Data", "CommonData"));
-            File.Copy(Path.Combine(built, "CommonDoc"), Path.Combine(store, "Data", "CommonDoc"));
-            ConfigUtil.DataFolder = Path.Combine(root, "Data");
-            ConfigUtil.bIsServer = false;
-
-            IDatabase common = Open(ConfigUtil.GetDBCommonDatabase());
-            new SysDatastore(common).InsertRecord("DS1", "Store", store, string.Empty, string.Empty, "admin", null, null, null, null);
-            common.CloseConnection();
-            IDatabase ds = Open(Path.Combine(store, "Data", "CommonData"));
+            IDatabase ds = Install("jdoe");
             new DSUser(ds).InsertRecord("U1", "jdoe", "pw", "Jane", "Doe", "j@x.org", "1", "QA", "Dr", "", true, "R1", true, true, true, "admin");
             new DSUser(ds).InsertRecord("U2", "rroe", "pw", "Rick", "Roe", "r@x.org", "1", "QA", "Dr", "", true, "R1", true, true, true, "admin");
-                        ActiveSession.Instance.Session = new UserSessionInfo("DS1", "U1", "jdoe", "M1", "ACT1", string.Empty, false, string.Empty);
             return ds;
-        }
-
-        // RequestProcessor's dispatch for the request as read, then its controller with the
-        // databases OpenDBConnections opens. (Its Authenticate stops every data store session
-        // first: DSUserActivity.Load's SELECT is SQL Access rejects.)
-        private static ResponseReader Send(RequestGenerator request, PrototypeModules module, PrototypeAction action, IRequestProcessor controller)
-        {
-            RequestReader reader = new RequestReader(request.GetRequestXML());
-            Assert.Equal(module, reader.module);
-            Assert.Equal(action, reader.action);
-            reader.CommonDB = Open(ConfigUtil.GetDBCommonDatabase());
-            reader.DatastoreDB = BasicConfig.GetDatastoreDB(reader);
-            reader.LockDocsDB = BasicConfig.GetLockDocsDB(reader, reader.DatastoreLocation);
-            controller.ProcessRequest(reader);
-            ResponseReader response = new ResponseReader(reader.Response.GetResponseXML());
-            reader.CloseDBConnections();
-            return response;
-        }
-
-        private static XmlElement Root(string xml)
-        {
-            XmlDocument doc = new XmlDocument();
-            doc.LoadXml(xml);
-            return doc.DocumentElement;
         }
 
         [Fact]
@@ -91,14 +41,14 @@ namespace Prototype.Business.Tests
             add.AddItem("appNo", "A1");
             add.AddItem("subNo", "0000");
             add.AddItem("favName", "mine");
-            ResponseReader added = Send(add, PrototypeModules.General, PrototypeAction.Update, new EditGeneralCtr());
+            ResponseReader added = Send(add, PrototypeModules.General, PrototypeAction.Update);
             Assert.True(added.IsSuccess, added.ErrorMessage);
 
             // ManageFavouritesWindow.ShowManageFavourites, read as FavouriteItem reads each child
             RequestGenerator view = new RequestGenerator(PrototypeModules.Setup, PrototypeAction.Fetch, "View Favourites");
             view.AddItem(StringTable.GetString(-20685365), "U1");
             view.AddItem(StringTable.GetString(-20685273), "jdoe");
-            ResponseReader listed = Send(view, PrototypeModules.General, PrototypeAction.Read, new ReadGeneralCtr());
+            ResponseReader listed = Send(view, PrototypeModules.General, PrototypeAction.Read);
             Assert.True(listed.IsSuccess, listed.ErrorMessage);
             XmlNode fav = Root(listed.Response).FirstChild;
             Assert.Equal("A1", XMLQuery.GetAttribute(fav, "Key"));
@@ -111,7 +61,7 @@ namespace Prototype.Business.Tests
             RequestGenerator rename = new RequestGenerator(PrototypeModules.PACKAGES, PrototypeAction.MODIFY, "ModifyFavourite");
             rename.AddItem("favId", id);
             rename.AddItem("favName", "ours");
-            ResponseReader renamed = Send(rename, PrototypeModules.General, PrototypeAction.Read, new ReadGeneralCtr());
+            ResponseReader renamed = Send(rename, PrototypeModules.General, PrototypeAction.Read);
             Assert.True(renamed.IsSuccess, renamed.ErrorMessage);
             Assert.Equal("ours", XMLQuery.GetAttribute(Root(renamed.Response).FirstChild, "FavouriteName"));
 
@@ -119,7 +69,7 @@ namespace Prototype.Business.Tests
             RequestGenerator delete = new RequestGenerator(PrototypeModules.Setup, PrototypeAction.Fetch, "Delete Favourites");
             delete.AddItem(StringTable.GetString(-20685365), "U1");
             delete.AddItem(StringTable.GetString(-20670833), id);
-            ResponseReader deleted = Send(delete, PrototypeModules.General, PrototypeAction.Read, new ReadGeneralCtr());
+            ResponseReader deleted = Send(delete, PrototypeModules.General, PrototypeAction.Read);
             Assert.True(deleted.IsSuccess, deleted.ErrorMessage);
             Assert.Equal(0, Root(deleted.Response).ChildNodes.Count);
         }
@@ -131,7 +81,7 @@ namespace Prototype.Business.Tests
 
             // UCtrMessage.btnSendClick: the users a message can go to
             RequestGenerator users = new RequestGenerator(PrototypeModules.Esb, PrototypeAction.InitializeMessage, "可發訊息清單");
-            ResponseReader listedUsers = Send(users, PrototypeModules.General, PrototypeAction.Read, new ReadGeneralCtr());
+            ResponseReader listedUsers = Send(users, PrototypeModules.General, PrototypeAction.Read);
             Assert.True(listedUsers.IsSuccess, listedUsers.ErrorMessage);
             Assert.Equal("rroe", Root(listedUsers.Response).SelectSingleNode("result[@userID='U2']/@userName").Value);
 
@@ -142,43 +92,24 @@ namespace Prototype.Business.Tests
             create.AddItem("UDTargetCount", "2");
             create.AddItem("UDTarget_0", "U1");
             create.AddItem("UDTarget_1", "U2");
-            ResponseReader created = Send(create, PrototypeModules.General, PrototypeAction.New, new AddGeneralCtr());
+            ResponseReader created = Send(create, PrototypeModules.General, PrototypeAction.New);
             Assert.True(created.IsSuccess, created.ErrorMessage);
 
             // UCtrMessage.btnRefreshClick (the names are the key texts of the string stand-in,
             // which XML cannot parse back, so the list is read as text)
             RequestGenerator refresh = new RequestGenerator(PrototypeModules.Esb, PrototypeAction.RefreshMessage, "用戶手動刷新");
-            ResponseReader listed = Send(refresh, PrototypeModules.General, PrototypeAction.Special, new SpecialGeneralCtr());
+            ResponseReader listed = Send(refresh, PrototypeModules.General, PrototypeAction.Special);
             Assert.True(listed.IsSuccess, listed.ErrorMessage);
             Assert.Contains(StringTable.aip(-20677803) + "=\"Run 2\"", listed.Response);
             Assert.Contains(StringTable.aip(-20681999) + "=\"False\"", listed.Response);
-            string id = new DSMessage(Open(Path.Combine(Store, "Data", "CommonData"))).LoadRecords("U1")[0].MessageID;
+            string id = new DSMessage(OpenStore()).LoadRecords("U1")[0].MessageID;
 
             // UCtrMessage.UpdateMessageReadStatus
             RequestGenerator read = new RequestGenerator(PrototypeModules.Esb, PrototypeAction.RefreshMessage, "Update read status");
             read.AddItem("ID", id);
-            ResponseReader marked = Send(read, PrototypeModules.General, PrototypeAction.Special, new SpecialGeneralCtr());
+            ResponseReader marked = Send(read, PrototypeModules.General, PrototypeAction.Special);
             Assert.True(marked.IsSuccess, marked.ErrorMessage);
-            Assert.Contains(StringTable.aip(-20681999) + "=\"True\"", Send(refresh, PrototypeModules.General, PrototypeAction.Special, new SpecialGeneralCtr()).Response);
-        }
-
-        // A local application folder with one sequence, 0000, as the viewer and validator open it.
-        private static string Application()
-        {
-            // The user's application data, where XmlFileStore keeps its files, in a temp folder.
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName);
-            string app = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "aspirin");
-            string seq = Path.Combine(app, "0000");
-            Directory.CreateDirectory(Path.Combine(seq, "m1", "eu"));
-            Directory.CreateDirectory(Path.Combine(seq, "m2"));
-            File.WriteAllText(Path.Combine(seq, "index.xml"),
-                "<ectd xmlns:xlink=\"http://www.w3.org/1999/xlink\" ich-ectd-version=\"3.2\"><m1-administrative-information>" +
-                "<leaf operation=\"new\" xlink:href=\"m1/eu/eu-regional.xml\"/></m1-administrative-information>" +
-                "<m2-common-technical-document-summaries><leaf operation=\"new\" xlink:href=\"m2/summary.pdf\"><title>Summary</title></leaf>" +
-                "</m2-common-technical-document-summaries></ectd>");
-            File.WriteAllText(Path.Combine(seq, "m1", "eu", "eu-regional.xml"), "<eu-backbone/>");
-            File.WriteAllText(Path.Combine(seq, "m2", "summary.pdf"), "%PDF-1.4");
-            return app;
+            Assert.Contains(StringTable.aip(-20681999) + "=\"True\"", Send(refresh, PrototypeModules.General, PrototypeAction.Special).Response);
         }
 
         // The viewer's sequence list, folder drill-down and statistics for an application in a
@@ -197,7 +128,7 @@ namespace Prototype.Business.Tests
             RequestGenerator list = new RequestGenerator(PrototypeModules.ClientViewer, PrototypeAction.GetLocalCopyList, GlobalConstants.Blank);
             list.AddItem(Constants.Attributes.ApplicationId, "A1");
             list.AddItem("ApplicationFolderPath", string.Empty);
-            ResponseReader listed = Send(list, PrototypeModules.Viewer, PrototypeAction.Read, new ReadViewerCtr());
+            ResponseReader listed = Send(list, PrototypeModules.Viewer, PrototypeAction.Read);
             Assert.True(listed.IsSuccess, listed.ErrorMessage);
             Assert.Equal("0000", listed.Response);
 
@@ -205,14 +136,14 @@ namespace Prototype.Business.Tests
             RequestGenerator drill = new RequestGenerator(PrototypeModules.FOLDER_MIGRATION, PrototypeAction.FETCH, "drill_file");
             drill.AddItem("is_file", false.ToString());
             drill.AddItem("local_path", Path.Combine(app, "0000"));
-            ResponseReader drilled = Send(drill, PrototypeModules.Viewer, PrototypeAction.Special, new SpecialViewerCtr());
+            ResponseReader drilled = Send(drill, PrototypeModules.Viewer, PrototypeAction.Special);
             Assert.True(drilled.IsSuccess, drilled.ErrorMessage);
             Assert.Contains("m2", drilled.Response);
 
             // SEQStatistics.button1_Click, read as LoadStatistics reads it
             RequestGenerator stats = new RequestGenerator(PrototypeModules.SUBMISSION, PrototypeAction.LOAD_DETAILS, EventName.LOAD_STATISTICAL_DATA);
             stats.AddItem(XmlAttributes.AppID, Path.Combine(app, "0000"));
-            ResponseReader counted = Send(stats, PrototypeModules.General, PrototypeAction.Read, new ReadGeneralCtr());
+            ResponseReader counted = Send(stats, PrototypeModules.General, PrototypeAction.Read);
             Assert.True(counted.IsSuccess, counted.ErrorMessage);
             XmlElement root = Root(counted.Response);
             Assert.Equal("3", root.GetAttribute("fileCnt"));
@@ -312,7 +243,7 @@ namespace Prototype.Business.Tests
             rg.AddItem(StringTable.GetString(-20686779), "<rules id=\"" + guid + "\"><rule/></rules>");
             rg.AddItem(StringTable.GetString(-20686672), "1");
             rg.AddItem(StringTable.GetString(-20686675), "all criteria");
-            ResponseReader started = Send(rg, PrototypeModules.Validator, PrototypeAction.Special, new SpecialValidatorCtr());
+            ResponseReader started = Send(rg, PrototypeModules.Validator, PrototypeAction.Special);
 
             Assert.True(started.IsSuccess, started.ErrorMessage);
             Assert.Equal(guid, started.GetAttributeValue(StringTable.GetString(-20699102)));
@@ -326,7 +257,7 @@ namespace Prototype.Business.Tests
             result.AddItem(StringTable.Get(-20662676), "0000");
             result.AddItem(StringTable.Get(-20686806), app);
             result.AddItem(StringTable.Get(-20703392), guid);
-            ResponseReader loaded = Send(result, PrototypeModules.Validator, PrototypeAction.Special, new SpecialValidatorCtr());
+            ResponseReader loaded = Send(result, PrototypeModules.Validator, PrototypeAction.Special);
             Assert.True(loaded.IsSuccess, loaded.ErrorMessage);
             Assert.Contains(guid, loaded.Response);
             Assert.Equal(guid, Root(loaded.Data1).GetAttribute("id"));
@@ -338,7 +269,7 @@ namespace Prototype.Business.Tests
             delete.AddItem(StringTable.Get(-20686806), app);
             delete.AddItem(StringTable.Get(-20677649), false.ToString());
             delete.AddItem(StringTable.Get(-20703392), guid);
-            ResponseReader deleted = Send(delete, PrototypeModules.Validator, PrototypeAction.Special, new SpecialValidatorCtr());
+            ResponseReader deleted = Send(delete, PrototypeModules.Validator, PrototypeAction.Special);
             Assert.True(deleted.IsSuccess, deleted.ErrorMessage);
             Assert.True(deleted.ContainsGeneralWarning);
             Assert.Contains(guid, deleted.Response);
