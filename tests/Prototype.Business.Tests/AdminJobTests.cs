@@ -45,6 +45,12 @@ namespace Prototype.Business.Tests
             // whose table name proto_prod.prototype_tbl_sys_user_map is SQL Access rejects.)
             ResponseReader inactivated = Send(Request(PrototypeModules._CommonDataServices, PrototypeAction._Update, "gusi", "ID", userID));
             Assert.Equal(1, inactivated.RecordsAffected);
+            IDatabase ds = OpenStore();
+            DSUser user = new DSUser(ds).Load(userID);
+            ds.CloseConnection();
+            Assert.False(user.IsActive);
+            Assert.Equal("Doe", user.LastName);
+            Assert.True(user.IsModulePub && user.IsModuleView && !user.IsModuleVal);
 
             // DlgBulkUser: its defaults, then the list it creates.
             ResponseReader defaults = Send(Request(PrototypeModules.USER, PrototypeAction.GetBulkUserTemplateProperties, Keys.KW_LOAD_CONFIG.EVENT));
@@ -56,25 +62,6 @@ namespace Prototype.Business.Tests
             Assert.Equal("1", bulk.GetAttributeValue("RecordCount"));
             Assert.Equal("success", bulk.GetAttributeValue("status-0"));
 
-        }
-
-        [Fact]
-        public void InactivatingAUserKeepsTheRestOfTheRecord()
-        {
-            IDatabase ds = Install();
-            new DSUser(ds).InsertRecord("U2", "jdoe", "pw", "Jane", "Doe", "j@x.org", "1", "QA", "Dr", "", true, "R1", true, false, true, "admin");
-            ds.CloseConnection();
-
-            ResponseReader response = Send(Request(PrototypeModules.Admin, PrototypeAction._Update, TextPhrasesIndex.ADMIN_EVENT_INACTIVATE_USER, ReqAttrIndex.GENERIC_GID, "U2"));
-
-            ds = OpenStore();
-            DSUser user = new DSUser(ds).Load("U2");
-            ds.CloseConnection();
-            Assert.True(response.IsSuccess, response.ErrorMessage);
-            Assert.Equal(1, response.RecordsAffected);
-            Assert.False(user.IsActive);
-            Assert.Equal("Doe", user.LastName);
-            Assert.True(user.IsModulePub && user.IsModuleView && !user.IsModuleVal);
         }
 
         [Fact]

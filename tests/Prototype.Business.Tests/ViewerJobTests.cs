@@ -113,8 +113,7 @@ namespace Prototype.Business.Tests
         }
 
         // The viewer's sequence list, folder drill-down and statistics for an application in a
-        // repository. (Opening its TOC, MainWindow.LoadLocalSubmission / SpecialViewerCtr, reads
-        // the encrypted Config/EU files, which the code does not ship.)
+        // repository. (Opening its TOC, MainWindow.LoadLocalSubmission, is ConfigFileTests' test.)
         [Fact]
         public void TheViewerListsSequencesDrillsFoldersAndCountsFiles()
         {
