@@ -69,7 +69,7 @@ namespace Prototype.Business.Tests
         {
             SignIn();
             ResponseReader users = Send(Request(PrototypeModules._CommonDataServices, PrototypeAction._Create, "gusr"));
-            Assert.Equal("admin", XMLQuery.GetAttribute(Rows(users.GetAttributeValue("gusg_DataCR1"))[0], "UserName"));
+            Assert.Equal("admin", XMLQuery.GetAttribute(Root(users.GetAttributeValue("gusg_DataCR1")).ChildNodes[0], "UserName"));
             ResponseReader sessions = Send(Request(PrototypeModules._CommonDataServices, PrototypeAction._Create, "gussm"));
             Assert.True(sessions.IsSuccess, sessions.ErrorMessage);
         }
