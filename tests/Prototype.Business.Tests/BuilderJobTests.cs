@@ -132,6 +132,63 @@ namespace Prototype.Business.Tests
             Assert.Equal("eu", app.Region);
         }
 
+        // DlgRegisterApplication.validationRequestGenerator for an existing folder of the repository.
+        [Fact]
+        public void RegisterApplicationStoresTheRecord()
+        {
+            Directory.CreateDirectory(Path.Combine(repo, "app9"));
+            RequestGenerator request = new RequestGenerator(PrototypeModules.ManageApp, PrototypeAction.Validate, StringTable.GetString(-20686442));
+            request.AddItem(StringTable.GetString(-20665316), "EU");
+            request.AddItem(StringTable.GetString(-20665343), "Aspirin");
+            request.AddItem(StringTable.GetString(-20665232), "EMEA/H/C/0009");
+            request.AddItem(StringTable.GetString(-20668970), "PF1");
+            request.AddItem(StringTable.GetString(-20668757), "P1");
+            request.AddItem(StringTable.GetString(-20669140), "I1");
+            request.AddItem(StringTable.GetString(-20672472), "R1");
+            request.AddItem(StringTable.GetString(-20665242), "app9");
+            request.AddItem(StringTable.GetString(-20672386), StringTable.GetString(-20651086));
+            request.AddItem(StringTable.GetString(-20667074), string.Empty);
+
+            ResponseReader response = Send(request, PrototypeModules.Admin, PrototypeAction.New);
+
+            Assert.True(response.IsSuccess, response.ErrorMessage);
+            Assert.Equal(1, response.RecordsAffected);
+            IDatabase data = OpenStore();
+            DSApplication app = new DSApplication(data).LoadRecord(response.GetAttributeValue(StringTable.GetString(-20675367)));
+            data.CloseConnection();
+            Assert.Equal("EU", app.Region);
+            Assert.Equal("app9", app.RelPath);
+            Assert.Equal("R1", app.RepoID);
+            Assert.True(app.IsActive);
+        }
+
+        // DlgBulkRegister.BuildRegisterRequest for two found folders, read as ApplyRegisterResult
+        // reads each row's status.
+        [Fact]
+        public void BulkRegisterStoresEveryRow()
+        {
+            RequestGenerator request = new RequestGenerator(PrototypeModules.RepoKCA, PrototypeAction.BulkKCACreate, StringTable.Write(-20665284));
+            for (int i = 0; i < 2; i++)
+            {
+                string tag = StringTable.Write(-20654539) + i;
+                request.AddItem(StringTable.Write(-20665316) + tag, "EU");
+                request.AddItem(StringTable.Write(-20665343) + tag, "Aspirin " + i);
+                request.AddItem(StringTable.Write(-20665232) + tag, "EMEA/H/C/001" + i);
+                request.AddItem(StringTable.Write(-20668970) + tag, "PF1");
+                request.AddItem(StringTable.Write(-20668757) + tag, "P1");
+                request.AddItem(StringTable.Write(-20669140) + tag, "I1");
+                request.AddItem(StringTable.Write(-20672472) + tag, "R1");
+                request.AddItem(StringTable.Write(-20665242) + tag, "bulk" + i);
+                request.AddItem(StringTable.Write(-20672386) + tag, StringTable.Write(-20651086));
+            }
+            request.AddItem(StringTable.Write(-20665259), "2");
+
+            ResponseReader response = Send(request, PrototypeModules.Admin, PrototypeAction.New);
+
+            Assert.Equal(2, response.RecordsAffected);
+            Assert.True(bool.Parse(response.GetAttributeValue("status" + StringTable.Write(-20654539) + "1")), response.GetAttributeValue("error" + StringTable.Write(-20654539) + "1"));
+        }
+
         // DlgBrowseAppPath.GenerateRequest at the repository's top level: one entry per folder,
         // with its name and its number of sub-folders, as ParseBrowseConfig reads them.
         [Fact]

@@ -36,7 +36,7 @@ namespace Prototype.Business.Controller
             {
                 this.AddApplication(request);
             }
-            else if (TextOption.TextEquals(eventName, "btnADDMultiple"))
+            else if (TextOption.TextEquals(eventName, StringTable.GetString(-20686442)))
             {
                 this.AddMultipleApplication(request);
             }
@@ -411,20 +411,20 @@ namespace Prototype.Business.Controller
         {
             // new record pk
             string nPK = TextOption.Get34BitGUID();
-            request.Response.SetProperty("pk", nPK);
+            request.Response.SetProperty(StringTable.GetString(-20675367), nPK);
 
             // Get Attribute Value
-            string appName = request.GetAttributeValue("txtAppName");
-            string appNumber = request.GetAttributeValue("txtAppNumber");
-            string relPath = request.GetAttributeValue("txtPGPath");
-            string indicationID = request.GetAttributeValue("slctIndication");
-            string repoID = request.GetAttributeValue("slctRepo");
-            string prodFamilyID = request.GetAttributeValue("slctProdFamily");
-            string prodID = request.GetAttributeValue("slctProd");
-            string createFolder = request.GetAttributeValue("cboxCreateFolder");
+            string appName = request.GetAttributeValue(StringTable.GetString(-20665316));
+            string appNumber = request.GetAttributeValue(StringTable.GetString(-20665343));
+            string relPath = request.GetAttributeValue(StringTable.GetString(-20665232));
+            string indicationID = request.GetAttributeValue(StringTable.GetString(-20668970));
+            string repoID = request.GetAttributeValue(StringTable.GetString(-20668757));
+            string prodFamilyID = request.GetAttributeValue(StringTable.GetString(-20669140));
+            string prodID = request.GetAttributeValue(StringTable.GetString(-20672472));
+            string createFolder = request.GetAttributeValue(StringTable.GetString(-20665242));
             createFolder = HrefOptions.PathTrim(createFolder);
-            bool activeVal = bool.Parse(request.GetAttributeValue("slctActive"));
-            string pbkey = request.GetAttributeValue("publishkey");
+            bool activeVal = TextOption.TextEquals(request.GetAttributeValue(StringTable.GetString(-20672386)), StringTable.GetString(-20651086));
+            string pbkey = request.GetAttributeValue(StringTable.GetString(-20667074));
 
             // Instantiate Class Controller
             DSApplication dsApplication = new DSApplication(request.DatastoreDB);
@@ -603,7 +603,7 @@ namespace Prototype.Business.Controller
                 string prodID = request.GetAttributeValue(StringTable.Write(-20672472) + suffix);
                 string createFolder = request.GetAttributeValue(StringTable.Write(-20665242) + suffix);
                 createFolder = HrefOptions.PathTrim(createFolder);
-                bool activeVal = bool.Parse(request.GetAttributeValue(StringTable.Write(-20672386) + suffix));
+                bool activeVal = TextOption.TextEquals(request.GetAttributeValue(StringTable.Write(-20672386) + suffix), StringTable.Write(-20651086));
                 // Batch items are always stored with an empty publish key.
                 string pbkey = string.Empty;
 
