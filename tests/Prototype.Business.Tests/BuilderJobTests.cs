@@ -189,6 +189,33 @@ namespace Prototype.Business.Tests
             Assert.True(bool.Parse(response.GetAttributeValue("status" + StringTable.Write(-20654539) + "1")), response.GetAttributeValue("error" + StringTable.Write(-20654539) + "1"));
         }
 
+        // DlgBulkRegister.BuildSearchRequest over the whole repository: the sequence folders found,
+        // less the application already registered (its path sent, as the dialogs send it, from the
+        // separator after the repository on).
+        [Fact]
+        public void FindApplicationsListsTheUnregisteredFolders()
+        {
+            CreateApplication("us", Path.DirectorySeparatorChar + "reg1");
+            foreach (string folder in new string[] { "reg1", "found1" })
+            {
+                string sequence = Directory.CreateDirectory(Path.Combine(repo, folder, "0000")).FullName;
+                File.WriteAllText(Path.Combine(sequence, "index.xml"), "<ectd/>");
+                File.WriteAllText(Path.Combine(sequence, "product003"), string.Empty);
+            }
+            RequestGenerator request = new RequestGenerator(PrototypeModules.RepoPath, PrototypeAction.Search, StringTable.Write(-20664697));
+            request.AddItem(StringTable.Write(-20672482), "Repo");
+            request.AddItem(StringTable.Write(-20672472), "R1");
+            request.AddItem(StringTable.Write(-20666111), string.Empty);
+
+            ResponseReader response = Send(request, PrototypeModules.General, PrototypeAction.Read);
+
+            Assert.True(response.IsSuccess, response.ErrorMessage);
+            Assert.Equal("R1", response.GetAttributeValue(StringTable.Write(-20672472)));
+            System.Xml.XmlElement root = Root(response.Response);
+            Assert.Equal(1, root.ChildNodes.Count);
+            Assert.Equal("found1", ((System.Xml.XmlElement)root.FirstChild).GetAttribute("favName"));
+        }
+
         // DlgBrowseAppPath.GenerateRequest at the repository's top level: one entry per folder,
         // with its name and its number of sub-folders, as ParseBrowseConfig reads them.
         [Fact]

@@ -285,8 +285,8 @@ namespace Prototype.Business.Controller
 
         private void ReadAvailableApplications(RequestReader req)
         {
-            string repoID = req.GetAttributeValue(XmlAttributes.PATH);
-            string prefix = req.GetAttributeValue(XmlAttributes.PREFIX);
+            string repoID = req.GetAttributeValue(StringTable.Write(-20672472));
+            string prefix = req.GetAttributeValue(StringTable.Write(-20666111));
 
             DSRepository dsC = new DSRepository(req.DatastoreDB);
             dsC = dsC.LoadRecord(repoID);
