@@ -143,3 +143,10 @@ INSERT INTO MSysQueries (Name, SQL) VALUES ('SPU_Sys_SEQVERIF_DeleteRecord', 'DE
 INSERT INTO MSysQueries (Name, SQL) VALUES ('SPU_Sys_SEQVERIF_UpdateStopRecord', 'UPDATE Sys_SEQVERIF SET IsDeleted = @IsDeleted, ModifiedTS = @ModifiedTS WHERE EntryID = @EntryID');
 INSERT INTO MSysQueries (Name, SQL) VALUES ('SPU_Sys_SEQVERIF_SelectMaxCounter', 'SELECT MAX(Counter) FROM Sys_SEQVERIF WHERE AppID = @AppID AND SeqNUM = @SeqNUM');
 INSERT INTO MSysQueries (Name, SQL) VALUES ('SPU_Sys_SEQVERIF_SelectActiveCheck', 'SELECT COUNT(*) FROM Sys_SEQVERIF WHERE AppID = @AppID AND SeqNUM = @SeqNUM AND IsCompleted = @IsCompleted AND IsDeleted = @IsDeleted');
+
+-- A user's recently opened sequences (DSRecent).
+CREATE TABLE sys_recent (id TEXT(64) PRIMARY KEY, user_id TEXT(64), app_id TEXT(64), sub_num TEXT(16), source TEXT(255), created_ts DATETIME,
+    created_by TEXT(255), modified_ts DATETIME, modified_by TEXT(255));
+INSERT INTO MSysQueries (Name, SQL) VALUES ('sel_recent', 'SELECT * FROM sys_recent WHERE user_id = @user_id ORDER BY modified_ts DESC');
+INSERT INTO MSysQueries (Name, SQL) VALUES ('ins_recent', 'INSERT INTO sys_recent (id, user_id, app_id, sub_num, source, created_ts, created_by, modified_ts, modified_by) VALUES (@id, @user_id, @app_id, @sub_num, @source, @created_ts, @created_by, @modified_ts, @modified_by)');
+INSERT INTO MSysQueries (Name, SQL) VALUES ('del_recent_info', 'DELETE FROM sys_recent WHERE id = @id');

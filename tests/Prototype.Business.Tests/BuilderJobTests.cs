@@ -216,6 +216,22 @@ namespace Prototype.Business.Tests
             Assert.Equal("found1", ((System.Xml.XmlElement)root.FirstChild).GetAttribute("favName"));
         }
 
+        // DlgSecurityPreview.privLoad_Click for a user of a data store without applications: the
+        // navigation tree and the user's recent list. (An application in the tree stops LoadHome at
+        // its Client and UserApp flags, which no writer of the application list sets.)
+        [Fact]
+        public void SecurityPreviewAnswersTheUsersTree()
+        {
+            RequestGenerator request = new RequestGenerator(PrototypeModules.Security, PrototypeAction.Report, StringTable.GetString(-20645378));
+            request.AddItem(StringTable.GetString(-20685365), "U2");
+            request.AddItem(StringTable.GetString(-20685273), "user2");
+
+            ResponseReader response = Send(request, PrototypeModules.General, PrototypeAction.Read);
+
+            Assert.True(response.IsSuccess, response.ErrorMessage);
+            Assert.Empty(Root(response.Response).ChildNodes);
+        }
+
         // DlgBrowseAppPath.GenerateRequest at the repository's top level: one entry per folder,
         // with its name and its number of sub-folders, as ParseBrowseConfig reads them.
         [Fact]
