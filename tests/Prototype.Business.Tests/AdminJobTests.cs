@@ -177,6 +177,29 @@ namespace Prototype.Business.Tests
         }
 
         [Fact]
+        public void SequencesAreListedLoadedAndSaved()
+        {
+            IDatabase ds = SignIn();
+            string repo = System.IO.Directory.CreateDirectory(System.IO.Path.Combine(Store, "repo", "app", "0000")).Parent.Parent.FullName;
+            new DSRepository(ds).InsertRecord("R1", "Main", repo, true, "admin");
+            new DSApplication(ds).InsertRecord("A1", "App", "123", "eu", "R1", "app", "", "", "", true, "admin", "");
+
+            // AdmManageSEQ: its setup lists, the application tree, one application's sequences.
+            Assert.True(Send(Request(PrototypeModules.Administration, PrototypeAction.GET, "GETAPPS"), PrototypeModules.Admin, PrototypeAction.Read).IsSuccess);
+            ResponseReader tree = Send(Request(PrototypeModules.Repository, PrototypeAction.GET, "LOAD_FULL_NAV"), PrototypeModules.General, PrototypeAction.Read);
+            Assert.True(tree.IsSuccess, tree.ErrorMessage);
+            ResponseReader loaded = Send(Request(PrototypeModules.Repository, PrototypeAction.GET, "SEQ_BY_SEQUENCE", "AppID", "A1"));
+            Assert.True(loaded.IsSuccess, loaded.ErrorMessage);
+            Assert.Contains("SEQUENCE=\"0000\"", loaded.Response);
+
+            // Its save: a new entry, answered with the reloaded list.
+            ResponseReader saved = Send(Request(PrototypeModules.Repository, PrototypeAction.Save, "DeleteAllSequences", "appNo", "A1",
+                "SAR_GENERIC_RESPONSE", "<Root><Data Att_Sequence_Number=\"0000\" Att_Status=\"PRN_SEQ_NEW\"/></Root>"), PrototypeModules.General, PrototypeAction.Update);
+            Assert.True(saved.IsSuccess, saved.ErrorMessage);
+            Assert.Contains("0000", saved.Response);
+        }
+
+        [Fact]
         public void AnApplicationWithUsersIsNotDeleted()
         {
             IDatabase ds = SignIn();

@@ -89,7 +89,7 @@ namespace Prototype
             this.DataModel.GetApplicationItems().Clear();
             this.DataModel.GetSequenceEntries().Clear();
 
-            RequestGenerator request = new RequestGenerator(PrototypeModules.Administration, PrototypeAction.Get, EPConstants.SEQ_GET);
+            RequestGenerator request = new RequestGenerator(PrototypeModules.Administration, PrototypeAction.GET, EPConstants.SEQ_GET);
             ServiceRequestHandler handler = new ServiceRequestHandler();
 
             ResponseReader response = handler.SendRequest(request, true);
@@ -245,7 +245,7 @@ namespace Prototype
 
             this.DataModel.GetSequenceEntries().Clear();
 
-            RequestGenerator request = new RequestGenerator(PrototypeModules.Repository, PrototypeAction.Get, EPConstants.SEQ_ALL_SEQUENCE);
+            RequestGenerator request = new RequestGenerator(PrototypeModules.Repository, PrototypeAction.GET, EPConstants.SEQ_ALL_SEQUENCE);
             ServiceRequestHandler handler = new ServiceRequestHandler();
 
             ResponseReader response = handler.SendRequest(request, true);
@@ -443,7 +443,7 @@ namespace Prototype
                     this.ModeLabel.Content = EPConstants.ADMIN;
                 }
 
-                RequestGenerator request = new RequestGenerator(PrototypeModules.Repository, PrototypeAction.Get, EPConstants.SEQ_BY_SEQUENCE);
+                RequestGenerator request = new RequestGenerator(PrototypeModules.Repository, PrototypeAction.GET, EPConstants.SEQ_BY_SEQUENCE);
                 request.AddItem(EPConstants.SEQ_SEQUENCE, item.GetPath());
 
                 ServiceRequestHandler handler = new ServiceRequestHandler();
@@ -552,7 +552,7 @@ namespace Prototype
             }
 
             RequestGenerator request = new RequestGenerator(PrototypeModules.Repository, PrototypeAction.Save, EPConstants.SEQ_SAVE_SEQUENCE);
-            request.AddItem(EPConstants.SEQ_SEQUENCE, selectedSequence);
+            request.AddItem("appNo", selectedSequence);
             // The whole document kept by LoadEntries is sent back, so the server receives every
             // node of the sequence, not only the selected rows.
             request.AddItem(EPConstants.SAR_GENERIC_RESPONSE, this.sequenceDocument.OuterXml);
@@ -759,7 +759,7 @@ namespace Prototype
                     // replaced by the version in the reply.
                     string version = XMLQuery.GetAttribute(selected.GetNode().ParentNode, EPConstants.SPF_TEXT);
 
-                    RequestGenerator request = new RequestGenerator(PrototypeModules.Repository, PrototypeAction.Get, EPConstants.SAV_VERSION_LIST);
+                    RequestGenerator request = new RequestGenerator(PrototypeModules.Repository, PrototypeAction.GET, EPConstants.SAV_VERSION_LIST);
                     request.AddItem(EPConstants.SEQ_SEQUENCE, selectedSequence);
                     request.AddItem(EPConstants.SPF_VERSION, version);
 

@@ -7,25 +7,25 @@ namespace Prototype
     public static class EPConstants
     {
         // Events
-        public const string SEQ_GET = "SEQ_GET";
-        public const string SEQ_ALL_SEQUENCE = "SEQ_ALL_SEQUENCE";
+        public const string SEQ_GET = "GETAPPS";
+        public const string SEQ_ALL_SEQUENCE = "LOAD_FULL_NAV";
         public const string SEQ_BY_SEQUENCE = "SEQ_BY_SEQUENCE";
-        public const string SEQ_SAVE_SEQUENCE = "SEQ_SAVE_SEQUENCE";
+        public const string SEQ_SAVE_SEQUENCE = "DeleteAllSequences";
         public const string SAV_VERSION_LIST = "SAV_VERSION_LIST";
 
         // Items and reply attributes
-        public const string SEQ_SEQUENCE = "SEQ_SEQUENCE";
+        public const string SEQ_SEQUENCE = "AppID";
         public const string SAR_GENERIC_RESPONSE = "SAR_GENERIC_RESPONSE";
         public const string SPF_VERSION = "SPF_VERSION";
-        public const string WHR_INFO = "WHR_INFO";
-        public const string SAR_ACTION_OBJECT = "SAR_ACTION_OBJECT";
-        public const string SPF_TYPE = "SPF_TYPE";
-        public const string SPF_GROUP_BY = "SPF_GROUP_BY";
-        public const string SPF_I18N = "SPF_I18N";
+        public const string WHR_INFO = "Repository";
+        public const string SAR_ACTION_OBJECT = "Security";
+        public const string SPF_TYPE = "BatchRules";
+        public static readonly string SPF_GROUP_BY = StringTable.GetString(-20645848);
+        public const string SPF_I18N = "DateTime";
         public const string SPF_KEY = "SPF_KEY";
-        public const string SPF_TEXT = "SPF_TEXT";
-        public const string SAR_USER_IMAGE = "SAR_USER_IMAGE";
-        public const string SAR_MODE_IMAGE = "SAR_MODE_IMAGE";
+        public const string SPF_TEXT = "favName";
+        public const string SAR_USER_IMAGE = "ID";
+        public const string SAR_MODE_IMAGE = "TrackBy";
 
         // Tree: the root's label, and the kind of a document node (the kind AppCache shows with its images)
         public const string SPF_ROOT = "Sequences";

@@ -172,7 +172,7 @@ namespace Prototype.Business.Controller
                 return;
             }
 
-            request.Response.ReplaceProperty(PRNSeqCaption.Att_Sequence_Data_XML, string.Empty);
+            request.Response.ReplaceProperty(PRNSeqCaption.Att_Sequence_Data_XML.ToLower(), string.Empty);
             String strXML = string.Empty;
 
             try
