@@ -13,10 +13,11 @@ namespace Prototype.Business.Model.Item
         public const string ENTRY_ID = "id";
         public const string XML_STUDY_INDEXHTM = "study-indexhtm";
         public const string XML_STUDY_DOCREF = "study-docref";
-        public const string XML_STUDY_VIDEOS = "study-videos";
-        public const string XML_STUDY_INTERACTIONS = "study-interactions";
-        public const string XML_STUDY_COMPANIONS = "study-companions";
-        public const string XML_STUDY_ACCESSIBILITY = "study-accessibility";
+        // the checklist properties, under the names DlgStudy reads them back
+        public static readonly string XML_STUDY_VIDEOS = StringTable.Get(-20688827);
+        public static readonly string XML_STUDY_INTERACTIONS = StringTable.Get(-20688817);
+        public static readonly string XML_STUDY_COMPANIONS = StringTable.Get(-20688709);
+        public static readonly string XML_STUDY_ACCESSIBILITY = StringTable.Get(-20688726);
 
         public const string TIP_SELECT_LOCATION = "Please select the new location.";
     }

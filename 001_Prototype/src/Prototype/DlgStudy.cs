@@ -145,8 +145,6 @@ namespace Prototype
                 this.descriptionBox.Text = pr.GetProperty(RString.ENTRY_ID);
                 this.folderBox.Text = pr.GetProperty(RString.XML_STUDY_INDEXHTM);
                 this.pathBox.Text = pr.GetProperty(RString.XML_STUDY_DOCREF);
-                // The checklist values are read with StringTable keys, but they are saved under
-                // RString.XML_STUDY_* names in btnSave_Click.
                 string strVideoValues = pr.GetProperty(StringTable.Get(-20688827));
                 string strInterValues = pr.GetProperty(StringTable.Get(-20688817));
                 string strCompValues = pr.GetProperty(StringTable.Get(-20688709));
