@@ -9,7 +9,7 @@ internal sealed class FldHdr
 {
 	public static readonly string FLD_APP_ID = Constants.Attributes.ApplicationId;
 	public static readonly string FLD_SEQ_NO = Constants.Attributes.SequenceNumber;
-	public const string FLD_PATH = Constants.Attributes.ApplicationFolder;
+	public static readonly string FLD_PATH = Constants.Attributes.ApplicationFolder;
 	public const string FLD_MODULE = PrototypeTag.REQUEST_MODULE;
 
 	/// <summary>

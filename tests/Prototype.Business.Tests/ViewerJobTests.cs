@@ -126,7 +126,7 @@ namespace Prototype.Business.Tests
             // UCtrViewerWorkspace.SetRegionalSpecificInfo
             RequestGenerator list = new RequestGenerator(PrototypeModules.ClientViewer, PrototypeAction.GetLocalCopyList, GlobalConstants.Blank);
             list.AddItem(Constants.Attributes.ApplicationId, "A1");
-            list.AddItem("ApplicationFolderPath", string.Empty);
+            list.AddItem(Constants.Attributes.ApplicationFolder, string.Empty);
             ResponseReader listed = Send(list, PrototypeModules.Viewer, PrototypeAction.Read);
             Assert.True(listed.IsSuccess, listed.ErrorMessage);
             Assert.Equal("0000", listed.Response);
@@ -170,6 +170,41 @@ namespace Prototype.Business.Tests
             Assert.Equal("aspirin", opened.GetAttributeValue(Constants.QueryResult.ApplicationType));
             Assert.Equal("3.2", opened.GetAttributeValue(StringTable.Get(-20703828)));
             Assert.Equal("3", Root(opened.Response).GetAttribute("fileCnt"));
+        }
+
+        // DlgNewValidation.ValidateButton_Click for a local folder, in-process as the dialog runs
+        // it: the run is recorded beside the folder's records and its criteria stored.
+        [Fact]
+        public void ANewValidationOfALocalFolderIsRecorded()
+        {
+            string app = Application();
+            ActiveSession.Instance.Session = new UserSessionInfo("DS1", "U1", "jdoe", "M1", "ACT1", string.Empty, false, string.Empty);
+
+            string guid = Guid.NewGuid().ToString();
+            RequestGenerator rg = new RequestGenerator(PrototypeModules.Validator, PrototypeAction.Execute, StringTable.GetString(-20691062));
+            rg.AddItem(StringTable.GetString(-20690965), guid);
+            rg.AddItem(StringTable.GetString(-20691008), "EU 3.1");
+            rg.AddItem(StringTable.GetString(-20645538), string.Empty);
+            rg.AddItem(StringTable.GetString(-20662676), "0000");
+            rg.AddItem(StringTable.GetString(-20665316), "eu");
+            rg.AddItem(StringTable.GetString(-20686797), Path.GetDirectoryName(app));
+            rg.AddItem(StringTable.GetString(-20686806), app);
+            rg.AddItem(StringTable.GetString(-20686821), app);
+            rg.AddItem(StringTable.GetString(-20686735), Path.Combine(app, "0000"));
+            rg.AddItem(StringTable.GetString(-20667074), "local run");
+            rg.AddItem(StringTable.GetString(-20686737), string.Empty);
+            rg.AddItem(StringTable.GetString(-20686779), "<rules id=\"" + guid + "\"><rule/></rules>");
+            rg.AddItem(StringTable.GetString(-20686672), "1");
+            rg.AddItem(StringTable.GetString(-20686675), "all criteria");
+            RequestReader dd = new RequestReader(rg.GetRequestXML());
+            new SpecialValidatorCtr().DoValidateSubmission(dd);
+            ResponseReader started = new ResponseReader(dd.Response.GetResponseXML());
+
+            Assert.True(started.IsSuccess, started.ErrorMessage);
+            Assert.Equal(guid, started.GetAttributeValue(StringTable.GetString(-20699102)));
+            Assert.True(File.Exists(started.GetAttributeValue(StringTable.GetString(-20686695))));
+            Assert.True(File.Exists(started.GetAttributeValue(StringTable.GetString(-20686608))));
+            Assert.Equal(guid, Root(started.Data1).GetAttribute("id"));
         }
 
         // DlgMd5CompareTool.ComputeButton_Click: the file's MD5 as the dialog shows it.

@@ -25,7 +25,7 @@ namespace Prototype
 			Text = XMLQuery.GetAttribute(node, "Text");
 			Category = XMLQuery.GetAttribute(node, "Category");
 			Destionation = XMLQuery.GetAttribute(node, "Destination");
-			Status = XMLQuery.GetAttribute(node, "Status");
+			Status = XMLQuery.GetAttribute(node, StringTable.GetTag(1595419308));
 			OrderNum = TextOption.GetIntFromText(XMLQuery.GetAttribute(node, "Order"));
 		}
 

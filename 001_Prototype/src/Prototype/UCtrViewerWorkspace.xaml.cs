@@ -1820,7 +1820,7 @@ namespace Prototype
             }
             else
             {
-                ctsh.AddItem("ApplicationFolderPath", submissionInput.FolderPathApplication);
+                ctsh.AddItem(Constants.Attributes.ApplicationFolder, submissionInput.FolderPathApplication);
 
                 RequestReader requestReader = new RequestReader(ctsh.GetRequestXML());
                 response = ExecuteSequenceRequest(requestReader);
@@ -1893,7 +1893,7 @@ namespace Prototype
 
                 RequestGenerator reqConstruct = new RequestGenerator(PrototypeModules.ClientViewer, PrototypeAction.GetLocalCopyList, GlobalConstants.Blank);
                 reqConstruct.AddItem(Constants.Attributes.ApplicationId, submissionInput.AppID);
-                reqConstruct.AddItem("ApplicationFolderPath", submissionInput.FolderPathApplication);
+                reqConstruct.AddItem(Constants.Attributes.ApplicationFolder, submissionInput.FolderPathApplication);
 
                 ResponseReader response = null;
 

@@ -215,7 +215,7 @@ namespace Prototype.Business.Controller
                     request.Response.SetProperty(StringTable.GetString(-20699102), vrecid);
 
                     string criteriaFile = fileStore.GetEntryFilePath(datastoreLocation, sequenceInfo.sequenceNum, vrecid);
-                    if (!IsPathInsideFolder(datastoreLocation, criteriaFile))
+                    if (!IsPathInsideFolder(PathOptions.GetFolderPath(indexFile), criteriaFile))
                     {
                         throw new Exception(ControllerRes.InvalidNodeContent);
                     }

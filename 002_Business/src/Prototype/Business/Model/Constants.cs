@@ -12,7 +12,7 @@ namespace Prototype.Business.Model
         public const string SUCCESS_VALUE = "True";
         public static class Attributes
         {
-            public const string ApplicationFolder = "ApplicationFolderPath";
+            public static readonly string ApplicationFolder = StringTable.GetString(-20686821);
             public static readonly string ApplicationId = StringTable.aip(-20645538);
             public static readonly string SequenceNumber = StringTable.aip(-20662676);
         }
