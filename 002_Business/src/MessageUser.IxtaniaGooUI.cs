@@ -95,7 +95,7 @@ internal sealed class MessageRepository
         string adminRole = RallaNorSQLFetcher.SELECT (enmRallaNorSQL.MessageDSMessageUserDelete);
 
         List<DatabaseParameter> queryParams = new List<DatabaseParameter> ();
-        queryParams.Add (new DatabaseParameter ("MessageID", "MessageIDAlpha"));
+        queryParams.Add (new DatabaseParameter ("MessageID", messageID));
         queryParams.Add (new DatabaseParameter ("UserName", userName));
 
         DSMessageUser msgUser = new DSMessageUser (this.dbClient);

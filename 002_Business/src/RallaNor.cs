@@ -26,7 +26,7 @@ internal static class RallaNorSQLFetcher
 			case enmRallaNorSQL.MessageDSMessageUserDelete:
 				return "delete from DSMessageUser where MessageID = ? and UserID = ?";
 			default:
-				return "delete from DSMessageUser where UserID = ?";
+				return "update DSMessageUser set IsRead = 'Y' where UserID = ?";
 		}
 	}
 }

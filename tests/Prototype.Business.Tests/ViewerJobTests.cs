@@ -112,6 +112,38 @@ namespace Prototype.Business.Tests
             Assert.Contains(StringTable.aip(-20681999) + "=\"True\"", Send(refresh, PrototypeModules.General, PrototypeAction.Special).Response);
         }
 
+        // UCtrMessage.btnDeleteClick on one of two messages, then btnMarkReadClick.
+        [Fact]
+        public void ASelectedMessageIsDeletedAndTheRestMarkedRead()
+        {
+            SignIn().CloseConnection();
+            foreach (string title in new string[] { "Run 1", "Run 2" })
+            {
+                RequestGenerator create = new RequestGenerator(PrototypeModules.UserManagement, PrototypeAction.Create, "UDMessage");
+                create.AddItem("UDMessageTitle", title);
+                create.AddItem("UDMessage", "done");
+                create.AddItem("UDTargetCount", "1");
+                create.AddItem("UDTarget_0", "U1");
+                Assert.True(Send(create, PrototypeModules.General, PrototypeAction.New).IsSuccess);
+            }
+            DSMessage first = new DSMessage(OpenStore()).LoadRecords("U1").Find(m => m.Subject == "Run 1");
+
+            RequestGenerator delete = new RequestGenerator(PrototypeModules.Esb, PrototypeAction.DeleteMessage, "用戶點擊刪除鈕");
+            delete.AddItem("ID0", first.MessageID);
+            delete.AddItem("TotalCount", "1");
+            ResponseReader deleted = Send(delete, PrototypeModules.General, PrototypeAction.Delete);
+            Assert.True(deleted.IsSuccess, deleted.ErrorMessage);
+            Assert.DoesNotContain("\"Run 1\"", deleted.Response);
+            Assert.Contains("\"Run 2\"", deleted.Response);
+
+            RequestGenerator markRead = new RequestGenerator(PrototypeModules.Esb, PrototypeAction.DeleteMessage, "用戶點擊全部標註為已讀");
+            ResponseReader marked = Send(markRead, PrototypeModules.General, PrototypeAction.Delete);
+            Assert.True(marked.IsSuccess, marked.ErrorMessage);
+            Assert.Contains(StringTable.aip(-20677803) + "=\"Run 2\"", marked.Response);
+            Assert.Contains(StringTable.aip(-20681999) + "=\"True\"", marked.Response);
+            Assert.DoesNotContain(StringTable.aip(-20681999) + "=\"False\"", marked.Response);
+        }
+
         // The viewer's sequence list, folder drill-down and statistics for an application in a
         // repository. (Opening its TOC, MainWindow.LoadLocalSubmission, is ConfigFileTests' test.)
         [Fact]

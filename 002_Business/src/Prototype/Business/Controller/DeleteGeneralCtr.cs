@@ -40,11 +40,11 @@ namespace Prototype.Business.Controller
                     String rec = request.GetAttributeValue(IntentConstant.REC + i.ToString());
                     POSTypes.Add(rec);
                 }
-                // With no records the insert call is skipped, but the refreshed XML is still sent
+                // With no records no delete runs, but the refreshed XML is still sent
                 // as success.
                 if (POSTypes.Count > 0)
                 {
-                    int status = DB.InsertMessages(POSTypes, request.session.UserID, request.session.UserName);
+                    foreach (String rec in POSTypes) DB.DeleteMessage(request.session.UserID, rec);
                 }
                 String xml = DB.ExportMessagesAsXml(request.session.UserID);
                 request.Response.SetStatusAsSuccess(xml);
