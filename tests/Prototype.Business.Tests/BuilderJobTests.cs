@@ -218,7 +218,7 @@ namespace Prototype.Business.Tests
 
         // DlgSecurityPreview.privLoad_Click for a user of a data store without applications: the
         // navigation tree and the user's recent list. (An application in the tree stops LoadHome at
-        // its Client and UserApp flags, which no writer of the application list sets.)
+        // its Client flag, which no writer of the application list sets.)
         [Fact]
         public void SecurityPreviewAnswersTheUsersTree()
         {
@@ -302,15 +302,39 @@ namespace Prototype.Business.Tests
             string sequence = Sequence("app8");
             RequestGenerator request = new RequestGenerator(PrototypeModules.Builder, PrototypeAction.New, "btnPASTELINK");
             NodeKeys(request, appID);
-            request.AddItem("AppID", appID);
-            request.AddItem("SubmissionNum", "0001");
-            request.AddItem("AppFolderName", "app8");
-            request.AddItem("FolderPath", Path.Combine(repo, "app8"));
-            request.AddItem("Property", "<leaf ID=\"X1\" xlink:href=\"../0001/m1/eu/cover.pdf\" xmlns:xlink=\"http://www.w3c.org/1999/xlink\" />");
+            CopiedItems(request, appID, "<leaf ID=\"X1\" xlink:href=\"../0001/m1/eu/cover.pdf\" xmlns:xlink=\"http://www.w3c.org/1999/xlink\" />");
 
             Send(request, PrototypeModules.Publisher, PrototypeAction.New);
 
             Assert.Contains("<leaf ID=\"L1\" x_href=\"../0001/m1/eu/cover.pdf\">", File.ReadAllText(Path.Combine(sequence, "index.xml")));
+        }
+
+        // UCtrBuilderWorkspace.SubmitNodeChange on a leaf ("Paste as change"): the copied leaf's
+        // title and attributes put on the first leaf, which keeps its ID.
+        [Fact]
+        public void PasteAsChangeOnALeafTakesTheCopiedLeafsTitleAndAttributes()
+        {
+            string appID = CreateApplication("eu", "app10").GetAttributeValue("pk");
+            string sequence = Sequence("app10");
+            RequestGenerator request = new RequestGenerator(PrototypeModules.Builder, PrototypeAction.New, StringTable.aip(-20705150));
+            NodeKeys(request, appID);
+            CopiedItems(request, appID, "<leaf ID=\"X1\" x_title=\"Cover letter\" x_href=\"../0001/m1/eu/cover.pdf\" />");
+
+            Send(request, PrototypeModules.Publisher, PrototypeAction.New);
+
+            System.Xml.XmlElement leaf = (System.Xml.XmlElement)Root(File.ReadAllText(Path.Combine(sequence, "index.xml"))).SelectSingleNode("//leaf[@ID='L1']");
+            Assert.Equal("Cover letter", leaf.InnerText);
+            Assert.Equal("../0001/m1/eu/cover.pdf", leaf.GetAttribute("x_href"));
+        }
+
+        // AccessPolicy.AddSubmissionItems: the copied node's submission and the node itself.
+        private void CopiedItems(RequestGenerator request, string appID, string node)
+        {
+            request.AddItem("AppID", appID);
+            request.AddItem("SubmissionNum", "0001");
+            request.AddItem("AppFolderName", "app");
+            request.AddItem("FolderPath", Path.Combine(repo, "app"));
+            request.AddItem("Property", node);
         }
 
         // DlgAddEditNavPF.GetRequest: a product family added, then renamed under the id returned.
