@@ -595,7 +595,7 @@ namespace Prototype.Business.Controller
                     continue;
                 }
 
-                bool userApp = bool.Parse(XMLQuery.GetAttribute(pNode, XmlAttributes.UserApp));
+                bool userApp = bool.Parse(XMLQuery.GetAttribute(pNode, XmlAttributes.IsUserApp));
                 if (userApp)
                 {
                     if (association.ContainsKey(appId) == false)
