@@ -287,7 +287,8 @@ namespace Prototype.Business.Controller
             {
                 XmlFileStore fileStore = new XmlFileStore();
                 string datastoreLocation = fileStore.TouchEntryId(sequenceInfo.applicationFolder);
-                if (!IsPathInsideFolder(datastoreLocation, criteriaFile) || !IsPathInsideFolder(datastoreLocation, indexFile))
+                string entryFolder = PathOptions.GetFolderPath(fileStore.GetOrAddEntryId(datastoreLocation, sequenceInfo.sequenceNum));
+                if (!IsPathInsideFolder(entryFolder, criteriaFile) || !IsPathInsideFolder(entryFolder, indexFile))
                 {
                     throw new Exception(ControllerRes.InvalidNodeContent);
                 }
