@@ -112,9 +112,10 @@ namespace Prototype.Business.Tests
             Assert.Contains(StringTable.aip(-20681999) + "=\"True\"", Send(refresh, PrototypeModules.General, PrototypeAction.Special).Response);
         }
 
-        // UCtrMessage.btnDeleteClick on one of two messages, then btnMarkReadClick.
+        // UCtrMessage.btnDeleteClick on one of two messages, then btnMarkReadClick, then
+        // btnDeleteAllClick.
         [Fact]
-        public void ASelectedMessageIsDeletedAndTheRestMarkedRead()
+        public void ASelectedMessageIsDeletedTheRestMarkedReadThenAllDeleted()
         {
             SignIn().CloseConnection();
             foreach (string title in new string[] { "Run 1", "Run 2" })
@@ -142,6 +143,12 @@ namespace Prototype.Business.Tests
             Assert.Contains(StringTable.aip(-20677803) + "=\"Run 2\"", marked.Response);
             Assert.Contains(StringTable.aip(-20681999) + "=\"True\"", marked.Response);
             Assert.DoesNotContain(StringTable.aip(-20681999) + "=\"False\"", marked.Response);
+
+            RequestGenerator deleteAll = new RequestGenerator(PrototypeModules.Esb, PrototypeAction.DeleteMessage, "用戶點擊刪除全部");
+            ResponseReader emptied = Send(deleteAll, PrototypeModules.General, PrototypeAction.Delete);
+            Assert.True(emptied.IsSuccess, emptied.ErrorMessage);
+            Assert.DoesNotContain("<Message", emptied.Response);
+            Assert.Empty(new DSMessage(OpenStore()).LoadRecords("U1"));
         }
 
         // The viewer's sequence list, folder drill-down and statistics for an application in a

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Prototype.Business.Model.Entity;
 using Prototype.Business.Model.Lib;
 using Prototype.Business.Model.Transport;
+using Prototype.Data.SysUser;
 
 namespace Prototype.Business.Controller
 {
@@ -17,7 +18,7 @@ namespace Prototype.Business.Controller
             if (TextOption.TextEquals(eventName, IntentConstant.INTENT_DEL_WORD_DOMAIN))
             {
                 MessageRepository DB = new MessageRepository(request.DatastoreDB);
-                int status = DB.DeleteMessage(request.session.UserID, request.session.UserName);
+                foreach (DSMessage msg in new DSMessage(request.DatastoreDB).LoadRecords(request.session.UserID)) DB.DeleteMessage(request.session.UserID, msg.MessageID);
                 String xml = DB.ExportMessagesAsXml(request.session.UserID);
                 request.Response.SetStatusAsSuccess(xml);
             }
