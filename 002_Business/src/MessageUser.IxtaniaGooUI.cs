@@ -27,7 +27,8 @@ internal sealed class MessageRepository
         int persistentID = idGenerator.GetMaxCounter (enmDSIdCounterField.DS_MESSAGE_COUNTER) + 1;
 
         List<DatabaseParameter> queryParams = new List<DatabaseParameter> ();
-        queryParams.Add (new DatabaseParameter ("MessageID", "MessageIDAlpha"));
+        queryParams.Add (new DatabaseParameter ("MessageID", persistentID.ToString()));
+        queryParams.Add (new DatabaseParameter ("MessageCounter", persistentID.ToString()));
         queryParams.Add (new DatabaseParameter ("ActivityTime", currTime, DatabaseParamType.TimeStamp));
         queryParams.Add (new DatabaseParameter ("Subject", subject));
         queryParams.Add (new DatabaseParameter ("MessageBody", messageText));

@@ -18,7 +18,7 @@ internal static class RallaNorSQLFetcher
 		switch (statement)
 		{
 			case enmRallaNorSQL.MessageDSMessage:
-				return "insert into DSMessage (MessageID, ActivityTime, Subject, MessageBody, UserName) values (?, ?, ?, ?, ?)";
+				return "insert into DSMessage (MessageID, MessageCounter, ActivityTime, Subject, MessageBody, UserName) values (?, ?, ?, ?, ?, ?)";
 			case enmRallaNorSQL.MessageDSMessageSendToUsers:
 				return "insert into DSMessage (MessageBody, UserName) values (?, ?)";
 			case enmRallaNorSQL.MessageDSMessageQueueCounter:
