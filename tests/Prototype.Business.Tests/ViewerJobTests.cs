@@ -257,6 +257,18 @@ namespace Prototype.Business.Tests
                 new ChecksumOptions().GetMD5OfFile(file).ToLowerInvariant());
         }
 
+        // ConfigServiceWindow.TestConnect, read as the window reads it.
+        [Fact]
+        public void TheConnectionTestAnswersOk()
+        {
+            Install().CloseConnection();
+
+            RequestGenerator request = new RequestGenerator(PrototypeModules.System, PrototypeAction.TestConnect, string.Empty);
+            ResponseReader response = Send(request, PrototypeModules.Configuration, PrototypeAction.Read);
+            Assert.True(response.IsSuccess, response.ErrorMessage);
+            Assert.True(TextOption.TextEquals(response.Response, "ok"));
+        }
+
         // DlgXmlValidatorTool.Button_Validate_Click: a file with no default namespace is checked
         // against its DTD, one with a default namespace against its schema.
         [Fact]

@@ -2,6 +2,7 @@ using Prototype.Business.Model.Lib;
 using Prototype.Business.Model.Transport;
 using Prototype.Data;
 using Prototype.Data.SysAdmin;
+using Prototype.Data.SysUser;
 using Prototype.Business.Config;
 using Prototype.Business.Model;
 using Prototype.Business.Model.Config;
@@ -39,6 +40,15 @@ namespace Prototype.Business.Controller
             else if (TextOption.TextEquals(eventid, Keys.KW_READ_DSTORE.EVENT))
             {
                 readDatastore(request);
+            }
+            else if (TextOption.TextEquals(eventid, "Get user Default Config"))
+            {
+                loadUserPreference(request);
+            }
+            else if (TextOption.IsEmpty(eventid))
+            {
+                // ConfigServiceWindow.TestConnect sends no event and expects this reply.
+                request.Response.SetStatusAsSuccess(Keys.REQ_STATUS.SUCCESS);
             }
             else
                 throw new Exception(QMsgConstants.GetMsg(QMsgConstants.MSG_00106));
@@ -144,6 +154,22 @@ namespace Prototype.Business.Controller
             }
             request.Response.SetStatusAsSuccess(xmlDoc.OuterXml, sysSettingsDoc.OuterXml);
             return;
+        }
+
+        /// <summary>
+        /// The session user's settings as ManageUserPreference reads them: one property XML, each
+        /// setting under its name, in the attribute the window reads.
+        /// </summary>
+        internal static void loadUserPreference(RequestReader request)
+        {
+            XMLPropertyWriter writer = new XMLPropertyWriter();
+            List<DSUserSettings> settings = new DSUserSettings(request.DatastoreDB).LoadAllSettingsByUser(request.session.UserID);
+            foreach (DSUserSettings setting in settings)
+            {
+                writer.AddProperty(setting.PropName, setting.PropValue);
+            }
+            request.Response.SetProperty(StringTable.GetString(-20651219), writer.GetXMLString());
+            request.Response.SetStatusAsSuccess(string.Empty);
         }
 
         /// <summary>
