@@ -133,9 +133,9 @@ INSERT INTO MSysQueries (Name, SQL) VALUES ('st_sp_data_submission_del', 'DELETE
 
 -- Validation runs of a sequence (DSSeqVerifications).
 CREATE TABLE Sys_SEQVERIF (EntryID TEXT(64) PRIMARY KEY, AppID TEXT(64), SeqNUM TEXT(16), Counter INTEGER, StartTS DATETIME, EndTS DATETIME,
-    TimeTaken TEXT(64), StatusText TEXT(255), IsCompleted TEXT(1), IsCancelled TEXT(1), Notes MEMO, ProfileVersion TEXT(64), ModuleInfo MEMO,
+    TimeTaken TEXT(64), StatusText TEXT(255), IsCompleted YESNO, IsCancelled YESNO, Notes MEMO, ProfileVersion TEXT(64), ModuleInfo MEMO,
     CriteriaInfo MEMO, CountTotalCriteria INTEGER, CountFinishedCriteria INTEGER, CountSkippedCriteria INTEGER, CountPassedCriteria INTEGER,
-    CountFailedCriteria INTEGER, IsDeleted TEXT(1), CreatedTS DATETIME, CreatedBy TEXT(255), ModifiedTS DATETIME, ModifiedBy TEXT(255));
+    CountFailedCriteria INTEGER, IsDeleted YESNO, CreatedTS DATETIME, CreatedBy TEXT(255), ModifiedTS DATETIME, ModifiedBy TEXT(255));
 INSERT INTO MSysQueries (Name, SQL) VALUES ('SPU_Sys_SEQVERIF_SelectByAppGroupSeqSet', 'SELECT * FROM Sys_SEQVERIF WHERE AppID = @AppID AND SeqNUM = @SeqNUM ORDER BY Counter DESC');
 INSERT INTO MSysQueries (Name, SQL) VALUES ('SPU_Sys_SEQVERIF_SelectEntry', 'SELECT * FROM Sys_SEQVERIF WHERE EntryID = @EntryID');
 INSERT INTO MSysQueries (Name, SQL) VALUES ('SPU_Sys_SEQVERIF_Create', 'INSERT INTO Sys_SEQVERIF (EntryID, AppID, SeqNUM, Counter, StartTS, EndTS, TimeTaken, StatusText, IsCompleted, Notes, ProfileVersion, ModuleInfo, CriteriaInfo, CountTotalCriteria, CountFinishedCriteria, CountSkippedCriteria, CountPassedCriteria, CountFailedCriteria, CreatedTS, CreatedBy, ModifiedTS, ModifiedBy, IsDeleted) VALUES (@EntryID, @AppID, @SeqNUM, @Counter, @StartTS, @EndTS, @TimeTaken, @StatusText, @IsCompleted, @Notes, @ProfileVersion, @ModuleInfo, @CriteriaInfo, @CountTotalCriteria, @CountFinishedCriteria, @CountSkippedCriteria, @CountPassedCriteria, @CountFailedCriteria, @CreatedTS, @CreatedBy, @ModifiedTS, @ModifiedBy, @IsDeleted)');
@@ -143,7 +143,7 @@ INSERT INTO MSysQueries (Name, SQL) VALUES ('SPU_Sys_SEQVERIF_UpdateProgress', '
 INSERT INTO MSysQueries (Name, SQL) VALUES ('SPU_Sys_SEQVERIF_UpdateComplete', 'UPDATE Sys_SEQVERIF SET IsCompleted = @IsCompleted, StatusText = @StatusText, CountFinishedCriteria = @CountFinishedCriteria, EndTS = @EndTS, TimeTaken = @TimeTaken, ModifiedTS = @ModifiedTS, ModifiedBy = @ModifiedBy, CountSkippedCriteria = @CountSkippedCriteria, CountPassedCriteria = @CountPassedCriteria, CountFailedCriteria = @CountFailedCriteria WHERE EntryID = @EntryID');
 INSERT INTO MSysQueries (Name, SQL) VALUES ('SPU_Sys_SEQVERIF_UpdateTerminated', 'UPDATE Sys_SEQVERIF SET IsCompleted = @IsCompleted, StatusText = @StatusText, EndTS = @EndTS, TimeTaken = @TimeTaken, ModifiedTS = @ModifiedTS, ModifiedBy = @ModifiedBy, CountFinishedCriteria = @CountFinishedCriteria, CountSkippedCriteria = @CountSkippedCriteria, CountPassedCriteria = @CountPassedCriteria, CountFailedCriteria = @CountFailedCriteria WHERE EntryID = @EntryID');
 INSERT INTO MSysQueries (Name, SQL) VALUES ('SPU_Sys_SEQVERIF_DeleteRecord', 'DELETE FROM Sys_SEQVERIF WHERE EntryID = @EntryID');
-INSERT INTO MSysQueries (Name, SQL) VALUES ('SPU_Sys_SEQVERIF_UpdateStopRecord', 'UPDATE Sys_SEQVERIF SET IsDeleted = @IsDeleted, ModifiedTS = @ModifiedTS WHERE EntryID = @EntryID');
+INSERT INTO MSysQueries (Name, SQL) VALUES ('SPU_Sys_SEQVERIF_UpdateStopRecord', 'UPDATE Sys_SEQVERIF SET IsDeleted = @IsDeleted, IsCancelled = @IsDeleted, ModifiedTS = @ModifiedTS WHERE EntryID = @EntryID');
 INSERT INTO MSysQueries (Name, SQL) VALUES ('SPU_Sys_SEQVERIF_SelectMaxCounter', 'SELECT MAX(Counter) FROM Sys_SEQVERIF WHERE AppID = @AppID AND SeqNUM = @SeqNUM');
 INSERT INTO MSysQueries (Name, SQL) VALUES ('SPU_Sys_SEQVERIF_SelectActiveCheck', 'SELECT COUNT(*) FROM Sys_SEQVERIF WHERE AppID = @AppID AND SeqNUM = @SeqNUM AND IsCompleted = @IsCompleted AND IsDeleted = @IsDeleted');
 

@@ -358,6 +358,21 @@ namespace Prototype.Business.Tests
             Assert.True(deleted.IsSuccess, deleted.ErrorMessage);
             Assert.True(deleted.ContainsGeneralWarning);
             Assert.Contains(guid, deleted.Response);
+
+            // UCtrValidatorWorkspace.StopVerification, then the delete again: a stopped run goes
+            RequestGenerator stop = new RequestGenerator(PrototypeModules.Validator, PrototypeAction.Special, StringTable.Get(-20699014));
+            stop.AddItem(StringTable.Get(-20645538), "A1");
+            stop.AddItem(StringTable.Get(-20662676), "0000");
+            stop.AddItem(StringTable.Get(-20686806), app);
+            stop.AddItem(StringTable.Get(-20677649), false.ToString());
+            stop.AddItem(StringTable.Get(-20703392), guid);
+            ResponseReader stopped = Send(stop, PrototypeModules.Validator, PrototypeAction.Special);
+            Assert.True(stopped.IsSuccess, stopped.ErrorMessage);
+            Assert.False(stopped.ContainsGeneralWarning);
+            deleted = Send(delete, PrototypeModules.Validator, PrototypeAction.Special);
+            Assert.True(deleted.IsSuccess, deleted.ErrorMessage);
+            Assert.False(deleted.ContainsGeneralWarning);
+            Assert.DoesNotContain(guid, deleted.Response);
         }
     }
 }
