@@ -78,11 +78,11 @@ namespace Prototype
             // The result is the response text on success and null on failure, so callers must
             // check for null before using it.
             string response = string.Empty;
-            RequestGenerator generator = new RequestGenerator(PrototypeModules.Repository, PrototypeAction.REST_ADMIN_REPO_DATA_GET, "admrepo");
+            RequestGenerator generator = new RequestGenerator(PrototypeModules.Publisher, PrototypeAction.REST_ADMIN_REPO_DATA_GET, "GetFileFolder.do");
             generator.AddItem("RepoId", item.GetItemId());
             generator.AddItem("RepoName", item.Path);
-            // The staging item's Path is sent both as RepoName and as RepoLocation.
-            generator.AddItem("RepoLocation", item.Path);
+            // The staging item's Path is sent both as RepoName and as ID, the folder listed.
+            generator.AddItem("ID", item.Path);
 
             ServiceRequestHandler requestHandler = new ServiceRequestHandler();
             ResponseReader rspReader = requestHandler.SendRequest(generator, true);
@@ -108,13 +108,13 @@ namespace Prototype
         public static string RequestStagingItem(StagingItem item, TreeNode node, bool isAll)
         {
             string response = string.Empty;
-            RequestGenerator generator = new RequestGenerator(PrototypeModules.Repository, PrototypeAction.REST_ADMIN_REPO_DATA_GET, "admrepo");
+            RequestGenerator generator = new RequestGenerator(PrototypeModules.Publisher, PrototypeAction.REST_ADMIN_REPO_DATA_GET, "GetFileFolder.do");
             generator.AddItem("RepoId", item.GetItemId());
-            // The node key is sent both as RepoName and as RepoLocation, and isAll goes out as the
-            // text "True" or "False".
+            // The node key is sent both as RepoName and as ID, the folder listed, and isAll goes
+            // out as the text "True" or "False".
             generator.AddItem("RepoName", node.Key);
             generator.AddItem("IsAllStagingArea", isAll.ToString());
-            generator.AddItem("RepoLocation", node.Key);
+            generator.AddItem("ID", node.Key);
 
             ServiceRequestHandler requestHandler = new ServiceRequestHandler();
             ResponseReader rspReader = requestHandler.SendRequest(generator, true);
