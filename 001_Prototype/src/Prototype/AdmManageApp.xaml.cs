@@ -609,7 +609,7 @@ namespace Prototype
             else
             {
                 request = new RequestGenerator(PrototypeModules.ADM, PrototypeAction.SELECT, "GETSECFORADMIN");
-                request.AddItem("GroupSid", selected.Text);
+                request.AddItem("AppID", selected.Text);
                 handler = new ServiceRequestHandler();
                 reader = handler.SendRequest(request, true);
                 bool success = reader.IsSuccess;
