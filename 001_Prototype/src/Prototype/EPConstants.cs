@@ -11,12 +11,12 @@ namespace Prototype
         public const string SEQ_ALL_SEQUENCE = "LOAD_FULL_NAV";
         public const string SEQ_BY_SEQUENCE = "SEQ_BY_SEQUENCE";
         public const string SEQ_SAVE_SEQUENCE = "DeleteAllSequences";
-        public const string SAV_VERSION_LIST = "SAV_VERSION_LIST";
+        public const string SAV_VERSION_LIST = "LOAD_OPEN_MNG";
 
         // Items and reply attributes
         public const string SEQ_SEQUENCE = "AppID";
         public const string SAR_GENERIC_RESPONSE = "SAR_GENERIC_RESPONSE";
-        public const string SPF_VERSION = "SPF_VERSION";
+        public const string SPF_VERSION = "Region";
         public const string WHR_INFO = "Repository";
         public const string SAR_ACTION_OBJECT = "Security";
         public const string SPF_TYPE = "BatchRules";

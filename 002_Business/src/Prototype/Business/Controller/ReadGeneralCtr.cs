@@ -1239,7 +1239,7 @@ namespace Prototype.Business.Controller
             string regionalVersions = eQuery.GetRegionalVersionsInPublisher(region);
             string stfVersions = eQuery.GetSTFVersionsInPublisher(region);
 
-            req.Response.ReplaceProperty(XmlAttributes.Region, region);
+            req.Response.ReplaceProperty(XmlAttributes.Region.ToLower(), region);
             req.Response.SetProperty(XmlAttributes.ICHVersions, ichVersions);
             req.Response.SetProperty(XmlAttributes.REGIONALVersions, regionalVersions);
             req.Response.SetProperty(XmlAttributes.STFVersions, stfVersions);
