@@ -64,12 +64,15 @@ namespace Prototype.Business.Tests
 
         }
 
-        [Fact(Skip = "SQL Access rejects, kept as given: DSUser.GetAllDataXML reads DSUserGroupMembers (FROM proto_prod.prototype_tbl_sys_user_map); the sessions' DSUserActivity.LoadBasicFields (#type#(...))")]
+        [Fact(Skip = "SQL Access rejects, kept as given: DSUser.GetAllDataXML (users list, GETSECFORADMIN) reads DSUserGroupMembers (FROM proto_prod.prototype_tbl_sys_user_map); the sessions' DSUserActivity.LoadBasicFields (#type#(...))")]
         public void UsersAndSessionsAreListed()
         {
             SignIn();
             ResponseReader users = Send(Request(PrototypeModules._CommonDataServices, PrototypeAction._Create, "gusr"));
             Assert.Equal("admin", XMLQuery.GetAttribute(Root(users.GetAttributeValue("gusg_DataCR1")).ChildNodes[0], "UserName"));
+            // AdmManageApp's security tab: one application's users and groups, those it holds marked.
+            ResponseReader security = Send(Request(PrototypeModules.ADM, PrototypeAction.SELECT, "GETSECFORADMIN", "AppID", "A1"));
+            Assert.True(security.IsSuccess, security.ErrorMessage);
             ResponseReader sessions = Send(Request(PrototypeModules._CommonDataServices, PrototypeAction._Create, "gussm"));
             Assert.True(sessions.IsSuccess, sessions.ErrorMessage);
         }
@@ -174,6 +177,12 @@ namespace Prototype.Business.Tests
             Assert.Equal(1, Send(Request(PrototypeModules.BOT_HUB, PrototypeAction.DELETE, "DELETEBHAPP", "ID", "A1")).RecordsAffected);
             ResponseReader product = Send(Request(PrototypeModules.Administrant, PrototypeAction.DelExistingProduct, "Delete Exs Package ", "ID", "P404"));
             Assert.Equal(ResponseEventIndex.RES_RECORD_NOT_FOUND, product.ErrorCode);
+
+            // AdmProdManagement's other deletes: an indication, a product family (its "Product").
+            new DSIndication(ds).InsertRecord("I1", "Pain", "admin");
+            new DSProductFamily(ds).InsertRecord("F1", "Analgesics", "admin");
+            Assert.Equal(1, Send(Request(PrototypeModules.Administrant, PrototypeAction.DelExistingProduct, "Delete Exs Indication ", "ID", "I1")).RecordsAffected);
+            Assert.Equal(1, Send(Request(PrototypeModules.Administrant, PrototypeAction.DelExistingProduct, "Delete Existing Product ", "ID", "F1")).RecordsAffected);
         }
 
         [Fact]
@@ -192,11 +201,34 @@ namespace Prototype.Business.Tests
             Assert.True(loaded.IsSuccess, loaded.ErrorMessage);
             Assert.Contains("SEQUENCE=\"0000\"", loaded.Response);
 
+            // Its entry edit: the new-sequence data of the application, the region sent under the
+            // version's key and answered with the application's own.
+            ResponseReader version = Send(Request(PrototypeModules.Repository, PrototypeAction.GET, "LOAD_OPEN_MNG", "AppID", "A1", "Region", "EU"));
+            Assert.True(version.IsSuccess, version.ErrorMessage);
+            Assert.Equal("eu", version.GetAttributeValue("Region"));
+            Assert.Contains("SEQUENCE=\"0000\"", version.Response);
+
             // Its save: a new entry, answered with the reloaded list.
             ResponseReader saved = Send(Request(PrototypeModules.Repository, PrototypeAction.Save, "DeleteAllSequences", "appNo", "A1",
                 "SAR_GENERIC_RESPONSE", "<Root><Data Att_Sequence_Number=\"0000\" Att_Status=\"PRN_SEQ_NEW\"/></Root>"), PrototypeModules.General, PrototypeAction.Update);
             Assert.True(saved.IsSuccess, saved.ErrorMessage);
             Assert.Contains("0000", saved.Response);
+        }
+
+        [Fact]
+        public void AStagingAreaShowsItsFolder()
+        {
+            SignIn();
+            string path = System.IO.Directory.CreateDirectory(System.IO.Path.Combine(Store, "drop", "0000")).Parent.FullName;
+            System.IO.File.WriteAllText(System.IO.Path.Combine(path, "cover.pdf"), "%PDF-1.4");
+
+            // ChooseStaging: the folder of the staging area picked.
+            ResponseReader folder = Send(Request(PrototypeModules.Publisher, PrototypeAction.REST_ADMIN_REPO_DATA_GET, "GetFileFolder.do",
+                "RepoId", "S1", "RepoName", path, "ID", path), PrototypeModules.Publisher, PrototypeAction.Read);
+            Assert.True(folder.IsSuccess, folder.ErrorMessage);
+            XmlElement root = Root(folder.Response);
+            Assert.Equal("0000", XMLQuery.GetAttribute(root.SelectSingleNode("NodeCVFolder"), "AttribName"));
+            Assert.Equal("cover.pdf", XMLQuery.GetAttribute(root.SelectSingleNode("NodeCVFile"), "AttribName"));
         }
 
         [Fact]
