@@ -93,6 +93,12 @@ namespace Prototype.Business.Tests
             Assert.Equal(1, role.RecordsAffected);
             Assert.False(bool.Parse(role.GetAttributeValue("role_admin")));
 
+            // Their edits: the role renamed, the group's description.
+            Assert.Equal(1, Send(Request(PrototypeModules.ADMINISTRATOR, PrototypeAction.POST, "Role", "role_uid", role.GetAttributeValue("role_uid"), "action", "edit",
+                "role_name", "Auditor", "role_admin", "False", "role_code", groupID, "mod_pub", "<NULL>", "mod_tool", "<NULL>", "mod_val", "<NULL>", "mod_view", "<NULL>")).RecordsAffected);
+            Assert.Equal(1, Send(Request(PrototypeModules.Admin, PrototypeAction.SetSupplyChainPartnersGroup, "ACT1",
+                "Operation", groupID, "Key", "Update", "GroupName", "EU", "Text", "EEA", "SupplyChainGroupId", "|S1|")).RecordsAffected);
+
             ResponseReader userGroup = Send(Request(PrototypeModules.SECURITY, PrototypeAction.ADD, "ModifyGroup",
                 "grpId", "", "flag", "0", "grpName", "Team", "grpDesc", "QA team", "resourceCount", "0"));
             Assert.Equal(1, userGroup.RecordsAffected);
@@ -151,6 +157,10 @@ namespace Prototype.Business.Tests
             ResponseReader stage = Send(Request(PrototypeModules.ADMINISTRATOR, PrototypeAction.POST, "Staging",
                 "staging_uid", "", "action", "add", "staging_name", "Drop", "path", "/data/drop", "type", "local", "active", "True"));
             Assert.Equal(1, stage.RecordsAffected);
+            Assert.Equal(1, Send(Request(PrototypeModules.ADMINISTRATOR, PrototypeAction.POST, "Repository",
+                "RepoID", repo.GetAttributeValue("RepoID"), "AddEdit", "Edit", "RepoName", "Main", "Path", "/data/main", "IsActive", "True")).RecordsAffected);
+            Assert.Equal(1, Send(Request(PrototypeModules.ADMINISTRATOR, PrototypeAction.POST, "Staging", "staging_uid", stage.GetAttributeValue("staging_uid"),
+                "action", "edit", "staging_name", "Drop", "path", "/data/drop", "type", "local", "active", "True")).RecordsAffected);
 
             // AdmRepoManagement's list: repositories in Response, staging areas in Data1.
             ResponseReader list = Send(Request(PrototypeModules.Admin, PrototypeAction.REST_ADMIN_REPO_DATA_GET, "admrepos"));
