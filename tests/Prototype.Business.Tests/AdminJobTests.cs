@@ -6,6 +6,7 @@ using Prototype.Business.Model.Data;
 using Prototype.Business.Model.Events;
 using Prototype.Business.Model.Lib;
 using Prototype.Business.Model.Transport;
+using Prototype.Business.Model.Validate;
 using Prototype.Data.SysAdmin;
 using Prototype.Data.SysUser;
 using Xunit;
@@ -232,13 +233,13 @@ namespace Prototype.Business.Tests
             string path = System.IO.Directory.CreateDirectory(System.IO.Path.Combine(Store, "drop", "0000")).Parent.FullName;
             System.IO.File.WriteAllText(System.IO.Path.Combine(path, "cover.pdf"), "%PDF-1.4");
 
-            // ChooseStaging: the folder of the staging area picked.
+            // ChooseStaging: the folder of the staging area picked, as the folder XML CVManager writes.
             ResponseReader folder = Send(Request(PrototypeModules.Publisher, PrototypeAction.REST_ADMIN_REPO_DATA_GET, "GetFileFolder.do",
                 "RepoId", "S1", "RepoName", path, "ID", path), PrototypeModules.Publisher, PrototypeAction.Read);
             Assert.True(folder.IsSuccess, folder.ErrorMessage);
             XmlElement root = Root(folder.Response);
-            Assert.Equal("0000", XMLQuery.GetAttribute(root.SelectSingleNode("NodeCVFolder"), "AttribName"));
-            Assert.Equal("cover.pdf", XMLQuery.GetAttribute(root.SelectSingleNode("NodeCVFile"), "AttribName"));
+            Assert.Equal("0000", XMLQuery.GetAttribute(root.SelectSingleNode(_ECTDRequest.NodeCVFolder), _ECTDRequest.AttribName));
+            Assert.Equal("cover.pdf", XMLQuery.GetAttribute(root.SelectSingleNode(_ECTDRequest.NodeCVFile), _ECTDRequest.AttribName));
         }
 
         [Fact]
