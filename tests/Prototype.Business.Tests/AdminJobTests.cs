@@ -294,6 +294,15 @@ namespace Prototype.Business.Tests
             XmlDocument settings = new XmlDocument();
             settings.LoadXml(read.Data1);
             Assert.Equal("false", TextOption.GetDictionaryText(XMLQuery.GetDictionary(settings.DocumentElement, "Number", "Value"), "Credentials"));
+
+            // With no data store shown it saves a new one, in an empty folder.
+            string folder = System.IO.Directory.CreateDirectory(System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
+            items = new string[] { "Number", "Second", "CorporateName", folder, StringTable.Get(1595422885), "Other store", "AliasUpperCase", "No" };
+            validated = Send(Request(PrototypeModules.MODULE_SYS_ADMIN, PrototypeAction.ACTION_INFO_COMPANIES_RECORD, "SaveNewCredentialData", items));
+            Assert.True(validated.IsSuccess, validated.ErrorMessage);
+            Assert.True(Send(Request(PrototypeModules.MODULE_SYS_ADMIN, PrototypeAction.ACTION_INFO_COMPANIES_RECORD, "SaveNew", items)).IsSuccess);
+            read = Send(Request(PrototypeModules.MODULE_SYS_ADMIN, PrototypeAction.ACTION_INFO_COMPANIES, "Base"));
+            Assert.Equal(2, Root(read.Response).ChildNodes.Count);
         }
     }
 }
