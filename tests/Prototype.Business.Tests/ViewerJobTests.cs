@@ -112,9 +112,10 @@ namespace Prototype.Business.Tests
             Assert.Contains(StringTable.aip(-20681999) + "=\"True\"", Send(refresh, PrototypeModules.General, PrototypeAction.Special).Response);
         }
 
-        // UCtrMessage.btnDeleteClick on one of two messages, then btnMarkReadClick.
+        // UCtrMessage.btnDeleteClick on one of two messages, then btnMarkReadClick, then
+        // btnDeleteAllClick.
         [Fact]
-        public void ASelectedMessageIsDeletedAndTheRestMarkedRead()
+        public void ASelectedMessageIsDeletedTheRestMarkedReadThenAllDeleted()
         {
             SignIn().CloseConnection();
             foreach (string title in new string[] { "Run 1", "Run 2" })
@@ -142,6 +143,12 @@ namespace Prototype.Business.Tests
             Assert.Contains(StringTable.aip(-20677803) + "=\"Run 2\"", marked.Response);
             Assert.Contains(StringTable.aip(-20681999) + "=\"True\"", marked.Response);
             Assert.DoesNotContain(StringTable.aip(-20681999) + "=\"False\"", marked.Response);
+
+            RequestGenerator deleteAll = new RequestGenerator(PrototypeModules.Esb, PrototypeAction.DeleteMessage, "用戶點擊刪除全部");
+            ResponseReader emptied = Send(deleteAll, PrototypeModules.General, PrototypeAction.Delete);
+            Assert.True(emptied.IsSuccess, emptied.ErrorMessage);
+            Assert.DoesNotContain("<Message", emptied.Response);
+            Assert.Empty(new DSMessage(OpenStore()).LoadRecords("U1"));
         }
 
         // The viewer's sequence list, folder drill-down and statistics for an application in a
@@ -248,6 +255,18 @@ namespace Prototype.Business.Tests
 
             Assert.Equal(Convert.ToHexString(System.Security.Cryptography.MD5.HashData(File.ReadAllBytes(file))).ToLowerInvariant(),
                 new ChecksumOptions().GetMD5OfFile(file).ToLowerInvariant());
+        }
+
+        // ConfigServiceWindow.TestConnect, read as the window reads it.
+        [Fact]
+        public void TheConnectionTestAnswersOk()
+        {
+            Install().CloseConnection();
+
+            RequestGenerator request = new RequestGenerator(PrototypeModules.System, PrototypeAction.TestConnect, string.Empty);
+            ResponseReader response = Send(request, PrototypeModules.Configuration, PrototypeAction.Read);
+            Assert.True(response.IsSuccess, response.ErrorMessage);
+            Assert.True(TextOption.TextEquals(response.Response, "ok"));
         }
 
         // DlgXmlValidatorTool.Button_Validate_Click: a file with no default namespace is checked
