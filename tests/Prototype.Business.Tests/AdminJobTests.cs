@@ -6,6 +6,7 @@ using Prototype.Business.Model.Data;
 using Prototype.Business.Model.Events;
 using Prototype.Business.Model.Lib;
 using Prototype.Business.Model.Transport;
+using Prototype.Business.Model.Validate;
 using Prototype.Data.SysAdmin;
 using Prototype.Data.SysUser;
 using Xunit;
@@ -64,12 +65,15 @@ namespace Prototype.Business.Tests
 
         }
 
-        [Fact(Skip = "SQL Access rejects, kept as given: DSUser.GetAllDataXML reads DSUserGroupMembers (FROM proto_prod.prototype_tbl_sys_user_map); the sessions' DSUserActivity.LoadBasicFields (#type#(...))")]
+        [Fact(Skip = "SQL Access rejects, kept as given: DSUser.GetAllDataXML (users list, GETSECFORADMIN) reads DSUserGroupMembers (FROM proto_prod.prototype_tbl_sys_user_map); the sessions' DSUserActivity.LoadBasicFields (#type#(...))")]
         public void UsersAndSessionsAreListed()
         {
             SignIn();
             ResponseReader users = Send(Request(PrototypeModules._CommonDataServices, PrototypeAction._Create, "gusr"));
             Assert.Equal("admin", XMLQuery.GetAttribute(Root(users.GetAttributeValue("gusg_DataCR1")).ChildNodes[0], "UserName"));
+            // AdmManageApp's security tab: one application's users and groups, those it holds marked.
+            ResponseReader security = Send(Request(PrototypeModules.ADM, PrototypeAction.SELECT, "GETSECFORADMIN", "AppID", "A1"));
+            Assert.True(security.IsSuccess, security.ErrorMessage);
             ResponseReader sessions = Send(Request(PrototypeModules._CommonDataServices, PrototypeAction._Create, "gussm"));
             Assert.True(sessions.IsSuccess, sessions.ErrorMessage);
         }
@@ -89,6 +93,12 @@ namespace Prototype.Business.Tests
                 "role_name", "Reviewer", "role_admin", "False", "role_code", groupID, "mod_pub", "<NULL>", "mod_tool", "<NULL>", "mod_val", "<NULL>", "mod_view", "<NULL>"));
             Assert.Equal(1, role.RecordsAffected);
             Assert.False(bool.Parse(role.GetAttributeValue("role_admin")));
+
+            // Their edits: the role renamed, the group's description.
+            Assert.Equal(1, Send(Request(PrototypeModules.ADMINISTRATOR, PrototypeAction.POST, "Role", "role_uid", role.GetAttributeValue("role_uid"), "action", "edit",
+                "role_name", "Auditor", "role_admin", "False", "role_code", groupID, "mod_pub", "<NULL>", "mod_tool", "<NULL>", "mod_val", "<NULL>", "mod_view", "<NULL>")).RecordsAffected);
+            Assert.Equal(1, Send(Request(PrototypeModules.Admin, PrototypeAction.SetSupplyChainPartnersGroup, "ACT1",
+                "Operation", groupID, "Key", "Update", "GroupName", "EU", "Text", "EEA", "SupplyChainGroupId", "|S1|")).RecordsAffected);
 
             ResponseReader userGroup = Send(Request(PrototypeModules.SECURITY, PrototypeAction.ADD, "ModifyGroup",
                 "grpId", "", "flag", "0", "grpName", "Team", "grpDesc", "QA team", "resourceCount", "0"));
@@ -148,6 +158,10 @@ namespace Prototype.Business.Tests
             ResponseReader stage = Send(Request(PrototypeModules.ADMINISTRATOR, PrototypeAction.POST, "Staging",
                 "staging_uid", "", "action", "add", "staging_name", "Drop", "path", "/data/drop", "type", "local", "active", "True"));
             Assert.Equal(1, stage.RecordsAffected);
+            Assert.Equal(1, Send(Request(PrototypeModules.ADMINISTRATOR, PrototypeAction.POST, "Repository",
+                "RepoID", repo.GetAttributeValue("RepoID"), "AddEdit", "Edit", "RepoName", "Main", "Path", "/data/main", "IsActive", "True")).RecordsAffected);
+            Assert.Equal(1, Send(Request(PrototypeModules.ADMINISTRATOR, PrototypeAction.POST, "Staging", "staging_uid", stage.GetAttributeValue("staging_uid"),
+                "action", "edit", "staging_name", "Drop", "path", "/data/drop", "type", "local", "active", "True")).RecordsAffected);
 
             // AdmRepoManagement's list: repositories in Response, staging areas in Data1.
             ResponseReader list = Send(Request(PrototypeModules.Admin, PrototypeAction.REST_ADMIN_REPO_DATA_GET, "admrepos"));
@@ -174,6 +188,12 @@ namespace Prototype.Business.Tests
             Assert.Equal(1, Send(Request(PrototypeModules.BOT_HUB, PrototypeAction.DELETE, "DELETEBHAPP", "ID", "A1")).RecordsAffected);
             ResponseReader product = Send(Request(PrototypeModules.Administrant, PrototypeAction.DelExistingProduct, "Delete Exs Package ", "ID", "P404"));
             Assert.Equal(ResponseEventIndex.RES_RECORD_NOT_FOUND, product.ErrorCode);
+
+            // AdmProdManagement's other deletes: an indication, a product family (its "Product").
+            new DSIndication(ds).InsertRecord("I1", "Pain", "admin");
+            new DSProductFamily(ds).InsertRecord("F1", "Analgesics", "admin");
+            Assert.Equal(1, Send(Request(PrototypeModules.Administrant, PrototypeAction.DelExistingProduct, "Delete Exs Indication ", "ID", "I1")).RecordsAffected);
+            Assert.Equal(1, Send(Request(PrototypeModules.Administrant, PrototypeAction.DelExistingProduct, "Delete Existing Product ", "ID", "F1")).RecordsAffected);
         }
 
         [Fact]
@@ -192,11 +212,34 @@ namespace Prototype.Business.Tests
             Assert.True(loaded.IsSuccess, loaded.ErrorMessage);
             Assert.Contains("SEQUENCE=\"0000\"", loaded.Response);
 
+            // Its entry edit: the new-sequence data of the application, the region sent under the
+            // version's key and answered with the application's own.
+            ResponseReader version = Send(Request(PrototypeModules.Repository, PrototypeAction.GET, "LOAD_OPEN_MNG", "AppID", "A1", "Region", "EU"));
+            Assert.True(version.IsSuccess, version.ErrorMessage);
+            Assert.Equal("eu", version.GetAttributeValue("Region"));
+            Assert.Contains("SEQUENCE=\"0000\"", version.Response);
+
             // Its save: a new entry, answered with the reloaded list.
             ResponseReader saved = Send(Request(PrototypeModules.Repository, PrototypeAction.Save, "DeleteAllSequences", "appNo", "A1",
                 "SAR_GENERIC_RESPONSE", "<Root><Data Att_Sequence_Number=\"0000\" Att_Status=\"PRN_SEQ_NEW\"/></Root>"), PrototypeModules.General, PrototypeAction.Update);
             Assert.True(saved.IsSuccess, saved.ErrorMessage);
             Assert.Contains("0000", saved.Response);
+        }
+
+        [Fact]
+        public void AStagingAreaShowsItsFolder()
+        {
+            SignIn();
+            string path = System.IO.Directory.CreateDirectory(System.IO.Path.Combine(Store, "drop", "0000")).Parent.FullName;
+            System.IO.File.WriteAllText(System.IO.Path.Combine(path, "cover.pdf"), "%PDF-1.4");
+
+            // ChooseStaging: the folder of the staging area picked, as the folder XML CVManager writes.
+            ResponseReader folder = Send(Request(PrototypeModules.Publisher, PrototypeAction.REST_ADMIN_REPO_DATA_GET, "GetFileFolder.do",
+                "RepoId", "S1", "RepoName", path, "ID", path), PrototypeModules.Publisher, PrototypeAction.Read);
+            Assert.True(folder.IsSuccess, folder.ErrorMessage);
+            XmlElement root = Root(folder.Response);
+            Assert.Equal("0000", XMLQuery.GetAttribute(root.SelectSingleNode(_ECTDRequest.NodeCVFolder), _ECTDRequest.AttribName));
+            Assert.Equal("cover.pdf", XMLQuery.GetAttribute(root.SelectSingleNode(_ECTDRequest.NodeCVFile), _ECTDRequest.AttribName));
         }
 
         [Fact]
@@ -251,6 +294,15 @@ namespace Prototype.Business.Tests
             XmlDocument settings = new XmlDocument();
             settings.LoadXml(read.Data1);
             Assert.Equal("false", TextOption.GetDictionaryText(XMLQuery.GetDictionary(settings.DocumentElement, "Number", "Value"), "Credentials"));
+
+            // With no data store shown it saves a new one, in an empty folder.
+            string folder = System.IO.Directory.CreateDirectory(System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
+            items = new string[] { "Number", "Second", "CorporateName", folder, StringTable.Get(1595422885), "Other store", "AliasUpperCase", "No" };
+            validated = Send(Request(PrototypeModules.MODULE_SYS_ADMIN, PrototypeAction.ACTION_INFO_COMPANIES_RECORD, "SaveNewCredentialData", items));
+            Assert.True(validated.IsSuccess, validated.ErrorMessage);
+            Assert.True(Send(Request(PrototypeModules.MODULE_SYS_ADMIN, PrototypeAction.ACTION_INFO_COMPANIES_RECORD, "SaveNew", items)).IsSuccess);
+            read = Send(Request(PrototypeModules.MODULE_SYS_ADMIN, PrototypeAction.ACTION_INFO_COMPANIES, "Base"));
+            Assert.Equal(2, Root(read.Response).ChildNodes.Count);
         }
     }
 }
