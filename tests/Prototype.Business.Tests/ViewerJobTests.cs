@@ -176,7 +176,11 @@ namespace Prototype.Business.Tests
             drill.AddItem("local_path", Path.Combine(app, "0000"));
             ResponseReader drilled = Send(drill, PrototypeModules.Viewer, PrototypeAction.Special);
             Assert.True(drilled.IsSuccess, drilled.ErrorMessage);
-            Assert.Contains("m2", drilled.Response);
+            // read as TreeNode reads it: a folder as "File" with a "Blank" child, a file as "Folder"
+            XmlElement folders = Root(drilled.Response);
+            Assert.Equal("Blank", folders.SelectSingleNode("File[@Name='m2']").FirstChild.Name);
+            Assert.Equal(Path.Combine(app, "0000", "m2"), ((XmlElement)folders.SelectSingleNode("File[@Name='m2']")).GetAttribute("Key"));
+            Assert.NotEmpty(((XmlElement)folders.SelectSingleNode("Folder[@Name='index.xml']")).GetAttribute("Size"));
 
             // SEQStatistics.button1_Click, read as LoadStatistics reads it
             RequestGenerator stats = new RequestGenerator(PrototypeModules.SUBMISSION, PrototypeAction.LOAD_DETAILS, EventName.LOAD_STATISTICAL_DATA);
