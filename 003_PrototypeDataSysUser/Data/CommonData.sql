@@ -3,8 +3,8 @@
 
 CREATE TABLE MSysQueries (Name TEXT(64) PRIMARY KEY, SQL TEXT NOT NULL);
 
-CREATE TABLE tblSystemRole (RoleID TEXT(64) PRIMARY KEY, RoleName TEXT(255), BAGroupID TEXT(64), IsAdmin TEXT(1), ModuleVal TEXT(1),
-    ModulePub TEXT(1), ModuleView TEXT(1), ModuleTools TEXT(1), CreatedTS DATETIME, CreatedBy TEXT(255), ModifiedTS DATETIME, ModifiedBy TEXT(255));
+CREATE TABLE tblSystemRole (RoleID TEXT(64) PRIMARY KEY, RoleName TEXT(255), BAGroupID TEXT(64), IsAdmin TEXT(1), ModuleVal TEXT(16),
+    ModulePub TEXT(16), ModuleView TEXT(16), ModuleTools TEXT(16), CreatedTS DATETIME, CreatedBy TEXT(255), ModifiedTS DATETIME, ModifiedBy TEXT(255));
 
 CREATE TABLE SysUser (UserID TEXT(64) PRIMARY KEY, UserName TEXT(255) COLLATE NOCASE UNIQUE, Password TEXT(255), FirstName TEXT(255), LastName TEXT(255),
     Email TEXT(255), Phone TEXT(64), Department TEXT(255), Title TEXT(255), Comments MEMO, IsActive TEXT(1), IsLocked TEXT(1) DEFAULT 'N',
