@@ -351,26 +351,19 @@ namespace Prototype.Business.Tests
             Assert.Contains(guid, loaded.Response);
             Assert.Equal(guid, Root(loaded.Data1).GetAttribute("id"));
 
-            // UCtrValidatorWorkspace.DeleteRecord: a run not yet finished stays, with a warning
-            RequestGenerator delete = new RequestGenerator(PrototypeModules.Validator, PrototypeAction.Special, StringTable.Get(-20699049));
-            delete.AddItem(StringTable.Get(-20645538), "A1");
-            delete.AddItem(StringTable.Get(-20662676), "0000");
-            delete.AddItem(StringTable.Get(-20686806), app);
-            delete.AddItem(StringTable.Get(-20677649), false.ToString());
-            delete.AddItem(StringTable.Get(-20703392), guid);
+            // UCtrValidatorWorkspace.DeleteRecord (each record request carries the same items): a run not
+            // yet finished stays, with a warning
+            Func<int, RequestGenerator> onRecord = eventKey => Request(PrototypeModules.Validator, PrototypeAction.Special, StringTable.Get(eventKey),
+                StringTable.Get(-20645538), "A1", StringTable.Get(-20662676), "0000", StringTable.Get(-20686806), app,
+                StringTable.Get(-20677649), false.ToString(), StringTable.Get(-20703392), guid);
+            RequestGenerator delete = onRecord(-20699049);
             ResponseReader deleted = Send(delete, PrototypeModules.Validator, PrototypeAction.Special);
             Assert.True(deleted.IsSuccess, deleted.ErrorMessage);
             Assert.True(deleted.ContainsGeneralWarning);
             Assert.Contains(guid, deleted.Response);
 
             // UCtrValidatorWorkspace.StopVerification, then the delete again: a stopped run goes
-            RequestGenerator stop = new RequestGenerator(PrototypeModules.Validator, PrototypeAction.Special, StringTable.Get(-20699014));
-            stop.AddItem(StringTable.Get(-20645538), "A1");
-            stop.AddItem(StringTable.Get(-20662676), "0000");
-            stop.AddItem(StringTable.Get(-20686806), app);
-            stop.AddItem(StringTable.Get(-20677649), false.ToString());
-            stop.AddItem(StringTable.Get(-20703392), guid);
-            ResponseReader stopped = Send(stop, PrototypeModules.Validator, PrototypeAction.Special);
+            ResponseReader stopped = Send(onRecord(-20699014), PrototypeModules.Validator, PrototypeAction.Special);
             Assert.True(stopped.IsSuccess, stopped.ErrorMessage);
             Assert.False(stopped.ContainsGeneralWarning);
             deleted = Send(delete, PrototypeModules.Validator, PrototypeAction.Special);
