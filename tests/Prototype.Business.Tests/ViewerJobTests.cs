@@ -261,14 +261,16 @@ namespace Prototype.Business.Tests
                 new ChecksumOptions().GetMD5OfFile(file).ToLowerInvariant());
         }
 
-        // ConfigServiceWindow.TestConnect, read as the window reads it.
+        // ConfigServiceWindow.TestConnect, before any sign-in, through RequestProcessor, read as the
+        // window reads it.
         [Fact]
         public void TheConnectionTestAnswersOk()
         {
             Install().CloseConnection();
+            ActiveSession.Instance.Session = new UserSessionInfo("", "", "", "", "", "", false, "");
 
-            RequestGenerator request = new RequestGenerator(PrototypeModules.System, PrototypeAction.TestConnect, string.Empty);
-            ResponseReader response = Send(request, PrototypeModules.Configuration, PrototypeAction.Read);
+            RequestGenerator request = new RequestGenerator(PrototypeModules.System, PrototypeAction.TestConnect, "Verification.do");
+            ResponseReader response = new ResponseReader(new RequestProcessor().ProcessRequest(new RequestReader(request.GetRequestXML())));
             Assert.True(response.IsSuccess, response.ErrorMessage);
             Assert.True(TextOption.TextEquals(response.Response, "ok"));
         }

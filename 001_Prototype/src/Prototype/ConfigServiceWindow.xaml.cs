@@ -181,7 +181,7 @@ namespace Prototype
 
             try
             {
-                RequestGenerator request = new RequestGenerator(PrototypeModules.System, PrototypeAction.TestConnect, string.Empty);
+                RequestGenerator request = new RequestGenerator(PrototypeModules.System, PrototypeAction.TestConnect, "Verification.do");
                 // This replaces the handler passed to the constructor.
                 communicator = new ServiceRequestHandler();
                 ResponseReader response = communicator.SendRequest(request, false);

@@ -45,9 +45,9 @@ namespace Prototype.Business.Controller
             {
                 loadUserPreference(request);
             }
-            else if (TextOption.IsEmpty(eventid))
+            else if (TextOption.TextEquals(eventid, "Verification.do"))
             {
-                // ConfigServiceWindow.TestConnect sends no event and expects this reply.
+                // ConfigServiceWindow.TestConnect, before any sign-in, expects this reply.
                 request.Response.SetStatusAsSuccess(Keys.REQ_STATUS.SUCCESS);
             }
             else
