@@ -26,7 +26,7 @@ namespace Prototype.Business.Controller
             // Builder Process
             Builder.ManageSeqTocProcess msToc = null;
 
-            if (TextOption.TextEquals(eventName, StringTable.aip(-20701984)))
+            if (TextOption.TextEquals(eventName, "btnADD"))
             {
                 msToc = new Builder.ManageSeqTocProcess(request);
                 msToc.IncludeSectionOrLeafFromTemplate(request);
