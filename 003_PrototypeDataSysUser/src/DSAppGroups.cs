@@ -177,7 +177,7 @@ namespace Prototype.Data.SysUser
             return result;
         }
         /// <summary>
-        /// Unlike SysUserActivity, the select here has no CONVERT columns, so timestamp strings are
+        /// Unlike SysUserActivity, the select here has no Format columns, so timestamp strings are
         /// handed to the database object to parse. Missing text values become empty strings.
         /// </summary>
         private void ParseDataRow(DataRow dr)

@@ -317,7 +317,7 @@ namespace Prototype.Data.SysUser
             for (int i = 0; i < dbColumName.Count; i++)
             {
                 string columName = dbColumName[i];
-                string pattern = "#type#(tblUserActivity.#col#, 21) as #col#";
+                string pattern = "Format(tbSysUserActivity.{0}, 'dd-mm-yyyy hh:nn:ss') as {1}";
                 string replacePattern = string.Format(pattern, columName, columName);
                 sqlCommand += (", " + replacePattern);
             }

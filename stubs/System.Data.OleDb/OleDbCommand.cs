@@ -1,7 +1,8 @@
 // Stand-in for System.Data.OleDb.OleDbCommand on the Access engine. It runs the given SQL on the
 // SQLite file as Access runs it: parameters (? and @name) are bound by position, [bracketed] names
 // are kept, SELECT TOP n becomes LIMIT n, and a command text that is only a name runs the saved
-// query of that name, which the database file keeps in its MSysQueries table. Other SQL is passed
+// query of that name, which the database file keeps in its MSysQueries table. A table's column whose
+// name another output column shares is named table.column, as Access names it. Other SQL is passed
 // on as given, so what Access rejects fails here too.
 using System;
 using System.Collections.Generic;
@@ -57,10 +58,22 @@ namespace System.Data.OleDb
                     using (SqliteDataReader reader = cmd.ExecuteReader())
                     {
                         Type[] types = new Type[reader.FieldCount];
+                        DataTable schema = reader.GetSchemaTable();
                         for (int i = 0; i < reader.FieldCount; i++)
                         {
                             types[i] = ColumnType(reader, i);
                             string name = reader.GetName(i);
+                            // As Access names a table's column whose name another output column
+                            // also has: by its table.
+                            string source = schema.Rows[i]["BaseTableName"] as string;
+                            for (int j = 0; j < reader.FieldCount && !string.IsNullOrEmpty(source); j++)
+                            {
+                                if (j != i && string.Equals(reader.GetName(j), name, StringComparison.OrdinalIgnoreCase))
+                                {
+                                    name = source + "." + name;
+                                    break;
+                                }
+                            }
                             string unique = name;
                             for (int n = 1; table.Columns.Contains(unique); n++)
                             {

@@ -2,6 +2,7 @@
 // "Data Source" names the database file, which is opened as a SQLite file.
 using System;
 using System.Data;
+using System.Globalization;
 using System.IO;
 using Microsoft.Data.Sqlite;
 
@@ -62,6 +63,10 @@ namespace System.Data.OleDb
             builder.Pooling = false;
             SqliteConnection conn = new SqliteConnection(builder.ToString());
             conn.Open();
+            // Access's Format(date, pattern), for the day, month, year, hour (h), minute (n) and
+            // second tokens; a stored date is text, as ToStoredValue writes it.
+            conn.CreateFunction("Format", (string value, string pattern) => value == null ? null
+                : DateTime.Parse(value, CultureInfo.InvariantCulture).ToString(pattern.Replace('m', 'M').Replace('n', 'm').Replace('h', 'H'), CultureInfo.InvariantCulture));
             inner = conn;
         }
 

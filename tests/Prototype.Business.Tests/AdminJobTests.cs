@@ -18,13 +18,10 @@ namespace Prototype.Business.Tests
     // ServiceRequestHandler's desktop path runs them: RequestProcessor over a RequestReader.
     public class AdminJobTests
     {
-        // The state SpecialConfigCtr.UserSignIn leaves: a data store registered in db.mdb, the
-        // user in it, an open activity for the session.
+        // A data store registered in db.mdb, and its user "admin" signed in.
         private static IDatabase SignIn()
         {
-            IDatabase ds = Install();
-            new DSUser(ds).InsertRecord("U1", "admin", "pw", "Ada", "Min", "a@x.org", "1", "IT", "Ms", "", true, "R1", true, true, true, "admin");
-            return ds;
+            return Install();
         }
 
         [Fact]
@@ -83,7 +80,7 @@ namespace Prototype.Business.Tests
         {
             SignIn();
             // DlgAddEditBAGroups names its request after the session.
-            ResponseReader group = Send(Request(PrototypeModules.Admin, PrototypeAction.SetSupplyChainPartnersGroup, "ACT1",
+            ResponseReader group = Send(Request(PrototypeModules.Admin, PrototypeAction.SetSupplyChainPartnersGroup, ActiveSession.Instance.Session.SessionID,
                 "Operation", "", "Key", "Add", "GroupName", "EU", "Text", "Europe", "SupplyChainGroupId", "|S1|"));
             Assert.True(group.IsSuccess, group.ErrorMessage);
             string groupID = group.GetAttributeValue("Operation");
@@ -97,7 +94,7 @@ namespace Prototype.Business.Tests
             // Their edits: the role renamed, the group's description.
             Assert.Equal(1, Send(Request(PrototypeModules.ADMINISTRATOR, PrototypeAction.POST, "Role", "role_uid", role.GetAttributeValue("role_uid"), "action", "edit",
                 "role_name", "Auditor", "role_admin", "False", "role_code", groupID, "mod_pub", "<NULL>", "mod_tool", "<NULL>", "mod_val", "<NULL>", "mod_view", "<NULL>")).RecordsAffected);
-            Assert.Equal(1, Send(Request(PrototypeModules.Admin, PrototypeAction.SetSupplyChainPartnersGroup, "ACT1",
+            Assert.Equal(1, Send(Request(PrototypeModules.Admin, PrototypeAction.SetSupplyChainPartnersGroup, ActiveSession.Instance.Session.SessionID,
                 "Operation", groupID, "Key", "Update", "GroupName", "EU", "Text", "EEA", "SupplyChainGroupId", "|S1|")).RecordsAffected);
 
             ResponseReader userGroup = Send(Request(PrototypeModules.SECURITY, PrototypeAction.ADD, "ModifyGroup",

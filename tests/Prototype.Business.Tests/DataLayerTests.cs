@@ -14,8 +14,8 @@ namespace Prototype.Business.Tests
             IDatabase db = TestInstallation.Install();
             DSUser users = new DSUser(db);
 
-            int rows = users.InsertRecord("U1", "jdoe", "secret", "Jane", "Doe", "j@x.org", "1", "QA", "Dr", "", true, "R1", true, false, true, "admin");
-            DSUser byId = users.Load("U1");
+            int rows = users.InsertRecord("U2", "jdoe", "secret", "Jane", "Doe", "j@x.org", "1", "QA", "Dr", "", true, "R1", true, false, true, "admin");
+            DSUser byId = users.Load("U2");
             DSUser byName = users.LoadFromUserName("JDOE");
 
             Assert.Equal(1, rows);
@@ -24,8 +24,8 @@ namespace Prototype.Business.Tests
             Assert.True(byId.IsActive && byId.IsModulePub && byId.IsModuleView && !byId.IsModuleVal);
             Assert.Equal(0, byId.PwdFailCounter);
             Assert.NotNull(byId.CreatedTS);
-            Assert.Equal("U1", byName.UserID);
-            Assert.Null(users.Load("U2"));
+            Assert.Equal("U2", byName.UserID);
+            Assert.Null(users.Load("U3"));
             db.CloseConnection();
         }
 

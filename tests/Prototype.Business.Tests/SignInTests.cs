@@ -1,6 +1,8 @@
+using System;
 using System.Collections.Generic;
-using Prototype.Business.Config;
-using Prototype.Business.Controller;
+using System.IO;
+using Prototype.Business.Model;
+using Prototype.Business.Model.Common;
 using Prototype.Business.Model.Config;
 using Prototype.Business.Model.Data;
 using Prototype.Business.Model.Lib;
@@ -9,6 +11,7 @@ using Prototype.Business.Module.Mgmt.Common;
 using Prototype.Data.SysAdmin;
 using Prototype.Data.SysUser;
 using Xunit;
+using static Prototype.Business.Tests.TestInstallation;
 
 // The tests set the program's process-wide state (ConfigUtil's folders, the ActiveSession), so
 // they run one at a time.
@@ -18,29 +21,6 @@ namespace Prototype.Business.Tests
 {
     public class SignInTests
     {
-        // The client's password encryption: the AES and key words the server decrypts with.
-        private static string Encrypt(string plain)
-        {
-            DataOptions options = new DataOptions();
-            options.SetRythamWords("AU&*!f42#&;WD2:)_f3dz?SC~^#D7");
-            return options.GetAESEncryptedText(plain);
-        }
-
-        // The form in which the server compares a stored password.
-        private static string Checksum(string plain)
-        {
-            return new ChecksumOptions().GetMD5OfStringTextUTF("wdxa:Df-d>Fd:" + Encrypt(plain));
-        }
-
-        // A temp installation with one data store and in it the user "jdoe", password "pass1".
-        private static IDatabase Install()
-        {
-            IDatabase db = TestInstallation.Install();
-            new DSRole(db).InsertRecord("R1", "Reviewer", "", true, "Y", "Y", "Y", "Y", "SysAdmins");
-            new DSUser(db).InsertRecord("U1", "jdoe", Checksum("pass1"), "Jane", "Doe", "", "", "", "", "", true, "R1", true, true, true, "SysAdmins");
-            return db;
-        }
-
         // Set by SQL: DSSettings.InsertRecord's statement (OUTPUT INSERTED) is one Access rejects.
         private static void Setting(IDatabase db, string name, string value)
         {
@@ -51,56 +31,51 @@ namespace Prototype.Business.Tests
             db.Execute("INSERT INTO Sys_PROP (PropID, PropName, PropValue) VALUES (@id, @name, @value)", values);
         }
 
-        // As LoginWindow.ConfirmLogin builds the request, before any session exists.
-        private static ResponseReader SignIn(string userName, string password)
-        {
-            ActiveSession.Instance.Session = new UserSessionInfo("", "", "", "", "", "", false, "");
-            RequestGenerator request = new RequestGenerator(PrototypeModules.AUTHENTICATE, PrototypeAction.DO, "SessionDetails");
-            request.AddItem(ResponseReader.USERNAME, userName);
-            request.AddItem(ResponseReader.USERPASSWD, Encrypt(password));
-            request.AddItem(ResponseReader.APPID, "1.0");
-            request.AddItem(ResponseReader.USERLEVEL, "JUST_REMOVE_THIS");
-            return Send(request);
-        }
+        // The common account's initial password, as the README names it.
+        private const string SysAdminsPassword = "admin";
 
-        // As ServiceRequestHandler runs a request in the desktop edition.
-        private static ResponseReader Send(RequestGenerator request)
-        {
-            return new ResponseReader(new RequestProcessor().ProcessRequest(new RequestReader(request.GetRequestXML())));
-        }
-
-        private const string DSActivitySql = "Fails at DSUserActivity's SELECT: LoadBasicFields' columns #type#(tblUserActivity.<col>, 21), a style-21 type conversion (SQL Server's CONVERT) Access rejects, kept as given";
-
-        // The common account: no record class or first-run code writes one, so the test does.
-        private static void SysAdmins(string password)
-        {
-            IDatabase common = TestInstallation.Open(ConfigUtil.GetDBCommonDatabase());
-            List<DatabaseParameter> values = new List<DatabaseParameter>();
-            values.Add(new DatabaseParameter("@id", "S1"));
-            values.Add(new DatabaseParameter("@name", RequestVars.U_LOGIN_COMMON));
-            values.Add(new DatabaseParameter("@pwd", Checksum(password)));
-            common.Execute("INSERT INTO SysUser (UserID, UserName, Password) VALUES (@id, @name, @pwd)", values);
-            common.CloseConnection();
-        }
-
-        [Fact(Skip = DSActivitySql)]
-        public void DatastoreUserSignsIn()
-        {
-            IDatabase db = Install();
-            ResponseReader response = SignIn("jdoe", "pass1");
-
-            Assert.True(response.IsSuccess, response.ErrorMessage);
-            Assert.Equal("DS1", response.GetAttributeValue(ResponseReader.SESSIONID));
-            Assert.Equal("U1", response.GetAttributeValue(ResponseReader.EMPID));
-            Assert.Equal("jdoe", response.GetAttributeValue(ResponseReader.USERNAME));
-            Assert.False(string.IsNullOrEmpty(response.GetAttributeValue(ResponseReader.ACTIVITYACCEPTANCE)));
-            db.CloseConnection();
-        }
-
+        // ConfigureWindow's LoginWindow signs SysAdmins in; SysAdminWindow.OpenWindow's request and
+        // its new data store (SaveNewCredentialData, then SaveNew) run under that session. With two
+        // data stores, a user names the store at sign-in and reaches MainWindow's statistics.
         [Fact]
-        public void WrongPasswordsAreCountedUntilLockedAndALaterRequestNeedsASession()
+        public void SysAdminsAddsADatastoreAndAStoreUserSignsIn()
         {
-            IDatabase db = Install();
+            Install().CloseConnection();
+            ResponseReader admin = SignIn(RequestVars.U_LOGIN_COMMON, SysAdminsPassword);
+            Assert.True(admin.IsSuccess, admin.ErrorMessage);
+            Assert.True(ActiveSession.Instance.Session.OverrideSession);
+
+            ResponseReader opened = Send(Request(PrototypeModules.MODULE_SYS_ADMIN, PrototypeAction.ACTION_INFO_COMPANIES, "Base"));
+            Assert.True(opened.IsSuccess, opened.ErrorMessage);
+            string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
+            string[] items = { "Number", "Second", "CorporateName", folder, StringTable.Get(1595422885), "Other store", "AliasUpperCase", "No" };
+            ResponseReader validated = Send(Request(PrototypeModules.MODULE_SYS_ADMIN, PrototypeAction.ACTION_INFO_COMPANIES_RECORD, "SaveNewCredentialData", items));
+            Assert.True(validated.IsSuccess, validated.ErrorMessage);
+            Assert.True(Send(Request(PrototypeModules.MODULE_SYS_ADMIN, PrototypeAction.ACTION_INFO_COMPANIES_RECORD, "SaveNew", items)).IsSuccess);
+            Assert.True(File.Exists(ConfigUtil.GetDatastoreData(folder)));
+
+            Assert.Equal("ERR_SIGN_IN_DS_NOT_PROVIDED", SignIn("admin", Password).ErrorCode);
+            ResponseReader user = SignIn("admin]Store", Password);
+            Assert.True(user.IsSuccess, user.ErrorMessage);
+            Assert.Equal("DS1", ActiveSession.Instance.Session.DatastoreID);
+            Assert.False(ActiveSession.Instance.Session.OverrideSession);
+            ResponseReader counted = Statistics();
+            Assert.True(counted.IsSuccess, counted.ErrorMessage);
+        }
+
+        // MainWindow's statistics (SEQStatistics), of the data store's folder.
+        private static ResponseReader Statistics()
+        {
+            RequestGenerator stats = new RequestGenerator(PrototypeModules.SUBMISSION, PrototypeAction.LOAD_DETAILS, EventName.LOAD_STATISTICAL_DATA);
+            stats.AddItem(XmlAttributes.AppID, Store);
+            return Send(stats);
+        }
+
+        // A wrong password is counted until the account locks; the common account counts nothing.
+        [Fact]
+        public void WrongPasswordsAreCountedUntilLocked()
+        {
+            IDatabase db = Install("jdoe");
             Setting(db, DatastoreSessionSettings.PROP_ALLOW_LOCKING, "Y");
             Setting(db, DatastoreSessionSettings.PROP_PASSWORD_FAIL_ATTEMPTS, "2");
 
@@ -115,80 +90,92 @@ namespace Prototype.Business.Tests
             Assert.Equal("ERR_SIGN_IN_LOCKED", SignIn("jdoe", "nope").ErrorCode);
             Assert.True(new DSUser(db).Load("U1").IsLocked);
             // Once locked, the right password is refused too.
-            Assert.Equal("ERR_SIGN_IN_LOCKED", SignIn("jdoe", "pass1").ErrorCode);
+            Assert.Equal("ERR_SIGN_IN_LOCKED", SignIn("jdoe", Password).ErrorCode);
 
-            // The common account counts nothing: a wrong password is refused as such.
-            SysAdmins("admin1");
-            Assert.Equal("ERR_SIGN_IN_ACCESS_DENIED", SignIn("SysAdmins", "nope").ErrorCode);
-
-            // ChangePWDWindow's request, sent with no signed-in session: refused by the session check.
-            RequestGenerator change = new RequestGenerator(PrototypeModules.SECURITY_AUTHENTICATION, PrototypeAction.SAVE, "CHANGE_PASSWORD");
-            change.AddItem("PSOLD", Encrypt("pass1"));
-            change.AddItem("PSNEW", Encrypt("pass2"));
-            ResponseReader refused = Send(change);
-            Assert.Equal("200", refused.ErrorCode);
-            Assert.True(refused.IsSessionException);
+            Assert.Equal("ERR_SIGN_IN_ACCESS_DENIED", SignIn(RequestVars.U_LOGIN_COMMON, "nope").ErrorCode);
             db.CloseConnection();
         }
 
-        // The session LoginWindow.AssignSessionInfo keeps after jdoe's sign-in, its activity open.
-        private static void SignedIn(IDatabase db)
+        // ChangePWDWindow.ChangePassword's request.
+        private static ResponseReader ChangePassword(string oldPassword, string newPassword)
         {
-            new DSUserActivity(db).InsertRecord("ACT1", "U1", null, "1.0", true, "jdoe");
-            ActiveSession.Instance.Session = new UserSessionInfo("DS1", "U1", "jdoe", "1.0", "ACT1", "", false, "");
+            RequestGenerator request = new RequestGenerator(PrototypeModules.SECURITY_AUTHENTICATION, PrototypeAction.SAVE, "CHANGE_PASSWORD");
+            request.AddItem("PSOLD", Encrypt(oldPassword));
+            request.AddItem("PSNEW", Encrypt(newPassword));
+            return Send(request);
         }
 
-        [Fact(Skip = DSActivitySql)]
-        public void ReSignInAfterASessionException()
-        {
-            IDatabase db = Install();
-            SignedIn(db);
-            // As ReLoginWindow.ReLogin builds it.
-            RequestGenerator request = new RequestGenerator(PrototypeModules.WINDOW, PrototypeAction.WORK, StringTable.zd(1595436633));
-            request.AddItem(RequestVars.U_USER_AUTH_PASSWORD, Encrypt("pass1"));
-            request.AddItem(RequestVars.U_USER_AUTH_MACHINE_ID, "1.0");
-            request.AddItem("ORIGINAL_ACTION", "RELOGIN");
-            ResponseReader response = Send(request);
-
-            Assert.True(response.IsSuccess, response.ErrorMessage);
-            Assert.Equal("ACT1", response.GetAttributeValue(ResponseVars.P_ACTIVITY_ID));
-            db.CloseConnection();
-        }
-
+        // A request with no session, one whose session is signed out, and one whose session has
+        // been idle past the timeout (8 hours unless set) are refused with the code ServiceRequestHandler acts on.
         [Fact]
-        public void SignOutClosesTheSessionsActivity()
+        public void RequestsWithoutALiveSessionAreRefused()
         {
-            IDatabase db = Install();
-            SignedIn(db);
-            // No window sends the sign-out: built as SpecialConfigCtr.UserSignOut reads it.
+            IDatabase db = Install("jdoe");
+            UserSessionInfo session = ActiveSession.Instance.Session;
+            Assert.True(Statistics().IsSuccess);
+
+            ActiveSession.Instance.Session = new UserSessionInfo("DS1", "", "", "", "", "", false, "");
+            ResponseReader none = Statistics();
+            Assert.Equal("200", none.ErrorCode);
+            Assert.True(none.IsSessionException);
+
+            ActiveSession.Instance.Session = session;
+            List<DatabaseParameter> values = new List<DatabaseParameter>();
+            values.Add(new DatabaseParameter("@ts", DateTime.UtcNow.AddHours(-9), DatabaseParamType.DateTime));
+            values.Add(new DatabaseParameter("@id", session.SessionID));
+            db.Execute("UPDATE tbSysUserActivity SET lastActivityTS = @ts WHERE activityID = @id", values);
+            ResponseReader idle = Statistics();
+            Assert.True(idle.IsSessionException);
+            Assert.Equal("User session is expired. Please try to re-login", idle.ErrorMessage);
+
+            // ReLoginWindow.ReLogin's request, after the session exception: the same activity
+            // goes on, and the next request passes.
+            RequestGenerator relogin = new RequestGenerator(PrototypeModules.WINDOW, PrototypeAction.WORK, StringTable.zd(1595436633));
+            relogin.AddItem(RequestVars.U_USER_AUTH_PASSWORD, Encrypt(Password));
+            relogin.AddItem(RequestVars.U_USER_AUTH_MACHINE_ID, "1.0");
+            relogin.AddItem("ORIGINAL_ACTION", "RELOGIN");
+            ResponseReader again = Send(relogin);
+            Assert.True(again.IsSuccess, again.ErrorMessage);
+            ActiveSession.Instance.Session.SessionID = again.GetAttributeValue(ResponseVars.P_ACTIVITY_ID);
+            Assert.True(Statistics().IsSuccess);
+            db.CloseConnection();
+        }
+
+        // Sign-out closes the session's activity: a later request is refused. No window sends it:
+        // built as SpecialConfigCtr.UserSignOut reads it.
+        [Fact]
+        public void SignOutEndsTheSession()
+        {
+            Install("jdoe").CloseConnection();
             RequestGenerator request = new RequestGenerator(PrototypeModules.Configuration, PrototypeAction.Special, EventString.U_SIGN_OUT);
             request.AddItem(RequestVars.U_USER_AUTH_USERNAME, "jdoe");
-            request.AddItem(RequestVars.U_SESSION_ID, "ACT1");
+            request.AddItem(RequestVars.U_SESSION_ID, ActiveSession.Instance.Session.SessionID);
             ResponseReader response = Send(request);
 
             Assert.True(response.IsSuccess, response.ErrorMessage);
-            List<DatabaseParameter> values = new List<DatabaseParameter>();
-            values.Add(new DatabaseParameter("@id", "ACT1"));
-            Assert.Equal("N", db.GetTableDataRecord("SELECT isActive FROM tbSysUserActivity WHERE activityID = @id", values)["isActive"].ToString());
-            db.CloseConnection();
+            Assert.Equal("200", Statistics().ErrorCode);
         }
 
-        [Fact(Skip = DSActivitySql)]
-        public void ChangePassword()
+        // ChangePWDWindow, then a sign-in with the new password; the old one is refused. The same
+        // for the common account, whose password is the README's until changed.
+        [Fact]
+        public void ChangedPasswordsSignIn()
         {
-            IDatabase db = Install();
-            SignedIn(db);
-            // As ChangePWDWindow.ChangePassword builds it.
-            RequestGenerator request = new RequestGenerator(PrototypeModules.SECURITY_AUTHENTICATION, PrototypeAction.SAVE, "CHANGE_PASSWORD");
-            request.AddItem("PSOLD", Encrypt("pass1"));
-            request.AddItem("PSNEW", Encrypt("pass2"));
-            ResponseReader response = Send(request);
+            IDatabase db = Install("jdoe");
+            ResponseReader response = ChangePassword(Password, "pass2");
 
             Assert.True(response.IsSuccess, response.ErrorMessage);
             DSUser user = new DSUser(db).Load("U1");
             Assert.Equal(Checksum("pass2"), user.Password);
             // A new user's password is marked expired (a change is forced); a changed one is not.
             Assert.False(user.IsExpired);
+            Assert.Equal("ERR_SIGN_IN_ACCESS_DENIED", SignIn("jdoe", Password).ErrorCode);
+            Assert.True(SignIn("jdoe", "pass2").IsSuccess);
+
+            Assert.True(SignIn(RequestVars.U_LOGIN_COMMON, SysAdminsPassword).IsSuccess);
+            Assert.True(ChangePassword(SysAdminsPassword, "admin2").IsSuccess);
+            Assert.Equal("ERR_SIGN_IN_ACCESS_DENIED", SignIn(RequestVars.U_LOGIN_COMMON, SysAdminsPassword).ErrorCode);
+            Assert.True(SignIn(RequestVars.U_LOGIN_COMMON, "admin2").IsSuccess);
             db.CloseConnection();
         }
     }

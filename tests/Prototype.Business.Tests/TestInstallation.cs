@@ -5,15 +5,18 @@ using Prototype.Business.Config;
 using Prototype.Business.Controller;
 using Prototype.Business.Model.Config;
 using Prototype.Business.Model.Data;
+using Prototype.Business.Model.Lib;
 using Prototype.Business.Model.Transport;
+using Prototype.Business.Module.Mgmt.Common;
 using Prototype.Data;
 using Prototype.Data.SysAdmin;
+using Prototype.Data.SysUser;
 using Xunit;
 
 namespace Prototype.Business.Tests
 {
     // The setup the tests share: a temp installation holding the databases the build makes, and
-    // requests run as ServiceRequestHandler's desktop path runs them.
+    // requests run as ServiceRequestHandler's desktop path runs them, under a signed-in session.
     internal static class TestInstallation
     {
         // The data store folder of the last installation.
@@ -26,10 +29,12 @@ namespace Prototype.Business.Tests
             return db;
         }
 
+        // The password of each data store user Install makes.
+        public const string Password = "pass1";
+
         // The installation as the client's start sets it up, a data store made as ProcessConfigCtr
-        // makes one and registered in db.mdb as DS1, and the session SpecialConfigCtr.UserSignIn
-        // leaves for its user U1: an open activity, its id as the session id. Returns the data
-        // store's database, open.
+        // makes one and registered in db.mdb as DS1, in it the role R1 and its user U1, and that
+        // user signed in as LoginWindow signs in. Returns the data store's database, open.
         public static IDatabase Install(string userName = "admin")
         {
             string root = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
@@ -43,8 +48,12 @@ namespace Prototype.Business.Tests
             IDatabase common = Open(ConfigUtil.GetDBCommonDatabase());
             new SysDatastore(common).InsertRecord("DS1", "Store", Store, string.Empty, string.Empty, "admin", null, null, null, null);
             common.CloseConnection();
-            ActiveSession.Instance.Session = new UserSessionInfo("DS1", "U1", userName, "M1", "ACT1", string.Empty, false, string.Empty);
-            return OpenStore();
+            IDatabase db = OpenStore();
+            new DSRole(db).InsertRecord("R1", "Reviewer", "", true, "Y", "Y", "Y", "Y", "SysAdmins");
+            new DSUser(db).InsertRecord("U1", userName, Checksum(Password), "Ada", "Min", "a@x.org", "1", "IT", "Ms", "", true, "R1", true, true, true, "admin");
+            ResponseReader signedIn = SignIn(userName, Password);
+            Assert.True(signedIn.IsSuccess, signedIn.ErrorMessage);
+            return db;
         }
 
         public static IDatabase OpenStore()
@@ -52,36 +61,49 @@ namespace Prototype.Business.Tests
             return Open(ConfigUtil.GetDatastoreData(Store));
         }
 
-        private static readonly string[] Modules = { "Admin", "Config", "General", "Publisher", "Validator", "Viewer" };
-        private static readonly string[] Actions = { "Add", "Edit", "Read", "Process", "Delete", "Special" };
+        // The client's password encryption (DateFormatter.Encrypt): the AES and key words the server
+        // decrypts with.
+        public static string Encrypt(string plain)
+        {
+            DataOptions options = new DataOptions();
+            options.SetRythamWords("AU&*!f42#&;WD2:)_f3dz?SC~^#D7");
+            return options.GetAESEncryptedText(plain);
+        }
 
-        // RequestProcessor.ProcessRequest past its Authenticate: the reader over the request XML,
-        // the databases opened as OpenDBConnections opens them, the controller its
-        // Execute*ModuleCommands picks for module and action, a failure answered as in the desktop
-        // edition. (Authenticate is left out: the session record it reads, DSUserActivity.Load,
-        // is SQL that Access rejects, kept as given.)
+        // The form in which the server compares a stored password.
+        public static string Checksum(string plain)
+        {
+            return new ChecksumOptions().GetMD5OfStringTextUTF("wdxa:Df-d>Fd:" + Encrypt(plain));
+        }
+
+        // LoginWindow.ConfirmLogin's request, sent with no session, and on success the session
+        // its AssignSessionInfo keeps.
+        public static ResponseReader SignIn(string userName, string password)
+        {
+            ActiveSession.Instance.Session = new UserSessionInfo("", "", "", "", "", "", false, "");
+            RequestGenerator request = new RequestGenerator(PrototypeModules.AUTHENTICATE, PrototypeAction.DO, "SessionDetails");
+            request.AddItem(RequestVars.U_USER_AUTH_USERNAME, userName);
+            request.AddItem(RequestVars.U_USER_AUTH_PASSWORD, Encrypt(password));
+            request.AddItem(RequestVars.U_USER_AUTH_MACHINE_ID, "1.0");
+            request.AddItem("USERLEVEL", "JUST_REMOVE_THIS");
+            ResponseReader response = Send(request);
+            if (response.IsSuccess)
+            {
+                string name = response.GetAttributeValue(RequestVars.U_USER_AUTH_USERNAME);
+                ActiveSession.Instance.Session = new UserSessionInfo(response.GetAttributeValue(ResponseVars.P_DATASTORE_ID),
+                    response.GetAttributeValue(ResponseVars.P_USER_ID), name, response.GetAttributeValue(RequestVars.U_USER_AUTH_MACHINE_ID),
+                    response.GetAttributeValue(ResponseVars.P_ACTIVITY_ID), PrototypeConstants.APPID_OPENSOURCE,
+                    TextOption.TextEquals(name, "SysAdmins"), response.GetAttributeValue(ResponseVars.P_SERVER_INSTANCE_ID));
+                ActiveSession.Instance.Session.IPAddress = response.GetAttributeValue(ResponseVars.P_USER_IP_ADDRESS);
+            }
+            return response;
+        }
+
+        // As ServiceRequestHandler runs a request in the desktop edition: RequestProcessor whole,
+        // its session check included, under the session ActiveSession holds.
         public static ResponseReader Send(RequestGenerator request)
         {
-            RequestReader reader = new RequestReader(request.GetRequestXML());
-            reader.CommonDB = Open(ConfigUtil.GetDBCommonDatabase());
-            reader.DatastoreDB = BasicConfig.GetDatastoreDB(reader);
-            if (reader.DatastoreDB != null)
-                reader.LockDocsDB = BasicConfig.GetLockDocsDB(reader, reader.DatastoreLocation);
-            string name = "Prototype.Business.Controller." + Actions[(int)reader.action] + Modules[(int)reader.module] + "Ctr";
-            try
-            {
-                IRequestProcessor controller = (IRequestProcessor)Activator.CreateInstance(typeof(RequestProcessor).Assembly.GetType(name));
-                controller.ProcessRequest(reader);
-            }
-            catch (Exception ex)
-            {
-                reader.Response.SetStatusAsFailure("999", ex.Message, ex.ToString());
-            }
-            finally
-            {
-                reader.CloseDBConnections();
-            }
-            return new ResponseReader(reader.Response.GetResponseXML());
+            return new ResponseReader(new RequestProcessor().ProcessRequest(new RequestReader(request.GetRequestXML())));
         }
 
         // The same, for a request the client builds under its own names: they arrive as the

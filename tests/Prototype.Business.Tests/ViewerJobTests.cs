@@ -19,12 +19,10 @@ namespace Prototype.Business.Tests
     // window builds the request and run as ServiceRequestHandler's desktop path runs it.
     public class ViewerJobTests
     {
-        // A desktop installation with one data store, and the session SpecialConfigCtr.UserSignIn
-        // leaves for its user.
+        // A desktop installation with one data store, its user jdoe signed in, and a second user.
         private static IDatabase SignIn()
         {
             IDatabase ds = Install("jdoe");
-            new DSUser(ds).InsertRecord("U1", "jdoe", "pw", "Jane", "Doe", "j@x.org", "1", "QA", "Dr", "", true, "R1", true, true, true, "admin");
             new DSUser(ds).InsertRecord("U2", "rroe", "pw", "Rick", "Roe", "r@x.org", "1", "QA", "Dr", "", true, "R1", true, true, true, "admin");
             return ds;
         }

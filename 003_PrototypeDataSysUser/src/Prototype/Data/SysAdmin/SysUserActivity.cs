@@ -145,7 +145,7 @@ namespace Prototype.Data.SysAdmin
         public SysUserActivity Load(string activityID)
         {
             SysUserActivity ssa = null;
-            // The CONVERT columns come after *, so the timestamp columns are also returned as
+            // The Format columns come after *, so the timestamp columns are also returned as
             // fixed-format strings for ParseDataRow to read.
             string qry = "SELECT * " + GetDateTimeSelectStringSuffix() + " FROM SysUserActivity WHERE ActivityID=@AID ";
             List<DatabaseParameter> paraList = new List<DatabaseParameter>();
@@ -299,7 +299,7 @@ namespace Prototype.Data.SysAdmin
         #region "UTILITY"
         /// <summary>
         /// Missing values become empty strings rather than null. Timestamps are read as the
-        /// style-120 strings produced by GetDateTimeSelectStringSuffix.
+        /// dd-mm-yyyy hh:nn:ss strings produced by GetDateTimeSelectStringSuffix.
         /// </summary>
         private void ParseDataRow(DataRow dr)
         {
@@ -320,7 +320,7 @@ namespace Prototype.Data.SysAdmin
         }
         /// <summary>
         /// Builds extra select columns that turn each timestamp into text. Example for the first
-        /// column: "  ,CONVERT(varchar(19),StartTS, 120) AS StartTS ". The leading " ," is what
+        /// column: "  ,Format(SysUserActivity.StartTS, 'dd-mm-yyyy hh:nn:ss') AS StartTS ". The leading " ," is what
         /// lets the result follow "SELECT *" directly.
         /// </summary>
         private string GetDateTimeSelectStringSuffix()
@@ -335,9 +335,8 @@ namespace Prototype.Data.SysAdmin
             for (int colCount = 0; colCount < columns.Count; colCount++)
             {
                 string column = columns[colCount];
-                // Style 120 gives "yyyy-mm-dd hh:mi:ss", which is exactly 19 characters, so
-                // varchar(19) drops any fractional seconds.
-                string format = "CONVERT(varchar(19),{0}, 120) AS {1} ";
+                // Day first, as ParseTimeStampFromString reads it: exactly 19 characters.
+                string format = "Format(SysUserActivity.{0}, 'dd-mm-yyyy hh:nn:ss') AS {1} ";
                 string part = string.Format(format, column, column);
                 suffix = suffix + " ," + part;
             }
