@@ -10,4 +10,5 @@ internal sealed class UITerminology
 	public const string TITLE_PROTOTYPE_VALIDATOR = "Validator (";
 	public const string TITLE_DLGREVIEWER = "Viewer (";
 	public const string TITLE_DLGPUBLISHER = "Builder (";
+	public const string TITLE_MESSAGES = "Messages";
 }

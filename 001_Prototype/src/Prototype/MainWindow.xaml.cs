@@ -1008,6 +1008,129 @@ namespace Prototype
             oDlg.ShowDialog();
         }
 
+        private void cm_OpenUserPreference(object sender, RoutedEventArgs e)
+        {
+            ManageUserPreference oDlg = new ManageUserPreference();
+            oDlg.Owner = this;
+            oDlg.ShowDialog();
+        }
+
+        private void cm_OpenManageFavourites(object sender, RoutedEventArgs e)
+        {
+            ManageFavouritesWindow.ShowManageFavourites();
+        }
+
+        private void cm_OpenMd5CompareTool(object sender, RoutedEventArgs e)
+        {
+            DlgMd5CompareTool oDlg = new DlgMd5CompareTool();
+            oDlg.Owner = this;
+            oDlg.ShowDialog();
+        }
+
+        private void cm_OpenUpdateMd5Tool(object sender, RoutedEventArgs e)
+        {
+            DlgUpdateMd5Tool oDlg = new DlgUpdateMd5Tool();
+            oDlg.Owner = this;
+            oDlg.ShowDialog();
+        }
+
+        private void cm_OpenXmlValidatorTool(object sender, RoutedEventArgs e)
+        {
+            DlgXmlValidatorTool oDlg = new DlgXmlValidatorTool();
+            oDlg.Owner = this;
+            oDlg.ShowDialog();
+        }
+
+        private void cm_OpenAdmUserManagement(object sender, RoutedEventArgs e)
+        {
+            AdmUserManagement oDlg = new AdmUserManagement();
+            oDlg.Owner = this;
+            oDlg.ShowDialog();
+        }
+
+        private void cm_OpenAdmUserSession(object sender, RoutedEventArgs e)
+        {
+            AdmUserSession oDlg = new AdmUserSession();
+            oDlg.Owner = this;
+            oDlg.ShowDialog();
+        }
+
+        private void cm_OpenAdmSecurityLogs(object sender, RoutedEventArgs e)
+        {
+            AdmSecurityLogs oDlg = new AdmSecurityLogs();
+            oDlg.Owner = this;
+            oDlg.ShowDialog();
+        }
+
+        private void cm_OpenAuditTrail(object sender, RoutedEventArgs e)
+        {
+            AuditTrail oDlg = new AuditTrail();
+            oDlg.Owner = this;
+            oDlg.ShowDialog();
+        }
+
+        private void cm_OpenAdmFirewallSettings(object sender, RoutedEventArgs e)
+        {
+            AdmFirewallSettings oDlg = new AdmFirewallSettings();
+            oDlg.Owner = this;
+            oDlg.ShowDialog();
+        }
+
+        private void cm_OpenAdmGenSettings(object sender, RoutedEventArgs e)
+        {
+            AdmGenSettings oDlg = new AdmGenSettings();
+            oDlg.Owner = this;
+            oDlg.ShowDialog();
+        }
+
+        private void cm_OpenAdmRepoManagement(object sender, RoutedEventArgs e)
+        {
+            AdmRepoManagement oDlg = new AdmRepoManagement();
+            oDlg.Owner = this;
+            oDlg.ShowDialog();
+        }
+
+        private void cm_OpenAdmProdManagement(object sender, RoutedEventArgs e)
+        {
+            AdmProdManagement oDlg = new AdmProdManagement();
+            oDlg.Owner = this;
+            oDlg.ShowDialog();
+        }
+
+        private void cm_OpenAdmManageApp(object sender, RoutedEventArgs e)
+        {
+            AdmManageApp oDlg = new AdmManageApp();
+            oDlg.Owner = this;
+            oDlg.ShowDialog();
+        }
+
+        private void cm_OpenAdmManageSEQ(object sender, RoutedEventArgs e)
+        {
+            AdmManageSEQ oDlg = new AdmManageSEQ();
+            oDlg.Owner = this;
+            oDlg.ShowDialog();
+        }
+
+        /// <summary>
+        /// Opens the messages in a workspace tab, listed as the control's own refresh lists them
+        /// </summary>
+        private void cm_OpenMessages(object sender, RoutedEventArgs e)
+        {
+            RequestGenerator request = new RequestGenerator(PrototypeModules.Esb, PrototypeAction.RefreshMessage, "用戶手動刷新");
+            ServiceRequestHandler oClient = new ServiceRequestHandler();
+            ResponseReader responseReader = oClient.SendRequest(request, true);
+            if (responseReader.IsSuccess)
+            {
+                string sLocalMessage;
+                TryGetLocalMessageXml(out sLocalMessage);
+                HostContainer oTabItem = new HostContainer();
+                oTabItem.Tag = new MdLinkedSubmission(MdLinkedSubmission.ModeNotification, responseReader);
+                oTabItem.Title = UITerminology.TITLE_MESSAGES;
+                oTabItem.Content = new UCtrMessage(responseReader.Response, sLocalMessage);
+                ActivateNewTab(oTabItem);
+            }
+        }
+
         private void cm_PublisherCloseSubmission(object sender, RoutedEventArgs e)
         {
             cm_CloseSubmission(null, null);
