@@ -19,7 +19,7 @@ namespace Prototype
         public DlgRegisterSoftware()
         {
             InitializeComponent();
-            this.Owner = SplashWindow.Instance;
+            this.Owner = MainWindow.Instance;
             this.ResizeMode = System.Windows.ResizeMode.NoResize;
 
             Title = GlobalConstants.GetProductDescription() + StringTable.GetString(-20686301);

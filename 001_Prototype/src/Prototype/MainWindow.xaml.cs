@@ -1111,6 +1111,13 @@ namespace Prototype
             oDlg.ShowDialog();
         }
 
+        private void cm_OpenRegisterSoftware(object sender, RoutedEventArgs e)
+        {
+            DlgRegisterSoftware oDlg = new DlgRegisterSoftware();
+            oDlg.Owner = this;
+            oDlg.ShowDialog();
+        }
+
         /// <summary>
         /// Opens the messages in a workspace tab, listed as the control's own refresh lists them
         /// </summary>
