@@ -27,7 +27,7 @@ namespace Prototype.Business.Module.Mgmt.Common
         public const string P_P_VALUE_PW_STATUS_PROMPT = "PASSWORD EXPIRED";
         public const string P_SERVER_INSTANCE_ID = "P_SERVER_INSTANCE_ID";
         public const string P_TOTAL_ASSIGNED_GROUP = "P_TOTAL_ASSIGNED_GROUP";
-        public const string P_USER_AUTH_LDAP = "P_USER_AUTH_LDAP";
+        public const string P_USER_AUTH_LDAP = "userAuthLdap";
         public const string P_USER_ID = "P_USER_ID";
         public const string P_USER_IP_ADDRESS = "P_USER_IP_ADDRESS";
     }
