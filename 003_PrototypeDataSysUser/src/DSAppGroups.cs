@@ -169,8 +169,8 @@ namespace Prototype.Data.SysUser
             paraList.Add(new DatabaseParameter("@MID", TextOption.Get34BitGUID()));
             paraList.Add(new DatabaseParameter("@GID", groupID));
             paraList.Add(new DatabaseParameter("@AID", applicationID));
-            paraList.Add(new DatabaseParameter("@CrTS", d, DatabaseParamType.DateTime));
             paraList.Add(new DatabaseParameter("@CrBy", createdUser));
+            paraList.Add(new DatabaseParameter("@CrTS", d, DatabaseParamType.DateTime));
             paraList.Add(new DatabaseParameter("@MTS", d, DatabaseParamType.DateTime));
             paraList.Add(new DatabaseParameter("@MB", createdUser));
             int result = database.Execute(qry, paraList);

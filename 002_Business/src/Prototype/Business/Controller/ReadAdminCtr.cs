@@ -159,6 +159,12 @@ namespace Prototype.Business.Controller
                 request.Response.SetProperty(DatastoreSessionSettings.RESP_NODE_ECTD_REGION, ectdRegionResponse);
                 request.Response.SetStatusAsSuccess(applicationResponse);
             }
+            else if (TextOption.TextEquals(request.eventName, "LoadSecurity"))
+            {
+                _SaveApplicationSecurity(request);
+                response = new ReadGeneralCtr().GetSecurityTreeXMLDocument(request).OuterXml;
+                request.Response.SetStatusAsSuccess(response);
+            }
             else if (TextOption.TextEquals(request.eventName, "ReadGenSysSettingsInXML10"))
             {
                 EditAdminCtr.SetGenSysSettings(request);
@@ -175,6 +181,47 @@ namespace Prototype.Business.Controller
                 request.Response.SetStatusAsSuccess(response);
             }
         }
+        /// <summary>
+        /// Save the security DlgApplySecurity applies: each application sent takes the security
+        /// flag and, in place of those it had, the user groups and users sent
+        /// </summary>
+        /// <param name="request"></param>
+        private void _SaveApplicationSecurity(RequestReader request)
+        {
+            bool isSecurityChecked = bool.Parse(request.GetAttributeValue("isSecurityChecked"));
+            int appCount = int.Parse(request.GetAttributeValue("UnSelectedGroupCount"));
+            int groupCount = int.Parse(request.GetAttributeValue("UnSelectedPageCount"));
+            int userCount = int.Parse(request.GetAttributeValue("CreatedPagesCount"));
+            DSApplication application = new DSApplication(request.DatastoreDB);
+            DSAppGroups appGroups = new DSAppGroups(request.DatastoreDB);
+            DSAppUsers appUsers = new DSAppUsers(request.DatastoreDB);
+            try
+            {
+                request.DatastoreDB.StartTransaction();
+                for (int i = 0; i < appCount; i++)
+                {
+                    string appID = request.GetAttributeValue("GroupCode" + i);
+                    application.UpdateSecurityPolicy(appID, isSecurityChecked, request.session.UserName);
+                    appGroups.DeleteByApplication(appID);
+                    appUsers.DeleteByApplication(appID);
+                    for (int g = 0; g < groupCount; g++)
+                    {
+                        appGroups.InsertRecord(request.GetAttributeValue("PageCode" + g), appID, request.session.UserName);
+                    }
+                    for (int u = 0; u < userCount; u++)
+                    {
+                        appUsers.InsertRecord(request.GetAttributeValue("CreatedPageCode" + u), appID, request.session.UserName);
+                    }
+                }
+                request.DatastoreDB.CommitTransaction();
+            }
+            catch (System.Exception)
+            {
+                request.DatastoreDB.RollbackTransaction();
+                throw;
+            }
+        }
+
         /// <summary>
         /// Get Audit events based on query condition
         /// </summary>

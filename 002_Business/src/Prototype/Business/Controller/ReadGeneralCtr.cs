@@ -60,6 +60,10 @@ namespace Prototype.Business.Controller
             {
                 LoadRapidNav(request);
             }
+            else if (TextOption.TextEquals(eventName, "DELAPPPUB"))
+            {
+                LoadSecurityTree(request);
+            }
             else if (TextOption.TextEquals(eventName, EventName.LOAD_HOME))
             {
                 LoadHome(request);
@@ -780,6 +784,87 @@ namespace Prototype.Business.Controller
             string appList = dsApplication.GetAllActiveDataXML();
 
             req.Response.SetStatusAsSuccess(xmlDocUser.OuterXml, xmlDocUserGroup.OuterXml, appList);
+        }
+
+        private void LoadSecurityTree(RequestReader req)
+        {
+            XmlDocument secW = GetSecurityTreeXMLDocument(req);
+
+            req.Response.SetStatusAsSuccess(secW.OuterXml);
+        }
+
+        /// <summary>
+        /// The application security tree AdmManageApp draws: each repository, the applications
+        /// under it, and the user groups and users each application is assigned, all RepoGroup
+        /// nodes. An application node carries its id under SAAPPID and GroupSid and the kind
+        /// "Application" under isEditable; a group or user node carries its application's id.
+        /// </summary>
+        public XmlDocument GetSecurityTreeXMLDocument(RequestReader request)
+        {
+            XmlDocument xmlDoc = XMLQuery.GetInitXmlDoc();
+
+            Dictionary<string, string> groupNames = new Dictionary<string, string>();
+            List<DSUserGroup> lGroups = new DSUserGroup(request.DatastoreDB).LoadAllRecords();
+            for (int i = 0; i < lGroups.Count; ++i)
+            {
+                groupNames.Add(lGroups[i].GroupID.ToLower().Trim(), lGroups[i].GroupName);
+            }
+
+            Dictionary<string, string> userNames = new DSUser(request.DatastoreDB).GetUserDictionary();
+
+            DSAppGroups dsAppGroups = new DSAppGroups(request.DatastoreDB);
+            DSAppUsers dsAppUsers = new DSAppUsers(request.DatastoreDB);
+            List<DSApplication> lApps = new DSApplication(request.DatastoreDB).LoadAllRecords();
+            List<DSRepository> lRepos = new DSRepository(request.DatastoreDB).LoadAllRecords();
+
+            for (int r = 0; r < lRepos.Count; ++r)
+            {
+                DSRepository repo = lRepos[r];
+                XmlNode repoNode = AddSecurityNode(xmlDoc.DocumentElement, string.Empty, repo.RepoName, string.Empty);
+
+                for (int a = 0; a < lApps.Count; ++a)
+                {
+                    DSApplication app = lApps[a];
+                    if (!TextOption.TextEquals(app.RepoID, repo.RepoID))
+                    {
+                        continue;
+                    }
+
+                    XmlNode appNode = AddSecurityNode(repoNode, app.AppID, app.AppID, "Application");
+
+                    List<DSAppGroups> appGroups = dsAppGroups.LoadAllRecordsByApplication(app.AppID);
+                    for (int g = 0; g < appGroups.Count; ++g)
+                    {
+                        string gID = appGroups[g].GroupID.ToLower().Trim();
+                        if (groupNames.ContainsKey(gID))
+                        {
+                            AddSecurityNode(appNode, app.AppID, groupNames[gID], string.Empty);
+                        }
+                    }
+
+                    List<DSAppUsers> appUsers = dsAppUsers.LoadAllRecordsByApplication(app.AppID);
+                    for (int u = 0; u < appUsers.Count; ++u)
+                    {
+                        string uID = appUsers[u].UserID.ToLower().Trim();
+                        if (userNames.ContainsKey(uID))
+                        {
+                            AddSecurityNode(appNode, app.AppID, userNames[uID], string.Empty);
+                        }
+                    }
+                }
+            }
+
+            return xmlDoc;
+        }
+
+        private XmlNode AddSecurityNode(XmlNode parent, string appID, string groupSid, string kind)
+        {
+            XmlElement chEle = parent.OwnerDocument.CreateElement("RepoGroup");
+            chEle.SetAttribute("SAAPPID", appID);
+            chEle.SetAttribute("GroupSid", groupSid);
+            chEle.SetAttribute("isEditable", kind);
+            parent.AppendChild(chEle);
+            return chEle;
         }
 
         public XmlDocument GetNavFullXMLDocument(RequestReader request)
