@@ -36,9 +36,9 @@ namespace Prototype
         private ObservableCollection<UserRecord> assignedRoles = null;
 
         /// <summary>
-        /// The txtUsed* strings list the ids that start out assigned, matched as ",id," substrings.
-        /// Each must start and end with a comma, and the ids must be lower case. For example
-        /// ",r1,r2," puts roles "R1" and "r2 " on the right and all others on the left. A null
+        /// The txtUsed* strings list the ids that start out assigned, matched as "|id|" substrings,
+        /// as AdmManageApp joins them. Each must start and end with a pipe, and the ids must be lower
+        /// case. For example "|r1|r2|" puts roles "R1" and "r2 " on the right and all others on the left. A null
         /// string makes Contains throw, and an empty string leaves every item available.
         /// </summary>
         public DlgApplySecurity(Window parent, string txtUsedRoles, string txtUsedUsers, string txtUsedGroups, ObservableCollection<UserRecord> allRoles, ObservableCollection<SequenceGroup> allUsers, ObservableCollection<ApplicationItem> allGroups, bool securityChecked)
@@ -545,7 +545,7 @@ namespace Prototype
                 SequenceGroup user = bindableUser[cnt];
                 // The id is lower-cased and trimmed, but filterTXT is not, so ids in filterTXT
                 // must already be lower case and without spaces.
-                bool isPresent = filterTXT.Contains("," + user.GetId().ToLower().Trim() + ",");
+                bool isPresent = filterTXT.Contains("|" + user.GetId().ToLower().Trim() + "|");
                 if (isPresent)
                 {
                     this.assignedUsers.Add(user);
@@ -625,7 +625,7 @@ namespace Prototype
             {
                 ApplicationItem appGroup = bindableGroup[cnt];
                 // Same matching as for users: the id must appear between commas in lower case.
-                bool isPresent = filterTXT.Contains("," + appGroup.GetItemId().ToLower().Trim() + ",");
+                bool isPresent = filterTXT.Contains("|" + appGroup.GetItemId().ToLower().Trim() + "|");
                 if (isPresent)
                 {
                     this.assignedGroups.Add(appGroup);
@@ -701,7 +701,7 @@ namespace Prototype
             {
                 UserRecord role = bindableRole[cnt];
                 // Same matching as for users, using GetUserId on each role.
-                bool isPresent = filterTXT.Contains("," + role.GetUserId().ToLower().Trim() + ",");
+                bool isPresent = filterTXT.Contains("|" + role.GetUserId().ToLower().Trim() + "|");
                 if (isPresent)
                 {
                     this.assignedRoles.Add(role);
