@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using System.Xml;
 using Prototype.Business.Controller;
 using Prototype.Business.Model;
@@ -28,8 +27,6 @@ namespace Prototype.Business.Tests
             MessageRepository repository = new MessageRepository(db);
             int last;
             int unread = repository.CountUnreadMessages("U1", out last);
-            // Under the string stand-in the names are key texts, which XML cannot parse back, so
-            // the export is read as text.
             string exported = repository.ExportMessagesAsXml("U2");
 
             Assert.Equal(2, unread);
@@ -41,9 +38,8 @@ namespace Prototype.Business.Tests
             db.CloseConnection();
         }
 
-        // The runner's constructor reads its criteria through a hidden XPath that the string
-        // stand-in turns into a number (SequenceRunner: SelectNodes(GetTag(1595413191))), so the
-        // runner is given its frames as its constructor gives them, through its setters.
+        // A local gb sequence's runner, built on a criteria file that names the gb backbone, with
+        // the settings frame its run sets.
         private static IXmlNodeHandler HandlerForGbSequence(string seqFolder)
         {
             string appFolder = Path.GetDirectoryName(seqFolder);
@@ -56,18 +52,14 @@ namespace Prototype.Business.Tests
             RequestGenerator generator = new RequestGenerator(PrototypeModules.Validator, PrototypeAction.Special, "ValidateStart");
             generator.AddItem(Constants.Attributes.ApplicationFolder, appFolder);
             generator.AddItem(Constants.Attributes.SequenceNumber, Path.GetFileName(seqFolder));
-            SequenceBasicDbInfo sequenceInfo = new SequenceBasicDbInfo(new RequestReader(generator.GetRequestXML()));
+            RequestReader reader = new RequestReader(generator.GetRequestXML());
+            SequenceBasicDbInfo sequenceInfo = new SequenceBasicDbInfo(reader);
             sequenceInfo.appRecord.Region = "GB";
+            string criteria = Path.Combine(appFolder, "criteria.xml");
+            File.WriteAllText(criteria, "<criteria xmlns:xlink=\"http://www.w3.org/1999/xlink\" xlink:href=\"m1/gb/gb-regional.xml\"/>");
 
-            SequenceRunner runner = (SequenceRunner)RuntimeHelpers.GetUninitializedObject(typeof(SequenceRunner));
-            runner.sequenceInfo = sequenceInfo;
-            ValSubmissionFrame frame = new ValSubmissionFrame(sequenceInfo.sequenceFolder);
-            XmlDocument criteria = new XmlDocument();
-            criteria.LoadXml("<criteria xmlns:xlink=\"http://www.w3.org/1999/xlink\" xlink:href=\"m1/gb/gb-regional.xml\"/>");
-            frame.NaviageSectionsLeaves();
-            frame.ReadFileList(criteria);
-            runner.SetSubmissionFrame(frame);
-            runner.SetSettingsFrame(new ValSettingsFrame(frame.Submission));
+            SequenceRunner runner = new SequenceRunner(reader, null, null, null, "V1", sequenceInfo, criteria);
+            runner.SetSettingsFrame(new ValSettingsFrame(runner.GetSubmissionFrame().Submission));
             return RegionHandlerFactory.CreateRegionalHandler(runner, sequenceInfo);
         }
 

@@ -95,8 +95,7 @@ namespace Prototype.Business.Tests
             ResponseReader created = Send(create, PrototypeModules.General, PrototypeAction.New);
             Assert.True(created.IsSuccess, created.ErrorMessage);
 
-            // UCtrMessage.btnRefreshClick (the names are the key texts of the string stand-in,
-            // which XML cannot parse back, so the list is read as text)
+            // UCtrMessage.btnRefreshClick
             RequestGenerator refresh = new RequestGenerator(PrototypeModules.Esb, PrototypeAction.RefreshMessage, "用戶手動刷新");
             ResponseReader listed = Send(refresh, PrototypeModules.General, PrototypeAction.Special);
             Assert.True(listed.IsSuccess, listed.ErrorMessage);
@@ -194,9 +193,7 @@ namespace Prototype.Business.Tests
         }
 
         // A local sequence opened in the validator, in-process as MainWindow.OpenSpecialValidatorTab
-        // opens it. (Its record list, XmlFileStore's file in the user's application data, names
-        // its elements by hidden keys, which the string stand-in makes numbers XML cannot read
-        // back: every later request on it throws.)
+        // opens it.
         [Fact]
         public void ALocalSequenceOpensInTheValidator()
         {
@@ -215,31 +212,39 @@ namespace Prototype.Business.Tests
             Assert.Equal("3", Root(opened.Response).GetAttribute("fileCnt"));
         }
 
-        // DlgNewValidation.ValidateButton_Click for a local folder, in-process as the dialog runs
-        // it: the run is recorded beside the folder's records and its criteria stored.
+        // DlgNewValidation.ValidateButton_Click's request for a sequence of the application
+        // (appId empty for a local folder), its criteria list built as BuildCriteriaListXml builds
+        // it, with one rule.
+        private static RequestGenerator NewValidation(string guid, string appId, string app, string sequence)
+        {
+            XmlDocument criteria = XMLQuery.GetInitXmlDoc();
+            criteria.DocumentElement.SetAttribute(StringTable.GetString(-20686556), guid);
+            criteria.DocumentElement.SetAttribute(StringTable.GetString(-20686737), string.Empty);
+            criteria.DocumentElement.SetAttribute(StringTable.GetString(-20686571), false.ToString());
+            criteria.DocumentElement.AppendChild(criteria.CreateElement("rule"));
+            criteria.DocumentElement.SetAttribute(StringTable.GetString(-20686585), string.Empty);
+            return Request(PrototypeModules.Validator, PrototypeAction.Execute, StringTable.GetString(-20691062),
+                StringTable.GetString(-20690965), guid, StringTable.GetString(-20691008), "EU 3.1",
+                StringTable.GetString(-20645538), appId, StringTable.GetString(-20662676), sequence,
+                StringTable.GetString(-20665316), "eu", StringTable.GetString(-20686797), Path.GetDirectoryName(app),
+                StringTable.GetString(-20686806), app, StringTable.GetString(-20686821), app,
+                StringTable.GetString(-20686735), Path.Combine(app, sequence), StringTable.GetString(-20667074), "a run",
+                StringTable.GetString(-20686737), string.Empty, StringTable.GetString(-20686779), criteria.OuterXml,
+                StringTable.GetString(-20686672), "1", StringTable.GetString(-20686675), "all criteria");
+        }
+
+        // DlgNewValidation.ValidateButton_Click for a local folder, then
+        // UCtrValidatorWorkspace.RefreshButton_Click and a second start, in-process as the windows
+        // run them: the run is recorded in the folder's record list, which XmlFileStore finds
+        // again through its own file, and while it is not finished a second run is refused.
         [Fact]
-        public void ANewValidationOfALocalFolderIsRecorded()
+        public void ANewValidationOfALocalFolderIsRecordedAndListed()
         {
             string app = Application();
             ActiveSession.Instance.Session = new UserSessionInfo("DS1", "U1", "jdoe", "M1", "ACT1", string.Empty, false, string.Empty);
 
             string guid = Guid.NewGuid().ToString();
-            RequestGenerator rg = new RequestGenerator(PrototypeModules.Validator, PrototypeAction.Execute, StringTable.GetString(-20691062));
-            rg.AddItem(StringTable.GetString(-20690965), guid);
-            rg.AddItem(StringTable.GetString(-20691008), "EU 3.1");
-            rg.AddItem(StringTable.GetString(-20645538), string.Empty);
-            rg.AddItem(StringTable.GetString(-20662676), "0000");
-            rg.AddItem(StringTable.GetString(-20665316), "eu");
-            rg.AddItem(StringTable.GetString(-20686797), Path.GetDirectoryName(app));
-            rg.AddItem(StringTable.GetString(-20686806), app);
-            rg.AddItem(StringTable.GetString(-20686821), app);
-            rg.AddItem(StringTable.GetString(-20686735), Path.Combine(app, "0000"));
-            rg.AddItem(StringTable.GetString(-20667074), "local run");
-            rg.AddItem(StringTable.GetString(-20686737), string.Empty);
-            rg.AddItem(StringTable.GetString(-20686779), "<rules id=\"" + guid + "\"><rule/></rules>");
-            rg.AddItem(StringTable.GetString(-20686672), "1");
-            rg.AddItem(StringTable.GetString(-20686675), "all criteria");
-            RequestReader dd = new RequestReader(rg.GetRequestXML());
+            RequestReader dd = new RequestReader(NewValidation(guid, string.Empty, app, "0000").GetRequestXML());
             new SpecialValidatorCtr().DoValidateSubmission(dd);
             ResponseReader started = new ResponseReader(dd.Response.GetResponseXML());
 
@@ -247,7 +252,21 @@ namespace Prototype.Business.Tests
             Assert.Equal(guid, started.GetAttributeValue(StringTable.GetString(-20699102)));
             Assert.True(File.Exists(started.GetAttributeValue(StringTable.GetString(-20686695))));
             Assert.True(File.Exists(started.GetAttributeValue(StringTable.GetString(-20686608))));
-            Assert.Equal(guid, Root(started.Data1).GetAttribute("id"));
+            Assert.Equal(guid, Root(started.Data1).GetAttribute(StringTable.GetString(-20686556)));
+
+            RequestReader refresh = new RequestReader(Request(PrototypeModules.Validator, PrototypeAction.Special, StringTable.Get(-20703266),
+                StringTable.Get(-20645538), string.Empty, StringTable.Get(-20662676), "0000", StringTable.Get(-20686806), app,
+                StringTable.Get(-20677649), true.ToString(), StringTable.Get(-20703392), string.Empty).GetRequestXML());
+            new SpecialValidatorCtr().RefreshDataLocal(refresh);
+            ResponseReader refreshed = new ResponseReader(refresh.Response.GetResponseXML());
+            Assert.True(refreshed.IsSuccess, refreshed.ErrorMessage);
+            Assert.Equal(guid, ((XmlElement)Root(refreshed.Response).FirstChild).GetAttribute("EntryID"));
+
+            RequestReader again = new RequestReader(NewValidation(Guid.NewGuid().ToString(), string.Empty, app, "0000").GetRequestXML());
+            new SpecialValidatorCtr().DoValidateSubmission(again);
+            ResponseReader refused = new ResponseReader(again.Response.GetResponseXML());
+            Assert.False(refused.IsSuccess);
+            Assert.Equal(StringTable.zd(1595438422), refused.ErrorCode);
         }
 
         // DlgMd5CompareTool.ComputeButton_Click: the file's MD5 as the dialog shows it.
@@ -306,9 +325,7 @@ namespace Prototype.Business.Tests
         }
 
         // DlgNewValidation.ValidateButton_Click for a repository application: the run is recorded
-        // and its criteria stored for StartValidation. (StartValidation's request then builds a
-        // SequenceRunner, whose constructor selects its criteria by a hidden XPath that the string
-        // stand-in makes a number: XPathException.)
+        // and its criteria stored for StartValidation.
         [Fact]
         public void ANewValidationIsRecordedForItsSequence()
         {
@@ -319,27 +336,13 @@ namespace Prototype.Business.Tests
             ds.CloseConnection();
 
             string guid = Guid.NewGuid().ToString();
-            RequestGenerator rg = new RequestGenerator(PrototypeModules.Validator, PrototypeAction.Execute, StringTable.GetString(-20691062));
-            rg.AddItem(StringTable.GetString(-20690965), guid);
-            rg.AddItem(StringTable.GetString(-20691008), "EU 3.1");
-            rg.AddItem(StringTable.GetString(-20645538), "A1");
-            rg.AddItem(StringTable.GetString(-20662676), "0000");
-            rg.AddItem(StringTable.GetString(-20665316), "eu");
-            rg.AddItem(StringTable.GetString(-20686797), Path.GetDirectoryName(app));
-            rg.AddItem(StringTable.GetString(-20686806), app);
-            rg.AddItem(StringTable.GetString(-20686821), app);
-            rg.AddItem(StringTable.GetString(-20686735), Path.Combine(app, "0000"));
-            rg.AddItem(StringTable.GetString(-20667074), "first run");
-            rg.AddItem(StringTable.GetString(-20686737), string.Empty);
-            rg.AddItem(StringTable.GetString(-20686779), "<rules id=\"" + guid + "\"><rule/></rules>");
-            rg.AddItem(StringTable.GetString(-20686672), "1");
-            rg.AddItem(StringTable.GetString(-20686675), "all criteria");
+            RequestGenerator rg = NewValidation(guid, "A1", app, "0000");
             ResponseReader started = Send(rg, PrototypeModules.Validator, PrototypeAction.Special);
 
             Assert.True(started.IsSuccess, started.ErrorMessage);
             Assert.Equal(guid, started.GetAttributeValue(StringTable.GetString(-20699102)));
             Assert.True(File.Exists(started.GetAttributeValue(StringTable.GetString(-20686695))));
-            Assert.Equal(guid, Root(started.Data1).GetAttribute("id"));
+            Assert.Equal(guid, Root(started.Data1).GetAttribute(StringTable.GetString(-20686556)));
             Assert.Contains(guid, started.Response);
 
             // UCtrValidatorWorkspace.LoadRecordResult: the run's record and its criteria
@@ -351,7 +354,7 @@ namespace Prototype.Business.Tests
             ResponseReader loaded = Send(result, PrototypeModules.Validator, PrototypeAction.Special);
             Assert.True(loaded.IsSuccess, loaded.ErrorMessage);
             Assert.Contains(guid, loaded.Response);
-            Assert.Equal(guid, Root(loaded.Data1).GetAttribute("id"));
+            Assert.Equal(guid, Root(loaded.Data1).GetAttribute(StringTable.GetString(-20686556)));
 
             // UCtrValidatorWorkspace.DeleteRecord (each record request carries the same items): a run not
             // yet finished stays, with a warning
@@ -372,6 +375,60 @@ namespace Prototype.Business.Tests
             Assert.True(deleted.IsSuccess, deleted.ErrorMessage);
             Assert.False(deleted.ContainsGeneralWarning);
             Assert.DoesNotContain(guid, deleted.Response);
+        }
+
+        // DlgNewValidation.StartValidation's request after the dialog's start, for a sequence with
+        // files and for an empty one, then UCtrValidatorWorkspace.LoadRecordResult: the record and
+        // report as SequenceRunner left them. (The runner selects its rules by a hidden XPath,
+        // which under the string stand-in names the list's root only: no rule runs, so the run
+        // completes with none finished.)
+        [Fact]
+        public void AValidationRunCompletesItsRecordOrReportsTheMissingBackbone()
+        {
+            IDatabase ds = SignIn();
+            string app = Application();
+            File.WriteAllText(Path.Combine(app, "0000", "m2", "orphan.pdf"), "%PDF-1.4");
+            Directory.CreateDirectory(Path.Combine(app, "0001"));
+            new DSRepository(ds).InsertRecord("R1", "Main", Path.GetDirectoryName(app), true, "jdoe");
+            new DSApplication(ds).InsertRecord("A1", "Aspirin", "EMEA/H/C/1", "eu", "R1", "aspirin", null, null, null, true, "jdoe", "");
+            ds.CloseConnection();
+
+            foreach (string sequence in new string[] { "0000", "0001" })
+            {
+                string guid = Guid.NewGuid().ToString();
+                ResponseReader started = Send(NewValidation(guid, "A1", app, sequence), PrototypeModules.Validator, PrototypeAction.Special);
+                Assert.True(started.IsSuccess, started.ErrorMessage);
+                string report = started.GetAttributeValue(StringTable.GetString(-20686695));
+                RequestGenerator run = Request(PrototypeModules.Validator, PrototypeAction.Execute, StringTable.GetString(-20686636),
+                    StringTable.GetString(-20690965), guid, StringTable.GetString(-20645538), "A1", StringTable.GetString(-20662676), sequence,
+                    StringTable.GetString(-20665316), "eu", StringTable.GetString(-20686797), Path.GetDirectoryName(app),
+                    StringTable.GetString(-20686806), app, StringTable.GetString(-20686821), app,
+                    StringTable.GetString(-20686735), Path.Combine(app, sequence), StringTable.GetString(-20686695), report,
+                    StringTable.GetString(-20686608), started.GetAttributeValue(StringTable.GetString(-20686608)));
+                ResponseReader ran = Send(run, PrototypeModules.Validator, PrototypeAction.Special);
+
+                ResponseReader loaded = Send(Request(PrototypeModules.Validator, PrototypeAction.Special, StringTable.Get(-20703477),
+                    StringTable.Get(-20645538), "A1", StringTable.Get(-20662676), sequence, StringTable.Get(-20686806), app,
+                    StringTable.Get(-20703392), guid), PrototypeModules.Validator, PrototypeAction.Special);
+                Assert.True(loaded.IsSuccess, loaded.ErrorMessage);
+                XmlElement record = (XmlElement)Root(loaded.Response).FirstChild;
+                Assert.Equal(guid, Root(loaded.Data1).GetAttribute(StringTable.GetString(-20686556)));
+                if (sequence == "0000")
+                {
+                    Assert.True(ran.IsSuccess, ran.ErrorMessage);
+                    Assert.Equal(StringTable.GetTag(1595499150), record.GetAttribute("StatusText"));
+                    Assert.Equal(true.ToString(), record.GetAttribute("IsCompleted"));
+                    Assert.Equal("0", record.GetAttribute("CountFinishedCriteria"));
+                    Assert.True(File.Exists(report + StringTable.GetTag(1595437498)));
+                }
+                else
+                {
+                    Assert.False(ran.IsSuccess);
+                    Assert.StartsWith(StringTable.GetTag(1595498853), ran.ErrorMessage);
+                    Assert.Equal(StringTable.zd(1595438788), record.GetAttribute("StatusText"));
+                    Assert.Equal(false.ToString(), record.GetAttribute("IsCompleted"));
+                }
+            }
         }
     }
 }
