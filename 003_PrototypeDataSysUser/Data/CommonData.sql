@@ -16,6 +16,9 @@ CREATE TABLE tbSysUserGroup (groupID TEXT(64) PRIMARY KEY, groupName TEXT(255), 
 
 CREATE TABLE DSUserGroups (GroupID TEXT(64), UserID TEXT(64));
 
+CREATE TABLE prototype_tbl_sys_user_map (MapID TEXT(64) PRIMARY KEY, GroupID TEXT(64), UserID TEXT(64), CreatedTS DATETIME, CreatedBy TEXT(255),
+    ModifiedTS DATETIME, ModifiedBy TEXT(255), UNIQUE (GroupID, UserID));
+
 CREATE TABLE prototype_tbl_sys_user_settings (PropID TEXT(64) PRIMARY KEY, UserID TEXT(64), PropName TEXT(255), PropValue MEMO, CreatedTS DATETIME,
     CreatedBy TEXT(255), ModifiedTS DATETIME, ModifiedBy TEXT(255), UNIQUE (UserID, PropName));
 

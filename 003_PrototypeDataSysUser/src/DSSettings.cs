@@ -102,9 +102,7 @@ namespace Prototype.Data.SysUser
 			// in as PropID.
 			String entryGUID = TextOption.Get34BitGUID( );
 
-			// OUTPUT INSERTED.PropID makes the statement return a result set, so what Execute
-			// reports depends on how it treats that set.
-			String query = @"INSERT INTO [Sys_PROP] ([PropID], PropName, PropValue, Category, CreatedTS, CreatedBy, ModifiedTS, ModifiedBy) OUTPUT INSERTED.PropID VALUES (@PropID, @PropName, @PropValue, @Category, @CreatedTS, @CreatedBy, @ModifiedTS, @ModifiedBy)";
+			String query = @"INSERT INTO [Sys_PROP] ([PropID], PropName, PropValue, Category, CreatedTS, CreatedBy, ModifiedTS, ModifiedBy) VALUES (@PropID, @PropName, @PropValue, @Category, @CreatedTS, @CreatedBy, @ModifiedTS, @ModifiedBy)";
 
 			List<DatabaseParameter> qParams = new List<DatabaseParameter>( );
 			qParams.Add( new DatabaseParameter( @"PropID", entryGUID ) );

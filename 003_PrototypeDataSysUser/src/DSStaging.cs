@@ -134,7 +134,7 @@ namespace Prototype.Data.SysUser
 		// Delete
 		public int DeleteRecord(String stageID)
 		{
-			String query = @"delete [Sys_STGING] where StageID = @StageID";
+			String query = @"delete from [Sys_STGING] where StageID = @StageID";
 
 
 			List<DatabaseParameter> qParams = new List<DatabaseParameter>( );

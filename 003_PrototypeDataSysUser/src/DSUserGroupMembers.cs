@@ -44,7 +44,7 @@ namespace Prototype.Data.SysUser
       {
         DSUserGroupMembers gm = l[x];
 
-        // IFNULL in the query and PopulateModelFromRow make UserID and GroupID empty strings
+        // IIF in the query and PopulateModelFromRow make UserID and GroupID empty strings
         // rather than null, so ToLower cannot throw here. A row with no user therefore collects
         // under the key "".
         string user = gm.UserID.ToLower().Trim();
@@ -72,17 +72,17 @@ namespace Prototype.Data.SysUser
       List<DSUserGroupMembers> ml = new List<DSUserGroupMembers>();
       List<DatabaseParameter> pl = new List<DatabaseParameter>();
 
-      // Every column is wrapped in IFNULL so a NULL reads as ''. The timestamp columns therefore
+      // Every column is wrapped in IIF so a NULL reads as ''. The timestamp columns therefore
       // also arrive as '' when unset, which ToDateTimeObject must handle.
       string sql = @"SELECT 
-                          IFNULL(GroupID,'') AS GRPID,
-                          IFNULL(UserID,'') AS USRID,
-                          IFNULL(MapID,'') AS MAPID,
-                          IFNULL(CreatedBy,'') AS CRTBY,
-                          IFNULL(CreatedTS,'') AS CRTTS,
-                          IFNULL(ModifiedBy,'') AS MODBY,
-                          IFNULL(ModifiedTS,'') AS MODTS
-                        FROM proto_prod.prototype_tbl_sys_user_map";
+                          IIF(GroupID IS NULL,'',GroupID) AS GRPID,
+                          IIF(UserID IS NULL,'',UserID) AS USRID,
+                          IIF(MapID IS NULL,'',MapID) AS MAPID,
+                          IIF(CreatedBy IS NULL,'',CreatedBy) AS CRTBY,
+                          IIF(CreatedTS IS NULL,'',CreatedTS) AS CRTTS,
+                          IIF(ModifiedBy IS NULL,'',ModifiedBy) AS MODBY,
+                          IIF(ModifiedTS IS NULL,'',ModifiedTS) AS MODTS
+                        FROM prototype_tbl_sys_user_map";
 
       DataTable dt = dbImpl.GetTableData(sql, pl);
       // A null table gives an empty list, so callers cannot tell a failed read from a table with
@@ -106,14 +106,14 @@ namespace Prototype.Data.SysUser
       List<DatabaseParameter> pl = new List<DatabaseParameter>();
 
       string sql = @"SELECT 
-                          IFNULL(GroupID,'') AS GRPID,
-                          IFNULL(UserID,'') AS USRID,
-                          IFNULL(MapID,'') AS MAPID,
-                          IFNULL(CreatedBy,'') AS CRTBY,
-                          IFNULL(CreatedTS,'') AS CRTTS,
-                          IFNULL(ModifiedBy,'') AS MODBY,
-                          IFNULL(ModifiedTS,'') AS MODTS
-                        FROM proto_prod.prototype_tbl_sys_user_map
+                          IIF(GroupID IS NULL,'',GroupID) AS GRPID,
+                          IIF(UserID IS NULL,'',UserID) AS USRID,
+                          IIF(MapID IS NULL,'',MapID) AS MAPID,
+                          IIF(CreatedBy IS NULL,'',CreatedBy) AS CRTBY,
+                          IIF(CreatedTS IS NULL,'',CreatedTS) AS CRTTS,
+                          IIF(ModifiedBy IS NULL,'',ModifiedBy) AS MODBY,
+                          IIF(ModifiedTS IS NULL,'',ModifiedTS) AS MODTS
+                        FROM prototype_tbl_sys_user_map
                         WHERE GroupID = @GRPID";
 
       pl.Add(new DatabaseParameter("@GRPID", groupID));
@@ -138,14 +138,14 @@ namespace Prototype.Data.SysUser
       List<DatabaseParameter> pl = new List<DatabaseParameter>();
 
       string sql = @"SELECT 
-                          IFNULL(GroupID,'') AS GRPID,
-                          IFNULL(UserID,'') AS USRID,
-                          IFNULL(MapID,'') AS MAPID,
-                          IFNULL(CreatedBy,'') AS CRTBY,
-                          IFNULL(CreatedTS,'') AS CRTTS,
-                          IFNULL(ModifiedBy,'') AS MODBY,
-                          IFNULL(ModifiedTS,'') AS MODTS
-                        FROM proto_prod.prototype_tbl_sys_user_map
+                          IIF(GroupID IS NULL,'',GroupID) AS GRPID,
+                          IIF(UserID IS NULL,'',UserID) AS USRID,
+                          IIF(MapID IS NULL,'',MapID) AS MAPID,
+                          IIF(CreatedBy IS NULL,'',CreatedBy) AS CRTBY,
+                          IIF(CreatedTS IS NULL,'',CreatedTS) AS CRTTS,
+                          IIF(ModifiedBy IS NULL,'',ModifiedBy) AS MODBY,
+                          IIF(ModifiedTS IS NULL,'',ModifiedTS) AS MODTS
+                        FROM prototype_tbl_sys_user_map
                         WHERE UserID = @USRID";
 
       pl.Add(new DatabaseParameter("@USRID", userID));
@@ -168,7 +168,7 @@ namespace Prototype.Data.SysUser
     {
       List<DatabaseParameter> pl = new List<DatabaseParameter>();
 
-      string sql = @"DELETE FROM proto_prod.prototype_tbl_sys_user_map
+      string sql = @"DELETE FROM prototype_tbl_sys_user_map
                         WHERE GroupID = @GRPID";
 
       pl.Add(new DatabaseParameter("@GRPID", groupID));
@@ -181,7 +181,7 @@ namespace Prototype.Data.SysUser
     {
       List<DatabaseParameter> pl = new List<DatabaseParameter>();
 
-      string sql = @"DELETE FROM proto_prod.prototype_tbl_sys_user_map
+      string sql = @"DELETE FROM prototype_tbl_sys_user_map
                         WHERE UserID = @USRID";
 
       pl.Add(new DatabaseParameter("@USRID", userID));
@@ -201,7 +201,7 @@ namespace Prototype.Data.SysUser
       // Stored as UTC, so readers must not treat CreatedTS as local time.
       DateTime serverNow = DateTime.Now.ToUniversalTime();
 
-      string sql = @"INSERT INTO proto_prod.prototype_tbl_sys_user_map (                          
+      string sql = @"INSERT INTO prototype_tbl_sys_user_map (                          
                             MapID,
                             GroupID,
                             UserID,
@@ -212,10 +212,12 @@ namespace Prototype.Data.SysUser
                             @GRPID,
                             @USRID,
                             @CRTTS,
-                            @CRTBY)
-                        ON DUPLICATE KEY UPDATE 
+                            @CRTBY)";
+      // Access has no ON DUPLICATE KEY UPDATE: the user's row in the group is updated, and the row
+      // is inserted when there is none.
+      string update = @"UPDATE prototype_tbl_sys_user_map SET
                           CreatedTS=@CRTTS1,
-                          CreatedBy=@CRTBY1";
+                          CreatedBy=@CRTBY1 WHERE GroupID=@GRPID AND UserID=@USRID";
 
       List<DatabaseParameter> pl = new List<DatabaseParameter>();
 
@@ -227,10 +229,17 @@ namespace Prototype.Data.SysUser
 
       // The values in the UPDATE clause go in under their own parameter names, @CRTTS1 and
       // @CRTBY1, with the same values as @CRTTS and @CRTBY.
-      pl.Add(new DatabaseParameter("@CRTTS1", serverNow, DatabaseParamType.TIME));
-      pl.Add(new DatabaseParameter("@CRTBY1", createdUser));
+      List<DatabaseParameter> ul = new List<DatabaseParameter>();
+      ul.Add(new DatabaseParameter("@CRTTS1", serverNow, DatabaseParamType.TIME));
+      ul.Add(new DatabaseParameter("@CRTBY1", createdUser));
+      ul.Add(new DatabaseParameter("@GRPID", groupID));
+      ul.Add(new DatabaseParameter("@USRID", userID));
 
-      int affectedRows = dbImpl.Execute(sql, pl);
+      int affectedRows = dbImpl.Execute(update, ul);
+      if (affectedRows == 0)
+      {
+        affectedRows = dbImpl.Execute(sql, pl);
+      }
       return affectedRows;
       
     }

@@ -37,18 +37,18 @@ namespace Prototype.Data.SysUser
     {
       List<DSUserSettings> ml = new List<DSUserSettings>();
 
-      // IFNULL turns NULL columns, timestamps included, into '', so every string property is
+      // IIF turns NULL columns, timestamps included, into '', so every string property is
       // non-null after PopulateModelFromRow.
       string sql = @"SELECT
-                          IFNULL(PropID, '') AS PROID,
-                          IFNULL(PropName, '') AS PRONM,
-                          IFNULL(PropValue, '') AS PROVN,
-                          IFNULL(UserID, '') AS USRID,
-                          IFNULL(CreatedBy, '') AS CRTBY,
-                          IFNULL(ModifiedBy, '') AS MODBY,
-                          IFNULL(CreatedTS, '') AS CRTTS,
-                          IFNULL(ModifiedTS, '') AS MODTS
-                        FROM proto_prod.prototype_tbl_sys_user_settings
+                          IIF(PropID IS NULL, '', PropID) AS PROID,
+                          IIF(PropName IS NULL, '', PropName) AS PRONM,
+                          IIF(PropValue IS NULL, '', PropValue) AS PROVN,
+                          IIF(UserID IS NULL, '', UserID) AS USRID,
+                          IIF(CreatedBy IS NULL, '', CreatedBy) AS CRTBY,
+                          IIF(ModifiedBy IS NULL, '', ModifiedBy) AS MODBY,
+                          IIF(CreatedTS IS NULL, '', CreatedTS) AS CRTTS,
+                          IIF(ModifiedTS IS NULL, '', ModifiedTS) AS MODTS
+                        FROM prototype_tbl_sys_user_settings
                         WHERE UserID = @PRONM";
 
       List<DatabaseParameter> pl = new List<DatabaseParameter>();
@@ -94,7 +94,7 @@ namespace Prototype.Data.SysUser
       string counterField = TextOption.Get34BitGUID();
 
       string sql = @"
-                      DELETE FROM proto_prod.prototype_tbl_sys_user_settings WHERE UserID = @USRID ";
+                      DELETE FROM prototype_tbl_sys_user_settings WHERE UserID = @USRID ";
 
       List<DatabaseParameter> pl = new List<DatabaseParameter>();
 
@@ -116,7 +116,7 @@ namespace Prototype.Data.SysUser
 
       string counterField = TextOption.Get34BitGUID();
 
-      string sql = @"INSERT INTO proto_prod.prototype_tbl_sys_user_settings
+      string sql = @"INSERT INTO prototype_tbl_sys_user_settings
                         (
                         PropID,
                         UserID,
@@ -129,11 +129,13 @@ namespace Prototype.Data.SysUser
                         @PRONM,
                         @PROVN,
                         @CRTTS,
-                        @CRTBY)
-                      ON DUPLICATE KEY UPDATE
+                        @CRTBY)";
+      // Access has no ON DUPLICATE KEY UPDATE: the user's setting of that name is updated, and
+      // inserted when there is none.
+      string update = @"UPDATE prototype_tbl_sys_user_settings SET
                         PropValue=@PROVN,
                         CreatedTS=@CRTTS1,
-                        CreatedBy=@CRTBY1";
+                        CreatedBy=@CRTBY1 WHERE UserID=@USRID AND PropName=@PRONM";
 
       List<DatabaseParameter> pl = new List<DatabaseParameter>();
 
@@ -144,10 +146,18 @@ namespace Prototype.Data.SysUser
       pl.Add(new DatabaseParameter("@CRTTS", serverTime, DatabaseParamType.TIME));
       pl.Add(new DatabaseParameter("@CRTBY", createdUser));
 
-      pl.Add(new DatabaseParameter("@CRTTS1", serverTime, DatabaseParamType.TIME));
-      pl.Add(new DatabaseParameter("@CRTBY1", createdUser));
+      List<DatabaseParameter> ul = new List<DatabaseParameter>();
+      ul.Add(new DatabaseParameter("@PROVN", propValue));
+      ul.Add(new DatabaseParameter("@CRTTS1", serverTime, DatabaseParamType.TIME));
+      ul.Add(new DatabaseParameter("@CRTBY1", createdUser));
+      ul.Add(new DatabaseParameter("@USRID", userID));
+      ul.Add(new DatabaseParameter("@PRONM", propName));
 
-      int affectedRowCount = dbImpl.Execute(sql, pl);
+      int affectedRowCount = dbImpl.Execute(update, ul);
+      if (affectedRowCount == 0)
+      {
+        affectedRowCount = dbImpl.Execute(sql, pl);
+      }
       return affectedRowCount;
     }
 

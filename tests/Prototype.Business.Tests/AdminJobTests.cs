@@ -42,8 +42,7 @@ namespace Prototype.Business.Tests
             string userID = added.GetAttributeValue("AbdH1W6Fk6AhRqW5");
             Assert.Equal("jdoe", added.GetAttributeValue("EvX1Hq2W8XOWwWKz"));
 
-            // AdmUserManagement's inactivation. (Its list and delete reach DSUserGroupMembers,
-            // whose table name proto_prod.prototype_tbl_sys_user_map is SQL Access rejects.)
+            // AdmUserManagement's inactivation.
             ResponseReader inactivated = Send(Request(PrototypeModules._CommonDataServices, PrototypeAction._Update, "gusi", "ID", userID));
             Assert.Equal(1, inactivated.RecordsAffected);
             IDatabase ds = OpenStore();
@@ -65,15 +64,38 @@ namespace Prototype.Business.Tests
 
         }
 
-        [Fact(Skip = "SQL Access rejects, kept as given: DSUser.GetAllDataXML (users list, GETSECFORADMIN) reads DSUserGroupMembers (FROM proto_prod.prototype_tbl_sys_user_map); the sessions' DSUserActivity.LoadBasicFields (#type#(...))")]
-        public void UsersAndSessionsAreListed()
+        [Fact]
+        public void UsersAndGroupMembersAreListedAndAUserDeleted()
         {
-            SignIn();
+            IDatabase ds = SignIn();
+            new DSUser(ds).InsertRecord("U2", "jdoe", "pw", "Jane", "Doe", "", "", "", "", "", true, "R1", true, true, true, "admin");
+            new DSApplication(ds).InsertRecord("A1", "App", "123", "eu", "R1", "app", "", "", "", true, "admin", "");
+            new DSAppUsers(ds).InsertRecord("U2", "A1", "admin");
+            // DlgAddEditUserGroup: a new group with jdoe in it, then its members as the edit reads them.
+            ResponseReader group = Send(Request(PrototypeModules.SECURITY, PrototypeAction.ADD, "ModifyGroup",
+                "grpId", "", "flag", "0", "grpName", "Team", "grpDesc", "QA team", "resource0", "U2", "resourceCount", "1"));
+            Assert.Equal(1, group.RecordsAffected);
+            string groupID = group.GetAttributeValue("grpId");
+            ResponseReader members = Send(Request(PrototypeModules._CommonDataServices, PrototypeAction._Create, "gusgi", "gusg_GroupID", groupID));
+            Assert.Equal("|u2|", members.Response);
+
+            // AdmUserManagement's list: each user read as UserRecord, with the groups it is in.
             ResponseReader users = Send(Request(PrototypeModules._CommonDataServices, PrototypeAction._Create, "gusr"));
-            Assert.Equal("admin", XMLQuery.GetAttribute(Root(users.GetAttributeValue("gusg_DataCR1")).ChildNodes[0], "UserName"));
-            // AdmManageApp's security tab: one application's users and groups, those it holds marked.
+            XmlNode user = Root(users.GetAttributeValue("gusg_DataCR1")).SelectSingleNode("*[@UserName='jdoe']");
+            Assert.Equal("|" + groupID.ToLower() + "|", XMLQuery.GetAttribute(user, "RoleListText"));
+
+            // AdmManageApp's security tab: the application's users, those it holds marked.
             ResponseReader security = Send(Request(PrototypeModules.ADM, PrototypeAction.SELECT, "GETSECFORADMIN", "AppID", "A1"));
             Assert.True(security.IsSuccess, security.ErrorMessage);
+            Assert.True(TextOption.GetBoolFromString(XMLQuery.GetAttribute(Root(security.Response).SelectSingleNode("*[@AdminUserId='U2']"), "IsBlocked")));
+
+            Assert.Equal(1, Send(Request(PrototypeModules._CommonDataServices, PrototypeAction._Delete, "gus", "ID", "U2")).RecordsAffected);
+        }
+
+        [Fact(Skip = "SQL Access rejects, kept as given: the sessions' DSUserActivity.LoadBasicFields (#type#(...))")]
+        public void SessionsAreListed()
+        {
+            SignIn();
             ResponseReader sessions = Send(Request(PrototypeModules._CommonDataServices, PrototypeAction._Create, "gussm"));
             Assert.True(sessions.IsSuccess, sessions.ErrorMessage);
         }
@@ -140,12 +162,36 @@ namespace Prototype.Business.Tests
         }
 
         [Fact]
-        public void GeneralSettingsAreRead()
+        public void GeneralSettingsAreSavedAndRead()
         {
             SignIn();
             ResponseReader read = Send(Request(PrototypeModules.AdmGenSettings, PrototypeAction.ReadGenSysSettingsInXML, "ReadGenSysSettingsInXML10"));
             Assert.True(read.IsSuccess, read.ErrorMessage);
             Assert.False(new XMLPropertyReader(read.GetAttributeValue("FilePath")).ContainsKey("TimeZone"));
+
+            // AdmGenSettings' apply, then its load.
+            ResponseReader saved = Send(Request(PrototypeModules.AdmGenSettings, PrototypeAction.SaveGenSysSettingsInXML, "SaveGenSysSettingsInXML",
+                "HasPC", "True", "HasOS", "False", "HasDriver", "False", "HasMemory", "False", "HasDisk", "False", "HasRAID", "False",
+                "PCPollingTimeInMinute", "5", "OSDiskVolumeFullAlert", "90", "OSTemperatureAlert", "70", "RAIDPollingTimeInHour", "1",
+                "IOTAvailabilityPollingTimeInHour", "3", "IOTAvailabilityFailureCount", "1", "LoggingTimeInHour", "24",
+                "TimeZone", "UTC", "TimeZoneLog", "UTC", "UseSDF_InMS", "False", "DataFormat", "dd-MM-yyyy"));
+            Assert.True(saved.IsSuccess, saved.ErrorMessage);
+            read = Send(Request(PrototypeModules.AdmGenSettings, PrototypeAction.ReadGenSysSettingsInXML, "ReadGenSysSettingsInXML10"));
+            XMLPropertyReader settings = new XMLPropertyReader(read.GetAttributeValue("FilePath"));
+            Assert.Equal("UTC", settings.GetProperty("TimeZone"));
+            Assert.Equal("5", settings.GetProperty("PCPollingTimeInMinute"));
+        }
+
+        [Fact]
+        public void UserPreferenceIsSavedAndRead()
+        {
+            SignIn();
+            // ManageUserPreference's apply, answered with the preferences as its load reads them.
+            ResponseReader saved = Send(Request(PrototypeModules.Authentication, PrototypeAction.Write, "Edit Default", StringTable.GetString(-20651164), "Viewer"));
+            Assert.True(saved.IsSuccess, saved.ErrorMessage);
+            Send(Request(PrototypeModules.Authentication, PrototypeAction.Write, "Edit Default", StringTable.GetString(-20651164), "Builder"));
+            ResponseReader read = Send(Request(PrototypeModules.Authentication, PrototypeAction.Fetch, "Get user Default Config"));
+            Assert.Equal("Builder", new XMLPropertyReader(read.GetAttributeValue(StringTable.GetString(-20651219))).GetProperty(StringTable.GetString(-20651164)));
         }
 
         [Fact]
@@ -169,8 +215,8 @@ namespace Prototype.Business.Tests
             Assert.Equal("/data/main", XMLQuery.GetAttribute(Root(list.Response).ChildNodes[0], "path"));
             Assert.Equal("Drop", XMLQuery.GetAttribute(Root(list.Data1).ChildNodes[0], "StagingName"));
 
-            // The staging area's delete (DSStaging.DeleteRecord: "delete [Sys_STGING] where") is SQL Access rejects.
             Assert.Equal(1, Send(Request(PrototypeModules.Admin, PrototypeAction.REST_ADMIN_REPO_DATA_DELETE, "admrepodelete", "ID", repo.GetAttributeValue("RepoID"))).RecordsAffected);
+            Assert.Equal(1, Send(Request(PrototypeModules.Admin, PrototypeAction.REST_ADMIN_REPO_DATA_DELETE, "admdepotdelete", "ID", stage.GetAttributeValue("staging_uid"))).RecordsAffected);
         }
 
         [Fact]
