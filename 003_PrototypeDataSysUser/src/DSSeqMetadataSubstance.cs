@@ -43,7 +43,7 @@ namespace Prototype.Data.SysUser
 
             string commandSql = @"
 SELECT  RecordID, SequenceID, SerialNum, FolderName, Substance, Manufacturer, CreatedBy, CreatedTS, ModifiedBy, ModifiedTS
-FROM dbo.SeqMetadataSubstance  --WITH(NOLOCK)
+FROM SeqMetadataSubstance
 WHERE SequenceID = @SequenceID";
 
 			arrParams.Add(new DatabaseParameter("@SequenceID", sequenceID));
@@ -78,7 +78,7 @@ WHERE SequenceID = @SequenceID";
 			DateTime currentTime = DateTime.Now.ToUniversalTime();
 			string newRecordID = TextOption.Get34BitGUID();
 
-            string commandSql = @"INSERT INTO dbo.SeqMetadataSubstance(RecordID, SequenceID, SerialNum, FolderName, Substance, Manufacturer, CreatedBy, CreatedTS, ModifiedBy, ModifiedTS)
+            string commandSql = @"INSERT INTO SeqMetadataSubstance(RecordID, SequenceID, SerialNum, FolderName, Substance, Manufacturer, CreatedBy, CreatedTS, ModifiedBy, ModifiedTS)
     VALUES (@RecordID, @SequenceID, @SerialNum, @FolderName, @Substance, @Manufacturer, @CreatedBy, @CreatedTS, @ModifiedBy, @ModifiedTS)";
 
             List<DatabaseParameter> arrParams = new List<DatabaseParameter>();
@@ -106,7 +106,7 @@ WHERE SequenceID = @SequenceID";
 		/// </summary>
 		public int DeleteRecord(string sequenceID)
 		{
-            string commandSql = "DELETE FROM dbo.SeqMetadataSubstance WHERE SequenceID = @SequenceID";
+            string commandSql = "DELETE FROM SeqMetadataSubstance WHERE SequenceID = @SequenceID";
 
             List<DatabaseParameter> arrParams = new List<DatabaseParameter>();
             arrParams.Add(new DatabaseParameter("@SequenceID", sequenceID));
