@@ -89,12 +89,31 @@ namespace Prototype.Business.Tests
             Assert.Equal(1, Send(Request(PrototypeModules._CommonDataServices, PrototypeAction._Delete, "gus", "ID", "U2")).RecordsAffected);
         }
 
-        [Fact(Skip = "SQL Access rejects, kept as given: the sessions' DSUserActivity.LoadBasicFields (#type#(...))")]
-        public void SessionsAreListed()
+        // AdmUserSession: the signed-in users' sessions listed, then one terminated as
+        // GF_RemoveSession sends it; its user's next request is refused.
+        [Fact]
+        public void SessionsAreListedAndOneTerminated()
         {
-            SignIn();
+            IDatabase ds = SignIn();
+            UserSessionInfo admin = ActiveSession.Instance.Session;
+            new DSUser(ds).InsertRecord("U2", "jdoe", Checksum(Password), "Jane", "Doe", "j@x.org", "1", "QA", "Dr", "", true, "R1", true, true, true, "admin");
+            Assert.True(TestInstallation.SignIn("jdoe", Password).IsSuccess);
+            UserSessionInfo jdoe = ActiveSession.Instance.Session;
+            ActiveSession.Instance.Session = admin;
+
             ResponseReader sessions = Send(Request(PrototypeModules._CommonDataServices, PrototypeAction._Create, "gussm"));
             Assert.True(sessions.IsSuccess, sessions.ErrorMessage);
+            Assert.Equal(2, Root(sessions.Response).ChildNodes.Count);
+            XmlNode session = Root(sessions.Response).SelectSingleNode("*[@gssm_UserName='jdoe']");
+            ResponseReader terminated = Send(Request(PrototypeModules._CommonDataServices, PrototypeAction._Create, "glssp",
+                "gssm_SessionID", XMLQuery.GetAttribute(session, "gssm_SessionID"), "gssm_UserName", "jdoe",
+                "gssm_ComputerName", XMLQuery.GetAttribute(session, DatastoreSessionSettings.RESP_ATTR_EVT_LOCATION)));
+            Assert.True(terminated.IsSuccess, terminated.ErrorMessage);
+            Assert.Equal("admin", XMLQuery.GetAttribute(Root(terminated.Response).ChildNodes[0], "gssm_UserName"));
+            Assert.Equal(1, Root(terminated.Response).ChildNodes.Count);
+
+            ActiveSession.Instance.Session = jdoe;
+            Assert.Equal("200", Send(Request(PrototypeModules._CommonDataServices, PrototypeAction._Create, "gussm")).ErrorCode);
         }
 
         [Fact]
@@ -141,12 +160,12 @@ namespace Prototype.Business.Tests
             Assert.False(bool.Parse(settings.GetProperty("P_Firewall_Setting_000")));
             Assert.Equal("10.0.0.1", settings.GetProperty("P_Firewall_Setting_IPIn0"));
 
-            // AuditTrail: today's events, then the selected one's detail.
+            // AuditTrail: today's events (the sign-in's and the save's), then the save's detail.
             string day = DateTime.Now.ToString("dd-MM-yyyy");
             ResponseReader trail = Send(Request(PrototypeModules.SECURITY_SETTINGS, PrototypeAction.GET, "GET_AUDIT_TRAIL",
                 "fromDate", day + " 00:00:00", "toDate", day + " 23:59:59", "userName", ""));
             Assert.True(trail.IsSuccess, trail.ErrorMessage);
-            XmlNode entry = Root(trail.Response).ChildNodes[0];
+            XmlNode entry = Root(trail.Response).SelectSingleNode("*[@" + DatastoreSessionSettings.RESP_ATTR_EVT_STATUS_ACTION + "='EVENT_WG_UPDATE']");
             Assert.Equal("admin", XMLQuery.GetAttribute(entry, DatastoreSessionSettings.RESP_ATTR_EVT_STATUS_USER_NAME));
             ResponseReader detail = Send(Request(PrototypeModules.SECURITY_SETTINGS, PrototypeAction.GET, "GET_PUNCH",
                 "PUNCH", XMLQuery.GetAttribute(entry, DatastoreSessionSettings.RESP_ATTR_EVENT_ID)));

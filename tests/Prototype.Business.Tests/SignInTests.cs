@@ -21,14 +21,9 @@ namespace Prototype.Business.Tests
 {
     public class SignInTests
     {
-        // Set by SQL: DSSettings.InsertRecord's statement (OUTPUT INSERTED) is one Access rejects.
         private static void Setting(IDatabase db, string name, string value)
         {
-            List<DatabaseParameter> values = new List<DatabaseParameter>();
-            values.Add(new DatabaseParameter("@id", name));
-            values.Add(new DatabaseParameter("@name", name));
-            values.Add(new DatabaseParameter("@value", value));
-            db.Execute("INSERT INTO Sys_PROP (PropID, PropName, PropValue) VALUES (@id, @name, @value)", values);
+            new DSSettings(db).InsertRecord(name, value, string.Empty, "admin");
         }
 
         // The common account's initial password, as the README names it.
