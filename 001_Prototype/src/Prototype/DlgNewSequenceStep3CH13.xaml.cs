@@ -210,7 +210,7 @@ namespace Prototype
         #region private RequestGenerator RequestCopyLab()
         private RequestGenerator RequestCopyLab()
         {
-            RequestGenerator rg = new RequestGenerator(PrototypeModules.Sequencing, PrototypeAction.SAVE,
+            RequestGenerator rg = new RequestGenerator(PrototypeModules.Sequencing, PrototypeAction.save,
                 SequenceRequest.SEQUENCE_CHANGEHC);
 
             rg.AddItem(RequestParam.API_SEQ_ID, this.editContext.Identifier);
