@@ -51,23 +51,23 @@ public sealed class ApplicationItem : INotifyPropertyChanged
 
 		// Display texts are built at the end, so all four keys must be set first; a null key
 		// throws at ToLower.
-		SetPathCode(XMLQuery.GetAttribute(node, "AssomAppName"));
-		Path = XMLQuery.GetAttribute(node, "Path");
+		SetPathCode(XMLQuery.GetAttribute(node, "RepoID"));
+		Path = XMLQuery.GetAttribute(node, "RelPath");
 		// bool.Parse throws unless the attribute is "true" or "false" in any case, so a missing
 		// attribute fails the whole item.
 		IsActive = bool.Parse(XMLQuery.GetAttribute(node, "IsActive"));
 
-		// The IsMoveable attribute is stored in the expanded flag.
-		SetExpanded(bool.Parse(XMLQuery.GetAttribute(node, "IsMoveable")));
-		SetItemId(XMLQuery.GetAttribute(node, "Action"));
+		// The IsObjectWrite attribute is stored in the expanded flag.
+		SetExpanded(bool.Parse(XMLQuery.GetAttribute(node, "IsObjectWrite")));
+		SetItemId(XMLQuery.GetAttribute(node, "AppID"));
 		AppName = XMLQuery.GetAttribute(node, "AppName");
 		AppNumber = XMLQuery.GetAttribute(node, "AppNumber");
 
-		SetCategory(XMLQuery.GetAttribute(node, "Nav1Name"));
-		SetSubCategory(XMLQuery.GetAttribute(node, "Nav2Name"));
-		SetSectionCode(XMLQuery.GetAttribute(node, "Nav3Name"));
+		SetCategory(XMLQuery.GetAttribute(node, "PfID"));
+		SetSubCategory(XMLQuery.GetAttribute(node, "ProdID"));
+		SetSectionCode(XMLQuery.GetAttribute(node, "IndID"));
 
-		RCode = XMLQuery.GetAttribute(node, "RCode");
+		RCode = XMLQuery.GetAttribute(node, "Region");
 
 		string key1 = GetCategory().ToLower().Trim();
 		string key2 = GetSubCategory().ToLower().Trim();

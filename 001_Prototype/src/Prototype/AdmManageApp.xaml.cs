@@ -272,9 +272,9 @@ namespace Prototype
                 XmlNode node = root.ChildNodes[count];
                 LookupItem repo = new LookupItem();
                 repo.SetNode(node);
-                repo.Key = XMLQuery.GetAttribute(node, "ServerDateTime");
-                repo.Text = XMLQuery.GetAttribute(node, "ClientDateTime");
-                // Each entry keeps the server time as Key and the client time as Text. Its
+                repo.Key = XMLQuery.GetAttribute(node, "RegCode");
+                repo.Text = XMLQuery.GetAttribute(node, "RegName");
+                // Each entry keeps the region code as Key and the region name as Text. Its
                 // friendly name joins the two with spaces and ends in a trailing space.
                 repo.SetExtraText(repo.Key + " " + repo.Text + " ");
                 Model.GetLookupItems().Add(repo);

@@ -1111,6 +1111,11 @@ namespace Prototype
             oDlg.ShowDialog();
         }
 
+        private void cm_OpenSysAdminDataStores(object sender, RoutedEventArgs e)
+        {
+            SysAdminWindow.OpenWindow();
+        }
+
         private void cm_OpenRegisterSoftware(object sender, RoutedEventArgs e)
         {
             DlgRegisterSoftware oDlg = new DlgRegisterSoftware();
