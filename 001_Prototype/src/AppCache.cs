@@ -152,7 +152,7 @@ public sealed class AppCache : INotifyPropertyChanged
         set 
         {
             _SectionImage = value;
-            NotifyPropertyChanged("_SectionImage");
+            NotifyPropertyChanged("SectionImage");
         }
     }
 
@@ -191,7 +191,7 @@ public sealed class AppCache : INotifyPropertyChanged
         set
         {
             _IsModeImageVisible = value;
-            NotifyPropertyChanged("_IsModeImageVisible");
+            NotifyPropertyChanged("IsModeImageVisible");
         }
     }
 
@@ -204,7 +204,7 @@ public sealed class AppCache : INotifyPropertyChanged
         set
         {
             _IsUserImageVisible = value;
-            NotifyPropertyChanged("_IsUserImageVisible");
+            NotifyPropertyChanged("IsUserImageVisible");
         }
     }
 
@@ -217,7 +217,7 @@ public sealed class AppCache : INotifyPropertyChanged
         set
         {
             _UserImage = value;
-            NotifyPropertyChanged("_UserImage");
+            NotifyPropertyChanged("UserImage");
         }
     }
 
@@ -230,7 +230,7 @@ public sealed class AppCache : INotifyPropertyChanged
         set
         {
             _Color = value;
-            NotifyPropertyChanged("_Color");
+            NotifyPropertyChanged("Color");
         }
     }
 
@@ -243,7 +243,7 @@ public sealed class AppCache : INotifyPropertyChanged
         set
         {
             _ModeImage = value;
-            NotifyPropertyChanged("_ModeImage");
+            NotifyPropertyChanged("ModeImage");
         }
     }
     public String PubImage
@@ -255,7 +255,7 @@ public sealed class AppCache : INotifyPropertyChanged
         set
         {
             _PubImage = value;
-            NotifyPropertyChanged("_PubImage");
+            NotifyPropertyChanged("PubImage");
         }
     }
 
@@ -268,14 +268,14 @@ public sealed class AppCache : INotifyPropertyChanged
         set
         {
             _Image = value;
-            NotifyPropertyChanged("_Image");
+            NotifyPropertyChanged("Image");
         }
     }
 
     public Visibility Visible
     {
         get { return _Visible; }
-        set { _Visible = value; NotifyPropertyChanged("_Visible"); }
+        set { _Visible = value; NotifyPropertyChanged("Visible"); }
     }
 
     /// <summary>
@@ -284,7 +284,7 @@ public sealed class AppCache : INotifyPropertyChanged
     public Boolean IsExpanded
     {
         get { return _IsExpanded; }
-        set { _IsExpanded = value; NotifyPropertyChanged("_IsExpanded"); SetIsFolderExpanded(_IsExpanded); }
+        set { _IsExpanded = value; NotifyPropertyChanged("IsExpanded"); SetIsFolderExpanded(_IsExpanded); }
     }
 
     /// <summary>
@@ -296,11 +296,11 @@ public sealed class AppCache : INotifyPropertyChanged
     {
         if (!Prototype.Business.Model.Lib.TextOption.IsEmpty(GetNormalizedPath()))
         {
-            // The path must contain a separator, since the parent key is built from the text
-            // before the first one. For example, "a\b\c" becomes "a/b/c", which uses the segment
+            // The parent key is built from the text before the first separator, or from the
+            // whole path when there is none. For example, "a\b\c" becomes "a/b/c", which uses the segment
             // "a".
             string temp = GetNormalizedPath().Replace('\\', '/');
-            string Parent = "/images/icons/WBGarrow.png" + temp.Substring(0, temp.IndexOf("/")); ;
+            string Parent = "/images/icons/WBGarrow.png" + (temp.IndexOf("/") < 0 ? temp : temp.Substring(0, temp.IndexOf("/"))); ;
 
 
             if (ExpandedPaths.ContainsKey(GetNormalizedPath()))
@@ -361,7 +361,7 @@ public sealed class AppCache : INotifyPropertyChanged
         {
 
             string temp = GetNormalizedPath().Replace('\\', '/');
-            string Parent = "/images/icons/WBGarrow.png" + temp.Substring(0, temp.IndexOf("/"));
+            string Parent = "/images/icons/WBGarrow.png" + (temp.IndexOf("/") < 0 ? temp : temp.Substring(0, temp.IndexOf("/")));
             if (value)
             {
 
@@ -388,7 +388,7 @@ public sealed class AppCache : INotifyPropertyChanged
         }
         set
         {
-            _IsSelected = value; NotifyPropertyChanged("_IsSelected"); SetIsSectionSelected(_IsSelected);
+            _IsSelected = value; NotifyPropertyChanged("IsSelected"); SetIsSectionSelected(_IsSelected);
         }
     }
 
@@ -422,7 +422,7 @@ public sealed class AppCache : INotifyPropertyChanged
         set
         {
             _Count = value;
-            NotifyPropertyChanged("_Count");
+            NotifyPropertyChanged("Count");
         }
     }
 
@@ -437,13 +437,13 @@ public sealed class AppCache : INotifyPropertyChanged
     public String Key
     {
         get { return _Key; }
-        set { _Key = value; NotifyPropertyChanged("_Key"); }
+        set { _Key = value; NotifyPropertyChanged("Key"); }
     }
 
     public String Text
     {
         get { return _Text; }
-        set { _Text = value; NotifyPropertyChanged("_Text"); }
+        set { _Text = value; NotifyPropertyChanged("Text"); }
     }
 
     /// <summary>
@@ -453,7 +453,7 @@ public sealed class AppCache : INotifyPropertyChanged
     public System.Collections.ObjectModel.ObservableCollection<AppCache> ChildList
     {
         get { return _ChildList; }
-        set { _ChildList = value; NotifyPropertyChanged("_ChildList"); }
+        set { _ChildList = value; NotifyPropertyChanged("ChildList"); }
     }
 
     /// <summary>
@@ -461,7 +461,7 @@ public sealed class AppCache : INotifyPropertyChanged
     /// </summary>
     public void RefreshChildren()
     {
-        NotifyPropertyChanged("_ChildList");
+        NotifyPropertyChanged("ChildList");
     }
     #endregion
 
