@@ -264,7 +264,7 @@ public sealed class AttributeEditor : INotifyPropertyChanged
             // We don't want the user to be able to edit this object
             EditEnabled = false;
         }
-        else
+        else if (!autogen)
         {
             EditEnabled = true;
         }
