@@ -58,7 +58,7 @@ public sealed class LookupItem : INotifyPropertyChanged
         set 
         {
             _Key = value; 
-            NotifyPropertyChanged("_Key");
+            NotifyPropertyChanged("Key");
         }
     }
 
@@ -71,7 +71,7 @@ public sealed class LookupItem : INotifyPropertyChanged
         set 
         {
             _Text = value;
-            NotifyPropertyChanged("_Text");
+            NotifyPropertyChanged("Text");
         }
     }
 
@@ -87,7 +87,7 @@ public sealed class LookupItem : INotifyPropertyChanged
     public void SetText(String value)
     {
         _Text = value;
-        NotifyPropertyChanged("_Text");
+        NotifyPropertyChanged("Text");
     }
 
     private void NotifyPropertyChanged(String propertyName)
