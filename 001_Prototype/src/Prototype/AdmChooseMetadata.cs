@@ -21,8 +21,8 @@ namespace Prototype
 			this.LoadOptions();
 		}
 		/// <summary>
-		/// Preselects "Writable" only if every entry is writable, and "Unlocked" only if none is
-		/// locked; an empty selection therefore shows Writable and Unlocked.
+		/// Preselects "Writable" only if every entry is writable, and "Unlocked" only if every entry
+		/// is writable and none is locked; an empty selection therefore shows Writable and Unlocked.
 		/// </summary>
 		private void LoadOptions()
 		{
@@ -36,7 +36,7 @@ namespace Prototype
 			}
 			this.WritableRadio.IsChecked = new bool?(allWritable);
 			this.ReadOnlyRadio.IsChecked = new bool?(! this.WritableRadio.IsChecked.GetValueOrDefault());
-			this.UnlockedRadio.IsChecked = new bool?(allUnlocked);
+			this.UnlockedRadio.IsChecked = new bool?(allUnlocked && allWritable);
 			this.LockedRadio.IsChecked = new bool?(! this.UnlockedRadio.IsChecked.GetValueOrDefault());
 		}
 		private void CancelButton_Click(object sender, RoutedEventArgs e)
