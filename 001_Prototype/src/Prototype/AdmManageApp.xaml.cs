@@ -382,6 +382,10 @@ namespace Prototype
         }
         private void SetExpanded(AppCache item, bool expanded)
         {
+            if (item == null)
+            {
+                return;
+            }
             item.IsExpanded = expanded;
             for (int index = 0; index < item.ChildList.Count; index++)
             {
@@ -402,6 +406,10 @@ namespace Prototype
         }
         private void SetBlockingRepo(AppCache selected, bool action)
         {
+            if (selected == null)
+            {
+                return;
+            }
             // The node's GroupSId is sent to the service to fetch its blocking data. The dialog
             // opens only on success. It receives the blocked user ids, the blocked group ids, the
             // application id list, the parsed lists and the block/unblock flag.
