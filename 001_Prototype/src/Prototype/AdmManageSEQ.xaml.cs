@@ -760,7 +760,7 @@ namespace Prototype
                     string version = XMLQuery.GetAttribute(selected.GetNode().ParentNode, EPConstants.SPF_TEXT);
 
                     RequestGenerator request = new RequestGenerator(PrototypeModules.Repository, PrototypeAction.GET, EPConstants.SAV_VERSION_LIST);
-                    request.AddItem(EPConstants.SEQ_SEQUENCE, selectedSequence);
+                    request.AddItem(EPConstants.SEQ_SEQUENCE, sequenceId);
                     request.AddItem(EPConstants.SPF_VERSION, version);
 
                     ServiceRequestHandler handler = new ServiceRequestHandler();
@@ -772,7 +772,7 @@ namespace Prototype
                     {
                         version = response.GetAttributeValue(EPConstants.SPF_VERSION);
                         
-                        SequenceHost host = new SequenceHost(response, this.DataModel.GetSequenceEntries(), version, selectedSequence);
+                        SequenceHost host = new SequenceHost(response, this.DataModel.GetSequenceEntries(), version, sequenceId);
 
                         // Edit is enabled before the modal dialog opens, so it is already on when
                         // the history dialog closes.
