@@ -112,8 +112,12 @@ namespace Prototype
         {
             DateFormatter converter = new DateFormatter();
             RequestGenerator gen = new RequestGenerator(PrototypeModules.Admin, PrototypeAction.REST_ADMIN_REPO_DATA_GET, "admseclogget");
-            // SelectedDate.Value throws when a date picker has been cleared, so both pickers must
-            // hold a date before a search.
+            // A search needs a date in both pickers; nothing is requested while either is cleared.
+            if (!this.FromDatePicker.SelectedDate.HasValue || !this.ToDatePicker.SelectedDate.HasValue)
+            {
+                return;
+            }
+
             gen.AddItem("fromDate", converter.FormatFromDate(this.FromDatePicker.SelectedDate.Value));
             gen.AddItem("toDate", converter.FormatToDate(this.ToDatePicker.SelectedDate.Value));
             // The trimmed typed text is sent; an empty box sends an empty user name.
