@@ -66,11 +66,13 @@ namespace Prototype
         }
 
         /// <summary>
-        /// Assumes both pickers hold a date; SelectedDate.Value throws if the user cleared either
-        /// one.
+        /// Sends no request if the user cleared either date picker.
         /// </summary>
         public void Search()
         {
+            if (!fromDatePicker.SelectedDate.HasValue || !toDatePicker.SelectedDate.HasValue)
+                return;
+
             DateFormatter utilCase = new DateFormatter();
 
             RequestGenerator generator = new RequestGenerator(PrototypeModules.SECURITY_SETTINGS, PrototypeAction.GET, "GET_AUDIT_TRAIL");
