@@ -76,11 +76,11 @@ namespace Prototype
 					{
 						string strmodule = rolecsv.Module.ToLower().Trim();
 
-						// Letters map across boxes: "w" sets View, "r" sets Run and "u" sets Edit,
-						// the reverse of the letters written on OK.
+						// Letters map to boxes: "w" sets View, "r" sets Edit and "u" sets Run,
+						// matching the letters written on OK.
 						ViewCheck.IsChecked = strmodule.Contains(@"w");
-						RunCheck.IsChecked = strmodule.Contains(@"r");
-						EditCheck.IsChecked = strmodule.Contains(@"u");
+						RunCheck.IsChecked = strmodule.Contains(@"u");
+						EditCheck.IsChecked = strmodule.Contains(@"r");
 					}
 				}
 			}
