@@ -108,6 +108,7 @@ namespace Prototype
                 //save new URL, 
                 //test URL
                 //if test succeeds save XML settings
+                string previousUrl = ServiceRequestHandler.GetServiceUrl();
                 ServiceRequestHandler.SetServiceUrl(urlString);
 
                 if (TestConnect() == true)
@@ -115,7 +116,11 @@ namespace Prototype
                     // The splash window is opened only after the settings are saved; if saving
                     // fails, this dialog stays open and the failure has already been shown to the
                     // user.
-                    if (SaveServerServiceSettings() == false) return;
+                    if (SaveServerServiceSettings() == false)
+                    {
+                        ServiceRequestHandler.SetServiceUrl(previousUrl);
+                        return;
+                    }
 
                     SplashWindow sw = new SplashWindow();
                     sw.Show();
@@ -123,6 +128,7 @@ namespace Prototype
                 }
                 else
                 {
+                    ServiceRequestHandler.SetServiceUrl(previousUrl);
                     MessageDialog.ShowWarning("Path does not point to a valid SCL server host. Please provide a valid server host name.");
                 }
             }
