@@ -234,11 +234,11 @@ namespace Prototype {
 
         private string DoWriteModules(bool gis, bool db, bool qa) {
             string listModules = string.Empty;
-            if (db) {
+            if (gis) {
                 listModules = "GIS";
             }
-            if (gis) {
-                listModules = listModules + ", BD";
+            if (db) {
+                listModules = listModules + ", DB";
             }
             if (qa) {
                 listModules = listModules + "QA";
