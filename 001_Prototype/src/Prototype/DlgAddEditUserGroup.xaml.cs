@@ -174,7 +174,7 @@ namespace Prototype
                 // The key is normalised to pipe-delimited form, wrapped in pipes at both ends:
                 // "a,b;c" becomes "|a|b|c|". Searching for "|id|" then matches whole ids only, so
                 // "ab" is not found inside "|abc|".
-                sGrpResources = _admGrp.GetKey();
+                sGrpResources = _admGrp.GetKey().ToLower();
                 sGrpResources = sGrpResources.Replace(',', '|');
                 sGrpResources = sGrpResources.Replace(';', '|');
                 sGrpResources = sGrpResources.Trim(new char[] { '|' });
