@@ -429,7 +429,7 @@ namespace Prototype
 
         private void StartSearch(){
             // A scan already in flight is left to finish and the new click is dropped; the scan
-            // button stays disabled until the 99 report arrives.
+            // button stays disabled until the 99 report arrives or the call fails.
             if (uz_worker.IsBusy) { return; }
             
             RequestGenerator request = BuildSearchRequest();
@@ -470,10 +470,16 @@ namespace Prototype
         }
 
         /// <summary>
-        /// All follow-up work happens in the progress handler, so nothing is left to do on
-        /// completion.
+        /// Follow-up work for a response happens in the progress handler; completion only
+        /// restores the controls when the call failed.
         /// </summary>
         public void OnWorkerCompleted(object sender, RunWorkerCompletedEventArgs e) {
+            if (e.Error != null)
+            {
+                ScanButton.IsEnabled = true;
+                Cursor = null;
+                MessageDialog.ShowWarning(e.Error.Message);
+            }
         }
 
         private void LoadSearchResult(string xmlData, string repoName)
