@@ -114,8 +114,11 @@ namespace Prototype
             RepositoryInfo iO__Source = (RepositoryInfo)this.PathTextBox.Tag;
             string fullName = this.PathTextBox.Text.Trim();
             // Keeps the text from the first separator onward, so the part before it is not sent.
-            // If the text has no separator, IndexOf returns -1 and Substring throws.
-            string restOfPath = fullName.Substring(fullName.IndexOf(FileOptions.FileCommandDirectorySeparatorCharacter));
+            // The browse dialog joins the path with PathOptions.Combine, whose separator is the
+            // system's, so both kinds are looked for. If the text has no separator, nothing
+            // follows the first part, so an empty path is sent.
+            int separatorIndex = fullName.IndexOfAny(new char[] { FileOptions.FileCommandDirectorySeparatorCharacter, PathOptions.DirectorySeparatorChar });
+            string restOfPath = separatorIndex < 0 ? string.Empty : fullName.Substring(separatorIndex);
             restOfPath = HrefOptions.PathTrim(restOfPath);
             generator.AddItem(ApplicationResource.AG__RCode, iO__RCode.Key);
             generator.AddItem(ApplicationResource.AppName, this.NameTextBox.Text.Trim());
