@@ -258,10 +258,15 @@ namespace Prototype
 
                     m_CurNode.Text = NameCombo.Text.Trim();
 
-                    // Every grid row is written, ticked or not, so unticked rows also set their
-                    // attribute, with an empty string if they were never filled.
+                    // Only ticked grid rows are written and unticked ones removed, matching what
+                    // was submitted to the workspace, which drops the attributes not sent.
                     for (int i = 0; i < m_AttributeList.Count; i++)
                     {
+                        if (!m_AttributeList[i].Required)
+                        {
+                            XMLQuery.RemoveAttribute(m_CurNode.Source(), m_AttributeList[i].AttName);
+                            continue;
+                        }
                         string      attName     = m_AttributeList[i].AttName;
                         string      attVal      = m_AttributeList[i].AttValue;
                         XMLQuery.SetAttribute(m_CurNode.Source(), attName, attVal);
