@@ -705,9 +705,8 @@ namespace Prototype
 			Dictionary<string, string> replacements = new Dictionary<string, string>();
 			eCTDQuery query = new eCTDQuery();
 
-			// Walks from the node up to the root collecting tokens. Dictionary.Add throws if two
-			// ancestors supply the same token, for example a dosage form under a substance,
-			// because both add the dosage-form token.
+			// Walks from the node up to the root collecting tokens. If two ancestors supply the
+			// same token, for example a dosage form under a substance, the nearest one is kept.
 			for (TreeNode2 current = node; current != null; current = current.Owner())
 			{
 				XmlNode source = current.Source();
@@ -722,7 +721,8 @@ namespace Prototype
 					folder = query.Get64BitFolderName(folder);
 					dosageForm = query.Get64BitFolderName(dosageForm);
 					replacements.Add(Constants.TOKEN_SUBSTANCE_FOLDER, folder);
-					replacements.Add(Constants.TOKEN_DOSAGEFORM, dosageForm);
+					if (!replacements.ContainsKey(Constants.TOKEN_DOSAGEFORM))
+						replacements.Add(Constants.TOKEN_DOSAGEFORM, dosageForm);
 				}
 				else if (TextOption.TextEquals(nodeName, Constants.XML_NODE_PRODUCT) || TextOption.TextEquals(nodeName, Constants.XML_NODE_PRODUCT_LEAF))
 				{
@@ -752,7 +752,8 @@ namespace Prototype
 				{
 					string study = XMLQuery.GetAttribute(source, Constants.ATT_STUDY);
 					study = query.Get64BitFolderName(study);
-					replacements.Add(Constants.TOKEN_STUDY, study);
+					if (!replacements.ContainsKey(Constants.TOKEN_STUDY))
+						replacements.Add(Constants.TOKEN_STUDY, study);
 				}
 				else if (TextOption.TextEquals(nodeName, Constants.XML_NODE_STUDY_FILE))
 				{
@@ -788,12 +789,14 @@ namespace Prototype
 				{
 					replacements.Add(Constants.TOKEN_SUBSTANCE, XMLQuery.GetAttribute(source, Constants.ATT_SUBSTANCE));
 					replacements.Add(Constants.TOKEN_MANUFACTURER, XMLQuery.GetAttribute(source, Constants.ATT_MANUFACTURER));
-					replacements.Add(Constants.TOKEN_DOSAGEFORM, XMLQuery.GetAttribute(source, Constants.ATT_DOSAGEFORM));
+					if (!replacements.ContainsKey(Constants.TOKEN_DOSAGEFORM))
+						replacements.Add(Constants.TOKEN_DOSAGEFORM, XMLQuery.GetAttribute(source, Constants.ATT_DOSAGEFORM));
 				}
 				else if (TextOption.TextEquals(nodeName, Constants.XML_NODE_PRODUCT) || TextOption.TextEquals(nodeName, Constants.XML_NODE_PRODUCT_LEAF))
 				{
 					replacements.Add(Constants.TOKEN_PRODUCT_NAME, XMLQuery.GetAttribute(source, Constants.ATT_PRODUCT_NAME));
-					replacements.Add(Constants.TOKEN_DOSAGEFORM, XMLQuery.GetAttribute(source, Constants.ATT_DOSAGEFORM));
+					if (!replacements.ContainsKey(Constants.TOKEN_DOSAGEFORM))
+						replacements.Add(Constants.TOKEN_DOSAGEFORM, XMLQuery.GetAttribute(source, Constants.ATT_DOSAGEFORM));
 				}
 				else if (TextOption.TextEquals(nodeName, Constants.XML_NODE_EXCIPIENT) || TextOption.TextEquals(nodeName, Constants.XML_NODE_EXCIPIENT_LEAF))
 				{
