@@ -352,10 +352,10 @@ namespace Prototype
                 NameTextBox.Focus();
                 return false;
             }
-            if (DescriptionTextBox.Text.Trim().Length <= 0)
+            if (NotesTextBox.Text.Trim().Length <= 0)
             {
                 MessageDialog.ShowInformation(Constants.MSG_PERIOD_HOLD_NEEDED);
-                DescriptionTextBox.Focus();
+                NotesTextBox.Focus();
                 return false;
             }
             if (CodeTextBox.Text.Trim().Length <= 0)
