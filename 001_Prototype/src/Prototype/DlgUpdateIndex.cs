@@ -88,9 +88,8 @@ namespace Prototype
         // If no location has been selected, show a warning
         private bool locationNotSelected()
         {
-            // Index 0 is treated as nothing selected, so the first entry in the list can never be
-            // chosen.
-            bool flag = this.positionCombo.SelectedIndex <= 0;
+            // A negative index means nothing is selected.
+            bool flag = this.positionCombo.SelectedIndex < 0;
             bool result;
             if (flag)
             {
