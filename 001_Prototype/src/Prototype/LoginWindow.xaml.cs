@@ -31,11 +31,11 @@ namespace Prototype
 
             if(System.Diagnostics.Debugger.IsAttached)
             {
-                UserNameTextBox.Text  = "<CONFIG_PASSWORD>";
-                PasswordInput.Password = "<DEBUG_PASSWORD>";
+                UserNameTextBox.Text  = String.Empty;
+                PasswordInput.Password = String.Empty;
 
                 UserNameTextBox.Text = "testuser";
-                PasswordInput.Password = "<TEST_PASSWORD>";
+                PasswordInput.Password = String.Empty;
             }
         }
 
