@@ -201,7 +201,7 @@ namespace Prototype
                     FolderTextBox.Text = selectedFolder;
                     ParentFolderTextBox.Text = selectedFolder;
                     var list = query.Get4DigitSequenceFolders(selectedFolder);
-                    SequenceTextBox.Text = list[list.Count - 1];
+                    SequenceTextBox.Text = list.Count > 0 ? list[list.Count - 1] : string.Empty;
                 }
                 else if (query.IseCTDSubmissionFolder(selectedFolder))
                 {
