@@ -238,9 +238,9 @@ namespace Prototype
         private void LogoutPrototype()
         {
             ManageVisibilityMainMenuOptions();
-            // Both checks read OverrideSession: if it is true the viewer layout is used, otherwise
-            // the standalone layout.
-            bool bIsServerEdition = ActiveSession.Instance.Session.OverrideSession;
+            // The server edition uses the viewer layout; otherwise the standalone layout is used
+            // unless OverrideSession is true.
+            bool bIsServerEdition = GlobalConstants.IsServerEdition();
             if (bIsServerEdition)
             {
                 ManageMainMenuForViewer();
