@@ -1105,6 +1105,7 @@ namespace Prototype
             {
                 parent.ChildList.Remove(leaf);
                 headingCopy.ChildList.Add(leaf);
+                leaf.Owner(headingCopy);
             }
             else
             {
@@ -1117,6 +1118,7 @@ namespace Prototype
                 }
                 parent.ChildList.Remove(leaf);
                 extensionCopy.ChildList.Add(leaf);
+                leaf.Owner(extensionCopy);
             }
         }
 
@@ -1257,7 +1259,7 @@ namespace Prototype
                 related.Add(node);
 
                 // Follows caption links from leaf to leaf. It stops when a caption is empty or
-                // unknown, or points back to the same leaf.
+                // unknown, or points back to a leaf already listed.
                 while (true)
                 {
                     string caption = node.Caption();
@@ -1268,8 +1270,9 @@ namespace Prototype
                     if (target.Equals(node))
                         break;
 
-                    if (!related.Contains(target))
-                        related.Add(target);
+                    if (related.Contains(target))
+                        break;
+                    related.Add(target);
                     node = target;
                 }
 
@@ -1609,6 +1612,8 @@ namespace Prototype
                     string folderDoc = response.Data1;
                     // The trees are built before Submission is replaced, so the builds still read
                     // the previous submission's fields.
+                    sequenceXml = sequenceDoc;
+                    stagingViewXml = new EctdXmlConverter().ConvertXmlDocument(sequenceDoc, converterSettings);
                     BuildSequenceTree(sequenceDoc, false);
                     BuildFolderTree(folderDoc);
                     response.Response = string.Empty;
