@@ -82,6 +82,11 @@ namespace Prototype
 
         public void OnWorkCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                MessageBox.Show(e.Error.Message, this.Title, MessageBoxButton.OK, MessageBoxImage.Error);
+                this.Close();
+            }
         }
 
         public void OnProgressChanged(object sender, ProgressChangedEventArgs e)
