@@ -76,7 +76,7 @@ internal sealed class CriteriaItem : INotifyPropertyChanged
     public bool IsSelected
     {
         get { return _isSelected; }
-        set { _isSelected = value; NotifyPropertyChanged("_isSelected"); }
+        set { _isSelected = value; NotifyPropertyChanged("IsSelected"); }
     }
 }
 
@@ -135,7 +135,7 @@ public sealed class FavouriteItem : INotifyPropertyChanged
     public String FavouriteName
     {
         get { return _FavouriteName; }
-        set { _FavouriteName = value; NotifyPropertyChanged("_FavouriteName"); }
+        set { _FavouriteName = value; NotifyPropertyChanged("FavouriteName"); }
     }
 
     public String GetIdentifier()
