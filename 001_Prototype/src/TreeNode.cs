@@ -318,9 +318,9 @@ public sealed class TreeNode : System.ComponentModel.INotifyPropertyChanged
                 }
             }
 
-            // Setting IsExpanded here reruns the placeholder check in its setter. Once the load
-            // succeeds the check no longer matches, so it does not loop.
-            this.IsExpanded = true;
+            // The field is set directly so the placeholder check in the setter does not run again.
+            this._IsExpanded = true;
+            this.NotifyPropertyChanged("IsExpanded");
         }
     }
 
