@@ -566,6 +566,8 @@ internal sealed class EctdDocumentLocator
 
                         contextRef = contentContext;
 
+                        found = true;
+
                         break;
                     }
                 }
@@ -643,6 +645,8 @@ internal sealed class EctdDocumentLocator
                     sequence = XMLPath;
 
                     foundVersion = contentVersion;
+
+                    found = true;
 
                     break;
                 }
@@ -727,6 +731,8 @@ internal sealed class EctdDocumentLocator
                         sequence = XMLPath;
 
                         version = contentVersion;
+
+                        found = true;
                     }
                 }
 
