@@ -331,6 +331,7 @@ namespace Prototype.Business.Builder
 
         private void UpdateRegionalLeafChecksum()
         {
+            if ( this.regionalLeaf == null || this.regionalFilePath == null ) return;
             String originalChecksum = XMLQuery.GetOriginalAttribute( this.regionalLeaf , ICTD_R31.e_AttrNames.checksum );
             ChecksumOptions cksum = new ChecksumOptions();
             String newChecksum = cksum.GetMD5OfFile( this.regionalFilePath );
