@@ -144,7 +144,7 @@ namespace Prototype.Business.Builder
             if (doc.DocumentElement.Attributes.GetNamedItem(AppData.XMLNS) != null)
             {
                 nsmgr = new XmlNamespaceManager(doc.NameTable);
-                nsmgr.AddNamespace(AppData.NS, doc.DocumentElement.Name);
+                nsmgr.AddNamespace(AppData.NS, doc.DocumentElement.NamespaceURI);
             }
             return doc;
         }
