@@ -726,8 +726,13 @@ namespace Prototype.Business.Builder
             eCTDQuery eq = new eCTDQuery();
 
             XmlNode parentNode = xmlDoc.DocumentElement;
-            // Requires the backbone root to have at least two child nodes. Index 1 supplies the
-            // level-1 name.
+            // Without a second root child the level-1 section cannot exist, so null is returned.
+            // Index 1 supplies the level-1 name.
+            if (xmlDoc.DocumentElement.ChildNodes.Count <= 1)
+            {
+                return null;
+            }
+
             string childName = xmlDoc.DocumentElement.ChildNodes[1].Name;
             XmlNode pNode;
             int indexNotMatch;
