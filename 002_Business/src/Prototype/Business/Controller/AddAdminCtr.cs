@@ -361,8 +361,8 @@ namespace Prototype.Business.Controller
                 {
                     // Create Physical Folder
                     DSRepository dsRepository = new DSRepository(request.DatastoreDB);
-                    // The repository here is looked up with the product ID rather than the
-                    // repository ID read above.
+                    // The request's keys are named apart from what they carry (see InsertRecord's
+                    // order above): the repository ID comes under slctProd, read into prodID.
                     dsRepository = dsRepository.LoadRecord(prodID);
                     string folderPath = PathOptions.Combine(dsRepository.RepoPath, createFolder);
 
@@ -394,11 +394,11 @@ namespace Prototype.Business.Controller
 
             /* Response */
             request.Response.SetRecordsAffected(instRecords);
-            // The arguments are passed by position and do not line up with the parameter names of
-            // the overload they reach, so the audit labels follow position. For example, relPath
-            // lands in nAppName and is recorded as "Application Name".
+            // The arguments go by what each variable holds (InsertRecord's order): appNumber the
+            // name, relPath the number, createFolder the relative path, prodID the repository,
+            // indicationID the family, repoID the product and prodFamilyID the indication.
             this.SendApplicationNotification(request, nPK, appNumber,
-                relPath, appName, prodID, createFolder, indicationID,
+                createFolder, relPath, prodID, createFolder, indicationID,
                 repoID, prodFamilyID, activeVal);
             request.Response.SetStatusAsSuccess(string.Empty);
         }
@@ -455,7 +455,7 @@ namespace Prototype.Business.Controller
             /* Response */
             request.Response.SetRecordsAffected(instRecords);
             this.SendMultipleApplicationNotification(request, nPK, appNumber,
-                relPath, appName, prodID, createFolder, indicationID,
+                createFolder, relPath, prodID, createFolder, indicationID,
                 repoID, prodFamilyID, activeVal);
             request.Response.SetStatusAsSuccess(string.Empty);
         }
@@ -504,8 +504,8 @@ namespace Prototype.Business.Controller
                 {
                     // Create Physical Folder
                     DSRepository dsRepository = new DSRepository(request.DatastoreDB);
-                    // The folder is placed under the repository the application had before this
-                    // edit, even if the edit changes the repository.
+                    // The edit keeps the application's repository (EditRecord stores none, and
+                    // repoID holds the product here), so the folder goes under the stored one.
                     dsRepository = dsRepository.LoadRecord(preAppVal.RepoID);
                     string folderPath = PathOptions.Combine(dsRepository.RepoPath, createFolder);
 
@@ -637,7 +637,7 @@ namespace Prototype.Business.Controller
                 }
 
                 this.SendApplicationItemNotification(request, nPK, appNumber,
-                    relPath, appName, prodID, createFolder, indicationID,
+                    createFolder, relPath, prodID, createFolder, indicationID,
                     repoID, prodFamilyID, activeVal);
             }
             catch (Exception ex)
@@ -966,14 +966,14 @@ namespace Prototype.Business.Controller
                     this.InsertEventProperty(dsEventDet, eve_pk,
                         request.session.UserName, preAppVal.AppName, nAppName,
                         "Application Name");
-                    // The old application number is stored under the label "Relative Path", and
-                    // the old relative path under "Physical Folder Name".
+                    // The old application number is stored under the label "Application Number",
+                    // and the old relative path under "Relative Path".
                     this.InsertEventProperty(dsEventDet, eve_pk,
                         request.session.UserName, preAppVal.AppNumber, nAppNumber,
-                        "Relative Path");
+                        "Application Number");
                     this.InsertEventProperty(dsEventDet, eve_pk,
                         request.session.UserName, preAppVal.RelPath, nBasePath,
-                        "Physical Folder Name");
+                        "Relative Path");
                     this.InsertEventProperty(dsEventDet, eve_pk,
                         request.session.UserName, dsPPFam.ProdFamilyName,
                         dsProdFam.ProdFamilyName, "Product Family");
