@@ -833,7 +833,7 @@ namespace Prototype.Business.Controller
                     val8 = detail.Comments;
                     // The role ID is normalised so it matches the lookup keys in rlData.
                     val9 = detail.RoleID.ToLower().Trim();
-                    val10 = GetPermissionString(detail.IsModulePub, detail.IsModuleVal, detail.IsModuleView);
+                    val10 = GetPermissionString(false, detail.IsModuleVal, detail.IsModulePub);
                     val13 = GetUserGroupString(grpIDs, grpz);
 
                     // If the role ID has no entry, the role field is logged as an empty string.
