@@ -280,6 +280,7 @@ namespace Prototype.Business.Controller
              catch (Exception )
              {
                  request.CommonDB.RollbackTransaction();
+                 throw;
              }
 
              request.Response.SetStatusAsSuccess(string.Empty);
