@@ -99,7 +99,7 @@ namespace Prototype.Business.Util
             node = "transmission/center";
             XMLQuery.SetAttribute(XMLQuery.XSelectSingleNode(docREG, node), "display-name", COA);
 
-            node = "transmission/@comment";
+            node = "transmission/comment";
             child = XMLQuery.XSelectSingleNode(docREG, node);
             // The language is fixed to en-AU regardless of what the request carries.
             XMLQuery.SetAttribute(child, "xml:lang", "en-AU");
