@@ -118,11 +118,11 @@ namespace Prototype.Business.Util
                     StringBuilder mktAuthSB = new StringBuilder();
                     StringBuilder strengthSB = new StringBuilder();
 
-                    // Each product gets the comma-joined values of every route except its own;
-                    // with routes A, B and C, the product for B is written with "A, C".
+                    // Each product gets the values of its own route; with routes A, B and C, the
+                    // product for B is written with "B".
                     for (int mktProdCnt = 0; mktProdCnt < numberOfRoutes; mktProdCnt++)
                     {
-                        if (mktProdCnt != inner)
+                        if (mktProdCnt == inner)
                         {
                             routeAdminSB.Append((string)alRouteOfAdmin[mktProdCnt] + ", ");
                             dosageFormSB.Append((string)alDosageForm[mktProdCnt] + ", ");
@@ -132,8 +132,8 @@ namespace Prototype.Business.Util
                         }
                     }
 
-                    // The trailing ", " is cut off; with a single route nothing is appended and
-                    // every joined value is empty.
+                    // The trailing ", " is cut off; with no route appended every joined value is
+                    // empty.
                     string routeAdmin = routeAdminSB.Length >= 2 ? routeAdminSB.ToString().Substring(0, routeAdminSB.Length - 2) : string.Empty;
                     string dosageForm = dosageFormSB.Length >= 2 ? dosageFormSB.ToString().Substring(0, dosageFormSB.Length - 2) : string.Empty;
                     string mktAuthHoldr = mktAuthHoldrSB.Length >= 2 ? mktAuthHoldrSB.ToString().Substring(0, mktAuthHoldrSB.Length - 2) : string.Empty;
@@ -311,7 +311,7 @@ namespace Prototype.Business.Util
                 // The country code is lower-cased and trimmed before going into the link, so "ZA "
                 // becomes "za".
                 href = href.Replace("<country>", replacementValue.ToLower().Trim());
-                href = href.Replace("<ich-region-attr/>", "<gc-regional-information>");
+                href = href.Replace("<ich-region-attr/>", "<gc-regional-information/>");
                 href = href.Replace("./<gc-regional-information/>", string.Empty);
                 XMLQuery.SetEctdLeafHref(node, href);
 
