@@ -60,9 +60,10 @@ namespace Prototype.Business.Util
             nNode.InnerText = contact_name;
 
             nNode = docREG.SelectSingleNode("/ich-reg/applicant/applicant-contact/submission-date");
-            // Value throws if the last-changed timestamp was missing or unparsable; the round-trip
+            // The date is written only when the last-changed timestamp parsed; the round-trip
             // "o" format writes the UTC time with its offset.
-            nNode.InnerText = lastDateChanged.Value.ToString("o");
+            if (lastDateChanged != null)
+                nNode.InnerText = lastDateChanged.Value.ToString("o");
 
             nNode = docREG.SelectSingleNode("/ich-reg/applicant/applicant-contact/telephone");
             nNode.InnerText = contact_phone;
