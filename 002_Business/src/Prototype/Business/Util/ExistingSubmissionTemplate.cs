@@ -45,10 +45,10 @@ namespace Prototype.Business.Util
             if (index > 0)
             {
                 string lowerStringReturned = "<ichTemplate";
-                // The literal is put back because Substring(index) already starts at the tag, so
-                // the tag appears once. For "<?xml ...?><ichTemplate ...>", the result starts at
+                // The literal is not put back because Substring(index) already starts at the tag,
+                // so the tag appears once. For "<?xml ...?><ichTemplate ...>", the result starts at
                 // "<ichTemplate".
-                strXMLDoc = lowerStringReturned + strXMLDoc.Substring(index);
+                strXMLDoc = strXMLDoc.Substring(index);
             }
 
 
