@@ -161,9 +161,8 @@ namespace Prototype.Business.Util
         }
 
         /// <summary>
-        /// Exceptions here are logged and a failure status is set, but they are not rethrown. The
-        /// caller therefore carries on with a partially filled document unless validation rejects
-        /// it.
+        /// Exceptions here are logged, a failure status is set, and they are rethrown, so the
+        /// caller stops instead of carrying on with a partially filled document.
         /// </summary>
         private void FillICHDocument(XmlDocument document, XmlDocument template, RequestReader request)
         {
@@ -273,7 +272,7 @@ namespace Prototype.Business.Util
                     // The product's excipient list is lowercased and wrapped in delimiters. Each
                     // excipient key is wrapped the same way, so Contains matches whole entries
                     // only and not substrings of longer names.
-                    productExcipients = StringTable.zd(1595420121) + productExcipients.ToLower().Trim() + StringTable.zd(1595449361);
+                    productExcipients = StringTable.zd(1595420121) + productExcipients.ToLower().Trim() + StringTable.zd(1595420121);
 
                     AddProductNode(summaryProductTemplate, productName, dosageForm, manufacturer, productFolder, summaryProductNext);
                     XmlNode productNode = AddProductNode(qualityProductTemplate, productName, dosageForm, manufacturer, productFolder, qualityProductNext);
@@ -378,6 +377,7 @@ namespace Prototype.Business.Util
             {
                 _Logger.Error(StringTable.zd(1595449866), request.session.UserName, ex.ToString());
                 request.Response.SetStatusAsFailure(StringTable.zd(1595411202), StringTable.zd(1595411236), string.Empty);
+                throw;
             }
         }
 
