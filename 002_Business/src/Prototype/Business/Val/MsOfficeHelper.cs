@@ -105,7 +105,7 @@ namespace Prototype.Business.Val
             // or the stream ends.
             int offset, numBytes = bytes.Length;
 
-            while (numBytes > 0 && (offset = stream.Read(bytes, 0, numBytes)) > 0)
+            while (numBytes > 0 && (offset = stream.Read(bytes, bytes.Length - numBytes, numBytes)) > 0)
                 numBytes -= offset;
 
             if (numBytes > 0)
@@ -159,7 +159,7 @@ namespace Prototype.Business.Val
 
                 // Or within a Workbook entry in the stream --
                 // i.e. early Excel documents
-                idxPos = allBytes.IndexOf("Workbook", StringComparison.InvariantCulture);
+                idxPos = allBytes.IndexOf("W\0o\0r\0k\0b\0o\0o\0k\0", StringComparison.Ordinal);
 
                 if (idxPos >= 0)
                 {
