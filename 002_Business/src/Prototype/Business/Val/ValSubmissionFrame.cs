@@ -299,7 +299,7 @@ namespace Prototype.Business.Val
 				this.Leaves.Add(leafMetadata);
 				// The app info file is only looked for until a valid STF version has been found,
 				// so the first match wins.
-				if (this.STFVersionFromXML.Length == 0 && (TextOption.TextEquals(module, "m1ai") || TextOption.TextEquals(module, "m1ca") ))
+				if (this.STFVersionFromXML.Length == 0 && TextOption.TextEquals(module, "m1"))
 					FindSTFVersionFromAppInfo(leafMetadata);
 			}
 			else
