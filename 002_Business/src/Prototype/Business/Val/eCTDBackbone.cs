@@ -400,10 +400,11 @@ namespace Prototype.Business.Val
             if (start > 0)
             {
                 string nameSpace = "xmlns=\"urn:oid:1.3.6.1.4.1.19376.1.3.3\" ";
-                // Everything before the marker is dropped and the default namespace declaration is
-                // put in front of the remaining text. For example, content "<x a=\"ectdcore\"/>"
-                // becomes the namespace text followed by "\"ectdcore\"/>".
-                xmlContent = nameSpace + xmlContent.Substring(start);
+                // The default namespace declaration is inserted in front of the attribute that
+                // holds the marker. For example, content "<x a=\"ectdcore\"/>" becomes "<x "
+                // followed by the namespace text and "a=\"ectdcore\"/>".
+                int attrStart = xmlContent.LastIndexOfAny(new char[] { ' ', '\t', '\r', '\n' }, start) + 1;
+                xmlContent = xmlContent.Substring(0, attrStart) + nameSpace + xmlContent.Substring(attrStart);
             }
             return xmlContent;
         }
