@@ -82,7 +82,15 @@ internal sealed class SequenceRunner
 		}
 
 		headerDoc = new XmlDocument();
-		headerDoc.Load(headerFile);
+		try
+		{
+			headerDoc.Load(headerFile);
+		}
+		catch
+		{
+			backgroundWorker_RunWorkerCompleted(null, null);
+			throw;
+		}
 
 		// These nodes belong to headerDoc, so status attributes written later on the same nodes
 		// are what GetProgressCounters counts.
@@ -114,6 +122,7 @@ internal sealed class SequenceRunner
 			string basicErrorMessage = ManageSeqProcess.GetErrorMessage(ValidationFrame.Submission.BasicErrorInfo, sequenceInfo.sequenceNum);
 			basicErrorMessage = StringTable.GetTag(1595498853) + Environment.NewLine + basicErrorMessage;
 			this.Request.Response.SetStatusAsFailure(StringTable.GetTag(1595498802), basicErrorMessage, basicErrorMessage);
+			backgroundWorker_RunWorkerCompleted(null, null);
 		}
 	}
 
