@@ -74,10 +74,10 @@ internal sealed partial class SubmissionValidator : IXmlNodeHandler
                         appValNodes.Add(file);
                     }
                 }
-                if (appFileNodes.Count > 0)
+                if (appFileNodes.Count > 0 && !appFileRefs.ContainsKey(appId))
                 {
-                    // Unlike the loop below, nothing catches this Add, so two applications
-                    // resolving to the same appId under the master node make ValidateDtd throw.
+                    // As in the loop below, a second application resolving to an appId already
+                    // seen under the master node is skipped, and the first one is kept.
                     appFileRefs.Add(appId, appFileNodes);
                     appFileValRefs.Add(appId, appValNodes);
                     filerefNodes.Add(currentApp);
