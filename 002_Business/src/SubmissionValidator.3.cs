@@ -137,7 +137,7 @@ internal sealed partial class SubmissionValidator : IXmlNodeHandler
             {
                 message =
                     StringTable.zd(1595473948) +
-                    xmlnodeSubmissionDate.OuterXml.ToString() +
+                    (xmlnodeSubmissionDate != null ? xmlnodeSubmissionDate.OuterXml : string.Empty) +
                     StringTable.zd(1595443591);
 
                 AppendRuleNode(xmlnodeDateFormatMissing, message, MessageSeverity.Error, null);
@@ -151,7 +151,7 @@ internal sealed partial class SubmissionValidator : IXmlNodeHandler
             {
                 message =
                     StringTable.zd(1595473977) +
-                    xmlnodeSubmissionDate.OuterXml.ToString() +
+                    (xmlnodeSubmissionDate != null ? xmlnodeSubmissionDate.OuterXml : string.Empty) +
                     StringTable.zd(1595443591);
 
                 AppendRuleNode(xmlnodeDateFormatInvalid, message, MessageSeverity.Error, null);
@@ -163,7 +163,7 @@ internal sealed partial class SubmissionValidator : IXmlNodeHandler
             {
                 message =
                     StringTable.zd(1595474394) +
-                    xmlnodeSubmissionDate.OuterXml.ToString() +
+                    (xmlnodeSubmissionDate != null ? xmlnodeSubmissionDate.OuterXml : string.Empty) +
                     StringTable.zd(1595443591);
 
                 AppendRuleNode(xmlnodeDateEmpty, message, MessageSeverity.Error, null);
@@ -177,7 +177,7 @@ internal sealed partial class SubmissionValidator : IXmlNodeHandler
             {
                 message =
                     StringTable.zd(1595474419) +
-                    xmlnodeSubmissionDate.OuterXml.ToString() +
+                    (xmlnodeSubmissionDate != null ? xmlnodeSubmissionDate.OuterXml : string.Empty) +
                     StringTable.zd(1595443591);
 
                 AppendRuleNode(xmlnodeDateInvalid, message, MessageSeverity.Error, null);
