@@ -70,7 +70,7 @@ internal sealed partial class SubmissionValidator : IXmlNodeHandler {
             XmlDocument serverDoc = GetLinkResolver().GetLatestLowerDocument(true, out string serverRevision);
             if (serverDoc != null)
             {
-                XmlNode serverUnitNumberNode = serverDoc.SelectSingleNode("/general/addresses/shipping_address_unit_number");
+                XmlNode serverUnitNumberNode = serverDoc.SelectSingleNode("/*/general/addresses/shipping_address_unit_number");
                 string serverUnitNumber = string.Empty;
                 if (serverUnitNumberNode != null)
                 {
@@ -125,7 +125,10 @@ internal sealed partial class SubmissionValidator : IXmlNodeHandler {
                     detailNode = XMLQuery.GetSingleChild( detailNode, SubmissionStrings.PB_ASSIGNMENTS_sequence_container );
                     detailNode = XMLQuery.GetSingleChild( detailNode, SubmissionStrings.PB_ASSIGNMENTS_certificate_number );
 
-                    certificateNumber = detailNode.InnerText;
+                    if ( detailNode != null )
+                    {
+                        certificateNumber = detailNode.InnerText;
+                    }
                     submissionType = XMLQuery.GetAttribute( detailNode, SubmissionStrings.PB_ASSIGNMENTS_certificate_number_sequence_lc );
 
                     //check estate sequence                    
