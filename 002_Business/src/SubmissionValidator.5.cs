@@ -580,7 +580,7 @@ internal sealed partial class SubmissionValidator : IXmlNodeHandler
                             documentLink = documentHref;
                         }
 
-                        int separatorIndex = documentLink.LastIndexOf(StringTable.zd(1595425152));
+                        int separatorIndex = documentLink != null ? documentLink.LastIndexOf(StringTable.zd(1595425152)) : -1;
                         string linkedLeafId = null;
                         string linkedIndexPath = null;
 
