@@ -750,9 +750,9 @@ internal sealed partial class SubmissionValidator : IXmlNodeHandler
                         // Both settings are process-wide. They affect every later connection made
                         // through ServicePointManager, not just this client.
                         ServicePointManager.Expect100Continue = true;
-                        // Adds TLS 1.0 and removes SSL 3.0, keeping whatever other protocols were
+                        // Adds TLS 1.2 and removes SSL 3.0, keeping whatever other protocols were
                         // already enabled.
-                        ServicePointManager.SecurityProtocol = (ServicePointManager.SecurityProtocol | SecurityProtocolType.Tls) & ~SecurityProtocolType.Ssl3;
+                        ServicePointManager.SecurityProtocol = (ServicePointManager.SecurityProtocol | SecurityProtocolType.Tls12) & ~SecurityProtocolType.Ssl3;
                         Stream stream = new MemoryStream(client.DownloadData(address));
                         document.Load(stream);
 
