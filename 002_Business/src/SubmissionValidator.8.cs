@@ -298,7 +298,7 @@ internal sealed partial class SubmissionValidator : IXmlNodeHandler
 		if (stfVersionExists)
 		{
 			XmlNode stfVersionSearch = XMLQuery.GetSingleChildWithAttribute(adminRegionChecksumSearch, "version", StringTable.zd(1595417269), stfVersion);
-			for (int i = 0; i < stfVersionSearch.ChildNodes.Count; i++)
+			for (int i = 0; stfVersionSearch != null && i < stfVersionSearch.ChildNodes.Count; i++)
 			{
 				XmlNode checksumNode = stfVersionSearch.ChildNodes[i];
 				checksumFileListNodes.Add(checksumNode);
@@ -618,7 +618,7 @@ internal sealed partial class SubmissionValidator : IXmlNodeHandler
 			// Entries already taken from the region and default lists are not compared against it,
 			// so one file can be checked twice.
 			Dictionary<string, string> checksumFiles = new Dictionary<string, string>();
-			for (int i = 0; i < stfVersionSearch.ChildNodes.Count; i++)
+			for (int i = 0; stfVersionSearch != null && i < stfVersionSearch.ChildNodes.Count; i++)
 			{
 				XmlNode checksumNode = stfVersionSearch.ChildNodes[i];
 				string file = XMLQuery.GetAttribute(checksumNode, StringTable.zd(1595417269));
