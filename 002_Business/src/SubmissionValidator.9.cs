@@ -153,15 +153,25 @@ internal sealed partial class SubmissionValidator : IXmlNodeHandler
     /// </summary>
     private bool IsGreaterVersion(string submittedNumber, string loadNumber)
     {
-        decimal loadRoot = ParseVersionNumber(loadNumber);
-        decimal submitRoot = ParseVersionNumber(submittedNumber);
-        bool isOlder = submitRoot > loadRoot;
+        List<string> loadParts = TextOption.ParseStringComponentsFromDelimeter(loadNumber, ConstNamingConv.BL_DECIMA, false);
+        List<string> submitParts = TextOption.ParseStringComponentsFromDelimeter(submittedNumber, ConstNamingConv.BL_DECIMA, false);
+        bool isOlder = false;
+        for (int idx = 0; idx < Math.Max(loadParts.Count, submitParts.Count); idx++)
+        {
+            decimal loadRoot = idx < loadParts.Count ? Convert.ToDecimal(loadParts[idx]) : 0;
+            decimal submitRoot = idx < submitParts.Count ? Convert.ToDecimal(submitParts[idx]) : 0;
+            if (submitRoot != loadRoot)
+            {
+                isOlder = submitRoot > loadRoot;
+                break;
+            }
+        }
         return isOlder;
     }
     /// <summary>
     /// Keeps the first component as the whole part and joins all later components into the
-    /// fraction. So "3.2.1" parses as 3.21 and "1.10" as 1.10. Because of this, "1.10" compares
-    /// greater than "1.9" (1.10 versus 1.9 as decimals). An input that splits into no components
+    /// fraction. So "3.2.1" parses as 3.21 and "1.10" as 1.10. Version comparison therefore checks
+    /// the components one by one, so "1.10" compares greater than "1.9". An input that splits into no components
     /// returns 0.
     /// </summary>
     private decimal ParseVersionNumber(string confNumber)
@@ -374,7 +384,7 @@ internal sealed partial class SubmissionValidator : IXmlNodeHandler
 
         try
         {
-            FileStream file = new FileStream(filePath, System.IO.FileMode.Open); // Open the file
+            FileStream file = new FileStream(filePath, System.IO.FileMode.Open, System.IO.FileAccess.Read); // Open the file
             long bytes = file.Length; // Get the length in bytes
             BinaryReader reader = new BinaryReader(file); // Create a binary reader for the file
             // The cast to int limits this to files under 2 GB.
