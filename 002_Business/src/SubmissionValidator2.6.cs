@@ -840,7 +840,7 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
 				bool flag4 = flag3;
 				if (flag4)
 				{
-					string text4 = text3.Substring(0, num);
+					string text4 = text3;
 					string text5 = "Submit=\"true\">";
 					num = text4.IndexOf(text5);
 					bool flag5 = num > 0;
@@ -889,7 +889,7 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
 				bool flag4 = flag3;
 				if (flag4)
 				{
-					string text4 = text3.Substring(0, num);
+					string text4 = text3;
 					string text5 = "Submit=\"true\">";
 					num = text4.IndexOf(text5);
 					bool flag5 = num > 0;
