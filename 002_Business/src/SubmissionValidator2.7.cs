@@ -493,7 +493,7 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
                 decimalP = decimalP + components[i];
             }
             dStr = components[0] + "." + decimalP;
-            ret = Convert.ToDecimal(dStr);
+            ret = Convert.ToDecimal(dStr, System.Globalization.CultureInfo.InvariantCulture);
         }
         return ret;
 
