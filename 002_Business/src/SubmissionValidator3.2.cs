@@ -169,12 +169,18 @@ internal sealed partial class SubmissionValidator3 : IXmlNodeHandler
                                 if (TextOption.TextEquals(leaf.ParentNode.Name, StringTable.zd(1595418453)))
                                 {
                                     string text14 = StringTable.zd(1595484164) + attribute4 + StringTable.zd(1595443591);
-                                    AppendLeafElement(xmlNode25, GetSubmissionFrame().Leaves[j], text14);
+                                    if (xmlNode25 != null)
+                                    {
+                                        AppendLeafElement(xmlNode25, GetSubmissionFrame().Leaves[j], text14);
+                                    }
                                 }
                                 else
                                 {
                                     string text15 = StringTable.zd(1595484164) + attribute4 + StringTable.zd(1595443591);
-                                    AppendLeafElement(xmlNode24, GetSubmissionFrame().Leaves[j], text15);
+                                    if (xmlNode24 != null)
+                                    {
+                                        AppendLeafElement(xmlNode24, GetSubmissionFrame().Leaves[j], text15);
+                                    }
                                 }
                             }
                         }
