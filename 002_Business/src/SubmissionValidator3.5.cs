@@ -2,6 +2,7 @@ using Prototype.Business.Model.Lib;
 using Prototype.Business.Val;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 
 internal sealed partial class SubmissionValidator3 : IXmlNodeHandler
@@ -152,7 +153,7 @@ internal sealed partial class SubmissionValidator3 : IXmlNodeHandler
                 // The numeric threshold acts on the parsed value. For example, "1.3" is reported
                 // as too old, while "1.4" and "1.7" are not. The version text must parse as a
                 // number.
-                if (double.Parse(version) < 1.4)
+                if (double.Parse(version, CultureInfo.InvariantCulture) < 1.4)
                 {
                     AppendMessageElement(nVersionTooOld, versionMessage);
                 }
