@@ -369,8 +369,7 @@ internal sealed partial class SubmissionValidator3 : IXmlNodeHandler {
 		XmlNode ichNode = XMLQuery.GetSingleChildWithAttribute(checksumList.DocumentElement, StringTable.zd(1595422936), StringTable.zd(1595417269),
 			StringTable.zd(1595464003));
 
-		// The region version entry is optional, but ichVersionNode is dereferenced without a null
-		// check. The checksum list must contain the current ICH version.
+		// The region and ICH version entries are optional; a missing one adds no files.
 		XmlNode regionVersionNode = XMLQuery.GetSingleChildWithAttribute(regionNode, StringTable.zd(1595418391), StringTable.zd(1595417269),
 			GetSubmissionFrame().Submission.RegVersion);
 		XmlNode ichVersionNode = XMLQuery.GetSingleChildWithAttribute(ichNode, StringTable.zd(1595418391), StringTable.zd(1595417269),
@@ -384,7 +383,7 @@ internal sealed partial class SubmissionValidator3 : IXmlNodeHandler {
 			}
 		}
 
-		for (int i = 0; i < ichVersionNode.ChildNodes.Count; i++) {
+		for (int i = 0; ichVersionNode != null && i < ichVersionNode.ChildNodes.Count; i++) {
 			fileNodes.Add(ichVersionNode.ChildNodes[i]);
 		}
 
@@ -443,7 +442,7 @@ internal sealed partial class SubmissionValidator3 : IXmlNodeHandler {
 			}
 		}
 
-		for (int i = 0; i < ichVersionNode.ChildNodes.Count; i++) {
+		for (int i = 0; ichVersionNode != null && i < ichVersionNode.ChildNodes.Count; i++) {
 			fileNodes.Add(ichVersionNode.ChildNodes[i]);
 		}
 
@@ -458,7 +457,7 @@ internal sealed partial class SubmissionValidator3 : IXmlNodeHandler {
 
 			Dictionary<string, string> addedNames = new Dictionary<string, string>();
 
-			for (int i = 0; i < stfVersionNode.ChildNodes.Count; i++) {
+			for (int i = 0; stfVersionNode != null && i < stfVersionNode.ChildNodes.Count; i++) {
 				XmlNode fileNode = stfVersionNode.ChildNodes[i];
 				string name = XMLQuery.GetAttribute(fileNode, StringTable.zd(1595417269));
 				name = name.ToLower().Trim();
@@ -470,7 +469,7 @@ internal sealed partial class SubmissionValidator3 : IXmlNodeHandler {
 
 				// In the special STF version, names with the given prefix are alternatives. A
 				// missing one stays silent until all of them are found missing.
-				if (isSpecialVersion && name.StartsWith(StringTable.zd(1595463954))) {
+				if (isSpecialVersion && name.StartsWith(StringTable.zd(1595463954)) && !optionalFiles.ContainsKey(name)) {
 					optionalFiles.Add(name, string.Empty);
 				}
 			}
@@ -542,7 +541,7 @@ internal sealed partial class SubmissionValidator3 : IXmlNodeHandler {
 			}
 		}
 
-		for (int i = 0; i < ichVersionNode.ChildNodes.Count; i++) {
+		for (int i = 0; ichVersionNode != null && i < ichVersionNode.ChildNodes.Count; i++) {
 			fileNodes.Add(ichVersionNode.ChildNodes[i]);
 		}
 
@@ -551,7 +550,7 @@ internal sealed partial class SubmissionValidator3 : IXmlNodeHandler {
 			XmlNode stfVersionNode = XMLQuery.GetSingleChildWithAttribute(stfNode, StringTable.zd(1595418391), StringTable.zd(1595417269),
 				stfVersion);
 
-			for (int i = 0; i < stfVersionNode.ChildNodes.Count; i++) {
+			for (int i = 0; stfVersionNode != null && i < stfVersionNode.ChildNodes.Count; i++) {
 				fileNodes.Add(stfVersionNode.ChildNodes[i]);
 			}
 		}
