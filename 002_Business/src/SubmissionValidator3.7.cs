@@ -66,10 +66,11 @@ internal sealed partial class SubmissionValidator3 : IXmlNodeHandler
 					bool check2 = cPos > 0;
 					if ( check2)
 					{
-						// Keeps everything after the attribute name up to the last double quote in
-						// the tag, so the result starts with '="' rather than the bare value. With
-						// organizationIdentifier="X1" the result is ="X1.
+						// Keeps everything after the attribute's opening quote up to the last double
+						// quote in the tag, so the result is the bare value. With
+						// organizationIdentifier="X1" the result is X1.
 						string eOrgCode = d.Substring(cPos + pref.Length);
+						eOrgCode = eOrgCode.Substring(eOrgCode.IndexOf('"') + 1);
 						// LastIndexOf picks the final quote in the tag; if another attribute
 						// follows, its text ends up in the result too.
 						cPos = eOrgCode.LastIndexOf('"');
@@ -325,8 +326,8 @@ internal sealed partial class SubmissionValidator3 : IXmlNodeHandler
 			else
 			{
 				expectedFolder = PathOptions.Combine(expectedFolder, StringTable.zd(1595456955));
-				// Uses the custodian organizationIdentifier text as a relative path; as noted on
-				// ReadIchCodeFromXml, that text keeps its leading '="'.
+				// Uses the custodian organizationIdentifier text as a relative path, as read by
+				// ReadIchCodeFromXml.
 				leafPath = ReadIchCodeFromXml(xml) ?? string.Empty;
 			}
 		}
@@ -433,7 +434,7 @@ internal sealed partial class SubmissionValidator3 : IXmlNodeHandler
 		string dFolder = PathOptions.Combine(GetFrameSource().sequenceInfo.sequenceFolder, StringTable.zd(1595500476));
 		DirectoryInfo dir = new DirectoryInfo(dFolder);
 
-		FileInfo[] files = dir.GetFiles();
+		FileInfo[] files = FileSystemOptions.VerifyFolderExists(dFolder) ? dir.GetFiles() : null;
 		bool check = files != null;
 		if ( check )
 		{
@@ -913,6 +914,7 @@ internal sealed partial class SubmissionValidator3 : IXmlNodeHandler
 					if ( check2 )
 					{
 						string eOrgCode = d.Substring(cPos + pref.Length);
+						eOrgCode = eOrgCode.Substring(eOrgCode.IndexOf('"') + 1);
 						cPos = eOrgCode.LastIndexOf("\"");
 						bool check3 = cPos > 0;
 						if ( check3 )
