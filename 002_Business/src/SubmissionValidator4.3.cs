@@ -61,12 +61,20 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
           // Only create entries for application types containing documents
           if (documentWithErrors.Count > 0)
           {
-            // Dictionary.Add throws ArgumentException when two application elements end in the
-            // same type suffix, so each type may appear only once under the collection.
-            pageDocuments.Add(applicationType, documentWithErrors);
-            pageRequirements.Add(applicationType, documentWithFailedRequirements);
-            listApplications.Add(xmlNodeApplication);
-            pageApplicationTypes.Add(applicationType);
+            // Application elements that end in the same type suffix share one entry per type.
+            if (pageDocuments.ContainsKey(applicationType))
+            {
+              pageDocuments[applicationType].AddRange(documentWithErrors);
+              pageRequirements[applicationType].AddRange(documentWithFailedRequirements);
+              listApplications.Add(xmlNodeApplication);
+            }
+            else
+            {
+              pageDocuments.Add(applicationType, documentWithErrors);
+              pageRequirements.Add(applicationType, documentWithFailedRequirements);
+              listApplications.Add(xmlNodeApplication);
+              pageApplicationTypes.Add(applicationType);
+            }
           }
         }
       }
