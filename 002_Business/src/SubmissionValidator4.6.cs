@@ -382,8 +382,8 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
 
     /// <summary>
     /// Fills the three lists with the child names whose unique, required or context lists contain
-    /// value. It then drops any name that already appears as a non-leaf node in the regional
-    /// document. The caller owns the lists, and entries are appended to them, so lists passed in
+    /// value. It then drops any name that already appears as a non-leaf node with a leaf child in
+    /// the regional document. The caller owns the lists, and entries are appended to them, so lists passed in
     /// non-empty keep their earlier contents. A null definition leaves the lists untouched.
     /// </summary>
     private void CollectRegionNodeNames(string value, XmlNode definitionNode, List<string> uniqueNames, List<string> requiredNames, List<string> contextNames)
@@ -438,7 +438,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
             if (isListed)
             {
                 XmlNode leafChild = XMLQuery.GetSingleChild(regionNode, StringTable.zd(1595418675));
-                CBoolean nodeFound = regionNode != null;
+                CBoolean nodeFound = leafChild != null;
                 if (nodeFound)
                 {
                     // A name is removed from all three lists at once, whichever list it came from.
