@@ -59,9 +59,9 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
                 files.Add(child);
             }
         }
-        // Unlike regionVersion, ichVersion is used without a null test. The checksum list must
-        // hold an "ich" module with a version matching ICHVersion before this loop runs.
-        for (int i = 0; i < ichVersion.ChildNodes.Count; i++)
+        // Like regionVersion, ichVersion is skipped when the checksum list holds no "ich" module
+        // with a version matching ICHVersion.
+        for (int i = 0; ichVersion != null && i < ichVersion.ChildNodes.Count; i++)
         {
             XmlNode child = ichVersion.ChildNodes[i];
             files.Add(child);
@@ -107,7 +107,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
                 files.Add(child);
             }
         }
-        for (int i = 0; i < ichVersion.ChildNodes.Count; i++)
+        for (int i = 0; ichVersion != null && i < ichVersion.ChildNodes.Count; i++)
         {
             XmlNode child = ichVersion.ChildNodes[i];
             files.Add(child);
@@ -168,7 +168,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
                 files.Add(child);
             }
         }
-        for (int j = 0; j < ichVersion.ChildNodes.Count; j++)
+        for (int j = 0; ichVersion != null && j < ichVersion.ChildNodes.Count; j++)
         {
             XmlNode child = ichVersion.ChildNodes[j];
             files.Add(child);
@@ -182,10 +182,9 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
             conditionSTF = PIVlib.TextOption.TextEquals(stfVersion, "31");
             XmlNode stfVersionElem = PIVlib.XMLQuery.GetSingleChildWithAttribute(regionList3, "version", "module", stfVersion);
             Dictionary<string, string> all = new Dictionary<string, string>();
-            // stfVersionElem comes straight from the lookup, and the loop reads its ChildNodes
-            // without a null test. A STF version with no matching version element under envfiles
-            // is not handled before this point.
-            for (int j = 0; j < stfVersionElem.ChildNodes.Count; j++)
+            // stfVersionElem comes straight from the lookup. A STF version with no matching
+            // version element under envfiles adds no entries.
+            for (int j = 0; stfVersionElem != null && j < stfVersionElem.ChildNodes.Count; j++)
             {
                 XmlNode child = stfVersionElem.ChildNodes[j];
                 string fileName2 = PIVlib.XMLQuery.GetAttribute(child, "module");
@@ -200,12 +199,11 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
                 }
                 if (conditionSTF)
                 {
-                    bool startsWith = fileName2.StartsWith("sm");
+                    bool startsWith = fileName2.StartsWith("sm") && !loaded.ContainsKey(fileName2);
                     if (startsWith)
                     {
-                        // Dictionary.Add throws on a name already present. Duplicates of an "sm"
-                        // name in the envfiles list would therefore raise here, because this Add
-                        // does not check the all dictionary the way the files.Add above does.
+                        // Dictionary.Add throws on a name already present, so duplicates of an
+                        // "sm" name in the envfiles list are added to loaded only once.
                         loaded.Add(fileName2, string.Empty);
                     }
                 }
@@ -273,7 +271,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
                 files.Add(child);
             }
         }
-        for (int j = 0; j < ichVersion.ChildNodes.Count; j++)
+        for (int j = 0; ichVersion != null && j < ichVersion.ChildNodes.Count; j++)
         {
             XmlNode child = ichVersion.ChildNodes[j];
             files.Add(child);
@@ -284,7 +282,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
         if (doesSFTVerexists)
         {
             XmlNode stfVersionElem = PIVlib.XMLQuery.GetSingleChildWithAttribute(regionList3, "version", "module", stfVersion);
-            for (int j = 0; j < stfVersionElem.ChildNodes.Count; j++)
+            for (int j = 0; stfVersionElem != null && j < stfVersionElem.ChildNodes.Count; j++)
             {
                 XmlNode child = stfVersionElem.ChildNodes[j];
                 files.Add(child);
