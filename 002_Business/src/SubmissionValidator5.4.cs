@@ -76,9 +76,9 @@ internal sealed partial class SubmissionValidator5
                 TextOption.TextEquals(submoduleName, StringTable.zd(1595431570)));
 
             // Only the two module-level submodules are indexed here, so references from a regional
-            // document can resolve only to leaves under those modules. Add throws on a duplicate
-            // ID; that throw happens outside any try block and ends the whole method.
-            if (isM1Leaf)
+            // document can resolve only to leaves under those modules. A leaf without an ID is not
+            // indexed, and for a repeated ID the first leaf with that ID is kept.
+            if (isM1Leaf && !TextOption.IsEmpty(ID) && !dict_medadataFiles_IDs.ContainsKey(ID))
                 dict_medadataFiles_IDs.Add(ID, GetSubmissionFrame().Leaves[i]);
         }
 
