@@ -87,7 +87,7 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler
 					stfVersionFileNames.Add(fileName, String.Empty);
 				}
 
-				if (isRestfulVersion)
+				if (isRestfulVersion && !restfulFileNames.ContainsKey(fileName))
 				{
 					if (fileName.StartsWith(XMLGlobal.s_NODE_MODULE_5_3_7_CORE_RESTFUL_PREFIX))
 					{
