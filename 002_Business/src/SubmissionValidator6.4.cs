@@ -63,10 +63,10 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler
             string id = XMLQuery.GetAttribute(leaf, StringTable.zd(1595418605));
 
             bool isModuleLeaf = TextOption.TextEquals(module, StringTable.zd(1595431653)) || TextOption.TextEquals(module, StringTable.zd(1595431570));
-            if (isModuleLeaf)
+            if (isModuleLeaf && TextOption.IsEmpty(id) == false && leavesById.ContainsKey(id) == false)
             {
-                // Dictionary.Add throws on a repeated id, and this loop is outside any try block,
-                // so two module leaves sharing an id end the whole sort with an exception.
+                // Only the first module leaf with a given non-empty id is indexed; later leaves
+                // sharing that id are not added.
                 leavesById.Add(id, GetSubmissionFrame().Leaves[i]);
             }
         }
@@ -463,7 +463,7 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler
                         // The reference is split at its last separator: text after it is the leaf
                         // id, text before it the path. A separator at position 0 or absent leaves
                         // both null, which is reported below as a missing id.
-                        int separatorIndex = reference.LastIndexOf(StringTable.zd(1595425152));
+                        int separatorIndex = reference == null ? -1 : reference.LastIndexOf(StringTable.zd(1595425152));
                         string referencedId = null;
                         string referencedPath = null;
                         if (separatorIndex > 0)
