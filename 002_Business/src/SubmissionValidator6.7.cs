@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Xml;
 
@@ -34,9 +35,9 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler
         XmlNode nChecksumList_ICHVersion = XMLQuery.GetSingleChildWithAttribute(nChecksumList_ICHRoot, StringTable.zd(1595418391), StringTable.zd(1595417269), this.GetSubmissionFrame().Submission.ICHVersion);
 
         List<XmlNode> nChecksumFiles = new List<XmlNode>();
-        // A missing regional version list is tolerated and contributes nothing. The ICH version
-        // list and the header version list are read without a null check, so a version absent from
-        // the checksum list throws here.
+        // A missing regional or header version list is tolerated and contributes nothing. The ICH
+        // version list is read without a null check, so an ICH version absent from the checksum
+        // list throws here.
         if (nChecksumList_RegionVersion != null) {
             for (int iCounter = 0; iCounter < nChecksumList_RegionVersion.ChildNodes.Count; iCounter++) {
                 XmlNode nChildCheck = nChecksumList_RegionVersion.ChildNodes[iCounter];
@@ -58,7 +59,7 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler
             bIsStrictHeader = TextOption.TextEquals(sSTFVersion, StringTable.zd(1595431564));
             XmlNode nChecksumList_Header = XMLQuery.GetSingleChildWithAttribute(nChecksumList_HeaderRoot, StringTable.zd(1595418391), StringTable.zd(1595417269), sSTFVersion);
             Dictionary<string, string> uniqueSTFFiles = new Dictionary<string, string>();
-            for (int iCounter = 0; iCounter < nChecksumList_Header.ChildNodes.Count; iCounter++) {
+            for (int iCounter = 0; nChecksumList_Header != null && iCounter < nChecksumList_Header.ChildNodes.Count; iCounter++) {
                 XmlNode nChildCheck = nChecksumList_Header.ChildNodes[iCounter];
                 string sFilename = XMLQuery.GetAttribute(nChildCheck, StringTable.zd(1595417269));          //  Unpack checksumlist component
                 sFilename = sFilename.ToLower().Trim();                                                     //  Normalize for swift comparison
@@ -175,7 +176,7 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler
         string sSTFVersion = this.GetSubmissionFrame().STFVersionFromXML;
         if (!TextOption.IsEmpty(sSTFVersion)) {
             XmlNode nChecksumList_Header = XMLQuery.GetSingleChildWithAttribute(nChecksumList_HeaderRoot, StringTable.zd(1595418391), StringTable.zd(1595417269), sSTFVersion);
-            for (int iCounter = 0; iCounter < nChecksumList_Header.ChildNodes.Count; iCounter++) {
+            for (int iCounter = 0; nChecksumList_Header != null && iCounter < nChecksumList_Header.ChildNodes.Count; iCounter++) {
                 XmlNode nChildCheck = nChecksumList_Header.ChildNodes[iCounter];
                 nChecksumFiles.Add(nChildCheck);
             }
@@ -377,10 +378,9 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler
                     iIndex = sTag.IndexOf(sAttribute);
                     if (iIndex > 0) {
                         string sValue = sTag.Substring(iIndex + sAttribute.Length);
-                        // The value runs to the last closing quote in the tag, so any other quoted
-                        // attribute that follows the wanted one within the same tag ends up inside
-                        // the result.
-                        iIndex = sValue.LastIndexOf(StringTable.zd(1595443591));
+                        // The value runs to the first closing quote after the attribute, so other
+                        // quoted attributes that follow within the same tag are not included.
+                        iIndex = sValue.IndexOf(StringTable.zd(1595443591));
                         if (iIndex > 0) {
                             sResult = sValue.Substring(0, iIndex);
                         }
@@ -555,10 +555,10 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler
             }
             // Every part after the first is concatenated into the fraction: '1.2.3' becomes 1.23
             // and '1.10' becomes 1.10, so '1.10' compares lower than '1.2' (1.20).
-            // Convert.ToDecimal uses the current culture, so a culture with a decimal comma
-            // changes how the text is read or makes it fail.
+            // The text is read with the invariant culture, so the current culture does not
+            // change how it is read.
             string sNormalized = lParts[0] + StringTable.zd(1595414535) + sMinor;
-            dVersion = Convert.ToDecimal(sNormalized);
+            dVersion = Convert.ToDecimal(sNormalized, CultureInfo.InvariantCulture);
         }
         return dVersion;
     }
@@ -676,11 +676,10 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler
                     string sTag = sElement.Substring(0, iIndex);
                     iIndex = sTag.IndexOf(StringTable.zd(1595443591));
                     if (iIndex > 0) {
-                        // The code is the text between the first and the last quote inside the
-                        // tag, so a tag carrying more than one quoted attribute yields everything
-                        // in between.
+                        // The code is the text between the first quote inside the tag and the
+                        // quote that closes it.
                         string sValue = sTag.Substring(iIndex + 1);
-                        iIndex = sValue.LastIndexOf(StringTable.zd(1595443591));
+                        iIndex = sValue.IndexOf(StringTable.zd(1595443591));
                         if (iIndex > 0) {
                             sResult = sValue.Substring(0, iIndex);
                         }
@@ -711,7 +710,7 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler
                     iIndex = sTag.IndexOf(sAttribute);
                     if (iIndex > 0) {
                         string sValue = sTag.Substring(iIndex + sAttribute.Length);
-                        iIndex = sValue.LastIndexOf(StringTable.zd(1595443591));
+                        iIndex = sValue.IndexOf(StringTable.zd(1595443591));
                         if (iIndex > 0) {
                             sResult = sValue.Substring(0, iIndex);
                         }
