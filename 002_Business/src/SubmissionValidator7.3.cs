@@ -71,8 +71,8 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
         // always empty.
         Dictionary<string, string> encounteredIDsDict = new Dictionary<string, string>();
         // Regional leaves keyed by ID, so manifest references can be resolved to a leaf.
-        // Dictionary.Add throws on a repeated ID, and that exception is not caught here, so two
-        // regional leaves sharing an ID stop the whole method.
+        // A leaf with no ID, or with an ID already indexed, is not added, so the first regional
+        // leaf with a given ID is the one references resolve to.
         Dictionary<string, ValLeafFileMetadata> regionLeafNodes = new Dictionary<string, ValLeafFileMetadata>();
 
         // First pass: build the ID index before any manifest is read, so a manifest can reference
@@ -85,7 +85,8 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
 
             if (TextOption.TextEquals(metaLeafModule, StringTable.zd(1595431653)) || TextOption.TextEquals(metaLeafModule, StringTable.zd(1595431570)))
             {
-                regionLeafNodes.Add(currentLeafID, GetSubmissionFrame().Leaves[iLeaf]);
+                if (!TextOption.IsEmpty(currentLeafID) && !regionLeafNodes.ContainsKey(currentLeafID))
+                    regionLeafNodes.Add(currentLeafID, GetSubmissionFrame().Leaves[iLeaf]);
             }
         }
 
@@ -635,7 +636,7 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
 
                                 // A manifest may not reference another manifest-named file. The
                                 // target's file name is reported.
-                                bool leafFileHrefCheck = leafFileHref.StartsWith(StringTable.zd(1595431579)) && leafFileHref.EndsWith(StringTable.zd(1595419021));
+                                bool leafFileHrefCheck = PathOptions.GetLowestPathEntry(leafFileHref).StartsWith(StringTable.zd(1595431579)) && leafFileHref.EndsWith(StringTable.zd(1595419021));
                                 if (leafFileHrefCheck)
                                 {
                                     string manManIdErrorLogType = PathOptions.GetLowestPathEntry(leafFileHref);
