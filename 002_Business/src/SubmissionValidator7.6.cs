@@ -228,7 +228,7 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
             // Names are compared lowercased and trimmed. A file listed twice under the STF version
             // is added to the check list only once.
             Dictionary<string, string> addedNode = new Dictionary<string, string>();
-            for (i = 0; i < verStfNode.ChildNodes.Count; i++)
+            for (i = 0; verStfNode != null && i < verStfNode.ChildNodes.Count; i++)
             {
                 XmlNode xstfSchemaNode = verStfNode.ChildNodes[i];
                 string filenameStf = XMLQuery.GetAttribute(xstfSchemaNode, BZUti.eCTD_NAME);
@@ -245,7 +245,7 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
                 {
                     if (filenameStf.StartsWith(BZUti.OTF_FILE_PREFIX))
                     {
-                        fileOtfErrorChecker.Add(filenameStf, string.Empty);
+                        fileOtfErrorChecker[filenameStf] = string.Empty;
                     }
                 }
             }
@@ -348,7 +348,7 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
                 XMLQuery.GetSingleChildWithAttribute(xstfApplNode, BZUti.eCTD_CHILD_GENERAL,
                     BZUti.eCTD_NAME,
                     version);
-            for (i = 0; i < verStfNode.ChildNodes.Count; i++)
+            for (i = 0; verStfNode != null && i < verStfNode.ChildNodes.Count; i++)
             {
                 XmlNode xstfSchemaNode = verStfNode.ChildNodes[i];
                 xstfSchemaNodes.Add(xstfSchemaNode);
@@ -521,7 +521,7 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
     {
         string regBackFolderName = PathOptions.Combine(GetContext().sequenceInfo.sequenceFolder, StringTable.zd(1595488113));
         DirectoryInfo regBackFolder = new DirectoryInfo(regBackFolderName);
-        FileInfo[] stfFiles = regBackFolder.GetFiles();
+        FileInfo[] stfFiles = regBackFolder.Exists ? regBackFolder.GetFiles() : null;
         if (stfFiles != null)
         {
             for (int i = 0; i < stfFiles.Length; i++)
