@@ -12,14 +12,14 @@ using Prototype.Business.Val;
 internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
 {
     /// <summary>
-    /// Joins every component after the first into one run of digits and keeps a single hyphen after
-    /// the first, then converts the result to decimal; for "3-1-2" the text becomes "3-12".
+    /// Joins every component after the first into one run of digits and keeps a single decimal point after
+    /// the first, then converts the result to decimal; for "3.1.2" the text becomes "3.12".
     /// </summary>
     private decimal ParseComponentsToDecimal(string rootItemNumber)
     {
         decimal volSequenceNumber = 0;
 
-        List<string> itemComps = TextOption.ParseStringComponentsFromDelimeter(rootItemNumber, "-", false);
+        List<string> itemComps = TextOption.ParseStringComponentsFromDelimeter(rootItemNumber, ".", false);
 
         string volMajorityItemNumber = string.Empty;
 
@@ -33,11 +33,11 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
                 volMajorityItemNumber += itemComps[ix];
             }
 
-            vols = itemComps[0] + "-" + volMajorityItemNumber;
+            vols = itemComps[0] + "." + volMajorityItemNumber;
 
             // Convert.ToDecimal throws on malformed text, and nothing here catches it, so the
             // exception reaches the caller.
-            volSequenceNumber = System.Convert.ToDecimal(vols);
+            volSequenceNumber = System.Convert.ToDecimal(vols, System.Globalization.CultureInfo.InvariantCulture);
         }
 
         return volSequenceNumber;
