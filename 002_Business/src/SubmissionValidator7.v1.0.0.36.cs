@@ -174,7 +174,7 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler {
                         }
                         // An empty parent attribute is never reported here. Only a non-empty value
                         // outside the three accepted values is reported.
-                        if (parentAttribute != string.Empty && parentAttribute != StringTable.zd(1595489816) && parentAttribute != StringTable.zd(1595431110) && parentAttribute != StringTable.zd(1595489797)) {
+                        if (sectionAttributeCheck != null && parentAttribute != string.Empty && parentAttribute != StringTable.zd(1595489816) && parentAttribute != StringTable.zd(1595431110) && parentAttribute != StringTable.zd(1595489797)) {
                             string message = StringTable.zd(1595484164) + modifiedFile + StringTable.zd(1595443591);
                             AppendLeafMetadataElement(sectionAttributeCheck, leafInfo, message);
                         }
@@ -183,7 +183,9 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler {
                         // finding is added only on top of a section mismatch.
                         if (targetLeaf != null && !AreInSameSection(leaf, targetLeaf)) {
                             string message = StringTable.zd(1595484164) + modifiedFile + StringTable.zd(1595443591);
-                            AppendLeafMetadataElement(sectionMismatchCheck, leafInfo, message);
+                            if (sectionMismatchCheck != null) {
+                                AppendLeafMetadataElement(sectionMismatchCheck, leafInfo, message);
+                            }
                             if (parentSectionMismatchCheck != null && TextOption.TextEquals(leaf.ParentNode.Name, StringTable.zd(1595418453))) {
                                 string parentMessage = StringTable.zd(1595484164) + modifiedFile + StringTable.zd(1595443591);
                                 AppendLeafMetadataElement(parentSectionMismatchCheck, leafInfo, parentMessage);
@@ -198,7 +200,7 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler {
                             // A replacing leaf whose target also has this same operation is
                             // reported, except for STF XML leaves.
                             if (TextOption.TextEquals(targetOperation, StringTable.zd(1595431748)) && TextOption.TextEquals(operation, StringTable.zd(1595431748))) {
-                                if (!leafInfo.IsSTFXMLLeaf()) {
+                                if (replacedReplaceCheck != null && !leafInfo.IsSTFXMLLeaf()) {
                                     string message = StringTable.zd(1595468850) + modifiedFile + StringTable.zd(1595443591);
                                     AppendLeafMetadataElement(replacedReplaceCheck, leafInfo, message);
                                 }
@@ -206,7 +208,7 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler {
                             // This must use the same normalization as the first pass, or the
                             // duplicate lookup misses.
                             string normalizedModifiedFile = modifiedFile.ToLower().Trim();
-                            if (duplicateModifiedFiles.ContainsKey(normalizedModifiedFile)) {
+                            if (duplicateModifiedFileCheck != null && duplicateModifiedFiles.ContainsKey(normalizedModifiedFile)) {
                                 string message = StringTable.zd(1595469003) + modifiedFile + StringTable.zd(1595443591);
                                 AppendLeafMetadataElement(duplicateModifiedFileCheck, leafInfo, message);
                             }
@@ -393,7 +395,7 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler {
 
             // Every leaf whose ID is a duplicate is reported, so two leaves sharing an ID give two
             // findings.
-            if (duplicateIds.ContainsKey(leafId)) {
+            if (duplicateIdCheck != null && duplicateIds.ContainsKey(leafId)) {
                 AppendLeafMetadataElement(duplicateIdCheck, leafInfo, StringTable.zd(1595490198));
             }
         }
