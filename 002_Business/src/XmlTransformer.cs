@@ -423,7 +423,7 @@ internal sealed class XmlTransformer : IDisposable
             string category = getchild(secnode, StringTable.zd(1595427530));
             string extra = getchild(secnode, StringTable.zd(1595427559));
             string label = getretext(secnode, StringTable.zd(1595427477), StringTable.zd(1595437661));
-            string number = getchild(secnode, StringTable.zd(1595427559));
+            string number = getchild(secnode, StringTable.zd(1595419173));
             string parts = getchildren(secnode, StringTable.zd(1595427462));
             string items = getchildren(secnode, StringTable.zd(1595438031));
             string sizes = getchildren(secnode, StringTable.zd(1595427514));
@@ -622,8 +622,8 @@ internal sealed class XmlTransformer : IDisposable
         XMLQuery.SetAttribute(xparent, StringTable.zd(1595419173), cdqty);
         XMLQuery.SetAttribute(xparent, StringTable.zd(1595438006), cdcname);
         XMLQuery.SetAttribute(xparent, StringTable.zd(1595419553), cdpath);
-        XMLQuery.SetAttribute(xparent, StringTable.zd(1595427691), cdcode);
-        XMLQuery.SetAttribute(xparent, StringTable.zd(1595427706), cdfpath);
+        XMLQuery.SetAttribute(xparent, StringTable.zd(1595427706), cdcode);
+        XMLQuery.SetAttribute(xparent, StringTable.zd(1595427691), cdfpath);
 
     }
 
