@@ -355,8 +355,8 @@ namespace Prototype.Data.SysUser
             }
             // The date parameters are added in both branches because both SQL texts refer to
             // @FromDate and @ToDate.
-            plist.Add(new DatabaseParameter("@FromDate", fromDate, DatabaseParamType.DateTime));
-            plist.Add(new DatabaseParameter("@ToDate", toDate, DatabaseParamType.DateTime));
+            plist.Add(new DatabaseParameter("@FromDate", fromDate.ToUniversalTime(), DatabaseParamType.DateTime));
+            plist.Add(new DatabaseParameter("@ToDate", toDate.ToUniversalTime(), DatabaseParamType.DateTime));
             // Newest events come first; callers that page or take the top rows depend on this
             // order.
             sql = sql + " ORDER BY CreatedTS desc";
