@@ -45,9 +45,9 @@ namespace Prototype.Data
         {
             try
             {
-                // Only a null check is made, so a connection that was opened and later closed is
-                // not reopened here.
-                if (connection == null)
+                // A missing connection, or one that was closed or failed to open, is replaced by a
+                // newly opened one.
+                if (connection == null || connection.State != ConnectionState.Open)
                 {
                     connection = new OleDbConnection(this.connectionURL);
                     connection.Open();
@@ -94,8 +94,8 @@ namespace Prototype.Data
 
         public void StartTransaction()
         {
-            // Requires an open connection, and the transaction field is never cleared after commit
-            // or rollback, so later commands keep attaching the finished transaction.
+            // Requires an open connection; the transaction field is cleared after commit or
+            // rollback.
             transaction = connection.BeginTransaction();
         }
 
@@ -107,11 +107,13 @@ namespace Prototype.Data
         public void CommitTransaction()
         {
             transaction.Commit();
+            transaction = null;
         }
 
         public void RollbackTransaction()
         {
             transaction.Rollback();
+            transaction = null;
         }
 
         public DataTable GetTableData(string query, List<DatabaseParameter> parameter)
@@ -346,13 +348,19 @@ namespace Prototype.Data
                 }
                 else if (param.DbType == DatabaseParamType.DateTime)
                 {
-                    // Throws InvalidCastException if the value is DBNull or not a DateTime,
-                    // including a null that was just replaced above.
-                    DateTime timeValue = (DateTime)param.Value;
+                    // Throws InvalidCastException if the value is not a DateTime; a null or
+                    // DBNull value is passed as DBNull.
                     // An explicit Date type avoids the default DBTimeStamp mapping, whose
                     // fractional seconds Access can reject as a data type mismatch.
                     oprm = new OleDbParameter(param.Name, OleDbType.Date);
-                    oprm.Value = timeValue;
+                    if (param.Value is DBNull)
+                    {
+                        oprm.Value = DBNull.Value;
+                    }
+                    else
+                    {
+                        oprm.Value = (DateTime)param.Value;
+                    }
                 }
                 else
                 { 
