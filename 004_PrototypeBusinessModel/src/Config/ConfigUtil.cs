@@ -115,9 +115,9 @@ namespace Prototype.Business.Model.Config
             
             System.IO.Stream p = Assembly.GetExecutingAssembly().GetManifestResourceStream("Prototype.Business.Model.Data.RemoveFiles.xml");            
             String st = FileSystemOptions.GetTempFileFullPath("Remove.xml");
-            // CreateNew throws if Remove.xml already exists, for example after an earlier run that
-            // failed before the delete below.
-            System.IO.FileStream fileStream = new System.IO.FileStream(st, System.IO.FileMode.CreateNew);
+            // Create overwrites a Remove.xml that already exists, for example after an earlier run
+            // that failed before the delete below.
+            System.IO.FileStream fileStream = new System.IO.FileStream(st, System.IO.FileMode.Create);
             // Copies byte by byte for the stream's full Length, which relies on the resource
             // stream being seekable.
             for (int i = 0; i < p.Length; i++)
