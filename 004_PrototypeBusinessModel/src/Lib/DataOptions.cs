@@ -74,7 +74,7 @@ namespace Prototype.Business.Model.Lib
             FileSystemOptions.SaveFileContents(strTempFile, stringContents);
             String strCompressedFile = Path.GetTempFileName();
             CompressPhysicalFile(strTempFile, strCompressedFile);
-            string result = FileSystemOptions.GetFileContents(strCompressedFile);
+            string result = Convert.ToBase64String(File.ReadAllBytes(strCompressedFile));
             FileSystemOptions.DeleteFile(strCompressedFile);
             FileSystemOptions.DeleteFile(strTempFile);
             return result;
