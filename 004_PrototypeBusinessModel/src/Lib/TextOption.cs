@@ -484,11 +484,11 @@ namespace Prototype.Business.Model.Lib
         {
             string retVal = input;
 
-            // "TRUE" in any case maps to "txtNo" and "textyes" maps to "txtYes"; any other input,
+            // "TRUE" in any case maps to "txtYes" and "textyes" maps to "txtYes"; any other input,
             // including null, is returned unchanged.
             if (TextEquals(input, "TRUE") == true)
             {
-                retVal = "txtNo";
+                retVal = "txtYes";
             }
             else if (TextEquals(input, "textyes") == true)
             {
