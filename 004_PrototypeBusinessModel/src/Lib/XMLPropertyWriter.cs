@@ -1,4 +1,5 @@
 #region Using Directives
+using System;
 using System.Collections.Generic;
 using System.Xml;
 #endregion
@@ -57,13 +58,13 @@ namespace Prototype.Business.Model.Lib
         /// </summary>
         private void CommonInit()
         {
-            m_htPropList = new Dictionary<string, string>();
+            m_htPropList = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
             m_propListKeys = new List<string>();
 
-            m_htNodePropList = new Dictionary<string, XmlNode>();
+            m_htNodePropList = new Dictionary<string, XmlNode>(StringComparer.OrdinalIgnoreCase);
 
-            // Existing entries are indexed by trimmed lowercase name, but the methods below look
-            // up keys exactly as given, so a later mixed-case key will not match a loaded entry.
+            // Existing entries are indexed by trimmed lowercase name, and lookups ignore case,
+            // so a later mixed-case key matches a loaded entry.
             XmlNodeList props = m_xmlDoc.DocumentElement.ChildNodes;
 
             if (props.Count > 0)
