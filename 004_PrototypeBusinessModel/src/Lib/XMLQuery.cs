@@ -176,6 +176,7 @@ namespace Prototype.Business.Model.Lib
 			xpath = xpath.Trim(new char[]{'.'});
 
 			bool select_from_root_elem_only = xpath.StartsWith("/");
+			bool select_descendants = xpath.StartsWith("//");
 			xpath = xpath.Trim(new char[]{'/'});
 
 			List<string> components = TextOption.ParseStringComponentsFromDelimeter(xpath, "/", false);
@@ -193,7 +194,7 @@ namespace Prototype.Business.Model.Lib
 			}
 			
 			if(select_from_root_elem_only)
-				namespaceXpath = "/" + namespaceXpath;
+				namespaceXpath = (select_descendants ? "//" : "/") + namespaceXpath;
 			
 			if(select_from_curr_loc_only)
 				namespaceXpath = "." + namespaceXpath;
@@ -244,7 +245,7 @@ namespace Prototype.Business.Model.Lib
 				if(IsSchemaUsed(docBackbone))
 				{
 					nsmgr = new XmlNamespaceManager(docBackbone.NameTable);
-					nsmgr.AddNamespace("dt", docBackbone.DocumentElement.Name);
+					nsmgr.AddNamespace("dt", docBackbone.DocumentElement.NamespaceURI);
 
 				}
 			}
@@ -383,7 +384,7 @@ namespace Prototype.Business.Model.Lib
 
 			if(element != null)
 			{
-				if (element.NodeType == XmlNodeType.Comment)
+				if (element.NodeType == XmlNodeType.Comment || element.Attributes == null)
 					return attValue;
 
 				if(element.Attributes.Count > 0)
