@@ -36,10 +36,12 @@ namespace Prototype.Business.Model.Lib
 			validationError = string.Empty;
 			validXML = true;
 
+			XmlValidatingReader vr = null;
+
 			// Set up validation
 			try
 			{
-				XmlValidatingReader vr = new XmlValidatingReader(new XmlTextReader(XMLFilePath));
+				vr = new XmlValidatingReader(new XmlTextReader(XMLFilePath));
 				vr.ValidationType = ValidationType.Schema;
 				vr.ValidationEventHandler += new ValidationEventHandler(OnValidationEvent);
 
@@ -51,6 +53,13 @@ namespace Prototype.Business.Model.Lib
 			catch (Exception )
 			{
 				isSuccess = false;
+			}
+			finally
+			{
+				if(vr != null)
+				{
+					vr.Close();
+				}
 			}
 
 			return isSuccess;
