@@ -70,7 +70,7 @@ internal sealed class CriteriaItem : INotifyPropertyChanged
     public String Text
     {
         get { return _Text; }
-        set { _Text = value; NotifyPropertyChanged("_Text"); }
+        set { _Text = value; NotifyPropertyChanged("Text"); }
     }
 
     public bool IsSelected
