@@ -3,6 +3,7 @@ using Prototype.Business.Controller;
 using Prototype.Business.Model.Config;
 using Prototype.Business.Model.Data;
 using Prototype.Business.Model.Entity;
+using Prototype.Business.Model.Lib;
 using Prototype.Business.Model.Transport;
 using Prototype.Data.SysAdmin;
 using Prototype.Data.SysUser;
@@ -59,6 +60,41 @@ namespace Prototype.Business.Tests
             Assert.Equal("eu", app.Region);
             Assert.Equal("app1", app.RelPath);
             Assert.Equal("R1", app.RepoID);
+        }
+
+        // AuditTrail's detail of the create and of an edit (DlgEditApplication): the number is
+        // recorded under "Application Number".
+        [Fact]
+        public void ApplicationAuditRecordsTheNumberUnderItsLabel()
+        {
+            IDatabase data = OpenStore();
+            new DSProductFamily(data).InsertRecord("PF1", "Analgesics", "admin");
+            new DSProduct(data).InsertRecord("P1", "Aspirin 100 mg", "admin");
+            new DSIndication(data).InsertRecord("I1", "Pain", "admin");
+            data.CloseConnection();
+            string appID = CreateApplication("eu", "app8").GetAttributeValue("pk");
+            RequestGenerator edit = new RequestGenerator(PrototypeModules.Administrator, PrototypeAction.Create, "btnUPDATE");
+            foreach (string[] item in new string[][] { new[] { "pk", appID }, new[] { "txtAppNumber", "Aspirin" }, new[] { "txtPGPath", "EMEA/H/C/0008" },
+                new[] { "slctIndication", "PF1" }, new[] { "slctRepo", "P1" }, new[] { "slctProdFamily", "I1" }, new[] { "cboxCreateFolder", "app8" },
+                new[] { "slctActive", "True" }, new[] { "publishkey", "" } })
+                edit.AddItem(item[0], item[1]);
+            Assert.True(Send(edit, PrototypeModules.Admin, PrototypeAction.New).IsSuccess);
+
+            Assert.Equal("EMEA/H/C/0001", AuditValue("Add Application", "Application Number"));
+            Assert.Equal("EMEA/H/C/0008", AuditValue("Edit Application", "Application Number"));
+        }
+
+        // The new (or given) value of one detail row of today's event with the given action.
+        internal static string AuditValue(string action, string label, string value = DatastoreSessionSettings.RESP_ATTR_EVTDET_CONFIG_TO_VALUE)
+        {
+            string day = System.DateTime.Now.ToString("dd-MM-yyyy");
+            ResponseReader trail = Send(Request(PrototypeModules.SECURITY_SETTINGS, PrototypeAction.GET, "GET_AUDIT_TRAIL",
+                "fromDate", day + " 00:00:00", "toDate", day + " 23:59:59", "userName", ""));
+            System.Xml.XmlNode entry = Root(trail.Response).SelectSingleNode("*[@" + DatastoreSessionSettings.RESP_ATTR_EVT_STATUS_ACTION + "='" + action + "']");
+            ResponseReader detail = Send(Request(PrototypeModules.SECURITY_SETTINGS, PrototypeAction.GET, "GET_PUNCH",
+                "PUNCH", XMLQuery.GetAttribute(entry, DatastoreSessionSettings.RESP_ATTR_EVENT_ID)));
+            System.Xml.XmlNode row = Root(detail.Response).SelectSingleNode("*[@" + DatastoreSessionSettings.RESP_ATTR_EVTDET_CONFIG_DOMAIN + "='" + label + "']");
+            return row == null ? null : XMLQuery.GetAttribute(row, value);
         }
     
         // DlgNewSequenceStep3AU30.prepareRequest for sequence 0000 of an AU application whose
