@@ -89,6 +89,16 @@ namespace Prototype.Business.Tests
             Assert.Equal(1, Send(Request(PrototypeModules._CommonDataServices, PrototypeAction._Delete, "gus", "ID", "U2")).RecordsAffected);
         }
 
+        // AdmUserManagement's delete of a user with the publisher module only: its audit names it.
+        [Fact]
+        public void DeletedUserAuditNamesItsPermissions()
+        {
+            new DSUser(SignIn()).InsertRecord("U3", "rroe", "pw", "Rick", "Roe", "", "", "", "", "", true, "R1", true, false, false, "admin");
+            Assert.Equal(1, Send(Request(PrototypeModules._CommonDataServices, PrototypeAction._Delete, "gus", "ID", "U3")).RecordsAffected);
+            Assert.Equal("Publisher", BuilderJobTests.AuditValue(TextPhrasesIndex.ATRAIL_EVM_DELETED, TextPhrasesIndex.ADM0_LOG_EVM_FLD_PERMISSIONS,
+                DatastoreSessionSettings.RESP_ATTR_EVTDET_CONFIG_FROM_VALUE));
+        }
+
         // AdmUserSession: the signed-in users' sessions listed, then one terminated as
         // GF_RemoveSession sends it; its user's next request is refused.
         [Fact]
