@@ -213,8 +213,8 @@ namespace Prototype.Data.SysUser
                 // or not a name filter was added.
                 sqlCmd += @" where(1 = 1) ";
             }
-            dSList.Add(new DatabaseParameter("FromDate", fromDate, DatabaseParamType.Time));
-            dSList.Add(new DatabaseParameter("ToDate", toDate, DatabaseParamType.Time));
+            dSList.Add(new DatabaseParameter("FromDate", fromDate.ToUniversalTime(), DatabaseParamType.Time));
+            dSList.Add(new DatabaseParameter("ToDate", toDate.ToUniversalTime(), DatabaseParamType.Time));
             //
             sqlCmd += @" and (ActivityTime >= @FromDate and ActivityTime <= @ToDate ) ";
 
