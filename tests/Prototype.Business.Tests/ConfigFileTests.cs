@@ -66,5 +66,14 @@ namespace Prototype.Business.Tests
             Assert.True(response.IsSuccess, response.ErrorMessage);
             Assert.Equal("rules", new XmlDocument { InnerXml = response.Response }.DocumentElement.Name);
         }
+
+        // A start that stopped between writing and deleting its removal list left it in temp.
+        [Fact]
+        public void TheClientStartsOverARemovalListLeftInTemp()
+        {
+            File.WriteAllText(Path.Combine(Path.GetTempPath(), "Remove.xml"), "<ProgramFiles/>");
+            Start();
+            Assert.False(File.Exists(Path.Combine(Path.GetTempPath(), "Remove.xml")));
+        }
     }
 }
