@@ -376,5 +376,22 @@ namespace Prototype.Business.Tests
             read = Send(Request(PrototypeModules.MODULE_SYS_ADMIN, PrototypeAction.ACTION_INFO_COMPANIES, "Base"));
             Assert.Equal(2, Root(read.Response).ChildNodes.Count);
         }
+
+        // AdmUserManagement deletes an active user; AuditTrail's detail of the deletion.
+        [Fact]
+        public void ADeletedActiveUserIsAuditedAsActive()
+        {
+            IDatabase ds = SignIn();
+            new DSUser(ds).InsertRecord("U2", "jdoe", "pw", "Jane", "Doe", "", "", "", "", "", true, "R1", true, true, true, "admin");
+            Assert.Equal(1, Send(Request(PrototypeModules._CommonDataServices, PrototypeAction._Delete, "gus", "ID", "U2")).RecordsAffected);
+            string day = DateTime.Now.ToString("dd-MM-yyyy");
+            ResponseReader trail = Send(Request(PrototypeModules.SECURITY_SETTINGS, PrototypeAction.GET, "GET_AUDIT_TRAIL",
+                "fromDate", day + " 00:00:00", "toDate", day + " 23:59:59", "userName", ""));
+            XmlNode entry = Root(trail.Response).SelectSingleNode("*[@" + DatastoreSessionSettings.RESP_ATTR_EVT_STATUS_ENTITY_NAME + "='jdoe']");
+            ResponseReader detail = Send(Request(PrototypeModules.SECURITY_SETTINGS, PrototypeAction.GET, "GET_PUNCH",
+                "PUNCH", XMLQuery.GetAttribute(entry, DatastoreSessionSettings.RESP_ATTR_EVENT_ID)));
+            XmlNode active = Root(detail.Response).SelectSingleNode("*[@" + DatastoreSessionSettings.RESP_ATTR_EVTDET_CONFIG_DOMAIN + "='" + TextPhrasesIndex.ADM0_LOG_EVM_FLD_ACTIVE + "']");
+            Assert.Equal("txtYes", XMLQuery.GetAttribute(active, DatastoreSessionSettings.RESP_ATTR_EVTDET_CONFIG_FROM_VALUE));
+        }
     }
 }
