@@ -52,5 +52,18 @@ namespace Prototype.Business.Tests
             Assert.Equal("A1", db.GetTableDataColumn("SELECT TOP 1 AppID FROM [Sys_APP]"));
             db.CloseConnection();
         }
+
+        // A closed database object, opened again on demand as DocReaderUtils opens its own.
+        [Fact]
+        public void AClosedConnectionIsOpenedAgainOnDemand()
+        {
+            IDatabase db = TestInstallation.Install();
+            db.CloseConnection();
+            db.OpenConnectionIfNotYetOpened();
+            List<DatabaseParameter> app = new List<DatabaseParameter>();
+            app.Add(new DatabaseParameter("@id", "A1"));
+            Assert.Equal(1, db.Execute("INSERT INTO [Sys_APP] (AppID) VALUES (?)", app));
+            db.CloseConnection();
+        }
     }
 }
