@@ -30,5 +30,16 @@ namespace Prototype.Business.Tests
             Assert.Equal("data one", response.Data1);
             Assert.Equal(2, response.RecordsAffected);
         }
+
+        [Fact]
+        public void ARequestPropertyReplacedInTheResponseReadsBackOnce()
+        {
+            RequestGenerator generator = new RequestGenerator(PrototypeModules.AUTHENTICATE, PrototypeAction.DO, "SignIn");
+            generator.AddItem("appName", "APP-1");
+            RequestReader request = new RequestReader(generator.GetRequestXML());
+            request.Response.ReplaceProperty("appName", "APP-2");
+            request.Response.SetStatusAsSuccess(string.Empty);
+            Assert.Equal("APP-2", new ResponseReader(request.Response.GetResponseXML()).GetAttributeValue("appName"));
+        }
     }
 }
