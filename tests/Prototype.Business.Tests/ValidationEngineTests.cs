@@ -3,8 +3,10 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Xml;
+using ICSharpCode.SharpZipLib.Zip;
 using Prototype.Business.Controller;
 using Prototype.Business.Model;
+using Prototype.Business.Model.Config;
 using Prototype.Business.Model.Data;
 using Prototype.Business.Model.Transport;
 using Prototype.Business.Val;
@@ -97,6 +99,47 @@ namespace Prototype.Business.Tests
 
             File.WriteAllText(Path.Combine(seqFolder, StringTable.zd(1595418686)), new string('a', 32) + "\n");
             Assert.Equal(new List<string> { StringTable.zd(1595460559) + "33" + StringTable.zd(1595460581) }, RunRule(missing, 1595445790));
+        }
+
+        // An eu sequence whose m1 app info file names STF version 2.1, run under the installation's
+        // config (ConfigFileTests' start), whose checksum list has no list for that version: the
+        // unlisted-files rule still runs and names the file no list holds.
+        [Fact]
+        public void EuSequenceWithAnStfVersionTheChecksumListLacksGetsItsUnlistedFilesReported()
+        {
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName);
+            ConfigUtil.SetInstallationExecutablePath(Path.Combine(AppContext.BaseDirectory, "Prototype.exe"), false);
+            ConfigUtil.removeMethod = (config, doc) => new FastZip().ExtractZip(config, ConfigUtil.BaseConfigFolder, null);
+            ConfigUtil.ValidateClientSideFilesAndPermissions(false);
+            ConfigUtil.removeMethod = null;
+
+            string seqFolder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "0000");
+            Directory.CreateDirectory(Path.Combine(seqFolder, "m1", "eu"));
+            Directory.CreateDirectory(Path.Combine(seqFolder, StringTable.zd(1595418954)));
+            File.WriteAllText(Path.Combine(seqFolder, StringTable.zd(1595418954), "extra.pdf"), "%PDF-1.4");
+            File.WriteAllText(Path.Combine(seqFolder, "m1", "eu", "appinfo.xml"), "<appinfo STFVersion=\"2.1\"/>");
+            File.WriteAllText(Path.Combine(seqFolder, "m1", "eu", "eu-regional.xml"), "<eu-backbone version=\"1.0\"/>");
+            File.WriteAllText(Path.Combine(seqFolder, "index.xml"),
+                "<ectd xmlns:xlink=\"http://www.w3.org/1999/xlink\" ich-ectd-version=\"3.2\"><m1-administrative-information>" +
+                "<leaf operation=\"new\" xlink:href=\"m1/eu/eu-regional.xml\"/><leaf operation=\"new\" xlink:href=\"m1/eu/appinfo.xml\"/>" +
+                "</m1-administrative-information></ectd>");
+            string criteria = Path.Combine(Path.GetDirectoryName(seqFolder), "criteria.xml");
+            File.WriteAllText(criteria, "<criteria/>");
+
+            RequestGenerator generator = new RequestGenerator(PrototypeModules.Validator, PrototypeAction.Special, "ValidateStart");
+            generator.AddItem(Constants.Attributes.ApplicationFolder, Path.GetDirectoryName(seqFolder));
+            generator.AddItem(Constants.Attributes.SequenceNumber, "0000");
+            RequestReader reader = new RequestReader(generator.GetRequestXML());
+            SequenceBasicDbInfo sequenceInfo = new SequenceBasicDbInfo(reader);
+            sequenceInfo.appRecord.Region = "EU";
+            SequenceRunner runner = new SequenceRunner(reader, null, null, null, "V1", sequenceInfo, criteria);
+            runner.SetSettingsFrame(new ValSettingsFrame(runner.GetSubmissionFrame().Submission));
+            IXmlNodeHandler handler = RegionHandlerFactory.CreateRegionalHandler(runner, sequenceInfo);
+
+            XmlElement rule = new XmlDocument().CreateElement("rule");
+            rule.SetAttribute(StringTable.zd(1595425052), StringTable.zd(1595445649));
+            Assert.Equal(1, handler.GetNodeIndex(rule));
+            Assert.Contains("extra.pdf", rule.InnerXml);
         }
     }
 }
