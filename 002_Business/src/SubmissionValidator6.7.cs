@@ -71,10 +71,8 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler
                     uniqueSTFFiles.Add(sFilename, string.Empty);
                 }
                 if (bIsStrictHeader) {
-                    if (sFilename.StartsWith(StringTable.zd(1595463954))) {
-                        // Only the first occurrence of a name reaches here, because later
-                        // duplicates are skipped by the check above, so this Add cannot throw on a
-                        // repeated name.
+                    if (sFilename.StartsWith(StringTable.zd(1595463954)) && !dictionarySTFHeaderFiles.ContainsKey(sFilename)) {
+                        // A name listed twice is remembered once.
                         dictionarySTFHeaderFiles.Add(sFilename, string.Empty);                              //  Remember for strict headers
                     }
                 }
@@ -316,9 +314,8 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler
 
         string sBackboneFolder = PathOptions.Combine(this.GetMainFrame().sequenceInfo.sequenceFolder, StringTable.zd(1595489373));
         DirectoryInfo vDirBackbone = new DirectoryInfo(sBackboneFolder);
-        // GetFiles throws when the backbone folder does not exist; the null check does not cover
-        // that.
-        FileInfo[] vFiles = vDirBackbone.GetFiles();
+        // A missing backbone folder gives no file list, so only the path check below runs.
+        FileInfo[] vFiles = vDirBackbone.Exists ? vDirBackbone.GetFiles() : null;
         if (vFiles != null) {
             for (int iCounter = 0; iCounter < vFiles.Length; iCounter++) {
                 FileInfo vF = vFiles[iCounter];
