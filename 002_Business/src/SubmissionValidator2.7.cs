@@ -31,9 +31,9 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
                 checkFiles.Add(xn);
             }
         }
-        // Unlike the regional node, the ICH node is required: if the ICH version has no ChildNode
-        // in the checksum list, this loop throws.
-        for (int az = 0; az < ichNode.ChildNodes.Count; az++)
+        // Like the regional node, an ICH version with no ChildNode in the checksum list adds no
+        // files.
+        for (int az = 0; ichNode != null && az < ichNode.ChildNodes.Count; az++)
         {
             XmlNode xn = ichNode.ChildNodes[az];
             checkFiles.Add(xn);
@@ -92,7 +92,7 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
                 checkFiles.Add(xn);
             }
         }
-        for (int az = 0; az < ichNode.ChildNodes.Count; az++)
+        for (int az = 0; ichNode != null && az < ichNode.ChildNodes.Count; az++)
         {
             XmlNode xn = ichNode.ChildNodes[az];
             checkFiles.Add(xn);
@@ -106,11 +106,11 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
         {
             isFull = TextOption.TextEquals(stfVersion, DataKeys.Full);
             // The STF category is read only when the submission carries an STF version; a version
-            // with no matching ChildNode gives a null node and the loop below throws.
+            // with no matching ChildNode gives a null node and adds no files.
             XmlNode stfNode = XMLQuery.GetSingleChildWithAttribute(stfCategory, "ChildNode", "Name", stfVersion);
             Dictionary<string, string> includedFiles = new Dictionary<string, string>();
 
-            for (int fx = 0; fx < stfNode.ChildNodes.Count; fx++)
+            for (int fx = 0; stfNode != null && fx < stfNode.ChildNodes.Count; fx++)
             {
                 XmlNode xn = stfNode.ChildNodes[fx];
                 string name = XMLQuery.GetAttribute(xn, "Name");
@@ -124,10 +124,9 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
                 }
                 if (isFull)
                 {
-                    if (name.StartsWith("m2/"))
+                    if (name.StartsWith("m2/") && !includedFilesFull.ContainsKey(name))
                     {
-                        // Add throws on a repeated name, so the Full STF list must not hold the
-                        // same lower-cased, trimmed "m2/" name twice.
+                        // A lower-cased, trimmed "m2/" name listed twice is added once.
                         includedFilesFull.Add(name, string.Empty);
                     }
                 }
@@ -197,7 +196,7 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
                 checkFilesFiltered.Add(xn);
             }
         }
-        for (int az = 0; az < ichNode.ChildNodes.Count; az++)
+        for (int az = 0; ichNode != null && az < ichNode.ChildNodes.Count; az++)
         {
             XmlNode xn = ichNode.ChildNodes[az];
             checkFilesFiltered.Add(xn);
@@ -208,7 +207,7 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
         if (!TextOption.IsEmpty(stfVersion))
         {
             XmlNode stfNode = XMLQuery.GetSingleChildWithAttribute(stfCategory, "ChildNode", "Name", stfVersion);
-            for (int az = 0; az < stfNode.ChildNodes.Count; az++)
+            for (int az = 0; stfNode != null && az < stfNode.ChildNodes.Count; az++)
             {
                 XmlNode xn = stfNode.ChildNodes[az];
                 checkFilesFiltered.Add(xn);
@@ -300,7 +299,7 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
         string seqS = GetContext().sequenceInfo.sequenceFolder;
         string regBackboneFolder = PathOptions.Combine(seqS, TH.Core.Tables.Folders.RegionalBackbone);
         System.IO.DirectoryInfo di = new System.IO.DirectoryInfo(regBackboneFolder);
-        System.IO.FileInfo[] filenames = di.GetFiles();
+        System.IO.FileInfo[] filenames = di.Exists ? di.GetFiles() : null;
 
         if (filenames != null)
         {
