@@ -36,8 +36,7 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler
         // A region or regional version with no entry in the list yields null here, and that source
         // then adds no files.
         XmlNode acceptableVersionNode = XMLQuery.GetSingleChildWithAttribute(regionNode, XMLGlobal.s_NODE_FILE, XMLGlobal.s_NODEATTRIB_NAME, GetSubmissionFrame().Submission.RegVersion);
-        // Unlike the regional node, this node is used without a null check, so the submission's
-        // standard version must have an entry in the list.
+        // Like the regional node, a standard version with no entry adds no files.
         XmlNode acceptableIchVersionNode = XMLQuery.GetSingleChildWithAttribute(ichVersNode, XMLGlobal.s_NODE_FILE, XMLGlobal.s_NODEATTRIB_NAME, GetSubmissionFrame().Submission.ICHVersion);
 
         List<XmlNode> acceptFileNodes = new List<XmlNode>();
@@ -53,14 +52,14 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler
 
 		// Standard-version files are added after the regional ones. A file listed in both sources
 		// is checked, and reported, once for each.
-		for (int i = 0; i < acceptableIchVersionNode.ChildNodes.Count; i++)
+		for (int i = 0; acceptableIchVersionNode != null && i < acceptableIchVersionNode.ChildNodes.Count; i++)
 		{
 			XmlNode fileNode = acceptableIchVersionNode.ChildNodes[i];
 			acceptFileNodes.Add(fileNode);
 		}
 
-		// An empty version skips the application-element files entirely. A non-empty version must
-		// match an entry, because the node found is used without a null check.
+		// An empty version skips the application-element files entirely, and so does a version
+		// with no entry.
 		String stfVer = (String)GetSubmissionFrame().STFVersionFromXML;
 		Boolean isRestfulVersion = false;
 		Dictionary<String, String> restfulFileNames = new Dictionary<String, String>();
@@ -73,7 +72,7 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler
 			XmlNode acceptableStfVersionNode = XMLQuery.GetSingleChildWithAttribute(appFoldersNode, XMLGlobal.s_NODE_FILE, XMLGlobal.s_NODEATTRIB_NAME, stfVer);
 			Dictionary<String, String> stfVersionFileNames = new Dictionary<String, String>();
 
-			for (int i = 0; i < acceptableStfVersionNode.ChildNodes.Count; i++)
+			for (int i = 0; acceptableStfVersionNode != null && i < acceptableStfVersionNode.ChildNodes.Count; i++)
 			{
 				XmlNode fileNode = acceptableStfVersionNode.ChildNodes[i];
 				String fileName = XMLQuery.GetAttribute(fileNode, XMLGlobal.s_NODEATTRIB_NAME);
@@ -175,7 +174,7 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler
 			}
 		}
 
-		for (int i = 0; i < acceptableIchVersionNode.ChildNodes.Count; i++)
+		for (int i = 0; acceptableIchVersionNode != null && i < acceptableIchVersionNode.ChildNodes.Count; i++)
 		{
 			XmlNode fileNode = acceptableIchVersionNode.ChildNodes[i];
 			acceptFileNodes.Add(fileNode);
@@ -186,7 +185,7 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler
 		{
 			XmlNode acceptableStfVersionNode = XMLQuery.GetSingleChildWithAttribute(appFoldersNode, XMLGlobal.s_NODE_FILE, XMLGlobal.s_NODEATTRIB_NAME, stfVer);
 			{
-				for (int i = 0; i < acceptableStfVersionNode.ChildNodes.Count; i++)
+				for (int i = 0; acceptableStfVersionNode != null && i < acceptableStfVersionNode.ChildNodes.Count; i++)
 				{
 					XmlNode fileNode = acceptableStfVersionNode.ChildNodes[i];
 					{
