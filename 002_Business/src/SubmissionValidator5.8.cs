@@ -801,7 +801,7 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler
 
             // Non-numeric components make Convert.ToDecimal throw; the exception is not caught
             // here.
-            valueOut = Convert.ToDecimal(dateValue);
+            valueOut = Convert.ToDecimal(dateValue, System.Globalization.CultureInfo.InvariantCulture);
         }
 
         Decimal orrr = valueOut;
