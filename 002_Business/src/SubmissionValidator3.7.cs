@@ -681,8 +681,7 @@ internal sealed partial class SubmissionValidator3 : IXmlNodeHandler
 		decimal outcome = default(decimal);
 
 		// The first part is the integer part and all later parts are joined into the fraction, so
-		// "1.2.3" is read as 1.23. Convert.ToDecimal uses the current culture, so the separator
-		// must match it.
+		// "1.2.3" is read as 1.23. The text is read with the invariant culture.
 		List<string> parts = TextOption.ParseStringComponentsFromDelimeter(version, StringTable.zd(1595414535), false);
 		string fraction = string.Empty;
 		bool check = parts.Count > 0;
@@ -695,7 +694,7 @@ internal sealed partial class SubmissionValidator3 : IXmlNodeHandler
 
 			string text = parts[0] + StringTable.zd(1595414535) + fraction;
 			// Non-numeric parts throw here; the caller IsGreaterDecimal does not catch this.
-			outcome = Convert.ToDecimal(text);
+			outcome = Convert.ToDecimal(text, System.Globalization.CultureInfo.InvariantCulture);
 		}
 
 		return outcome;
