@@ -512,10 +512,9 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
             }
             // Every part after the first is joined as fractional digits. For example, "3.2.1"
             // becomes 3.21 and "3.10" becomes 3.10, so "3.10" ranks below "3.2" (3.2).
-            // Convert.ToDecimal uses the current culture, so a comma decimal separator changes how
-            // the text is parsed.
+            // The text is read with the invariant culture.
             curr = v[0] + "." + newdate;
-            dec = Convert.ToDecimal(curr);
+            dec = Convert.ToDecimal(curr, System.Globalization.CultureInfo.InvariantCulture);
         }
         decimal result = dec;
         return result;
