@@ -35,16 +35,14 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler
         XmlNode nChecksumList_ICHVersion = XMLQuery.GetSingleChildWithAttribute(nChecksumList_ICHRoot, StringTable.zd(1595418391), StringTable.zd(1595417269), this.GetSubmissionFrame().Submission.ICHVersion);
 
         List<XmlNode> nChecksumFiles = new List<XmlNode>();
-        // A missing regional or header version list is tolerated and contributes nothing. The ICH
-        // version list is read without a null check, so an ICH version absent from the checksum
-        // list throws here.
+        // A missing regional, ICH or header version list is tolerated and contributes nothing.
         if (nChecksumList_RegionVersion != null) {
             for (int iCounter = 0; iCounter < nChecksumList_RegionVersion.ChildNodes.Count; iCounter++) {
                 XmlNode nChildCheck = nChecksumList_RegionVersion.ChildNodes[iCounter];
                 nChecksumFiles.Add(nChildCheck);
             }
         }
-        for (int iCounter = 0; iCounter < nChecksumList_ICHVersion.ChildNodes.Count; iCounter++) {
+        for (int iCounter = 0; nChecksumList_ICHVersion != null && iCounter < nChecksumList_ICHVersion.ChildNodes.Count; iCounter++) {
             XmlNode nChildCheck = nChecksumList_ICHVersion.ChildNodes[iCounter];
             nChecksumFiles.Add(nChildCheck);
         }
@@ -163,7 +161,7 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler
                 nChecksumFiles.Add(nChildCheck);
             }
         }
-        for (int iCounter = 0; iCounter < nChecksumList_ICHVersion.ChildNodes.Count; iCounter++) {
+        for (int iCounter = 0; nChecksumList_ICHVersion != null && iCounter < nChecksumList_ICHVersion.ChildNodes.Count; iCounter++) {
             XmlNode nChildCheck = nChecksumList_ICHVersion.ChildNodes[iCounter];
             nChecksumFiles.Add(nChildCheck);
         }
