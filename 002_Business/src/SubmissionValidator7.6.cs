@@ -91,8 +91,7 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
         ChecksumOptions csInfo;
         int i;
 
-        // The regional version entry is optional, but the ICH entry below is dereferenced without
-        // a check, so it must exist in the checksum list.
+        // The regional and ICH version entries are optional; a missing one adds no files.
         if (xSchemaNodesOnNodes != null)
         {
             for (i = 0; i < xSchemaNodesOnNodes.ChildNodes.Count; i++)
@@ -104,7 +103,7 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
 
         // Regional entries are added first and ICH entries after them, so messages follow that
         // order.
-        for (i = 0; i < xSchemaNodesOnStf.ChildNodes.Count; i++)
+        for (i = 0; xSchemaNodesOnStf != null && i < xSchemaNodesOnStf.ChildNodes.Count; i++)
         {
             XmlNode xstfSchemaNode = xSchemaNodesOnStf.ChildNodes[i];
             xstfSchemaNodes.Add(xstfSchemaNode);
@@ -205,7 +204,7 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
             }
         }
 
-        for (i = 0; i < xSchemaNodesOnStf.ChildNodes.Count; i++)
+        for (i = 0; xSchemaNodesOnStf != null && i < xSchemaNodesOnStf.ChildNodes.Count; i++)
         {
             XmlNode xstfSchemaNode = xSchemaNodesOnStf.ChildNodes[i];
             xstfSchemaNodes.Add(xstfSchemaNode);
@@ -334,7 +333,7 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
             }
         }
 
-        for (i = 0; i < xSchemaNodesOnStf.ChildNodes.Count; i++)
+        for (i = 0; xSchemaNodesOnStf != null && i < xSchemaNodesOnStf.ChildNodes.Count; i++)
         {
             XmlNode xstfSchemaNode = xSchemaNodesOnStf.ChildNodes[i];
             xstfSchemaNodes.Add(xstfSchemaNode);
