@@ -310,8 +310,7 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler
 		XmlNode ichNode = XMLQuery.GetSingleChildWithAttribute(checksumList.DocumentElement, StringTable.zd(1595422936), StringTable.zd(1595417269),
 			StringTable.zd(1595464003));
 
-		// The region version entry is optional, but ichVersionNode is dereferenced without a null
-		// check. The checksum list must contain the current ICH version.
+		// The region and ICH version entries are optional; a missing one adds no files.
 		XmlNode regionVersionNode = XMLQuery.GetSingleChildWithAttribute(regionNode, StringTable.zd(1595418391), StringTable.zd(1595417269),
 			GetSubmissionFrame().Submission.RegVersion);
 		XmlNode ichVersionNode = XMLQuery.GetSingleChildWithAttribute(ichNode, StringTable.zd(1595418391), StringTable.zd(1595417269),
@@ -325,7 +324,7 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler
 			}
 		}
 
-		for (int i = 0; i < ichVersionNode.ChildNodes.Count; i++) {
+		for (int i = 0; ichVersionNode != null && i < ichVersionNode.ChildNodes.Count; i++) {
 			fileNodes.Add(ichVersionNode.ChildNodes[i]);
 		}
 
