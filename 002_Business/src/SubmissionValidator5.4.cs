@@ -421,8 +421,8 @@ internal sealed partial class SubmissionValidator5
 
                         // In the first DTD version, the reference is taken from a typed property
                         // of the child leaf. In later versions it is the child's href. If the
-                        // property is missing, reference stays null and the LastIndexOf call below
-                        // throws, which the catch reports as invalid XML.
+                        // property is missing, reference stays null and is reported below as
+                        // missing its ID.
                         if (isFirstDtd)
                         {
                             XmlNode referenceNode = XMLQuery.GetSingleChildWithAttribute(childLeaf, StringTable.zd(1595417226), StringTable.zd(1595417269), StringTable.zd(1595431808));
@@ -446,7 +446,7 @@ internal sealed partial class SubmissionValidator5
                             reference = childHref;
                         }
 
-                        int separatorIndex = reference.LastIndexOf(StringTable.zd(1595425152));
+                        int separatorIndex = reference == null ? -1 : reference.LastIndexOf(StringTable.zd(1595425152));
                         string referencedId = null;
                         string referencedPath = null;
                         // The text after the last separator is the ID and the text before it is
@@ -501,7 +501,7 @@ internal sealed partial class SubmissionValidator5
                                 }
 
                                 referencedHref = referencedHref.ToLower().Trim();
-                                if (referencedHref.StartsWith(StringTable.zd(1595431579)) && referencedHref.EndsWith(StringTable.zd(1595419021)))
+                                if (PathOptions.GetLowestPathEntry(referencedHref).StartsWith(StringTable.zd(1595431579)) && referencedHref.EndsWith(StringTable.zd(1595419021)))
                                 {
                                     string referencedFileName = PathOptions.GetLowestPathEntry(referencedHref);
                                     string regionalMsg = StringTable.zd(1595472563) + referencedFileName + StringTable.zd(1595472551) + referencedId + StringTable.zd(1595472469) + href_lower + StringTable.zd(1595432681);
