@@ -519,7 +519,7 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler
                                 referencedHref = referencedHref.ToLower().Trim();
                                 // A reference pointing at another sequence file is reported as
                                 // nesting.
-                                if (referencedHref.StartsWith(StringTable.zd(1595431579)) && referencedHref.EndsWith(StringTable.zd(1595419021)))
+                                if (PathOptions.GetLowestPathEntry(referencedHref).StartsWith(StringTable.zd(1595431579)) && referencedHref.EndsWith(StringTable.zd(1595419021)))
                                 {
                                     string referencedFile = PathOptions.GetLowestPathEntry(referencedHref);
                                     string message = StringTable.zd(1595472563) + referencedFile + StringTable.zd(1595472551) + referencedId + StringTable.zd(1595472469) + fileName + StringTable.zd(1595432681);
