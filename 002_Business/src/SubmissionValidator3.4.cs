@@ -70,8 +70,8 @@ internal sealed partial class SubmissionValidator3 : IXmlNodeHandler
 
 		// First pass: builds a lookup of leaves in the two accepted modules keyed by title, so
 		// later cross-references can be resolved against any leaf in the index regardless of
-		// order. Two leaves in those modules with the same title make Add throw here, outside any
-		// try block.
+		// order. A leaf without a title is not indexed, and for a repeated title the first leaf is
+		// kept.
 		foreach (ValLeafFileMetadata valLeafFileMetadataNode1 in GetSubmissionFrame().Leaves)
 		{
 			XmlNode leaf = valLeafFileMetadataNode1.Leaf;
@@ -79,7 +79,7 @@ internal sealed partial class SubmissionValidator3 : IXmlNodeHandler
 			string module = valLeafFileMetadataNode1.Module;
 			string currentNodeTitle = XMLQuery.GetAttribute(leaf, StringTable.Get(1595418605));
 
-			if ((TextOption.TextEquals(module, StringTable.Get(1595431653))) || (TextOption.TextEquals(module, StringTable.Get(1595431570))))
+			if (((TextOption.TextEquals(module, StringTable.Get(1595431653))) || (TextOption.TextEquals(module, StringTable.Get(1595431570)))) && !TextOption.IsEmpty(currentNodeTitle) && !publishedFilenames.ContainsKey(currentNodeTitle))
 			{ publishedFilenames.Add(currentNodeTitle, valLeafFileMetadataNode1); }
 		}
 		bool llmNodePresent = false;
@@ -436,8 +436,8 @@ internal sealed partial class SubmissionValidator3 : IXmlNodeHandler
 						ValLeafFileMetadata referencedLeaf = null;
 						// For llm files the reference comes from a named property child; for other
 						// files the href itself is the reference. If an llm content node has no
-						// such property, the reference stays null, and LastIndexOf throws, which
-						// the catch reports for the whole leaf.
+						// such property, the reference stays null and is reported below as having
+						// an empty name.
 						if (modified_IsLLMNode)
 						{
 							XmlNode referencePropertyNode = XMLQuery.GetSingleChildWithAttribute(contentNode, StringTable.Get(1595417226), StringTable.Get(1595417269), StringTable.Get(1595431808));
@@ -458,7 +458,7 @@ internal sealed partial class SubmissionValidator3 : IXmlNodeHandler
 						else
 						{ reference = contentHref; }
 
-						int separatorIndex = reference.LastIndexOf(StringTable.Get(1595425152));
+						int separatorIndex = reference == null ? -1 : reference.LastIndexOf(StringTable.Get(1595425152));
 						string referencedName = null;
 						string referencedFolder = null;
 						// A separator at index 0 or one that is absent leaves both parts null. The
@@ -507,7 +507,7 @@ internal sealed partial class SubmissionValidator3 : IXmlNodeHandler
 								referencedHref = referencedHref.ToLower().Trim();
 								// A reference that resolves to another llS file is reported as a
 								// media reference.
-								if (referencedHref.StartsWith(StringTable.Get(1595431579)) && referencedHref.EndsWith(StringTable.Get(1595419021)))
+								if (PathOptions.GetLowestPathEntry(referencedHref).StartsWith(StringTable.Get(1595431579)) && referencedHref.EndsWith(StringTable.Get(1595419021)))
 								{
 									string referencedFile = PathOptions.GetLowestPathEntry(referencedHref);
 									AppendMessageElement(mediaReferenceErrorNode, StringTable.Get(1595472563) + referencedFile + StringTable.Get(1595472551) + referencedName + StringTable.Get(1595472469) + hrefFile + StringTable.Get(1595432681));
