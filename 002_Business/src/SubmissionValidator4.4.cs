@@ -88,10 +88,9 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
 			
 			bool leafIsUnmodifiable = TextOption.TextEquals(leafModule, StringTable.zd(1595431653)) || TextOption.TextEquals(leafModule, StringTable.zd(1595431570));
 			
-			if (leafIsUnmodifiable)
+			if (leafIsUnmodifiable && !TextOption.IsEmpty(leafID) && !leafRefs.ContainsKey(leafID))
 			{
-				// Dictionary.Add throws on a repeated key, so two leaves of these modules with the
-				// same ID stop the whole method here. This happens before any finding is recorded.
+				// A leaf without an ID is not indexed, and for a repeated ID the first leaf is kept.
 				leafRefs.Add(leafID, _ValidationFrame.Leaves[k]);
 			}
 		}
@@ -591,9 +590,8 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
 							}
 							
 							// schemaRefKey stays null when the first layout has no matching child
-							// element. LastIndexOf then throws, and the leaf goes to the catch
-							// handler.
-							int s = schemaRefKey.LastIndexOf(StringTable.zd(1595425152));
+							// element; it is then reported as missing its name.
+							int s = schemaRefKey == null ? -1 : schemaRefKey.LastIndexOf(StringTable.zd(1595425152));
 							string refSchemaNameFpath = null;
 							string refSchemaDirFpath = null;
 							// A separator at index 0 or none at all leaves both parts null. For
@@ -662,7 +660,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
 									// A schema leaf whose own href has the sequence reference
 									// shape is reported, because a schema should not point back at
 									// a sequence file.
-									bool leafFmtIsConForm = fmt.StartsWith(StringTable.zd(1595431579)) && fmt.EndsWith(StringTable.zd(1595419021));
+									bool leafFmtIsConForm = PathOptions.GetLowestPathEntry(fmt).StartsWith(StringTable.zd(1595431579)) && fmt.EndsWith(StringTable.zd(1595419021));
 									if (leafFmtIsConForm)
 									{
 										string lowestPathEnt = PathOptions.GetLowestPathEntry(fmt);
