@@ -213,7 +213,7 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler
                         // target node.
                         if (targetLeaf != null)
                         {
-                            if (AreSectionParentsEqual(leafLeaf, targetLeaf) == false)
+                            if (sectionMismatch != null && AreSectionParentsEqual(leafLeaf, targetLeaf) == false)
                             {
                                 string errmsg = StringTable.zd(1595484164) + modifiedFile + StringTable.zd(1595443591);
                                 AppendLeafMetadataNode(sectionMismatch, GetSubmissionFrame().Leaves[i], errmsg);
@@ -236,7 +236,7 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler
                             if (TextOption.TextEquals(targetOperation, StringTable.zd(1595431748))
                                 && TextOption.TextEquals(operation, StringTable.zd(1595431748)))
                             {
-                                if (GetSubmissionFrame().Leaves[i].IsSTFXMLLeaf() == false)
+                                if (modifiedTargetNotStf != null && GetSubmissionFrame().Leaves[i].IsSTFXMLLeaf() == false)
                                 {
                                     string errmsg = StringTable.zd(1595468850) + modifiedFile + StringTable.zd(1595443591);
                                     AppendLeafMetadataNode(modifiedTargetNotStf, GetSubmissionFrame().Leaves[i], errmsg);
@@ -247,7 +247,7 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler
                             // the duplicate keys. Without this, a mixed-case value would never be
                             // found among them.
                             string normalizedModifiedFile = modifiedFile.ToLower().Trim();
-                            if (duplicateModifiedFiles.ContainsKey(normalizedModifiedFile))
+                            if (modifiedFileDuplicate != null && duplicateModifiedFiles.ContainsKey(normalizedModifiedFile))
                             {
                                 string errmsg = StringTable.zd(1595469003) + modifiedFile + StringTable.zd(1595443591);
                                 AppendLeafMetadataNode(modifiedFileDuplicate, GetSubmissionFrame().Leaves[i], errmsg);
