@@ -181,7 +181,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
             // because hrefLeaf only records that the value repeats, not where it first appeared.
             if (TextOption.IsEmpty(checkSum) == false)
             {
-                if (hrefLeaf.ContainsKey(fileNameKey))
+                if (duplicateHrefException != null && hrefLeaf.ContainsKey(fileNameKey))
                 {
                     String msg = StringTable.zd(1595446105) + checkSum + StringTable.zd(1595443591);
                     AppendLeafMetadata(duplicateHrefException, _ValidationFrame.Leaves[i], msg);
@@ -280,7 +280,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
 
                         // Duplicate titles are counted across all leaves, whatever their operator.
                         // Only leaves with one of these three operators get reported, though.
-                        if (fileNames.ContainsKey(titleKey))
+                        if (duplicateTitleException != null && fileNames.ContainsKey(titleKey))
                         {
                             String msg = StringTable.zd(1595469003) + originalFileName + StringTable.zd(1595443591);
                             AppendLeafMetadata(duplicateTitleException, _ValidationFrame.Leaves[i], msg);
@@ -325,14 +325,14 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
                             {
                                 // An STF leaf is left out here because the STF block below handles
                                 // its repeated-operation case with a different message.
-                                if (_ValidationFrame.Leaves[i].IsSTFXMLLeaf() == false)
+                                if (repeatedOperationException != null && _ValidationFrame.Leaves[i].IsSTFXMLLeaf() == false)
                                 {
                                     String msg = StringTable.zd(1595468850) + originalFileName + StringTable.zd(1595443591);
                                     AppendLeafMetadata(repeatedOperationException, _ValidationFrame.Leaves[i], msg);
                                 }
                             }
 
-                            if (_ValidationFrame.Leaves[i].IsSTFXMLLeaf())
+                            if (stfOperationException != null && _ValidationFrame.Leaves[i].IsSTFXMLLeaf())
                             {
                                 if (TextOption.TextEquals(originalOperator, StringTable.zd(1595426484)))
                                 {
@@ -357,7 +357,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
                             // raw value. expectedFolder is used only in the failure message.
                             Boolean isFolderValid = _Rule.GetSubmissionObserver().HasEntryInSequence(_ValidationFrame.Leaves[i].IsRegionalLeaf(), titleKey, out expectedFolder);
 
-                            if (isFolderValid == false)
+                            if (folderException != null && isFolderValid == false)
                             {
                                 String msg = StringTable.zd(1595469171) + expectedFolder + StringTable.zd(1595469070) + originalFileName + StringTable.zd(1595443591);
                                 AppendLeafMetadata(folderException, _ValidationFrame.Leaves[i], msg);
@@ -398,9 +398,12 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
 
                                             if (TextOption.TextEquals(_ValidationFrame.Leaves[i].Module, StringTable.zd(1595418566)))
                                             {
-                                                AppendLeafMetadata(sameModuleFileException, _ValidationFrame.Leaves[i], msg);
+                                                if (sameModuleFileException != null)
+                                                {
+                                                    AppendLeafMetadata(sameModuleFileException, _ValidationFrame.Leaves[i], msg);
+                                                }
                                             }
-                                            else
+                                            else if (sameFileException != null)
                                             {
                                                 AppendLeafMetadata(sameFileException, _ValidationFrame.Leaves[i], msg);
                                             }
