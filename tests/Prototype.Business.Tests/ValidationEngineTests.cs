@@ -42,12 +42,12 @@ namespace Prototype.Business.Tests
 
         // A local gb sequence's runner, built on a criteria file that names the gb backbone, with
         // the settings frame its run sets.
-        private static IXmlNodeHandler HandlerForGbSequence(string seqFolder)
+        private static IXmlNodeHandler HandlerForGbSequence(string seqFolder, string ichContent = "")
         {
             string appFolder = Path.GetDirectoryName(seqFolder);
             Directory.CreateDirectory(Path.Combine(seqFolder, "m1", "gb"));
             File.WriteAllText(Path.Combine(seqFolder, "index.xml"),
-                "<ectd xmlns:xlink=\"http://www.w3.org/1999/xlink\" ich-ectd-version=\"3.2\"><m1-administrative-information>" +
+                "<ectd xmlns:xlink=\"http://www.w3.org/1999/xlink\" ich-ectd-version=\"3.2\">" + ichContent + "<m1-administrative-information>" +
                 "<leaf operation=\"new\" xlink:href=\"m1/gb/gb-regional.xml\"/></m1-administrative-information></ectd>");
             File.WriteAllText(Path.Combine(seqFolder, "m1", "gb", "gb-regional.xml"), "<gb-backbone version=\"1.0\"/>");
 
@@ -140,6 +140,24 @@ namespace Prototype.Business.Tests
             rule.SetAttribute(StringTable.zd(1595425052), StringTable.zd(1595445649));
             Assert.Equal(1, handler.GetNodeIndex(rule));
             Assert.Contains("extra.pdf", rule.InnerXml);
+        }
+
+        // The custodian's organizationIdentifier is read as its bare value, not with the '="' before it.
+        [Fact]
+        public void GbIchFolderCheckReadsTheBareOrganizationIdentifier()
+        {
+            string seqFolder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "0000");
+            IXmlNodeHandler handler = HandlerForGbSequence(seqFolder, "<custodian organizationIdentifier=\"X1\">C</custodian>");
+            Assert.Equal(new List<string> { StringTable.zd(1595482874) + "X1" + StringTable.zd(1595443591) }, RunRule(handler, 1595486088));
+        }
+
+        // A sequence without the regional backbone folder gets the backbone path finding, not an exception.
+        [Fact]
+        public void GbSequenceWithoutBackboneFolderIsReportedNotAborted()
+        {
+            string seqFolder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "0000");
+            IXmlNodeHandler handler = HandlerForGbSequence(seqFolder);
+            Assert.Single(RunRule(handler, 1595445946));
         }
     }
 }
