@@ -115,8 +115,8 @@ internal sealed partial class SubmissionValidator : IXmlNodeHandler
         }
 
         // This first pass indexes the leaves of the two application modules by ID, so later
-        // document links can be resolved. A repeated leaf ID makes Dictionary.Add throw, and this
-        // loop is outside the per-leaf try.
+        // document links can be resolved. A leaf without an ID is not indexed, and for a repeated
+        // ID the first leaf with that ID is kept.
         for (int i = 0; i < GetSubmissionFrame().Leaves.Count; i++)
         {
             // get from validators leaves
@@ -124,7 +124,7 @@ internal sealed partial class SubmissionValidator : IXmlNodeHandler
             string curModule = GetSubmissionFrame().Leaves[i].Module;
             string curLeafID = XMLQuery.GetAttribute(curLeaf, StringTable.zd(1595418605));
 
-            if (TextOption.TextEquals(curModule, StringTable.zd(1595431653)) || TextOption.TextEquals(curModule, StringTable.zd(1595431570)))
+            if ((TextOption.TextEquals(curModule, StringTable.zd(1595431653)) || TextOption.TextEquals(curModule, StringTable.zd(1595431570))) && !TextOption.IsEmpty(curLeafID) && !appFileDictionary.ContainsKey(curLeafID))
             {
                 appFileDictionary.Add(curLeafID, GetSubmissionFrame().Leaves[i]);
             }
