@@ -70,13 +70,13 @@ internal sealed class CriteriaItem : INotifyPropertyChanged
     public String Text
     {
         get { return _Text; }
-        set { _Text = value; NotifyPropertyChanged("_Text"); }
+        set { _Text = value; NotifyPropertyChanged("Text"); }
     }
 
     public bool IsSelected
     {
         get { return _isSelected; }
-        set { _isSelected = value; NotifyPropertyChanged("_isSelected"); }
+        set { _isSelected = value; NotifyPropertyChanged("IsSelected"); }
     }
 }
 
@@ -135,7 +135,7 @@ public sealed class FavouriteItem : INotifyPropertyChanged
     public String FavouriteName
     {
         get { return _FavouriteName; }
-        set { _FavouriteName = value; NotifyPropertyChanged("_FavouriteName"); }
+        set { _FavouriteName = value; NotifyPropertyChanged("FavouriteName"); }
     }
 
     public String GetIdentifier()

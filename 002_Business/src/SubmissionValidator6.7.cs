@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Xml;
 
@@ -34,16 +35,14 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler
         XmlNode nChecksumList_ICHVersion = XMLQuery.GetSingleChildWithAttribute(nChecksumList_ICHRoot, StringTable.zd(1595418391), StringTable.zd(1595417269), this.GetSubmissionFrame().Submission.ICHVersion);
 
         List<XmlNode> nChecksumFiles = new List<XmlNode>();
-        // A missing regional version list is tolerated and contributes nothing. The ICH version
-        // list and the header version list are read without a null check, so a version absent from
-        // the checksum list throws here.
+        // A missing regional, ICH or header version list is tolerated and contributes nothing.
         if (nChecksumList_RegionVersion != null) {
             for (int iCounter = 0; iCounter < nChecksumList_RegionVersion.ChildNodes.Count; iCounter++) {
                 XmlNode nChildCheck = nChecksumList_RegionVersion.ChildNodes[iCounter];
                 nChecksumFiles.Add(nChildCheck);
             }
         }
-        for (int iCounter = 0; iCounter < nChecksumList_ICHVersion.ChildNodes.Count; iCounter++) {
+        for (int iCounter = 0; nChecksumList_ICHVersion != null && iCounter < nChecksumList_ICHVersion.ChildNodes.Count; iCounter++) {
             XmlNode nChildCheck = nChecksumList_ICHVersion.ChildNodes[iCounter];
             nChecksumFiles.Add(nChildCheck);
         }
@@ -58,7 +57,7 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler
             bIsStrictHeader = TextOption.TextEquals(sSTFVersion, StringTable.zd(1595431564));
             XmlNode nChecksumList_Header = XMLQuery.GetSingleChildWithAttribute(nChecksumList_HeaderRoot, StringTable.zd(1595418391), StringTable.zd(1595417269), sSTFVersion);
             Dictionary<string, string> uniqueSTFFiles = new Dictionary<string, string>();
-            for (int iCounter = 0; iCounter < nChecksumList_Header.ChildNodes.Count; iCounter++) {
+            for (int iCounter = 0; nChecksumList_Header != null && iCounter < nChecksumList_Header.ChildNodes.Count; iCounter++) {
                 XmlNode nChildCheck = nChecksumList_Header.ChildNodes[iCounter];
                 string sFilename = XMLQuery.GetAttribute(nChildCheck, StringTable.zd(1595417269));          //  Unpack checksumlist component
                 sFilename = sFilename.ToLower().Trim();                                                     //  Normalize for swift comparison
@@ -70,10 +69,8 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler
                     uniqueSTFFiles.Add(sFilename, string.Empty);
                 }
                 if (bIsStrictHeader) {
-                    if (sFilename.StartsWith(StringTable.zd(1595463954))) {
-                        // Only the first occurrence of a name reaches here, because later
-                        // duplicates are skipped by the check above, so this Add cannot throw on a
-                        // repeated name.
+                    if (sFilename.StartsWith(StringTable.zd(1595463954)) && !dictionarySTFHeaderFiles.ContainsKey(sFilename)) {
+                        // A name listed twice is remembered once.
                         dictionarySTFHeaderFiles.Add(sFilename, string.Empty);                              //  Remember for strict headers
                     }
                 }
@@ -164,7 +161,7 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler
                 nChecksumFiles.Add(nChildCheck);
             }
         }
-        for (int iCounter = 0; iCounter < nChecksumList_ICHVersion.ChildNodes.Count; iCounter++) {
+        for (int iCounter = 0; nChecksumList_ICHVersion != null && iCounter < nChecksumList_ICHVersion.ChildNodes.Count; iCounter++) {
             XmlNode nChildCheck = nChecksumList_ICHVersion.ChildNodes[iCounter];
             nChecksumFiles.Add(nChildCheck);
         }
@@ -175,7 +172,7 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler
         string sSTFVersion = this.GetSubmissionFrame().STFVersionFromXML;
         if (!TextOption.IsEmpty(sSTFVersion)) {
             XmlNode nChecksumList_Header = XMLQuery.GetSingleChildWithAttribute(nChecksumList_HeaderRoot, StringTable.zd(1595418391), StringTable.zd(1595417269), sSTFVersion);
-            for (int iCounter = 0; iCounter < nChecksumList_Header.ChildNodes.Count; iCounter++) {
+            for (int iCounter = 0; nChecksumList_Header != null && iCounter < nChecksumList_Header.ChildNodes.Count; iCounter++) {
                 XmlNode nChildCheck = nChecksumList_Header.ChildNodes[iCounter];
                 nChecksumFiles.Add(nChildCheck);
             }
@@ -315,9 +312,8 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler
 
         string sBackboneFolder = PathOptions.Combine(this.GetMainFrame().sequenceInfo.sequenceFolder, StringTable.zd(1595489373));
         DirectoryInfo vDirBackbone = new DirectoryInfo(sBackboneFolder);
-        // GetFiles throws when the backbone folder does not exist; the null check does not cover
-        // that.
-        FileInfo[] vFiles = vDirBackbone.GetFiles();
+        // A missing backbone folder gives no file list, so only the path check below runs.
+        FileInfo[] vFiles = vDirBackbone.Exists ? vDirBackbone.GetFiles() : null;
         if (vFiles != null) {
             for (int iCounter = 0; iCounter < vFiles.Length; iCounter++) {
                 FileInfo vF = vFiles[iCounter];
@@ -377,10 +373,9 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler
                     iIndex = sTag.IndexOf(sAttribute);
                     if (iIndex > 0) {
                         string sValue = sTag.Substring(iIndex + sAttribute.Length);
-                        // The value runs to the last closing quote in the tag, so any other quoted
-                        // attribute that follows the wanted one within the same tag ends up inside
-                        // the result.
-                        iIndex = sValue.LastIndexOf(StringTable.zd(1595443591));
+                        // The value runs to the first closing quote after the attribute, so other
+                        // quoted attributes that follow within the same tag are not included.
+                        iIndex = sValue.IndexOf(StringTable.zd(1595443591));
                         if (iIndex > 0) {
                             sResult = sValue.Substring(0, iIndex);
                         }
@@ -555,10 +550,10 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler
             }
             // Every part after the first is concatenated into the fraction: '1.2.3' becomes 1.23
             // and '1.10' becomes 1.10, so '1.10' compares lower than '1.2' (1.20).
-            // Convert.ToDecimal uses the current culture, so a culture with a decimal comma
-            // changes how the text is read or makes it fail.
+            // The text is read with the invariant culture, so the current culture does not
+            // change how it is read.
             string sNormalized = lParts[0] + StringTable.zd(1595414535) + sMinor;
-            dVersion = Convert.ToDecimal(sNormalized);
+            dVersion = Convert.ToDecimal(sNormalized, CultureInfo.InvariantCulture);
         }
         return dVersion;
     }
@@ -676,11 +671,10 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler
                     string sTag = sElement.Substring(0, iIndex);
                     iIndex = sTag.IndexOf(StringTable.zd(1595443591));
                     if (iIndex > 0) {
-                        // The code is the text between the first and the last quote inside the
-                        // tag, so a tag carrying more than one quoted attribute yields everything
-                        // in between.
+                        // The code is the text between the first quote inside the tag and the
+                        // quote that closes it.
                         string sValue = sTag.Substring(iIndex + 1);
-                        iIndex = sValue.LastIndexOf(StringTable.zd(1595443591));
+                        iIndex = sValue.IndexOf(StringTable.zd(1595443591));
                         if (iIndex > 0) {
                             sResult = sValue.Substring(0, iIndex);
                         }
@@ -711,7 +705,7 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler
                     iIndex = sTag.IndexOf(sAttribute);
                     if (iIndex > 0) {
                         string sValue = sTag.Substring(iIndex + sAttribute.Length);
-                        iIndex = sValue.LastIndexOf(StringTable.zd(1595443591));
+                        iIndex = sValue.IndexOf(StringTable.zd(1595443591));
                         if (iIndex > 0) {
                             sResult = sValue.Substring(0, iIndex);
                         }

@@ -91,8 +91,7 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
         ChecksumOptions csInfo;
         int i;
 
-        // The regional version entry is optional, but the ICH entry below is dereferenced without
-        // a check, so it must exist in the checksum list.
+        // The regional and ICH version entries are optional; a missing one adds no files.
         if (xSchemaNodesOnNodes != null)
         {
             for (i = 0; i < xSchemaNodesOnNodes.ChildNodes.Count; i++)
@@ -104,7 +103,7 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
 
         // Regional entries are added first and ICH entries after them, so messages follow that
         // order.
-        for (i = 0; i < xSchemaNodesOnStf.ChildNodes.Count; i++)
+        for (i = 0; xSchemaNodesOnStf != null && i < xSchemaNodesOnStf.ChildNodes.Count; i++)
         {
             XmlNode xstfSchemaNode = xSchemaNodesOnStf.ChildNodes[i];
             xstfSchemaNodes.Add(xstfSchemaNode);
@@ -205,7 +204,7 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
             }
         }
 
-        for (i = 0; i < xSchemaNodesOnStf.ChildNodes.Count; i++)
+        for (i = 0; xSchemaNodesOnStf != null && i < xSchemaNodesOnStf.ChildNodes.Count; i++)
         {
             XmlNode xstfSchemaNode = xSchemaNodesOnStf.ChildNodes[i];
             xstfSchemaNodes.Add(xstfSchemaNode);
@@ -228,7 +227,7 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
             // Names are compared lowercased and trimmed. A file listed twice under the STF version
             // is added to the check list only once.
             Dictionary<string, string> addedNode = new Dictionary<string, string>();
-            for (i = 0; i < verStfNode.ChildNodes.Count; i++)
+            for (i = 0; verStfNode != null && i < verStfNode.ChildNodes.Count; i++)
             {
                 XmlNode xstfSchemaNode = verStfNode.ChildNodes[i];
                 string filenameStf = XMLQuery.GetAttribute(xstfSchemaNode, BZUti.eCTD_NAME);
@@ -245,7 +244,7 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
                 {
                     if (filenameStf.StartsWith(BZUti.OTF_FILE_PREFIX))
                     {
-                        fileOtfErrorChecker.Add(filenameStf, string.Empty);
+                        fileOtfErrorChecker[filenameStf] = string.Empty;
                     }
                 }
             }
@@ -334,7 +333,7 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
             }
         }
 
-        for (i = 0; i < xSchemaNodesOnStf.ChildNodes.Count; i++)
+        for (i = 0; xSchemaNodesOnStf != null && i < xSchemaNodesOnStf.ChildNodes.Count; i++)
         {
             XmlNode xstfSchemaNode = xSchemaNodesOnStf.ChildNodes[i];
             xstfSchemaNodes.Add(xstfSchemaNode);
@@ -348,7 +347,7 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
                 XMLQuery.GetSingleChildWithAttribute(xstfApplNode, BZUti.eCTD_CHILD_GENERAL,
                     BZUti.eCTD_NAME,
                     version);
-            for (i = 0; i < verStfNode.ChildNodes.Count; i++)
+            for (i = 0; verStfNode != null && i < verStfNode.ChildNodes.Count; i++)
             {
                 XmlNode xstfSchemaNode = verStfNode.ChildNodes[i];
                 xstfSchemaNodes.Add(xstfSchemaNode);
@@ -521,7 +520,7 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
     {
         string regBackFolderName = PathOptions.Combine(GetContext().sequenceInfo.sequenceFolder, StringTable.zd(1595488113));
         DirectoryInfo regBackFolder = new DirectoryInfo(regBackFolderName);
-        FileInfo[] stfFiles = regBackFolder.GetFiles();
+        FileInfo[] stfFiles = regBackFolder.Exists ? regBackFolder.GetFiles() : null;
         if (stfFiles != null)
         {
             for (int i = 0; i < stfFiles.Length; i++)
