@@ -259,9 +259,9 @@ namespace Prototype.Data.SysUser
             pars.Add(new DatabaseParameter("@AppID", appID));
             pars.Add(new DatabaseParameter("@SeqNUM", seqNUM));
             pars.Add(new DatabaseParameter("@Counter", counter.ToString()));
-            pars.Add(new DatabaseParameter("@StartTS", (object)dtNow, DatabaseParamType.Time));
+            pars.Add(new DatabaseParameter("@StartTS", dtNow, DatabaseParamType.Time));
             // EndTS stays null until a completion or termination update sets it.
-            pars.Add(new DatabaseParameter("@EndTS", (string)null));
+            pars.Add(new DatabaseParameter("@EndTS", null));
             pars.Add(new DatabaseParameter("@TimeTaken", string.Empty));
             pars.Add(new DatabaseParameter("@StatusText", statusText));
             // IsCompleted starts at Zero so the run counts as active for IsActiveProcessExists.
@@ -275,9 +275,9 @@ namespace Prototype.Data.SysUser
             pars.Add(new DatabaseParameter("@CountSkippedCriteria", TextData.Zero));
             pars.Add(new DatabaseParameter("@CountPassedCriteria", TextData.Zero));
             pars.Add(new DatabaseParameter("@CountFailedCriteria", TextData.Zero));
-            pars.Add(new DatabaseParameter("@CreatedTS", (object)dtNow, DatabaseParamType.Time));
+            pars.Add(new DatabaseParameter("@CreatedTS", dtNow, DatabaseParamType.Time));
             pars.Add(new DatabaseParameter("@CreatedBy", createdUser));
-            pars.Add(new DatabaseParameter("@ModifiedTS", (object)dtNow, DatabaseParamType.Time));
+            pars.Add(new DatabaseParameter("@ModifiedTS", dtNow, DatabaseParamType.Time));
             pars.Add(new DatabaseParameter("@ModifiedBy", createdUser));
             pars.Add(new DatabaseParameter("@IsDeleted", TextData.Zero));
 
@@ -301,7 +301,7 @@ namespace Prototype.Data.SysUser
             List<DatabaseParameter> pars = new List<DatabaseParameter>();
             pars.Add(new DatabaseParameter("@StatusText", statusText));
             pars.Add(new DatabaseParameter("@CountFinishedCriteria", countCompleted.ToString()));
-            pars.Add(new DatabaseParameter("@ModifiedTS", (object)dtNow, DatabaseParamType.Time));
+            pars.Add(new DatabaseParameter("@ModifiedTS", dtNow, DatabaseParamType.Time));
             pars.Add(new DatabaseParameter("@ModifiedBy", modifiedUser));
             pars.Add(new DatabaseParameter("@CountSkippedCriteria", countSkipped.ToString()));
             pars.Add(new DatabaseParameter("@CountPassedCriteria", countPass.ToString()));
@@ -332,9 +332,9 @@ namespace Prototype.Data.SysUser
             pars.Add(new DatabaseParameter("@IsCompleted", TextData.One));
             pars.Add(new DatabaseParameter("@StatusText", statusText));
             pars.Add(new DatabaseParameter("@CountFinishedCriteria", countCompleted.ToString()));
-            pars.Add(new DatabaseParameter("@EndTS", (object)dtNow, DatabaseParamType.Time));
+            pars.Add(new DatabaseParameter("@EndTS", dtNow, DatabaseParamType.Time));
             pars.Add(new DatabaseParameter("@TimeTaken", strTimeTaken));
-            pars.Add(new DatabaseParameter("@ModifiedTS", (object)dtNow, DatabaseParamType.Time));
+            pars.Add(new DatabaseParameter("@ModifiedTS", dtNow, DatabaseParamType.Time));
             pars.Add(new DatabaseParameter("@ModifiedBy", modifiedUser));
             pars.Add(new DatabaseParameter("@CountSkippedCriteria", countSkipped.ToString()));
             pars.Add(new DatabaseParameter("@CountPassedCriteria", countPass.ToString()));
@@ -362,9 +362,9 @@ namespace Prototype.Data.SysUser
             List<DatabaseParameter> pars = new List<DatabaseParameter>();
             pars.Add(new DatabaseParameter("@IsCompleted", TextData.One));
             pars.Add(new DatabaseParameter("@StatusText", statusText));
-            pars.Add(new DatabaseParameter("@EndTS", (object)dtNow, DatabaseParamType.Time));
+            pars.Add(new DatabaseParameter("@EndTS", dtNow, DatabaseParamType.Time));
             pars.Add(new DatabaseParameter("@TimeTaken", strTimeTaken));
-            pars.Add(new DatabaseParameter("@ModifiedTS", (object)dtNow, DatabaseParamType.Time));
+            pars.Add(new DatabaseParameter("@ModifiedTS", dtNow, DatabaseParamType.Time));
             pars.Add(new DatabaseParameter("@ModifiedBy", modifiedUser));
             pars.Add(new DatabaseParameter("@CountFinishedCriteria", countCompleted.ToString()));
             pars.Add(new DatabaseParameter("@CountSkippedCriteria", countSkipped.ToString()));
@@ -406,7 +406,7 @@ namespace Prototype.Data.SysUser
 
             List<DatabaseParameter> pars = new List<DatabaseParameter>();
             pars.Add(new DatabaseParameter("@IsDeleted", TextData.One));
-            pars.Add(new DatabaseParameter("@ModifiedTS", (object)dtNow, DatabaseParamType.Time));
+            pars.Add(new DatabaseParameter("@ModifiedTS", dtNow, DatabaseParamType.Time));
             pars.Add(new DatabaseParameter("@EntryID", entryID));
 
             int result = this.pl.ExecuteWithTransaction(sqlCommand, pars);
