@@ -14,178 +14,178 @@ namespace Prototype.Data.SysUser
     /// </summary>
     public class DSSeqVerifications
     {
-        private IDatabase pl = null;
+        private IDatabase _database = null;
 
         #region Constructor
 
         public DSSeqVerifications(IDatabase databaseImpl)
         {
-            this.pl = databaseImpl;
+            this._database = databaseImpl;
         }
 
         #endregion
 
         #region Object Member
 
-        private string pm;
+        private string _entryID;
         public string EntryID
         {
-            get { return this.pm; }
-            set { this.pm = value; }
+            get { return this._entryID; }
+            set { this._entryID = value; }
         }
 
-        private string pn;
+        private string _appID;
         public string AppID
         {
-            get { return this.pn; }
-            set { this.pn = value; }
+            get { return this._appID; }
+            set { this._appID = value; }
         }
 
-        private string po;
+        private string _seqNUM;
         public string SeqNUM
         {
-            get { return this.po; }
-            set { this.po = value; }
+            get { return this._seqNUM; }
+            set { this._seqNUM = value; }
         }
         
-        private int pp;
+        private int _counter;
         public int Counter
         {
-            get { return this.pp; }
-            set { this.pp = value; }
+            get { return this._counter; }
+            set { this._counter = value; }
         }
 
-        private DateTime? pq;
+        private DateTime? _startTS;
         public DateTime? StartTS
         {
-            get { return this.pq; }
-            set { this.pq = value; }
+            get { return this._startTS; }
+            set { this._startTS = value; }
         }
 
-        private DateTime? pr;
+        private DateTime? _endTS;
         public DateTime? EndTS
         {
-            get { return this.pr; }
-            set { this.pr = value; }
+            get { return this._endTS; }
+            set { this._endTS = value; }
         }
 
-        private string ps;
+        private string _timeTaken;
         public string TimeTaken
         {
-            get { return this.ps; }
-            set { this.ps = value; }
+            get { return this._timeTaken; }
+            set { this._timeTaken = value; }
         }
 
-        private string pt;
+        private string _statusText;
         public string StatusText
         {
-            get { return this.pt; }
-            set { this.pt = value; }
+            get { return this._statusText; }
+            set { this._statusText = value; }
         }
 
-        private string pu;
+        private string _notes;
         public string Notes
         {
-            get { return this.pu; }
-            set { this.pu = value; }
+            get { return this._notes; }
+            set { this._notes = value; }
         }
 
-        private bool pv;
+        private bool _isCompleted;
         public bool IsCompleted
         {
-            get { return this.pv; }
-            set { this.pv = value; }
+            get { return this._isCompleted; }
+            set { this._isCompleted = value; }
         }
 
-        private bool pw;
+        private bool _isCancelled;
         public bool IsCancelled
         {
-            get { return this.pw; }
-            set { this.pw = value; }
+            get { return this._isCancelled; }
+            set { this._isCancelled = value; }
         }
 
-        private string px;
+        private string _profileVersion;
         public string ProfileVersion
         {
-            get { return this.px; }
-            set { this.px = value; }
+            get { return this._profileVersion; }
+            set { this._profileVersion = value; }
         }
 
-        private string py;
+        private string _moduleInfo;
         public string ModuleInfo
         {
-            get { return this.py; }
-            set { this.py = value; }
+            get { return this._moduleInfo; }
+            set { this._moduleInfo = value; }
         }
 
-        private string pz;
+        private string _criteriaInfo;
         public string CriteriaInfo
         {
-            get { return this.pz; }
-            set { this.pz = value; }
+            get { return this._criteriaInfo; }
+            set { this._criteriaInfo = value; }
         }
 
-        private int qa;
+        private int _countTotalCriteria;
         public int CountTotalCriteria
         {
-            get { return this.qa; }
-            set { this.qa = value; }
+            get { return this._countTotalCriteria; }
+            set { this._countTotalCriteria = value; }
         }
 
-        private int qb;
+        private int _countFinishedCriteria;
         public int CountFinishedCriteria
         {
-            get { return this.qb; }
-            set { this.qb = value; }
+            get { return this._countFinishedCriteria; }
+            set { this._countFinishedCriteria = value; }
         }
 
-        private int qc;
+        private int _countSkippedCriteria;
         public int CountSkippedCriteria
         {
-            get { return this.qc; }
-            set { this.qc = value; }
+            get { return this._countSkippedCriteria; }
+            set { this._countSkippedCriteria = value; }
         }
 
-        private int qd;
+        private int _countPassedCriteria;
         public int CountPassedCriteria
         {
-            get { return this.qd; }
-            set { this.qd = value; }
+            get { return this._countPassedCriteria; }
+            set { this._countPassedCriteria = value; }
         }
 
-        private int qe;
+        private int _countFailedCriteria;
         public int CountFailedCriteria
         {
-            get { return this.qe; }
-            set { this.qe = value; }
+            get { return this._countFailedCriteria; }
+            set { this._countFailedCriteria = value; }
         }
 
-        private string qf;
+        private string _createdBy;
         public string CreatedBy
         {
-            get { return this.qf; }
-            set { this.qf = value; }
+            get { return this._createdBy; }
+            set { this._createdBy = value; }
         }
 
-        private DateTime? qg;
+        private DateTime? _createdTS;
         public DateTime? CreatedTS
         {
-            get { return this.qg; }
-            set { this.qg = value; }
+            get { return this._createdTS; }
+            set { this._createdTS = value; }
         }
 
-        private string qh;
+        private string _modifiedBy;
         public string ModifiedBy
         {
-            get { return this.qh; }
-            set { this.qh = value; }
+            get { return this._modifiedBy; }
+            set { this._modifiedBy = value; }
         }
 
-        private DateTime? qi;
+        private DateTime? _modifiedTS;
         public DateTime? ModifiedTS
         {
-            get { return this.qi; }
-            set { this.qi = value; }
+            get { return this._modifiedTS; }
+            set { this._modifiedTS = value; }
         }
 
         #endregion
@@ -204,13 +204,13 @@ namespace Prototype.Data.SysUser
             pars.Add(new DatabaseParameter("@SeqNUM", seqNUM));
 
             string sqlCommand = "SPU_Sys_SEQVERIF_SelectByAppGroupSeqSet";
-            DataTable dt = this.pl.GetTableData(sqlCommand, pars);
+            DataTable dt = this._database.GetTableData(sqlCommand, pars);
             if (dt != null)
             {
                 for (int i = 0; i < dt.Rows.Count; i++)
                 {
                     DataRow row = dt.Rows[i];
-                    DSSeqVerifications dbRow = new DSSeqVerifications(this.pl);
+                    DSSeqVerifications dbRow = new DSSeqVerifications(this._database);
                     dbRow.ParseDataRow(row);
                     list.Add(dbRow);
                 }
@@ -229,10 +229,10 @@ namespace Prototype.Data.SysUser
             string sqlCommand = "SPU_Sys_SEQVERIF_SelectEntry";
             pars.Add(new DatabaseParameter("@EntryID", entryID));
             
-            DataRow row = this.pl.GetTableDataRecord(sqlCommand, pars);
+            DataRow row = this._database.GetTableDataRecord(sqlCommand, pars);
             if (row != null)
             {
-                dbRow = new DSSeqVerifications(this.pl);
+                dbRow = new DSSeqVerifications(this._database);
                 dbRow.ParseDataRow(row);
             }
             return dbRow;
@@ -281,7 +281,7 @@ namespace Prototype.Data.SysUser
             pars.Add(new DatabaseParameter("@ModifiedBy", createdUser));
             pars.Add(new DatabaseParameter("@IsDeleted", TextData.Zero));
 
-            int result = this.pl.ExecuteWithTransaction(sqlCommand, pars);
+            int result = this._database.ExecuteWithTransaction(sqlCommand, pars);
             return result;
         }
 
@@ -308,7 +308,7 @@ namespace Prototype.Data.SysUser
             pars.Add(new DatabaseParameter("@CountFailedCriteria", countFail.ToString()));
             pars.Add(new DatabaseParameter("@EntryID", entryID));
             
-            int result = this.pl.ExecuteWithTransaction(sqlCommand, pars);
+            int result = this._database.ExecuteWithTransaction(sqlCommand, pars);
             return result;
         }
 
@@ -341,7 +341,7 @@ namespace Prototype.Data.SysUser
             pars.Add(new DatabaseParameter("@CountFailedCriteria", countFail.ToString()));
             pars.Add(new DatabaseParameter("@EntryID", entryID));
             
-            int result = this.pl.ExecuteWithTransaction(sqlCommand, pars);
+            int result = this._database.ExecuteWithTransaction(sqlCommand, pars);
             return result;
         }
 
@@ -372,7 +372,7 @@ namespace Prototype.Data.SysUser
             pars.Add(new DatabaseParameter("@CountFailedCriteria", countFail.ToString()));
             pars.Add(new DatabaseParameter("@EntryID", entryID));
             
-            int result = this.pl.ExecuteWithTransaction(sqlCommand, pars);
+            int result = this._database.ExecuteWithTransaction(sqlCommand, pars);
             return result;
         }
 
@@ -390,7 +390,7 @@ namespace Prototype.Data.SysUser
             List<DatabaseParameter> pars = new List<DatabaseParameter>();
             pars.Add(new DatabaseParameter("@EntryID", entryID));            
 
-            int result = this.pl.ExecuteWithTransaction(sqlCommand, pars);
+            int result = this._database.ExecuteWithTransaction(sqlCommand, pars);
             return result;
         }
 
@@ -409,7 +409,7 @@ namespace Prototype.Data.SysUser
             pars.Add(new DatabaseParameter("@ModifiedTS", dtNow, DatabaseParamType.Time));
             pars.Add(new DatabaseParameter("@EntryID", entryID));
 
-            int result = this.pl.ExecuteWithTransaction(sqlCommand, pars);
+            int result = this._database.ExecuteWithTransaction(sqlCommand, pars);
             return result;
         }
 
@@ -429,8 +429,8 @@ namespace Prototype.Data.SysUser
             this.AppID = (row[DataField.AppID] == null ? string.Empty : row[DataField.AppID].ToString());
             this.SeqNUM = (row["SeqNUM"] == null ? string.Empty : row["SeqNUM"].ToString());
             this.Counter = TextOption.GetIntFromText(row["Counter"] == null ? string.Empty : row["Counter"].ToString());
-            this.StartTS = pl.ToDateTimeObject(row["StartTS"] == null ? string.Empty : row["StartTS"].ToString());
-            this.EndTS = pl.ToDateTimeObject(row["EndTS"] == null ? string.Empty : row["EndTS"].ToString());
+            this.StartTS = _database.ToDateTimeObject(row["StartTS"] == null ? string.Empty : row["StartTS"].ToString());
+            this.EndTS = _database.ToDateTimeObject(row["EndTS"] == null ? string.Empty : row["EndTS"].ToString());
             this.TimeTaken = (row["TimeTaken"] == null ? string.Empty : row["TimeTaken"].ToString());
             this.StatusText = (row["StatusText"] == null ? string.Empty : row["StatusText"].ToString());
             this.Notes = (row["Notes"] == null ? string.Empty : row["Notes"].ToString());
@@ -446,8 +446,8 @@ namespace Prototype.Data.SysUser
             this.CountPassedCriteria = TextOption.GetIntFromText(row["CountPassedCriteria"] == null ? string.Empty : row["CountPassedCriteria"].ToString());
             this.CreatedBy = (row[DataField.CreatedBy] == null ? string.Empty : row[DataField.CreatedBy].ToString());
             this.ModifiedBy = (row[DataField.ModifiedBy] == null ? string.Empty : row[DataField.ModifiedBy].ToString());
-            this.CreatedTS = pl.ToDateTimeObject(row[DataField.CreatedTS] == null ? string.Empty : row[DataField.CreatedTS].ToString());
-            this.ModifiedTS = pl.ToDateTimeObject(row[DataField.ModifiedTS] == null ? string.Empty : row[DataField.ModifiedTS].ToString());
+            this.CreatedTS = _database.ToDateTimeObject(row[DataField.CreatedTS] == null ? string.Empty : row[DataField.CreatedTS].ToString());
+            this.ModifiedTS = _database.ToDateTimeObject(row[DataField.ModifiedTS] == null ? string.Empty : row[DataField.ModifiedTS].ToString());
         }
 
         #endregion
@@ -640,7 +640,7 @@ namespace Prototype.Data.SysUser
             pars.Add(new DatabaseParameter("@SeqNUM", seqNUM));
 
             string sqlCommand = "SPU_Sys_SEQVERIF_SelectMaxCounter";
-            string strResult = this.pl.GetTableDataColumn(sqlCommand, pars);
+            string strResult = this._database.GetTableDataColumn(sqlCommand, pars);
             if (strResult != null)
             {
                 // Whatever GetIntFromText returns for a non-numeric result is used as the base,
@@ -665,7 +665,7 @@ namespace Prototype.Data.SysUser
             pars.Add(new DatabaseParameter("@IsDeleted", TextData.Zero));
             
             string sqlCommand = "SPU_Sys_SEQVERIF_SelectActiveCheck";
-            string strResult = this.pl.GetTableDataColumn(sqlCommand, pars);
+            string strResult = this._database.GetTableDataColumn(sqlCommand, pars);
             if (strResult != null)
             {
                 int iCheckCount = TextOption.GetIntFromText(strResult);
