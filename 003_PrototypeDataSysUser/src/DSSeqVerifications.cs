@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.Xml;
 using System.Collections.Generic;
+using Prototype.Business.Model.Config;
 using Prototype.Business.Model.Data;
 using Prototype.Business.Model.Lib;
 using Prototype.Business.Model.Sys.SysUser;
@@ -589,7 +590,7 @@ namespace Prototype.Data.SysUser
             
             // Only the seven newest runs are kept in the local list. Because new nodes go in
             // front, every child at index seven or above is older and is dropped.
-            int iMaxSaveCount = 7;
+            int iMaxSaveCount = GlobalConstants.MAX_VALIDATION_HISTORY_COUNT;
             if (doc.DocumentElement.ChildNodes.Count > iMaxSaveCount)
             {                
                 // The nodes to drop are collected first and removed afterwards. Removing them
