@@ -150,8 +150,7 @@ namespace Prototype.Data.SysUser
             string qry = " DELETE FROM DSAppGroups WHERE ApplicationID=@AID ";
             paraList.Add(new DatabaseParameter("@AID", applicationID));
             int reply = database.Execute(qry, paraList);
-            int result = reply;
-            return result;
+            return reply;
         }
         /// <summary>
         /// Adds one group-to-application link with a fresh MapID. The statement checks no existing

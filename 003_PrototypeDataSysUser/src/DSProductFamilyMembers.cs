@@ -161,8 +161,7 @@ namespace Prototype.Data.SysUser
 
             int deleteCount = m_databaseImpl.Execute(query, queryParamList);
             
-            int val = deleteCount;
-            return val;
+            return deleteCount;
         }
 
         public int DeleteByProductID(string productID)
@@ -174,8 +173,7 @@ namespace Prototype.Data.SysUser
 
             int deleteCount = m_databaseImpl.Execute(query, queryParamList);
 
-            int val = deleteCount;
-            return val;
+            return deleteCount;
         }
 
 

@@ -154,8 +154,7 @@ namespace Prototype.Data.SysUser
 
             int deleteCount = m_databaseImpl.Execute(query, queryParamList);
 
-            int val = deleteCount;
-            return val;
+            return deleteCount;
         }
 
         /// <summary>
@@ -170,8 +169,7 @@ namespace Prototype.Data.SysUser
 
             int deleteCount = m_databaseImpl.Execute(query, queryParamList);
 
-            int val = deleteCount;
-            return val;
+            return deleteCount;
         }
 
         /// <summary>

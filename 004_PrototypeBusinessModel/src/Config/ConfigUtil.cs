@@ -312,36 +312,31 @@ namespace Prototype.Business.Model.Config
         public static string GetDBCommonDatabase()
         {
             string strFilePath = PathOptions.Combine(DataFolder, "db.mdb");
-            string strReturnString = strFilePath;
-            return strReturnString;
+            return strFilePath;
         }
 
         public static string GetCommonData()
         {
             string strFilePath = PathOptions.Combine(DataFolder, "CommonData");
-            string strReturnString = strFilePath;
-            return strReturnString;           
+            return strFilePath;
         }
 
         public static string GetCommonDOC()
         {
             string strFilePath = PathOptions.Combine(DataFolder, "CommonDoc");
-            string strReturnString = strFilePath;
-            return strReturnString;
+            return strFilePath;
         }
 
         public static string GetDatastoreData(string datastorePath)
         {
             string strFilePath = PathOptions.Combine(datastorePath, "Data", "CommonData");
-            string strReturnString = strFilePath;
-            return strReturnString;
+            return strFilePath;
         }
 
         public static string GetDatastoreDOC(string datastorePath)
         {
             string strFilePath = PathOptions.Combine(datastorePath, "Data", "CommonDoc");
-            string strReturnString = strFilePath;
-            return strReturnString;
+            return strFilePath;
         }
         
         private static string _strConfigFolderEU;
@@ -350,8 +345,7 @@ namespace Prototype.Business.Model.Config
             string strFilePath = PathOptions.Combine(_strConfigFolderEU, "LookUpList");            
             strFilePath = PathOptions.Combine(strFilePath, "Regional");
             strFilePath = PathOptions.Combine(strFilePath, fileName);
-            string strReturnString = strFilePath;
-            return strReturnString;           
+            return strFilePath;
         }
 
         /// <summary>
@@ -401,43 +395,37 @@ namespace Prototype.Business.Model.Config
                 }
             }
 
-            string strReturnString = strFilePath;
-            return strReturnString;
+            return strFilePath;
         }
 
         public static string GetCNLabelsForRegional()
         {
             string strFilePath = PathOptions.Combine(_strConfigFolderEU, "CN-Labels_regional.xml");
-            string strReturnString = strFilePath;
-            return strReturnString;
+            return strFilePath;
         }
 
         public static string GetCNLabelsForICH()
         {
             string strFilePath = PathOptions.Combine(_strConfigFolderEU, "CN-Labels_ich-ctd.xml");
-            string strReturnString = strFilePath;
-            return strReturnString;
+            return strFilePath;
         }
 
         public static string GetValidationResultsXSL()
         {
             string strFilePath = PathOptions.Combine(_strConfigFolderEU, "ErrorsResults", "ICHValidationResultEU.xsl");
-            string strReturnString = strFilePath;
-            return strReturnString;
+            return strFilePath;
         }
 
         public static string GetICHTemplateFilePath(string DTDVersion)
         {
             string strFilePath = PathOptions.Combine(_strConfigFolderEU, "MasterResources", "ich-ctd-" + DTDVersion + "-template.xml");
-            string strReturnString = strFilePath;
-            return strReturnString;
+            return strFilePath;
         }
 
         public static string GetICHDefaultXMLFilePath(string DTDVersion)
         {
             string strFilePath = PathOptions.Combine(_strConfigFolderEU, "tr-xml-ich-" + DTDVersion, "tr-xml-ich.xml");
-            string strReturnString = strFilePath;
-            return strReturnString;
+            return strFilePath;
         }
 
         public static string GetRegionalTemplateFilePath(string RegionCode, string DTDVersion)
@@ -445,23 +433,20 @@ namespace Prototype.Business.Model.Config
             RegionCode = RegionCode.Trim();
             DTDVersion = DTDVersion.Trim();
             string strFilePath = PathOptions.Combine(_strConfigFolderEU, "MasterResources", "regional-" + RegionCode, RegionCode + "-" + DTDVersion + "-template.xml");
-            string strReturnString = strFilePath;
-            return strReturnString;
+            return strFilePath;
         }
 
         public static string GetHelpFilePath()
         {
             string strFilePath = PathOptions.Combine(InstallationFolder, "ValidatorHelp.chm");
-            string strReturnString = strFilePath;
-            return strReturnString;
+            return strFilePath;
         }
 
         public static string GetSTFTemplateBaseFolder(string DTDVersion)
         {
             string strFilePath = PathOptions.Combine(_strConfigFolderEU, "STFTemplates");
             strFilePath = PathOptions.Combine(strFilePath, "DTD", DTDVersion);
-            string strReturnString = strFilePath;
-            return strReturnString;
+            return strFilePath;
         }
 
         public static string GetRegionalDefaultFilePath(string RegionCode, string DTDVersion)
@@ -472,8 +457,7 @@ namespace Prototype.Business.Model.Config
             string strfileName = "m2-" + RegionCode.ToLower().Trim() + "-updateNumber-dtd-" + DTDVersion + ".xml";
             string strUsregionCode = "US-" + RegionCode.ToLower() + "-m2-updateNumber-dtd-" + DTDVersion + ".xml";
             string strFilePath = PathOptions.Combine(_strConfigFolderEU, "MasterResources", "regional-" + RegionCode.ToLower()+"-"+ DTDVersion, strUsregionCode);
-            string strReturnString = strFilePath;
-            return strReturnString;
+            return strFilePath;
         }
 
         public static bool ValidateUrlComponents(string url)
@@ -561,8 +545,7 @@ namespace Prototype.Business.Model.Config
                 url = @"http://";
             }
             url = url + machineName.Trim() + @"/" + serviceName.Trim() + "\"/Service_1.svc\"";
-            string strUrlSocket = url;
-            return strUrlSocket;
+            return url;
         }
 
         /// <summary>

@@ -470,9 +470,7 @@ namespace Prototype.Business.Model.Lib
             {
             }
 
-            int retVal = val;
-
-            return retVal;
+            return val;
         }
 
         /// <summary>

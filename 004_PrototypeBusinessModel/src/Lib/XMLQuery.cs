@@ -170,8 +170,6 @@ namespace Prototype.Business.Model.Lib
 		/// <returns>The namespace prefixed xpath</returns>
 		private static string ConvertXPathQueryToNamespaceExlusive(string xpath)
 		{
-			string originalPath = xpath;
-			
 			bool select_from_curr_loc_only = xpath.StartsWith(".");
 			xpath = xpath.Trim(new char[]{'.'});
 
@@ -199,8 +197,7 @@ namespace Prototype.Business.Model.Lib
 			if(select_from_curr_loc_only)
 				namespaceXpath = "." + namespaceXpath;
 
-			originalPath = namespaceXpath;
-			return originalPath;
+			return namespaceXpath;
 		}
 
 		/// <summary>

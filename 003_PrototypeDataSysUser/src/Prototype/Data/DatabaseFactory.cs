@@ -32,9 +32,7 @@ namespace Prototype.Data
             string accessConnectionURL = "Provider=Microsoft.ACE.OLEDB.12.0;" + "Data Source=" + databasePath + ";Persist Security Info=True;Jet OLEDB:Database Password=";
             // Ends the string so further settings can be appended without a separator.
             accessConnectionURL += ";";  //INFO; As it is a dynamic string it needs to be terminated with semicolon
-            string dbConnection12 = accessConnectionURL;
-
-            return dbConnection12;
+            return accessConnectionURL;
         }
     }
 }
