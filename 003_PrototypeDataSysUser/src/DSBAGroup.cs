@@ -265,11 +265,11 @@ namespace Prototype.Data.SysUser
                 // Keys are lower-cased and trimmed, so callers must normalise a GroupID the same
                 // way before a lookup; IDs that differ only by case or outer spaces map to one
                 // key.
-                string roleID = thisData.GroupID.ToLower().Trim();
+                string groupID = thisData.GroupID.ToLower().Trim();
                 // On such a clash the first group returned by the query wins and later ones are
                 // dropped.
-                if (!dbDict.ContainsKey(roleID))
-                    dbDict.Add(roleID, thisData.GroupName);
+                if (!dbDict.ContainsKey(groupID))
+                    dbDict.Add(groupID, thisData.GroupName);
             }
 
             return dbDict;

@@ -110,9 +110,9 @@ namespace Prototype.Data.SysUser
                 DSBASections thisData = DataList[i];
                 // Keys are lower-cased and trimmed, so "Sec1 " and "sec1" collide and only the one
                 // with the lower SectionIndex is kept.
-                string regID = thisData.SectionKey.ToLower().Trim();
-                if (!dbDict.ContainsKey(regID))
-                    dbDict.Add(regID, thisData.SectionName);
+                string sectionKey = thisData.SectionKey.ToLower().Trim();
+                if (!dbDict.ContainsKey(sectionKey))
+                    dbDict.Add(sectionKey, thisData.SectionName);
             }
 
             return dbDict;

@@ -91,7 +91,7 @@ namespace Prototype.Data.SysUser
     {
       DateTime serverTime = DateTime.Now.ToUniversalTime();
 
-      string counterField = TextOption.Get34BitGUID();
+      string propID = TextOption.Get34BitGUID();
 
       string sql = @"
                       DELETE FROM prototype_tbl_sys_user_settings WHERE UserID = @USRID ";
@@ -114,7 +114,7 @@ namespace Prototype.Data.SysUser
       // Stored as UTC, the same as in the group map.
       DateTime serverTime = DateTime.Now.ToUniversalTime();
 
-      string counterField = TextOption.Get34BitGUID();
+      string propID = TextOption.Get34BitGUID();
 
       string sql = @"INSERT INTO prototype_tbl_sys_user_settings
                         (
@@ -139,7 +139,7 @@ namespace Prototype.Data.SysUser
 
       List<DatabaseParameter> pl = new List<DatabaseParameter>();
 
-      pl.Add(new DatabaseParameter("@PROID", counterField));
+      pl.Add(new DatabaseParameter("@PROID", propID));
       pl.Add(new DatabaseParameter("@USRID", userID));
       pl.Add(new DatabaseParameter("@PRONM", propName));
       pl.Add(new DatabaseParameter("@PROVN", propValue));

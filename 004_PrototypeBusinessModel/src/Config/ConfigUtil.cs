@@ -479,7 +479,7 @@ namespace Prototype.Business.Model.Config
             bool bWasHttps = false;
             try
             {
-                string strReturnMsg = "\"/Service_1.svc\"".ToLower();
+                string strServiceSuffix = "\"/Service_1.svc\"".ToLower();
                 const string strPrefixHttp = "http://";
                 const string strPrefixHttps = "https://";
 
@@ -493,7 +493,7 @@ namespace Prototype.Business.Model.Config
                 {
                     if (url.ToLower().StartsWith(strPrefixHttp) || url.ToLower().StartsWith(strPrefixHttps))
                     {
-                        if (url.ToLower().EndsWith(strReturnMsg))
+                        if (url.ToLower().EndsWith(strServiceSuffix))
                         {
                             // Provide the Fully Qualified URL, Including 'http://', ':port', or '/service'
 
@@ -506,7 +506,7 @@ namespace Prototype.Business.Model.Config
                                 bWasHttps = true;
                                 url = url.Substring(strPrefixHttps.Length);//strip off "https://"
                             }
-                            url = url.Substring(0, url.Length - strReturnMsg.Length);//strip off return part    
+                            url = url.Substring(0, url.Length - strServiceSuffix.Length);//strip off service suffix    
 
                             if (url.Length > 0)
                             {

@@ -735,12 +735,12 @@ namespace Prototype.Business.Model.Lib
 
          // The summary is only appended when non-blank, so "[]" from empty attributes still shows
          // while a missing summary shows the name alone.
-         string seqFolder = sectiontype.Trim();
+         string displayText = sectiontype.Trim();
          if (sectionDesc.Trim().Length > 0)
          {
-            seqFolder = seqFolder + ": " + sectionDesc.Trim();
+            displayText = displayText + ": " + sectionDesc.Trim();
          }
-         return seqFolder;
+         return displayText;
 
       }
 
