@@ -109,11 +109,11 @@ namespace Prototype.Data.SysUser
 
         /*
             Function Name : InsertRecord
-            Input  Values : groupID, groupName, sectionName, Description, createdUser
+            Input  Values : groupID, groupName, sections, Description, createdUser
             OutPut Values : result of the database execution
             Description   : This function is used to insert a new group.
          */
-        public int InsertRecord(string groupID, string groupName, string sectionName, string Description, string createdUser)
+        public int InsertRecord(string groupID, string groupName, string sections, string Description, string createdUser)
         {
             // Stored in UTC, so readers must treat CreatedTS and ModifiedTS as UTC rather than
             // local time.
@@ -133,7 +133,7 @@ namespace Prototype.Data.SysUser
             // caller.
             lstParams.Add(new Business.Model.Data.DatabaseParameter("GroupID", groupID));
             lstParams.Add(new Business.Model.Data.DatabaseParameter("GroupName", groupName));
-            lstParams.Add(new Business.Model.Data.DatabaseParameter("Sections", sectionName));
+            lstParams.Add(new Business.Model.Data.DatabaseParameter("Sections", sections));
             lstParams.Add(new Business.Model.Data.DatabaseParameter("Description", Description));
             // The same instant goes into both CreatedTS and ModifiedTS, so a record that has never
             // been edited has equal timestamps.
@@ -149,11 +149,11 @@ namespace Prototype.Data.SysUser
 
         /*
             Function Name : EditRecord
-            Input  Values : groupID, groupName, sectionName, Description, createdUser
+            Input  Values : groupID, groupName, sections, Description, createdUser
             OutPut Values : result of the database execution
             Description   : This function is used to update an existing group.
          */
-        public int EditRecord(string groupID, string groupName, string sectionName, string Description, string createdUser)
+        public int EditRecord(string groupID, string groupName, string sections, string Description, string createdUser)
         {
             // Only ModifiedTS and ModifiedBy change here; CreatedTS and CreatedBy keep their
             // insert values.
@@ -172,7 +172,7 @@ namespace Prototype.Data.SysUser
 			        GroupID = @GroupID";
 
             lstParams.Add(new Business.Model.Data.DatabaseParameter("GroupName", groupName));
-            lstParams.Add(new Business.Model.Data.DatabaseParameter("Sections", sectionName));
+            lstParams.Add(new Business.Model.Data.DatabaseParameter("Sections", sections));
             lstParams.Add(new Business.Model.Data.DatabaseParameter("Description", Description));
             lstParams.Add(new Business.Model.Data.DatabaseParameter("ModifiedTS", date, Business.Model.Data.DatabaseParamType.Date));
             lstParams.Add(new Business.Model.Data.DatabaseParameter("ModifiedBy", createdUser));
