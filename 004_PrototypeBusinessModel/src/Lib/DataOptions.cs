@@ -11,8 +11,8 @@ namespace Prototype.Business.Model.Lib
     {
         // do not change the contents of these strings
         // encrypted values will not get decrypted 
-        private string strrhythm = "yNt$(async";
-        private string strwave = "F$(function";
+        private string strSalt = "yNt$(async";
+        private string strPassword = "F$(function";
 
         public DataOptions()
         {
@@ -21,11 +21,11 @@ namespace Prototype.Business.Model.Lib
         public string GetAESEncryptedText(string planeText)
         {
             byte[] planeBytes = ASCIIEncoding.UTF8.GetBytes(planeText);
-            byte[] saltBytes = ASCIIEncoding.UTF8.GetBytes(strrhythm);
+            byte[] saltBytes = ASCIIEncoding.UTF8.GetBytes(strSalt);
 
             // Generate the Key and IV 
             AesManaged aes = new AesManaged();
-            Rfc2898DeriveBytes keyGenerator = new Rfc2898DeriveBytes(strwave, saltBytes);
+            Rfc2898DeriveBytes keyGenerator = new Rfc2898DeriveBytes(strPassword, saltBytes);
             aes.BlockSize = aes.LegalBlockSizes[0].MaxSize;
             aes.KeySize = aes.LegalKeySizes[0].MaxSize;
             aes.Key = keyGenerator.GetBytes(aes.KeySize / 8);
@@ -46,11 +46,11 @@ namespace Prototype.Business.Model.Lib
         public string GetAESDecryptedText(string encryptedText)
         {
             byte[] encryptbytes = Convert.FromBase64String(encryptedText);
-            byte[] _salt = ASCIIEncoding.UTF8.GetBytes(strrhythm);
+            byte[] _salt = ASCIIEncoding.UTF8.GetBytes(strSalt);
 
             // Generate the Key and IV 
             AesManaged aes = new AesManaged();
-            Rfc2898DeriveBytes keyGenerator = new Rfc2898DeriveBytes(strwave, _salt);
+            Rfc2898DeriveBytes keyGenerator = new Rfc2898DeriveBytes(strPassword, _salt);
             aes.BlockSize = aes.LegalBlockSizes[0].MaxSize;
             aes.KeySize = aes.LegalKeySizes[0].MaxSize;
             aes.Key = keyGenerator.GetBytes(aes.KeySize / 8);
@@ -94,8 +94,8 @@ namespace Prototype.Business.Model.Lib
 
         public void SetRythamWords(String wave)
         {
-            strrhythm = strrhythm + wave;
-            strwave = strwave + wave;
+            strSalt = strSalt + wave;
+            strPassword = strPassword + wave;
         }
     }
 
