@@ -15,7 +15,7 @@ namespace Prototype.Data.SysUser
     {
         public DSUser(IDatabase databaseImpl)
         {
-            sd = databaseImpl;
+            database = databaseImpl;
         }
 
         public string UserID
@@ -133,7 +133,7 @@ namespace Prototype.Data.SysUser
             get; set;
         }
 
-        IDatabase sd = null;
+        IDatabase database = null;
 
         /// <summary>
         /// Returns a new instance for the matching row, or null when the procedure returns no row.
@@ -145,12 +145,12 @@ namespace Prototype.Data.SysUser
             string q = "usp_GetSysUserInfo";
             List<DatabaseParameter> dbParams = new List<DatabaseParameter>();
             dbParams.Add(new DatabaseParameter("@UserID", userID));
-            DataRow dr = sd.GetTableDataRecord(q, dbParams);
+            DataRow dr = database.GetTableDataRecord(q, dbParams);
 
             if (dr != null)
             {
                 // The new record shares this object's IDatabase.
-                recordRef = new DSUser(sd);
+                recordRef = new DSUser(database);
                 recordRef.ToRecord(dr);
             }
 
@@ -165,13 +165,13 @@ namespace Prototype.Data.SysUser
             List<DSUser> list = new List<DSUser>();
             string q = "usp_GetSysUserInfoAll";
             List<DatabaseParameter> dbParams = new List<DatabaseParameter>();
-            DataTable dt = sd.GetTableData(q, dbParams);
+            DataTable dt = database.GetTableData(q, dbParams);
             if (dt != null)
             {
                 for (int i = 0; i < dt.Rows.Count; i++)
                 {
                     DataRow dr = dt.Rows[i];
-                    DSUser item = new DSUser(sd);
+                    DSUser item = new DSUser(database);
                     item.ToRecord(dr);
                     list.Add(item);
                 }
@@ -188,13 +188,13 @@ namespace Prototype.Data.SysUser
             Dictionary<string, string> dic = new Dictionary<string, string>();
             string q = "usp_GetSysUserInfoAll";
             List<DatabaseParameter> dbParams = new List<DatabaseParameter>();
-            DataTable dt = sd.GetTableData(q, dbParams);
+            DataTable dt = database.GetTableData(q, dbParams);
             if (dt != null)
             {
                 for (int i = 0; i < dt.Rows.Count; i++)
                 {
                     DataRow dr = dt.Rows[i];
-                    DSUser item = new DSUser(sd);
+                    DSUser item = new DSUser(database);
                     item.ToRecord(dr);
                     // Keys are lower-cased and trimmed the same way GetAllDataXML builds its
                     // lookup key. Dictionary.Add throws ArgumentException if two user IDs differ
@@ -215,11 +215,11 @@ namespace Prototype.Data.SysUser
             string q = "usp_GetSysUserInfoFromUserName";
             List<DatabaseParameter> dbParams = new List<DatabaseParameter>();
             dbParams.Add(new DatabaseParameter("@UserName", userName));
-            DataRow dr = sd.GetTableDataRecord(q, dbParams);
+            DataRow dr = database.GetTableDataRecord(q, dbParams);
 
             if (dr != null)
             {
-                recordRef = new DSUser(sd);
+                recordRef = new DSUser(database);
                 recordRef.ToRecord(dr);
             }
 
@@ -264,7 +264,7 @@ namespace Prototype.Data.SysUser
             dbParams.Add(new DatabaseParameter("@ModifiedTS", dt, DatabaseParamType.IsDateTime));
             dbParams.Add(new DatabaseParameter("@ModifiedBy", createdUser));
 
-            int result = sd.Execute(q, dbParams);
+            int result = database.Execute(q, dbParams);
             return result;
         }
 
@@ -294,7 +294,7 @@ namespace Prototype.Data.SysUser
             dbParams.Add(new DatabaseParameter("@ModifiedBy", createdUser));
             dbParams.Add(new DatabaseParameter("@UserID", userID));
 
-            int result = sd.Execute(q, dbParams);
+            int result = database.Execute(q, dbParams);
             return result;
         }
 
@@ -312,7 +312,7 @@ namespace Prototype.Data.SysUser
             dbParams.Add(new DatabaseParameter("@PasswordDate", DateTime.UtcNow, DatabaseParamType.IsDateTime));
             dbParams.Add(new DatabaseParameter("@UserID", userID));
 
-            int result = sd.Execute(q, dbParams);
+            int result = database.Execute(q, dbParams);
             return result;
         }
 
@@ -324,17 +324,17 @@ namespace Prototype.Data.SysUser
             // same value as a call that matched no row.
             try
             {
-                sd.StartTransaction();
+                database.StartTransaction();
                 string q = "usp_UpdateSysUserPwdFailCounter";
                 List<DatabaseParameter> dbParams = new List<DatabaseParameter>();
                 dbParams.Add(new DatabaseParameter("@PwdFailCounter", counter.ToString()));
                 dbParams.Add(new DatabaseParameter("@UserID", userID));
-                result = sd.Execute(q, dbParams);
-                sd.CommitTransaction();
+                result = database.Execute(q, dbParams);
+                database.CommitTransaction();
             }
             catch (Exception)
             {
-                sd.RollbackTransaction();
+                database.RollbackTransaction();
             }
 
             return result;
@@ -348,17 +348,17 @@ namespace Prototype.Data.SysUser
             // update that found no row.
             try
             {
-                sd.StartTransaction();
+                database.StartTransaction();
                 string q = "usp_UpdateSysUserPasswordDate";
                 List<DatabaseParameter> dbParams = new List<DatabaseParameter>();
                 dbParams.Add(new DatabaseParameter("@PasswordDate", DateTime.UtcNow, DatabaseParamType.IsDateTime));
                 dbParams.Add(new DatabaseParameter("@UserID", userID));
-                result = sd.Execute(q, dbParams);
-                sd.CommitTransaction();
+                result = database.Execute(q, dbParams);
+                database.CommitTransaction();
             }
             catch (Exception)
             {
-                sd.RollbackTransaction();
+                database.RollbackTransaction();
             }
 
             return result;
@@ -372,17 +372,17 @@ namespace Prototype.Data.SysUser
             // cannot tell it from "no row updated".
             try
             {
-                sd.StartTransaction();
+                database.StartTransaction();
                 string q = "usp_UpdateSysUserIsLocked";
                 List<DatabaseParameter> dbParams = new List<DatabaseParameter>();
                 dbParams.Add(new DatabaseParameter("@IsExpired", "N"));
                 dbParams.Add(new DatabaseParameter("@UserID", userID));
-                result = sd.Execute(q, dbParams);
-                sd.CommitTransaction();
+                result = database.Execute(q, dbParams);
+                database.CommitTransaction();
             }
             catch (Exception)
             {
-                sd.RollbackTransaction();
+                database.RollbackTransaction();
             }
 
             return result;
@@ -396,17 +396,17 @@ namespace Prototype.Data.SysUser
             // cannot tell it from "no row updated".
             try
             {
-                sd.StartTransaction();
+                database.StartTransaction();
                 string q = "usp_UpdateSysUserIsExpired";
                 List<DatabaseParameter> dbParams = new List<DatabaseParameter>();
                 dbParams.Add(new DatabaseParameter("@IsActive", "N"));
                 dbParams.Add(new DatabaseParameter("@UserID", userID));
-                result = sd.Execute(q, dbParams);
-                sd.CommitTransaction();
+                result = database.Execute(q, dbParams);
+                database.CommitTransaction();
             }
             catch (Exception)
             {
-                sd.RollbackTransaction();
+                database.RollbackTransaction();
             }
 
             return result;
@@ -423,7 +423,7 @@ namespace Prototype.Data.SysUser
             List<DatabaseParameter> dbParams = new List<DatabaseParameter>();
             dbParams.Add(new DatabaseParameter("@UserID", userID));
 
-            int result = sd.Execute(q, dbParams);
+            int result = database.Execute(q, dbParams);
             return result;
         }
 
@@ -448,7 +448,7 @@ namespace Prototype.Data.SysUser
             IsActive = Prototype.Business.Model.Lib.TextOption.GetBoolFromString((dr["IsActive"] == null) ? string.Empty : dr["IsActive"].ToString());
             IsLocked = Prototype.Business.Model.Lib.TextOption.GetBoolFromString((dr["IsLocked"] == null) ? string.Empty : dr["IsLocked"].ToString());
             IsExpired = Prototype.Business.Model.Lib.TextOption.GetBoolFromString((dr["IsExpired"] == null) ? string.Empty : dr["IsExpired"].ToString());
-            PasswordDate = sd.ToDateTimeObject((dr["PasswordDate"] == null) ? string.Empty : dr["PasswordDate"].ToString());
+            PasswordDate = database.ToDateTimeObject((dr["PasswordDate"] == null) ? string.Empty : dr["PasswordDate"].ToString());
             // The PwdFailCounter column must hold integer text. A NULL or empty value reaches
             // int.Parse as "" and throws FormatException, which aborts the whole load or list
             // call.
@@ -459,8 +459,8 @@ namespace Prototype.Data.SysUser
             RoleID = ((dr["RoleID"] == null) ? string.Empty : dr["RoleID"].ToString()) ?? string.Empty;
             CreatedBy = ((dr["CreatedBy"] == null) ? string.Empty : dr["CreatedBy"].ToString()) ?? string.Empty;
             ModifiedBy = ((dr["ModifiedBy"] == null) ? string.Empty : dr["ModifiedBy"].ToString()) ?? string.Empty;
-            CreatedTS = sd.ToDateTimeObject((dr["CreatedTS"] == null) ? string.Empty : dr["CreatedTS"].ToString());
-            ModifiedTS = sd.ToDateTimeObject((dr["ModifiedTS"] == null) ? string.Empty : dr["ModifiedTS"].ToString());
+            CreatedTS = database.ToDateTimeObject((dr["CreatedTS"] == null) ? string.Empty : dr["CreatedTS"].ToString());
+            ModifiedTS = database.ToDateTimeObject((dr["ModifiedTS"] == null) ? string.Empty : dr["ModifiedTS"].ToString());
         }
 
         /// <summary>
@@ -485,7 +485,7 @@ namespace Prototype.Data.SysUser
             List<DSUser> list = LoadAllUsers();
             XmlDocument doc = XMLQuery.GetInitXmlDoc();
 
-            DSUserGroupMembers dsGroupMembers = new DSUserGroupMembers(this.sd);
+            DSUserGroupMembers dsGroupMembers = new DSUserGroupMembers(this.database);
             Dictionary<string, string> dicGroupMembers = dsGroupMembers.GetMemberListByUsers();
 
             for (int i = 0; i < list.Count; i++)
