@@ -146,7 +146,7 @@ namespace Prototype.Data.SysUser
             DateTime datCurrDate = DateTime.Now.ToUniversalTime();
             string strID = TextOption.Get34BitGUID();
 
-            // Save submission
+            // Save recent entry
             string strSQL = "ins_recent";
             List<DatabaseParameter> oParameters = new List<DatabaseParameter>();
             oParameters.Add(new DatabaseParameter("id", strID));
@@ -170,7 +170,7 @@ namespace Prototype.Data.SysUser
         {
             DateTime datCurrDate = DateTime.Now.ToUniversalTime();
 
-            // Save submission
+            // Delete recent entry
             string strSQL = "del_recent_info";
             List<DatabaseParameter> oParameters = new List<DatabaseParameter>();
             oParameters.Add(new DatabaseParameter("id", ID));

@@ -153,7 +153,7 @@ namespace Prototype.Data.SysUser
             // equal.
             DateTime datCurrDate = DateTime.Now.ToUniversalTime();
 
-            // Save submission
+            // Save repository
             string strSQL = "ins_repo";
             List<DatabaseParameter> oParameters = new List<DatabaseParameter>();
             oParameters.Add(new DatabaseParameter("repo_id", repoID));
@@ -179,7 +179,7 @@ namespace Prototype.Data.SysUser
         {
             DateTime datCurrDate = DateTime.Now.ToUniversalTime();
 
-            // Save submission
+            // Save repository
             string strSQL = "upd_repo";
             List<DatabaseParameter> oParameters = new List<DatabaseParameter>();
             oParameters.Add(new DatabaseParameter("repo_name", repoName));
@@ -200,7 +200,7 @@ namespace Prototype.Data.SysUser
             // Only the id goes to the procedure; the timestamp taken here is not passed on.
             DateTime datCurrDate = DateTime.Now.ToUniversalTime();
 
-            // Save submission
+            // Delete repository
             string strSQL = "del_repo";
             List<DatabaseParameter> oParameters = new List<DatabaseParameter>();
             oParameters.Add(new DatabaseParameter("repo_id", repoID));

@@ -319,8 +319,8 @@ namespace Prototype.Data.SysUser
             dSList.Add(new DatabaseParameter("ModifiedTS", timeStamp, DatabaseParamType.Time));
             // The createdUser argument is written as the modifier here, not as the creator.
             dSList.Add(new DatabaseParameter("ModifiedBy", createdUser));
-            // Parameters are matched by name, so adding RoleID last does not conflict with its
-            // place in the where clause.
+            // Parameters are bound by position, so RoleID is added last, as it comes last in the
+            // where clause.
             dSList.Add(new DatabaseParameter("RoleID", roleID));
             //
             int iResult = _databaseImpl.Execute(sqlCmd, dSList);

@@ -122,8 +122,8 @@ namespace Prototype.Data.SysUser
 			qParams.Add(new DatabaseParameter(@"ModifiedTS", currTime, DatabaseParamType.DateTime));
 			qParams.Add(new DatabaseParameter(@"ModifiedBy", createdUser));
 
-			// Added last to match its place in the WHERE clause; binding is by name, so order is
-			// for reading only.
+			// Added last to match its place in the WHERE clause; binding is by position, so the
+			// order counts.
 			qParams.Add(new DatabaseParameter(@"StageID", stageID));
 
 			int execResult = dbImpl.Execute( query, qParams );

@@ -26,7 +26,7 @@ namespace Prototype.Business.Model.Transport
         /// <param name="value">    Value of the property</param>
         public void SetProperty(string name, string value)
         {
-            // Appends without checking, so calling this twice with one name adds two nodes; use
+            // The writer refuses a name already set, so a second call with one name throws; use
             // ReplaceProperty for a single value.
             this.writer.AddProperty(name, value);
         }
@@ -140,8 +140,7 @@ namespace Prototype.Business.Model.Transport
         /// <param name="warningMessage"> Warning message passed</param>
         public void SetGeneralWarning(string warningCode, string warningMessage)
         {
-            // Plain appends: a second warning adds duplicate nodes, and ResponseReader reads only
-            // one of them.
+            // Plain appends: a second warning throws, as its names are already set.
             this.writer.AddProperty(PrototypeTag.RESPONSE_WARNING_CODE, warningCode);
             this.writer.AddProperty(PrototypeTag.RESPONSE_WARNING_MESSAGE, warningMessage);
         }
