@@ -6,7 +6,6 @@ using System.Collections.Generic;
 
 using Prototype.Business.Model.Lib;
 using Prototype.Business.Val;
-using IOPath = System.IO.Path;
 
 internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
 {

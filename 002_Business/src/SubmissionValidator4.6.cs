@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using System.Xml;
 using Prototype.Business.Model.Lib;
 using Prototype.Business.Val;
-using CBoolean = System.Boolean;
-using CInt32 = System.Int32;
 
 internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
 {
@@ -12,7 +10,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
     /// index file and the checksum file are exempt, as is everything under the excluded folder.
     /// Returns the total child count of errorNode, which includes errors added by earlier checks.
     /// </summary>
-    private CInt32 ReportUnreferencedFiles(XmlNode errorNode)
+    private int ReportUnreferencedFiles(XmlNode errorNode)
     {
         // Both files are keyed through GetPathKey so that they compare the same way as the
         // file-system listing below.
@@ -26,29 +24,29 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
         ignoredFiles.Add(PathOptions.GetPathKey(checksumPath), string.Empty);
 
         Dictionary<string, string> referencedFiles = new Dictionary<string, string>();
-        for (CInt32 leafIndex = 0; leafIndex < _ValidationFrame.Leaves.Count; leafIndex++)
+        for (int leafIndex = 0; leafIndex < _ValidationFrame.Leaves.Count; leafIndex++)
         {
             XmlNode leaf = _ValidationFrame.Leaves[leafIndex].Leaf;
             // A missing state attribute becomes empty, so a leaf without one counts as active.
             string state = XMLQuery.GetOriginalAttribute(leaf, StringTable.zd(1595419064)) ?? string.Empty;
             string link = XMLQuery.GetOriginalAttribute(leaf, StringTable.zd(1595419048));
             string linkText = link ?? string.Empty;
-            CBoolean isActive = state != StringTable.zd(1595418969);
+            bool isActive = state != StringTable.zd(1595418969);
             if (isActive)
             {
-                CBoolean hasLink = !TextOption.IsEmpty(linkText);
+                bool hasLink = !TextOption.IsEmpty(linkText);
                 if (hasLink)
                 {
                     // Only documents that exist on disk can match a file-system entry, so links to
                     // missing files add nothing here.
-                    CBoolean docExists = _ValidationFrame.Leaves[leafIndex].Doc.exists;
+                    bool docExists = _ValidationFrame.Leaves[leafIndex].Doc.exists;
                     if (docExists)
                     {
                         string docPath = _ValidationFrame.Leaves[leafIndex].Doc.FilePath;
                         string docKey = PathOptions.GetPathKey(docPath);
                         // Several leaves may point at the same document. The guard is needed
                         // because Dictionary.Add throws on a duplicate key.
-                        CBoolean isNew = !referencedFiles.ContainsKey(docKey);
+                        bool isNew = !referencedFiles.ContainsKey(docKey);
                         if (isNew)
                         {
                             referencedFiles.Add(docKey, string.Empty);
@@ -63,23 +61,23 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
         // The suffix is part of the key, and exclusion below is a plain StartsWith on that full
         // string.
         excludedKey += StringTable.zd(1595420102);
-        for (CInt32 fileIndex = 0; fileIndex < _ValidationFrame.lstFSFiles.Count; fileIndex++)
+        for (int fileIndex = 0; fileIndex < _ValidationFrame.lstFSFiles.Count; fileIndex++)
         {
             string filePath = _ValidationFrame.lstFSFiles[fileIndex];
             string fileKey = PathOptions.GetPathKey(filePath);
 
-            CBoolean isExcluded = fileKey.StartsWith(excludedKey);
+            bool isExcluded = fileKey.StartsWith(excludedKey);
             if (!isExcluded)
             {
                 // The exemption is tested only after the folder exclusion, so the order of the two
                 // tests does not change the result.
-                CBoolean isIgnored = ignoredFiles.ContainsKey(fileKey);
+                bool isIgnored = ignoredFiles.ContainsKey(fileKey);
                 if (isIgnored)
                 {
                     continue;
                 }
 
-                CBoolean isUnreferenced = !referencedFiles.ContainsKey(fileKey);
+                bool isUnreferenced = !referencedFiles.ContainsKey(fileKey);
                 if (isUnreferenced)
                 {
                     string relativePath = _ValidationFrame.GetRelativePath(filePath);
@@ -89,7 +87,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
             }
         }
         // This is the cumulative error count, not the number of files reported by this method.
-        CInt32 count = errorNode.ChildNodes.Count;
+        int count = errorNode.ChildNodes.Count;
         return count;
     }
 
@@ -101,7 +99,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
     /// </summary>
     private void CheckLeafFileLocation(XmlNode errorNode, ValLeafFileMetadata leafMetadata)
     {
-        CBoolean isSkippedModule = TextOption.TextEquals(leafMetadata.Module, StringTable.zd(1595418566));
+        bool isSkippedModule = TextOption.TextEquals(leafMetadata.Module, StringTable.zd(1595418566));
         if (isSkippedModule)
         {
             return;
@@ -109,7 +107,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
         XmlNode leaf = leafMetadata.Leaf;
         string link = XMLQuery.GetOriginalAttribute(leaf, StringTable.zd(1595419048));
         string title = XMLQuery.GetOriginalAttribute(leaf, StringTable.zd(1595418605));
-        CBoolean linkEmpty = TextOption.IsEmpty(link);
+        bool linkEmpty = TextOption.IsEmpty(link);
         if (linkEmpty)
         {
             return;
@@ -118,8 +116,8 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
         string parentName = XMLQuery.GetEctdLogicalParentName(leaf);
         string expectedFolder = _ValidationFrame.GetStructure().GetExpectedFolder(true, parentName);
         string folder = PathOptions.GetFolderPath(linkText);
-        CBoolean isValid = false;
-        CBoolean sameFolder = PathOptions.PathEquals(folder, expectedFolder);
+        bool isValid = false;
+        bool sameFolder = PathOptions.PathEquals(folder, expectedFolder);
         if (sameFolder)
         {
             isValid = true;
@@ -128,7 +126,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
         {
             // The arguments run the other way from line 128. Here the link's folder only has to be
             // a leading part of the expected folder.
-            CBoolean startsWithFolder = PathOptions.PathStartsWith(expectedFolder, folder);
+            bool startsWithFolder = PathOptions.PathStartsWith(expectedFolder, folder);
             if (startsWithFolder)
             {
                 isValid = true;
@@ -139,13 +137,13 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
             }
         }
 
-        CBoolean notValid = !isValid;
+        bool notValid = !isValid;
         if (notValid)
         {
             string prefix = StringTable.zd(1595461304);
             // The match is made on the lower-cased folder, so the prefix text has to be lower case
             // to be found.
-            CBoolean hasPrefix = expectedFolder.ToLower().Contains(prefix);
+            bool hasPrefix = expectedFolder.ToLower().Contains(prefix);
             if (hasPrefix)
             {
                 // expectedFolder stays lower-cased and stripped from here on. If the leaf is still
@@ -153,7 +151,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
                 // folder.
                 expectedFolder = expectedFolder.ToLower().Replace(prefix, string.Empty);
 
-                CBoolean startsWithExpected = PathOptions.PathStartsWith(folder, expectedFolder);
+                bool startsWithExpected = PathOptions.PathStartsWith(folder, expectedFolder);
                 if (startsWithExpected)
                 {
                     isValid = true;
@@ -161,7 +159,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
             }
         }
 
-        CBoolean stillInvalid = !isValid;
+        bool stillInvalid = !isValid;
         if (stillInvalid)
         {
             string message = StringTable.zd(1595461295) + linkText + StringTable.zd(1595461187) + expectedFolder + StringTable.zd(1595461246) + title + StringTable.zd(1595461147) + parentName;
@@ -173,20 +171,20 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
     /// Reports each section that has at least one attribute value starting or ending with the
     /// marker text. All matching attribute names for a section go into a single message.
     /// </summary>
-    public CInt32 ReportSectionsWithSpecialAttributes(XmlNode errorNode)
+    public int ReportSectionsWithSpecialAttributes(XmlNode errorNode)
     {
-        for (CInt32 sectionIndex = 0; sectionIndex < _ValidationFrame.SectionList.Count; sectionIndex++)
+        for (int sectionIndex = 0; sectionIndex < _ValidationFrame.SectionList.Count; sectionIndex++)
         {
             ValSectionMetadata sectionMetadata = _ValidationFrame.SectionList[sectionIndex];
             XmlNode section = sectionMetadata.Secion;
-            CBoolean found = false;
+            bool found = false;
             string attributeNames = string.Empty;
-            CInt32 attributeIndex = 0;
+            int attributeIndex = 0;
             for (attributeIndex = 0; attributeIndex < section.Attributes.Count; attributeIndex++)
             {
                 string attributeName = section.Attributes[attributeIndex].Name;
                 string attributeValue = section.Attributes[attributeIndex].Value;
-                CBoolean matches = attributeValue.StartsWith(StringTable.zd(1595469701)) || attributeValue.EndsWith(StringTable.zd(1595469701));
+                bool matches = attributeValue.StartsWith(StringTable.zd(1595469701)) || attributeValue.EndsWith(StringTable.zd(1595469701));
                 if (matches)
                 {
                     // Every name is prefixed with the delimiter, so the list starts with it.
@@ -194,7 +192,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
                     found = true;
                 }
             }
-            CBoolean report = found;
+            bool report = found;
             if (report)
             {
                 // Only leading ',' characters are removed, so the result depends on what the
@@ -207,7 +205,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
                 AppendErrorMessage(errorNode, message);
             }
         }
-        CInt32 count = errorNode.ChildNodes.Count;
+        int count = errorNode.ChildNodes.Count;
         return count;
     }
 
@@ -216,7 +214,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
     /// trimming. A first pass finds the keys that occur more than once. A second pass then reports
     /// every node that carries such a key, including the first occurrence.
     /// </summary>
-    private CInt32 CheckDuplicateLeafIds(XmlNode errorNode)
+    private int CheckDuplicateLeafIds(XmlNode errorNode)
     {
         List<string> attributeNames = new List<string>();
         attributeNames.Add(StringTable.zd(1595461182));
@@ -229,38 +227,38 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
         Dictionary<string, string> duplicates = new Dictionary<string, string>();
         Dictionary<string, string> seen = new Dictionary<string, string>();
 
-        for (CInt32 nameIndex = 0; nameIndex < attributeNames.Count; nameIndex++)
+        for (int nameIndex = 0; nameIndex < attributeNames.Count; nameIndex++)
         {
             string attributeName = attributeNames[nameIndex];
             XmlNode match = XMLQuery.XSelectSingleNode(document, StringTable.zd(1595423997) + attributeName);
 
-            CBoolean hasMatch = match != null;
+            bool hasMatch = match != null;
             if (hasMatch)
             {
                 XmlNodeList nodes = XMLQuery.XSelectNodes(match, StringTable.zd(1595452064));
-                CBoolean hasNodes = nodes != null;
+                bool hasNodes = nodes != null;
                 if (hasNodes)
                 {
                     // A part with exactly one node gets a message of its own. This happens apart
                     // from the duplicate search, which still runs over that node.
-                    CBoolean onlyOne = nodes.Count == 1;
+                    bool onlyOne = nodes.Count == 1;
                     if (onlyOne)
                     {
                         string message = StringTable.zd(1595461533) + attributeName;
                         AppendErrorMessage(errorNode, message);
                     }
-                    for (CInt32 nodeIndex = 0; nodeIndex < nodes.Count; nodeIndex++)
+                    for (int nodeIndex = 0; nodeIndex < nodes.Count; nodeIndex++)
                     {
                         XmlNode node = nodes[nodeIndex];
                         string id = XMLQuery.GetAttribute(node, StringTable.zd(1595419074));
-                        CBoolean hasId = !TextOption.IsEmpty(id);
+                        bool hasId = !TextOption.IsEmpty(id);
                         if (hasId)
                         {
                             identifiedNodes.Add(node);
                             // Ids that differ only in case or in surrounding whitespace count as
                             // duplicates.
                             string idKey = id.ToLower().Trim();
-                            CBoolean isFirst = !seen.ContainsKey(idKey);
+                            bool isFirst = !seen.ContainsKey(idKey);
                             if (isFirst)
                             {
                                 seen.Add(idKey, string.Empty);
@@ -269,7 +267,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
                             {
                                 // A key seen three or more times still goes into the duplicate set
                                 // only once, because Add would throw on a repeat.
-                                CBoolean isNewDuplicate = !duplicates.ContainsKey(idKey);
+                                bool isNewDuplicate = !duplicates.ContainsKey(idKey);
                                 if (isNewDuplicate)
                                 {
                                     duplicates.Add(idKey, string.Empty);
@@ -283,12 +281,12 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
         // Now find the ones with duplicates
         seen.Clear();
         // Only nodes with a non-empty id were collected, so id is never empty here.
-        for (CInt32 index = 0; index < identifiedNodes.Count; index++)
+        for (int index = 0; index < identifiedNodes.Count; index++)
         {
             XmlNode node = identifiedNodes[index];
             string id = XMLQuery.GetAttribute(node, StringTable.zd(1595419074));
             string idKey = id.ToLower().Trim();
-            CBoolean isDuplicate = duplicates.ContainsKey(idKey);
+            bool isDuplicate = duplicates.ContainsKey(idKey);
 
             if (isDuplicate)
             {
@@ -298,7 +296,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
                 AppendErrorMessage(errorNode, message);
             }
         }
-        CInt32 count = errorNode.ChildNodes.Count;
+        int count = errorNode.ChildNodes.Count;
         return count;
     }
 
@@ -306,25 +304,25 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
     /// Every child selected under the regional parent must carry the expected value in this
     /// attribute. When the parent or its children are missing, nothing is reported.
     /// </summary>
-    private CInt32 CheckRegionChildAttributes(XmlNode errorNode)
+    private int CheckRegionChildAttributes(XmlNode errorNode)
     {
         XmlDocument document = _ValidationFrame.Submission.docRegion;
         XmlNode parent = XMLQuery.XSelectSingleNode(document, StringTable.zd(1595461387));
         XmlNodeList nodes = null;
-        CBoolean hasParent = parent != null;
+        bool hasParent = parent != null;
         if (hasParent)
         {
             nodes = XMLQuery.XSelectNodes(parent, StringTable.zd(1595452064));
         }
 
-        CBoolean noNodes = nodes == null || nodes.Count == 0;
+        bool noNodes = nodes == null || nodes.Count == 0;
         if (!noNodes)
         {
-            for (CInt32 nodeIndex = 0; nodeIndex < nodes.Count; nodeIndex++)
+            for (int nodeIndex = 0; nodeIndex < nodes.Count; nodeIndex++)
             {
                 XmlNode node = nodes[nodeIndex];
                 string value = XMLQuery.GetAttribute(node, StringTable.zd(1595419064));
-                CBoolean unexpected = !TextOption.TextEquals(value, StringTable.zd(1595416781));
+                bool unexpected = !TextOption.TextEquals(value, StringTable.zd(1595416781));
                 if (unexpected)
                 {
                     string message = StringTable.zd(1595461411) + value + StringTable.zd(1595459830) + node.ParentNode.Name;
@@ -332,7 +330,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
                 }
             }
         }
-        CInt32 count = errorNode.ChildNodes.Count;
+        int count = errorNode.ChildNodes.Count;
         return count;
     }
 
@@ -340,17 +338,17 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
     /// Reports at most one message, at the first leaf outside the skipped module that carries the
     /// value. It goes through AppendMessage rather than AppendErrorMessage.
     /// </summary>
-    private CInt32 CheckLeafModuleAttributes(XmlNode errorNode)
+    private int CheckLeafModuleAttributes(XmlNode errorNode)
     {
-        CInt32 count = 0;
-        for (CInt32 leafIndex = 0; leafIndex < _ValidationFrame.Leaves.Count; leafIndex++)
+        int count = 0;
+        for (int leafIndex = 0; leafIndex < _ValidationFrame.Leaves.Count; leafIndex++)
         {
             string module = _ValidationFrame.Leaves[leafIndex].Module;
-            CBoolean isOtherModule = !TextOption.TextEquals(module, StringTable.zd(1595418566));
+            bool isOtherModule = !TextOption.TextEquals(module, StringTable.zd(1595418566));
             if (isOtherModule)
             {
                 string value = XMLQuery.GetAttribute(_ValidationFrame.Leaves[leafIndex].Leaf, StringTable.zd(1595419064));
-                CBoolean matches = TextOption.TextEquals(value, StringTable.zd(1595416781));
+                bool matches = TextOption.TextEquals(value, StringTable.zd(1595416781));
                 if (matches)
                 {
                     string message = StringTable.zd(1595459812);
@@ -369,10 +367,10 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
     /// </summary>
     private void ReportListedItems(XmlNode errorNode, List<string> items, string prefix, string suffix)
     {
-        CBoolean hasItems = items.Count > 0;
+        bool hasItems = items.Count > 0;
         if (hasItems)
         {
-            for (CInt32 itemIndex = 0; itemIndex < items.Count; itemIndex++)
+            for (int itemIndex = 0; itemIndex < items.Count; itemIndex++)
             {
                 string message = prefix + StringTable.zd(1595459760) + items[itemIndex] + StringTable.zd(1595459677) + suffix;
                 AppendErrorMessage(errorNode, message);
@@ -388,12 +386,12 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
     /// </summary>
     private void CollectRegionNodeNames(string value, XmlNode definitionNode, List<string> uniqueNames, List<string> requiredNames, List<string> contextNames)
     {
-        CBoolean isMissing = definitionNode == null;
+        bool isMissing = definitionNode == null;
         if (isMissing)
         {
             return;
         }
-        for (CInt32 childIndex = 0; childIndex < definitionNode.ChildNodes.Count; childIndex++)
+        for (int childIndex = 0; childIndex < definitionNode.ChildNodes.Count; childIndex++)
         {
             XmlNode child = definitionNode.ChildNodes[childIndex];
             string name = XMLQuery.GetAttribute(child, StringTable.zd(1595417269));
@@ -406,17 +404,17 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
 
             // The components carry the prefix from SplitAndPrefixComponents, so value must already
             // carry the same prefix to match.
-            CBoolean isUnique = uniqueValues.Contains(value);
+            bool isUnique = uniqueValues.Contains(value);
             if (isUnique)
             {
                 uniqueNames.Add(name);
             }
-            CBoolean isRequired = requiredValues.Contains(value);
+            bool isRequired = requiredValues.Contains(value);
             if (isRequired)
             {
                 requiredNames.Add(name);
             }
-            CBoolean isContext = contextValues.Contains(value);
+            bool isContext = contextValues.Contains(value);
             if (isContext)
             {
                 contextNames.Add(name);
@@ -425,20 +423,20 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
 
         XmlDocument document = _ValidationFrame.Submission.docRegion;
         XmlNodeList regionNodes = document.SelectNodes(StringTable.zd(1595444670));
-        for (CInt32 nodeIndex = 0; nodeIndex < regionNodes.Count; nodeIndex++)
+        for (int nodeIndex = 0; nodeIndex < regionNodes.Count; nodeIndex++)
         {
             XmlNode regionNode = regionNodes[nodeIndex];
             string regionName = regionNode.Name;
-            CBoolean isLeaf = TextOption.TextEquals(regionName, StringTable.zd(1595418675));
+            bool isLeaf = TextOption.TextEquals(regionName, StringTable.zd(1595418675));
             if (isLeaf)
             {
                 continue;
             }
-            CBoolean isListed = uniqueNames.Contains(regionName) || requiredNames.Contains(regionName) || contextNames.Contains(regionName);
+            bool isListed = uniqueNames.Contains(regionName) || requiredNames.Contains(regionName) || contextNames.Contains(regionName);
             if (isListed)
             {
                 XmlNode leafChild = XMLQuery.GetSingleChild(regionNode, StringTable.zd(1595418675));
-                CBoolean nodeFound = leafChild != null;
+                bool nodeFound = leafChild != null;
                 if (nodeFound)
                 {
                     // A name is removed from all three lists at once, whichever list it came from.
@@ -455,7 +453,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
     /// </summary>
     private void RemoveListItem(List<string> items, string item)
     {
-        CBoolean contains = items.Contains(item);
+        bool contains = items.Contains(item);
         if (contains)
         {
             items.Remove(item);
@@ -469,14 +467,14 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
     private List<string> SplitAndPrefixComponents(string text)
     {
         List<string> components = new List<string>();
-        CBoolean hasText = !TextOption.IsEmpty(text);
+        bool hasText = !TextOption.IsEmpty(text);
         if (hasText)
         {
             components = TextOption.ParseStringComponentsFromDelimeter(text, StringTable.zd(1595420148), true);
-            CBoolean hasComponents = components.Count > 0;
+            bool hasComponents = components.Count > 0;
             if (hasComponents)
             {
-                for (CInt32 index = 0; index < components.Count; index++)
+                for (int index = 0; index < components.Count; index++)
                 {
                     components[index] = StringTable.zd(1595459639) + components[index];
                 }
@@ -489,24 +487,24 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
     /// Passes when the definition is missing, when it has no allowed list, or when value is in that
     /// list. Like the lists built above, the allowed values are compared with the prefix added.
     /// </summary>
-    private CInt32 CheckAttributeListContains(XmlNode errorNode, XmlNode definitionNode, string value, string context)
+    private int CheckAttributeListContains(XmlNode errorNode, XmlNode definitionNode, string value, string context)
     {
-        CBoolean hasDefinition = definitionNode != null;
+        bool hasDefinition = definitionNode != null;
         if (hasDefinition)
         {
             string allowedText = XMLQuery.GetAttribute(definitionNode, StringTable.zd(1595429615));
-            CBoolean hasAllowed = !TextOption.IsEmpty(allowedText);
+            bool hasAllowed = !TextOption.IsEmpty(allowedText);
             if (hasAllowed)
             {
                 List<string> allowedValues = TextOption.ParseStringComponentsFromDelimeter(allowedText, StringTable.zd(1595420148), true);
-                CBoolean hasValues = allowedValues.Count > 0;
+                bool hasValues = allowedValues.Count > 0;
                 if (hasValues)
                 {
-                    for (CInt32 index = 0; index < allowedValues.Count; index++)
+                    for (int index = 0; index < allowedValues.Count; index++)
                     {
                         allowedValues[index] = StringTable.zd(1595459639) + allowedValues[index];
                     }
-                    CBoolean notAllowed = !allowedValues.Contains(value);
+                    bool notAllowed = !allowedValues.Contains(value);
                     if (notAllowed)
                     {
                         string message = StringTable.zd(1595459623) + value + StringTable.zd(1595460033) + context;
@@ -515,7 +513,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
                 }
             }
         }
-        CInt32 count = errorNode.ChildNodes.Count;
+        int count = errorNode.ChildNodes.Count;
         return count;
     }
 
@@ -523,22 +521,22 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
     /// Applies only when value equals the marker text, with case counted. It reports an error when
     /// the earlier sequence named first in sequences had the same value.
     /// </summary>
-    private CInt32 CheckRegionSequenceValues(XmlNode errorNode, string value, List<string> sequences)
+    private int CheckRegionSequenceValues(XmlNode errorNode, string value, List<string> sequences)
     {
         XmlDocument document = _ValidationFrame.Submission.docRegion;
-        CBoolean applies = TextOption.TextEqualsWithCase(value, StringTable.zd(1595460073)) && sequences.Count > 0;
+        bool applies = TextOption.TextEqualsWithCase(value, StringTable.zd(1595460073)) && sequences.Count > 0;
         if (applies)
         {
-            CInt32 sequenceNumber = 0;
+            int sequenceNumber = 0;
             // When parsing fails the number stays 0, which counts as earlier than any positive
             // current sequence. int.Parse on the current sequence number throws if that number is
             // not numeric.
             int.TryParse(sequences[0], out sequenceNumber);
-            CBoolean isEarlier = sequenceNumber < CInt32.Parse(_Rule.sequenceInfo.sequenceNum);
+            bool isEarlier = sequenceNumber < int.Parse(_Rule.sequenceInfo.sequenceNum);
             if (isEarlier)
             {
                 string previousValue = _Rule.GetSubmissionObserver().ReadRegionAttribute(sequences[0]);
-                CBoolean sameValue = TextOption.TextEqualsWithCase(previousValue, StringTable.zd(1595460073));
+                bool sameValue = TextOption.TextEqualsWithCase(previousValue, StringTable.zd(1595460073));
                 if (sameValue)
                 {
                     string message = StringTable.zd(1595459999) + sequences[0];
@@ -547,7 +545,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
             }
         }
 
-        CInt32 count = errorNode.ChildNodes.Count;
+        int count = errorNode.ChildNodes.Count;
         return count;
     }
 
@@ -556,19 +554,19 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
     /// The check runs only when that sequence is earlier than the current one, and a parse failure
     /// counts as 0 in the same way as above.
     /// </summary>
-    private CInt32 CheckRegionSequenceValueMatch(XmlNode errorNode, string value, List<string> sequences)
+    private int CheckRegionSequenceValueMatch(XmlNode errorNode, string value, List<string> sequences)
     {
         XmlDocument document = _ValidationFrame.Submission.docRegion;
-        CBoolean hasSequences = sequences.Count > 0;
+        bool hasSequences = sequences.Count > 0;
         if (hasSequences)
         {
-            CInt32 sequenceNumber = 0;
+            int sequenceNumber = 0;
             int.TryParse(sequences[0], out sequenceNumber);
-            CBoolean isEarlier = sequenceNumber < CInt32.Parse(_Rule.sequenceInfo.sequenceNum);
+            bool isEarlier = sequenceNumber < int.Parse(_Rule.sequenceInfo.sequenceNum);
             if (isEarlier)
             {
                 string previousValue = _Rule.GetSubmissionObserver().ReadRegionAttribute(sequences[0]);
-                CBoolean differs = !TextOption.TextEqualsWithCase(previousValue, value);
+                bool differs = !TextOption.TextEqualsWithCase(previousValue, value);
                 if (differs)
                 {
                     string message = StringTable.zd(1595459850) + value + StringTable.zd(1595459876) + previousValue + StringTable.zd(1595460341) + sequences[0];
@@ -577,7 +575,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
             }
         }
 
-        CInt32 count = errorNode.ChildNodes.Count;
+        int count = errorNode.ChildNodes.Count;
         return count;
     }
 
@@ -586,12 +584,12 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
     /// where the parent is absent. It also reports every active leaf in the document that is not
     /// one of those children.
     /// </summary>
-    private CInt32 CheckChildLeafReferences(XmlNode errorNode)
+    private int CheckChildLeafReferences(XmlNode errorNode)
     {
         XmlDocument document = _ValidationFrame.Submission.docRegion;
         XmlNode parent = XMLQuery.XSelectSingleNode(document, StringTable.zd(1595460251));
         List<XmlNode> children = null;
-        CBoolean hasParent = parent != null;
+        bool hasParent = parent != null;
         if (hasParent)
         {
             children = XMLQuery.GetMultipleChildren(parent, StringTable.zd(1595418675));
@@ -599,24 +597,24 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
         // The keys are XmlNode references, so membership means the same node object, not equal
         // content. The nodes are distinct, so Add never sees a duplicate.
         Dictionary<XmlNode, string> childSet = new Dictionary<XmlNode, string>();
-        CBoolean foundActive = false;
-        CBoolean hasChildren = children != null && children.Count > 0;
+        bool foundActive = false;
+        bool hasChildren = children != null && children.Count > 0;
         if (hasChildren)
         {
-            for (CInt32 childIndex = 0; childIndex < children.Count; childIndex++)
+            for (int childIndex = 0; childIndex < children.Count; childIndex++)
             {
                 XmlNode child = children[childIndex];
                 childSet.Add(child, string.Empty);
                 string state = XMLQuery.GetAttribute(child, StringTable.zd(1595419064));
                 string link = XMLQuery.GetEctdLeafHref(child);
-                CBoolean isActive = !TextOption.TextEquals(state, StringTable.zd(1595418969));
+                bool isActive = !TextOption.TextEquals(state, StringTable.zd(1595418969));
                 if (isActive)
                 {
                     foundActive = true;
                 }
             }
         }
-        CBoolean noneActive = !foundActive;
+        bool noneActive = !foundActive;
         if (noneActive)
         {
             string message = StringTable.zd(1595460236);
@@ -624,26 +622,26 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
         }
 
         XmlNodeList leaves = XMLQuery.XSelectNodes(document, StringTable.zd(1595423886));
-        for (CInt32 leafIndex = 0; leafIndex < leaves.Count; leafIndex++)
+        for (int leafIndex = 0; leafIndex < leaves.Count; leafIndex++)
         {
             XmlNode leaf = leaves[leafIndex];
             string state = XMLQuery.GetAttribute(leaf, StringTable.zd(1595419064));
             string link = XMLQuery.GetAttribute(leaf, StringTable.zd(1595419048));
-            CBoolean isInactive = TextOption.TextEquals(state, StringTable.zd(1595418969));
+            bool isInactive = TextOption.TextEquals(state, StringTable.zd(1595418969));
             if (isInactive)
             {
                 continue;
             }
             // Inactive leaves were skipped above, so only active leaves outside the parent are
             // reported.
-            CBoolean notChild = !childSet.ContainsKey(leaf);
+            bool notChild = !childSet.ContainsKey(leaf);
             if (notChild)
             {
                 string message = StringTable.zd(1595460162) + link;
                 AppendErrorMessage(errorNode, message);
             }
         }
-        CInt32 count = errorNode.ChildNodes.Count;
+        int count = errorNode.ChildNodes.Count;
         return count;
     }
 
@@ -651,25 +649,25 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
     /// Reports each child leaf of the regional parent whose attribute differs from the expected
     /// value, with its title and link.
     /// </summary>
-    private CInt32 ReportLeafAttributes(XmlNode errorNode)
+    private int ReportLeafAttributes(XmlNode errorNode)
     {
         XmlDocument document = _ValidationFrame.Submission.docRegion;
         XmlNode parent = XMLQuery.XSelectSingleNode(document, StringTable.zd(1595460251));
         List<XmlNode> children = null;
-        CBoolean hasParent = parent != null;
+        bool hasParent = parent != null;
         if (hasParent)
         {
             children = XMLQuery.GetMultipleChildren(parent, StringTable.zd(1595418675));
         }
 
-        CBoolean hasChildren = children != null && children.Count > 0;
+        bool hasChildren = children != null && children.Count > 0;
         if (hasChildren)
         {
-            for (CInt32 childIndex = 0; childIndex < children.Count; childIndex++)
+            for (int childIndex = 0; childIndex < children.Count; childIndex++)
             {
                 XmlNode child = children[childIndex];
                 string value = XMLQuery.GetAttribute(child, StringTable.zd(1595419064));
-                CBoolean unexpected = !TextOption.TextEquals(value, StringTable.zd(1595416781));
+                bool unexpected = !TextOption.TextEquals(value, StringTable.zd(1595416781));
                 if (unexpected)
                 {
                     string message = StringTable.zd(1595460151) + value;
@@ -679,7 +677,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
                 }
             }
         }
-        CInt32 count = errorNode.ChildNodes.Count;
+        int count = errorNode.ChildNodes.Count;
         return count;
     }
 
@@ -687,10 +685,10 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
     /// The checksum file must exist and hold exactly 32 characters, the length of a hex MD5 digest.
     /// Only then is it compared with the MD5 computed from the backbone file.
     /// </summary>
-    private CInt32 CheckChecksumFile(XmlNode errorNode)
+    private int CheckChecksumFile(XmlNode errorNode)
     {
         string checksumPath = PathOptions.Combine(_ValidationFrame.sequenceFolderPath, StringTable.zd(1595418686));
-        CBoolean missing = !FileSystemOptions.VerifyFileExists(checksumPath);
+        bool missing = !FileSystemOptions.VerifyFileExists(checksumPath);
         if (missing)
         {
             string message = StringTable.zd(1595460668);
@@ -701,7 +699,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
             string storedChecksum = FileSystemOptions.GetFileContents(checksumPath);
             // Any extra character in the file, such as a line break, makes the length differ from
             // 32, and the digest is then not compared at all.
-            CBoolean wrongLength = !(storedChecksum.Length == 32);
+            bool wrongLength = !(storedChecksum.Length == 32);
             if (wrongLength)
             {
                 string message = StringTable.zd(1595460559) + storedChecksum.Length.ToString() + StringTable.zd(1595460581);
@@ -711,7 +709,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
             {
                 ChecksumOptions checksumOptions = new ChecksumOptions();
                 string actualChecksum = checksumOptions.GetMD5OfFile(_ValidationFrame.Submission.BackboneFilePath);
-                CBoolean differs = !TextOption.TextEquals(actualChecksum, storedChecksum);
+                bool differs = !TextOption.TextEquals(actualChecksum, storedChecksum);
                 if (differs)
                 {
                     string message = StringTable.zd(1595461060) + storedChecksum + StringTable.zd(1595461016) + actualChecksum + StringTable.zd(1595443591);
@@ -719,7 +717,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
                 }
             }
         }
-        CInt32 count = errorNode.ChildNodes.Count;
+        int count = errorNode.ChildNodes.Count;
         return count;
     }
 
@@ -727,9 +725,9 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
     /// Writes one error for every section that has no leaf, naming the section, its parent and its
     /// module.
     /// </summary>
-    private CInt32 ReportSectionsWithNoLeaf(XmlNode errorNode)
+    private int ReportSectionsWithNoLeaf(XmlNode errorNode)
     {
-        for (CInt32 i = 0; i < _ValidationFrame.SectionWithNoLeaf.Count; i++)
+        for (int i = 0; i < _ValidationFrame.SectionWithNoLeaf.Count; i++)
         {
             XmlNode section = _ValidationFrame.SectionWithNoLeaf[i].Secion;
             string module = _ValidationFrame.SectionWithNoLeaf[i].Module;
@@ -737,7 +735,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
             string message = StringTable.zd(1595460485) + section.Name + StringTable.zd(1595460538) + section.ParentNode.Name + StringTable.zd(1595460433) + module;
             AppendErrorMessage(errorNode, message);
         }
-        CInt32 count = errorNode.ChildNodes.Count;
+        int count = errorNode.ChildNodes.Count;
         return count;
     }
 
@@ -746,28 +744,28 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
     /// must agree according to SectionsAttributesMatch, so an empty section can produce both kinds
     /// of message.
     /// </summary>
-    private CInt32 CheckSpecialSectionsPresence(XmlNode errorNode)
+    private int CheckSpecialSectionsPresence(XmlNode errorNode)
     {
         string attributeName = StringTable.zd(1595427213);
         List<ValSectionMetadata> firstSections = _ValidationFrame.GetICHSpecialSections(StringTable.zd(1595426711));
         List<ValSectionMetadata> secondSections = _ValidationFrame.GetICHSpecialSections(StringTable.zd(1595425023));
 
-        for (CInt32 index = 0; index < firstSections.Count; index++)
+        for (int index = 0; index < firstSections.Count; index++)
         {
             XmlNode section = firstSections[index].Secion;
             string value = XMLQuery.GetOriginalAttribute(section, attributeName);
-            CBoolean isEmpty = TextOption.IsEmpty(value);
+            bool isEmpty = TextOption.IsEmpty(value);
             if (isEmpty)
             {
                 string message = StringTable.zd(1595460422) + attributeName + StringTable.zd(1595460469) + section.Name;
                 AppendErrorMessage(errorNode, message);
             }
         }
-        for (CInt32 index = 0; index < secondSections.Count; index++)
+        for (int index = 0; index < secondSections.Count; index++)
         {
             XmlNode section = secondSections[index].Secion;
             string value = XMLQuery.GetOriginalAttribute(section, attributeName);
-            CBoolean isEmpty = TextOption.IsEmpty(value);
+            bool isEmpty = TextOption.IsEmpty(value);
             if (isEmpty)
             {
                 string message = StringTable.zd(1595460422) + attributeName + StringTable.zd(1595460469) + section.Name;
@@ -775,13 +773,13 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
             }
         }
 
-        CBoolean matches = SectionsAttributesMatch(firstSections, secondSections, attributeName);
+        bool matches = SectionsAttributesMatch(firstSections, secondSections, attributeName);
         if (!matches)
         {
             string message = StringTable.zd(1595460422) + attributeName + StringTable.zd(1595460378);
             AppendErrorMessage(errorNode, message);
         }
-        CInt32 count = errorNode.ChildNodes.Count;
+        int count = errorNode.ChildNodes.Count;
         return count;
     }
 
@@ -789,28 +787,28 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
     /// Same rule as CheckSpecialSectionsPresence, applied to a different attribute and pair of
     /// groups, with its own mismatch message.
     /// </summary>
-    private CInt32 CheckAlternateSpecialSections(XmlNode errorNode)
+    private int CheckAlternateSpecialSections(XmlNode errorNode)
     {
         string attributeName = StringTable.zd(1595432627);
         List<ValSectionMetadata> firstSections = _ValidationFrame.GetICHSpecialSections(StringTable.zd(1595426777));
         List<ValSectionMetadata> secondSections = _ValidationFrame.GetICHSpecialSections(StringTable.zd(1595426593));
 
-        for (CInt32 index = 0; index < firstSections.Count; index++)
+        for (int index = 0; index < firstSections.Count; index++)
         {
             XmlNode section = firstSections[index].Secion;
             string value = XMLQuery.GetOriginalAttribute(section, attributeName);
-            CBoolean isEmpty = TextOption.IsEmpty(value);
+            bool isEmpty = TextOption.IsEmpty(value);
             if (isEmpty)
             {
                 string message = StringTable.zd(1595460422) + attributeName + StringTable.zd(1595460469) + section.Name;
                 AppendErrorMessage(errorNode, message);
             }
         }
-        for (CInt32 index = 0; index < secondSections.Count; index++)
+        for (int index = 0; index < secondSections.Count; index++)
         {
             XmlNode section = secondSections[index].Secion;
             string value = XMLQuery.GetOriginalAttribute(section, attributeName);
-            CBoolean isEmpty = TextOption.IsEmpty(value);
+            bool isEmpty = TextOption.IsEmpty(value);
             if (isEmpty)
             {
                 string message = StringTable.zd(1595460422) + attributeName + StringTable.zd(1595460469) + section.Name;
@@ -818,41 +816,41 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
             }
         }
 
-        CBoolean matches = SectionsAttributesMatch(firstSections, secondSections, attributeName);
+        bool matches = SectionsAttributesMatch(firstSections, secondSections, attributeName);
         if (!matches)
         {
             string message = StringTable.zd(1595460422) + attributeName + StringTable.zd(1595458753);
             AppendErrorMessage(errorNode, message);
         }
-        CInt32 count = errorNode.ChildNodes.Count;
+        int count = errorNode.ChildNodes.Count;
         return count;
     }
 
     /// <summary>
     /// Same rule again, for a third attribute and pair of groups.
     /// </summary>
-    private CInt32 CheckSecondarySpecialSections(XmlNode errorNode)
+    private int CheckSecondarySpecialSections(XmlNode errorNode)
     {
         string attributeName = StringTable.zd(1595432462);
         List<ValSectionMetadata> firstSections = _ValidationFrame.GetICHSpecialSections(StringTable.zd(1595432611));
         List<ValSectionMetadata> secondSections = _ValidationFrame.GetICHSpecialSections(StringTable.zd(1595432521));
 
-        for (CInt32 index = 0; index < firstSections.Count; index++)
+        for (int index = 0; index < firstSections.Count; index++)
         {
             XmlNode section = firstSections[index].Secion;
             string value = XMLQuery.GetOriginalAttribute(section, attributeName);
-            CBoolean isEmpty = TextOption.IsEmpty(value);
+            bool isEmpty = TextOption.IsEmpty(value);
             if (isEmpty)
             {
                 string message = StringTable.zd(1595460422) + attributeName + StringTable.zd(1595460469) + section.Name;
                 AppendErrorMessage(errorNode, message);
             }
         }
-        for (CInt32 index = 0; index < secondSections.Count; index++)
+        for (int index = 0; index < secondSections.Count; index++)
         {
             XmlNode section = secondSections[index].Secion;
             string value = XMLQuery.GetOriginalAttribute(section, attributeName);
-            CBoolean isEmpty = TextOption.IsEmpty(value);
+            bool isEmpty = TextOption.IsEmpty(value);
             if (isEmpty)
             {
                 string message = StringTable.zd(1595460422) + attributeName + StringTable.zd(1595460469) + section.Name;
@@ -860,35 +858,35 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
             }
         }
 
-        CBoolean matches = SectionsAttributesMatch(firstSections, secondSections, attributeName);
+        bool matches = SectionsAttributesMatch(firstSections, secondSections, attributeName);
         if (!matches)
         {
             string message = StringTable.zd(1595460422) + attributeName + StringTable.zd(1595458736);
             AppendErrorMessage(errorNode, message);
         }
-        CInt32 count = errorNode.ChildNodes.Count;
+        int count = errorNode.ChildNodes.Count;
         return count;
     }
 
     /// <summary>
     /// Only presence is checked here. There is no second group to compare against.
     /// </summary>
-    private CInt32 CheckSectionAttributesPresent(XmlNode errorNode)
+    private int CheckSectionAttributesPresent(XmlNode errorNode)
     {
         string attributeName = StringTable.zd(1595432795);
         List<ValSectionMetadata> sections = _ValidationFrame.GetICHSpecialSections(StringTable.zd(1595432837));
-        for (CInt32 index = 0; index < sections.Count; index++)
+        for (int index = 0; index < sections.Count; index++)
         {
             XmlNode section = sections[index].Secion;
             string value = XMLQuery.GetOriginalAttribute(section, attributeName);
-            CBoolean isEmpty = TextOption.IsEmpty(value);
+            bool isEmpty = TextOption.IsEmpty(value);
             if (isEmpty)
             {
                 string message = StringTable.zd(1595460422) + attributeName + StringTable.zd(1595460469) + section.Name;
                 AppendErrorMessage(errorNode, message);
             }
         }
-        CInt32 count = errorNode.ChildNodes.Count;
+        int count = errorNode.ChildNodes.Count;
         return count;
     }
 
@@ -896,21 +894,21 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
     /// The sections are chosen by the attribute name given, and each one must have a non-empty
     /// value for it.
     /// </summary>
-    private CInt32 CheckSectionsWithAttribute(XmlNode errorNode, string attributeName)
+    private int CheckSectionsWithAttribute(XmlNode errorNode, string attributeName)
     {
         List<ValSectionMetadata> sections = _ValidationFrame.GetICHSpecialSectionsWithAttribute(attributeName);
-        for (CInt32 index = 0; index < sections.Count; index++)
+        for (int index = 0; index < sections.Count; index++)
         {
             XmlNode section = sections[index].Secion;
             string value = XMLQuery.GetOriginalAttribute(section, attributeName);
-            CBoolean isEmpty = TextOption.IsEmpty(value);
+            bool isEmpty = TextOption.IsEmpty(value);
             if (isEmpty)
             {
                 string message = StringTable.zd(1595460422) + attributeName + StringTable.zd(1595460469) + section.Name;
                 AppendErrorMessage(errorNode, message);
             }
         }
-        CInt32 count = errorNode.ChildNodes.Count;
+        int count = errorNode.ChildNodes.Count;
         return count;
     }
 }
