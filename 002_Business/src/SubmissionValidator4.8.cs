@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Xml;
 using Prototype.Business.Val;
-using PIVlib = Prototype.Business.Model.Lib;
+using Prototype.Business.Model.Lib;
 
 internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
 {
@@ -10,7 +10,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
     {
         string xmlLang = _ValidationFrame.Submission.regLeafOperation;
         // Only the "replace" leaf operation passes, and the comparison is case-sensitive.
-        bool condition = !PIVlib.TextOption.TextEqualsWithCase(xmlLang, "replace");
+        bool condition = !TextOption.TextEqualsWithCase(xmlLang, "replace");
         string message;
         if (condition)
         {
@@ -41,14 +41,14 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
     }
     private int CheckSequenceFileEntries(XmlNode criticalErrors)
     {
-        string relativePath = PIVlib.PathOptions.Combine(_Rule.sequenceInfo.sequenceFolder, @"m2\");
-        relativePath = PIVlib.PathOptions.PathTrim(relativePath);
-        string sequenceFolder = PIVlib.PathOptions.PathTrim(_Rule.sequenceInfo.sequenceFolder);
+        string relativePath = PathOptions.Combine(_Rule.sequenceInfo.sequenceFolder, @"m2\");
+        relativePath = PathOptions.PathTrim(relativePath);
+        string sequenceFolder = PathOptions.PathTrim(_Rule.sequenceInfo.sequenceFolder);
         XmlDocument doc = _ValidationSettingsFrame.GetChecksumListXML();
-        XmlNode regionList = PIVlib.XMLQuery.GetSingleChildWithAttribute(doc.DocumentElement, "module", "module", _ValidationFrame.Submission.RegionCode);
-        XmlNode regionList2 = PIVlib.XMLQuery.GetSingleChildWithAttribute(doc.DocumentElement, "module", "module", "ich");
-        XmlNode regionVersion = PIVlib.XMLQuery.GetSingleChildWithAttribute(regionList, "version", "module", _ValidationFrame.Submission.RegVersion);
-        XmlNode ichVersion = PIVlib.XMLQuery.GetSingleChildWithAttribute(regionList2, "version", "module", _ValidationFrame.Submission.ICHVersion);
+        XmlNode regionList = XMLQuery.GetSingleChildWithAttribute(doc.DocumentElement, "module", "module", _ValidationFrame.Submission.RegionCode);
+        XmlNode regionList2 = XMLQuery.GetSingleChildWithAttribute(doc.DocumentElement, "module", "module", "ich");
+        XmlNode regionVersion = XMLQuery.GetSingleChildWithAttribute(regionList, "version", "module", _ValidationFrame.Submission.RegVersion);
+        XmlNode ichVersion = XMLQuery.GetSingleChildWithAttribute(regionList2, "version", "module", _ValidationFrame.Submission.ICHVersion);
         List<XmlNode> files = new List<XmlNode>();
         bool doesContains = regionVersion != null;
         if (doesContains)
@@ -69,13 +69,13 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
         for (int i = 0; i < files.Count; i++)
         {
             XmlNode child = files[i];
-            string fileName = PIVlib.XMLQuery.GetAttribute(child, "module");
-            string folder = PIVlib.XMLQuery.GetAttribute(child, "folder");
-            string relativefullPath = PIVlib.PathOptions.Combine(sequenceFolder, folder, fileName);
-            string relativefullPath2 = PIVlib.PathOptions.Combine(folder, fileName);
+            string fileName = XMLQuery.GetAttribute(child, "module");
+            string folder = XMLQuery.GetAttribute(child, "folder");
+            string relativefullPath = PathOptions.Combine(sequenceFolder, folder, fileName);
+            string relativefullPath2 = PathOptions.Combine(folder, fileName);
             // isExists is true when the file is absent. A message is added only for listed files
             // that cannot be found under the sequence folder.
-            bool isExists = !PIVlib.FileSystemOptions.VerifyFileExists(relativefullPath);
+            bool isExists = !FileSystemOptions.VerifyFileExists(relativefullPath);
             string message;
             if (isExists)
             {
@@ -88,16 +88,16 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
     }
     private int CheckFileChecksums(XmlNode criticalErrors)
     {
-        string relativePath = PIVlib.PathOptions.Combine(_Rule.sequenceInfo.sequenceFolder, @"m2\");
-        relativePath = PIVlib.PathOptions.PathTrim(relativePath);
-        string sequenceFolder = PIVlib.PathOptions.PathTrim(_Rule.sequenceInfo.sequenceFolder);
+        string relativePath = PathOptions.Combine(_Rule.sequenceInfo.sequenceFolder, @"m2\");
+        relativePath = PathOptions.PathTrim(relativePath);
+        string sequenceFolder = PathOptions.PathTrim(_Rule.sequenceInfo.sequenceFolder);
         XmlDocument doc = _ValidationSettingsFrame.GetChecksumListXML();
-        XmlNode regionList = PIVlib.XMLQuery.GetSingleChildWithAttribute(doc.DocumentElement, "module", "module", _ValidationFrame.Submission.RegionCode);
-        XmlNode regionList2 = PIVlib.XMLQuery.GetSingleChildWithAttribute(doc.DocumentElement, "module", "module", "ich");
-        XmlNode regionVersion = PIVlib.XMLQuery.GetSingleChildWithAttribute(regionList, "version", "module", _ValidationFrame.Submission.RegVersion);
-        XmlNode ichVersion = PIVlib.XMLQuery.GetSingleChildWithAttribute(regionList2, "version", "module", _ValidationFrame.Submission.ICHVersion);
+        XmlNode regionList = XMLQuery.GetSingleChildWithAttribute(doc.DocumentElement, "module", "module", _ValidationFrame.Submission.RegionCode);
+        XmlNode regionList2 = XMLQuery.GetSingleChildWithAttribute(doc.DocumentElement, "module", "module", "ich");
+        XmlNode regionVersion = XMLQuery.GetSingleChildWithAttribute(regionList, "version", "module", _ValidationFrame.Submission.RegVersion);
+        XmlNode ichVersion = XMLQuery.GetSingleChildWithAttribute(regionList2, "version", "module", _ValidationFrame.Submission.ICHVersion);
         List<XmlNode> files = new List<XmlNode>();
-        PIVlib.ChecksumOptions md5Checksum = new PIVlib.ChecksumOptions();
+        ChecksumOptions md5Checksum = new ChecksumOptions();
         bool doesContains = regionVersion != null;
         if (doesContains)
         {
@@ -115,17 +115,17 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
         for (int i = 0; i < files.Count; i++)
         {
             XmlNode child = files[i];
-            string fileName = PIVlib.XMLQuery.GetAttribute(child, "module");
-            string folder = PIVlib.XMLQuery.GetAttribute(child, "folder");
-            string chkSum = PIVlib.XMLQuery.GetAttribute(child, "md5");
+            string fileName = XMLQuery.GetAttribute(child, "module");
+            string folder = XMLQuery.GetAttribute(child, "folder");
+            string chkSum = XMLQuery.GetAttribute(child, "md5");
             // Entries without an md5 attribute are skipped entirely. They are not checked for
             // existence here, and missing files are reported by CheckSequenceFileEntries.
-            bool hasValue = !PIVlib.TextOption.IsEmpty(chkSum);
+            bool hasValue = !TextOption.IsEmpty(chkSum);
             if (hasValue)
             {
-                string relativefullPath = PIVlib.PathOptions.Combine(sequenceFolder, folder, fileName);
-                string relativefullPath2 = PIVlib.PathOptions.Combine(folder, fileName);
-                bool isExists = PIVlib.FileSystemOptions.VerifyFileExists(relativefullPath);
+                string relativefullPath = PathOptions.Combine(sequenceFolder, folder, fileName);
+                string relativefullPath2 = PathOptions.Combine(folder, fileName);
+                bool isExists = FileSystemOptions.VerifyFileExists(relativefullPath);
                 // A missing file gets no checksum message here, so one absent file is not reported
                 // twice.
                 if (isExists)
@@ -134,7 +134,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
                     // TextEquals is used here, while the leaf operation check uses
                     // TextEqualsWithCase. This keeps hex checksums that differ only in letter case
                     // from being reported.
-                    bool condition = !PIVlib.TextOption.TextEquals(chkSum, localChkSum);
+                    bool condition = !TextOption.TextEquals(chkSum, localChkSum);
                     string message;
                     if (condition)
                     {
@@ -149,15 +149,15 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
     }
     private int CheckUnlistedFiles(XmlNode criticalErrors)
     {
-        string relativePath = PIVlib.PathOptions.Combine(_Rule.sequenceInfo.sequenceFolder, @"m2\");
-        relativePath = PIVlib.PathOptions.PathTrim(relativePath);
-        string sequenceFolder = PIVlib.PathOptions.PathTrim(_Rule.sequenceInfo.sequenceFolder);
+        string relativePath = PathOptions.Combine(_Rule.sequenceInfo.sequenceFolder, @"m2\");
+        relativePath = PathOptions.PathTrim(relativePath);
+        string sequenceFolder = PathOptions.PathTrim(_Rule.sequenceInfo.sequenceFolder);
         XmlDocument doc = _ValidationSettingsFrame.GetChecksumListXML();
-        XmlNode regionList = PIVlib.XMLQuery.GetSingleChildWithAttribute(doc.DocumentElement, "module", "module", _ValidationFrame.Submission.RegionCode);
-        XmlNode regionList2 = PIVlib.XMLQuery.GetSingleChildWithAttribute(doc.DocumentElement, "module", "module", "ich");
-        XmlNode regionList3 = PIVlib.XMLQuery.GetSingleChildWithAttribute(doc.DocumentElement, "module", "module", "envfiles");
-        XmlNode regionVersion = PIVlib.XMLQuery.GetSingleChildWithAttribute(regionList, "version", "module", _ValidationFrame.Submission.RegVersion);
-        XmlNode ichVersion = PIVlib.XMLQuery.GetSingleChildWithAttribute(regionList2, "version", "module", _ValidationFrame.Submission.ICHVersion);
+        XmlNode regionList = XMLQuery.GetSingleChildWithAttribute(doc.DocumentElement, "module", "module", _ValidationFrame.Submission.RegionCode);
+        XmlNode regionList2 = XMLQuery.GetSingleChildWithAttribute(doc.DocumentElement, "module", "module", "ich");
+        XmlNode regionList3 = XMLQuery.GetSingleChildWithAttribute(doc.DocumentElement, "module", "module", "envfiles");
+        XmlNode regionVersion = XMLQuery.GetSingleChildWithAttribute(regionList, "version", "module", _ValidationFrame.Submission.RegVersion);
+        XmlNode ichVersion = XMLQuery.GetSingleChildWithAttribute(regionList2, "version", "module", _ValidationFrame.Submission.ICHVersion);
         List<XmlNode> files = new List<XmlNode>();
         bool doesContains = regionVersion != null;
         if (doesContains)
@@ -176,18 +176,18 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
         string stfVersion = _ValidationFrame.STFVersionFromXML;
         bool conditionSTF = false;
         Dictionary<string, string> loaded = new Dictionary<string, string>();
-        bool doesSFTVerexists = !PIVlib.TextOption.IsEmpty(stfVersion);
+        bool doesSFTVerexists = !TextOption.IsEmpty(stfVersion);
         if (doesSFTVerexists)
         {
-            conditionSTF = PIVlib.TextOption.TextEquals(stfVersion, "31");
-            XmlNode stfVersionElem = PIVlib.XMLQuery.GetSingleChildWithAttribute(regionList3, "version", "module", stfVersion);
+            conditionSTF = TextOption.TextEquals(stfVersion, "31");
+            XmlNode stfVersionElem = XMLQuery.GetSingleChildWithAttribute(regionList3, "version", "module", stfVersion);
             Dictionary<string, string> all = new Dictionary<string, string>();
             // stfVersionElem comes straight from the lookup. A STF version with no matching
             // version element under envfiles adds no entries.
             for (int j = 0; stfVersionElem != null && j < stfVersionElem.ChildNodes.Count; j++)
             {
                 XmlNode child = stfVersionElem.ChildNodes[j];
-                string fileName2 = PIVlib.XMLQuery.GetAttribute(child, "module");
+                string fileName2 = XMLQuery.GetAttribute(child, "module");
                 // Names are lowercased and trimmed before the duplicate test, so entries that
                 // differ only in case or surrounding spaces are added to files only once.
                 fileName2 = fileName2.ToLower().Trim();
@@ -213,12 +213,12 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
         for (int i = 0; i < files.Count; i++)
         {
             XmlNode child = files[i];
-            string fileName = PIVlib.XMLQuery.GetAttribute(child, "module");
-            string folder = PIVlib.XMLQuery.GetAttribute(child, "folder");
-            string chkSum = PIVlib.XMLQuery.GetAttribute(child, "md5");
-            string relativefullPath = PIVlib.PathOptions.Combine(sequenceFolder, folder, fileName);
-            string relativefullPath2 = PIVlib.PathOptions.Combine(folder, fileName);
-            bool isExists = !PIVlib.FileSystemOptions.VerifyFileExists(relativefullPath);
+            string fileName = XMLQuery.GetAttribute(child, "module");
+            string folder = XMLQuery.GetAttribute(child, "folder");
+            string chkSum = XMLQuery.GetAttribute(child, "md5");
+            string relativefullPath = PathOptions.Combine(sequenceFolder, folder, fileName);
+            string relativefullPath2 = PathOptions.Combine(folder, fileName);
+            bool isExists = !FileSystemOptions.VerifyFileExists(relativefullPath);
             if (isExists)
             {
                 bool isMissing = true;
@@ -252,15 +252,15 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
     }
     private int CheckFolderFiles(XmlNode criticalErrors)
     {
-        string relativePath = PIVlib.PathOptions.Combine(_Rule.sequenceInfo.sequenceFolder, @"m2\");
-        relativePath = PIVlib.PathOptions.PathTrim(relativePath);
-        string sequenceFolder = PIVlib.PathOptions.PathTrim(_Rule.sequenceInfo.sequenceFolder);
+        string relativePath = PathOptions.Combine(_Rule.sequenceInfo.sequenceFolder, @"m2\");
+        relativePath = PathOptions.PathTrim(relativePath);
+        string sequenceFolder = PathOptions.PathTrim(_Rule.sequenceInfo.sequenceFolder);
         XmlDocument doc = _ValidationSettingsFrame.GetChecksumListXML();
-        XmlNode regionList = PIVlib.XMLQuery.GetSingleChildWithAttribute(doc.DocumentElement, "module", "module", _ValidationFrame.Submission.RegionCode);
-        XmlNode regionList2 = PIVlib.XMLQuery.GetSingleChildWithAttribute(doc.DocumentElement, "module", "module", "ich");
-        XmlNode regionList3 = PIVlib.XMLQuery.GetSingleChildWithAttribute(doc.DocumentElement, "module", "module", "envfiles");
-        XmlNode regionVersion = PIVlib.XMLQuery.GetSingleChildWithAttribute(regionList, "version", "module", _ValidationFrame.Submission.RegVersion);
-        XmlNode ichVersion = PIVlib.XMLQuery.GetSingleChildWithAttribute(regionList2, "version", "module", _ValidationFrame.Submission.ICHVersion);
+        XmlNode regionList = XMLQuery.GetSingleChildWithAttribute(doc.DocumentElement, "module", "module", _ValidationFrame.Submission.RegionCode);
+        XmlNode regionList2 = XMLQuery.GetSingleChildWithAttribute(doc.DocumentElement, "module", "module", "ich");
+        XmlNode regionList3 = XMLQuery.GetSingleChildWithAttribute(doc.DocumentElement, "module", "module", "envfiles");
+        XmlNode regionVersion = XMLQuery.GetSingleChildWithAttribute(regionList, "version", "module", _ValidationFrame.Submission.RegVersion);
+        XmlNode ichVersion = XMLQuery.GetSingleChildWithAttribute(regionList2, "version", "module", _ValidationFrame.Submission.ICHVersion);
         List<XmlNode> files = new List<XmlNode>();
         bool doesContains = regionVersion != null;
         if (doesContains)
@@ -278,10 +278,10 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
         }
         string stfVersion = _ValidationFrame.STFVersionFromXML;
         Dictionary<string, string> all = new Dictionary<string, string>();
-        bool doesSFTVerexists = !PIVlib.TextOption.IsEmpty(stfVersion);
+        bool doesSFTVerexists = !TextOption.IsEmpty(stfVersion);
         if (doesSFTVerexists)
         {
-            XmlNode stfVersionElem = PIVlib.XMLQuery.GetSingleChildWithAttribute(regionList3, "version", "module", stfVersion);
+            XmlNode stfVersionElem = XMLQuery.GetSingleChildWithAttribute(regionList3, "version", "module", stfVersion);
             for (int j = 0; stfVersionElem != null && j < stfVersionElem.ChildNodes.Count; j++)
             {
                 XmlNode child = stfVersionElem.ChildNodes[j];
@@ -291,13 +291,13 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
         for (int i = 0; i < files.Count; i++)
         {
             XmlNode child = files[i];
-            string fileName = PIVlib.XMLQuery.GetAttribute(child, "module");
-            string folder = PIVlib.XMLQuery.GetAttribute(child, "folder");
-            string cks = PIVlib.PathOptions.Combine(folder, fileName);
-            cks = PIVlib.PathOptions.PathTrim(cks);
+            string fileName = XMLQuery.GetAttribute(child, "module");
+            string folder = XMLQuery.GetAttribute(child, "folder");
+            string cks = PathOptions.Combine(folder, fileName);
+            cks = PathOptions.PathTrim(cks);
             // GetPathKey normalises the folder/name pair the same way as the disk paths below.
             // Each file path is stored at most once because of the ContainsKey test.
-            cks = PIVlib.PathOptions.GetPathKey(cks);
+            cks = PathOptions.GetPathKey(cks);
             bool isValid = !all.ContainsKey(cks);
             if (isValid)
             {
@@ -306,7 +306,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
         }
         // Only files under sequenceFolder\m2 are scanned. The envfiles entries are added to all so
         // that listed files outside region and ich still count as listed.
-        List<string> paths = PIVlib.FileSystemOptions.GetAllFilesFromFolderNoSort(relativePath, string.Empty);
+        List<string> paths = FileSystemOptions.GetAllFilesFromFolderNoSort(relativePath, string.Empty);
         for (int i = 0; i < paths.Count; i++)
         {
             string path = paths[i];
@@ -316,8 +316,8 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
             // one form.
             string path2 = path.Substring(sequenceFolder.Length);
             path2 = path2.TrimStart(new char[] { '\\' });
-            path2 = PIVlib.PathOptions.PathTrim(path2);
-            path2 = PIVlib.PathOptions.GetPathKey(path2);
+            path2 = PathOptions.PathTrim(path2);
+            path2 = PathOptions.GetPathKey(path2);
             bool condition = !all.ContainsKey(path2);
             string message;
             if (condition)
@@ -339,7 +339,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
         if (found)
         {
             et = all[key];
-            PIVlib.XMLQuery.SetAttribute(et, "leafFound", "Yes");
+            XMLQuery.SetAttribute(et, "leafFound", "Yes");
         }
         XmlNode result = et;
         return result;
@@ -350,7 +350,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
         for (int i = 0; i < validateNodes.Count; i++)
         {
             XmlNode node = validateNodes[i];
-            string title = PIVlib.XMLQuery.GetAttribute(node, "xmltitle");
+            string title = XMLQuery.GetAttribute(node, "xmltitle");
             title = title.ToUpper().Trim();
             // Dictionary.Add throws when two nodes share an xmltitle after uppercasing and
             // trimming, so titles must be unique in that form.
@@ -364,8 +364,8 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
         string condension = xmlElement + " Exceptions:  Module:" + em.Module;
         // em.Leaf must have a parent, because its ParentNode name is read directly.
         condension = condension + " Element:" + em.Leaf.ParentNode.Name;
-        condension = condension + " Items:" + PIVlib.XMLQuery.GetAttribute(em.Leaf, "cks");
-        condension = condension + " Title:" + PIVlib.XMLQuery.GetOriginalAttribute(em.Leaf, "title");
+        condension = condension + " Items:" + XMLQuery.GetAttribute(em.Leaf, "cks");
+        condension = condension + " Title:" + XMLQuery.GetOriginalAttribute(em.Leaf, "title");
         critical.SetAttribute("message", condension);
         eNode.AppendChild(critical);
     }
@@ -405,7 +405,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
     private string GetChildText(XmlNode current, string cmp)
     {
         string name = null;
-        XmlNode elemt = PIVlib.XMLQuery.GetSingleChild(current, cmp);
+        XmlNode elemt = XMLQuery.GetSingleChild(current, cmp);
         bool hasTitle = elemt != null;
         if (hasTitle)
         {
@@ -417,7 +417,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
     private List<string> GetChildTexts(XmlNode current, string cmp)
     {
         List<string> name = new List<string>();
-        List<XmlNode> elemts = PIVlib.XMLQuery.GetMultipleChildren(current, cmp);
+        List<XmlNode> elemts = XMLQuery.GetMultipleChildren(current, cmp);
         for (int i = 0; i < elemts.Count; i++)
         {
             XmlNode elemt = elemts[i];
@@ -429,11 +429,11 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
     private List<string> GetChildAttributes(XmlNode current, string cmp, string atrib)
     {
         List<string> name = new List<string>();
-        List<XmlNode> elemts = PIVlib.XMLQuery.GetMultipleChildren(current, cmp);
+        List<XmlNode> elemts = XMLQuery.GetMultipleChildren(current, cmp);
         for (int i = 0; i < elemts.Count; i++)
         {
             XmlNode elemt = elemts[i];
-            string atributeabsFileName = PIVlib.XMLQuery.GetAttribute(elemt, atrib);
+            string atributeabsFileName = XMLQuery.GetAttribute(elemt, atrib);
             name.Add(atributeabsFileName);
         }
         List<string> result = name;
@@ -442,7 +442,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
     private bool IsValidDateText(string s)
     {
         bool isDate = false;
-        bool condition = !PIVlib.TextOption.IsEmpty(s);
+        bool condition = !TextOption.IsEmpty(s);
         if (condition)
         {
             // Only exact yyyyMMdd text is accepted, such as "20240229". DateTime construction
@@ -500,7 +500,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
     {
         // Empty or undelimited input returns 0, or just the first part as a whole number.
         decimal dec = (decimal)0.0;
-        List<string> v = PIVlib.TextOption.ParseStringComponentsFromDelimeter(s, ".", false);
+        List<string> v = TextOption.ParseStringComponentsFromDelimeter(s, ".", false);
         string newdate = string.Empty;
         bool isOk = v.Count > 0;
         if (isOk)
@@ -536,7 +536,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
         List<string> result = new List<string>();
         // The lists differ per operation. An operation other than replace, new, delete or append
         // returns an empty list, and the comparison is case-insensitive.
-        bool condition = PIVlib.TextOption.TextEquals(seq, "replace");
+        bool condition = TextOption.TextEquals(seq, "replace");
         if (condition)
         {
             result.Add("sqt-a");
@@ -547,7 +547,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
         }
         else
         {
-            bool condition2 = PIVlib.TextOption.TextEquals(seq, "new");
+            bool condition2 = TextOption.TextEquals(seq, "new");
             if (condition2)
             {
                 result.Add("sqt-a");
@@ -556,7 +556,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
             }
             else
             {
-                bool condition3 = PIVlib.TextOption.TextEquals(seq, "delete");
+                bool condition3 = TextOption.TextEquals(seq, "delete");
                 if (condition3)
                 {
                     result.Add("sqt-a");
@@ -565,7 +565,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
                 }
                 else
                 {
-                    bool condition4 = PIVlib.TextOption.TextEquals(seq, "append");
+                    bool condition4 = TextOption.TextEquals(seq, "append");
                     if (condition4)
                     {
                         result.Add("sqtm");
@@ -600,13 +600,13 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
         string years = string.Empty;
         try
         {
-            bool condition = !PIVlib.TextOption.IsEmpty(sdate);
+            bool condition = !TextOption.IsEmpty(sdate);
             if (condition)
             {
                 sdate = sdate.Trim();
                 string d = sdate.Replace('-', '/');
                 d = d.Replace(',', '/');
-                List<string> v = PIVlib.TextOption.ParseStringComponentsFromDelimeter(d, "/", false);
+                List<string> v = TextOption.ParseStringComponentsFromDelimeter(d, "/", false);
                 bool isOk = v.Count == 3;
                 if (isOk)
                 {
@@ -630,7 +630,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
         bool outofRange = false;
         // lastappvalue is not read. The result is true exactly when both other strings are
         // non-empty.
-        bool canContinue = !PIVlib.TextOption.IsEmpty(sequenceyear) && !PIVlib.TextOption.IsEmpty(current);
+        bool canContinue = !TextOption.IsEmpty(sequenceyear) && !TextOption.IsEmpty(current);
         if (canContinue)
         {
             outofRange = true;

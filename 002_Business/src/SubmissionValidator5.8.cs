@@ -4,11 +4,6 @@ using System.IO;
 using System.Xml;
 using Prototype.Business.Model.Lib;
 using Prototype.Business.Val;
-using MM = Prototype.Business.Model.Lib.MessageManager;
-using CON = Prototype.Business.Model.Lib.ConstantValues;
-using PO = Prototype.Business.Model.Lib.PathOptions;
-using TO = Prototype.Business.Model.Lib.TextOption;
-using FO = Prototype.Business.Model.Lib.FileSystemOptions;
 
 internal sealed partial class SubmissionValidator5 : IXmlNodeHandler
 {
@@ -22,7 +17,7 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler
 	/// </summary>
 	private Int32 ValidateRegionFiles(XmlNode errorLog)
     {
-        String rootPath = PO.PathTrim(Frame().sequenceInfo.sequenceFolder);
+        String rootPath = PathOptions.PathTrim(Frame().sequenceInfo.sequenceFolder);
 
         /// 1) Build allowed files
 
@@ -64,11 +59,11 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler
 		Boolean isRestfulVersion = false;
 		Dictionary<String, String> restfulFileNames = new Dictionary<String, String>();
 
-		if (!TO.IsEmpty(stfVer))
+		if (!TextOption.IsEmpty(stfVer))
 		{
 			// For this one version, files whose names start with the core prefix form a group in
 			// which some may be absent; see the counting rule below.
-			isRestfulVersion = TO.TextEquals(stfVer, XMLGlobal.s_NODEATTRIB_RESTFUL_VERSION);
+			isRestfulVersion = TextOption.TextEquals(stfVer, XMLGlobal.s_NODEATTRIB_RESTFUL_VERSION);
 			XmlNode acceptableStfVersionNode = XMLQuery.GetSingleChildWithAttribute(appFoldersNode, XMLGlobal.s_NODE_FILE, XMLGlobal.s_NODEATTRIB_NAME, stfVer);
 			Dictionary<String, String> stfVersionFileNames = new Dictionary<String, String>();
 
@@ -105,10 +100,10 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler
 
 			String fileName = XMLQuery.GetAttribute(fileNode, XMLGlobal.s_NODEATTRIB_NAME);
 			String folderName = XMLQuery.GetAttribute(fileNode, XMLGlobal.s_NODEATTRIB_FOLDER);
-			String fullPath = PO.Combine(rootPath, folderName, fileName);
-			String appKey = PO.Combine(folderName, fileName);
+			String fullPath = PathOptions.Combine(rootPath, folderName, fileName);
+			String appKey = PathOptions.Combine(folderName, fileName);
 
-			Boolean fileExists = FO.VerifyFileExists(fullPath);
+			Boolean fileExists = FileSystemOptions.VerifyFileExists(fullPath);
 
 			if (!fileExists)
 			{
@@ -129,10 +124,10 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler
 
 				if (ignore)
 				{
-					String messageSz = CON.s_FILE + appKey + CON.s_MISSING_FILE_MSG2;
+					String messageSz = ConstantValues.s_FILE + appKey + ConstantValues.s_MISSING_FILE_MSG2;
 					// The location recorded is the folder of the expected file, not the file
 					// itself.
-					AppendMessageIfPresent(errorLog, messageSz, MessageSeverity.Critical, PO.GetFolderPath(fullPath));
+					AppendMessageIfPresent(errorLog, messageSz, MessageSeverity.Critical, PathOptions.GetFolderPath(fullPath));
 				}
 			}
 		}
@@ -150,9 +145,9 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler
 	/// </summary>
 	private Int32 CheckFilesNotListed(XmlNode errorLog)
 	{
-		String checkPath = PO.Combine(Frame().sequenceInfo.sequenceFolder, XMLGlobal.s_NODE_MODULE_CHECKSUM);
-		checkPath = PO.PathTrim(checkPath );
-		String rootPath = PO.PathTrim(Frame().sequenceInfo.sequenceFolder);
+		String checkPath = PathOptions.Combine(Frame().sequenceInfo.sequenceFolder, XMLGlobal.s_NODE_MODULE_CHECKSUM);
+		checkPath = PathOptions.PathTrim(checkPath );
+		String rootPath = PathOptions.PathTrim(Frame().sequenceInfo.sequenceFolder);
 
 		/// 1) Build allowed files
 		XmlDocument chkDoc = GetSettingsFrame().GetChecksumListXML();
@@ -181,7 +176,7 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler
 		}
 
 		String stfVer = (String)GetSubmissionFrame().STFVersionFromXML;
-		if (!TO.IsEmpty(stfVer))
+		if (!TextOption.IsEmpty(stfVer))
 		{
 			XmlNode acceptableStfVersionNode = XMLQuery.GetSingleChildWithAttribute(appFoldersNode, XMLGlobal.s_NODE_FILE, XMLGlobal.s_NODEATTRIB_NAME, stfVer);
 			{
@@ -204,11 +199,11 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler
 
 			String fileName = XMLQuery.GetAttribute(fileNode, XMLGlobal.s_NODEATTRIB_NAME);
 			String folderName = XMLQuery.GetAttribute(fileNode, XMLGlobal.s_NODEATTRIB_FOLDER);
-			String appKey = PO.Combine(folderName, fileName);
+			String appKey = PathOptions.Combine(folderName, fileName);
 			// Listed and actual paths go through the same trimming and key conversion, so the
 			// lookup below compares like with like.
-			appKey = PO.PathTrim(appKey);
-			appKey = PO.GetPathKey(appKey);
+			appKey = PathOptions.PathTrim(appKey);
+			appKey = PathOptions.GetPathKey(appKey);
 
 			if (!stfAppFilesDictionary.ContainsKey(appKey))
 			{
@@ -217,7 +212,7 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler
 		}
 
 		/// 2) Get actual files into list
-		List<String> actualAppFiles = FO.GetAllFilesFromFolderNoSort(checkPath, String.Empty);
+		List<String> actualAppFiles = FileSystemOptions.GetAllFilesFromFolderNoSort(checkPath, String.Empty);
 		for (int i = 0; i < actualAppFiles.Count; i++)
 		{
 			String pathInFile = actualAppFiles[i];
@@ -226,14 +221,14 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler
 			// separator is stripped so the key matches the "folder\name" form built from the list.
 			String appKey = pathInFile.Substring(rootPath.Length);
 			appKey = appKey.TrimStart('\\');
-			appKey = PO.PathTrim(appKey);
-			appKey = PO.GetPathKey(appKey);
+			appKey = PathOptions.PathTrim(appKey);
+			appKey = PathOptions.GetPathKey(appKey);
 
 			if (!stfAppFilesDictionary.ContainsKey(appKey))
 			{
-				String messageSz = StringTable.Get(1595464408) + appKey + CON.s_FILE_NOT_VALID_MSG;
+				String messageSz = StringTable.Get(1595464408) + appKey + ConstantValues.s_FILE_NOT_VALID_MSG;
 				// The location recorded is the folder that holds the unlisted file.
-				AppendMessageIfPresent(errorLog, messageSz, MessageSeverity.Critical, PO.GetFolderPath(pathInFile));
+				AppendMessageIfPresent(errorLog, messageSz, MessageSeverity.Critical, PathOptions.GetFolderPath(pathInFile));
 			}
 		}
 
@@ -248,9 +243,9 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler
 	/// </summary>
 	private Int32 CheckSubFolders(XmlNode errorLog)
     {
-        String rootPath = PO.Combine(Frame().sequenceInfo.sequenceFolder, XMLGlobal.s_NODE_MODULE_MODULE_1);
+        String rootPath = PathOptions.Combine(Frame().sequenceInfo.sequenceFolder, XMLGlobal.s_NODE_MODULE_MODULE_1);
 
-        Boolean pathExists = FO.VerifyFolderExists(rootPath);
+        Boolean pathExists = FileSystemOptions.VerifyFolderExists(rootPath);
 
         if (pathExists)
         {
@@ -263,7 +258,7 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler
                 {
                     String messageSz = XMLGlobal.s_IMPROPER_FOLDER + subDirs[i].Name;
 
-                    AppendMessageIfPresent(errorLog, messageSz, MessageSeverity.Critical, PO.GetFolderPath(rootPath));
+                    AppendMessageIfPresent(errorLog, messageSz, MessageSeverity.Critical, PathOptions.GetFolderPath(rootPath));
                 }
             }
         }
@@ -290,8 +285,8 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler
         for (Int32 i = 0; i < errors.Length; i++)
         {
             String messageSz = errors[i].Trim();
-            String lowestKey = PO.GetLowestPathEntry(Frame().sequenceInfo.applicationFolder);
-            messageSz = StringTable.Get(1595464781) + messageSz + CON.s_IS_INVALID + PO.GetFilePathStartingFromSubFolder(xmlFilePath, lowestKey) ;
+            String lowestKey = PathOptions.GetLowestPathEntry(Frame().sequenceInfo.applicationFolder);
+            messageSz = StringTable.Get(1595464781) + messageSz + ConstantValues.s_IS_INVALID + PathOptions.GetFilePathStartingFromSubFolder(xmlFilePath, lowestKey) ;
 
             Boolean result2 = errors[i].Trim() != String.Empty;
 
@@ -328,8 +323,8 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler
         for (Int32 i = 0; i < errors.Length; i++)
         {
             String messageSz = errors[i].Trim();
-            String lowestKey = PO.GetLowestPathEntry(Frame().sequenceInfo.applicationFolder);
-            messageSz = StringTable.Get(1595464781) + messageSz + CON.s_IS_INVALID + PO.GetFilePathStartingFromSubFolder(xmlFilePath, lowestKey);
+            String lowestKey = PathOptions.GetLowestPathEntry(Frame().sequenceInfo.applicationFolder);
+            messageSz = StringTable.Get(1595464781) + messageSz + ConstantValues.s_IS_INVALID + PathOptions.GetFilePathStartingFromSubFolder(xmlFilePath, lowestKey);
 
             Boolean result2 = errors[i].Trim() != String.Empty;
 
@@ -368,7 +363,7 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler
 
         if (result2)
         {
-            String messageSz = MM.s_IMPROPER_REGIONAL_DOCUMENT;
+            String messageSz = MessageManager.s_IMPROPER_REGIONAL_DOCUMENT;
             AppendMessage(errorLog, messageSz, MessageSeverity.Error, null);
         }
 
@@ -405,11 +400,11 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler
 
                 String fileName = XMLQuery.GetAttribute(fileNode, StringTable.Get(1595419064));
 
-                Boolean result4 = !TO.TextEquals(fileName, CON.s_M1_REGIONAL_XML);
+                Boolean result4 = !TextOption.TextEquals(fileName, ConstantValues.s_M1_REGIONAL_XML);
 
                 if (result4)
                 {
-                    String messageSz = CON.s_IMPROPER_REGIONAL_FILE + fileName;
+                    String messageSz = ConstantValues.s_IMPROPER_REGIONAL_FILE + fileName;
 
                     AppendNodeError(errorLog, fileNode, messageSz);
                 }
@@ -427,8 +422,8 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler
     /// </summary>
     private Int32 CheckSequenceFolderExists(XmlNode errorLog)
     {
-        String rootPath = PO.Combine(Frame().sequenceInfo.sequenceFolder, XMLGlobal.s_NODE_MODULE_MODULE_1);
-        Boolean pathExists = FO.VerifyFolderExists(rootPath);
+        String rootPath = PathOptions.Combine(Frame().sequenceInfo.sequenceFolder, XMLGlobal.s_NODE_MODULE_MODULE_1);
+        Boolean pathExists = FileSystemOptions.VerifyFolderExists(rootPath);
 
         if (!pathExists)
         {
@@ -447,8 +442,8 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler
     /// </summary>
     private Int32 CheckSequenceFileExists(XmlNode errorLog)
     {
-		String path = PO.Combine(Frame().sequenceInfo.sequenceFolder, XMLGlobal.s_NODE_MODULE_PATH_B1_B2_DP);
-        Boolean pathExists = FO.VerifyFileExists(path);
+		String path = PathOptions.Combine(Frame().sequenceInfo.sequenceFolder, XMLGlobal.s_NODE_MODULE_PATH_B1_B2_DP);
+        Boolean pathExists = FileSystemOptions.VerifyFileExists(path);
 
         if (!pathExists)
         {
@@ -463,8 +458,8 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler
 
     private Int32 CheckCommonFolderExists(XmlNode errorLog)
     {
-		String path = PO.Combine(Frame().sequenceInfo.sequenceFolder, XMLGlobal.s_NODE_MODULE_1);
-        Boolean pathExists = FO.VerifyFolderExists(path);
+		String path = PathOptions.Combine(Frame().sequenceInfo.sequenceFolder, XMLGlobal.s_NODE_MODULE_1);
+        Boolean pathExists = FileSystemOptions.VerifyFolderExists(path);
 
         if (!pathExists)
         {
@@ -480,8 +475,8 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler
 
     private Int32 CheckWorkFolderExists(XmlNode errorLog)
     {
-		String path = PO.Combine(Frame().sequenceInfo.sequenceFolder, XMLGlobal.s_NODE_MODULE_CHECKSUM);
-        Boolean pathExists = FO.VerifyFolderExists(path);
+		String path = PathOptions.Combine(Frame().sequenceInfo.sequenceFolder, XMLGlobal.s_NODE_MODULE_CHECKSUM);
+        Boolean pathExists = FileSystemOptions.VerifyFolderExists(path);
 
         if (!pathExists)
         {
@@ -507,7 +502,7 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler
 
         if (result)
         {
-            String messageSz = MM.s_NO_LEAF_ELEMENTS;
+            String messageSz = MessageManager.s_NO_LEAF_ELEMENTS;
 
             AppendMessage(errorLog, messageSz, MessageSeverity.Error, null);
         }
@@ -703,7 +698,7 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler
     {
         Boolean formatMet = false;
 
-        Boolean result = !TO.IsEmpty(dateValue);
+        Boolean result = !TextOption.IsEmpty(dateValue);
 
         if (result)
         {
@@ -785,7 +780,7 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler
         Decimal valueOut = 0;
 
 
-        List<String> dateComps = TO.ParseStringComponentsFromDelimeter(dateValue, CON.STRING_PERIOD, false);
+        List<String> dateComps = TextOption.ParseStringComponentsFromDelimeter(dateValue, ConstantValues.STRING_PERIOD, false);
         String partVersion = String.Empty;
 
         Boolean result = dateComps.Count > 0;
@@ -797,7 +792,7 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler
                 partVersion += dateComps[i];
             }
 
-            dateValue = dateComps[0] + CON.STRING_PERIOD + partVersion;
+            dateValue = dateComps[0] + ConstantValues.STRING_PERIOD + partVersion;
 
             // Non-numeric components make Convert.ToDecimal throw; the exception is not caught
             // here.
@@ -834,7 +829,7 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler
     {
         List<String> requiredVersionsA = new List<String>();
 
-        Boolean result = TO.TextEquals(appVersion, XMLGlobal.s_NODEATTRIB_EURA);
+        Boolean result = TextOption.TextEquals(appVersion, XMLGlobal.s_NODEATTRIB_EURA);
 
         if (result)
         {
@@ -844,19 +839,19 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler
             requiredVersionsA.Add(XMLGlobal.s_FILENAME_M1_0_LEAFPRDPND);
             requiredVersionsA.Add(XMLGlobal.s_FILENAME_M1_0_LEAF);
         }
-        else if (TO.TextEquals(appVersion, StringTable.Get(1595456108)))
+        else if (TextOption.TextEquals(appVersion, StringTable.Get(1595456108)))
         {
             requiredVersionsA.Add(XMLGlobal.s_FILENAME_M1_0_LIECCLNP);
             requiredVersionsA.Add(XMLGlobal.s_FILENAME_M1_0_LEAF);
             requiredVersionsA.Add(XMLGlobal.s_FILENAME_M1_0_LEAFPRDPND);
         }
-        else if (TO.TextEquals(appVersion, StringTable.Get(1595456012)))
+        else if (TextOption.TextEquals(appVersion, StringTable.Get(1595456012)))
         {
             requiredVersionsA.Add(XMLGlobal.s_FILENAME_M1_0_LIECCLNP);
             requiredVersionsA.Add(XMLGlobal.s_FILENAME_M1_0_LEAF);
             requiredVersionsA.Add(XMLGlobal.s_FILENAME_M1_0_LEAFPRDPND);
         }
-        else if (TO.TextEquals(appVersion, StringTable.Get(1595419278)))
+        else if (TextOption.TextEquals(appVersion, StringTable.Get(1595419278)))
         {
             requiredVersionsA.Add(XMLGlobal.s_FILENAME_M1_REGIONAL_XML);
             requiredVersionsA.Add(StringTable.Get(1595464317));
@@ -903,14 +898,14 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler
 
         try
         {
-            if (!TO.IsEmpty(dateValue))
+            if (!TextOption.IsEmpty(dateValue))
             {
                 dateValue = dateValue.Trim();
 
                 String slashed = dateValue.Replace('-', '/');
                 slashed = slashed.Replace(',', '/');
 
-                List<String> parts = TO.ParseStringComponentsFromDelimeter(slashed, StringTable.Get(1595420113), false);
+                List<String> parts = TextOption.ParseStringComponentsFromDelimeter(slashed, StringTable.Get(1595420113), false);
 
                 if (parts.Count == 3)
                 {
@@ -936,7 +931,7 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler
     {
         Boolean bothSet = false;
 
-        if (!TO.IsEmpty(first) && !TO.IsEmpty(second))
+        if (!TextOption.IsEmpty(first) && !TextOption.IsEmpty(second))
         {
             bothSet = true;
         }
