@@ -24,8 +24,7 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
 		dictionary.Add("SequenceFolder/Regional/Submit", string.Empty);
 		dictionary.Add("SequenceFolder/Regional/Submit/Firm1", string.Empty);
 		dictionary.Add("SequenceFolder/Regional/Submit/Firm1/PRIDOM_eList.txt", string.Empty);
-		Dictionary<string, string> dictionary2 = dictionary;
-		return dictionary2;
+		return dictionary;
 	}
 
 	/// <summary>
@@ -38,8 +37,7 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
 	{
 		Dictionary<string, string> dictionary = new Dictionary<string, string>();
 		string text = PathOptions.Combine(GetContext().sequenceInfo.sequenceFolder, "SentMessage");
-		bool flag = FileSystemOptions.VerifyFolderExists(text);
-		if (flag)
+		if (FileSystemOptions.VerifyFolderExists(text))
 		{
 			List<string> allFilesFromFolderNoSort = FileSystemOptions.GetAllFilesFromFolderNoSort(text, "*.ik_msg");
 			int i = 0;
@@ -59,8 +57,7 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
 						// GetAttribute's result is dereferenced here; the surrounding catch turns
 						// a failure into skipping the rest of that file.
 						text3 = text3.ToLower().Trim();
-						bool flag2 = !dictionary.ContainsKey(text3);
-						if (flag2)
+						if (!dictionary.ContainsKey(text3))
 						{
 							dictionary.Add(text3, attribute);
 						}
@@ -83,8 +80,7 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
 	{
 		XmlDocument docRegion = GetSubmissionFrame().Submission.docRegion;
 		XmlNodeList xmlNodeList = XMLQuery.XSelectNodes(docRegion, "/RegionalMessage/MessageDetail/ESD/ICHSubmissions/ICHSubmission");
-		bool flag = xmlNodeList == null || xmlNodeList.Count <= 0;
-		if (flag)
+		if (xmlNodeList == null || xmlNodeList.Count <= 0)
 		{
 			string text = "Region";
 			AppendElement(xs_ax, text);
@@ -105,19 +101,16 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
 		XmlNode xmlNode2 = docRegion.SelectSingleNode("/RegionalMessage/MessageDetail/ESD/RelatedTransactions");
 		XmlNodeList xmlNodeList = null;
 		XmlNodeList xmlNodeList2 = null;
-		bool flag = xmlNode != null;
-		if (flag)
+		if (xmlNode != null)
 		{
 			xmlNodeList2 = xmlNode.SelectNodes("RequestedApplication");
 		}
-		bool flag2 = xmlNode2 != null;
-		if (flag2)
+		if (xmlNode2 != null)
 		{
 			xmlNodeList = xmlNode2.SelectNodes("RequestedApplication");
 		}
-		bool flag3 = xmlNodeList == null || xmlNodeList.Count <= 0;
 		string text;
-		if (flag3)
+		if (xmlNodeList == null || xmlNodeList.Count <= 0)
 		{
 			text = "Region";
 			AppendElement(xs_ax, text);
@@ -128,17 +121,15 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
 			{
 				XmlNode xmlNode3 = xmlNodeList[i];
 				string attribute = XMLQuery.GetAttribute(xmlNode3, "RecordType");
-				bool flag4 = !TextOption.TextEquals(attribute, "Applicant");
-				if (flag4)
+				if (!TextOption.TextEquals(attribute, "Applicant"))
 				{
 					string text2 = "RecordType=" + attribute + " Parent=" + xmlNode3.ParentNode.Name;
 					AppendElement(xs_ax, text2);
 				}
 			}
 		}
-		bool flag5 = xmlNodeList2 == null || xmlNodeList2.Count <= 0;
 		string text3;
-		if (flag5)
+		if (xmlNodeList2 == null || xmlNodeList2.Count <= 0)
 		{
 			text3 = "Region";
 			AppendElement(xs_ax, text3);
@@ -149,8 +140,7 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
 			{
 				XmlNode xmlNode4 = xmlNodeList2[j];
 				string attribute2 = XMLQuery.GetAttribute(xmlNode4, "RecordType");
-				bool flag6 = !TextOption.TextEquals(attribute2, "Applicant");
-				if (flag6)
+				if (!TextOption.TextEquals(attribute2, "Applicant"))
 				{
 					string text4 = "RecordType=" + attribute2 + " Parent=" + xmlNode4.ParentNode.Name;
 					AppendElement(xs_ax, text4);
@@ -169,9 +159,8 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
 		XmlDocument docICH = GetSubmissionFrame().Submission.docICH;
 		XmlNode singleChild = XMLQuery.GetSingleChild(docICH, "ICHSubmission");
 		List<XmlNode> multipleChildren = XMLQuery.GetMultipleChildren(singleChild, "SubmissionUnit");
-		bool flag = multipleChildren != null && multipleChildren.Count > 1;
 		string text;
-		if (flag)
+		if (multipleChildren != null && multipleChildren.Count > 1)
 		{
 			text = "Region";
 			AppendElement(xs_ax, text);
@@ -188,19 +177,14 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
 	{
 		XmlDocument docICH = GetSubmissionFrame().Submission.docICH;
 		string originalAttribute = XMLQuery.GetOriginalAttribute(docICH.DocumentElement, "RegionalSequenceType");
-		bool flag = originalAttribute != null;
-		bool flag2 = flag;
-		if (flag2)
+		if (originalAttribute != null)
 		{
-			bool flag3 = originalAttribute == "INIT";
-			if (flag3)
+			if (originalAttribute == "INIT")
 			{
 				// A null result is coerced to empty, so a missing folder value is reported rather
 				// than throwing on StartsWith.
 				string text = ExtractSequenceFolder(docICH) ?? string.Empty;
-				bool flag4 = !text.StartsWith("SEQ_");
-				bool flag5 = flag4;
-				if (flag5)
+				if (!text.StartsWith("SEQ_"))
 				{
 					string text2 = "SequenceID=" + text + ">";
 					AppendElement(xs_ax, text2);
@@ -215,17 +199,12 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
 	{
 		XmlDocument docICH = GetSubmissionFrame().Submission.docICH;
 		string originalAttribute = XMLQuery.GetOriginalAttribute(docICH.DocumentElement, "RegionalSequenceType");
-		bool flag = originalAttribute != null;
-		bool flag2 = flag;
-		if (flag2)
+		if (originalAttribute != null)
 		{
-			bool flag3 = originalAttribute == "INIT";
-			if (flag3)
+			if (originalAttribute == "INIT")
 			{
 				string text = ExtractSequenceFolder(docICH) ?? string.Empty;
-				bool flag4 = !text.EndsWith("_0001");
-				bool flag5 = flag4;
-				if (flag5)
+				if (!text.EndsWith("_0001"))
 				{
 					string text2 = "SequenceID=" + text + ">";
 					AppendElement(xs_ax, text2);
@@ -244,13 +223,9 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
 	{
 		XmlDocument docICH = GetSubmissionFrame().Submission.docICH;
 		string originalAttribute = XMLQuery.GetOriginalAttribute(docICH.DocumentElement, "RegionalSequenceType");
-		bool flag = originalAttribute != null;
-		bool flag2 = flag;
-		if (flag2)
+		if (originalAttribute != null)
 		{
-			bool flag3 = originalAttribute != "INIT";
-			bool flag4 = flag3;
-			if (flag4)
+			if (originalAttribute != "INIT")
 			{
 				string text = "RegionalSequenceType=" + originalAttribute + " Check not in INIT case.";
 				AppendElement(xs_ax, text);
@@ -258,13 +233,9 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
 			else
 			{
 				string text2 = ExtractSequenceFolder(docICH);
-				bool flag5 = TextOption.IsEmpty(text2);
-				bool flag6 = !flag5;
-				if (flag6)
+				if (!TextOption.IsEmpty(text2))
 				{
-					bool flag7 = !text2.EndsWith("_0001");
-					bool flag8 = flag7;
-					if (flag8)
+					if (!text2.EndsWith("_0001"))
 					{
 						string text3 = "SequenceID=" + text2 + ">";
 						AppendElement(xs_ax, text3);
@@ -291,13 +262,10 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
 		string text2 = string.Empty;
 		string text3 = GetContext().sequenceInfo.sequenceFolder;
 		string text4 = PathOptions.Combine(text3, "Regional");
-		bool flag = !name_only;
-		bool flag2 = flag;
-		if (flag2)
+		if (!name_only)
 		{
 			XmlDocument docICH = GetSubmissionFrame().Submission.docICH;
-			bool flag3 = region_node;
-			if (flag3)
+			if (region_node)
 			{
 				text4 = PathOptions.Combine(text4, "Firm1");
 				text = (ExtractSequenceFolder(docICH) ?? string.Empty);
@@ -312,8 +280,7 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
 		{
 			text3 = GetContext().GetSubmissionFrame().Submission.RegionalBackboneFolder;
 			XmlDocument docRegion = GetSubmissionFrame().Submission.docRegion;
-			bool flag4 = region_node;
-			if (flag4)
+			if (region_node)
 			{
 				text = (ExtractRegionFolderName(docRegion) ?? string.Empty);
 				text4 = PathOptions.Combine(text4, "Firm1");
@@ -333,13 +300,9 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
 		string pathKey2 = PathOptions.GetPathKey(text4);
 		// This is a plain string prefix on lower-cased keys, so ".../Firm1x" also passes a
 		// ".../Firm1" base.
-		bool flag5 = !pathKey.ToLower().Trim().StartsWith(pathKey2.ToLower().Trim());
-		bool flag6 = flag5;
-		if (flag6)
+		if (!pathKey.ToLower().Trim().StartsWith(pathKey2.ToLower().Trim()))
 		{
-			bool flag7 = region_node;
-			bool flag8 = flag7;
-			if (flag8)
+			if (region_node)
 			{
 				string text5 = "SequenceID=" + text2 + ">";
 				AppendElement(xs_ax, text5);
@@ -358,9 +321,7 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
 	{
 		XmlDocument docICH = GetSubmissionFrame().Submission.docICH;
 		string text = ExtractIchFileName(docICH) ?? string.Empty;
-		bool flag = !text.StartsWith("PRIDOM_");
-		bool flag2 = flag;
-		if (flag2)
+		if (!text.StartsWith("PRIDOM_"))
 		{
 			string text2 = "SequenceID=" + text + ">";
 			AppendElement(xs_ax, text2);
@@ -373,9 +334,7 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
 	{
 		XmlDocument docICH = GetSubmissionFrame().Submission.docICH;
 		string text = ExtractIchFileName(docICH) ?? string.Empty;
-		bool flag = !text.EndsWith("_eList.txt");
-		bool flag2 = flag;
-		if (flag2)
+		if (!text.EndsWith("_eList.txt"))
 		{
 			string text2 = "SequenceID=" + text + ">";
 			AppendElement(xs_ax, text2);
@@ -388,12 +347,9 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
 	{
 		XmlDocument docICH = GetSubmissionFrame().Submission.docICH;
 		string originalAttribute = XMLQuery.GetOriginalAttribute(docICH.DocumentElement, "RegionalSequenceType");
-		bool flag = originalAttribute != null;
-		bool flag2 = flag;
-		if (flag2)
+		if (originalAttribute != null)
 		{
-			bool flag3 = originalAttribute == "INIT";
-			if (flag3)
+			if (originalAttribute == "INIT")
 			{
 				// A null file name reaches CheckFileChecksum as leaf_path unchanged, without the
 				// empty-string coercion used elsewhere.
@@ -409,9 +365,8 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
 	{
 		string text = "eList.txt";
 		string text2 = PathOptions.Combine(GetContext().GetSubmissionFrame().Submission.SequenceFolderPath, text);
-		bool flag = !FileSystemOptions.VerifyFileExists(text2);
 		string text3;
-		if (flag)
+		if (!FileSystemOptions.VerifyFileExists(text2))
 		{
 			text3 = "fileName=" + text + " not exist.";
 			AppendElement(xs_ax, text3);
@@ -428,14 +383,10 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
 	{
 		string text = "eList.txt";
 		string text2 = PathOptions.Combine(GetContext().GetSubmissionFrame().Submission.SequenceFolderPath, text);
-		bool flag = FileSystemOptions.VerifyFileExists(text2);
-		bool flag2 = flag;
-		if (flag2)
+		if (FileSystemOptions.VerifyFileExists(text2))
 		{
 			string actualFileNameFromFolder = FileSystemOptions.GetActualFileNameFromFolder(text2);
-			bool flag3 = actualFileNameFromFolder != "eList.txt";
-			bool flag4 = flag3;
-			if (flag4)
+			if (actualFileNameFromFolder != "eList.txt")
 			{
 				string text3 = "fileName=" + actualFileNameFromFolder + " not equal to eList.txt";
 				AppendElement(xs_ax, text3);
@@ -449,9 +400,7 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
 	{
 		string text = "eList.txt";
 		string text2 = PathOptions.Combine(GetContext().GetSubmissionFrame().Submission.SequenceFolderPath, text);
-		bool flag = FileSystemOptions.VerifyFileExists(text2);
-		bool flag2 = flag;
-		if (flag2)
+		if (FileSystemOptions.VerifyFileExists(text2))
 		{
 			// The version key here comes from RegVersion, not from the backbone's
 			// RegionalSequenceType value.
@@ -465,9 +414,8 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
 	{
 		string text = "PRIDOM_eList.txt";
 		string text2 = PathOptions.Combine(GetContext().GetSubmissionFrame().Submission.SequenceFolderPath, text);
-		bool flag = !FileSystemOptions.VerifyFileExists(text2);
 		string text3;
-		if (flag)
+		if (!FileSystemOptions.VerifyFileExists(text2))
 		{
 			text3 = "fileName=" + text + " not exist.";
 			AppendElement(xs_ax, text3);
@@ -480,14 +428,10 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
 	{
 		string text = "PRIDOM_eList.txt";
 		string text2 = PathOptions.Combine(GetContext().GetSubmissionFrame().Submission.SequenceFolderPath, text);
-		bool flag = FileSystemOptions.VerifyFileExists(text2);
-		bool flag2 = flag;
-		if (flag2)
+		if (FileSystemOptions.VerifyFileExists(text2))
 		{
 			string actualFileNameFromFolder = FileSystemOptions.GetActualFileNameFromFolder(text2);
-			bool flag3 = actualFileNameFromFolder != "PRIDOM_eList.txt";
-			bool flag4 = flag3;
-			if (flag4)
+			if (actualFileNameFromFolder != "PRIDOM_eList.txt")
 			{
 				string text3 = "fileName=" + actualFileNameFromFolder + " not in required format.";
 				AppendElement(xs_ax, text3);
@@ -501,8 +445,7 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
 	{
 		string text = "PRIDOM_eList.txt";
 		string text2 = PathOptions.Combine(GetContext().GetSubmissionFrame().Submission.SequenceFolderPath, text);
-		bool flag = FileSystemOptions.VerifyFileExists(text2);
-		if (flag)
+		if (FileSystemOptions.VerifyFileExists(text2))
 		{
 			CheckFileChecksum(xs_ax, false, "RegionalSequenceType", GetContext().GetSubmissionFrame().Submission.RegVersion, "PRIDOM_eList.txt", text);
 		}
@@ -518,11 +461,9 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
 	{
 		XmlDocument docRegion = GetSubmissionFrame().Submission.docRegion;
 		string originalAttribute = XMLQuery.GetOriginalAttribute(docRegion.DocumentElement, "RegionalSequenceType");
-		bool flag = originalAttribute == null;
 		string text;
-		bool flag2;
 		string text2;
-		if (flag)
+		if (originalAttribute == null)
 		{
 			text = "SubmissionType attribute missing";
 			AppendElement(xs_ax, text);
@@ -530,9 +471,7 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
 		else
 		{
 			text2 = ExtractRegionFolderName(docRegion);
-			flag2 = TextOption.IsEmpty(text2);
-			bool flag3 = flag2;
-			if (flag3)
+			if (TextOption.IsEmpty(text2))
 			{
 				string text3 = "Message FileName missing";
 				AppendElement(xs_ax, text3);
@@ -546,15 +485,11 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
 	{
 		XmlDocument docRegion = GetSubmissionFrame().Submission.docRegion;
 		string originalAttribute = XMLQuery.GetOriginalAttribute(docRegion.DocumentElement, "RegionalSequenceType");
-		bool flag = originalAttribute != null;
-		bool flag2 = flag;
-		if (flag2)
+		if (originalAttribute != null)
 		{
 			// Only RAI-RESPONSE and ASYNC-REPLY are accepted; every other type, including INIT, is
 			// reported.
-			bool flag3 = originalAttribute != "RAI-RESPONSE" && originalAttribute != "ASYNC-REPLY";
-			bool flag4 = flag3;
-			if (flag4)
+			if (originalAttribute != "RAI-RESPONSE" && originalAttribute != "ASYNC-REPLY")
 			{
 				string text = "SubmissionType=" + originalAttribute + " Check not in RAI-Resp case.";
 				AppendElement(xs_ax, text);
@@ -562,13 +497,9 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
 			else
 			{
 				string text2 = ExtractRegionFolderName(docRegion);
-				flag3 = !TextOption.IsEmpty(text2);
-				flag4 = flag3;
-				if (flag4)
+				if (!TextOption.IsEmpty(text2))
 				{
-					bool flag5 = !text2.EndsWith("-EU.xml") && !text2.EndsWith("-US.xml");
-					bool flag6 = flag5;
-					if (flag6)
+					if (!text2.EndsWith("-EU.xml") && !text2.EndsWith("-US.xml"))
 					{
 						string text3 = "SequenceID=" + text2 + ">";
 						AppendElement(xs_ax, text3);
@@ -588,9 +519,8 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
 		// "\XX\LeafID\SequenceFolder\a" passes. ExtractRegionFolderName never returns null, so
 		// ToLower here cannot fail on null.
 		string text2 = text.ToLower().Replace('\\', '/');
-		bool flag = !text2.StartsWith("/xx/leafid/sequencefolder/");
 		string text3;
-		if (flag)
+		if (!text2.StartsWith("/xx/leafid/sequencefolder/"))
 		{
 			text3 = "Filename=" + text + ">";
 			AppendElement(xs_ax, text3);
@@ -603,14 +533,10 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
 	{
 		XmlDocument docRegion = GetSubmissionFrame().Submission.docRegion;
 		string originalAttribute = XMLQuery.GetOriginalAttribute(docRegion.DocumentElement, "RegionalSequenceType");
-		bool flag = originalAttribute != null;
-		bool flag2 = flag;
-		if (flag2)
+		if (originalAttribute != null)
 		{
 			string text = ExtractRegionFolderName(docRegion) ?? string.Empty;
-			bool flag3 = !text.EndsWith("_EU");
-			bool flag4 = flag3;
-			if (flag4)
+			if (!text.EndsWith("_EU"))
 			{
 				string text2 = "SequenceID=" + text + ">";
 				AppendElement(xs_ax, text2);
@@ -624,18 +550,12 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
 	{
 		XmlDocument docRegion = GetSubmissionFrame().Submission.docRegion;
 		string originalAttribute = XMLQuery.GetOriginalAttribute(docRegion.DocumentElement, "RegionalSequenceType");
-		bool flag = originalAttribute != null;
-		bool flag2 = flag;
-		if (flag2)
+		if (originalAttribute != null)
 		{
 			string text = ExtractRegionFolderName(docRegion);
-			bool flag3 = !TextOption.IsEmpty(text);
-			bool flag4 = flag3;
-			if (flag4)
+			if (!TextOption.IsEmpty(text))
 			{
-				bool flag5 = !text.EndsWith("_EU");
-				bool flag6 = flag5;
-				if (flag6)
+				if (!text.EndsWith("_EU"))
 				{
 					string text2 = "SequenceID=" + text + ">";
 					AppendElement(xs_ax, text2);
@@ -656,9 +576,8 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
 	{
 		XmlDocument docRegion = GetSubmissionFrame().Submission.docRegion;
 		string text = ExtractRegionFileName(docRegion) ?? string.Empty;
-		bool flag = !text.EndsWith("_0001");
 		string text2;
-		if (flag)
+		if (!text.EndsWith("_0001"))
 		{
 			text2 = "SequenceID=" + text + ">";
 			AppendElement(xs_ax, text2);
@@ -671,18 +590,12 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
 	{
 		XmlDocument docRegion = GetSubmissionFrame().Submission.docRegion;
 		string originalAttribute = XMLQuery.GetOriginalAttribute(docRegion.DocumentElement, "RegionalSequenceType");
-		bool flag = originalAttribute != null;
-		bool flag2 = flag;
-		if (flag2)
+		if (originalAttribute != null)
 		{
 			string text = ExtractRegionFileName(docRegion);
-			bool flag3 = !TextOption.IsEmpty(text);
-			bool flag4 = flag3;
-			if (flag4)
+			if (!TextOption.IsEmpty(text))
 			{
-				bool flag5 = !text.EndsWith("_0001");
-				bool flag6 = flag5;
-				if (flag6)
+				if (!text.EndsWith("_0001"))
 				{
 					string text2 = "SequenceID=" + text + ">";
 					AppendElement(xs_ax, text2);
@@ -702,9 +615,8 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
 		XmlDocument docRegion = GetSubmissionFrame().Submission.docRegion;
 		string text = ExtractRegionFileName(docRegion);
 		string text2 = text.ToLower().Replace('\\', '/');
-		bool flag = !text2.StartsWith("/xx/leafid/sequencefolder/");
 		string text3;
-		if (flag)
+		if (!text2.StartsWith("/xx/leafid/sequencefolder/"))
 		{
 			text3 = "Submit=" + text + ">";
 			AppendElement(xs_ax, text3);
@@ -732,27 +644,19 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
 			num = text2.IndexOf("Region=");
 			// num > 0 rather than >= 0, so a match at offset zero is treated as not found. In
 			// OuterXml that cannot happen for an attribute, so it only rejects real misses.
-			bool flag = num > 0;
-			bool flag2 = flag;
-			if (flag2)
+			if (num > 0)
 			{
 				string text3 = text2.Substring(num);
 				num = text3.IndexOf("\"");
-				bool flag3 = num > 0;
-				bool flag4 = flag3;
-				if (flag4)
+				if (num > 0)
 				{
 					string text4 = text3.Substring(0, num);
 					num = text4.IndexOf(">");
-					bool flag5 = num > 0;
-					bool flag6 = flag5;
-					if (flag6)
+					if (num > 0)
 					{
 						string text5 = text4.Substring(num + 1);
 						num = text5.LastIndexOf(">");
-						bool flag7 = num > 0;
-						bool flag8 = flag7;
-						if (flag8)
+						if (num > 0)
 						{
 							text = text5.Substring(0, num);
 						}
@@ -780,27 +684,19 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
 			int num = outerXml.IndexOf(value);
 			string text2 = outerXml.Substring(0, num);
 			num = text2.IndexOf("Region=");
-			bool flag = num > 0;
-			bool flag2 = flag;
-			if (flag2)
+			if (num > 0)
 			{
 				string text3 = text2.Substring(num);
 				num = text3.IndexOf("\"");
-				bool flag3 = num > 0;
-				bool flag4 = flag3;
-				if (flag4)
+				if (num > 0)
 				{
 					string text4 = text3.Substring(0, num);
 					num = text4.IndexOf(">");
-					bool flag5 = num > 0;
-					bool flag6 = flag5;
-					if (flag6)
+					if (num > 0)
 					{
 						string text5 = text4.Substring(num + 1);
 						num = text5.LastIndexOf(">");
-						bool flag7 = num > 0;
-						bool flag8 = flag7;
-						if (flag8)
+						if (num > 0)
 						{
 							text = text5.Substring(0, num);
 						}
@@ -830,28 +726,20 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
 			int num = outerXml.IndexOf(value);
 			string text2 = outerXml.Substring(0, num);
 			num = text2.IndexOf("SequenceNumber=");
-			bool flag = num > 0;
-			bool flag2 = flag;
-			if (flag2)
+			if (num > 0)
 			{
 				string text3 = text2.Substring(num);
 				num = text3.IndexOf("\"");
-				bool flag3 = num > 0;
-				bool flag4 = flag3;
-				if (flag4)
+				if (num > 0)
 				{
 					string text4 = text3;
 					string text5 = "Submit=\"true\">";
 					num = text4.IndexOf(text5);
-					bool flag5 = num > 0;
-					bool flag6 = flag5;
-					if (flag6)
+					if (num > 0)
 					{
 						string text6 = text4.Substring(num + text5.Length);
 						num = text6.LastIndexOf(">");
-						bool flag7 = num > 0;
-						bool flag8 = flag7;
-						if (flag8)
+						if (num > 0)
 						{
 							text = text6.Substring(0, num);
 						}
@@ -879,28 +767,20 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
 			int num = outerXml.IndexOf(value);
 			string text2 = outerXml.Substring(0, num);
 			num = text2.IndexOf("SequenceNumber=");
-			bool flag = num > 0;
-			bool flag2 = flag;
-			if (flag2)
+			if (num > 0)
 			{
 				string text3 = text2.Substring(num);
 				num = text3.IndexOf("\"");
-				bool flag3 = num > 0;
-				bool flag4 = flag3;
-				if (flag4)
+				if (num > 0)
 				{
 					string text4 = text3;
 					string text5 = "Submit=\"true\">";
 					num = text4.IndexOf(text5);
-					bool flag5 = num > 0;
-					bool flag6 = flag5;
-					if (flag6)
+					if (num > 0)
 					{
 						string text6 = text4.Substring(num + text5.Length);
 						num = text6.LastIndexOf(">");
-						bool flag7 = num > 0;
-						bool flag8 = flag7;
-						if (flag8)
+						if (num > 0)
 						{
 							text = text6.Substring(0, num);
 						}
@@ -918,9 +798,8 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
 	{
 		string regLeafOperation = GetSubmissionFrame().Submission.regLeafOperation;
 		// This check is case-sensitive, unlike the TextEquals comparison used for RecordType.
-		bool flag = !TextOption.TextEqualsWithCase(regLeafOperation, "Applicant");
 		string text;
-		if (flag)
+		if (!TextOption.TextEqualsWithCase(regLeafOperation, "Applicant"))
 		{
 			text = "SearchType=" + regLeafOperation + ">";
 			AppendElement(xs_ax, text);
@@ -936,9 +815,8 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
 		// lower-case form, e.g. Region "EU" expects "/ictd/lorem/eu/1".
 		string text = "/iCTD/Lorem/" + GetContext().sequenceInfo.appRecord.Region + "/1";
 		text = text.ToLower();
-		bool flag = !regLeafHref.Contains(text);
 		string text2;
-		if (flag)
+		if (!regLeafHref.Contains(text))
 		{
 			text2 = "Href=" + regLeafHref + ">";
 			AppendElement(xs_ax, text2);
@@ -958,9 +836,7 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
 		// With name_only false, leaf_path is taken relative to the sequence folder; with true, it
 		// is taken relative to the regional backbone folder instead.
 		string fullPath = PathOptions.Combine(GetContext().sequenceInfo.sequenceFolder, leaf_path);
-		bool flag = name_only;
-		bool flag2 = flag;
-		if (flag2)
+		if (name_only)
 		{
 			fullPath = PathOptions.Combine(GetContext().GetSubmissionFrame().Submission.RegionalBackboneFolder, leaf_path);
 		}
@@ -969,24 +845,18 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
 		XmlNode singleChildWithAttribute2 = XMLQuery.GetSingleChildWithAttribute(singleChildWithAttribute, "RegistrationNumber", "RequestType", vers);
 		XmlNode singleChildWithAttribute3 = XMLQuery.GetSingleChildWithAttribute(singleChildWithAttribute2, "FileName", "RequestType", sufx);
 		string empty = string.Empty;
-		bool flag3 = singleChildWithAttribute3 != null;
-		bool flag4 = flag3;
-		if (flag4)
+		if (singleChildWithAttribute3 != null)
 		{
 			empty = XMLQuery.GetAttribute(singleChildWithAttribute3, "MD5");
 		}
 		ChecksumOptions checksumOptions = new ChecksumOptions();
-		bool flag5 = FileSystemOptions.VerifyFileExists(fullPath);
-		bool flag6 = flag5;
-		if (flag6)
+		if (FileSystemOptions.VerifyFileExists(fullPath))
 		{
 			string mD5OfFile = checksumOptions.GetMD5OfFile(fullPath);
 			// The comparison goes through TextOption.TextEquals, the same helper used for the
 			// RecordType check, rather than ==. Example: reference "" against a real digest always
 			// differs and yields one error node.
-			bool flag7 = !TextOption.TextEquals(empty, mD5OfFile);
-			bool flag8 = flag7;
-			if (flag8)
+			if (!TextOption.TextEquals(empty, mD5OfFile))
 			{
 				string text = "leafPath=" + leaf_path + " checksum actual=" + mD5OfFile + " reference=" + empty + ".";
 				// This is the only check that reports through AddErrorNode rather than
