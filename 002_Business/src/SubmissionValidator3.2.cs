@@ -163,8 +163,7 @@ internal sealed partial class SubmissionValidator3 : IXmlNodeHandler
                         {
                             // A referenced leaf that lives in a different section is reported. The
                             // rule used depends on the current leaf's parent element name.
-                            bool flag = AreSectionsSame(leaf, previousLeaf);
-                            if (!flag)
+                            if (!AreSectionsSame(leaf, previousLeaf))
                             {
                                 if (TextOption.TextEquals(leaf.ParentNode.Name, StringTable.zd(1595418453)))
                                 {
@@ -471,14 +470,12 @@ internal sealed partial class SubmissionValidator3 : IXmlNodeHandler
         Dictionary<string, List<XmlNode>> dictionary3 = new Dictionary<string, List<XmlNode>>();
         // Without the lifecycle node all the lists stay empty. Most checks below then do nothing,
         // although the check on xmlNode6 still fires for application types that are not exempt.
-        bool flag = lifecycleNode != null;
-        if (flag)
+        if (lifecycleNode != null)
         {
             for (int i = 0; i < lifecycleNode.ChildNodes.Count; i++)
             {
                 XmlNode xmlNode9 = lifecycleNode.ChildNodes[i];
-                bool flag1 = xmlNode9.NodeType == XmlNodeType.Element;
-                if (flag1)
+                if (xmlNode9.NodeType == XmlNodeType.Element)
                 {
                     string text1 = xmlNode9.Name;
                     // The section key is the element name after the last separator, so any prefix
@@ -489,16 +486,14 @@ internal sealed partial class SubmissionValidator3 : IXmlNodeHandler
                     for (int j = 0; j < xmlNode9.ChildNodes.Count; j++)
                     {
                         XmlNode xmlNode10 = xmlNode9.ChildNodes[j];
-                        bool flag2 = (xmlNode10.NodeType == XmlNodeType.Element) && TextOption.TextEquals(xmlNode10.Name, StringTable.zd(1595418675));
-                        if (flag2)
+                        if ((xmlNode10.NodeType == XmlNodeType.Element) && TextOption.TextEquals(xmlNode10.Name, StringTable.zd(1595418675)))
                         {
                             list3.Add(xmlNode10);
                             string text2 = XMLQuery.GetAttribute(xmlNode10, StringTable.zd(1595419048));
                             // list4 keeps only the leaves whose lowercased href contains the
                             // section key. The key is not lowercased, so a key that contains
                             // capitals never matches here.
-                            bool flag3 = text2.ToLower().Contains(text1);
-                            if (flag3)
+                            if (text2.ToLower().Contains(text1))
                             {
                                 list4.Add(xmlNode10);
                             }
@@ -506,8 +501,7 @@ internal sealed partial class SubmissionValidator3 : IXmlNodeHandler
                     }
                     // Sections without any leaf are not recorded, so they count as zero in the
                     // totals further down.
-                    bool flag4 = list3.Count > 0;
-                    if (flag4)
+                    if (list3.Count > 0)
                     {
                         // Dictionary.Add throws ArgumentException if two lifecycle children share
                         // the same key.
@@ -523,14 +517,12 @@ internal sealed partial class SubmissionValidator3 : IXmlNodeHandler
         for (int i = 0; i < list2.Count; i++)
         {
             string str = list2[i];
-            bool flag5 = TextOption.TextEquals(str, StringTable.zd(1595455765)) || TextOption.TextEquals(str, StringTable.zd(1595455854)) || TextOption.TextEquals(str, StringTable.zd(1595455744));
-            if (flag5)
+            if (TextOption.TextEquals(str, StringTable.zd(1595455765)) || TextOption.TextEquals(str, StringTable.zd(1595455854)) || TextOption.TextEquals(str, StringTable.zd(1595455744)))
             {
                 List<XmlNode> list6 = dictionary3[str];
                 // For these three form types, a section may have at most one matching leaf. The
                 // error names the section of the first match.
-                bool flag7 = list6.Count > 1;
-                if (flag7)
+                if (list6.Count > 1)
                 {
                     string text3 = StringTable.zd(1595468268) + list6[0].ParentNode.Name;
                     AppendErrorElement(xmlNode5, text3);
@@ -548,23 +540,21 @@ internal sealed partial class SubmissionValidator3 : IXmlNodeHandler
                 // Matching files are resolved against the regional backbone folder. A file that
                 // does not exist gets its own error message.
                 string text4 = PathOptions.Combine(GetSubmissionFrame().Submission.RegionalBackboneFolder, attribute1);
-                bool flag8 = FileSystemOptions.VerifyFileExists(text4);
-                if (flag8)
+                if (FileSystemOptions.VerifyFileExists(text4))
                 {
                     XmlElement xmlElement1 = xmlNode10.OwnerDocument.CreateElement(StringTable.zd(1595411426));
-                    bool flag9 = false;
-                    // Any exception while the PDF is opened or read leaves flag9 false, so an
+                    bool hasFormFields = false;
+                    // Any exception while the PDF is opened or read leaves hasFormFields false, so an
                     // unreadable file is reported the same way as a form without form fields.
                     try
                     {
                         XPDFDocument xPDFDocument1 = new XPDFDocument(text4, attribute1, xmlElement1, GetFrameSource().sequenceInfo.applicationFolder, GetFrameSource().sequenceInfo.sequenceNum);
-                        flag9 = xPDFDocument1.IsFormFieldExists();
+                        hasFormFields = xPDFDocument1.IsFormFieldExists();
                     }
                     catch
                     {
                     }
-                    bool flag12 = !flag9;
-                    if (flag12)
+                    if (!hasFormFields)
                     {
                         string text7 = StringTable.zd(1595468107) + attribute1 + StringTable.zd(1595468128);
                         AppendErrorElement(xmlNode1, text7);
@@ -588,9 +578,7 @@ internal sealed partial class SubmissionValidator3 : IXmlNodeHandler
                 // Every leaf of a section, matching or not, must have a file type from the default
                 // list. Only when the type is allowed does the check that the href contains the
                 // section key run.
-                bool flag13 = ContainsAnyItem(list5, text10);
-                bool flag14 = !flag13;
-                if (flag14)
+                if (!ContainsAnyItem(list5, text10))
                 {
                     string text11 = StringTable.zd(1595468091) + text10 + StringTable.zd(1595468505) + xmlNode10.ParentNode.Name;
                     AppendErrorElement(xmlNode2, text11);
@@ -598,8 +586,7 @@ internal sealed partial class SubmissionValidator3 : IXmlNodeHandler
                 else
                 {
                     // Unlike the filter above, this test is case-sensitive.
-                    bool flag15 = !text10.Contains(text9);
-                    if (flag15)
+                    if (!text10.Contains(text9))
                     {
                         string text12 = StringTable.zd(1595468533) + text10 + StringTable.zd(1595468438) + xmlNode10.ParentNode.Name;
                         AppendErrorElement(xmlNode7, text12);
@@ -609,8 +596,8 @@ internal sealed partial class SubmissionValidator3 : IXmlNodeHandler
         }
         // These application types, plus one application and submission type pair, are exempt from
         // needing any of the three form types.
-        bool flag16 = TextOption.TextEquals(GetSubmissionFrame().envelopeApplicationType, StringTable.zd(1595468472)) || TextOption.TextEquals(GetSubmissionFrame().envelopeApplicationType, StringTable.zd(1595468462));
-        flag16 = flag16 || (TextOption.TextEquals(GetSubmissionFrame().envelopeApplicationType, StringTable.zd(1595419278)) && TextOption.TextEquals(GetSubmissionFrame().envelopeSubmissionType, StringTable.zd(1595468372)));
+        bool isExempt = TextOption.TextEquals(GetSubmissionFrame().envelopeApplicationType, StringTable.zd(1595468472)) || TextOption.TextEquals(GetSubmissionFrame().envelopeApplicationType, StringTable.zd(1595468462));
+        isExempt = isExempt || (TextOption.TextEquals(GetSubmissionFrame().envelopeApplicationType, StringTable.zd(1595419278)) && TextOption.TextEquals(GetSubmissionFrame().envelopeSubmissionType, StringTable.zd(1595468372)));
         int num2 = 0;
         int num3 = 0;
         int num4 = 0;
@@ -618,29 +605,24 @@ internal sealed partial class SubmissionValidator3 : IXmlNodeHandler
         {
             string str = list2[i];
             List<XmlNode> list6 = dictionary3[str];
-            bool flag17 = TextOption.TextEquals(str, StringTable.zd(1595455765));
-            if (flag17)
+            if (TextOption.TextEquals(str, StringTable.zd(1595455765)))
             {
                 num2 = list6.Count;
             }
-            bool flag18 = TextOption.TextEquals(str, StringTable.zd(1595455854));
-            if (flag18)
+            if (TextOption.TextEquals(str, StringTable.zd(1595455854)))
             {
                 num3 = list6.Count;
             }
-            bool flag19 = TextOption.TextEquals(str, StringTable.zd(1595455744));
-            if (flag19)
+            if (TextOption.TextEquals(str, StringTable.zd(1595455744)))
             {
                 num4 = list6.Count;
             }
         }
-        bool flag21 = !flag16;
-        if (flag21)
+        if (!isExempt)
         {
             // For every other application type, at least one of the three form types must be
             // present.
-            bool flag22 = num3 == 0 && num2 == 0 && num4 == 0;
-            if (flag22)
+            if (num3 == 0 && num2 == 0 && num4 == 0)
             {
                 string text14 = StringTable.zd(1595468360);
                 AppendErrorElement(xmlNode6, text14);
@@ -652,14 +634,12 @@ internal sealed partial class SubmissionValidator3 : IXmlNodeHandler
         List<string> list8 = GetFileTypesForCategory(GetSubmissionFrame().envelopeApplicationType);
         bool flag23 = list8.Contains(StringTable.zd(1595455765));
         bool flag24 = list8.Contains(StringTable.zd(1595455854));
-        bool flag25 = flag23 && num3 > 0;
-        if (flag25)
+        if (flag23 && num3 > 0)
         {
             string text15 = StringTable.zd(1595468756) + GetSubmissionFrame().envelopeApplicationType + StringTable.zd(1595468693);
             AppendErrorElement(xmlNode8, text15);
         }
-        bool flag26 = flag24 && num2 > 0;
-        if (flag26)
+        if (flag24 && num2 > 0)
         {
             string text16 = StringTable.zd(1595468562) + GetSubmissionFrame().envelopeApplicationType + StringTable.zd(1595468693);
             AppendErrorElement(xmlNode8, text16);

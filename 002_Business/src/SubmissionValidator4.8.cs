@@ -10,9 +10,8 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
     {
         string xmlLang = _ValidationFrame.Submission.regLeafOperation;
         // Only the "replace" leaf operation passes, and the comparison is case-sensitive.
-        bool condition = !TextOption.TextEqualsWithCase(xmlLang, "replace");
         string message;
-        if (condition)
+        if (!TextOption.TextEqualsWithCase(xmlLang, "replace"))
         {
             message = "xml:lang Error in MD5 File. Current xml:lang is:" + xmlLang + "\"";
             AppendErrorMessage(criticalErrors, message);
@@ -29,9 +28,8 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
         regionName = regionName.ToLower();
         // Region is lowercased inside "m2/<region>/", but href itself is not lowercased. An href
         // whose region folder is written in upper case fails this check.
-        bool condition = !href.Contains(regionName);
         string message;
-        if (condition)
+        if (!href.Contains(regionName))
         {
             message = "href url Error in MD5 File. Current href is:" + href + "\"";
             AppendErrorMessage(criticalErrors, message);
@@ -134,9 +132,8 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
                     // TextEquals is used here, while the leaf operation check uses
                     // TextEqualsWithCase. This keeps hex checksums that differ only in letter case
                     // from being reported.
-                    bool condition = !TextOption.TextEquals(chkSum, localChkSum);
                     string message;
-                    if (condition)
+                    if (!TextOption.TextEquals(chkSum, localChkSum))
                     {
                         message = "Leaf file " + relativefullPath2 + " has different checksum than listed in checksum file. Leaf file checkSum " + localChkSum + " vs conf file " + chkSum + ". Please generate a file list and current module specific checksum files";
                         AppendMessage(criticalErrors, message);
@@ -227,20 +224,17 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
                 // once missedFound reaches loaded.Count the missing file is reported after all.
                 // For example, with three such names and all three missing, the first two pass and
                 // the third is reported.
-                bool checkb = loaded.ContainsKey(fileName);
-                if (checkb)
+                if (loaded.ContainsKey(fileName))
                 {
                     isMissing = false;
                     missedFound++;
-                    bool checkb2 = missedFound >= loaded.Count;
-                    if (checkb2)
+                    if (missedFound >= loaded.Count)
                     {
                         isMissing = true;
                     }
                 }
-                bool condition = isMissing;
                 string message;
-                if (condition)
+                if (isMissing)
                 {
                     message = "Leaf file " + relativefullPath2 + " is present in a module checksum file and is missing. Delete the line with the " + relativefullPath2 + " entry in the XML Module Checksum file";
                     AppendMessage(criticalErrors, message);
@@ -318,9 +312,8 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
             path2 = path2.TrimStart(new char[] { '\\' });
             path2 = PathOptions.PathTrim(path2);
             path2 = PathOptions.GetPathKey(path2);
-            bool condition = !all.ContainsKey(path2);
             string message;
-            if (condition)
+            if (!all.ContainsKey(path2))
             {
                 message = "The file named:" + path2 + "; which is located in the m2 folder or subfolder is not listed in the module checksum file. Add the file to the module checksum file";
                 AppendMessage(criticalErrors, message);
@@ -378,8 +371,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
     private void AppendMessage(XmlNode eNode, string message)
     {
         // Unlike AppendErrorMessage, a null node is ignored here and nothing is written.
-        bool condition = eNode != null;
-        if (condition)
+        if (eNode != null)
         {
             XmlElement critical = eNode.OwnerDocument.CreateElement("critical");
             critical.SetAttribute("message", message);
@@ -388,8 +380,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
     }
     private void AppendNumberedMessage(XmlNode node, string message)
     {
-        bool condition = node != null;
-        if (condition)
+        if (node != null)
         {
             // The message is numbered by the count of children already under node.LastChild, plus
             // one. For example, with 2 existing entries the new text starts with "3.  ". node must
@@ -442,8 +433,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
     private bool IsValidDateText(string s)
     {
         bool isDate = false;
-        bool condition = !TextOption.IsEmpty(s);
-        if (condition)
+        if (!TextOption.IsEmpty(s))
         {
             // Only exact yyyyMMdd text is accepted, such as "20240229". DateTime construction
             // throws on an impossible month or day, such as "20230229", and the catch leaves the
@@ -460,8 +450,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
                     {
                         char c = chars[i];
                         isnum = isnum && char.IsDigit(c);
-                        bool breakif = !isnum;
-                        if (breakif)
+                        if (!isnum)
                         {
                             break;
                         }
@@ -536,8 +525,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
         List<string> result = new List<string>();
         // The lists differ per operation. An operation other than replace, new, delete or append
         // returns an empty list, and the comparison is case-insensitive.
-        bool condition = TextOption.TextEquals(seq, "replace");
-        if (condition)
+        if (TextOption.TextEquals(seq, "replace"))
         {
             result.Add("sqt-a");
             result.Add("sqt-n");
@@ -547,8 +535,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
         }
         else
         {
-            bool condition2 = TextOption.TextEquals(seq, "new");
-            if (condition2)
+            if (TextOption.TextEquals(seq, "new"))
             {
                 result.Add("sqt-a");
                 result.Add("sqt-c");
@@ -556,8 +543,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
             }
             else
             {
-                bool condition3 = TextOption.TextEquals(seq, "delete");
-                if (condition3)
+                if (TextOption.TextEquals(seq, "delete"))
                 {
                     result.Add("sqt-a");
                     result.Add("sqt-c");
@@ -565,8 +551,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
                 }
                 else
                 {
-                    bool condition4 = TextOption.TextEquals(seq, "append");
-                    if (condition4)
+                    if (TextOption.TextEquals(seq, "append"))
                     {
                         result.Add("sqtm");
                         result.Add("sqt-c");
@@ -600,8 +585,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
         string years = string.Empty;
         try
         {
-            bool condition = !TextOption.IsEmpty(sdate);
-            if (condition)
+            if (!TextOption.IsEmpty(sdate))
             {
                 sdate = sdate.Trim();
                 string d = sdate.Replace('-', '/');

@@ -57,8 +57,7 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler {
                     // The flag is true on a mismatch. The leaf's declared checksum is compared
                     // case-insensitively with the checksum held in the metadata, and only for
                     // leaves whose document exists on disk.
-                    bool f2 = string.Compare(checksum1, xyz.Checksum, true) != 0;
-                    if (f2) {
+                    if (string.Compare(checksum1, xyz.Checksum, true) != 0) {
                         string text3 = StringTable.Get(1595461047) + checksum1 + StringTable.Get(1595461016) + xyz.Checksum + StringTable.Get(1595443591);
                         AppendLeafError(node, xyz, text3);
                     }
@@ -136,8 +135,7 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler {
             int maxsizeallowed = GetSettingsFrame().GetMaxFileSizeLimit(extension);
             // Sizes are compared in MB as a double against an int limit, so a 10.5 MB file against
             // a limit of 10 is reported.
-            bool f2 = filesize > maxsizeallowed;
-            if (f2) {
+            if (filesize > maxsizeallowed) {
                 string path = GetSubmissionFrame().GetRelativePath(file);
                 string errmsg = StringTable.Get(1595460946) + path + StringTable.Get(1595462220) + filesize.ToString();
                 AppendMessage(node, errmsg, MessageSeverity.Information, global::Prototype.Business.Model.Lib.PathOptions.GetFolderPath(file));
@@ -162,14 +160,12 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler {
                 // Files with the first extension are reported only when their size is strictly
                 // between 150 and 200 MB. A file of exactly 150, or of 200 or more, is not
                 // reported by this branch. All other normal extensions are reported above 100 MB.
-                bool f2 = extension == StringTable.Get(1595455187) && (filesize > 150d && filesize < 200d);
-                if (f2) {
+                if (extension == StringTable.Get(1595455187) && (filesize > 150d && filesize < 200d)) {
                     string path = GetSubmissionFrame().GetRelativePath(file);
                     string errmsg = StringTable.Get(1595460946) + path + StringTable.Get(1595462220) + filesize.ToString();
                     AppendMessage(node, errmsg, MessageSeverity.Information, global::Prototype.Business.Model.Lib.PathOptions.GetFolderPath(file));
                 }
-                bool f22 = extension != StringTable.Get(1595455187) && filesize > 100d;
-                if (f22) {
+                if (extension != StringTable.Get(1595455187) && filesize > 100d) {
                     string path2 = GetSubmissionFrame().GetRelativePath(file);
                     string errmsg2 = StringTable.Get(1595460946) + path2 + StringTable.Get(1595462220) + filesize.ToString();
                     AppendMessage(node, errmsg2, MessageSeverity.Information, global::Prototype.Business.Model.Lib.PathOptions.GetFolderPath(file));
@@ -188,9 +184,7 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler {
             string extension = global::Prototype.Business.Model.Lib.PathOptions.GetExtension(file);
             // Only files with these five extensions are opened to test for a password. Every other
             // extension is skipped without being read.
-            bool f = global::Prototype.Business.Model.Lib.TextOption.TextEquals(extension, StringTable.Get(1595461335)) || global::Prototype.Business.Model.Lib.TextOption.TextEquals(extension, StringTable.Get(1595461314)) || global::Prototype.Business.Model.Lib.TextOption.TextEquals(extension, StringTable.Get(1595461320)) || global::Prototype.Business.Model.Lib.TextOption.TextEquals(extension, StringTable.Get(1595461366)) || global::Prototype.Business.Model.Lib.TextOption.TextEquals(extension, StringTable.Get(1595461373));
-            bool f2 = f;
-            if (f2) {
+            if (global::Prototype.Business.Model.Lib.TextOption.TextEquals(extension, StringTable.Get(1595461335)) || global::Prototype.Business.Model.Lib.TextOption.TextEquals(extension, StringTable.Get(1595461314)) || global::Prototype.Business.Model.Lib.TextOption.TextEquals(extension, StringTable.Get(1595461320)) || global::Prototype.Business.Model.Lib.TextOption.TextEquals(extension, StringTable.Get(1595461366)) || global::Prototype.Business.Model.Lib.TextOption.TextEquals(extension, StringTable.Get(1595461373))) {
                 global::Prototype.Business.Val.MsOfficeHelper mo = new global::Prototype.Business.Val.MsOfficeHelper();
                 bool pp = mo.IsPasswordProtected(file);
                 if (pp) {
@@ -210,13 +204,11 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler {
             string file = GetSubmissionFrame().lstFSFiles[i];
             string extn = global::Prototype.Business.Model.Lib.PathOptions.GetExtension(file);
             // Files with no extension are skipped here, because a separate check reports them.
-            bool g1 = !global::Prototype.Business.Model.Lib.TextOption.IsEmpty(extn);
-            if (g1) {
+            if (!global::Prototype.Business.Model.Lib.TextOption.IsEmpty(extn)) {
                 // This is a substring test against a single string, not a match against a list. An
                 // extension that happens to appear inside that string counts as allowed.
                 bool contains = StringTable.Get(1595462243).Contains(extn);
-                bool f = !(contains);
-                if (f) {
+                if (!contains) {
                     string path = GetSubmissionFrame().GetRelativePath(file);
                     string text = StringTable.Get(1595461355) + path + StringTable.Get(1595443591);
                     AppendMessage(node, text, MessageSeverity.Error, null);
@@ -240,30 +232,25 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler {
         int i = 0;
         while (i < GetSubmissionFrame().lstFSFiles.Count) {
             string file = GetSubmissionFrame().lstFSFiles[i];
-            bool flag = file.ToLower().StartsWith(appFolderM1);
+            bool inFolderM1 = file.ToLower().StartsWith(appFolderM1);
             bool startsWith = file.ToLower().StartsWith(appFolderM2.ToLower());
-            bool f = startsWith;
-            if (!(f)) {
+            if (!startsWith) {
                 bool skip;
-                bool f2 = eCTDSubmission;
-                if (f2) {
-                    skip = !(flag);
+                if (eCTDSubmission) {
+                    skip = !inFolderM1;
                 } else {
-                    skip = flag;
+                    skip = inFolderM1;
                 }
                 if (!skip) {
                     string extn = global::Prototype.Business.Model.Lib.PathOptions.GetExtension(file);
-                    bool g1 = !global::Prototype.Business.Model.Lib.TextOption.IsEmpty(extn);
-                    if (g1) {
+                    if (!global::Prototype.Business.Model.Lib.TextOption.IsEmpty(extn)) {
                         bool isallowed = false;
-                        bool f5 = eCTDSubmission;
-                        if (f5) {
+                        if (eCTDSubmission) {
                             isallowed = GetSettingsFrame().IsAllowedExtensionForModule1(extn);
                         } else {
                             isallowed = GetSettingsFrame().IsAllowedExtensionForICH(extn);
                         }
-                        bool f6 = !isallowed;
-                        if (f6) {
+                        if (!isallowed) {
                             string path = GetSubmissionFrame().GetRelativePath(file);
                             string text = StringTable.Get(1595461355) + path + StringTable.Get(1595443591);
                             AppendMessage(node, text, MessageSeverity.Error, null);
@@ -296,18 +283,15 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler {
             string href = global::Prototype.Business.Model.Lib.XMLQuery.GetOriginalAttribute(leaf, StringTable.Get(1595419064)) ?? string.Empty;
             string checksum = global::Prototype.Business.Model.Lib.XMLQuery.GetOriginalAttribute(leaf, StringTable.Get(1595419048));
             string c_sum = checksum ?? string.Empty;
-            bool f = href != StringTable.Get(1595418969);
-            if (f) {
-                bool f2 = !global::Prototype.Business.Model.Lib.TextOption.IsEmpty(c_sum);
-                if (f2) {
+            if (href != StringTable.Get(1595418969)) {
+                if (!global::Prototype.Business.Model.Lib.TextOption.IsEmpty(c_sum)) {
                     bool exists = GetSubmissionFrame().Leaves[i].Doc.exists;
                     if (exists) {
                         string path = GetSubmissionFrame().Leaves[i].Doc.FilePath;
                         string tokey = global::Prototype.Business.Model.Lib.PathOptions.GetPathKey(path);
                         // Several leaves may point to the same file, so the key is added only
                         // once. A second Add with the same key would throw.
-                        bool f3 = !tempItems.ContainsKey(tokey);
-                        if (f3) {
+                        if (!tempItems.ContainsKey(tokey)) {
                             tempItems.Add(tokey, string.Empty);
                         }
                     }
@@ -326,12 +310,9 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler {
             string file = GetSubmissionFrame().lstFSFiles[j];
             string fKey = global::Prototype.Business.Model.Lib.PathOptions.GetPathKey(file);
             bool startsWith = fKey.StartsWith(seqfilesKey);
-            bool f4 = startsWith;
-            if (!(f4)) {
-                bool f5 = ignoreList.ContainsKey(fKey);
-                if (!f5) {
-                    bool f6 = !tempItems.ContainsKey(fKey);
-                    if (f6) {
+            if (!startsWith) {
+                if (!ignoreList.ContainsKey(fKey)) {
+                    if (!tempItems.ContainsKey(fKey)) {
                         string path = GetSubmissionFrame().GetRelativePath(file);
                         string text = StringTable.Get(1595461262) + path + StringTable.Get(1595443591);
                         AppendMessage(node, text, MessageSeverity.Error, null);
@@ -349,15 +330,13 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler {
     /// Failing that, the expected folder is retried with a fixed segment removed.
     /// </summary>
     private void CheckLeafReferences(System.Xml.XmlNode node, ValLeafFileMetadata xyz) {
-        bool f = global::Prototype.Business.Model.Lib.TextOption.TextEquals(xyz.Module, StringTable.Get(1595418566));
-        if (f) {
+        if (global::Prototype.Business.Model.Lib.TextOption.TextEquals(xyz.Module, StringTable.Get(1595418566))) {
             return;
         }
         XmlNode xlink = xyz.Leaf;
         string href = global::Prototype.Business.Model.Lib.XMLQuery.GetOriginalAttribute(xlink, StringTable.Get(1595419048));
         string id = global::Prototype.Business.Model.Lib.XMLQuery.GetOriginalAttribute(xlink, StringTable.Get(1595418605));
-        bool f2 = global::Prototype.Business.Model.Lib.TextOption.IsEmpty(href);
-        if (f2) {
+        if (global::Prototype.Business.Model.Lib.TextOption.IsEmpty(href)) {
             return;
         }
         string m_fileName = href ?? string.Empty;
@@ -379,8 +358,7 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler {
                 ff = GetSubmissionFrame().GetStructure().IsKnownFolder(dirpath);
             }
         }
-        bool f3 = !(ff);
-        if (f3) {
+        if (!ff) {
             string f24 = StringTable.Get(1595461304);
             bool cn = attribParent.ToLower().Contains(f24);
             if (cn) {
@@ -393,8 +371,7 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler {
                 }
             }
         }
-        bool f4 = !(ff);
-        if (f4) {
+        if (!ff) {
             string errmsg1 = StringTable.Get(1595461295) + m_fileName + StringTable.Get(1595461187) + attribParent + StringTable.Get(1595461246) + id + StringTable.Get(1595461147) + fileParent;
             AppendMessage(node, errmsg1, MessageSeverity.Warning, id);
         }
@@ -413,8 +390,7 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler {
                 // An attribute is flagged when its value begins or ends with the marker string.
                 // All flagged attribute names for one section go into a single message.
                 bool startsWith = val.StartsWith(StringTable.Get(1595469701)) || val.EndsWith(StringTable.Get(1595469701));
-                bool f = startsWith;
-                if (f) {
+                if (startsWith) {
                     str = str + StringTable.Get(1595420148) + attr;
                     zf = true;
                 }
@@ -440,16 +416,14 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler {
     /// </summary>
     private int CheckChecksumFile(System.Xml.XmlNode node) {
         string fp = global::Prototype.Business.Model.Lib.PathOptions.Combine(GetSubmissionFrame().sequenceFolderPath, StringTable.Get(1595418686));
-        bool f = !global::Prototype.Business.Model.Lib.FileSystemOptions.VerifyFileExists(fp);
-        if (f) {
+        if (!global::Prototype.Business.Model.Lib.FileSystemOptions.VerifyFileExists(fp)) {
             string text = StringTable.Get(1595460668);
             AppendMessage(node, text, MessageSeverity.Error, null);
         } else {
             string fileContents = global::Prototype.Business.Model.Lib.FileSystemOptions.GetFileContents(fp);
             // A stored MD5 must be exactly 32 characters, the length of a hex digest. Any other
             // length is reported before the digest is computed.
-            bool f2 = !(fileContents.Length == 32);
-            if (f2) {
+            if (fileContents.Length != 32) {
                 string text2 = StringTable.Get(1595460559) + fileContents.Length.ToString() + StringTable.Get(1595460581);
                 AppendMessage(node, text2, MessageSeverity.Error, null);
             } else {
@@ -468,14 +442,12 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler {
     }
     private int CheckRequiredFilesExist(System.Xml.XmlNode node) {
         string seqlstFilePath = global::Prototype.Business.Model.Lib.PathOptions.Combine(GetSubmissionFrame().sequenceFolderPath, StringTable.Get(1595419090));
-        bool f = !global::Prototype.Business.Model.Lib.FileSystemOptions.VerifyFileExists(seqlstFilePath);
-        if (f) {
+        if (!global::Prototype.Business.Model.Lib.FileSystemOptions.VerifyFileExists(seqlstFilePath)) {
             string text = StringTable.Get(1595462594);
             AppendMessage(node, text, MessageSeverity.Error, null);
         }
         string fp = global::Prototype.Business.Model.Lib.PathOptions.Combine(GetSubmissionFrame().sequenceFolderPath, StringTable.Get(1595418686));
-        bool f2 = !global::Prototype.Business.Model.Lib.FileSystemOptions.VerifyFileExists(fp);
-        if (f2) {
+        if (!global::Prototype.Business.Model.Lib.FileSystemOptions.VerifyFileExists(fp)) {
             string text2 = StringTable.Get(1595460668);
             AppendMessage(node, text2, MessageSeverity.Error, null);
         }
@@ -496,19 +468,16 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler {
     }
     private int CheckRootFiles(System.Xml.XmlNode node) {
         string folder = GetSubmissionFrame().sequenceFolderPath;
-        bool f = global::Prototype.Business.Model.Lib.FileSystemOptions.VerifyFolderExists(folder);
-        if (f) {
+        if (global::Prototype.Business.Model.Lib.FileSystemOptions.VerifyFolderExists(folder)) {
             System.IO.DirectoryInfo d = new DirectoryInfo(folder);
             System.IO.FileInfo[] files = d.GetFiles();
-            bool f2 = files != null && files.Length != 0;
-            if (f2) {
+            if (files != null && files.Length != 0) {
                 int i = 0;
                 while (i < files.Length) {
                     string file = files[i].Name;
                     // Only the listing file and the checksum file may sit in the sequence root.
                     // Any other file there is reported. Subfolders are not examined.
-                    bool f3 = !global::Prototype.Business.Model.Lib.TextOption.TextEquals(file, StringTable.Get(1595419090)) && !global::Prototype.Business.Model.Lib.TextOption.TextEquals(file, StringTable.Get(1595418686));
-                    if (f3) {
+                    if (!global::Prototype.Business.Model.Lib.TextOption.TextEquals(file, StringTable.Get(1595419090)) && !global::Prototype.Business.Model.Lib.TextOption.TextEquals(file, StringTable.Get(1595418686))) {
                         string errmsg = StringTable.Get(1595458410) + file;
                         AppendMessage(node, errmsg, MessageSeverity.Error, null);
                     }
@@ -521,14 +490,12 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler {
     }
     private int CheckSubfolderFiles(System.Xml.XmlNode node) {
         string folder = global::Prototype.Business.Model.Lib.PathOptions.Combine(GetSubmissionFrame().sequenceFolderPath, StringTable.Get(1595418566));
-        bool f = global::Prototype.Business.Model.Lib.FileSystemOptions.VerifyFolderExists(folder);
-        if (f) {
+        if (global::Prototype.Business.Model.Lib.FileSystemOptions.VerifyFolderExists(folder)) {
             System.IO.DirectoryInfo d = new DirectoryInfo(folder);
             // Every file placed directly in this subfolder is reported. Files in its own
             // subfolders are not listed by GetFiles.
             System.IO.FileInfo[] files = d.GetFiles();
-            bool f2 = files != null && files.Length != 0;
-            if (f2) {
+            if (files != null && files.Length != 0) {
                 int i = 0;
                 while (i < files.Length) {
                     string file = files[i].Name;
@@ -546,10 +513,8 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler {
         System.Collections.Generic.List<string> sequences = ectdquery.Get4DigitSequenceFolders(Frame().sequenceInfo.applicationFolder);
         // Fires only when this sequence is the first 4-digit folder and its number differs from
         // the first-sequence string. The check assumes the list comes back in ascending order.
-        bool f = sequences.Count > 0 && global::Prototype.Business.Model.Lib.TextOption.TextEquals(sequences[0], Frame().sequenceInfo.sequenceNum);
-        if (f) {
-            bool f2 = !global::Prototype.Business.Model.Lib.TextOption.TextEquals(Frame().sequenceInfo.sequenceNum, StringTable.Get(1595442380));
-            if (f2) {
+        if (sequences.Count > 0 && global::Prototype.Business.Model.Lib.TextOption.TextEquals(sequences[0], Frame().sequenceInfo.sequenceNum)) {
+            if (!global::Prototype.Business.Model.Lib.TextOption.TextEquals(Frame().sequenceInfo.sequenceNum, StringTable.Get(1595442380))) {
                 string errmsg = StringTable.Get(1595462591) + Frame().sequenceInfo.sequenceNum;
                 AppendMessage(node, errmsg, MessageSeverity.Error, null);
             }
@@ -558,8 +523,7 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler {
         return result;
     }
     private int CheckPreviousSequenceFolder(System.Xml.XmlNode node) {
-        bool f = !global::Prototype.Business.Model.Lib.TextOption.TextEquals(StringTable.Get(1595442380), Frame().sequenceInfo.sequenceNum);
-        if (f) {
+        if (!global::Prototype.Business.Model.Lib.TextOption.TextEquals(StringTable.Get(1595442380), Frame().sequenceInfo.sequenceNum)) {
             // int.Parse throws when the sequence number is not numeric. For "0005" the previous
             // number is 4, and the format string pads it back to four digits.
             int prevSeqNum = int.Parse(Frame().sequenceInfo.sequenceNum) - 1;
@@ -568,21 +532,18 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler {
             System.Collections.Generic.List<string> sequences = ectdquery.Get4DigitSequenceFolders(Frame().sequenceInfo.applicationFolder);
             // With a single sequence folder present, no gap can be detected, so the search is
             // skipped.
-            bool f2 = sequences.Count > 1;
-            if (f2) {
+            if (sequences.Count > 1) {
                 bool found = false;
                 int i = 0;
                 while (i < sequences.Count) {
                     string seq = sequences[i];
-                    bool f3 = global::Prototype.Business.Model.Lib.TextOption.TextEquals(seq, prevSeqNum2);
-                    if (f3) {
+                    if (global::Prototype.Business.Model.Lib.TextOption.TextEquals(seq, prevSeqNum2)) {
                         found = true;
                         break;
                     }
                     i++;
                 }
-                bool f4 = !found;
-                if (f4) {
+                if (!found) {
                     string errmsg = StringTable.Get(1595462418) + Frame().sequenceInfo.sequenceNum + StringTable.Get(1595485384) + prevSeqNum2;
                     AppendMessage(node, errmsg, MessageSeverity.Error, null);
                 }
@@ -594,13 +555,11 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler {
     private int CheckLatestSequenceFolder(System.Xml.XmlNode node) {
         eCTDQuery ectdquery = new eCTDQuery();
         System.Collections.Generic.List<string> sequences = ectdquery.Get4DigitSequenceFolders(Frame().sequenceInfo.applicationFolder);
-        bool f = sequences.Count > 0;
-        if (f) {
+        if (sequences.Count > 0) {
             // The last entry is taken as the latest sequence, which also assumes the list is
             // ordered.
             string lastSequence = sequences[(sequences.Count - 1)];
-            bool f2 = !global::Prototype.Business.Model.Lib.TextOption.TextEquals(lastSequence, Frame().sequenceInfo.sequenceNum);
-            if (f2) {
+            if (!global::Prototype.Business.Model.Lib.TextOption.TextEquals(lastSequence, Frame().sequenceInfo.sequenceNum)) {
                 string errmsg = StringTable.Get(1595485335) + Frame().sequenceInfo.sequenceNum + StringTable.Get(1595485250) + lastSequence;
                 AppendMessage(node, errmsg, MessageSeverity.Error, null);
             }
@@ -613,8 +572,7 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler {
         // The backbone is validated against a schema when one is declared, and against its DTD
         // otherwise, never both.
         bool isSchemaused = global::Prototype.Business.Model.Lib.XMLQuery.IsSchemaUsed(dtdPath);
-        bool f = isSchemaused;
-        if (f) {
+        if (isSchemaused) {
             global::Prototype.Business.Model.Lib.XMLValidator schemaValidator = new global::Prototype.Business.Model.Lib.XMLValidator();
             bool validatedSchema = schemaValidator.ValidateXMLConfirmsToSchema(dtdPath);
             bool bValidDTD1 = !validatedSchema;
@@ -642,8 +600,7 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler {
         while (i < ichM4.Count) {
             System.Xml.XmlNode xyz = ichM4[i].Secion;
             string att = global::Prototype.Business.Model.Lib.XMLQuery.GetOriginalAttribute(xyz, runAttr);
-            bool f = global::Prototype.Business.Model.Lib.TextOption.IsEmpty(att);
-            if (f) {
+            if (global::Prototype.Business.Model.Lib.TextOption.IsEmpty(att)) {
                 string errmsg = StringTable.Get(1595460422) + runAttr + StringTable.Get(1595460469) + xyz.Name;
                 AppendMessage(node, errmsg, MessageSeverity.Error, null);
             }
@@ -662,9 +619,7 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler {
         }
         // Besides checking that each section in the two groups carries the attribute, the
         // attribute values must also agree across the two groups.
-        bool f2 = AreSectionAttributesEqual(ichM4, ichM4QIG, runAttr);
-        bool xy = !f2;
-        if (xy) {
+        if (!AreSectionAttributesEqual(ichM4, ichM4QIG, runAttr)) {
             string errmsg = StringTable.Get(1595460422) + runAttr + StringTable.Get(1595460378);
             AppendMessage(node, errmsg, MessageSeverity.Error, null);
         }
@@ -683,8 +638,7 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler {
         while (i < ichM4.Count) {
             System.Xml.XmlNode xyz = ichM4[i].Secion;
             string att = global::Prototype.Business.Model.Lib.XMLQuery.GetOriginalAttribute(xyz, runAttr);
-            bool f = global::Prototype.Business.Model.Lib.TextOption.IsEmpty(att);
-            if (f) {
+            if (global::Prototype.Business.Model.Lib.TextOption.IsEmpty(att)) {
                 string errmsg = StringTable.Get(1595460422) + runAttr + StringTable.Get(1595460469) + xyz.Name;
                 AppendMessage(node, errmsg, MessageSeverity.Error, null);
             }
@@ -701,9 +655,7 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler {
             }
             j++;
         }
-        bool f2 = AreSectionAttributesEqual(ichM4, ichM4QIG, runAttr);
-        bool xy = !f2;
-        if (xy) {
+        if (!AreSectionAttributesEqual(ichM4, ichM4QIG, runAttr)) {
             string errmsg = StringTable.Get(1595460422) + runAttr + StringTable.Get(1595458753);
             AppendMessage(node, errmsg, MessageSeverity.Error, null);
         }

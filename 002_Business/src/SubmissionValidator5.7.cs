@@ -420,8 +420,7 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler
 		XmlNode rootNode = XMLQuery.GetSingleChild((XmlNode)docIch, StringTable.zd(1595419085));
 		List<XmlNode> children = XMLQuery.GetMultipleChildren(rootNode, StringTable.zd(1595418675));
 		// A null list is treated as no children. Exactly one child, or none, passes this check.
-		bool test = children != null && children.Count > 1;
-		if (test)
+		if (children != null && children.Count > 1)
 		{
 			string msg = StringTable.zd(1595464756);
 			this.AppendMessage(ParentNode, msg, MessageSeverity.Error, null);
@@ -479,8 +478,7 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler
 				{
 					// The suffix check is skipped when no version could be extracted. That case is
 					// reported by ValidateIchDocumentVersion.
-					bool test = !version.EndsWith(StringTable.zd(1595465424));
-					if (test)
+					if (!version.EndsWith(StringTable.zd(1595465424)))
 					{
 						string msg = StringTable.zd(1595465419) + version + StringTable.zd(1595443591);
 						this.AppendMessage(ParentNode, msg, MessageSeverity.Error, null);
@@ -544,8 +542,7 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler
 				bool present = !TextOption.IsEmpty(version);
 				if (present)
 				{
-					bool test = !version.EndsWith(StringTable.zd(1595465711)) && !version.EndsWith(StringTable.zd(1595465611));
-					if (test)
+					if (!version.EndsWith(StringTable.zd(1595465711)) && !version.EndsWith(StringTable.zd(1595465611)))
 					{
 						string msg = StringTable.zd(1595465419) + version + StringTable.zd(1595443591);
 						this.AppendMessage(ParentNode, msg, MessageSeverity.Error, null);
@@ -564,8 +561,7 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler
 		// Backslashes are changed to forward slashes and the text is lower-cased, so "A\B" and
 		// "a/b" are tested the same way. The message shows the original text.
 		string normalized = folderPath.ToLower().Replace('\\', '/');
-		bool test = !normalized.StartsWith(StringTable.zd(1595465638));
-		if (test)
+		if (!normalized.StartsWith(StringTable.zd(1595465638)))
 		{
 			string msg = StringTable.zd(1595465560) + folderPath + StringTable.zd(1595443591);
 			this.AppendMessage(ParentNode, msg, MessageSeverity.Error, null);
@@ -579,8 +575,7 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler
 		XmlDocument docRegion = this.GetSubmissionFrame().Submission.docRegion;
 		string filePath = this.ExtractDocumentRevision(docRegion);
 		string normalized = filePath.ToLower().Replace('\\', '/');
-		bool test = !normalized.StartsWith(StringTable.zd(1595465522));
-		if (test)
+		if (!normalized.StartsWith(StringTable.zd(1595465522)))
 		{
 			string msg = StringTable.zd(1595465514) + filePath + StringTable.zd(1595443591);
 			this.AppendMessage(ParentNode, msg, MessageSeverity.Error, null);
@@ -660,8 +655,7 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler
 						if (id > 0)
 						{
 							result = line.Substring(0, id);
-							bool test = result.StartsWith(StringTable.zd(1595485582));
-							if (test)
+							if (result.StartsWith(StringTable.zd(1595485582)))
 							{
 								// Drops a fixed 9-character prefix when the value starts with the
 								// marker string, so the marker and this length must stay in step.
@@ -723,8 +717,7 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler
 		string operation = this.GetSubmissionFrame().Submission.regLeafOperation;
 		// This comparison is case-sensitive. The href checks in ValidateRegionNodes use TextEquals
 		// for the same expected value.
-		bool test = !TextOption.TextEqualsWithCase(operation, StringTable.zd(1595416781));
-		if (test)
+		if (!TextOption.TextEqualsWithCase(operation, StringTable.zd(1595416781)))
 		{
 			string msg = StringTable.zd(1595463779) + operation + StringTable.zd(1595443591);
 			this.AppendMessage(ParentNode, msg, MessageSeverity.Error, null);
@@ -740,8 +733,7 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler
 		// contain the region segment in lower case.
 		string expected = StringTable.zd(1595450345) + this.Frame().sequenceInfo.appRecord.Region + StringTable.zd(1595420113);
 		expected = expected.ToLower();
-		bool test = !href.Contains(expected);
-		if (test)
+		if (!href.Contains(expected))
 		{
 			string msg = StringTable.zd(1595464185) + href + StringTable.zd(1595443591);
 			this.AppendMessage(ParentNode, msg, MessageSeverity.Error, null);

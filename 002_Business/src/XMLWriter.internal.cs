@@ -49,8 +49,7 @@ internal sealed class NodeCleaner : IDisposable
         XmlDocument last = helper.GetBackboneDocument();
 
         XmlNode cnode = current.DocumentElement;
-        bool ok = last != null;
-        if (ok)
+        if (last != null)
         {
             XmlNode lnode = last.DocumentElement;
             this.MergeChildren(cnode, lnode, 0);
@@ -73,8 +72,7 @@ internal sealed class NodeCleaner : IDisposable
                 continue;
             }
 
-            bool ok1 = TextOption.TextEquals(n.Name, StringTable.zd(1595418675));
-            if (ok1)
+            if (TextOption.TextEquals(n.Name, StringTable.zd(1595418675)))
             {
                 this.AppendKeyedNode(cnode, n);
                 continue;
@@ -102,11 +100,11 @@ internal sealed class NodeCleaner : IDisposable
         if (cnode.ChildNodes.Count > 0)
         {
             XmlNode last = cnode.ChildNodes[cnode.ChildNodes.Count - 1];
-            bool ok1 = !TextOption.TextEquals(last.Name, StringTable.zd(1595418675));
+            bool lastIsNotKeyed = !TextOption.TextEquals(last.Name, StringTable.zd(1595418675));
             // When the last child is not keyed, walk back to the first node after the final keyed
             // run, so the new node joins that run. If no keyed node exists, this ends at child 0
             // and the node goes first.
-            if (ok1)
+            if (lastIsNotKeyed)
             {
                 for (int i = cnode.ChildNodes.Count - 1; i >= 0; i--)
                 {
@@ -123,21 +121,19 @@ internal sealed class NodeCleaner : IDisposable
 
         XmlNode parent = null;
         string add = XMLQuery.GetAttribute(n, StringTable.zd(1595419064));
-        bool ok2 = !TextOption.TextEquals(add, StringTable.zd(1595416781));
+        bool mayBeGrouped = !TextOption.TextEquals(add, StringTable.zd(1595416781));
         // Nodes with this add mode are never grouped. Otherwise the group key is derived from the
         // page address if it is not already set.
-        if (ok2)
+        if (mayBeGrouped)
         {
-            bool ok3 = n.Attributes.GetNamedItem(StringTable.zd(1595426441)) == null;
-            if (ok3)
+            if (n.Attributes.GetNamedItem(StringTable.zd(1595426441)) == null)
             {
                 NodeCleaner.SetNodeKey(n);
             }
 
             string group_name = XMLQuery.GetAttribute(n, StringTable.zd(1595426441));
             group_name = group_name.Trim().ToLower();
-            bool ok4 = this.GetDatastore().NodeIndex.ContainsKey(group_name);
-            if (ok4)
+            if (this.GetDatastore().NodeIndex.ContainsKey(group_name))
             {
                 parent = this.GetDatastore().NodeIndex[group_name];
                 bool ok5 = TextOption.TextEquals(add, StringTable.zd(1595426484));
@@ -150,8 +146,7 @@ internal sealed class NodeCleaner : IDisposable
                 }
                 else
                 {
-                    bool ok6 = TextOption.TextEquals(add, StringTable.zd(1595418969));
-                    if (ok6)
+                    if (TextOption.TextEquals(add, StringTable.zd(1595418969)))
                     {
                         XMLQuery.SetAttribute(parent, StringTable.zd(1595426470), StringTable.zd(1595419531));
                         XMLQuery.SetAttribute(n, StringTable.zd(1595426470), StringTable.zd(1595419531));
@@ -164,8 +159,7 @@ internal sealed class NodeCleaner : IDisposable
                 // No group exists yet, so the node stays at this level and is marked.
                 XMLQuery.SetAttribute(n, StringTable.zd(1595426373), StringTable.zd(1595419531));
 
-                bool ok7 = TextOption.TextEquals(add, StringTable.zd(1595418969));
-                if (ok7)
+                if (TextOption.TextEquals(add, StringTable.zd(1595418969)))
                 {
                     XMLQuery.SetAttribute(n, StringTable.zd(1595426470), StringTable.zd(1595419531));
                 }
@@ -176,11 +170,9 @@ internal sealed class NodeCleaner : IDisposable
         // The node is indexed before insertion whether it ends up under the group or under cnode.
         this.GetDatastore().NodeIndex.Add(uid, n);
 
-        bool ok = parent == null;
-        if (ok)
+        if (parent == null)
         {
-            bool ok8 = before == null;
-            if (ok8)
+            if (before == null)
             {
                 cnode.AppendChild(n);
             }
@@ -204,14 +196,11 @@ internal sealed class NodeCleaner : IDisposable
         string url = XMLQuery.GetAttribute(cnode, StringTable.zd(1595423956));
         bool config = true;
         string tab_dir, key;
-        bool ok = NodeCleaner.TryParseUrl(url, out config, out tab_dir, out key);
-        bool ok1 = ok;
-        if (ok1)
+        if (NodeCleaner.TryParseUrl(url, out config, out tab_dir, out key))
         {
             string group_key = tab_dir + StringTable.zd(1595422447);
 
-            bool ok2 = !config;
-            if (ok2)
+            if (!config)
             {
                 group_key += StringTable.zd(1595426416);
             }
@@ -233,17 +222,15 @@ internal sealed class NodeCleaner : IDisposable
         n = cnode.OwnerDocument.ImportNode(n, true);
 
         string ned = n.Name;
-        bool ok = this.GetDatastore().Lookup.ContainsKey(ned);
-        if (ok)
+        if (this.GetDatastore().Lookup.ContainsKey(ned))
         {
             ned = this.GetDatastore().Lookup[ned];
         }
 
         // For this element and attribute value, the sort key is another attribute, and every
         // sibling is compared by that same attribute regardless of its name.
-        bool ok1 = TextOption.TextEquals(n.Name, StringTable.zd(1595423905)) && TextOption.TextEquals(XMLQuery.GetAttribute(n, StringTable.zd(1595426430)), StringTable.zd(1595426404));
-        bool is11 = ok1;
-        if (is11)
+        bool sortByAttribute = TextOption.TextEquals(n.Name, StringTable.zd(1595423905)) && TextOption.TextEquals(XMLQuery.GetAttribute(n, StringTable.zd(1595426430)), StringTable.zd(1595426404));
+        if (sortByAttribute)
         {
             ned = XMLQuery.GetAttribute(n, StringTable.zd(1595426412));
         }
@@ -252,20 +239,17 @@ internal sealed class NodeCleaner : IDisposable
         for (int i = 0; i < cnode.ChildNodes.Count; i++)
         {
             string peured = cnode.ChildNodes[i].Name;
-            bool ok2 = this.GetDatastore().Lookup.ContainsKey(peured);
-            if (ok2)
+            if (this.GetDatastore().Lookup.ContainsKey(peured))
             {
                 peured = this.GetDatastore().Lookup[peured];
             }
 
-            bool ok3 = is11;
-            if (ok3)
+            if (sortByAttribute)
             {
                 peured = XMLQuery.GetAttribute(cnode.ChildNodes[i], StringTable.zd(1595426412));
             }
 
-            bool ok4 = StringLogicalComparer.Compare(peured, ned) > 0;
-            if (ok4)
+            if (StringLogicalComparer.Compare(peured, ned) > 0)
             {
                 pre = cnode.ChildNodes[i];
                 break;
@@ -276,8 +260,7 @@ internal sealed class NodeCleaner : IDisposable
         // document.
         this.RegisterNodes(n);
 
-        bool ok6 = pre == null;
-        if (ok6)
+        if (pre == null)
         {
             cnode.AppendChild(n);
         }
@@ -290,16 +273,12 @@ internal sealed class NodeCleaner : IDisposable
     private XmlNode FindMatchingNode(XmlNode cnode, XmlNode n)
     {
         XmlNode node = null;
-        bool ok = n.Attributes.GetNamedItem(StringTable.zd(1595423835)) != null;
-        bool is1 = ok;
-        if (is1)
+        if (n.Attributes.GetNamedItem(StringTable.zd(1595423835)) != null)
         {
             string uid = XMLQuery.GetAttribute(n, StringTable.zd(1595423835));
 
             // When this attribute is present, the uid match ignores the element name.
-            bool ok1 = n.Attributes.GetNamedItem(StringTable.zd(1595426328)) == null;
-            bool is2 = ok1;
-            if (is2)
+            if (n.Attributes.GetNamedItem(StringTable.zd(1595426328)) == null)
             {
                 node = XMLQuery.GetSingleChildWithAttribute(cnode, n.Name, StringTable.zd(1595423835), uid);
             }
@@ -324,16 +303,14 @@ internal sealed class NodeCleaner : IDisposable
     /// </summary>
     private void CopyFieldAttribute(XmlNode s, XmlNode d)
     {
-        bool ok = d == null || s == null;
-        if (ok)
+        if (d == null || s == null)
         {
             return;
         }
 
-        bool ok1 = TextOption.TextEquals(s.Name, StringTable.zd(1595423905)) && TextOption.TextEquals(XMLQuery.GetAttribute(s, StringTable.zd(1595426430)), StringTable.zd(1595426404));
-        bool ok2 = s.Attributes.GetNamedItem(StringTable.zd(1595426328)) != null;
-        bool is1 = ok1 || ok2;
-        if (is1)
+        bool sortByAttribute = TextOption.TextEquals(s.Name, StringTable.zd(1595423905)) && TextOption.TextEquals(XMLQuery.GetAttribute(s, StringTable.zd(1595426430)), StringTable.zd(1595426404));
+        bool matchesByUidOnly = s.Attributes.GetNamedItem(StringTable.zd(1595426328)) != null;
+        if (sortByAttribute || matchesByUidOnly)
         {
             string value = XMLQuery.GetAttribute(s, StringTable.zd(1595423874));
 
@@ -347,9 +324,7 @@ internal sealed class NodeCleaner : IDisposable
     /// </summary>
     private void EnsureLookup()
     {
-        bool ok = this.GetDatastore().Lookup == null;
-        bool is1 = ok;
-        if (is1)
+        if (this.GetDatastore().Lookup == null)
         {
             Dictionary<string, string> dic = new Dictionary<string, string>();
             this.GetDatastore().Lookup = dic;
@@ -364,16 +339,14 @@ internal sealed class NodeCleaner : IDisposable
             dic.Add(StringTable.zd(1595424945), StringTable.zd(1595424937));
             dic.Add(StringTable.zd(1595424839), StringTable.zd(1595424869));
 
-            bool ok1 = TextOption.TextEquals(this.GetBackbone().GetContentKind(), StringTable.zd(1595437367));
-            if (ok1)
+            if (TextOption.TextEquals(this.GetBackbone().GetContentKind(), StringTable.zd(1595437367)))
             {
                 dic.Add(StringTable.zd(1595424777), StringTable.zd(1595424828));
                 dic.Add(StringTable.zd(1595424810), StringTable.zd(1595425246));
                 dic.Add(StringTable.zd(1595425220), StringTable.zd(1595425277));
             }
 
-            bool ok2 = TextOption.TextEquals(this.GetBackbone().GetContentKind(), StringTable.zd(1595437778));
-            if (ok2)
+            if (TextOption.TextEquals(this.GetBackbone().GetContentKind(), StringTable.zd(1595437778)))
             {
                 dic.Add(StringTable.zd(1595425259), StringTable.zd(1595424828));
                 dic.Add(StringTable.zd(1595425220), StringTable.zd(1595425246));
@@ -398,8 +371,7 @@ internal sealed class NodeCleaner : IDisposable
             value = value.Replace('\\', '/');
             int left = value.LastIndexOf(StringTable.zd(1595425152));
             // A separator at position 0 is rejected.
-            bool ok1 = left > 0;
-            if (ok1)
+            if (left > 0)
             {
                 config = value.ToLower().IndexOf(StringTable.zd(1595417236)) >= 0;
 
@@ -429,15 +401,12 @@ internal sealed class NodeCleaner : IDisposable
         {
             XmlNode n = node.ChildNodes[i];
 
-            bool ok = XMLQuery.IsCommentOrTextNode(n);
-            if (ok)
+            if (XMLQuery.IsCommentOrTextNode(n))
             {
                 continue;
             }
 
-            bool ok1 = TextOption.TextEquals(n.Name, StringTable.zd(1595418675));
-            bool is11 = ok1;
-            if (is11)
+            if (TextOption.TextEquals(n.Name, StringTable.zd(1595418675)))
             {
                 string uid = XMLQuery.GetAttribute(n, StringTable.zd(1595423835));
 
