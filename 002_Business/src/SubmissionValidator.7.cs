@@ -762,8 +762,8 @@ internal sealed partial class SubmissionValidator : IXmlNodeHandler
                         {
                             // An item missing either attribute throws here. That abandons the rest
                             // of this document but keeps its earlier items.
-                            string code = item.Attributes.GetNamedItem(StringTable.zd(1595437661)).Value.ToString();
-                            string value = item.Attributes.GetNamedItem(StringTable.zd(1595458244)).Value.ToString();
+                            string code = item.Attributes.GetNamedItem(StringTable.zd(1595437661)).Value;
+                            string value = item.Attributes.GetNamedItem(StringTable.zd(1595458244)).Value;
 
                             // Unlike the local loaders, codes are stored as read, without
                             // lowercasing or trimming. First occurrence across all addresses wins.

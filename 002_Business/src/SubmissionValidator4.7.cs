@@ -565,7 +565,7 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
     private int ValidateSingleIchChild(XmlNode messages)
     {
         XmlDocument ichDocument = _ValidationFrame.Submission.docICH;
-        XmlNode root = XMLQuery.GetSingleChild((XmlNode)ichDocument, StringTable.Get(1595419085));
+        XmlNode root = XMLQuery.GetSingleChild(ichDocument, StringTable.Get(1595419085));
         List<XmlNode> children = XMLQuery.GetMultipleChildren(root, StringTable.Get(1595418675));
         // Only more than one matching child is reported. Zero children, or a null list, adds
         // nothing here.

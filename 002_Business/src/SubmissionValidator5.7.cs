@@ -417,7 +417,7 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler
 	private int ValidateSingleIchChild(XmlNode ParentNode)
 	{
 		XmlDocument docIch = this.GetSubmissionFrame().Submission.docICH;
-		XmlNode rootNode = XMLQuery.GetSingleChild((XmlNode)docIch, StringTable.zd(1595419085));
+		XmlNode rootNode = XMLQuery.GetSingleChild(docIch, StringTable.zd(1595419085));
 		List<XmlNode> children = XMLQuery.GetMultipleChildren(rootNode, StringTable.zd(1595418675));
 		// A null list is treated as no children. Exactly one child, or none, passes this check.
 		if (children != null && children.Count > 1)

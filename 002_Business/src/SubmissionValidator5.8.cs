@@ -55,7 +55,7 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler
 
 		// An empty version skips the application-element files entirely, and so does a version
 		// with no entry.
-		String stfVer = (String)GetSubmissionFrame().STFVersionFromXML;
+		String stfVer = GetSubmissionFrame().STFVersionFromXML;
 		Boolean isRestfulVersion = false;
 		Dictionary<String, String> restfulFileNames = new Dictionary<String, String>();
 
@@ -175,7 +175,7 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler
 			acceptFileNodes.Add(fileNode);
 		}
 
-		String stfVer = (String)GetSubmissionFrame().STFVersionFromXML;
+		String stfVer = GetSubmissionFrame().STFVersionFromXML;
 		if (!TextOption.IsEmpty(stfVer))
 		{
 			XmlNode acceptableStfVersionNode = XMLQuery.GetSingleChildWithAttribute(appFoldersNode, XMLGlobal.s_NODE_FILE, XMLGlobal.s_NODEATTRIB_NAME, stfVer);

@@ -136,7 +136,7 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler
 	/// </summary>
 	private int CheckDuplicateIchChildren(XmlNode errorNode) {
 		XmlDocument ichDoc = GetSubmissionFrame().Submission.docICH;
-		XmlNode rootNode = XMLQuery.GetSingleChild((XmlNode) ichDoc, StringTable.zd(1595419085));
+		XmlNode rootNode = XMLQuery.GetSingleChild(ichDoc, StringTable.zd(1595419085));
 		List<XmlNode> ichNodes = XMLQuery.GetMultipleChildren(rootNode, StringTable.zd(1595418675));
 
 		bool hasMultiple = ichNodes != null && ichNodes.Count > 1;
