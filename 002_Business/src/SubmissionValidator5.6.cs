@@ -12,8 +12,8 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler {
     /// here are reported as Information, or as leaf errors, rather than blocking errors.
     /// </summary>
     private int CheckSequenceChecksums(System.Xml.XmlNode node) {
-        string checksumControl = global::Prototype.Business.Model.Lib.XMLQuery.GetAttribute(node.OwnerDocument.DocumentElement, StringTable.Get(1595460632));
-        bool b = global::Prototype.Business.Model.Lib.TextOption.GetBoolFromString(checksumControl);
+        string checksumControl = XMLQuery.GetAttribute(node.OwnerDocument.DocumentElement, StringTable.Get(1595460632));
+        bool b = TextOption.GetBoolFromString(checksumControl);
         int result;
         if (b) {
             // When the root attribute reads as true, checksum checking is switched off for this
@@ -26,16 +26,16 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler {
             // ValidateMD5AsConsole then fills in the leaf checksums that the loop below compares
             // against.
             Frame().SaveDocument();
-            global::Prototype.Business.Val.ConsoleInvoker invoker = new global::Prototype.Business.Val.ConsoleInvoker(Frame());
+            ConsoleInvoker invoker = new ConsoleInvoker(Frame());
             invoker.ValidateMD5AsConsole(GetSubmissionFrame().Leaves, GetSubmissionFrame().fileList);
-            string fp = global::Prototype.Business.Model.Lib.PathOptions.Combine(GetSubmissionFrame().sequenceFolderPath, StringTable.Get(1595418686));
-            bool v = !global::Prototype.Business.Model.Lib.FileSystemOptions.VerifyFileExists(fp);
+            string fp = PathOptions.Combine(GetSubmissionFrame().sequenceFolderPath, StringTable.Get(1595418686));
+            bool v = !FileSystemOptions.VerifyFileExists(fp);
             if (v) {
                 string text = StringTable.Get(1595460668);
-                AppendMessage(node, text, MessageSeverity.Information, global::Prototype.Business.Model.Lib.PathOptions.GetFolderPath(fp));
+                AppendMessage(node, text, MessageSeverity.Information, PathOptions.GetFolderPath(fp));
             } else {
-                string fileContents = global::Prototype.Business.Model.Lib.FileSystemOptions.GetFileContents(fp);
-                string seqlstFilePath = global::Prototype.Business.Model.Lib.PathOptions.Combine(GetSubmissionFrame().sequenceFolderPath, StringTable.Get(1595419090));
+                string fileContents = FileSystemOptions.GetFileContents(fp);
+                string seqlstFilePath = PathOptions.Combine(GetSubmissionFrame().sequenceFolderPath, StringTable.Get(1595419090));
                 ChecksumOptions op = new ChecksumOptions();
                 string md51 = op.GetMD5OfFile(seqlstFilePath);
                 // The flag is true when the stored checksum and the computed MD5 differ, compared
@@ -44,7 +44,7 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler {
                 bool equals = string.Compare(fileContents, md51, true) != 0;
                 if (equals) {
                     string text2 = StringTable.Get(1595461060) + fileContents + StringTable.Get(1595461016) + md51 + StringTable.Get(1595443591);
-                    AppendMessage(node, text2, MessageSeverity.Information, global::Prototype.Business.Model.Lib.PathOptions.GetFolderPath(fp));
+                    AppendMessage(node, text2, MessageSeverity.Information, PathOptions.GetFolderPath(fp));
                 }
             }
             int i = 0;
@@ -53,7 +53,7 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler {
                 bool exists = xyz.Doc.exists;
                 if (exists) {
                     XmlNode xlink = xyz.Leaf;
-                    string checksum1 = global::Prototype.Business.Model.Lib.XMLQuery.GetOriginalAttribute(xlink, StringTable.Get(1595419074));
+                    string checksum1 = XMLQuery.GetOriginalAttribute(xlink, StringTable.Get(1595419074));
                     // The flag is true on a mismatch. The leaf's declared checksum is compared
                     // case-insensitively with the checksum held in the metadata, and only for
                     // leaves whose document exists on disk.
@@ -76,7 +76,7 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler {
             string file = GetSubmissionFrame().lstFSFilesHidden[i];
             string path = GetSubmissionFrame().GetRelativePath(file);
             string errmsg = StringTable.Get(1595460946) + path + StringTable.Get(1595443591);
-            AppendMessage(node, errmsg, MessageSeverity.Information, global::Prototype.Business.Model.Lib.PathOptions.GetFolderPath(file));
+            AppendMessage(node, errmsg, MessageSeverity.Information, PathOptions.GetFolderPath(file));
             i++;
         }
         int j = 0;
@@ -84,7 +84,7 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler {
             string file2 = GetSubmissionFrame().lstFSFoldersHidden[j];
             string path2 = GetSubmissionFrame().GetRelativePath(file2);
             string errmsg2 = StringTable.Get(1595460959) + path2 + StringTable.Get(1595443591);
-            AppendMessage(node, errmsg2, MessageSeverity.Information, global::Prototype.Business.Model.Lib.PathOptions.GetFolderPath(file2));
+            AppendMessage(node, errmsg2, MessageSeverity.Information, PathOptions.GetFolderPath(file2));
             j++;
         }
         int result = node.ChildNodes.Count;
@@ -96,7 +96,7 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler {
             string folder = GetSubmissionFrame().lstFSEmptyFolder[i];
             string path = GetSubmissionFrame().GetRelativePath(folder);
             string errmsg = StringTable.Get(1595462234) + path + StringTable.Get(1595443591);
-            AppendMessage(node, errmsg, MessageSeverity.Information, global::Prototype.Business.Model.Lib.PathOptions.GetFolderPath(folder));
+            AppendMessage(node, errmsg, MessageSeverity.Information, PathOptions.GetFolderPath(folder));
             i++;
         }
         int result = node.ChildNodes.Count;
@@ -108,7 +108,7 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler {
             string file = GetSubmissionFrame().lstFSFileNoExtension[i];
             string path = GetSubmissionFrame().GetRelativePath(file);
             string errmsg = StringTable.Get(1595460946) + path + StringTable.Get(1595443591);
-            AppendMessage(node, errmsg, MessageSeverity.Information, global::Prototype.Business.Model.Lib.PathOptions.GetFolderPath(file));
+            AppendMessage(node, errmsg, MessageSeverity.Information, PathOptions.GetFolderPath(file));
             i++;
         }
         int result = node.ChildNodes.Count;
@@ -130,15 +130,15 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler {
         int i = 0;
         while (i < GetSubmissionFrame().lstFSFiles.Count) {
             string file = GetSubmissionFrame().lstFSFiles[i];
-            double filesize = global::Prototype.Business.Model.Lib.FileSystemOptions.GetFileSizeInMB(file);
-            string extension = global::Prototype.Business.Model.Lib.PathOptions.GetExtension(file);
+            double filesize = FileSystemOptions.GetFileSizeInMB(file);
+            string extension = PathOptions.GetExtension(file);
             int maxsizeallowed = GetSettingsFrame().GetMaxFileSizeLimit(extension);
             // Sizes are compared in MB as a double against an int limit, so a 10.5 MB file against
             // a limit of 10 is reported.
             if (filesize > maxsizeallowed) {
                 string path = GetSubmissionFrame().GetRelativePath(file);
                 string errmsg = StringTable.Get(1595460946) + path + StringTable.Get(1595462220) + filesize.ToString();
-                AppendMessage(node, errmsg, MessageSeverity.Information, global::Prototype.Business.Model.Lib.PathOptions.GetFolderPath(file));
+                AppendMessage(node, errmsg, MessageSeverity.Information, PathOptions.GetFolderPath(file));
             }
             i++;
         }
@@ -153,8 +153,8 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler {
         int i = 0;
         while (i < GetSubmissionFrame().lstFSFiles.Count) {
             string file = GetSubmissionFrame().lstFSFiles[i];
-            double filesize = global::Prototype.Business.Model.Lib.FileSystemOptions.GetFileSizeInMB(file);
-            string extension = global::Prototype.Business.Model.Lib.PathOptions.GetExtension(file);
+            double filesize = FileSystemOptions.GetFileSizeInMB(file);
+            string extension = PathOptions.GetExtension(file);
             bool b = GetSettingsFrame().IsNormalFileExtension(extension);
             if (b) {
                 // Files with the first extension are reported only when their size is strictly
@@ -163,12 +163,12 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler {
                 if (extension == StringTable.Get(1595455187) && (filesize > 150d && filesize < 200d)) {
                     string path = GetSubmissionFrame().GetRelativePath(file);
                     string errmsg = StringTable.Get(1595460946) + path + StringTable.Get(1595462220) + filesize.ToString();
-                    AppendMessage(node, errmsg, MessageSeverity.Information, global::Prototype.Business.Model.Lib.PathOptions.GetFolderPath(file));
+                    AppendMessage(node, errmsg, MessageSeverity.Information, PathOptions.GetFolderPath(file));
                 }
                 if (extension != StringTable.Get(1595455187) && filesize > 100d) {
                     string path2 = GetSubmissionFrame().GetRelativePath(file);
                     string errmsg2 = StringTable.Get(1595460946) + path2 + StringTable.Get(1595462220) + filesize.ToString();
-                    AppendMessage(node, errmsg2, MessageSeverity.Information, global::Prototype.Business.Model.Lib.PathOptions.GetFolderPath(file));
+                    AppendMessage(node, errmsg2, MessageSeverity.Information, PathOptions.GetFolderPath(file));
                 }
             }
             i++;
@@ -180,17 +180,17 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler {
         int i = 0;
         while (i < GetSubmissionFrame().lstFSFiles.Count) {
             string file = GetSubmissionFrame().lstFSFiles[i];
-            double filesize = global::Prototype.Business.Model.Lib.FileSystemOptions.GetFileSizeInMB(file);
-            string extension = global::Prototype.Business.Model.Lib.PathOptions.GetExtension(file);
+            double filesize = FileSystemOptions.GetFileSizeInMB(file);
+            string extension = PathOptions.GetExtension(file);
             // Only files with these five extensions are opened to test for a password. Every other
             // extension is skipped without being read.
-            if (global::Prototype.Business.Model.Lib.TextOption.TextEquals(extension, StringTable.Get(1595461335)) || global::Prototype.Business.Model.Lib.TextOption.TextEquals(extension, StringTable.Get(1595461314)) || global::Prototype.Business.Model.Lib.TextOption.TextEquals(extension, StringTable.Get(1595461320)) || global::Prototype.Business.Model.Lib.TextOption.TextEquals(extension, StringTable.Get(1595461366)) || global::Prototype.Business.Model.Lib.TextOption.TextEquals(extension, StringTable.Get(1595461373))) {
-                global::Prototype.Business.Val.MsOfficeHelper mo = new global::Prototype.Business.Val.MsOfficeHelper();
+            if (TextOption.TextEquals(extension, StringTable.Get(1595461335)) || TextOption.TextEquals(extension, StringTable.Get(1595461314)) || TextOption.TextEquals(extension, StringTable.Get(1595461320)) || TextOption.TextEquals(extension, StringTable.Get(1595461366)) || TextOption.TextEquals(extension, StringTable.Get(1595461373))) {
+                MsOfficeHelper mo = new MsOfficeHelper();
                 bool pp = mo.IsPasswordProtected(file);
                 if (pp) {
                     string path = GetSubmissionFrame().GetRelativePath(file);
                     string errmsg = StringTable.Get(1595460946) + path + StringTable.Get(1595443591);
-                    AppendMessage(node, errmsg, MessageSeverity.Information, global::Prototype.Business.Model.Lib.PathOptions.GetFolderPath(file));
+                    AppendMessage(node, errmsg, MessageSeverity.Information, PathOptions.GetFolderPath(file));
                 }
             }
             i++;
@@ -202,9 +202,9 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler {
         int i = 0;
         while (i < GetSubmissionFrame().lstFSFiles.Count) {
             string file = GetSubmissionFrame().lstFSFiles[i];
-            string extn = global::Prototype.Business.Model.Lib.PathOptions.GetExtension(file);
+            string extn = PathOptions.GetExtension(file);
             // Files with no extension are skipped here, because a separate check reports them.
-            if (!global::Prototype.Business.Model.Lib.TextOption.IsEmpty(extn)) {
+            if (!TextOption.IsEmpty(extn)) {
                 // This is a substring test against a single string, not a match against a list. An
                 // extension that happens to appear inside that string counts as allowed.
                 bool contains = StringTable.Get(1595462243).Contains(extn);
@@ -225,8 +225,8 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler {
     /// list. Files under the second folder are never checked in either mode.
     /// </summary>
     private int CheckAllowedFileExtensions(System.Xml.XmlNode node, bool eCTDSubmission) {
-        string appFolderM1 = global::Prototype.Business.Model.Lib.PathOptions.Combine(Frame().sequenceInfo.sequenceFolder, StringTable.Get(1595462181));
-        string appFolderM2 = global::Prototype.Business.Model.Lib.PathOptions.Combine(Frame().sequenceInfo.sequenceFolder, StringTable.Get(1595462614));
+        string appFolderM1 = PathOptions.Combine(Frame().sequenceInfo.sequenceFolder, StringTable.Get(1595462181));
+        string appFolderM2 = PathOptions.Combine(Frame().sequenceInfo.sequenceFolder, StringTable.Get(1595462614));
         // Both sides are lowercased, so the StartsWith prefix tests below ignore case.
         appFolderM1 = appFolderM1.ToLower();
         int i = 0;
@@ -242,8 +242,8 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler {
                     skip = inFolderM1;
                 }
                 if (!skip) {
-                    string extn = global::Prototype.Business.Model.Lib.PathOptions.GetExtension(file);
-                    if (!global::Prototype.Business.Model.Lib.TextOption.IsEmpty(extn)) {
+                    string extn = PathOptions.GetExtension(file);
+                    if (!TextOption.IsEmpty(extn)) {
                         bool isallowed = false;
                         if (eCTDSubmission) {
                             isallowed = GetSettingsFrame().IsAllowedExtensionForModule1(extn);
@@ -269,26 +269,26 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler {
     /// ignored, and so is anything under the excluded subfolder.
     /// </summary>
     private int CheckUnreferencedFiles(System.Xml.XmlNode node) {
-        string seqlstFilePath = global::Prototype.Business.Model.Lib.PathOptions.Combine(GetSubmissionFrame().sequenceFolderPath, StringTable.Get(1595419090));
-        string checksumFilePath = global::Prototype.Business.Model.Lib.PathOptions.Combine(GetSubmissionFrame().sequenceFolderPath, StringTable.Get(1595418686));
+        string seqlstFilePath = PathOptions.Combine(GetSubmissionFrame().sequenceFolderPath, StringTable.Get(1595419090));
+        string checksumFilePath = PathOptions.Combine(GetSubmissionFrame().sequenceFolderPath, StringTable.Get(1595418686));
         System.Collections.Generic.Dictionary<string, string> ignoreList = new System.Collections.Generic.Dictionary<string, string>();
         // Dictionary.Add throws when the key already exists. These two keys must therefore map to
         // different path keys.
-        ignoreList.Add(global::Prototype.Business.Model.Lib.PathOptions.GetPathKey(seqlstFilePath), string.Empty);
-        ignoreList.Add(global::Prototype.Business.Model.Lib.PathOptions.GetPathKey(checksumFilePath), string.Empty);
+        ignoreList.Add(PathOptions.GetPathKey(seqlstFilePath), string.Empty);
+        ignoreList.Add(PathOptions.GetPathKey(checksumFilePath), string.Empty);
         System.Collections.Generic.Dictionary<string, string> tempItems = new System.Collections.Generic.Dictionary<string, string>();
         int i = 0;
         while (i < GetSubmissionFrame().Leaves.Count) {
             System.Xml.XmlNode leaf = GetSubmissionFrame().Leaves[i].Leaf;
-            string href = global::Prototype.Business.Model.Lib.XMLQuery.GetOriginalAttribute(leaf, StringTable.Get(1595419064)) ?? string.Empty;
-            string checksum = global::Prototype.Business.Model.Lib.XMLQuery.GetOriginalAttribute(leaf, StringTable.Get(1595419048));
+            string href = XMLQuery.GetOriginalAttribute(leaf, StringTable.Get(1595419064)) ?? string.Empty;
+            string checksum = XMLQuery.GetOriginalAttribute(leaf, StringTable.Get(1595419048));
             string c_sum = checksum ?? string.Empty;
             if (href != StringTable.Get(1595418969)) {
-                if (!global::Prototype.Business.Model.Lib.TextOption.IsEmpty(c_sum)) {
+                if (!TextOption.IsEmpty(c_sum)) {
                     bool exists = GetSubmissionFrame().Leaves[i].Doc.exists;
                     if (exists) {
                         string path = GetSubmissionFrame().Leaves[i].Doc.FilePath;
-                        string tokey = global::Prototype.Business.Model.Lib.PathOptions.GetPathKey(path);
+                        string tokey = PathOptions.GetPathKey(path);
                         // Several leaves may point to the same file, so the key is added only
                         // once. A second Add with the same key would throw.
                         if (!tempItems.ContainsKey(tokey)) {
@@ -299,8 +299,8 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler {
             }
             i++;
         }
-        string seqfiles = global::Prototype.Business.Model.Lib.PathOptions.Combine(GetSubmissionFrame().sequenceFolderPath, StringTable.Get(1595418954));
-        string seqfilesKey = global::Prototype.Business.Model.Lib.PathOptions.GetPathKey(seqfiles);
+        string seqfiles = PathOptions.Combine(GetSubmissionFrame().sequenceFolderPath, StringTable.Get(1595418954));
+        string seqfilesKey = PathOptions.GetPathKey(seqfiles);
         // The separator is appended so that the prefix test matches only paths inside the
         // subfolder. Without it, a sibling whose name merely starts with the same text would also
         // match.
@@ -308,7 +308,7 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler {
         int j = 0;
         while (j < GetSubmissionFrame().lstFSFiles.Count) {
             string file = GetSubmissionFrame().lstFSFiles[j];
-            string fKey = global::Prototype.Business.Model.Lib.PathOptions.GetPathKey(file);
+            string fKey = PathOptions.GetPathKey(file);
             bool startsWith = fKey.StartsWith(seqfilesKey);
             if (!startsWith) {
                 if (!ignoreList.ContainsKey(fKey)) {
@@ -330,28 +330,28 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler {
     /// Failing that, the expected folder is retried with a fixed segment removed.
     /// </summary>
     private void CheckLeafReferences(System.Xml.XmlNode node, ValLeafFileMetadata xyz) {
-        if (global::Prototype.Business.Model.Lib.TextOption.TextEquals(xyz.Module, StringTable.Get(1595418566))) {
+        if (TextOption.TextEquals(xyz.Module, StringTable.Get(1595418566))) {
             return;
         }
         XmlNode xlink = xyz.Leaf;
-        string href = global::Prototype.Business.Model.Lib.XMLQuery.GetOriginalAttribute(xlink, StringTable.Get(1595419048));
-        string id = global::Prototype.Business.Model.Lib.XMLQuery.GetOriginalAttribute(xlink, StringTable.Get(1595418605));
-        if (global::Prototype.Business.Model.Lib.TextOption.IsEmpty(href)) {
+        string href = XMLQuery.GetOriginalAttribute(xlink, StringTable.Get(1595419048));
+        string id = XMLQuery.GetOriginalAttribute(xlink, StringTable.Get(1595418605));
+        if (TextOption.IsEmpty(href)) {
             return;
         }
         string m_fileName = href ?? string.Empty;
-        string fileParent = global::Prototype.Business.Model.Lib.XMLQuery.GetEctdLogicalParentName(xlink);
+        string fileParent = XMLQuery.GetEctdLogicalParentName(xlink);
         string attribParent = GetSubmissionFrame().GetStructure().GetExpectedFolder(true, fileParent);
-        string dirpath = global::Prototype.Business.Model.Lib.PathOptions.GetFolderPath(m_fileName);
+        string dirpath = PathOptions.GetFolderPath(m_fileName);
         bool ff = false;
-        bool eqs = global::Prototype.Business.Model.Lib.PathOptions.PathEquals(dirpath, attribParent);
+        bool eqs = PathOptions.PathEquals(dirpath, attribParent);
         bool sw1;
         if (eqs) {
             ff = true;
         } else {
             // The argument order is reversed here. This tests whether the expected folder starts
             // with the leaf's folder, so a shallower leaf folder is accepted.
-            sw1 = global::Prototype.Business.Model.Lib.PathOptions.PathStartsWith(attribParent, dirpath);
+            sw1 = PathOptions.PathStartsWith(attribParent, dirpath);
             if (sw1) {
                 ff = true;
             } else {
@@ -365,7 +365,7 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler {
                 // The expected folder is lowercased before the segment is removed. The warning
                 // text below then shows this altered value, not the original expected folder.
                 attribParent = attribParent.ToLower().Replace(f24, string.Empty);
-                bool sw2 = global::Prototype.Business.Model.Lib.PathOptions.PathStartsWith(dirpath, attribParent);
+                bool sw2 = PathOptions.PathStartsWith(dirpath, attribParent);
                 if (sw2) {
                     ff = true;
                 }
@@ -379,7 +379,7 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler {
     public int CheckSectionLinkAttributes(System.Xml.XmlNode node) {
         int i = 0;
         while (i < GetSubmissionFrame().SectionList.Count) {
-            global::Prototype.Business.Val.ValSectionMetadata xyz = GetSubmissionFrame().SectionList[i];
+            ValSectionMetadata xyz = GetSubmissionFrame().SectionList[i];
             System.Xml.XmlNode section = xyz.Secion;
             bool zf = false;
             string str = string.Empty;
@@ -415,19 +415,19 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler {
     /// with a length check added.
     /// </summary>
     private int CheckChecksumFile(System.Xml.XmlNode node) {
-        string fp = global::Prototype.Business.Model.Lib.PathOptions.Combine(GetSubmissionFrame().sequenceFolderPath, StringTable.Get(1595418686));
-        if (!global::Prototype.Business.Model.Lib.FileSystemOptions.VerifyFileExists(fp)) {
+        string fp = PathOptions.Combine(GetSubmissionFrame().sequenceFolderPath, StringTable.Get(1595418686));
+        if (!FileSystemOptions.VerifyFileExists(fp)) {
             string text = StringTable.Get(1595460668);
             AppendMessage(node, text, MessageSeverity.Error, null);
         } else {
-            string fileContents = global::Prototype.Business.Model.Lib.FileSystemOptions.GetFileContents(fp);
+            string fileContents = FileSystemOptions.GetFileContents(fp);
             // A stored MD5 must be exactly 32 characters, the length of a hex digest. Any other
             // length is reported before the digest is computed.
             if (fileContents.Length != 32) {
                 string text2 = StringTable.Get(1595460559) + fileContents.Length.ToString() + StringTable.Get(1595460581);
                 AppendMessage(node, text2, MessageSeverity.Error, null);
             } else {
-                string seqlstFilePath = global::Prototype.Business.Model.Lib.PathOptions.Combine(GetSubmissionFrame().sequenceFolderPath, StringTable.Get(1595419090));
+                string seqlstFilePath = PathOptions.Combine(GetSubmissionFrame().sequenceFolderPath, StringTable.Get(1595419090));
                 ChecksumOptions op = new ChecksumOptions();
                 string md51 = op.GetMD5OfFile(seqlstFilePath);
                 bool equals = string.Compare(fileContents, md51, true) != 0;
@@ -441,13 +441,13 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler {
         return result;
     }
     private int CheckRequiredFilesExist(System.Xml.XmlNode node) {
-        string seqlstFilePath = global::Prototype.Business.Model.Lib.PathOptions.Combine(GetSubmissionFrame().sequenceFolderPath, StringTable.Get(1595419090));
-        if (!global::Prototype.Business.Model.Lib.FileSystemOptions.VerifyFileExists(seqlstFilePath)) {
+        string seqlstFilePath = PathOptions.Combine(GetSubmissionFrame().sequenceFolderPath, StringTable.Get(1595419090));
+        if (!FileSystemOptions.VerifyFileExists(seqlstFilePath)) {
             string text = StringTable.Get(1595462594);
             AppendMessage(node, text, MessageSeverity.Error, null);
         }
-        string fp = global::Prototype.Business.Model.Lib.PathOptions.Combine(GetSubmissionFrame().sequenceFolderPath, StringTable.Get(1595418686));
-        if (!global::Prototype.Business.Model.Lib.FileSystemOptions.VerifyFileExists(fp)) {
+        string fp = PathOptions.Combine(GetSubmissionFrame().sequenceFolderPath, StringTable.Get(1595418686));
+        if (!FileSystemOptions.VerifyFileExists(fp)) {
             string text2 = StringTable.Get(1595460668);
             AppendMessage(node, text2, MessageSeverity.Error, null);
         }
@@ -468,7 +468,7 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler {
     }
     private int CheckRootFiles(System.Xml.XmlNode node) {
         string folder = GetSubmissionFrame().sequenceFolderPath;
-        if (global::Prototype.Business.Model.Lib.FileSystemOptions.VerifyFolderExists(folder)) {
+        if (FileSystemOptions.VerifyFolderExists(folder)) {
             System.IO.DirectoryInfo d = new DirectoryInfo(folder);
             System.IO.FileInfo[] files = d.GetFiles();
             if (files != null && files.Length != 0) {
@@ -477,7 +477,7 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler {
                     string file = files[i].Name;
                     // Only the listing file and the checksum file may sit in the sequence root.
                     // Any other file there is reported. Subfolders are not examined.
-                    if (!global::Prototype.Business.Model.Lib.TextOption.TextEquals(file, StringTable.Get(1595419090)) && !global::Prototype.Business.Model.Lib.TextOption.TextEquals(file, StringTable.Get(1595418686))) {
+                    if (!TextOption.TextEquals(file, StringTable.Get(1595419090)) && !TextOption.TextEquals(file, StringTable.Get(1595418686))) {
                         string errmsg = StringTable.Get(1595458410) + file;
                         AppendMessage(node, errmsg, MessageSeverity.Error, null);
                     }
@@ -489,8 +489,8 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler {
         return result;
     }
     private int CheckSubfolderFiles(System.Xml.XmlNode node) {
-        string folder = global::Prototype.Business.Model.Lib.PathOptions.Combine(GetSubmissionFrame().sequenceFolderPath, StringTable.Get(1595418566));
-        if (global::Prototype.Business.Model.Lib.FileSystemOptions.VerifyFolderExists(folder)) {
+        string folder = PathOptions.Combine(GetSubmissionFrame().sequenceFolderPath, StringTable.Get(1595418566));
+        if (FileSystemOptions.VerifyFolderExists(folder)) {
             System.IO.DirectoryInfo d = new DirectoryInfo(folder);
             // Every file placed directly in this subfolder is reported. Files in its own
             // subfolders are not listed by GetFiles.
@@ -513,8 +513,8 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler {
         System.Collections.Generic.List<string> sequences = ectdquery.Get4DigitSequenceFolders(Frame().sequenceInfo.applicationFolder);
         // Fires only when this sequence is the first 4-digit folder and its number differs from
         // the first-sequence string. The check assumes the list comes back in ascending order.
-        if (sequences.Count > 0 && global::Prototype.Business.Model.Lib.TextOption.TextEquals(sequences[0], Frame().sequenceInfo.sequenceNum)) {
-            if (!global::Prototype.Business.Model.Lib.TextOption.TextEquals(Frame().sequenceInfo.sequenceNum, StringTable.Get(1595442380))) {
+        if (sequences.Count > 0 && TextOption.TextEquals(sequences[0], Frame().sequenceInfo.sequenceNum)) {
+            if (!TextOption.TextEquals(Frame().sequenceInfo.sequenceNum, StringTable.Get(1595442380))) {
                 string errmsg = StringTable.Get(1595462591) + Frame().sequenceInfo.sequenceNum;
                 AppendMessage(node, errmsg, MessageSeverity.Error, null);
             }
@@ -523,7 +523,7 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler {
         return result;
     }
     private int CheckPreviousSequenceFolder(System.Xml.XmlNode node) {
-        if (!global::Prototype.Business.Model.Lib.TextOption.TextEquals(StringTable.Get(1595442380), Frame().sequenceInfo.sequenceNum)) {
+        if (!TextOption.TextEquals(StringTable.Get(1595442380), Frame().sequenceInfo.sequenceNum)) {
             // int.Parse throws when the sequence number is not numeric. For "0005" the previous
             // number is 4, and the format string pads it back to four digits.
             int prevSeqNum = int.Parse(Frame().sequenceInfo.sequenceNum) - 1;
@@ -537,7 +537,7 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler {
                 int i = 0;
                 while (i < sequences.Count) {
                     string seq = sequences[i];
-                    if (global::Prototype.Business.Model.Lib.TextOption.TextEquals(seq, prevSeqNum2)) {
+                    if (TextOption.TextEquals(seq, prevSeqNum2)) {
                         found = true;
                         break;
                     }
@@ -559,7 +559,7 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler {
             // The last entry is taken as the latest sequence, which also assumes the list is
             // ordered.
             string lastSequence = sequences[(sequences.Count - 1)];
-            if (!global::Prototype.Business.Model.Lib.TextOption.TextEquals(lastSequence, Frame().sequenceInfo.sequenceNum)) {
+            if (!TextOption.TextEquals(lastSequence, Frame().sequenceInfo.sequenceNum)) {
                 string errmsg = StringTable.Get(1595485335) + Frame().sequenceInfo.sequenceNum + StringTable.Get(1595485250) + lastSequence;
                 AppendMessage(node, errmsg, MessageSeverity.Error, null);
             }
@@ -571,9 +571,9 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler {
         string dtdPath = Frame().GetSubmissionFrame().Submission.RegionalBackbonePath;
         // The backbone is validated against a schema when one is declared, and against its DTD
         // otherwise, never both.
-        bool isSchemaused = global::Prototype.Business.Model.Lib.XMLQuery.IsSchemaUsed(dtdPath);
+        bool isSchemaused = XMLQuery.IsSchemaUsed(dtdPath);
         if (isSchemaused) {
-            global::Prototype.Business.Model.Lib.XMLValidator schemaValidator = new global::Prototype.Business.Model.Lib.XMLValidator();
+            XMLValidator schemaValidator = new XMLValidator();
             bool validatedSchema = schemaValidator.ValidateXMLConfirmsToSchema(dtdPath);
             bool bValidDTD1 = !validatedSchema;
             if (bValidDTD1) {
@@ -581,7 +581,7 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler {
                 AppendMessage(node, errmsg, MessageSeverity.Error, null);
             }
         } else {
-            global::Prototype.Business.Model.Lib.XMLValidator schemaValidator = new global::Prototype.Business.Model.Lib.XMLValidator();
+            XMLValidator schemaValidator = new XMLValidator();
             bool validateddtd = schemaValidator.ValidateXMLConfirmsToDTD(dtdPath);
             bool bValidDTD = !validateddtd;
             if (bValidDTD) {
@@ -599,8 +599,8 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler {
         int i = 0;
         while (i < ichM4.Count) {
             System.Xml.XmlNode xyz = ichM4[i].Secion;
-            string att = global::Prototype.Business.Model.Lib.XMLQuery.GetOriginalAttribute(xyz, runAttr);
-            if (global::Prototype.Business.Model.Lib.TextOption.IsEmpty(att)) {
+            string att = XMLQuery.GetOriginalAttribute(xyz, runAttr);
+            if (TextOption.IsEmpty(att)) {
                 string errmsg = StringTable.Get(1595460422) + runAttr + StringTable.Get(1595460469) + xyz.Name;
                 AppendMessage(node, errmsg, MessageSeverity.Error, null);
             }
@@ -609,8 +609,8 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler {
         int j = 0;
         while (j < ichM4QIG.Count) {
             System.Xml.XmlNode xyz = ichM4QIG[j].Secion;
-            string att = global::Prototype.Business.Model.Lib.XMLQuery.GetOriginalAttribute(xyz, runAttr);
-            bool e = global::Prototype.Business.Model.Lib.TextOption.IsEmpty(att);
+            string att = XMLQuery.GetOriginalAttribute(xyz, runAttr);
+            bool e = TextOption.IsEmpty(att);
             if (e) {
                 string errmsg = StringTable.Get(1595460422) + runAttr + StringTable.Get(1595460469) + xyz.Name;
                 AppendMessage(node, errmsg, MessageSeverity.Error, null);
@@ -637,8 +637,8 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler {
         int i = 0;
         while (i < ichM4.Count) {
             System.Xml.XmlNode xyz = ichM4[i].Secion;
-            string att = global::Prototype.Business.Model.Lib.XMLQuery.GetOriginalAttribute(xyz, runAttr);
-            if (global::Prototype.Business.Model.Lib.TextOption.IsEmpty(att)) {
+            string att = XMLQuery.GetOriginalAttribute(xyz, runAttr);
+            if (TextOption.IsEmpty(att)) {
                 string errmsg = StringTable.Get(1595460422) + runAttr + StringTable.Get(1595460469) + xyz.Name;
                 AppendMessage(node, errmsg, MessageSeverity.Error, null);
             }
@@ -647,8 +647,8 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler {
         int j = 0;
         while (j < ichM4QIG.Count) {
             System.Xml.XmlNode xyz = ichM4QIG[j].Secion;
-            string att = global::Prototype.Business.Model.Lib.XMLQuery.GetOriginalAttribute(xyz, runAttr);
-            bool e = global::Prototype.Business.Model.Lib.TextOption.IsEmpty(att);
+            string att = XMLQuery.GetOriginalAttribute(xyz, runAttr);
+            bool e = TextOption.IsEmpty(att);
             if (e) {
                 string errmsg = StringTable.Get(1595460422) + runAttr + StringTable.Get(1595460469) + xyz.Name;
                 AppendMessage(node, errmsg, MessageSeverity.Error, null);
