@@ -363,13 +363,13 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
 
 	private int CheckSequenceFileExists2(XmlNode xs_ax)
 	{
-		string text = "eList.txt";
-		string text2 = PathOptions.Combine(GetContext().GetSubmissionFrame().Submission.SequenceFolderPath, text);
-		string text3;
-		if (!FileSystemOptions.VerifyFileExists(text2))
+		string fileName = "eList.txt";
+		string filePath = PathOptions.Combine(GetContext().GetSubmissionFrame().Submission.SequenceFolderPath, fileName);
+		string message;
+		if (!FileSystemOptions.VerifyFileExists(filePath))
 		{
-			text3 = "fileName=" + text + " not exist.";
-			AppendElement(xs_ax, text3);
+			message = "fileName=" + fileName + " not exist.";
+			AppendElement(xs_ax, message);
 		}
 		int count = xs_ax.ChildNodes.Count;
 		return count;
@@ -381,15 +381,15 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
 	/// </summary>
 	private int CheckSequenceFileName(XmlNode xs_ax)
 	{
-		string text = "eList.txt";
-		string text2 = PathOptions.Combine(GetContext().GetSubmissionFrame().Submission.SequenceFolderPath, text);
-		if (FileSystemOptions.VerifyFileExists(text2))
+		string fileName = "eList.txt";
+		string filePath = PathOptions.Combine(GetContext().GetSubmissionFrame().Submission.SequenceFolderPath, fileName);
+		if (FileSystemOptions.VerifyFileExists(filePath))
 		{
-			string actualFileNameFromFolder = FileSystemOptions.GetActualFileNameFromFolder(text2);
+			string actualFileNameFromFolder = FileSystemOptions.GetActualFileNameFromFolder(filePath);
 			if (actualFileNameFromFolder != "eList.txt")
 			{
-				string text3 = "fileName=" + actualFileNameFromFolder + " not equal to eList.txt";
-				AppendElement(xs_ax, text3);
+				string message = "fileName=" + actualFileNameFromFolder + " not equal to eList.txt";
+				AppendElement(xs_ax, message);
 			}
 		}
 		int count = xs_ax.ChildNodes.Count;
@@ -398,13 +398,13 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
 
 	private int CheckSequenceFileVersion(XmlNode xs_ax)
 	{
-		string text = "eList.txt";
-		string text2 = PathOptions.Combine(GetContext().GetSubmissionFrame().Submission.SequenceFolderPath, text);
-		if (FileSystemOptions.VerifyFileExists(text2))
+		string fileName = "eList.txt";
+		string filePath = PathOptions.Combine(GetContext().GetSubmissionFrame().Submission.SequenceFolderPath, fileName);
+		if (FileSystemOptions.VerifyFileExists(filePath))
 		{
 			// The version key here comes from RegVersion, not from the backbone's
 			// RegionalSequenceType value.
-			CheckFileChecksum(xs_ax, false, "RegionalSequenceType", GetContext().GetSubmissionFrame().Submission.RegVersion, "eList.txt", text);
+			CheckFileChecksum(xs_ax, false, "RegionalSequenceType", GetContext().GetSubmissionFrame().Submission.RegVersion, "eList.txt", fileName);
 		}
 		int count = xs_ax.ChildNodes.Count;
 		return count;
@@ -412,13 +412,13 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
 
 	private int CheckSecondaryFileExists(XmlNode xs_ax)
 	{
-		string text = "PRIDOM_eList.txt";
-		string text2 = PathOptions.Combine(GetContext().GetSubmissionFrame().Submission.SequenceFolderPath, text);
-		string text3;
-		if (!FileSystemOptions.VerifyFileExists(text2))
+		string fileName = "PRIDOM_eList.txt";
+		string filePath = PathOptions.Combine(GetContext().GetSubmissionFrame().Submission.SequenceFolderPath, fileName);
+		string message;
+		if (!FileSystemOptions.VerifyFileExists(filePath))
 		{
-			text3 = "fileName=" + text + " not exist.";
-			AppendElement(xs_ax, text3);
+			message = "fileName=" + fileName + " not exist.";
+			AppendElement(xs_ax, message);
 		}
 		int count = xs_ax.ChildNodes.Count;
 		return count;
@@ -426,15 +426,15 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
 
 	private int CheckSecondaryFileName(XmlNode xs_ax)
 	{
-		string text = "PRIDOM_eList.txt";
-		string text2 = PathOptions.Combine(GetContext().GetSubmissionFrame().Submission.SequenceFolderPath, text);
-		if (FileSystemOptions.VerifyFileExists(text2))
+		string fileName = "PRIDOM_eList.txt";
+		string filePath = PathOptions.Combine(GetContext().GetSubmissionFrame().Submission.SequenceFolderPath, fileName);
+		if (FileSystemOptions.VerifyFileExists(filePath))
 		{
-			string actualFileNameFromFolder = FileSystemOptions.GetActualFileNameFromFolder(text2);
+			string actualFileNameFromFolder = FileSystemOptions.GetActualFileNameFromFolder(filePath);
 			if (actualFileNameFromFolder != "PRIDOM_eList.txt")
 			{
-				string text3 = "fileName=" + actualFileNameFromFolder + " not in required format.";
-				AppendElement(xs_ax, text3);
+				string message = "fileName=" + actualFileNameFromFolder + " not in required format.";
+				AppendElement(xs_ax, message);
 			}
 		}
 		int count = xs_ax.ChildNodes.Count;
@@ -443,11 +443,11 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
 
 	private int CheckSecondaryFileVersion(XmlNode xs_ax)
 	{
-		string text = "PRIDOM_eList.txt";
-		string text2 = PathOptions.Combine(GetContext().GetSubmissionFrame().Submission.SequenceFolderPath, text);
-		if (FileSystemOptions.VerifyFileExists(text2))
+		string fileName = "PRIDOM_eList.txt";
+		string filePath = PathOptions.Combine(GetContext().GetSubmissionFrame().Submission.SequenceFolderPath, fileName);
+		if (FileSystemOptions.VerifyFileExists(filePath))
 		{
-			CheckFileChecksum(xs_ax, false, "RegionalSequenceType", GetContext().GetSubmissionFrame().Submission.RegVersion, "PRIDOM_eList.txt", text);
+			CheckFileChecksum(xs_ax, false, "RegionalSequenceType", GetContext().GetSubmissionFrame().Submission.RegVersion, "PRIDOM_eList.txt", fileName);
 		}
 		int count = xs_ax.ChildNodes.Count;
 		return count;
@@ -632,12 +632,12 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
 	/// span. Any miss returns an empty string, and the empty catch also swallows the exception
 	/// thrown when the closing tag is absent (IndexOf gives -1).
 	/// </summary>
-	private string ExtractSequenceFolder(XmlDocument xn_in)
+	private string ExtractSequenceFolder(XmlDocument document)
 	{
 		string text = string.Empty;
 		try
 		{
-			string outerXml = xn_in.OuterXml;
+			string outerXml = document.OuterXml;
 			string value = "</gov.fda.regulatedproduct.LogisticalOrganizationNameText>";
 			int num = outerXml.IndexOf(value);
 			string text2 = outerXml.Substring(0, num);
@@ -674,12 +674,12 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
 	/// Same text scan as ExtractSequenceFolder, but it searches up to the DistributionText closing
 	/// tag of the regional document.
 	/// </summary>
-	private string ExtractRegionFolderName(XmlDocument xn_in)
+	private string ExtractRegionFolderName(XmlDocument document)
 	{
 		string text = string.Empty;
 		try
 		{
-			string outerXml = xn_in.OuterXml;
+			string outerXml = document.OuterXml;
 			string value = "</gov.fda.regulatedproduct.DistributionText>";
 			int num = outerXml.IndexOf(value);
 			string text2 = outerXml.Substring(0, num);
@@ -716,12 +716,12 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
 	/// '&gt;' found. Attribute order or quoting that differs from this exact text yields an empty
 	/// string.
 	/// </summary>
-	private string ExtractRegionFileName(XmlDocument xn_in)
+	private string ExtractRegionFileName(XmlDocument document)
 	{
 		string text = string.Empty;
 		try
 		{
-			string outerXml = xn_in.OuterXml;
+			string outerXml = document.OuterXml;
 			string value = "</gov.fda.regulatedproduct.DistributionText>";
 			int num = outerXml.IndexOf(value);
 			string text2 = outerXml.Substring(0, num);
@@ -757,12 +757,12 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
 	/// ICH counterpart of ExtractRegionFileName, bounded by the LogisticalOrganizationNameText
 	/// closing tag.
 	/// </summary>
-	private string ExtractIchFileName(XmlDocument xn_in)
+	private string ExtractIchFileName(XmlDocument document)
 	{
 		string text = string.Empty;
 		try
 		{
-			string outerXml = xn_in.OuterXml;
+			string outerXml = document.OuterXml;
 			string value = "</gov.fda.regulatedproduct.LogisticalOrganizationNameText>";
 			int num = outerXml.IndexOf(value);
 			string text2 = outerXml.Substring(0, num);
