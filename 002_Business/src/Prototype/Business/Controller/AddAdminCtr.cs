@@ -319,15 +319,15 @@ namespace Prototype.Business.Controller
             request.Response.SetProperty("pk", nPK);
 
             // Get Attribute Value
-            string appName = request.GetAttributeValue("txtAppName");
-            string appNumber = request.GetAttributeValue("txtAppNumber");
-            string relPath = request.GetAttributeValue("txtPGPath");
-            string indicationID = request.GetAttributeValue("slctIndication");
-            string repoID = request.GetAttributeValue("slctRepo");
-            string prodFamilyID = request.GetAttributeValue("slctProdFamily");
-            string prodID = request.GetAttributeValue("slctProd");
-            string createFolder = request.GetAttributeValue("cboxCreateFolder");
-            createFolder = HrefOptions.PathTrim(createFolder);
+            string regionCode = request.GetAttributeValue("txtAppName");
+            string appName = request.GetAttributeValue("txtAppNumber");
+            string appNumber = request.GetAttributeValue("txtPGPath");
+            string prodFamilyID = request.GetAttributeValue("slctIndication");
+            string prodID = request.GetAttributeValue("slctRepo");
+            string indicationID = request.GetAttributeValue("slctProdFamily");
+            string repoID = request.GetAttributeValue("slctProd");
+            string relPath = request.GetAttributeValue("cboxCreateFolder");
+            relPath = HrefOptions.PathTrim(relPath);
             // bool.Parse throws on a missing or non-boolean value, and that happens before any
             // transaction is opened.
             bool activeVal = bool.Parse(request.GetAttributeValue("slctActive"));
@@ -345,9 +345,9 @@ namespace Prototype.Business.Controller
                 request.DatastoreDB.StartTransaction();
 
                 // Insert Defined Records
-                instRecords = dsApplication.InsertRecord(nPK, appNumber,
-                    relPath, appName, prodID, createFolder, indicationID,
-                    repoID, prodFamilyID, activeVal, request.session.UserName, pbkey);
+                instRecords = dsApplication.InsertRecord(nPK, appName,
+                    appNumber, regionCode, repoID, relPath, prodFamilyID,
+                    prodID, indicationID, activeVal, request.session.UserName, pbkey);
 
                 // Update Writable to true
                 instRecords = dsApplication.UpdateWritable(nPK, true, request.session.UserName);
@@ -361,10 +361,9 @@ namespace Prototype.Business.Controller
                 {
                     // Create Physical Folder
                     DSRepository dsRepository = new DSRepository(request.DatastoreDB);
-                    // The request's keys are named apart from what they carry (see InsertRecord's
-                    // order above): the repository ID comes under slctProd, read into prodID.
-                    dsRepository = dsRepository.LoadRecord(prodID);
-                    string folderPath = PathOptions.Combine(dsRepository.RepoPath, createFolder);
+                    // The request carries the repository ID under slctProd.
+                    dsRepository = dsRepository.LoadRecord(repoID);
+                    string folderPath = PathOptions.Combine(dsRepository.RepoPath, relPath);
 
                     // Creates the folder only when the combined path stays under the repository
                     // root, so a folder name that climbs out of it with ".." is skipped without
@@ -394,12 +393,9 @@ namespace Prototype.Business.Controller
 
             /* Response */
             request.Response.SetRecordsAffected(instRecords);
-            // The arguments go by what each variable holds (InsertRecord's order): appNumber the
-            // name, relPath the number, createFolder the relative path, prodID the repository,
-            // indicationID the family, repoID the product and prodFamilyID the indication.
-            this.SendApplicationNotification(request, nPK, appNumber,
-                createFolder, relPath, prodID, createFolder, indicationID,
-                repoID, prodFamilyID, activeVal);
+            this.SendApplicationNotification(request, nPK, appName,
+                relPath, appNumber, repoID, relPath, prodFamilyID,
+                prodID, indicationID, activeVal);
             request.Response.SetStatusAsSuccess(string.Empty);
         }
 
@@ -414,15 +410,15 @@ namespace Prototype.Business.Controller
             request.Response.SetProperty(StringTable.GetString(-20675367), nPK);
 
             // Get Attribute Value
-            string appName = request.GetAttributeValue(StringTable.GetString(-20665316));
-            string appNumber = request.GetAttributeValue(StringTable.GetString(-20665343));
-            string relPath = request.GetAttributeValue(StringTable.GetString(-20665232));
-            string indicationID = request.GetAttributeValue(StringTable.GetString(-20668970));
-            string repoID = request.GetAttributeValue(StringTable.GetString(-20668757));
-            string prodFamilyID = request.GetAttributeValue(StringTable.GetString(-20669140));
-            string prodID = request.GetAttributeValue(StringTable.GetString(-20672472));
-            string createFolder = request.GetAttributeValue(StringTable.GetString(-20665242));
-            createFolder = HrefOptions.PathTrim(createFolder);
+            string regionCode = request.GetAttributeValue(StringTable.GetString(-20665316));
+            string appName = request.GetAttributeValue(StringTable.GetString(-20665343));
+            string appNumber = request.GetAttributeValue(StringTable.GetString(-20665232));
+            string prodFamilyID = request.GetAttributeValue(StringTable.GetString(-20668970));
+            string prodID = request.GetAttributeValue(StringTable.GetString(-20668757));
+            string indicationID = request.GetAttributeValue(StringTable.GetString(-20669140));
+            string repoID = request.GetAttributeValue(StringTable.GetString(-20672472));
+            string relPath = request.GetAttributeValue(StringTable.GetString(-20665242));
+            relPath = HrefOptions.PathTrim(relPath);
             bool activeVal = TextOption.TextEquals(request.GetAttributeValue(StringTable.GetString(-20672386)), StringTable.GetString(-20651086));
             string pbkey = request.GetAttributeValue(StringTable.GetString(-20667074));
 
@@ -438,9 +434,9 @@ namespace Prototype.Business.Controller
                 request.DatastoreDB.StartTransaction();
 
                 // Insert Defined Records
-                instRecords = dsApplication.InsertRecord(nPK, appNumber,
-                    relPath, appName, prodID, createFolder, indicationID,
-                    repoID, prodFamilyID, activeVal, request.session.UserName, pbkey);
+                instRecords = dsApplication.InsertRecord(nPK, appName,
+                    appNumber, regionCode, repoID, relPath, prodFamilyID,
+                    prodID, indicationID, activeVal, request.session.UserName, pbkey);
 
                 // Commit database transaction
                 request.DatastoreDB.CommitTransaction();
@@ -454,9 +450,9 @@ namespace Prototype.Business.Controller
 
             /* Response */
             request.Response.SetRecordsAffected(instRecords);
-            this.SendMultipleApplicationNotification(request, nPK, appNumber,
-                createFolder, relPath, prodID, createFolder, indicationID,
-                repoID, prodFamilyID, activeVal);
+            this.SendMultipleApplicationNotification(request, nPK, appName,
+                relPath, appNumber, repoID, relPath, prodFamilyID,
+                prodID, indicationID, activeVal);
             request.Response.SetStatusAsSuccess(string.Empty);
         }
 
@@ -468,13 +464,13 @@ namespace Prototype.Business.Controller
         {
             // Get Attribute Value
             string appPK = request.GetAttributeValue("pk");
-            string appNumber = request.GetAttributeValue("txtAppNumber");
-            string relPath = request.GetAttributeValue("txtPGPath");
-            string indicationID = request.GetAttributeValue("slctIndication");
-            string repoID = request.GetAttributeValue("slctRepo");
-            string prodFamilyID = request.GetAttributeValue("slctProdFamily");
-            string createFolder = request.GetAttributeValue("cboxCreateFolder");
-            createFolder = HrefOptions.PathTrim(createFolder);
+            string appName = request.GetAttributeValue("txtAppNumber");
+            string appNumber = request.GetAttributeValue("txtPGPath");
+            string prodFamilyID = request.GetAttributeValue("slctIndication");
+            string prodID = request.GetAttributeValue("slctRepo");
+            string indicationID = request.GetAttributeValue("slctProdFamily");
+            string relPath = request.GetAttributeValue("cboxCreateFolder");
+            relPath = HrefOptions.PathTrim(relPath);
             bool activeVal = bool.Parse(request.GetAttributeValue("slctActive"));
             string pbkey = request.GetAttributeValue("publishkey");
 
@@ -493,9 +489,9 @@ namespace Prototype.Business.Controller
                 request.DatastoreDB.StartTransaction();
 
                 // Edit Defined Records
-                instRecords = dsApplication.EditRecord(appPK, appNumber,
-                    relPath, indicationID, repoID, prodFamilyID,
-                    createFolder, activeVal, request.session.UserName, pbkey);
+                instRecords = dsApplication.EditRecord(appPK, appName,
+                    appNumber, prodFamilyID, prodID, indicationID,
+                    relPath, activeVal, request.session.UserName, pbkey);
 
                 // Commit database transaction
                 request.DatastoreDB.CommitTransaction();
@@ -505,9 +501,9 @@ namespace Prototype.Business.Controller
                     // Create Physical Folder
                     DSRepository dsRepository = new DSRepository(request.DatastoreDB);
                     // The edit keeps the application's repository (EditRecord stores none, and
-                    // repoID holds the product here), so the folder goes under the stored one.
+                    // the request sends none), so the folder goes under the stored one.
                     dsRepository = dsRepository.LoadRecord(preAppVal.RepoID);
-                    string folderPath = PathOptions.Combine(dsRepository.RepoPath, createFolder);
+                    string folderPath = PathOptions.Combine(dsRepository.RepoPath, relPath);
 
                     if (IsInsideFolder(dsRepository.RepoPath, folderPath))
                     {
@@ -533,8 +529,8 @@ namespace Prototype.Business.Controller
             /* Response */
             request.Response.SetRecordsAffected(instRecords);
             this.SendApplicationNotification(request, preAppVal, appPK,
-                appNumber, relPath, createFolder,
-                indicationID, repoID, prodFamilyID, activeVal);
+                appName, appNumber, relPath,
+                prodFamilyID, prodID, indicationID, activeVal);
             request.Response.SetStatusAsSuccess(string.Empty);
         }
 
@@ -594,15 +590,15 @@ namespace Prototype.Business.Controller
                 request.Response.SetProperty("pk" + suffix, nPK);
 
                 // Get Attribute Value
-                string appName = request.GetAttributeValue(StringTable.Write(-20665316) + suffix);
-                string appNumber = request.GetAttributeValue(StringTable.Write(-20665343) + suffix);
-                string relPath = request.GetAttributeValue(StringTable.Write(-20665232) + suffix);
-                string indicationID = request.GetAttributeValue(StringTable.Write(-20668970) + suffix);
-                string repoID = request.GetAttributeValue(StringTable.Write(-20668757) + suffix);
-                string prodFamilyID = request.GetAttributeValue(StringTable.Write(-20669140) + suffix);
-                string prodID = request.GetAttributeValue(StringTable.Write(-20672472) + suffix);
-                string createFolder = request.GetAttributeValue(StringTable.Write(-20665242) + suffix);
-                createFolder = HrefOptions.PathTrim(createFolder);
+                string regionCode = request.GetAttributeValue(StringTable.Write(-20665316) + suffix);
+                string appName = request.GetAttributeValue(StringTable.Write(-20665343) + suffix);
+                string appNumber = request.GetAttributeValue(StringTable.Write(-20665232) + suffix);
+                string prodFamilyID = request.GetAttributeValue(StringTable.Write(-20668970) + suffix);
+                string prodID = request.GetAttributeValue(StringTable.Write(-20668757) + suffix);
+                string indicationID = request.GetAttributeValue(StringTable.Write(-20669140) + suffix);
+                string repoID = request.GetAttributeValue(StringTable.Write(-20672472) + suffix);
+                string relPath = request.GetAttributeValue(StringTable.Write(-20665242) + suffix);
+                relPath = HrefOptions.PathTrim(relPath);
                 bool activeVal = TextOption.TextEquals(request.GetAttributeValue(StringTable.Write(-20672386) + suffix), StringTable.Write(-20651086));
                 // Batch items are always stored with an empty publish key.
                 string pbkey = string.Empty;
@@ -619,9 +615,9 @@ namespace Prototype.Business.Controller
                     request.DatastoreDB.StartTransaction();
 
                     // Insert Defined Records
-                    instRecords = dsApplication.InsertRecord(nPK, appNumber,
-                        relPath, appName, prodID, createFolder, indicationID,
-                        repoID, prodFamilyID, activeVal, request.session.UserName, pbkey);
+                    instRecords = dsApplication.InsertRecord(nPK, appName,
+                        appNumber, regionCode, repoID, relPath, prodFamilyID,
+                        prodID, indicationID, activeVal, request.session.UserName, pbkey);
 
                     // Commit database transaction
                     request.DatastoreDB.CommitTransaction();
@@ -636,9 +632,9 @@ namespace Prototype.Business.Controller
                     throw ex;
                 }
 
-                this.SendApplicationItemNotification(request, nPK, appNumber,
-                    createFolder, relPath, prodID, createFolder, indicationID,
-                    repoID, prodFamilyID, activeVal);
+                this.SendApplicationItemNotification(request, nPK, appName,
+                    relPath, appNumber, repoID, relPath, prodFamilyID,
+                    prodID, indicationID, activeVal);
             }
             catch (Exception ex)
             {
