@@ -44,9 +44,8 @@ namespace Prototype.Business.Util
             int index = strXMLDoc.IndexOf("<ichTemplate");
             if (index > 0)
             {
-                string lowerStringReturned = "<ichTemplate";
-                // The literal is not put back because Substring(index) already starts at the tag,
-                // so the tag appears once. For "<?xml ...?><ichTemplate ...>", the result starts at
+                // Substring(index) already starts at the tag, so the tag appears once. For
+                // "<?xml ...?><ichTemplate ...>", the result starts at
                 // "<ichTemplate".
                 strXMLDoc = strXMLDoc.Substring(index);
             }
