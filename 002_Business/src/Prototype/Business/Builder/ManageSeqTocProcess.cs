@@ -418,13 +418,13 @@ namespace Prototype.Business.Builder
 
             if (!manageSeqTocSection.IsRegional)
             {
-                this.UploadFile(request, node, ssMsg, (XmlNode)att2);
-                XMLQuery.AppendEctdLeafUnderSection(node, (XmlNode)att2);
+                this.UploadFile(request, node, ssMsg, att2);
+                XMLQuery.AppendEctdLeafUnderSection(node, att2);
                 this.manageSeqTocOutline.SaveICHFile(node.OwnerDocument);
             }
             else
             {
-                XMLQuery.AppendEctdLeafUnderSection(node, (XmlNode)att2);
+                XMLQuery.AppendEctdLeafUnderSection(node, att2);
                 this.manageSeqTocOutline.SaveRegionalFile(node.OwnerDocument);
             }
 
@@ -704,7 +704,7 @@ namespace Prototype.Business.Builder
                     }
                 }
 
-                XMLQuery.AppendEctdLeafUnderSection(node, (XmlNode)att2);
+                XMLQuery.AppendEctdLeafUnderSection(node, att2);
                 string tmpPath = request.GetAttributeValue(j.ToString() + StringTable.aip(-20701226));
                 bool copyFile = !TextOption.IsEmpty(tmpPath);
                 if (copyFile)
@@ -717,7 +717,7 @@ namespace Prototype.Business.Builder
                     }
                     else
                     {
-                        this.UploadFile(request, node, transport, (XmlNode)att2);
+                        this.UploadFile(request, node, transport, att2);
                         pathCombine = CombineWithinFolder(this.manageSeqTocOutline.appInfo.SequenceFolderPath, leafPath);
                     }
 
@@ -1051,7 +1051,7 @@ namespace Prototype.Business.Builder
                 XMLQuery.SetAttribute(newLeaf, att, lXmlVal);
             }
 
-            XMLQuery.AppendEctdLeafUnderSection(node, (XmlNode)newLeaf);
+            XMLQuery.AppendEctdLeafUnderSection(node, newLeaf);
             if (!manageSeqTocSection.IsRegional)
             {
                 this.manageSeqTocOutline.SaveICHFile(node.OwnerDocument);
@@ -1112,7 +1112,7 @@ namespace Prototype.Business.Builder
 
             newLeaf.SetAttribute("command-exec", "true");
             newLeaf.SetAttribute("x_target", originXPath);
-            XMLQuery.AppendEctdLeafUnderSection(node, (XmlNode)newLeaf);
+            XMLQuery.AppendEctdLeafUnderSection(node, newLeaf);
             if (!manageSeqTocSection.IsRegional)
             {
                 this.manageSeqTocOutline.SaveICHFile(node.OwnerDocument);

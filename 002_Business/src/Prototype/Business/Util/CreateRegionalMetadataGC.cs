@@ -266,7 +266,7 @@ namespace Prototype.Business.Util
             List<XmlNode> otherList = new List<XmlNode>();
             // Leaves under the regional metadata are collected once; nodes with a global-geography
             // link are cloned per country afterwards instead of during this loop.
-            XMLQuery.TraverseGetResults((XmlNode)docREG.DocumentElement, otherList, "ich-region-metadata");
+            XMLQuery.TraverseGetResults(docREG.DocumentElement, otherList, "ich-region-metadata");
 
             for (int loop = 0; loop < otherList.Count; loop++)
             {
