@@ -507,14 +507,12 @@ namespace Prototype.Business.Builder
                 }
                 else
                 {
-                    bool ifPathExists = buildProv;
-                    if (ifPathExists)
+                    if (buildProv)
                     {
                         bool foundRef = findNode != null;
                         if (foundRef)
                         {
-                            bool existsFile = !FileSystemOptions.VerifyFileExists(filePath);
-                            if (existsFile)
+                            if (!FileSystemOptions.VerifyFileExists(filePath))
                             {
                                 request.Response.SetStatusAsFailure("Err3", "(!)fileDoesNotExistsInFolder", "File '" + filePath + "' does not exists in folder.");
                                 return false;
@@ -535,16 +533,14 @@ namespace Prototype.Business.Builder
                     }
                     else
                     {
-                        bool uploadedRef = findNode == null;
-                        if (uploadedRef)
+                        if (findNode == null)
                         {
                             request.Response.SetStatusAsFailure("Err2", "(!)refDoesNotExists", "Reference '" + href + "' does not exists.");
                             return false;
                         }
                         else
                         {
-                            bool buildProvExists = !FileSystemOptions.VerifyFileExists(filePath);
-                            if (buildProvExists)
+                            if (!FileSystemOptions.VerifyFileExists(filePath))
                             {
                                 request.Response.SetStatusAsFailure("Err3", "(!)fileDoesNotExistsInFolder", "File '" + filePath + "' does not exists in folder.");
                                 return false;
@@ -580,8 +576,7 @@ namespace Prototype.Business.Builder
             string leafPath = "m" + this.manageSeqTocOutline.appInfo.Submission.SeqNum + "/" + XMLQuery.GetAttribute(elem, "ID");
             XMLQuery.SetEctdLeafHref(refNodeAdd, leafPath);
             XmlElement subNode;
-            bool useSubNode = isCxp;
-            if (useSubNode)
+            if (isCxp)
             {
                 string cxp_path = transport["cpx_path"];
                 XmlElement subRefNode = docHandler.CreateElement("x_value");
@@ -614,8 +609,7 @@ namespace Prototype.Business.Builder
             string leafPath = "m" + this.manageSeqTocOutline.appInfo.Submission.SeqNum + "/" + XMLQuery.GetAttribute(elem, "ID");
             XMLQuery.SetEctdLeafHref(refNodeAdd, leafPath);
             XmlElement subNode;
-            bool useSubNode = isCxp;
-            if (useSubNode)
+            if (isCxp)
             {
                 string cxp_path = transport["cpx_path"];
                 XmlElement subRefNode = cpxTocDoc.CreateElement("x_value");

@@ -36,8 +36,7 @@ namespace Prototype.Business.Controller
                 request.Response.SetStatusAsSuccess(s1);
 
                 ManageSeqTocProcess seqtocobj = new ManageSeqTocProcess(request);
-                Boolean b2 = request.Response.IsSuccess();
-                if (b2)
+                if (request.Response.IsSuccess())
                     seqtocobj.InlcudeSequenceView(request);
             }
             else
