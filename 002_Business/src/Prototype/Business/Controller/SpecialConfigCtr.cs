@@ -288,7 +288,7 @@ namespace Prototype.Business.Controller
 
                     int remaining = allowFailAttempts - newCounter;
                     if (remaining > 0)
-                        error += (" " + remaining.ToString() + STR_1);
+                        error += (" " + remaining.ToString() + MSG_ATTEMPTS_REMAINING);
                     else
                         error += (".");
                 }
@@ -341,8 +341,8 @@ namespace Prototype.Business.Controller
             {
                 if (!TextOption.TextEquals(activity.MachineID, deviceID) || !TextOption.TextEquals(activity.IPAddress, request.session.IPAddress))
                 {
-                    string actDet = STR_2 + activity.IPAddress + " [" + activity.MachineID + STR_3;
-                    string reqDet = STR_4 + request.session.IPAddress + " [" + deviceID + STR_3;
+                    string actDet = MSG_ACTIVE_SESSION + activity.IPAddress + " [" + activity.MachineID + CLOSE_BRACKET;
+                    string reqDet = MSG_REQUESTED_FROM + request.session.IPAddress + " [" + deviceID + CLOSE_BRACKET;
                     string comment = SecComment.USER_SIGN_IN_FAILED_HAS_ACTIVE_SESSIONS + actDet + ", " + reqDet;
                     secLog.InsertRecord(request.session.IPAddress, deviceID, string.Empty, username, SecEvent.USER_SIGN_IN_FAILED, comment, username);
                     request.Response.SetStatusAsFailure(ErrorString.ERR_SIGN_IN_OTHER_SESSION_EXISTS, ErrorString.MSG_SIGN_IN_OTHER_SESSION_EXISTS, string.Empty);
@@ -402,13 +402,13 @@ namespace Prototype.Business.Controller
 
             string moduleOverride = string.Empty;
             if (user.IsModulePub)
-                moduleOverride += MODULE_TYPE.PUBLISHING + STR_5;
+                moduleOverride += MODULE_TYPE.PUBLISHING + MODULE_SEPARATOR;
 
             if (user.IsModuleView)
-                moduleOverride += MODULE_TYPE.VIEWING + STR_5;
+                moduleOverride += MODULE_TYPE.VIEWING + MODULE_SEPARATOR;
 
             if (user.IsModuleVal)
-                moduleOverride += MODULE_TYPE.VALIDATION + STR_5;
+                moduleOverride += MODULE_TYPE.VALIDATION + MODULE_SEPARATOR;
 
             moduleOverride = moduleOverride.Trim('|');
 
@@ -427,7 +427,7 @@ namespace Prototype.Business.Controller
                 if (user.IsExpired)
                 {
                     request.Response.SetProperty(ResponseVars.P_P_PW_STATUS, ResponseVars.P_P_VALUE_PW_STATUS_CHANGE);
-                    string change = STR_6;
+                    string change = MSG_PASSWORD_EXPIRED;
 
                     request.Response.SetProperty(ResponseVars.P_P_PW_STATUS_MSG, change);
                 }
@@ -441,7 +441,7 @@ namespace Prototype.Business.Controller
                     if (pwdExpiryDate < currentDateTime) // Expired
                     {
                         request.Response.SetProperty(ResponseVars.P_P_PW_STATUS, ResponseVars.P_P_VALUE_PW_STATUS_CHANGE);
-                        string change = STR_6;
+                        string change = MSG_PASSWORD_EXPIRED;
                         request.Response.SetProperty(ResponseVars.P_P_PW_STATUS_MSG, change);
 
                         user.UpdateAsExpired(user.UserID);
@@ -452,11 +452,11 @@ namespace Prototype.Business.Controller
                         int diffDays = (int)diff.TotalDays;
                         if (diffDays <= promptExpiryDays)
                         {
-                            string prompt = STR_7 + diffDays.ToString() + STR_8;
+                            string prompt = MSG_PASSWORD_EXPIRES_IN + diffDays.ToString() + MSG_DAYS_CHANGE_PASSWORD_NOW;
                             if (diffDays == 0)
-                                prompt = STR_9;
+                                prompt = MSG_PASSWORD_EXPIRES_TODAY;
                             else if (diffDays == 1)
-                                prompt = STR_10;
+                                prompt = MSG_PASSWORD_EXPIRES_TOMORROW;
 
                             request.Response.SetProperty(ResponseVars.P_P_PW_STATUS, ResponseVars.P_P_VALUE_PW_STATUS_PROMPT);
                             request.Response.SetProperty(ResponseVars.P_P_PW_CHANGE, ResponseVars.P_P_VALUE_PW_STATUS_CHANGE);
@@ -662,7 +662,7 @@ namespace Prototype.Business.Controller
 
                     int remaining = allowFailAttempts - newCounter;
                     if (remaining > 0)
-                        error += (" " + remaining.ToString() + STR_1);
+                        error += (" " + remaining.ToString() + MSG_ATTEMPTS_REMAINING);
                     else
                         error += (".");
                 }
@@ -724,8 +724,8 @@ namespace Prototype.Business.Controller
             {
                 if (!TextOption.TextEquals(activity.MachineID, deviceID) || !TextOption.TextEquals(activity.IPAddress, request.session.IPAddress))
                 {
-                    string actDet = STR_2 + activity.IPAddress + " [" + activity.MachineID + STR_3;
-                    string reqDet = STR_4 + request.session.IPAddress + " [" + deviceID + STR_3;
+                    string actDet = MSG_ACTIVE_SESSION + activity.IPAddress + " [" + activity.MachineID + CLOSE_BRACKET;
+                    string reqDet = MSG_REQUESTED_FROM + request.session.IPAddress + " [" + deviceID + CLOSE_BRACKET;
                     string comment = StringTable.zd(1595440571) + actDet + ", " + reqDet;
                     secLog.InsertRecord(request.session.IPAddress, deviceID, string.Empty, username, SecEvent.USER_SIGN_IN_FAILED, comment, username);
                     request.Response.SetStatusAsFailure(ErrorString.ERR_SIGN_IN_OTHER_SESSION_EXISTS, StringTable.zd(1595440502), string.Empty);
@@ -783,13 +783,13 @@ namespace Prototype.Business.Controller
 
             string moduleOverride = string.Empty;
             if (user.IsModulePub)
-                moduleOverride += MODULE_TYPE.PUBLISHING + STR_5;
+                moduleOverride += MODULE_TYPE.PUBLISHING + MODULE_SEPARATOR;
 
             if (user.IsModuleView)
-                moduleOverride += MODULE_TYPE.VIEWING + STR_5;
+                moduleOverride += MODULE_TYPE.VIEWING + MODULE_SEPARATOR;
 
             if (user.IsModuleVal)
-                moduleOverride += MODULE_TYPE.VALIDATION + STR_5;
+                moduleOverride += MODULE_TYPE.VALIDATION + MODULE_SEPARATOR;
 
             moduleOverride = moduleOverride.Trim('|');
 
