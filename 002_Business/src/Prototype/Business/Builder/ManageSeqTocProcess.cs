@@ -71,12 +71,12 @@ namespace Prototype.Business.Builder
             int count = int.Parse(request.GetAttributeValue(StringTable.aip(-20651438)));
             for (int i = 0; i < count; i++)
             {
-                string index = request.GetAttributeValue(StringTable.aip(-20701317) + i.ToString());
-                string x = request.GetAttributeValue(StringTable.aip(-20701331) + i.ToString());
-                transportArray.Add(index, x);
+                string att = request.GetAttributeValue(StringTable.aip(-20701317) + i.ToString());
+                string val = request.GetAttributeValue(StringTable.aip(-20701331) + i.ToString());
+                transportArray.Add(att, val);
             }
 
-            string lastHref = transportArray["ID"];
+            string leafID = transportArray["ID"];
             XmlNode node = null;
             XmlDocument xmlDocument = null;
             XmlNamespaceManager xN = null;
@@ -89,7 +89,7 @@ namespace Prototype.Business.Builder
                 xmlDocument = this.manageSeqTocOutline.GetIchBackboneWithLock(request);
             }
 
-            node = XMLQuery.XSelectSingleNode(xmlDocument, "//*[@ID='" + lastHref + "']", xN);
+            node = XMLQuery.XSelectSingleNode(xmlDocument, "//*[@ID='" + leafID + "']", xN);
             List<string> currentArrayList = new List<string>();
             for (int i = 0; i < node.Attributes.Count; i++)
             {
@@ -323,31 +323,31 @@ namespace Prototype.Business.Builder
             titleNode.InnerText = ctTitle;
             contextNode.AppendChild(titleNode);
             node.AppendChild(contextNode);
-            List<string> typeController = TextOption.GetStringKeys(attributes);
-            XmlElement att = node.OwnerDocument.CreateElement("x_leaf");
+            List<string> attNames = TextOption.GetStringKeys(attributes);
+            XmlElement newLeaf = node.OwnerDocument.CreateElement("x_leaf");
             XmlElement leafTitleNode = node.OwnerDocument.CreateElement("x_title");
             if (IsNamespaceSchema)
             {
-                att = node.OwnerDocument.CreateElement("x_leaf", node.OwnerDocument.DocumentElement.NamespaceURI);
+                newLeaf = node.OwnerDocument.CreateElement("x_leaf", node.OwnerDocument.DocumentElement.NamespaceURI);
                 leafTitleNode = node.OwnerDocument.CreateElement("x_title", node.OwnerDocument.DocumentElement.NamespaceURI);
             }
 
-            for (int i = 0; i < typeController.Count; i++)
+            for (int i = 0; i < attNames.Count; i++)
             {
-                string current = typeController[i];
+                string current = attNames[i];
                 string val = attributes[current];
                 if (TextOption.TextEquals(current, "x_title"))
                 {
                     leafTitleNode.InnerText = val;
-                    att.AppendChild(leafTitleNode);
+                    newLeaf.AppendChild(leafTitleNode);
                 }
                 else
                 {
-                    XMLQuery.SetAttribute(att, current, val);
+                    XMLQuery.SetAttribute(newLeaf, current, val);
                 }
             }
 
-            contextNode.AppendChild(att);
+            contextNode.AppendChild(newLeaf);
             if (!manageSeqTocSection.IsRegional)
             {
                 this.manageSeqTocOutline.SaveICHFile(node.OwnerDocument);
@@ -369,37 +369,37 @@ namespace Prototype.Business.Builder
         {
             ManageSeqTocSection manageSeqTocSection = new ManageSeqTocSection(request, this.manageSeqTocOutline);
             XmlNode node = manageSeqTocSection.AddParentSectionIfNotExists(request);
-            Dictionary<string, string> ssMsg = new Dictionary<string, string>();
+            Dictionary<string, string> attributes = new Dictionary<string, string>();
             int count = int.Parse(request.GetAttributeValue(StringTable.aip(-20651438)));
             for (int i = 0; i < count; i++)
             {
                 string att = request.GetAttributeValue(StringTable.aip(-20701317) + i.ToString());
                 string val = request.GetAttributeValue(StringTable.aip(-20701331) + i.ToString());
-                bool substr = TextOption.TextEquals(att, "ID");
-                if (substr)
+                bool isID = TextOption.TextEquals(att, "ID");
+                if (isID)
                 {
                     val = TextOption.Get34BitGUID();
                 }
 
-                ssMsg.Add(att, val);
+                attributes.Add(att, val);
             }
 
-            List<string> verifySchema = TextOption.GetStringKeys(ssMsg);
+            List<string> attNames = TextOption.GetStringKeys(attributes);
             bool IsNamespaceSchema = XMLQuery.IsSchemaUsed(node.OwnerDocument);
-            XmlElement att2 = node.OwnerDocument.CreateElement("x_leaf");
+            XmlElement newLeaf = node.OwnerDocument.CreateElement("x_leaf");
             XmlElement titleNode = node.OwnerDocument.CreateElement("x_title");
             if (IsNamespaceSchema)
             {
-                att2 = node.OwnerDocument.CreateElement("x_leaf", node.OwnerDocument.DocumentElement.NamespaceURI);
+                newLeaf = node.OwnerDocument.CreateElement("x_leaf", node.OwnerDocument.DocumentElement.NamespaceURI);
                 titleNode = node.OwnerDocument.CreateElement("x_title", node.OwnerDocument.DocumentElement.NamespaceURI);
             }
 
-            for (int i = 0; i < verifySchema.Count; i++)
+            for (int i = 0; i < attNames.Count; i++)
             {
-                string att = verifySchema[i];
-                string val = ssMsg[att];
-                bool substr = att.StartsWith("tmp_");
-                if (substr)
+                string att = attNames[i];
+                string val = attributes[att];
+                bool isTempAtt = att.StartsWith("tmp_");
+                if (isTempAtt)
                 {
                     continue;
                 }
@@ -408,23 +408,23 @@ namespace Prototype.Business.Builder
                 if (title)
                 {
                     titleNode.InnerText = val;
-                    att2.AppendChild(titleNode);
+                    newLeaf.AppendChild(titleNode);
                 }
                 else
                 {
-                    XMLQuery.SetAttribute(att2, att, val);
+                    XMLQuery.SetAttribute(newLeaf, att, val);
                 }
             }
 
             if (!manageSeqTocSection.IsRegional)
             {
-                this.UploadFile(request, node, ssMsg, att2);
-                XMLQuery.AppendEctdLeafUnderSection(node, att2);
+                this.UploadFile(request, node, attributes, newLeaf);
+                XMLQuery.AppendEctdLeafUnderSection(node, newLeaf);
                 this.manageSeqTocOutline.SaveICHFile(node.OwnerDocument);
             }
             else
             {
-                XMLQuery.AppendEctdLeafUnderSection(node, att2);
+                XMLQuery.AppendEctdLeafUnderSection(node, newLeaf);
                 this.manageSeqTocOutline.SaveRegionalFile(node.OwnerDocument);
             }
 
@@ -432,7 +432,7 @@ namespace Prototype.Business.Builder
             bool copyFile = !TextOption.IsEmpty(tmpPath);
             if (copyFile)
             {
-                string leafPath = ssMsg["x_href"];
+                string leafPath = attributes["x_href"];
                 string pathCombine = string.Empty;
                 if (manageSeqTocSection.IsRegional)
                 {
@@ -657,53 +657,53 @@ namespace Prototype.Business.Builder
 
             for (int j = 0; j < XCount; j++)
             {
-                Dictionary<string, string> ssMsg = new Dictionary<string, string>();
+                Dictionary<string, string> attributes = new Dictionary<string, string>();
                 int count = int.Parse(request.GetAttributeValue(j.ToString() + StringTable.aip(-20701209)));
                 for (int i = 0; i < count; i++)
                 {
                     string att = request.GetAttributeValue(j.ToString() + StringTable.aip(-20701303) + i.ToString());
                     string val = request.GetAttributeValue(j.ToString() + StringTable.aip(-20701188) + i.ToString());
-                    bool substr = TextOption.TextEquals(att, "ID");
-                    if (substr)
+                    bool isID = TextOption.TextEquals(att, "ID");
+                    if (isID)
                     {
                         val = TextOption.Get34BitGUID();
                     }
 
-                    ssMsg.Add(att, val);
+                    attributes.Add(att, val);
                 }
 
-                List<string> verifySchema = TextOption.GetStringKeys(ssMsg);
+                List<string> attNames = TextOption.GetStringKeys(attributes);
                 bool IsNamespaceSchema = XMLQuery.IsSchemaUsed(node.OwnerDocument);
-                XmlElement att2 = node.OwnerDocument.CreateElement("x_leaf");
+                XmlElement newLeaf = node.OwnerDocument.CreateElement("x_leaf");
                 XmlElement titleNode = node.OwnerDocument.CreateElement("x_title");
                 if (IsNamespaceSchema)
                 {
-                    att2 = node.OwnerDocument.CreateElement("x_leaf", node.OwnerDocument.DocumentElement.NamespaceURI);
+                    newLeaf = node.OwnerDocument.CreateElement("x_leaf", node.OwnerDocument.DocumentElement.NamespaceURI);
                     titleNode = node.OwnerDocument.CreateElement("x_title", node.OwnerDocument.DocumentElement.NamespaceURI);
                 }
 
-                for (int i = 0; i < verifySchema.Count; i++)
+                for (int i = 0; i < attNames.Count; i++)
                 {
-                    string att = verifySchema[i];
-                    string val = ssMsg[att];
+                    string att = attNames[i];
+                    string val = attributes[att];
                     bool title = TextOption.TextEquals(att, "x_title");
                     if (title)
                     {
                         titleNode.InnerText = val;
-                        att2.AppendChild(titleNode);
+                        newLeaf.AppendChild(titleNode);
                     }
                     else
                     {
-                        XMLQuery.SetAttribute(att2, att, val);
+                        XMLQuery.SetAttribute(newLeaf, att, val);
                     }
                 }
 
-                XMLQuery.AppendEctdLeafUnderSection(node, att2);
+                XMLQuery.AppendEctdLeafUnderSection(node, newLeaf);
                 string tmpPath = request.GetAttributeValue(j.ToString() + StringTable.aip(-20701226));
                 bool copyFile = !TextOption.IsEmpty(tmpPath);
                 if (copyFile)
                 {
-                    string leafPath = ssMsg["x_href"];
+                    string leafPath = attributes["x_href"];
                     string pathCombine = string.Empty;
                     if (manageSeqTocSection.IsRegional)
                     {
@@ -711,7 +711,7 @@ namespace Prototype.Business.Builder
                     }
                     else
                     {
-                        this.UploadFile(request, node, transport, att2);
+                        this.UploadFile(request, node, transport, newLeaf);
                         pathCombine = CombineWithinFolder(this.manageSeqTocOutline.appInfo.SequenceFolderPath, leafPath);
                     }
 
@@ -765,9 +765,9 @@ namespace Prototype.Business.Builder
             }
             else
             {
-                XmlDocument needDictionary = this.manageSeqTocOutline.GetRegionalDictionary(request);
+                XmlDocument regionalDictionary = this.manageSeqTocOutline.GetRegionalDictionary(request);
                 XmlDocument xmlDocument = this.manageSeqTocOutline.GetRegionalBackboneWithLock(request, out xN);
-                manageSeqTocSection.IncludeRegionalSectionsWithTemplate(xmlDocument, nodes, xmlDocTemplate, needDictionary);
+                manageSeqTocSection.IncludeRegionalSectionsWithTemplate(xmlDocument, nodes, xmlDocTemplate, regionalDictionary);
             }
         }
         #endregion
@@ -948,10 +948,10 @@ namespace Prototype.Business.Builder
             xpathLeafSource.XmlResolver = null;
             xpathLeafSource.LoadXml(originXPath);
             XmlNode leafSource = xpathLeafSource.DocumentElement;
-            string tttLSource = XMLQuery.GetAttribute(leafSource, "x_title");
+            string lSourceTitle = XMLQuery.GetAttribute(leafSource, "x_title");
             string nodeId = XMLQuery.GetAttribute(parentNode, "ID");
             nodeRef = XMLQuery.XSelectSingleNode(xmlDocument, "//*[@ID='" + nodeId + "']", xN);
-            XMLQuery.SetEctdLeafTitle(nodeRef, tttLSource);
+            XMLQuery.SetEctdLeafTitle(nodeRef, lSourceTitle);
             List<string> attributesArray = new List<string>();
             for (int i = 0; i < nodeRef.Attributes.Count; i++)
             {
