@@ -224,7 +224,7 @@ namespace Prototype.Business.Controller
          private void ProcessSaveSettings(RequestReader request)
          {
              string mail_enabled, smtp_host, smtp_port, smtp_user, smtp_password, smtp_ssl;
-             mail_enabled = request.GetAttributeValue(AttName.fSprefixpl);
+             mail_enabled = request.GetAttributeValue(AttName.fSmailenabled);
              Boolean isenabled = TextOption.GetBoolFromString(mail_enabled);
              smtp_host = string.Empty;
              smtp_port = string.Empty;
@@ -234,11 +234,11 @@ namespace Prototype.Business.Controller
 
              if (isenabled)
              {
-                 smtp_host = request.GetAttributeValue(AttName.fSpreprefix);
-                 smtp_port = request.GetAttributeValue(AttName.fSpreupdown);
-                 smtp_user = request.GetAttributeValue(AttName.fSpleresult);
-                 smtp_password = request.GetAttributeValue(AttName.fSsufsuffix);
-                 smtp_ssl = request.GetAttributeValue(AttName.fSpluoperator);
+                 smtp_host = request.GetAttributeValue(AttName.fSsmtphost);
+                 smtp_port = request.GetAttributeValue(AttName.fSsmtpport);
+                 smtp_user = request.GetAttributeValue(AttName.fSsmtpuser);
+                 smtp_password = request.GetAttributeValue(AttName.fSsmtppassword);
+                 smtp_ssl = request.GetAttributeValue(AttName.fSsmtpssl);
                  TextCryptoHelper cryptoObj = new TextCryptoHelper();
                  smtp_password = cryptoObj.DecryptText(smtp_password);
 
@@ -265,15 +265,15 @@ namespace Prototype.Business.Controller
              {
                  request.CommonDB.StartTransaction();
                  ss.DeleteAll ();
-                 ss.InsertRecord ( AttName.fSsearchresults, mail_enabled, request.session.UserName );
+                 ss.InsertRecord ( AttName.fSmailenabledsetting, mail_enabled, request.session.UserName );
 
                  if (isenabled)
                  {
-                     ss.InsertRecord(AttName.fSsearchresultscount, smtp_host, request.session.UserName);
-                     ss.InsertRecord(AttName.fSsearchperitems, smtp_port, request.session.UserName);
-                     ss.InsertRecord(AttName.fScustomattributes, smtp_user, request.session.UserName);
+                     ss.InsertRecord(AttName.fSsmtphostsetting, smtp_host, request.session.UserName);
+                     ss.InsertRecord(AttName.fSsmtpportsetting, smtp_port, request.session.UserName);
+                     ss.InsertRecord(AttName.fSsmtpusersetting, smtp_user, request.session.UserName);
                      ss.InsertRecord(StringTable.Get(1595415702), smtp_password, request.session.UserName);
-                     ss.InsertRecord(AttName.fSsearchresultspp, smtp_ssl, request.session.UserName);
+                     ss.InsertRecord(AttName.fSsmtpsslsetting, smtp_ssl, request.session.UserName);
                  }
                  request.CommonDB.CommitTransaction();
              }

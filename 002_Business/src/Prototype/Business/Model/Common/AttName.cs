@@ -15,16 +15,16 @@ namespace Prototype.Business.Model.Common
         public const string fDpwdsalt = "LastCompanyNumberSizes";
         public const string fDtype = "AliasUpperCase";
         public const string fDuname = "LastUsedNumberSizes";
-        public const string fScustomattributes = "UserName";
-        public const string fSpleresult = "UserName";
-        public const string fSpluoperator = "Admin";
-        public const string fSprefixpl = "Credentials";
-        public const string fSpreprefix = "FirstName";
-        public const string fSpreupdown = "LastName";
-        public const string fSsearchperitems = "LastName";
-        public const string fSsearchresults = "Credentials";
-        public const string fSsearchresultscount = "FirstName";
-        public const string fSsearchresultspp = "Admin";
-        public const string fSsufsuffix = "UserPassword";
+        public const string fSsmtpusersetting = "UserName";
+        public const string fSsmtpuser = "UserName";
+        public const string fSsmtpssl = "Admin";
+        public const string fSmailenabled = "Credentials";
+        public const string fSsmtphost = "FirstName";
+        public const string fSsmtpport = "LastName";
+        public const string fSsmtpportsetting = "LastName";
+        public const string fSmailenabledsetting = "Credentials";
+        public const string fSsmtphostsetting = "FirstName";
+        public const string fSsmtpsslsetting = "Admin";
+        public const string fSsmtppassword = "UserPassword";
     }
 }
