@@ -242,18 +242,18 @@ namespace Prototype.Business.Controller
                  TextCryptoHelper cryptoObj = new TextCryptoHelper();
                  smtp_password = cryptoObj.DecryptText(smtp_password);
 
-                 bool ResTrick = false;
+                 bool testSent = false;
                  SmtpMailer d;
                  try
                  {
                      d = new SmtpMailer(smtp_host, Int32.Parse(smtp_port), TextOption.GetBoolFromString(smtp_ssl), smtp_user, smtp_password);
-                     ResTrick = d.SendTestMessage();
+                     testSent = d.SendTestMessage();
                  }
                  catch
                  {
                  }
 
-                 if (!ResTrick)
+                 if (!testSent)
                  {
                      request.Response.SetStatusAsFailure(ExceptionMsg.eMsg249, ExceptionMsg.eMsg110, string.Empty);
                      return;
@@ -337,8 +337,8 @@ namespace Prototype.Business.Controller
              password = cryptoObj.DecryptText(password);
 
              LdapAuthenticator hs = new LdapAuthenticator();
-             Boolean b = hs.Authenticate(publisher_id, pwd_hash, pwd_salt, login_name, password);
-             if (!b)
+             Boolean authenticated = hs.Authenticate(publisher_id, pwd_hash, pwd_salt, login_name, password);
+             if (!authenticated)
              {
                  request.Response.SetStatusAsFailure(ExceptionMsg.eName009, ExceptionMsg.eName014, string.Empty);
                  return;

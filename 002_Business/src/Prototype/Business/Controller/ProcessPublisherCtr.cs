@@ -22,8 +22,8 @@ namespace Prototype.Business.Controller
             if (TextOption.TextEquals(eventname, EventName.eName018))
             {
 
-                CleanUpSubmissionUtil cleanupobj1 = new CleanUpSubmissionUtil(request);
-                cleanupobj1.ReviewExceptions(request);
+                CleanUpSubmissionUtil cleanupobj = new CleanUpSubmissionUtil(request);
+                cleanupobj.ReviewExceptions(request);
                 s1 = EventName.eName019;
                 request.Response.SetStatusAsSuccess(s1);
             }

@@ -120,11 +120,11 @@ namespace Prototype.Business.Controller
 
         private void ReadAvailableDatastores(RequestReader req)
         {
-            string appPath = req.GetAttributeValue(XmlAttributes.PATH);
+            string repoID = req.GetAttributeValue(XmlAttributes.PATH);
             string prefix = req.GetAttributeValue(XmlAttributes.PREFIX);
 
             DSRepository dsC = new DSRepository(req.DatastoreDB);
-            dsC = dsC.LoadRecord(appPath);
+            dsC = dsC.LoadRecord(repoID);
 
             string path = null;
             string appFullPath = null;

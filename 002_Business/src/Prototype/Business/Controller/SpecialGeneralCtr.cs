@@ -42,10 +42,10 @@ namespace Prototype.Business.Controller
             else if (TextOption.TextEquals(eventName, "用戶手動刷新"))
             {
                 MessageRepository sysgendocDL = new MessageRepository(request.DatastoreDB);
-                string GenDocIssueNum1 = sysgendocDL.ExportMessagesAsXml(request.session.UserID);
+                string messagesXml = sysgendocDL.ExportMessagesAsXml(request.session.UserID);
                 // The exported XML travels as the success status text rather than as a named
                 // property.
-                request.Response.SetStatusAsSuccess(GenDocIssueNum1);
+                request.Response.SetStatusAsSuccess(messagesXml);
             }
             else if (TextOption.TextEquals(eventName, "Update read status"))
             {
