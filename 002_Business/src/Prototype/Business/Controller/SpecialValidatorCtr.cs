@@ -333,17 +333,17 @@ namespace Prototype.Business.Controller
 
         private void RefreshData(RequestReader request)
         {
-            string appName = request.GetAttributeValue(Constants.Attributes.ApplicationId);
+            string appID = request.GetAttributeValue(Constants.Attributes.ApplicationId);
             string seqNum = request.GetAttributeValue(Constants.Attributes.SequenceNumber);
             string vrecid = request.GetAttributeValue(StringTable.Get(-20703392));
 
             DSSeqVerifications dsVal = new DSSeqVerifications(request.DatastoreDB);
-            string seqstat = dsVal.GetAllDataXML(appName, seqNum);
+            string seqstat = dsVal.GetAllDataXML(appID, seqNum);
 
             string valxml = string.Empty;
             if (!TextOption.IsEmpty(vrecid))
             {
-                valxml = GetValidationResultData(request, appName, seqNum, vrecid);
+                valxml = GetValidationResultData(request, appID, seqNum, vrecid);
             }
 
             request.Response.SetStatusAsSuccess(seqstat, valxml);
@@ -351,14 +351,14 @@ namespace Prototype.Business.Controller
 
         public void RefreshDataLocal(RequestReader request)
         {
-            string appName = request.GetAttributeValue(Constants.Attributes.ApplicationId);
+            string appID = request.GetAttributeValue(Constants.Attributes.ApplicationId);
             string seqNum = request.GetAttributeValue(Constants.Attributes.SequenceNumber);
             string datastoreFolder = request.GetAttributeValue(StringTable.Get(-20686806));
             string valCreationTime = request.GetAttributeValue(StringTable.Get(-20703392));
 
             XmlFileStore fileStore = new XmlFileStore();
-            appName = fileStore.TouchEntryId(datastoreFolder);
-            string indexFile = fileStore.GetOrAddEntryId(appName, seqNum);
+            appID = fileStore.TouchEntryId(datastoreFolder);
+            string indexFile = fileStore.GetOrAddEntryId(appID, seqNum);
 
             string validationResult = string.Empty;
             if (!TextOption.IsEmpty(valCreationTime))
@@ -370,7 +370,7 @@ namespace Prototype.Business.Controller
 
         private void GetValidationResult(RequestReader request)
         {
-            string appName = request.GetAttributeValue(Constants.Attributes.ApplicationId);
+            string appID = request.GetAttributeValue(Constants.Attributes.ApplicationId);
             string seqNum = request.GetAttributeValue(Constants.Attributes.SequenceNumber);
             string vrecid = request.GetAttributeValue(StringTable.Get(-20703392));
 
@@ -383,21 +383,21 @@ namespace Prototype.Business.Controller
             }
 
             string searchingResult = dsVals.GetOneRecordDataXML(valrec);
-            string validationResult = GetValidationResultData(request, appName, seqNum, vrecid);
+            string validationResult = GetValidationResultData(request, appID, seqNum, vrecid);
 
             request.Response.SetStatusAsSuccess(searchingResult, validationResult);
         }
 
         public void GetValidationResultLocal(RequestReader request)
         {
-            string appName = request.GetAttributeValue(Constants.Attributes.ApplicationId);
+            string appID = request.GetAttributeValue(Constants.Attributes.ApplicationId);
             string seqNum = request.GetAttributeValue(Constants.Attributes.SequenceNumber);
             string datastoreFolder = request.GetAttributeValue(StringTable.Get(-20686806));
             string valCreationTime = request.GetAttributeValue(StringTable.Get(-20703392));
 
             XmlFileStore fileStore = new XmlFileStore();
-            appName = fileStore.TouchEntryId(datastoreFolder);
-            string indexFile = fileStore.GetOrAddEntryId(appName, seqNum);
+            appID = fileStore.TouchEntryId(datastoreFolder);
+            string indexFile = fileStore.GetOrAddEntryId(appID, seqNum);
 
             XmlNode valNode = fileStore.FindEntry(valCreationTime, indexFile);
             if (valNode == null)
@@ -418,7 +418,7 @@ namespace Prototype.Business.Controller
 
         private void RefreshValTOCData(RequestReader request)
         {
-            string appName = request.GetAttributeValue(Constants.Attributes.ApplicationId);
+            string appID = request.GetAttributeValue(Constants.Attributes.ApplicationId);
             string seqNum = request.GetAttributeValue(Constants.Attributes.SequenceNumber);
 
             SequenceBasicDbInfo sequenceInfo = new SequenceBasicDbInfo(request);
@@ -453,7 +453,7 @@ namespace Prototype.Business.Controller
 
         public void RefreshValTOCDataLocal(RequestReader request)
         {
-            string appName = request.GetAttributeValue(Constants.Attributes.ApplicationId);
+            string appID = request.GetAttributeValue(Constants.Attributes.ApplicationId);
             string seqNum = request.GetAttributeValue(Constants.Attributes.SequenceNumber);
             string datastoreFolder = request.GetAttributeValue(StringTable.Get(-20686806));
 
@@ -482,8 +482,8 @@ namespace Prototype.Business.Controller
             request.Response.SetProperty(StringTable.Get(-20703698), sequenceBackbone.ModuleList);
 
             XmlFileStore fileStore = new XmlFileStore();
-            appName = fileStore.TouchEntryId(datastoreFolder);
-            string indexFile = fileStore.GetOrAddEntryId(appName, seqNum);
+            appID = fileStore.TouchEntryId(datastoreFolder);
+            string indexFile = fileStore.GetOrAddEntryId(appID, seqNum);
 
             string validationSearchingResultXML = ReadResultFile(indexFile);
 
@@ -492,7 +492,7 @@ namespace Prototype.Business.Controller
 
         private void StopVerification(RequestReader request)
         {
-            string appName = request.GetAttributeValue(Constants.Attributes.ApplicationId);
+            string appID = request.GetAttributeValue(Constants.Attributes.ApplicationId);
             string seqNum = request.GetAttributeValue(Constants.Attributes.SequenceNumber);
             bool usedataloadingpending = TextOption.GetBoolFromString(request.GetAttributeValue(StringTable.Get(-20677649)));
 
@@ -516,7 +516,7 @@ namespace Prototype.Business.Controller
                     }
                     else
                     {
-                        string valFile = GetValidationResultFile(request, appName, seqNum, vrecid);
+                        string valFile = GetValidationResultFile(request, appID, seqNum, vrecid);
                         FileSystemOptions.SaveFileContents(valFile, StringTable.zd(1595437192));
 
                         int changed = ds.StopRecord(vrecid);
@@ -525,24 +525,24 @@ namespace Prototype.Business.Controller
             string validationResult = string.Empty;
             if (!TextOption.IsEmpty(vrecid))
             {
-                validationResult = GetValidationResultData(request, appName, seqNum, vrecid);
+                validationResult = GetValidationResultData(request, appID, seqNum, vrecid);
             }
 
-            string seqstat = ds.GetAllDataXML(appName, seqNum);
+            string seqstat = ds.GetAllDataXML(appID, seqNum);
 
             request.Response.SetStatusAsSuccess(seqstat, validationResult);
         }
 
         public void StopVerificationLocal(RequestReader request)
         {
-            string appName = request.GetAttributeValue(Constants.Attributes.ApplicationId);
+            string appID = request.GetAttributeValue(Constants.Attributes.ApplicationId);
             string seqNum = request.GetAttributeValue(Constants.Attributes.SequenceNumber);
             string datastoreFolder = request.GetAttributeValue(StringTable.Get(-20686806));
             string valCreationTime = request.GetAttributeValue(StringTable.Get(-20703392));
 
             XmlFileStore fileStore = new XmlFileStore();
-            appName = fileStore.TouchEntryId(datastoreFolder);
-            string indexFile = fileStore.GetOrAddEntryId(appName, seqNum);
+            appID = fileStore.TouchEntryId(datastoreFolder);
+            string indexFile = fileStore.GetOrAddEntryId(appID, seqNum);
 
             XmlNode valNode = fileStore.FindEntry(valCreationTime, indexFile);
 
@@ -585,7 +585,7 @@ namespace Prototype.Business.Controller
 
         private void DeleteVerificationRecord(RequestReader request)
         {
-            string appName = request.GetAttributeValue(Constants.Attributes.ApplicationId);
+            string appID = request.GetAttributeValue(Constants.Attributes.ApplicationId);
             string seqNum = request.GetAttributeValue(Constants.Attributes.SequenceNumber);
             bool usedataloadingpending = TextOption.GetBoolFromString(request.GetAttributeValue(StringTable.Get(-20677649)));
 
@@ -607,24 +607,24 @@ namespace Prototype.Business.Controller
                 {
                     int changed = ds.DeleteRecord(vrecid);
 
-                    deleteValidationResultFile(request, appName, seqNum, vrecid);
+                    deleteValidationResultFile(request, appID, seqNum, vrecid);
                 }
             }
 
-            string seqstat = ds.GetAllDataXML(appName, seqNum);
+            string seqstat = ds.GetAllDataXML(appID, seqNum);
             request.Response.SetStatusAsSuccess(seqstat);
         }
 
         public void DeleteVerificationRecordLocal(RequestReader request)
         {
-            string appName = request.GetAttributeValue(Constants.Attributes.ApplicationId);
+            string appID = request.GetAttributeValue(Constants.Attributes.ApplicationId);
             string seqNum = request.GetAttributeValue(Constants.Attributes.SequenceNumber);
             string datastoreFolder = request.GetAttributeValue(StringTable.Get(-20686806));
             string valCreationTime = request.GetAttributeValue(StringTable.Get(-20703392));
 
             XmlFileStore fileStore = new XmlFileStore();
-            appName = fileStore.TouchEntryId(datastoreFolder);
-            string indexFile = fileStore.GetOrAddEntryId(appName, seqNum);
+            appID = fileStore.TouchEntryId(datastoreFolder);
+            string indexFile = fileStore.GetOrAddEntryId(appID, seqNum);
 
             XmlNode valNode = fileStore.FindEntry(valCreationTime, indexFile);
             if (valNode == null)
@@ -655,11 +655,11 @@ namespace Prototype.Business.Controller
             request.Response.SetStatusAsSuccess(validationResult);
         }
 
-        private string CreateValidationResultRecord(RequestReader request, string appName, string seqNum, string vrecid)
+        private string CreateValidationResultRecord(RequestReader request, string appID, string seqNum, string vrecid)
         {
             string tmplocation = PathOptions.Combine(request.DatastoreLocation, "ValTOC");
 
-            string recordFile = PathOptions.Combine(PathOptions.Combine(PathOptions.Combine(tmplocation, appName), seqNum), vrecid + ".tmpcn");
+            string recordFile = PathOptions.Combine(PathOptions.Combine(PathOptions.Combine(tmplocation, appID), seqNum), vrecid + ".tmpcn");
             if (!IsPathInsideFolder(tmplocation, recordFile))
             {
                 throw new Exception(ControllerRes.InvalidNodeContent);
@@ -670,7 +670,7 @@ namespace Prototype.Business.Controller
                 FileSystemOptions.CreateFolder(tmplocation);
             }
 
-            tmplocation = PathOptions.Combine(tmplocation, appName);
+            tmplocation = PathOptions.Combine(tmplocation, appID);
             if (!FileSystemOptions.VerifyFolderExists(tmplocation))
             {
                 FileSystemOptions.CreateFolder(tmplocation);
@@ -686,9 +686,9 @@ namespace Prototype.Business.Controller
             return tmplocation;
         }
 
-        private string GetValidationResultFile(RequestReader request, string appName, string seqNum, string vrecid)
+        private string GetValidationResultFile(RequestReader request, string appID, string seqNum, string vrecid)
         {
-            string resultFile = CreateValidationResultRecord(request, appName, seqNum, vrecid);
+            string resultFile = CreateValidationResultRecord(request, appID, seqNum, vrecid);
             resultFile += ".e4v";
             return resultFile;
         }
@@ -724,11 +724,11 @@ namespace Prototype.Business.Controller
             return resultData;
         }
 
-        private string GetValidationResultData(RequestReader request, string appName, string seqNum, string vrecid)
+        private string GetValidationResultData(RequestReader request, string appID, string seqNum, string vrecid)
         {
             string resultData = string.Empty;
             string tmplocation = PathOptions.Combine(request.DatastoreLocation, "ValTOC");
-            string appFolder = PathOptions.Combine(tmplocation, appName);
+            string appFolder = PathOptions.Combine(tmplocation, appID);
             string seqFolder = PathOptions.Combine(appFolder, seqNum);
             string resultFile = PathOptions.Combine(seqFolder, vrecid + ".tmpcn");
             if (IsPathInsideFolder(tmplocation, resultFile) && FileSystemOptions.VerifyFileExists(resultFile))
@@ -739,12 +739,12 @@ namespace Prototype.Business.Controller
             return resultData;
         }
 
-        private void deleteValidationResultFile(RequestReader request, string appName, string seqNum, string vrecid)
+        private void deleteValidationResultFile(RequestReader request, string appID, string seqNum, string vrecid)
         {
             try
             {
                 string tmplocation = PathOptions.Combine(request.DatastoreLocation, "ValTOC");
-                string appFolder = PathOptions.Combine(tmplocation, appName);
+                string appFolder = PathOptions.Combine(tmplocation, appID);
                 string seqFolder = PathOptions.Combine(appFolder, seqNum);
                 string resultFile = PathOptions.Combine(seqFolder, vrecid + ".tmpcn");
                 if (!IsPathInsideFolder(tmplocation, resultFile))
@@ -796,7 +796,7 @@ namespace Prototype.Business.Controller
 
         private void VerifyValidationCompleted(RequestReader request)
         {
-            string appName = request.GetAttributeValue(Constants.Attributes.ApplicationId);
+            string appID = request.GetAttributeValue(Constants.Attributes.ApplicationId);
             string seqNum = request.GetAttributeValue(Constants.Attributes.SequenceNumber);
             string datastoreFolder = request.GetAttributeValue(StringTable.Get(-20686806));
             string vrecid = request.GetAttributeValue(StringTable.Get(-20690965));
@@ -821,7 +821,7 @@ namespace Prototype.Business.Controller
 
                     int maxLoopCnt = (waitUntil / milliSlep) + 1;
 
-                    string tempRecordFile = CreateValidationResultRecord(request, appName, seqNum, vrecid) + ".tmp";
+                    string tempRecordFile = CreateValidationResultRecord(request, appID, seqNum, vrecid) + ".tmp";
                     int loopCnt = 0;
                     while (true)
                     {
@@ -848,14 +848,14 @@ namespace Prototype.Business.Controller
 
         public void VerifyValidationCompletedLocal(RequestReader request)
         {
-            string appName = request.GetAttributeValue(Constants.Attributes.ApplicationId);
+            string appID = request.GetAttributeValue(Constants.Attributes.ApplicationId);
             string seqNum = request.GetAttributeValue(Constants.Attributes.SequenceNumber);
             string datastoreFolder = request.GetAttributeValue(StringTable.Get(-20686806));
             string vrecid = request.GetAttributeValue(StringTable.Get(-20690965));
 
             XmlFileStore fileStore = new XmlFileStore();
-            appName = fileStore.TouchEntryId(datastoreFolder);
-            string indexFile = fileStore.GetOrAddEntryId(appName, seqNum);
+            appID = fileStore.TouchEntryId(datastoreFolder);
+            string indexFile = fileStore.GetOrAddEntryId(appID, seqNum);
 
             XmlNode valNode = fileStore.FindEntry(vrecid, indexFile);
             if (valNode == null)
