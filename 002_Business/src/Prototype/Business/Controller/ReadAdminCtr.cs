@@ -353,8 +353,8 @@ namespace Prototype.Business.Controller
             DSSecurityLog getSecLog = new DSSecurityLog(request.DatastoreDB);
             System.DateTime eventSatus_StartDate = request.GetDateTimeStamp(DatastoreSessionSettings.ATTR_EVT_STATUS_START_DT);
             System.DateTime eventSatus_EndDate = request.GetDateTimeStamp(DatastoreSessionSettings.ATTR_EVT_STATUS_END_DT);
-            string btchID = request.GetAttributeValue(DatastoreSessionSettings.ATTR_EVT_STATUS_MODULE);
-            List<DSSecurityLog> recordList = getSecLog.LoadRecords(eventSatus_StartDate, eventSatus_EndDate, btchID);
+            string userName = request.GetAttributeValue(DatastoreSessionSettings.ATTR_EVT_STATUS_MODULE);
+            List<DSSecurityLog> recordList = getSecLog.LoadRecords(eventSatus_StartDate, eventSatus_EndDate, userName);
             XmlDocument xmlDoc = XMLQuery.GetInitXmlDoc();
             int recordIndex = 0;
             while (recordIndex < recordList.Count)
@@ -401,10 +401,10 @@ namespace Prototype.Business.Controller
                     continue;
 
                 string idleDuration = item.inactiveTimeDiff;
-                string userName = item.UserID.ToLower().Trim();
+                string userID = item.UserID.ToLower().Trim();
                 string uN = string.Empty;
-                if (uIDName.ContainsKey(userName))
-                    uN = uIDName[userName];
+                if (uIDName.ContainsKey(userID))
+                    uN = uIDName[userID];
 
                 XmlNode xmlAttribute = xmlDocument.CreateElement(DatastoreSessionSettings.RESP_NODE_EVENT);
                 XMLQuery.SetAttribute(xmlAttribute, DatastoreSessionSettings.RESP_ATTR_EVENT_ID, item.ActivityID);
@@ -429,13 +429,13 @@ namespace Prototype.Business.Controller
         /// <param name="request"></param>
         private void _SignOffUserActivity(RequestReader request)
         {
-            string activityID = request.GetAttributeValue(DatastoreSessionSettings.RESP_ATTR_EVT_USER_ID);
-            string userId = request.GetAttributeValue(DatastoreSessionSettings.RESP_ATTR_EVT_USER_NAME);
+            string userID = request.GetAttributeValue(DatastoreSessionSettings.RESP_ATTR_EVT_USER_ID);
+            string userName = request.GetAttributeValue(DatastoreSessionSettings.RESP_ATTR_EVT_USER_NAME);
             DSUserActivity userActivity = new DSUserActivity(request.DatastoreDB);
             try
             {
                 request.DatastoreDB.StartTransaction();
-                userActivity.CloseActivity(activityID, request.session.UserName);
+                userActivity.CloseActivity(userID, request.session.UserName);
                 request.DatastoreDB.CommitTransaction();
             }
             catch (System.Exception e)
@@ -443,7 +443,7 @@ namespace Prototype.Business.Controller
                 request.DatastoreDB.RollbackTransaction();
                 throw e;
             }
-            _UpdateSignOffEvent(request, userId);
+            _UpdateSignOffEvent(request, userName);
         }
 
         /// <summary>
