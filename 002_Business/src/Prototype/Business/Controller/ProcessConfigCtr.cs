@@ -93,7 +93,7 @@ namespace Prototype.Business.Controller
                 try
                 {
                     request.CommonDB.StartTransaction();
-                    int changed2 = ds.EditRecord(dataid, dataname, datapath, datadesc, datatype, request.session.UserName, publisher_id, pwd_hash, pwd_salt, username );
+                    ds.EditRecord(dataid, dataname, datapath, datadesc, datatype, request.session.UserName, publisher_id, pwd_hash, pwd_salt, username );
 
                     request.CommonDB.CommitTransaction();
                 }
@@ -109,7 +109,7 @@ namespace Prototype.Business.Controller
                 {
                     request.CommonDB.StartTransaction();
 
-                    int changed1 = ds.InsertRecord(dataid, dataname, datapath, datadesc, datatype, request.session.UserName, publisher_id, pwd_hash, pwd_salt, username);
+                    ds.InsertRecord(dataid, dataname, datapath, datadesc, datatype, request.session.UserName, publisher_id, pwd_hash, pwd_salt, username);
 
                     request.CommonDB.CommitTransaction();
                 }
