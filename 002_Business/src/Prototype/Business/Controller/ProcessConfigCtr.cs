@@ -149,10 +149,10 @@ namespace Prototype.Business.Controller
             }
 
             SysDatastore ds = new SysDatastore(request.CommonDB);
-            List<SysDatastore > list1 = ds.LoadAllDatastoreList();
-            for (int i = 0; i < list1.Count; i++)
+            List<SysDatastore > datastores = ds.LoadAllDatastoreList();
+            for (int i = 0; i < datastores.Count; i++)
             {
-                SysDatastore temp = list1[i];
+                SysDatastore temp = datastores[i];
                 if (isnecessary && TextOption.TextEquals(temp.DatasoreID, dataid))
                     continue;
                 if (TextOption.TextEquals(temp.DatasoreName, dataname))
@@ -354,33 +354,33 @@ namespace Prototype.Business.Controller
              if (!TextOption.IsEmpty(container_name))
                  containerlist.Add(container_name);
 
-             List<LdapEntry> l1 = hs.SearchEntries(publisher_id, pwd_hash, pwd_salt, login_name, password, containerlist, grouplist, search_text);
+             List<LdapEntry> entries = hs.SearchEntries(publisher_id, pwd_hash, pwd_salt, login_name, password, containerlist, grouplist, search_text);
 
              XmlDocument response_doc = XMLQuery.GetInitXmlDoc();
-             for ( int i=0; i<l1.Count; ++i)
+             for ( int i=0; i<entries.Count; ++i)
              {
-                LdapEntry x1 = l1[i];
+                LdapEntry entry = entries[i];
                 XmlElement elem = response_doc.CreateElement(StringTable.Get(1595419208));
-                string full_name = x1.GetLastName() + StringTable.Get(1595420148) + x1.GetFirstName();
+                string full_name = entry.GetLastName() + StringTable.Get(1595420148) + entry.GetFirstName();
                 elem.SetAttribute(StringTable.Get(1595412285), string.Empty);
                 elem.SetAttribute(StringTable.Get(1595410673), string.Empty);
                 elem.SetAttribute(StringTable.Get(1595422904), StringTable.Get(1595420327));
                 elem.SetAttribute(StringTable.Get(1595416026), StringTable.Get(1595411804));
                 elem.SetAttribute(StringTable.Get(1595416001), StringTable.Get(1595416050));
                 elem.SetAttribute(StringTable.Get(1595416056), string.Empty);
-                elem.SetAttribute(StringTable.Get(1595412264), x1.GetLoginName());
-                elem.SetAttribute(StringTable.Get(1595410645), x1.GetEmail());
-                elem.SetAttribute(StringTable.Get(1595410631), x1.GetPhone());
-                elem.SetAttribute(StringTable.Get(1595410587), x1.GetDepartment());
-                elem.SetAttribute(StringTable.Get(1595410668), x1.GetTitle());
+                elem.SetAttribute(StringTable.Get(1595412264), entry.GetLoginName());
+                elem.SetAttribute(StringTable.Get(1595410645), entry.GetEmail());
+                elem.SetAttribute(StringTable.Get(1595410631), entry.GetPhone());
+                elem.SetAttribute(StringTable.Get(1595410587), entry.GetDepartment());
+                elem.SetAttribute(StringTable.Get(1595410668), entry.GetTitle());
                 elem.SetAttribute(StringTable.Get(1595410656), full_name.Trim(new char[] { ',' }));
-                elem.SetAttribute(StringTable.Get(1595416043), x1.GetFirstName());
-                elem.SetAttribute(StringTable.Get(1595419933), x1.GetDistinguishedName());
-                elem.SetAttribute(StringTable.Get(1595415963), x1.GetDisplayName());
+                elem.SetAttribute(StringTable.Get(1595416043), entry.GetFirstName());
+                elem.SetAttribute(StringTable.Get(1595419933), entry.GetDistinguishedName());
+                elem.SetAttribute(StringTable.Get(1595415963), entry.GetDisplayName());
                 response_doc.DocumentElement.AppendChild(elem);
             }
 
-            request.Response.SetProperty(StringTable.Get(1595415937), l1.Count.ToString());
+            request.Response.SetProperty(StringTable.Get(1595415937), entries.Count.ToString());
             request.Response.SetStatusAsSuccess(response_doc.OuterXml);
         }
     }

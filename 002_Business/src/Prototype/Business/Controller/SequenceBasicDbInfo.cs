@@ -206,13 +206,13 @@ namespace Prototype.Business.Controller
 
         public SequenceBasicDbInfo Clone()
         {
-            SequenceBasicDbInfo object1 = new SequenceBasicDbInfo();
-            object1.appRecord = appRecord;
-            object1.repoRecord = repoRecord;
-            object1.sequenceFolder = sequenceFolder;
-            object1.applicationFolder = applicationFolder;
-            object1.sequenceNum = sequenceNum;
-            return object1;
+            SequenceBasicDbInfo clone = new SequenceBasicDbInfo();
+            clone.appRecord = appRecord;
+            clone.repoRecord = repoRecord;
+            clone.sequenceFolder = sequenceFolder;
+            clone.applicationFolder = applicationFolder;
+            clone.sequenceNum = sequenceNum;
+            return clone;
         }
     }
 }
