@@ -7,7 +7,7 @@ namespace Prototype.Business.Model.Code.PasswordGeneration
     /// </summary>
     public static class ApplicationResource
     {
-        public const string AG__RCode = "txtAppName";
+        public const string RegionCode = "txtAppName";
         public const string AppName = "txtAppNumber";
         public const string AppNumber = "txtPGPath";
         public const string AppID = "pk";

@@ -7,10 +7,10 @@ namespace Prototype.Business.Model.Code.PasswordGeneration
     /// </summary>
     public static class ManageResource
     {
-        public const string Type = "slctIndication";
-        public const string CreatedBy = "slctRepo";
-        public const string Image = "slctProdFamily";
-        public const string AG__ImageRepoPath = "slctProd";
+        public const string ProductFamilyID = "slctIndication";
+        public const string ProductID = "slctRepo";
+        public const string IndicationID = "slctProdFamily";
+        public const string RepositoryID = "slctProd";
         public const string Path = "cboxCreateFolder";
 
         public const string DisplayMemberName = "Name";

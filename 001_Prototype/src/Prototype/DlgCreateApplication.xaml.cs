@@ -120,13 +120,13 @@ namespace Prototype
             int separatorIndex = fullName.IndexOfAny(new char[] { FileOptions.FileCommandDirectorySeparatorCharacter, PathOptions.DirectorySeparatorChar });
             string restOfPath = separatorIndex < 0 ? string.Empty : fullName.Substring(separatorIndex);
             restOfPath = HrefOptions.PathTrim(restOfPath);
-            generator.AddItem(ApplicationResource.AG__RCode, iO__RCode.Key);
+            generator.AddItem(ApplicationResource.RegionCode, iO__RCode.Key);
             generator.AddItem(ApplicationResource.AppName, this.NameTextBox.Text.Trim());
             generator.AddItem(ApplicationResource.AppNumber, this.NumberTextBox.Text.Trim());
-            generator.AddItem(ManageResource.Type, iO__RCodeImage.GetValue());
-            generator.AddItem(ManageResource.CreatedBy, iO__RCodeSigner.GetIdentifier());
-            generator.AddItem(ManageResource.Image, iO__RCodeImageFile.GetIdentifier());
-            generator.AddItem(ManageResource.AG__ImageRepoPath, iO__Source.GetRepoId());
+            generator.AddItem(ManageResource.ProductFamilyID, iO__RCodeImage.GetValue());
+            generator.AddItem(ManageResource.ProductID, iO__RCodeSigner.GetIdentifier());
+            generator.AddItem(ManageResource.IndicationID, iO__RCodeImageFile.GetIdentifier());
+            generator.AddItem(ManageResource.RepositoryID, iO__Source.GetRepoId());
             generator.AddItem(ManageResource.Path, restOfPath);
             // A new entry is always created active; only the edit dialog can change this.
             generator.AddItem(ModelAttribute.IsActive, true.ToString());
@@ -145,13 +145,13 @@ namespace Prototype
         private void AcceptResponse(ResponseReader reader)
         {
             if (reader.RecordsAffected <= 0) { return; }
-            var rCode = reader.GetAttributeValue(ApplicationResource.AG__RCode);
+            var rCode = reader.GetAttributeValue(ApplicationResource.RegionCode);
             var appName = reader.GetAttributeValue(ApplicationResource.AppName);
             var appNumber = reader.GetAttributeValue(ApplicationResource.AppNumber);
-            var type = reader.GetAttributeValue(ManageResource.Type);
-            var createdBy = reader.GetAttributeValue(ManageResource.CreatedBy);
-            var image = reader.GetAttributeValue(ManageResource.Image);
-            var imageRepoPath = reader.GetAttributeValue(ManageResource.AG__ImageRepoPath);
+            var type = reader.GetAttributeValue(ManageResource.ProductFamilyID);
+            var createdBy = reader.GetAttributeValue(ManageResource.ProductID);
+            var image = reader.GetAttributeValue(ManageResource.IndicationID);
+            var imageRepoPath = reader.GetAttributeValue(ManageResource.RepositoryID);
             var path = reader.GetAttributeValue(ManageResource.Path);
             path = HrefOptions.PathTrim(path);
             // Boolean.Parse throws unless the service returns "True" or "False", case-insensitive.

@@ -188,9 +188,9 @@ namespace Prototype
             generator.AddItem(ModelAttribute.AG__InstanceID, m_IO__Process.GetItemId());
             generator.AddItem(ApplicationResource.AppName, this.NameTextBox.Text.Trim());
             generator.AddItem(ApplicationResource.AppNumber, this.NumberTextBox.Text.Trim());
-            generator.AddItem(ManageResource.Type, iO__RCodeImage.GetValue());
-            generator.AddItem(ManageResource.CreatedBy, iO__RCodeSigner.GetIdentifier());
-            generator.AddItem(ManageResource.Image, iO__RCodeImageFile.GetIdentifier());
+            generator.AddItem(ManageResource.ProductFamilyID, iO__RCodeImage.GetValue());
+            generator.AddItem(ManageResource.ProductID, iO__RCodeSigner.GetIdentifier());
+            generator.AddItem(ManageResource.IndicationID, iO__RCodeImageFile.GetIdentifier());
             generator.AddItem(ManageResource.Path, restOfPath);
             // IsChecked is a nullable bool; the XAML check box is two-state, so this yields "True"
             // or "False".
@@ -208,9 +208,9 @@ namespace Prototype
             { return; }
             var appName = reader.GetAttributeValue(ApplicationResource.AppName);
             var appNumber = reader.GetAttributeValue(ApplicationResource.AppNumber);
-            var type = reader.GetAttributeValue(ManageResource.Type);
-            var createdBy = reader.GetAttributeValue(ManageResource.CreatedBy);
-            var image = reader.GetAttributeValue(ManageResource.Image);
+            var type = reader.GetAttributeValue(ManageResource.ProductFamilyID);
+            var createdBy = reader.GetAttributeValue(ManageResource.ProductID);
+            var image = reader.GetAttributeValue(ManageResource.IndicationID);
             var path = reader.GetAttributeValue(ManageResource.Path);
             path = HrefOptions.PathTrim(path);
             var isActive = Boolean.Parse(reader.GetAttributeValue(ModelAttribute.IsActive));
