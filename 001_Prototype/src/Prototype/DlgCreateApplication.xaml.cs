@@ -105,13 +105,13 @@ namespace Prototype
                 PrototypeAction.Create,
                 ManageSchema.Application);
 
-            LookupItem iO__RCode = (LookupItem)this.RepositoryComboBox.SelectedItem;
-            NamedItem iO__RCodeImage = (NamedItem)this.ProductComboBox.SelectedItem;
-            PFMember iO__RCodeSigner = (PFMember)this.ModuleComboBox.SelectedItem;
-            MemberProduct iO__RCodeImageFile = (MemberProduct)this.VersionComboBox.SelectedItem;
+            LookupItem region = (LookupItem)this.RepositoryComboBox.SelectedItem;
+            NamedItem productFamily = (NamedItem)this.ProductComboBox.SelectedItem;
+            PFMember product = (PFMember)this.ModuleComboBox.SelectedItem;
+            MemberProduct indication = (MemberProduct)this.VersionComboBox.SelectedItem;
             // The Tag is filled only by SetRepositoryPath, which the browse dialog calls back; it
             // is null until a path has been picked.
-            RepositoryInfo iO__Source = (RepositoryInfo)this.PathTextBox.Tag;
+            RepositoryInfo repository = (RepositoryInfo)this.PathTextBox.Tag;
             string fullName = this.PathTextBox.Text.Trim();
             // Keeps the text from the first separator onward, so the part before it is not sent.
             // The browse dialog joins the path with PathOptions.Combine, whose separator is the
@@ -120,13 +120,13 @@ namespace Prototype
             int separatorIndex = fullName.IndexOfAny(new char[] { FileOptions.FileCommandDirectorySeparatorCharacter, PathOptions.DirectorySeparatorChar });
             string restOfPath = separatorIndex < 0 ? string.Empty : fullName.Substring(separatorIndex);
             restOfPath = HrefOptions.PathTrim(restOfPath);
-            generator.AddItem(ApplicationResource.RegionCode, iO__RCode.Key);
+            generator.AddItem(ApplicationResource.RegionCode, region.Key);
             generator.AddItem(ApplicationResource.AppName, this.NameTextBox.Text.Trim());
             generator.AddItem(ApplicationResource.AppNumber, this.NumberTextBox.Text.Trim());
-            generator.AddItem(ManageResource.ProductFamilyID, iO__RCodeImage.GetValue());
-            generator.AddItem(ManageResource.ProductID, iO__RCodeSigner.GetIdentifier());
-            generator.AddItem(ManageResource.IndicationID, iO__RCodeImageFile.GetIdentifier());
-            generator.AddItem(ManageResource.RepositoryID, iO__Source.GetRepoId());
+            generator.AddItem(ManageResource.ProductFamilyID, productFamily.GetValue());
+            generator.AddItem(ManageResource.ProductID, product.GetIdentifier());
+            generator.AddItem(ManageResource.IndicationID, indication.GetIdentifier());
+            generator.AddItem(ManageResource.RepositoryID, repository.GetRepoId());
             generator.AddItem(ManageResource.Path, restOfPath);
             // A new entry is always created active; only the edit dialog can change this.
             generator.AddItem(ModelAttribute.IsActive, true.ToString());
@@ -148,16 +148,16 @@ namespace Prototype
             var rCode = reader.GetAttributeValue(ApplicationResource.RegionCode);
             var appName = reader.GetAttributeValue(ApplicationResource.AppName);
             var appNumber = reader.GetAttributeValue(ApplicationResource.AppNumber);
-            var type = reader.GetAttributeValue(ManageResource.ProductFamilyID);
-            var createdBy = reader.GetAttributeValue(ManageResource.ProductID);
-            var image = reader.GetAttributeValue(ManageResource.IndicationID);
-            var imageRepoPath = reader.GetAttributeValue(ManageResource.RepositoryID);
+            var productFamilyID = reader.GetAttributeValue(ManageResource.ProductFamilyID);
+            var productID = reader.GetAttributeValue(ManageResource.ProductID);
+            var indicationID = reader.GetAttributeValue(ManageResource.IndicationID);
+            var repositoryID = reader.GetAttributeValue(ManageResource.RepositoryID);
             var path = reader.GetAttributeValue(ManageResource.Path);
             path = HrefOptions.PathTrim(path);
             // Boolean.Parse throws unless the service returns "True" or "False", case-insensitive.
             var isActive = Boolean.Parse(reader.GetAttributeValue(ModelAttribute.IsActive));
             var appID = reader.GetAttributeValue(ApplicationResource.AppID);
-            ApplicationItem myNew = new ApplicationItem(imageRepoPath, path, isActive, appID, appName, appNumber, type, createdBy, image, rCode, true, m_ParentForm.Model);
+            ApplicationItem myNew = new ApplicationItem(repositoryID, path, isActive, appID, appName, appNumber, productFamilyID, productID, indicationID, rCode, true, m_ParentForm.Model);
             // The new item is appended to the shared collection that the parent window shows.
             m_ParentForm.Model.GetApplicationItems().Add(myNew);
             
@@ -276,11 +276,11 @@ namespace Prototype
             bool isOK = this.AreBasicControlsOK();
             if (isOK == false)
             { return; }
-            LookupItem tempParent1 = (LookupItem)this.RepositoryComboBox.SelectedItem;
-            RepositoryInfo iO__Source = (RepositoryInfo)this.PathTextBox.Tag;
+            LookupItem region = (LookupItem)this.RepositoryComboBox.SelectedItem;
+            RepositoryInfo repository = (RepositoryInfo)this.PathTextBox.Tag;
             string appName = this.NameTextBox.Text.Trim();
             string appNumber = this.NumberTextBox.Text.Trim();
-            DlgBrowseRepoPath myInput = new DlgBrowseRepoPath(this, m_ParentForm.Model, tempParent1, appNumber, appName, iO__Source);
+            DlgBrowseRepoPath myInput = new DlgBrowseRepoPath(this, m_ParentForm.Model, region, appNumber, appName, repository);
             myInput.Show();
         }
 
@@ -318,10 +318,10 @@ namespace Prototype
         /// Called back by the browse dialog. The text and its RepositoryInfo Tag are always set
         /// together, so GenerateRequest reads a matching pair.
         /// </summary>
-        public void SetRepositoryPath(RepositoryInfo iO__Source, string appRepoPath)
+        public void SetRepositoryPath(RepositoryInfo repository, string appRepoPath)
         {
             this.PathTextBox.Text = HrefOptions.PathTrim(appRepoPath);
-            this.PathTextBox.Tag = iO__Source;
+            this.PathTextBox.Tag = repository;
         }
 
 

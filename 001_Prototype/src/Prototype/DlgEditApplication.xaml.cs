@@ -23,16 +23,16 @@ namespace Prototype
 		/// The item being edited. AcceptResponse updates it in place, so the parent's list shows
 		/// the change without being reloaded.
 		/// </summary>
-		private ApplicationItem m_IO__Process = null;
+		private ApplicationItem m_Application = null;
 
 
-		public DlgEditApplication(AdmManageApp parentForm, ApplicationItem iO__Process)
+		public DlgEditApplication(AdmManageApp parentForm, ApplicationItem application)
         {
             InitializeComponent();
             this.Owner = parentForm;
             this.ResizeMode = ResizeMode.NoResize;
             m_ParentForm = parentForm;
-            m_IO__Process = iO__Process;
+            m_Application = application;
             this.Title = "Edit Application";
             this.LoadResources();
         }
@@ -48,17 +48,17 @@ namespace Prototype
             for (int i = 0; i < m_ParentForm.Model.GetLookupItems().Count; i++)
             {
                 var pr = m_ParentForm.Model.GetLookupItems()[i];
-                if (TextOption.TextEquals(pr.Key, m_IO__Process.RCode) == true)
+                if (TextOption.TextEquals(pr.Key, m_Application.RCode) == true)
                 {
                     myRCode = pr;
                     break;
                 }
             }
             this.RepoNameTextBox.Text = myRCode.Text;
-            this.NameTextBox.Text = m_IO__Process.AppName;
-            this.NumberTextBox.Text = m_IO__Process.AppNumber;
-            this.PathTextBox.Text = m_IO__Process.PathDisplayText;
-            this.ActiveCheckBox.IsChecked = m_IO__Process.IsActive;
+            this.NameTextBox.Text = m_Application.AppName;
+            this.NumberTextBox.Text = m_Application.AppNumber;
+            this.PathTextBox.Text = m_Application.PathDisplayText;
+            this.ActiveCheckBox.IsChecked = m_Application.IsActive;
             string tempHRef = this.PathTextBox.Text.Trim();
             tempHRef = PathOptions.PathTrim(tempHRef);
             // The last path segment becomes the folder shown in the HRef box. Example:
@@ -77,7 +77,7 @@ namespace Prototype
             for (int i = 0; i < m_ParentForm.Model.GetMembers().Count; i++)
             {
                 var pr = m_ParentForm.Model.GetMembers()[i];
-                if (TextOption.TextEquals(pr.GetIdentifier(), m_IO__Process.GetSubCategory()) == true)
+                if (TextOption.TextEquals(pr.GetIdentifier(), m_Application.GetSubCategory()) == true)
                 {
                     mySigner = pr;
                     break;
@@ -86,7 +86,7 @@ namespace Prototype
             for (int i = 0; i < m_ParentForm.Model.GetProducts().Count; i++)
             {
                 var pr = m_ParentForm.Model.GetProducts()[i];
-                if (TextOption.TextEquals(pr.GetIdentifier(), m_IO__Process.GetSectionCode()) == true)
+                if (TextOption.TextEquals(pr.GetIdentifier(), m_Application.GetSectionCode()) == true)
                 {
                     myImg = pr;
                     break;
@@ -95,7 +95,7 @@ namespace Prototype
             for (int i = 0; i < m_ParentForm.Model.GetNamedItems().Count; i++)
             {
                 var pr = m_ParentForm.Model.GetNamedItems()[i];
-                if (TextOption.TextEquals(pr.GetValue(), m_IO__Process.GetCategory()) == true)
+                if (TextOption.TextEquals(pr.GetValue(), m_Application.GetCategory()) == true)
                 {
                     myType = pr;
                     // Setting the index raises cbType_SelectionChanged, which fills the signer
@@ -176,21 +176,21 @@ namespace Prototype
                 PrototypeAction.Create,
                 "btnUPDATE");
 
-            NamedItem iO__RCodeImage = (NamedItem)this.ProductComboBox.SelectedItem;
-            PFMember iO__RCodeSigner = (PFMember)this.ModuleComboBox.SelectedItem;
-            MemberProduct iO__RCodeImageFile = (MemberProduct)this.VersionComboBox.SelectedItem;
+            NamedItem productFamily = (NamedItem)this.ProductComboBox.SelectedItem;
+            PFMember product = (PFMember)this.ModuleComboBox.SelectedItem;
+            MemberProduct indication = (MemberProduct)this.VersionComboBox.SelectedItem;
             string fullName = this.PathTextBox.Text.Trim();
             fullName = PathOptions.PathTrim(fullName);
             // Same rule as in the create dialog: only the text from the first separator onward is
             // sent.
             string restOfPath = fullName.Substring(fullName.IndexOf(FileOptions.FileCommandDirectorySeparatorCharacter));
             restOfPath = HrefOptions.PathTrim(restOfPath);
-            generator.AddItem(ModelAttribute.AG__InstanceID, m_IO__Process.GetItemId());
+            generator.AddItem(ModelAttribute.AG__InstanceID, m_Application.GetItemId());
             generator.AddItem(ApplicationResource.AppName, this.NameTextBox.Text.Trim());
             generator.AddItem(ApplicationResource.AppNumber, this.NumberTextBox.Text.Trim());
-            generator.AddItem(ManageResource.ProductFamilyID, iO__RCodeImage.GetValue());
-            generator.AddItem(ManageResource.ProductID, iO__RCodeSigner.GetIdentifier());
-            generator.AddItem(ManageResource.IndicationID, iO__RCodeImageFile.GetIdentifier());
+            generator.AddItem(ManageResource.ProductFamilyID, productFamily.GetValue());
+            generator.AddItem(ManageResource.ProductID, product.GetIdentifier());
+            generator.AddItem(ManageResource.IndicationID, indication.GetIdentifier());
             generator.AddItem(ManageResource.Path, restOfPath);
             // IsChecked is a nullable bool; the XAML check box is two-state, so this yields "True"
             // or "False".
@@ -208,22 +208,22 @@ namespace Prototype
             { return; }
             var appName = reader.GetAttributeValue(ApplicationResource.AppName);
             var appNumber = reader.GetAttributeValue(ApplicationResource.AppNumber);
-            var type = reader.GetAttributeValue(ManageResource.ProductFamilyID);
-            var createdBy = reader.GetAttributeValue(ManageResource.ProductID);
-            var image = reader.GetAttributeValue(ManageResource.IndicationID);
+            var productFamilyID = reader.GetAttributeValue(ManageResource.ProductFamilyID);
+            var productID = reader.GetAttributeValue(ManageResource.ProductID);
+            var indicationID = reader.GetAttributeValue(ManageResource.IndicationID);
             var path = reader.GetAttributeValue(ManageResource.Path);
             path = HrefOptions.PathTrim(path);
             var isActive = Boolean.Parse(reader.GetAttributeValue(ModelAttribute.IsActive));
-            m_IO__Process.AppName = appName;
-            m_IO__Process.AppNumber = appNumber;
-            m_IO__Process.SetCategory(type);
-            m_IO__Process.SetSubCategory(createdBy);
-            m_IO__Process.SetSectionCode(image);
-            m_IO__Process.Path = path;
-            m_IO__Process.IsActive = isActive;
+            m_Application.AppName = appName;
+            m_Application.AppNumber = appNumber;
+            m_Application.SetCategory(productFamilyID);
+            m_Application.SetSubCategory(productID);
+            m_Application.SetSectionCode(indicationID);
+            m_Application.Path = path;
+            m_Application.IsActive = isActive;
             // Runs after every field is assigned, so the displayed texts are rebuilt from the
             // final values.
-            m_IO__Process.UpdateDisplayTexts();
+            m_Application.UpdateDisplayTexts();
         }
 
 
