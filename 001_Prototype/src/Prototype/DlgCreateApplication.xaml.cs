@@ -39,11 +39,11 @@ namespace Prototype
 
 		private void LoadResources()
         {
-            this.ProductComboBox.ItemsSource = m_ParentForm.Model.GetNamedItems();
-            this.RepositoryComboBox.ItemsSource = m_ParentForm.Model.GetLookupItems();
+            this.ProductFamilyComboBox.ItemsSource = m_ParentForm.Model.GetNamedItems();
+            this.RegionComboBox.ItemsSource = m_ParentForm.Model.GetLookupItems();
             
-            this.ProductComboBox.DisplayMemberPath = ManageResource.DisplayMemberName;
-            this.RepositoryComboBox.DisplayMemberPath = ApplicationResource.Name;
+            this.ProductFamilyComboBox.DisplayMemberPath = ManageResource.DisplayMemberName;
+            this.RegionComboBox.DisplayMemberPath = ApplicationResource.Name;
 
         }
 
@@ -105,10 +105,10 @@ namespace Prototype
                 PrototypeAction.Create,
                 ManageSchema.Application);
 
-            LookupItem region = (LookupItem)this.RepositoryComboBox.SelectedItem;
-            NamedItem productFamily = (NamedItem)this.ProductComboBox.SelectedItem;
-            PFMember product = (PFMember)this.ModuleComboBox.SelectedItem;
-            MemberProduct indication = (MemberProduct)this.VersionComboBox.SelectedItem;
+            LookupItem region = (LookupItem)this.RegionComboBox.SelectedItem;
+            NamedItem productFamily = (NamedItem)this.ProductFamilyComboBox.SelectedItem;
+            PFMember product = (PFMember)this.ProductComboBox.SelectedItem;
+            MemberProduct indication = (MemberProduct)this.IndicationComboBox.SelectedItem;
             // The Tag is filled only by SetRepositoryPath, which the browse dialog calls back; it
             // is null until a path has been picked.
             RepositoryInfo repository = (RepositoryInfo)this.PathTextBox.Tag;
@@ -179,22 +179,22 @@ namespace Prototype
                 this.PathTextBox.Focus();
                 return false;
             }
-            if (this.ProductComboBox.SelectedIndex < 0)
+            if (this.ProductFamilyComboBox.SelectedIndex < 0)
             {
                 MessageDialog.ShowInformation("Please select a Type.");
+                this.ProductFamilyComboBox.Focus();
+                return false;
+            }
+            if (this.ProductComboBox.SelectedIndex < 0)
+            {
+                MessageDialog.ShowInformation("Please select an Signer");
                 this.ProductComboBox.Focus();
                 return false;
             }
-            if (this.ModuleComboBox.SelectedIndex < 0)
-            {
-                MessageDialog.ShowInformation("Please select an Signer");
-                this.ModuleComboBox.Focus();
-                return false;
-            }
-            if (this.VersionComboBox.SelectedIndex < 0)
+            if (this.IndicationComboBox.SelectedIndex < 0)
             {
                 MessageDialog.ShowInformation("Please select an Image.");
-                this.VersionComboBox.Focus();
+                this.IndicationComboBox.Focus();
                 return false;
             }
             return true;
@@ -210,9 +210,9 @@ namespace Prototype
         private void cbType_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             ObservableCollection<PFMember> temp = new ObservableCollection<PFMember>();
-            if (this.ProductComboBox.SelectedIndex >= 0)
+            if (this.ProductFamilyComboBox.SelectedIndex >= 0)
             {
-                var pr = (NamedItem)this.ProductComboBox.SelectedItem;
+                var pr = (NamedItem)this.ProductFamilyComboBox.SelectedItem;
                 // Both sides are wrapped in the delimiter so matching works on whole list entries.
                 // A type "app" matches a list "tool,app" but not "apps", assuming the delimiter is
                 // the list separator.
@@ -226,9 +226,9 @@ namespace Prototype
                     { temp.Add(allPr); }
                 }
             }
-            this.ModuleComboBox.SelectedIndex = -1;
-            this.ModuleComboBox.ItemsSource = temp;
-            this.ModuleComboBox.DisplayMemberPath = ManageResource.DisplayMemberName;
+            this.ProductComboBox.SelectedIndex = -1;
+            this.ProductComboBox.ItemsSource = temp;
+            this.ProductComboBox.DisplayMemberPath = ManageResource.DisplayMemberName;
         }
 
 
@@ -240,9 +240,9 @@ namespace Prototype
         private void cbSigner_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             ObservableCollection<MemberProduct> temp = new ObservableCollection<MemberProduct>();
-            if (this.ModuleComboBox.SelectedIndex >= 0)
+            if (this.ProductComboBox.SelectedIndex >= 0)
             {
-                var pr = (PFMember)this.ModuleComboBox.SelectedItem;
+                var pr = (PFMember)this.ProductComboBox.SelectedItem;
                 var filter = HrefOptions.Delimiter + pr.GetIdentifier().Trim().ToLower() + HrefOptions.Delimiter;
                 var all = m_ParentForm.Model.GetProducts();
                 for (int i = 0; i < all.Count; i++)
@@ -253,9 +253,9 @@ namespace Prototype
                     { temp.Add(allPr); }
                 }
             }
-            this.VersionComboBox.SelectedIndex = -1;
-            this.VersionComboBox.ItemsSource = temp;
-            this.VersionComboBox.DisplayMemberPath = ManageResource.DisplayMemberName;
+            this.IndicationComboBox.SelectedIndex = -1;
+            this.IndicationComboBox.ItemsSource = temp;
+            this.IndicationComboBox.DisplayMemberPath = ManageResource.DisplayMemberName;
         }
 
 
@@ -276,7 +276,7 @@ namespace Prototype
             bool isOK = this.AreBasicControlsOK();
             if (isOK == false)
             { return; }
-            LookupItem region = (LookupItem)this.RepositoryComboBox.SelectedItem;
+            LookupItem region = (LookupItem)this.RegionComboBox.SelectedItem;
             RepositoryInfo repository = (RepositoryInfo)this.PathTextBox.Tag;
             string appName = this.NameTextBox.Text.Trim();
             string appNumber = this.NumberTextBox.Text.Trim();
@@ -291,10 +291,10 @@ namespace Prototype
         /// </summary>
         private bool AreBasicControlsOK()
         {
-            if (this.RepositoryComboBox.SelectedIndex < 0)
+            if (this.RegionComboBox.SelectedIndex < 0)
             {
                 MessageDialog.ShowInformation("Please select a RCode.");
-                this.RepositoryComboBox.Focus();
+                this.RegionComboBox.Focus();
                 return false;
             }
             if (this.NumberTextBox.Text.Trim().Length <= 0)

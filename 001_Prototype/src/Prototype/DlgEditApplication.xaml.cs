@@ -54,7 +54,7 @@ namespace Prototype
                     break;
                 }
             }
-            this.RepoNameTextBox.Text = myRCode.Text;
+            this.RegionNameTextBox.Text = myRCode.Text;
             this.NameTextBox.Text = m_Application.AppName;
             this.NumberTextBox.Text = m_Application.AppNumber;
             this.PathTextBox.Text = m_Application.PathDisplayText;
@@ -67,8 +67,8 @@ namespace Prototype
             var href = tempHRef.Substring(tempHRef.LastIndexOf(FileOptions.FileCommandDirectorySeparatorCharacter));
             href = HrefOptions.PathTrim(href);
             this.FolderTextBox.Text = href;
-            this.ProductComboBox.ItemsSource = m_ParentForm.Model.GetNamedItems();
-            this.ProductComboBox.DisplayMemberPath = ManageResource.DisplayMemberName;
+            this.ProductFamilyComboBox.ItemsSource = m_ParentForm.Model.GetNamedItems();
+            this.ProductFamilyComboBox.DisplayMemberPath = ManageResource.DisplayMemberName;
             NamedItem myType = null;
             PFMember mySigner = null;
             MemberProduct myImg = null;
@@ -100,7 +100,7 @@ namespace Prototype
                     myType = pr;
                     // Setting the index raises cbType_SelectionChanged, which fills the signer
                     // list, so the signer can then be selected from it.
-                    this.ProductComboBox.SelectedIndex = i;
+                    this.ProductFamilyComboBox.SelectedIndex = i;
                     break;
                 }
             }
@@ -110,8 +110,8 @@ namespace Prototype
             {
                 // Selecting the signer fills the image list through cbSigner_SelectionChanged, so
                 // the signer must be set before the image.
-                this.ModuleComboBox.SelectedItem = mySigner;
-                this.VersionComboBox.SelectedItem = myImg;
+                this.ProductComboBox.SelectedItem = mySigner;
+                this.IndicationComboBox.SelectedItem = myImg;
             }
             catch
             {
@@ -176,9 +176,9 @@ namespace Prototype
                 PrototypeAction.Create,
                 "btnUPDATE");
 
-            NamedItem productFamily = (NamedItem)this.ProductComboBox.SelectedItem;
-            PFMember product = (PFMember)this.ModuleComboBox.SelectedItem;
-            MemberProduct indication = (MemberProduct)this.VersionComboBox.SelectedItem;
+            NamedItem productFamily = (NamedItem)this.ProductFamilyComboBox.SelectedItem;
+            PFMember product = (PFMember)this.ProductComboBox.SelectedItem;
+            MemberProduct indication = (MemberProduct)this.IndicationComboBox.SelectedItem;
             string fullName = this.PathTextBox.Text.Trim();
             fullName = PathOptions.PathTrim(fullName);
             // Same rule as in the create dialog: only the text from the first separator onward is
@@ -242,22 +242,22 @@ namespace Prototype
                 this.NumberTextBox.Focus();
                 return false;
             }
-            if (this.ProductComboBox.SelectedIndex < 0)
+            if (this.ProductFamilyComboBox.SelectedIndex < 0)
             {
                 MessageDialog.ShowInformation("Please select a Type.");
+                this.ProductFamilyComboBox.Focus();
+                return false;
+            }
+            if (this.ProductComboBox.SelectedIndex < 0)
+            {
+                MessageDialog.ShowInformation("Please select an Signer");
                 this.ProductComboBox.Focus();
                 return false;
             }
-            if (this.ModuleComboBox.SelectedIndex < 0)
-            {
-                MessageDialog.ShowInformation("Please select an Signer");
-                this.ModuleComboBox.Focus();
-                return false;
-            }
-            if (this.VersionComboBox.SelectedIndex < 0)
+            if (this.IndicationComboBox.SelectedIndex < 0)
             {
                 MessageDialog.ShowInformation("Please select an Image.");
-                this.VersionComboBox.Focus();
+                this.IndicationComboBox.Focus();
                 return false;
             }
             return true;
@@ -268,9 +268,9 @@ namespace Prototype
         private void cbType_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             ObservableCollection<PFMember> temp = new ObservableCollection<PFMember>();
-            if (this.ProductComboBox.SelectedIndex >= 0)
+            if (this.ProductFamilyComboBox.SelectedIndex >= 0)
             {
-                var pr = (NamedItem)this.ProductComboBox.SelectedItem;
+                var pr = (NamedItem)this.ProductFamilyComboBox.SelectedItem;
                 var filter = HrefOptions.Delimiter + pr.GetValue().Trim().ToLower() + HrefOptions.Delimiter;
                 var all = m_ParentForm.Model.GetMembers();
                 for (int i = 0; i < all.Count; i++)
@@ -281,9 +281,9 @@ namespace Prototype
                     { temp.Add(allPr); }
                 }
             }
-            this.ModuleComboBox.SelectedIndex = -1;
-            this.ModuleComboBox.ItemsSource = temp;
-            this.ModuleComboBox.DisplayMemberPath = ManageResource.DisplayMemberName;
+            this.ProductComboBox.SelectedIndex = -1;
+            this.ProductComboBox.ItemsSource = temp;
+            this.ProductComboBox.DisplayMemberPath = ManageResource.DisplayMemberName;
         }
 
 
@@ -291,9 +291,9 @@ namespace Prototype
         private void cbSigner_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             ObservableCollection<MemberProduct> temp = new ObservableCollection<MemberProduct>();
-            if (this.ModuleComboBox.SelectedIndex >= 0)
+            if (this.ProductComboBox.SelectedIndex >= 0)
             {
-                var pr = (PFMember)this.ModuleComboBox.SelectedItem;
+                var pr = (PFMember)this.ProductComboBox.SelectedItem;
                 var filter = HrefOptions.Delimiter + pr.GetIdentifier().Trim().ToLower() + HrefOptions.Delimiter;
                 var all = m_ParentForm.Model.GetProducts();
                 for (int i = 0; i < all.Count; i++)
@@ -304,9 +304,9 @@ namespace Prototype
                     { temp.Add(allPr); }
                 }
             }
-            this.VersionComboBox.SelectedIndex = -1;
-            this.VersionComboBox.ItemsSource = temp;
-            this.VersionComboBox.DisplayMemberPath = ManageResource.DisplayMemberName;
+            this.IndicationComboBox.SelectedIndex = -1;
+            this.IndicationComboBox.ItemsSource = temp;
+            this.IndicationComboBox.DisplayMemberPath = ManageResource.DisplayMemberName;
         }
 
 
