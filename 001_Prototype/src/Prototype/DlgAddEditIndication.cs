@@ -190,8 +190,8 @@ namespace Prototype
             for (int i = 0; i < indication.Count; i++)
             {
                 PFMember obj = indication[i];
-                // The identifier is lowercased and trimmed before matching, but the stored list is
-                // not lowercased, so an identifier stored with capitals is not found.
+                // The identifier is lowercased and trimmed before matching, as the stored list is
+                // lowercased by SetProdList.
                 string text = obj.GetIdentifier().ToLower().Trim();
                 string texTemp = StringTable.GetString(-20654842) + text + StringTable.GetString(-20654842);
                 if (this.data == null) { this.availList.Add(obj); }

@@ -268,7 +268,7 @@ namespace Prototype
 
 
 		/// <summary>
-		/// The browse dialog needs the repository, number and name, so these are checked first. It
+		/// The browse dialog needs the region, number and name, so these are checked first. It
 		/// opens modeless and returns its result through SetRepositoryPath.
 		/// </summary>
 		private void btnImage_Clicked(object sender, RoutedEventArgs e)
@@ -327,8 +327,8 @@ namespace Prototype
 
 
 		/// <summary>
-		/// Changing the repository clears the path, number and name, because a path chosen under
-		/// the old repository no longer applies. The Tag is left as it was.
+		/// Changing the region clears the path, number and name, because a path chosen under
+		/// the old region no longer applies. The Tag is left as it was.
 		/// </summary>
 		private void cbRCode_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {

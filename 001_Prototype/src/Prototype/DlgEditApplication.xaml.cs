@@ -39,8 +39,8 @@ namespace Prototype
 
 
         /// <summary>
-        /// Fills the form from the edited item. If no repository key matches the item's RCode,
-        /// myRCode stays null and GetName throws.
+        /// Fills the form from the edited item. If no region key matches the item's RCode,
+        /// myRCode stays null and reading its Text throws.
         /// </summary>
         private void LoadResources()
         {
@@ -166,7 +166,7 @@ namespace Prototype
 
 
         /// <summary>
-        /// The item is identified by its instance id. The repository and repository-path id are not
+        /// The item is identified by its instance id. The region and repository id are not
         /// sent, so an edit cannot move an entry between repositories.
         /// </summary>
         private RequestGenerator GenerateRequest()
