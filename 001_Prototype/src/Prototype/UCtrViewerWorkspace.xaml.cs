@@ -16,7 +16,6 @@ using Prototype.Business.Model;
 using Prototype.Business.Model.Config;
 using Prototype.Business.Model.Lib;
 using Prototype.Business.Model.Transport;
-using ExtenXML = Prototype.Business.Model.Lib.XMLQuery;
 
 namespace Prototype
 {
@@ -217,7 +216,7 @@ namespace Prototype
         {
             string value = string.Empty;
 
-            XmlNode xndNode = ExtenXML.GetSingleChild(xndNodeParent, strChildSelectPath);
+            XmlNode xndNode = XMLQuery.GetSingleChild(xndNodeParent, strChildSelectPath);
 
             if (xndNode != null)
             {
@@ -231,11 +230,11 @@ namespace Prototype
         {
             string value = string.Empty;
 
-            XmlNode xndNode = ExtenXML.GetSingleChild(xndNodeParent, strChildSelectPath);
+            XmlNode xndNode = XMLQuery.GetSingleChild(xndNodeParent, strChildSelectPath);
 
             if (xndNode != null)
             {
-                value = ExtenXML.GetAttribute(xndNode, strAttKey);
+                value = XMLQuery.GetAttribute(xndNode, strAttKey);
             }
 
             return value;
@@ -252,7 +251,7 @@ namespace Prototype
             //Now get the attribute
             if (xndNode != null)
             {
-                value = ExtenXML.GetAttribute(xndNode, strAttKey);
+                value = XMLQuery.GetAttribute(xndNode, strAttKey);
 
             }
             return value;
@@ -269,7 +268,7 @@ namespace Prototype
             //Now get the attribute
             if (xndNode != null)
             {
-                value = ExtenXML.GetAttribute(xndNode, strAttKey);
+                value = XMLQuery.GetAttribute(xndNode, strAttKey);
 
             }
             return value;
@@ -325,7 +324,7 @@ namespace Prototype
         {
             string strValue = string.Empty;
 
-            List<XmlNode> lstChild = ExtenXML.GetMultipleChildren(xmlNode, strPath);
+            List<XmlNode> lstChild = XMLQuery.GetMultipleChildren(xmlNode, strPath);
             for (int i = 0; i < lstChild.Count; i++)
             {
                 XmlNode xndNode = lstChild[i];
@@ -346,18 +345,18 @@ namespace Prototype
         {
             string strValue = string.Empty;
 
-            List<XmlNode> lstChild = ExtenXML.GetMultipleChildren(xmlNode, strPath);
+            List<XmlNode> lstChild = XMLQuery.GetMultipleChildren(xmlNode, strPath);
             for (int i = 0; i < lstChild.Count; i++)
             {
                 XmlNode xndNode = lstChild[i];
 
                 if (i == 0)
                 {
-                    strValue = ExtenXML.GetAttribute(xndNode, strAttKey);
+                    strValue = XMLQuery.GetAttribute(xndNode, strAttKey);
                 }
                 else
                 {
-                    strValue = strValue + GlobalConstants.DELIMITER_INNERTEXT_BLANKSPACE + ExtenXML.GetAttribute(xndNode, strAttKey);
+                    strValue = strValue + GlobalConstants.DELIMITER_INNERTEXT_BLANKSPACE + XMLQuery.GetAttribute(xndNode, strAttKey);
                 }
             }
             return strValue;
@@ -847,12 +846,12 @@ namespace Prototype
             TreeNode2 wsItem = new TreeNode2(xndTOCNode, NodeLevel.Sequence, this);
 
             mobsvTreeModuleOutput.Add(wsItem);
-            wsItem.Text = ExtenXML.GetAttribute(xndTOCNode, WorkspaceAttribute.FileName);
+            wsItem.Text = XMLQuery.GetAttribute(xndTOCNode, WorkspaceAttribute.FileName);
             // The combo Tag is set to the loaded sequence before selecting it, so the
             // SelectionChanged handler sees no change and does not request the same sequence
             // again.
-            sequenceSelector.Tag = ExtenXML.GetAttribute(xndTOCNode, WorkspaceAttribute.FileName);
-            SelectComboBox(ExtenXML.GetAttribute(xndTOCNode, WorkspaceAttribute.FileName));
+            sequenceSelector.Tag = XMLQuery.GetAttribute(xndTOCNode, WorkspaceAttribute.FileName);
+            SelectComboBox(XMLQuery.GetAttribute(xndTOCNode, WorkspaceAttribute.FileName));
             wsItem.Owner(null);
 
             //Add the remainder of the nodes
@@ -1483,8 +1482,8 @@ namespace Prototype
         /// </summary>
         public void DisplayStudyLC(TreeNode2 node, ObservableCollection<ChangeEntry> lstLC)
         {
-            string strQSegmentNum = ExtenXML.GetAttribute(node.Source(), WorkspaceAttribute.SegmentNumber);
-            string strCode = ExtenXML.GetAttribute(node.Source(), WorkspaceAttribute.ModuleCode);
+            string strQSegmentNum = XMLQuery.GetAttribute(node.Source(), WorkspaceAttribute.SegmentNumber);
+            string strCode = XMLQuery.GetAttribute(node.Source(), WorkspaceAttribute.ModuleCode);
 
             XmlNodeList lstNodes = mxmlAdmin.SelectNodes(GlobalConstants.SELECTREGIONADMINSTUDYCLIENTID);
             List<XmlNode> lstMatchingFiles = new List<XmlNode>();
@@ -1496,15 +1495,15 @@ namespace Prototype
 
                 XmlNode xndSeqInfo = lstNodes[i];
 
-                string strSeqNum = ExtenXML.GetAttribute(xndSeqInfo, WorkspaceAttribute.SegmentNumber);
-                string strModuleCode = ExtenXML.GetAttribute(xndSeqInfo, WorkspaceAttribute.ModuleCode);
+                string strSeqNum = XMLQuery.GetAttribute(xndSeqInfo, WorkspaceAttribute.SegmentNumber);
+                string strModuleCode = XMLQuery.GetAttribute(xndSeqInfo, WorkspaceAttribute.ModuleCode);
 
                 if (TextOption.TextEquals(strSeqNum, strQSegmentNum) && TextOption.TextEquals(strCode, strModuleCode))
                 {
                     lstMatchingFiles.Add(xndSeqInfo.FirstChild);
                 }
 
-                string strModuleRef = ExtenXML.GetAttribute(xndSeqInfo.ParentNode, WorkspaceAttribute.SegmentNumber);
+                string strModuleRef = XMLQuery.GetAttribute(xndSeqInfo.ParentNode, WorkspaceAttribute.SegmentNumber);
 
                 if (node.Mode() == NodeLevel.Sequence)
                 {
@@ -1554,8 +1553,8 @@ namespace Prototype
             lstProperties.Add(prodNode);
 
             XmlNode xndModuleInfoParent = xndMatchFileSeqAndSubmission.ParentNode;
-            string strSeqNumber  = ExtenXML.GetAttribute(xndModuleInfoParent, WorkspaceAttribute.SegmentNumber);
-            string strOccurrence = ExtenXML.GetAttribute(xndModuleInfoParent, WorkspaceAttribute.OccuranceSequence);
+            string strSeqNumber  = XMLQuery.GetAttribute(xndModuleInfoParent, WorkspaceAttribute.SegmentNumber);
+            string strOccurrence = XMLQuery.GetAttribute(xndModuleInfoParent, WorkspaceAttribute.OccuranceSequence);
 
             AttributeRow process = new AttributeRow(GlobalConstants.TagProcessing, GlobalConstants.TagProcessingKey, strSeqNumber);
 
@@ -1569,7 +1568,7 @@ namespace Prototype
             string strAttName = GlobalConstants.TagProcessingTime;
             if (xndModuleInfoParent.Attributes.GetNamedItem(strAttName) != null)
             {
-                string strTime = ExtenXML.GetAttribute(xndModuleInfoParent, strAttName);
+                string strTime = XMLQuery.GetAttribute(xndModuleInfoParent, strAttName);
 
                 AttributeRow strProcessedTime = new AttributeRow(strAttName, strAttName, strTime);
                 lstProperties.Add(strProcessedTime);
@@ -1578,7 +1577,7 @@ namespace Prototype
             strAttName = GlobalConstants.TagOperationalTime;
             if (xndModuleInfoParent.Attributes.GetNamedItem(strAttName) != null)
             {
-                string strOpTime = ExtenXML.GetAttribute(xndModuleInfoParent, strAttName);
+                string strOpTime = XMLQuery.GetAttribute(xndModuleInfoParent, strAttName);
 
                 AttributeRow strProcessedTimeTsb = new AttributeRow(strAttName, strAttName, strOpTime);
                 lstProperties.Add(strProcessedTimeTsb);
@@ -1587,7 +1586,7 @@ namespace Prototype
             strAttName = GlobalConstants.TagProcessingUser;
             if (xndModuleInfoParent.Attributes.GetNamedItem(strAttName) != null)
             {
-                string strUser = ExtenXML.GetAttribute(xndModuleInfoParent, strAttName);
+                string strUser = XMLQuery.GetAttribute(xndModuleInfoParent, strAttName);
 
                 AttributeRow userNode = new AttributeRow(strAttName, strAttName, strUser);
                 lstProperties.Add(userNode);
@@ -1596,7 +1595,7 @@ namespace Prototype
             strAttName = GlobalConstants.TagProcessingDate;
             if (xndModuleInfoParent.Attributes.GetNamedItem(strAttName) != null)
             {
-                string strDate = ExtenXML.GetAttribute(xndModuleInfoParent, strAttName);
+                string strDate = XMLQuery.GetAttribute(xndModuleInfoParent, strAttName);
 
                 AttributeRow dateNode = new AttributeRow(strAttName, strAttName, strDate);
                 lstProperties.Add(dateNode);
@@ -1604,7 +1603,7 @@ namespace Prototype
 
             // The segment number shown last comes from two levels above the module entry, not from
             // the entry's own parent.
-            string strSeqNum1 = ExtenXML.GetAttribute(xndModuleInfoParent.ParentNode, WorkspaceAttribute.SegmentNumber);
+            string strSeqNum1 = XMLQuery.GetAttribute(xndModuleInfoParent.ParentNode, WorkspaceAttribute.SegmentNumber);
             AttributeRow seqNum = new AttributeRow(GlobalConstants.TagSegment, GlobalConstants.TagSegment, strSeqNum1);
             lstProperties.Add(seqNum);
         }
@@ -2690,11 +2689,11 @@ namespace Prototype
                 xmlDoc.XmlResolver = null;
                 xmlDoc.Load(strPath);
 
-                string strValue = ExtenXML.GetAttribute(xmlDoc.DocumentElement, GlobalConstants.XLINKACTUATE);
+                string strValue = XMLQuery.GetAttribute(xmlDoc.DocumentElement, GlobalConstants.XLINKACTUATE);
 
                 if (TextOption.IsEmpty(strValue))
                 {
-                    strValue = ExtenXML.GetAttribute(xmlDoc.DocumentElement, GlobalConstants.XLINK + @":" + GlobalConstants.ACTUATE);
+                    strValue = XMLQuery.GetAttribute(xmlDoc.DocumentElement, GlobalConstants.XLINK + @":" + GlobalConstants.ACTUATE);
                 }
 
                 // The US region combined with the specific actuate value goes through
@@ -2806,16 +2805,16 @@ namespace Prototype
         /// <returns></returns>
         private string TranformUS33Doc(XmlDocument xmldoc)
         {
-            XmlDocument doclr = ExtenXML.GetInitXmlDoc();
+            XmlDocument doclr = XMLQuery.GetInitXmlDoc();
             XmlNode xndRootLr = xmldoc.DocumentElement;
 
-            XmlNode xnd = ExtenXML.GetSingleChild(xndRootLr, GlobalConstants.DOCTROOTAPPINFORMATION);
+            XmlNode xnd = XMLQuery.GetSingleChild(xndRootLr, GlobalConstants.DOCTROOTAPPINFORMATION);
 
-            xndRootLr = ExtenXML.GetSingleChild(xnd, GlobalConstants.APPINFOREGIONALSPECIFICNODE);
+            xndRootLr = XMLQuery.GetSingleChild(xnd, GlobalConstants.APPINFOREGIONALSPECIFICNODE);
 
-            string regOrgName = ExtenXML.GetSingleChild(xndRootLr, GlobalConstants.APPINFOREGIONALSPECIFICREGISTEREDORG).InnerText;
-            string regUName = ExtenXML.GetSingleChild(xndRootLr, GlobalConstants.APPINFOREGIONALSPECIFICREGISTEREDUNIT).InnerText;
-            string submDocType = ExtenXML.GetSingleChild(xndRootLr, GlobalConstants.APPINFOREGIONALSPECIFICNODEAPTYPE).InnerText;
+            string regOrgName = XMLQuery.GetSingleChild(xndRootLr, GlobalConstants.APPINFOREGIONALSPECIFICREGISTEREDORG).InnerText;
+            string regUName = XMLQuery.GetSingleChild(xndRootLr, GlobalConstants.APPINFOREGIONALSPECIFICREGISTEREDUNIT).InnerText;
+            string submDocType = XMLQuery.GetSingleChild(xndRootLr, GlobalConstants.APPINFOREGIONALSPECIFICNODEAPTYPE).InnerText;
 
             XmlElement xteLr = doclr.CreateElement(GlobalConstants.ELEMENTLRREGIONALSPECIFICNODEROOT);
             xteLr.SetAttribute(GlobalConstants.ELEMENTLRREGIONALSPECIFICREGISTEREDORGATTRIBNAME, GlobalConstants.xlinklable + regOrgName);
@@ -2842,7 +2841,7 @@ namespace Prototype
                 for (int j = 0; j < xnlRefs.Count; j++)
                 {
                     XmlNode xndRef = xnlRefs[j];
-                    string strRefType = ExtenXML.GetAttribute(xndRef, GlobalConstants.RESOURCEALTERATION);
+                    string strRefType = XMLQuery.GetAttribute(xndRef, GlobalConstants.RESOURCEALTERATION);
                     strRefType = strRefType.Trim().ToLower();
                     string strRefText = xndRef.InnerText.Trim();
                     string strRefTypeName = LookUpRegionalValue(GlobalConstants.LOOKUPREFERENCETYPE, strRefType);
@@ -2852,13 +2851,13 @@ namespace Prototype
 
                 XmlElement xteStd = doclr.CreateElement(GlobalConstants.NODESTUDYTAG);
 
-                ExtenXML.SetAttribute(xteStd, WorkspaceAttribute.SegmentNumber
+                XMLQuery.SetAttribute(xteStd, WorkspaceAttribute.SegmentNumber
                     , GlobalConstants.xlinklable + studyID + GlobalConstants.REFERENCETYPEOPEN + studyIDTypeName + GlobalConstants.REFERENCETYPECLOSE);
 
-                ExtenXML.SetAttribute(xteStd, GlobalConstants.NODETAGREFID
+                XMLQuery.SetAttribute(xteStd, GlobalConstants.NODETAGREFID
                     , GlobalConstants.xlinklable + strReferences.Trim());
 
-                ExtenXML.SetAttribute(xteStd, GlobalConstants.NODETAGPROGID, progID);
+                XMLQuery.SetAttribute(xteStd, GlobalConstants.NODETAGPROGID, progID);
 
                 doclr.DocumentElement.AppendChild(xteStd);
             }
@@ -2869,7 +2868,7 @@ namespace Prototype
             {
                 XmlNode xndDoc = xnlDoc[i];
 
-                string strDocId = ExtenXML.GetAttribute(xndDoc, GlobalConstants.ATTDOCID);
+                string strDocId = XMLQuery.GetAttribute(xndDoc, GlobalConstants.ATTDOCID);
                 string strCategoryText = GetAttribute(xndDoc, GlobalConstants.XPATHDOCCATEGORY);
                 string strCategoryCode = GetAttribute(xndDoc, GlobalConstants.XPATHDOCCATEGORY, GlobalConstants.ATTDOCCATEGORYCODE);
                 string strContentText = GetAttribute(xndDoc, GlobalConstants.XPATHDOCCONTENT);
@@ -2882,13 +2881,13 @@ namespace Prototype
                 strVersionCode = LookUpRegionalValue(GlobalConstants.LOOKUPDOCVERSION, strVersionCode);
 
                 XmlElement xteDoc = doclr.CreateElement(GlobalConstants.NODEDOCUMENTTAG);
-                ExtenXML.SetAttribute(xteDoc, GlobalConstants.NODETAGDOCID, GlobalConstants.xlinklable + strDocId);
-                ExtenXML.SetAttribute(xteDoc, GlobalConstants.NODETAGDOCCATEGORY, GlobalConstants.xlinklable + strCategoryCode);
-                ExtenXML.SetAttribute(xteDoc, GlobalConstants.NODETAGDOCCATEGORYTEXT, GlobalConstants.xlinklable + strCategoryText);
-                ExtenXML.SetAttribute(xteDoc, GlobalConstants.NODETAGDOCCONTENT, GlobalConstants.xlinklable + strContentCode);
-                ExtenXML.SetAttribute(xteDoc, GlobalConstants.NODETAGDOCCONTENTTEXT, GlobalConstants.xlinklable + strContentText);
-                ExtenXML.SetAttribute(xteDoc, GlobalConstants.NODETAGDOCVERSION, GlobalConstants.xlinklable + strVersionCode);
-                ExtenXML.SetAttribute(xteDoc, GlobalConstants.NODETAGDOCVERSIONTEXT, GlobalConstants.xlinklable + strVersionText);
+                XMLQuery.SetAttribute(xteDoc, GlobalConstants.NODETAGDOCID, GlobalConstants.xlinklable + strDocId);
+                XMLQuery.SetAttribute(xteDoc, GlobalConstants.NODETAGDOCCATEGORY, GlobalConstants.xlinklable + strCategoryCode);
+                XMLQuery.SetAttribute(xteDoc, GlobalConstants.NODETAGDOCCATEGORYTEXT, GlobalConstants.xlinklable + strCategoryText);
+                XMLQuery.SetAttribute(xteDoc, GlobalConstants.NODETAGDOCCONTENT, GlobalConstants.xlinklable + strContentCode);
+                XMLQuery.SetAttribute(xteDoc, GlobalConstants.NODETAGDOCCONTENTTEXT, GlobalConstants.xlinklable + strContentText);
+                XMLQuery.SetAttribute(xteDoc, GlobalConstants.NODETAGDOCVERSION, GlobalConstants.xlinklable + strVersionCode);
+                XMLQuery.SetAttribute(xteDoc, GlobalConstants.NODETAGDOCVERSIONTEXT, GlobalConstants.xlinklable + strVersionText);
 
                 doclr.DocumentElement.AppendChild(xteDoc);
             }
@@ -2908,11 +2907,11 @@ namespace Prototype
             XmlDocument xmlLookup = ConfigUtil.GetXmlDocument(strConfig);
             XmlNode xndRoot = xmlLookup.DocumentElement;
 
-            XmlNode xndMatch = ExtenXML.GetSingleChildWithAttribute(xndRoot, GlobalConstants.LOOKUPKEYATTRIBUTE, strKey);
+            XmlNode xndMatch = XMLQuery.GetSingleChildWithAttribute(xndRoot, GlobalConstants.LOOKUPKEYATTRIBUTE, strKey);
 
             if (xndMatch != null)
             {
-                strResult = ExtenXML.GetAttribute(xndMatch, GlobalConstants.LOOKUPVALUEATTRIBUTE);
+                strResult = XMLQuery.GetAttribute(xndMatch, GlobalConstants.LOOKUPVALUEATTRIBUTE);
             }
 
             return strResult;
