@@ -228,8 +228,7 @@ namespace Prototype
         {
             try
             {
-                bool flag = !popupDataVal();
-                if (flag)
+                if (!popupDataVal())
                 {
                     return;
                 }

@@ -46,22 +46,19 @@ namespace Prototype
             this.indexNameBox.Text = this.selectItem.Text;
             // Assumes the node has an owner; a root node would throw here.
             TreeNode2 holder = this.selectItem.Owner();
-            bool flag = false;
+            bool afterSelected = false;
             int a = 0;
             for ( ; a < holder.ChildList.Count; a++)
             {
                 TreeNode2 bi = holder.ChildList[a];
-                bool flag2 = bi.NodeType() != this.selectItem.NodeType();
-                if (flag2)
+                if (bi.NodeType() != this.selectItem.NodeType())
                 {
                     continue;
                 }
-                bool flag3 = bi.Equals(this.selectItem);
-                if (flag3)
+                if (bi.Equals(this.selectItem))
                 {
-                    flag = true;
-                    bool flag4 = this.moveToItemList.Count > 0;
-                    if (flag4)
+                    afterSelected = true;
+                    if (this.moveToItemList.Count > 0)
                     {
                         this.higherParent = this.moveToItemList[this.moveToItemList.Count - 1];
                     }
@@ -69,11 +66,10 @@ namespace Prototype
                 else
                 {
                     this.moveToItemList.Add(bi);
-                    bool flag5 = flag;
-                    if (flag5)
+                    if (afterSelected)
                     {
                         this.equalParent = bi;
-                        flag = false;
+                        afterSelected = false;
                     }
                     else
                     {
@@ -89,9 +85,8 @@ namespace Prototype
         private bool locationNotSelected()
         {
             // A negative index means nothing is selected.
-            bool flag = this.positionCombo.SelectedIndex < 0;
             bool result;
-            if (flag)
+            if (this.positionCombo.SelectedIndex < 0)
             {
                 MessageDialog.ShowInformation(RString.TIP_SELECT_LOCATION);
                 this.positionCombo.Focus();
@@ -107,15 +102,13 @@ namespace Prototype
         {
             try
             {
-                bool flag = !locationNotSelected();
-                if (flag)
+                if (!locationNotSelected())
                 {
                     return;
                 }
                 TreeNode2 toPosition = this.findSelectedLocation();
                 // true means place the node after the target, and false means before it.
-                bool flag2 = this.builderWs.SubmitNodeMove(this.selectItem, toPosition, this.afterRadio.IsChecked.GetValueOrDefault() == true && this.afterRadio.IsChecked.HasValue);
-                if (flag2)
+                if (this.builderWs.SubmitNodeMove(this.selectItem, toPosition, this.afterRadio.IsChecked.GetValueOrDefault() == true && this.afterRadio.IsChecked.HasValue))
                 {
                     this.Close();
                 }
@@ -144,8 +137,7 @@ namespace Prototype
         /// </summary>
         private void RadioParentLocs(object sender, RoutedEventArgs e)
         {
-            bool flag = this.moveToItemList == null;
-            if (flag)
+            if (this.moveToItemList == null)
             {
                 return;
             }
@@ -154,8 +146,8 @@ namespace Prototype
             while (i < this.moveToItemList.Count)
             {
                 TreeNode2 bi = this.moveToItemList[i];
-                bool flag2 = this.higherParent != null && bi.Equals(this.higherParent);
-                if (!flag2)
+                bool isHigherParent = this.higherParent != null && bi.Equals(this.higherParent);
+                if (!isHigherParent)
                 {
                     this.positionCombo.Items.Add(bi.Text);
                 }
@@ -165,8 +157,7 @@ namespace Prototype
 
         private void RadioEqualLocs(object sender, RoutedEventArgs e)
         {
-            bool flag = this.moveToItemList == null;
-            if (flag)
+            if (this.moveToItemList == null)
             {
                 return;
             }
@@ -175,8 +166,8 @@ namespace Prototype
             while (i < this.moveToItemList.Count)
             {
                 TreeNode2 bi = this.moveToItemList[i];
-                bool flag2 = this.equalParent != null && bi.Equals(this.equalParent);
-                if (!flag2)
+                bool isEqualParent = this.equalParent != null && bi.Equals(this.equalParent);
+                if (!isEqualParent)
                 {
                     this.positionCombo.Items.Add(bi.Text);
                 }
@@ -199,23 +190,20 @@ namespace Prototype
                 TreeNode2 bi = this.moveToItemList[i];
                 if (this.beforeRadio.IsChecked.GetValueOrDefault() == true && this.beforeRadio.IsChecked.HasValue)
                 {
-                    bool flag = this.equalParent != null && bi.Equals(this.equalParent);
-                    if (flag)
+                    if (this.equalParent != null && bi.Equals(this.equalParent))
                     {
                         continue;
                     }
                 }
                 else
                 {
-                    bool flag2 = this.higherParent != null && bi.Equals(this.higherParent);
-                    if (flag2)
+                    if (this.higherParent != null && bi.Equals(this.higherParent))
                     {
                         continue;
                     }
                 }
                 x++;
-                bool flag3 = x == findIndex;
-                if (flag3)
+                if (x == findIndex)
                 {
                     retItem = bi;
                     break;

@@ -55,8 +55,7 @@ namespace Prototype
                 dialog.FileName = PathOptions.GetLowestPathEntry(subKeyVal);
             }
             System.Windows.Forms.DialogResult result = dialog.ShowDialog();
-            bool flag = result == System.Windows.Forms.DialogResult.OK;
-            if (flag)
+            if (result == System.Windows.Forms.DialogResult.OK)
             {
                 appCfg.SetSetting(subKeyPath, dialog.FileName);
                 this.filePathBox.Text = dialog.FileName;
@@ -78,8 +77,7 @@ namespace Prototype
                 this.Cursor = System.Windows.Input.Cursors.AppStarting;
 
                 string value = this.filePathBox.Text.Trim();
-                bool flag2 = !FileSystemOptions.VerifyFileExists(value);
-                if (flag2)
+                if (!FileSystemOptions.VerifyFileExists(value))
                 {
                     MessageDialog.ShowInformation("Specified path does not exist.");
                     this.filePathBox.Focus();
@@ -113,8 +111,7 @@ namespace Prototype
                 this.Cursor = System.Windows.Input.Cursors.AppStarting;
 
                 string value = this.filePathBox.Text.Trim();
-                bool flag2 = !FileSystemOptions.VerifyFileExists(value);
-                if (flag2)
+                if (!FileSystemOptions.VerifyFileExists(value))
                 {
                     MessageDialog.ShowInformation("Specified path does not exist.");
                     this.filePathBox.Focus();
