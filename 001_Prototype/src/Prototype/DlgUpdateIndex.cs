@@ -82,7 +82,7 @@ namespace Prototype
             }
         }
         // If no location has been selected, show a warning
-        private bool locationNotSelected()
+        private bool isLocationSelected()
         {
             // A negative index means nothing is selected.
             bool result;
@@ -102,7 +102,7 @@ namespace Prototype
         {
             try
             {
-                if (!locationNotSelected())
+                if (!isLocationSelected())
                 {
                     return;
                 }
