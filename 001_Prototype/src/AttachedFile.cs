@@ -66,8 +66,7 @@ public sealed class AttachedFile : INotifyPropertyChanged
     {
         get
         {
-            string _im = _sectionImage;
-            return _im;
+            return _sectionImage;
         }
         set
         {

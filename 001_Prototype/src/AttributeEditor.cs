@@ -49,8 +49,7 @@ public sealed class AttributeEditor : INotifyPropertyChanged
     /// </summary>
     public int GetRevision()
     {
-        int _position = _propPosition;
-        return _position;
+        return _propPosition;
     }
     public void SetRevision(int value)
     {
@@ -67,8 +66,7 @@ public sealed class AttributeEditor : INotifyPropertyChanged
     {
         get
         {
-            ObservableCollection<string> _col = _Lookup;
-            return _col;
+            return _Lookup;
         }
         set
         {
@@ -81,8 +79,7 @@ public sealed class AttributeEditor : INotifyPropertyChanged
     {
         get
         {
-            bool _isEnabled = _enabled;
-            return _isEnabled;
+            return _enabled;
         }
         set
         {
@@ -95,8 +92,7 @@ public sealed class AttributeEditor : INotifyPropertyChanged
     {
         get
         {
-            bool _isEnabled = _enabledText;
-            return _isEnabled;
+            return _enabledText;
         }
         set
         {
@@ -109,8 +105,7 @@ public sealed class AttributeEditor : INotifyPropertyChanged
     {
         get
         {
-            bool _isReq = _bRequired;
-            return _isReq;
+            return _bRequired;
         }
         set
         {
@@ -123,8 +118,7 @@ public sealed class AttributeEditor : INotifyPropertyChanged
     {
         get
         {
-            Visibility _isCol = _VisibilityCombo;
-            return _isCol;
+            return _VisibilityCombo;
         }
         set
         {
@@ -137,8 +131,7 @@ public sealed class AttributeEditor : INotifyPropertyChanged
     {
         get
         {
-            Visibility _isCol = _VisibilityText;
-            return _isCol;
+            return _VisibilityText;
         }
         set
         {
@@ -152,8 +145,7 @@ public sealed class AttributeEditor : INotifyPropertyChanged
     {
         get
         {
-            string _isAtt = _attName;
-            return _isAtt;
+            return _attName;
         }
         set
         {
@@ -166,8 +158,7 @@ public sealed class AttributeEditor : INotifyPropertyChanged
     {
         get
         {
-            string _isVal = _attKey;
-            return _isVal;
+            return _attKey;
         }
         // Unlike the other setters, changing the key raises no PropertyChanged.
         set
@@ -180,8 +171,7 @@ public sealed class AttributeEditor : INotifyPropertyChanged
     {
         get
         {
-            string _isVal = _attValue;
-            return _isVal;
+            return _attValue;
         }
         set
         {

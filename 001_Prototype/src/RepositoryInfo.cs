@@ -60,8 +60,7 @@ public sealed class RepositoryInfo : INotifyPropertyChanged
     {
         get
         {
-            bool _isReqJ = _isActive;
-            return _isReqJ;
+            return _isActive;
         }
         set
         {
@@ -75,8 +74,7 @@ public sealed class RepositoryInfo : INotifyPropertyChanged
     /// </summary>
     public string GetRepoId()
     {
-        string _isL = _roleType;
-        return _isL;
+        return _roleType;
     }
     public void SetRepoId(string value)
     {
@@ -87,8 +85,7 @@ public sealed class RepositoryInfo : INotifyPropertyChanged
     {
         get
         {
-            string _isUName = _repoName;
-            return _isUName;
+            return _repoName;
         }
         set
         {
@@ -101,8 +98,7 @@ public sealed class RepositoryInfo : INotifyPropertyChanged
     {
         get
         {
-            string _isP = _path;
-            return _isP;
+            return _path;
         }
         set
         {

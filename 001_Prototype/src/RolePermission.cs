@@ -75,8 +75,7 @@ public sealed class RolePermission : INotifyPropertyChanged
     // Gets the key param
     public string GetRoleId()
     {
-        string _isKey = _key;
-        return _isKey;
+        return _key;
     }
     public void SetRoleId(string value)
     {
@@ -86,8 +85,7 @@ public sealed class RolePermission : INotifyPropertyChanged
     {
         get
         {
-            string _isKey = _roleName;
-            return _isKey;
+            return _roleName;
         }
         set
         {
@@ -100,8 +98,7 @@ public sealed class RolePermission : INotifyPropertyChanged
     {
         get
         {
-            string _isKey = _roleType;
-            return _isKey;
+            return _roleType;
         }
         set
         {
@@ -111,8 +108,7 @@ public sealed class RolePermission : INotifyPropertyChanged
     }
     public bool GetFullAccess()
     {
-        bool _isRegulaAuthority = _isRegulatoryAuthority;
-        return _isRegulaAuthority;
+        return _isRegulatoryAuthority;
     }
     /// <summary>
     /// Changing the flag re-derives RoleType, and full access overrides category and detail.
@@ -125,8 +121,7 @@ public sealed class RolePermission : INotifyPropertyChanged
     }
     public string GetRoleCategory()
     {
-        string _isString = _roleCategory;
-        return _isString;
+        return _roleCategory;
     }
     public void SetRoleCategory(string value)
     {
@@ -135,8 +130,7 @@ public sealed class RolePermission : INotifyPropertyChanged
     }
     public string GetRoleDetail()
     {
-        string _isString = _roleDetail;
-        return _isString;
+        return _roleDetail;
     }
     public void SetRoleDetail(string value)
     {
@@ -149,8 +143,7 @@ public sealed class RolePermission : INotifyPropertyChanged
     {
         get
         {
-            string _isString = _modPub;
-            return _isString;
+            return _modPub;
         }
         set
         {
@@ -163,8 +156,7 @@ public sealed class RolePermission : INotifyPropertyChanged
     {
         get
         {
-            string _isString = _modView;
-            return _isString;
+            return _modView;
         }
         set
         {
@@ -177,8 +169,7 @@ public sealed class RolePermission : INotifyPropertyChanged
     {
         get
         {
-            string _isString = _modVal;
-            return _isString;
+            return _modVal;
         }
         set
         {
@@ -191,8 +182,7 @@ public sealed class RolePermission : INotifyPropertyChanged
     {
         get
         {
-            string _isString = _modTool;
-            return _isString;
+            return _modTool;
         }
         set
         {

@@ -304,8 +304,7 @@ public sealed class TreeNode2 : INotifyPropertyChanged
 
     public NodeLevel Mode()
     {
-        NodeLevel aAppMode = mode;
-        return aAppMode;
+        return mode;
     }
 
     public void Mode(NodeLevel pAppMode)
@@ -315,8 +314,7 @@ public sealed class TreeNode2 : INotifyPropertyChanged
 
     public string Label()
     {
-        string aPath = label;
-        return aPath;
+        return label;
     }
 
     public void Label(string sPath)
@@ -326,8 +324,7 @@ public sealed class TreeNode2 : INotifyPropertyChanged
 
     public TreeNode2 Parent()
     {
-        TreeNode2 parentNode = parent;
-        return parentNode;
+        return parent;
     }
 
     public void Parent(TreeNode2 pParentNode)
@@ -337,8 +334,7 @@ public sealed class TreeNode2 : INotifyPropertyChanged
 
     public bool Editable()
     {
-        bool isEditable = editable;
-        return isEditable;
+        return editable;
     }
 
     public void Editable(bool isEditable)
@@ -348,8 +344,7 @@ public sealed class TreeNode2 : INotifyPropertyChanged
 
     public bool CrossRefEnabled()
     {
-        bool enabled = crossRefEnabled;
-        return enabled;
+        return crossRefEnabled;
     }
 
     /// <summary>
@@ -384,8 +379,7 @@ public sealed class TreeNode2 : INotifyPropertyChanged
 
     public NodeKind NodeType()
     {
-        NodeKind kind = nodeType;
-        return kind;
+        return nodeType;
     }
 
     public void NodeType(NodeKind kind)
@@ -396,8 +390,7 @@ public sealed class TreeNode2 : INotifyPropertyChanged
 
     public XmlNode Source()
     {
-        XmlNode node = source;
-        return node;
+        return source;
     }
 
     public void Source(XmlNode node)
@@ -409,8 +402,7 @@ public sealed class TreeNode2 : INotifyPropertyChanged
     {
         get
         {
-            Visibility current = crossRefImageVisibility;
-            return current;
+            return crossRefImageVisibility;
         }
         set
         {
@@ -424,8 +416,7 @@ public sealed class TreeNode2 : INotifyPropertyChanged
     {
         get
         {
-            Visibility current = leafImageVisibility;
-            return current;
+            return leafImageVisibility;
         }
         set
         {
@@ -439,8 +430,7 @@ public sealed class TreeNode2 : INotifyPropertyChanged
     {
         get
         {
-            double opacity = maskOpacity;
-            return opacity;
+            return maskOpacity;
         }
         set
         {
@@ -454,8 +444,7 @@ public sealed class TreeNode2 : INotifyPropertyChanged
     {
         get
         {
-            Brush brush = brushColor;
-            return brush;
+            return brushColor;
         }
         set
         {
@@ -472,7 +461,7 @@ public sealed class TreeNode2 : INotifyPropertyChanged
     {
         get
         {
-            string image = sectionImage; return image;
+            return sectionImage;
         }
         set
         {
@@ -486,8 +475,7 @@ public sealed class TreeNode2 : INotifyPropertyChanged
     {
         get
         {
-            string image = operationImage;
-            return image;
+            return operationImage;
         }
         set
         {
@@ -501,8 +489,7 @@ public sealed class TreeNode2 : INotifyPropertyChanged
     {
         get
         {
-            Visibility current = nodeVisibility;
-            return current;
+            return nodeVisibility;
         }
         set
         {
@@ -518,8 +505,7 @@ public sealed class TreeNode2 : INotifyPropertyChanged
     {
         get
         {
-            bool expanded = isExpanded;
-            return expanded;
+            return isExpanded;
         }
         set
         {
@@ -536,7 +522,7 @@ public sealed class TreeNode2 : INotifyPropertyChanged
     {
         get
         {
-            bool selected = isSelected; return selected;
+            return isSelected;
         }
         set
         {
@@ -555,8 +541,7 @@ public sealed class TreeNode2 : INotifyPropertyChanged
 
     public TreeNode2 Owner()
     {
-        TreeNode2 ownerNode = owner;
-        return ownerNode;
+        return owner;
     }
 
     /// <summary>
@@ -591,8 +576,7 @@ public sealed class TreeNode2 : INotifyPropertyChanged
     {
         get
         {
-            string s = key;
-            return s;
+            return key;
         }
         set
         {
@@ -606,7 +590,7 @@ public sealed class TreeNode2 : INotifyPropertyChanged
     {
         get
         {
-            string s = text; return s;
+            return text;
         }
         set
         {
@@ -622,8 +606,7 @@ public sealed class TreeNode2 : INotifyPropertyChanged
     {
         get
         {
-            ObservableCollection<TreeNode2> children = childList;
-            return children;
+            return childList;
         }
         set
         {
@@ -642,8 +625,7 @@ public sealed class TreeNode2 : INotifyPropertyChanged
         // SequenceNo for context sorting
         string strSeqno = XMLQuery.GetAttribute(source, "ectd:Sequence");
 
-        string s = strSeqno;
-        return s;
+        return strSeqno;
     }
 
     public string Caption()
@@ -651,16 +633,14 @@ public sealed class TreeNode2 : INotifyPropertyChanged
         // node type (Element, Text or CData)
         string strNodeType = XMLQuery.GetAttribute(source, "NodeType");
 
-        string s = strNodeType;
-        return s;
+        return strNodeType;
     }
 
     public string Description()
     {
         string strLabel = XMLQuery.GetAttribute(source, "ectd:Label");
 
-        string s = strLabel;
-        return s;
+        return strLabel;
     }
 
     /// <summary>
@@ -670,8 +650,7 @@ public sealed class TreeNode2 : INotifyPropertyChanged
     {
         string strSubElementName = XMLQuery.GetAttribute(source, "distributable-number");
 
-        string s = strSubElementName;
-        return s;
+        return strSubElementName;
     }
 
     // Title
@@ -679,8 +658,7 @@ public sealed class TreeNode2 : INotifyPropertyChanged
     {
         string strTagName = XMLQuery.GetAttribute(source, "ectd:LeafTitle");
 
-        string s = strTagName;
-        return s;
+        return strTagName;
     }
 
     /// <summary>
@@ -712,9 +690,7 @@ public sealed class TreeNode2 : INotifyPropertyChanged
             parentPN = parentPN.Owner();
         }
 
-        string s = strXMLFileURI;
-
-        return s;
+        return strXMLFileURI;
     }
 
     // 기술 분야 (.m1, .m2, .m3, m5, base)
@@ -742,9 +718,7 @@ public sealed class TreeNode2 : INotifyPropertyChanged
             parentPN = parentPN.Owner();
         }
 
-        string s = strModule;
-
-        return s;
+        return strModule;
     }
 
     public string FindTextOfKind()
@@ -771,9 +745,7 @@ public sealed class TreeNode2 : INotifyPropertyChanged
             parentPN = parentPN.Owner();
         }
 
-        string s = sXMLFileName;
-
-        return s;
+        return sXMLFileName;
     }
 
     // 원본 문서(original)인지 수정된 문서(modified)인지...
@@ -803,18 +775,14 @@ public sealed class TreeNode2 : INotifyPropertyChanged
             }
         }
 
-        string s = sDocStatus;
-
-        return s;
+        return sDocStatus;
     }
 
     public string IconSource()
     {
         string strAppliesTo = XMLQuery.GetAttribute(source, "ectd:AppliesTo");
 
-        string s = strAppliesTo;
-
-        return s;
+        return strAppliesTo;
     }
 
     public string ImageSource()
@@ -828,9 +796,7 @@ public sealed class TreeNode2 : INotifyPropertyChanged
             fileURIFrom = XMLQuery.GetAttribute(source, "switch:oringinalLocation");
         }
 
-        string s = fileURIFrom;
-
-        return s;
+        return fileURIFrom;
     }
 
     /// <summary>

@@ -119,8 +119,7 @@ public sealed class UserRecord : INotifyPropertyChanged {
  }
  public bool Active {
   get {
-   bool result = active;
-   return result;
+   return active;
   }
   set {
    active = value;
@@ -129,8 +128,7 @@ public sealed class UserRecord : INotifyPropertyChanged {
  }
  public bool Locked {
   get {
-   bool result = locked;
-   return result;
+   return locked;
   }
   set {
    locked = value;
@@ -139,8 +137,7 @@ public sealed class UserRecord : INotifyPropertyChanged {
  }
  public bool Selected {
   get {
-   bool result = selected;
-   return result;
+   return selected;
   }
   set {
    selected = value;
@@ -149,8 +146,7 @@ public sealed class UserRecord : INotifyPropertyChanged {
  }
  public string Status {
   get {
-   string result = status;
-   return result;
+   return status;
   }
   set {
    status = value;
@@ -158,16 +154,14 @@ public sealed class UserRecord : INotifyPropertyChanged {
   }
  }
  public string GetUserId() {
-  string value = userId;
-  return value;
+  return userId;
  }
  public void SetUserId(string id) {
   userId = id;
  }
  public string UserName {
   get {
-   string result = userName;
-   return result;
+   return userName;
   }
   set {
    userName = value;
@@ -175,8 +169,7 @@ public sealed class UserRecord : INotifyPropertyChanged {
   }
  }
  public string GetDisplayName() {
-  string value = displayName;
-  return value;
+  return displayName;
  }
  public void SetDisplayName(string name) {
   displayName = name;
@@ -185,8 +178,7 @@ public sealed class UserRecord : INotifyPropertyChanged {
  }
  public string FirstName {
   get {
-   string result = firstName;
-   return result;
+   return firstName;
   }
   set {
    firstName = value;
@@ -195,8 +187,7 @@ public sealed class UserRecord : INotifyPropertyChanged {
  }
  public string LastName {
   get {
-   string result = lastName;
-   return result;
+   return lastName;
   }
   set {
    lastName = value;
@@ -205,8 +196,7 @@ public sealed class UserRecord : INotifyPropertyChanged {
  }
  public string Title {
   get {
-   string result = title;
-   return result;
+   return title;
   }
   set {
    title = value;
@@ -215,8 +205,7 @@ public sealed class UserRecord : INotifyPropertyChanged {
  }
  public string Comments {
   get {
-   string result = comments;
-   return result;
+   return comments;
   }
   set {
    comments = value;
@@ -225,8 +214,7 @@ public sealed class UserRecord : INotifyPropertyChanged {
  }
  public string Phone {
   get {
-   string result = phone;
-   return result;
+   return phone;
   }
   set {
    phone = value;
@@ -235,8 +223,7 @@ public sealed class UserRecord : INotifyPropertyChanged {
  }
  public string Department {
   get {
-   string result = department;
-   return result;
+   return department;
   }
   set {
    department = value;
@@ -245,8 +232,7 @@ public sealed class UserRecord : INotifyPropertyChanged {
  }
  public string Email {
   get {
-   string result = email;
-   return result;
+   return email;
   }
   set {
    email = value;
@@ -254,8 +240,7 @@ public sealed class UserRecord : INotifyPropertyChanged {
   }
  }
  public string GetRoleKey() {
-  string value = roleKey;
-  return value;
+  return roleKey;
  }
  public void SetRoleKey(string key) {
   roleKey = key;
@@ -264,8 +249,7 @@ public sealed class UserRecord : INotifyPropertyChanged {
  }
  public string RoleName {
   get {
-   string result = roleName;
-   return result;
+   return roleName;
   }
   set {
    roleName = value;
@@ -274,8 +258,7 @@ public sealed class UserRecord : INotifyPropertyChanged {
  }
  public string Module {
   get {
-   string result = module;
-   return result;
+   return module;
   }
   set {
    module = value;

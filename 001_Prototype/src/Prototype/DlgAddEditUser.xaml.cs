@@ -247,8 +247,7 @@ namespace Prototype {
                 listModules = "Todos";
             }
             listModules = listModules.Trim(new char[] { ',' }).Trim();
-            string modules = listModules;
-            return modules;
+            return listModules;
         }
 
         /// <summary>
