@@ -47,11 +47,9 @@ public sealed class SequenceInfo : INotifyPropertyChanged
         }
         else
         {
-            bool write = Writable;
-            if (write)
+            if (Writable)
             {
-                bool lo = Locked;
-                if (lo)
+                if (Locked)
                 {
                     SeqStatus = Shared.xmlFormItemLockedItem;
                 }
@@ -121,11 +119,9 @@ public sealed class SequenceInfo : INotifyPropertyChanged
         }
         else
         {
-            bool w = Writable;
-            if (w)
+            if (Writable)
             {
-                bool l = Locked;
-                if (l)
+                if (Locked)
                 {
                     SeqStatus = Shared.xmlFormItemLockedItem;
                 }

@@ -175,8 +175,7 @@ namespace Prototype
             // cancelled and the window stays open. When it goes ahead, the step reference is
             // cleared before CloseDialogs is called.
             bool bConfirm = Model.EnsureLoaded();
-            bool bIsCancel = !bConfirm;
-            if (bIsCancel)
+            if (!bConfirm)
             {
                 e.Cancel = true;
             }

@@ -99,8 +99,7 @@ namespace Prototype {
 
                 // The stored options are loaded only when the flag is on, which matches the
                 // comparison in isChangedCompany.
-                bool isCheckedLastCompanyNumber = isNoNewCompanyCode;
-                if (isCheckedLastCompanyNumber) {
+                if (isNoNewCompanyCode) {
                     this.PortBox.Text = XMLQuery.GetAttribute(nodeHelp, Tags.TAG_LAST_COMPANY_NUMBER);
                     this.UserBox.Text = XMLQuery.GetAttribute(nodeHelp, Tags.TAG_LAST_USED_NUMBER);
                     this.DomainBox.Text = XMLQuery.GetAttribute(nodeHelp, Tags.TAG_LAST_COMPANY_NUMBER_SIZES);
@@ -265,8 +264,7 @@ namespace Prototype {
         private RequestGenerator generateRequestModuleSysAdmin(bool isDefault) {
             RequestGenerator request = null;
             string moduleData = string.Empty;
-            bool isForDefaultCompany = isDefault;
-            if (isForDefaultCompany) {
+            if (isDefault) {
                 moduleData = Tags.TAG_CREDENTIAL_DATA;
             }
 
@@ -373,8 +371,7 @@ namespace Prototype {
                 // unlocked and the Tag flips back to tle_02, so each click alternates between the
                 // two.
                 bool isToActivateToModify = TextOption.TextEquals(this.EditPathButton.Tag.ToString(), Properties.Resources.Prototype_SysAdminWindow_tle_02);
-                bool isToActivateToCancelModify = !isToActivateToModify;
-                if (isToActivateToCancelModify) {
+                if (!isToActivateToModify) {
                     this.EditPathButton.Content = Properties.Resources.Prototype_SysAdminWindow_tle_05;
                     this.PathBox.IsEnabled = true;
                     this.BrowsePathButton.IsEnabled = true;
@@ -563,8 +560,7 @@ namespace Prototype {
                 bool isChangedCompanyOption = this.CredentialsToggle.IsChecked != isCheckedCompanyOption;
                 isChanged = isChanged || isChangedCompanyOption;
 
-                bool isCheckedSystemValidation = isCheckedCompanyOption;
-                if (isCheckedSystemValidation) {
+                if (isCheckedCompanyOption) {
                     isChanged = isChanged || !TextOption.TextEqualsWithCase(this.FirstNameBox.Text, TextOption.GetDictionaryText(this.dictionaryCompanyData, Tags.KEY_FIRST_NAME));
                     isChanged = isChanged || !TextOption.TextEqualsWithCase(this.LastNameBox.Text, TextOption.GetDictionaryText(this.dictionaryCompanyData, Tags.KEY_LAST_NAME));
                     isChanged = isChanged || !TextOption.TextEqualsWithCase(this.UserNameBox.Text, TextOption.GetDictionaryText(this.dictionaryCompanyData, Tags.KEY_USER_NAME));
@@ -650,8 +646,7 @@ namespace Prototype {
             // the change checks, follows what the server returned.
             this.dictionaryCompanyData.Clear();
             this.dictionaryCompanyData.Add(Tags.KEY_CREDENTIALS, validate);
-            bool isCheckedCredentials = isValidateOn;
-            if (isCheckedCredentials) {
+            if (isValidateOn) {
                 string firstName = response.GetAttributeValue(Tags.TAG_FIRST_NAME);
                 string lastName = response.GetAttributeValue(Tags.TAG_LAST_NAME);
                 string credentialUser = response.GetAttributeValue(Tags.TAG_USER_NAME);
@@ -697,8 +692,7 @@ namespace Prototype {
             } finally {
                 // After a successful save Save stays disabled until the next edit. Every other
                 // outcome re-enables it.
-                bool isAbleToGetInfoCompany = !isDoOperation;
-                if (isAbleToGetInfoCompany) {
+                if (!isDoOperation) {
                     this.SaveCredentialsButton.IsEnabled = true;
                 }
                 this.Cursor = null;

@@ -852,8 +852,7 @@ namespace Prototype
 
         public void ApplyStagingView(bool value)
         {
-            bool cget = value;
-            if (cget)
+            if (value)
                 BuildSequenceTree(stagingViewXml, true);
             else
                 BuildSequenceTree(sequenceXml, false);
