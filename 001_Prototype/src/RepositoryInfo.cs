@@ -27,10 +27,10 @@ public sealed class RepositoryInfo : INotifyPropertyChanged
     /// <summary>
     /// Builds a repository without XML. The first argument becomes the repository id.
     /// </summary>
-    public RepositoryInfo(string roleName, string repoName, string path, bool isActive, AddressRuleSet inRoleProp)
+    public RepositoryInfo(string repoId, string repoName, string path, bool isActive, AddressRuleSet inRoleProp)
     {
         _roleProp = inRoleProp;
-        SetRepoId(roleName);
+        SetRepoId(repoId);
         RepoName = repoName;
         Path = path;
         IsActive = isActive;
@@ -48,7 +48,7 @@ public sealed class RepositoryInfo : INotifyPropertyChanged
     }
     #endregion Events
     #region Fields
-    private string _roleType;
+    private string _repoId;
     private string _repoName;
     private string _path;
     private bool _isActive;
@@ -69,16 +69,15 @@ public sealed class RepositoryInfo : INotifyPropertyChanged
         }
     }
     /// <summary>
-    /// The repository id lives in the field named _roleType. Setting it raises no change
-    /// notification.
+    /// Setting the repository id raises no change notification.
     /// </summary>
     public string GetRepoId()
     {
-        return _roleType;
+        return _repoId;
     }
     public void SetRepoId(string value)
     {
-        _roleType = value;
+        _repoId = value;
     }
     // Property for Repo Name (ONLY FOR DISPLAY ONLY)
     public string RepoName
