@@ -123,9 +123,9 @@ public sealed class MemberProduct : INotifyPropertyChanged
 		for (int i = 0; i < list.Count; i++)
 		{
 			string key = list[i];
-			if (this.masterData.jh.ContainsKey(key))
+			if (this.masterData.MemberNames.ContainsKey(key))
 			{
-				string value = this.masterData.jh[key];
+				string value = this.masterData.MemberNames[key];
 				text2 = text2 + StringTable.aip(-20654643) + value;
 			}
 		}

@@ -120,9 +120,9 @@ public sealed class PFMember : INotifyPropertyChanged
 		for (int i = 0; i < list.Count; i++)
 		{
 			string key = list[i];
-			if (this.masterData.jg.ContainsKey(key))
+			if (this.masterData.NamedItemNames.ContainsKey(key))
 			{
-				string value = this.masterData.jg[key];
+				string value = this.masterData.NamedItemNames[key];
 				text2 = text2 + StringTable.aip(-20654643) + value;
 			}
 		}

@@ -76,9 +76,9 @@ public sealed class UserRecord : INotifyPropertyChanged {
     string key = GetRoleKey().ToLower().Trim();
     // Cleared first so an unknown key leaves an empty name rather than null.
     RoleName = string.Empty;
-    bool found = rules.jd.ContainsKey(key);
+    bool found = rules.HashRoleName.ContainsKey(key);
     if (found) {
-     RoleName = rules.jd[key];
+     RoleName = rules.HashRoleName[key];
     }
    }
   }
@@ -270,9 +270,9 @@ public sealed class UserRecord : INotifyPropertyChanged {
   RoleName = string.Empty;
   // Same key rule as in the constructor. rules must not be null.
   string key = GetRoleKey().ToLower().Trim();
-  bool found = rules.jd.ContainsKey(key);
+  bool found = rules.HashRoleName.ContainsKey(key);
   if (found) {
-   RoleName = rules.jd[key];
+   RoleName = rules.HashRoleName[key];
   }
  }
  private void UpdateMemberListText() {
@@ -288,11 +288,11 @@ public sealed class UserRecord : INotifyPropertyChanged {
   int index = 0;
   while (index < parts.Count) {
    string part = parts[index];
-   // Keys not found in ruleSet.jj are skipped silently. ruleSet must be set here, so calling
+   // Keys not found in ruleSet.HashUserGroupName are skipped silently. ruleSet must be set here, so calling
    // SetMemberInput on a record built with null rules throws.
-   bool found = ruleSet.jj.ContainsKey(part);
+   bool found = ruleSet.HashUserGroupName.ContainsKey(part);
    if (found) {
-    string name = ruleSet.jj[part];
+    string name = ruleSet.HashUserGroupName[part];
     text = text + ", " + name;
    }
    index++;

@@ -63,16 +63,12 @@ public sealed class AddressRuleSet
     #endregion
 
     #region Names the item classes look up
-    // Role id to role name, user group id to group name, section group id to group name, and
-    // section key to section text, as filled by the user management window.
-    public Dictionary<string, string> jd { get { return HashRoleName; } }
-    public Dictionary<string, string> jj { get { return HashUserGroupName; } }
+    // Section group id to group name, and section key to section text, as filled by the user
+    // management window.
     public Dictionary<string, string> RoleDictionary { get { return HashGroupName; } }
     public Dictionary<string, string> PanesById { get { return HashCRKey; } }
     public ObservableCollection<OptionItem> PaneKeyTextCollection() { return userCred; }
     // Product family, product, indication and repository id to name.
-    public Dictionary<string, string> jg { get { return NamedItemNames; } }
-    public Dictionary<string, string> jh { get { return MemberNames; } }
     public Dictionary<string, string> NavTextByNav1NameLower { get { return NamedItemNames; } }
     public Dictionary<string, string> NavTextByNav2NameLower { get { return MemberNames; } }
     public Dictionary<string, string> NavTextByNav3NameLower { get { return ProductNames; } }
