@@ -10,9 +10,9 @@ internal sealed class UserSettings
 	public readonly string ApplicationFolderKey = "LastApplicationFolder";
 	public readonly string SubmissionFileKey = "LastSubmissionFile";
 	public readonly string LastReportPath = "LastReportPath";
-	public readonly string Registry__KeyText = "LastMd5ZipFile";
-	public readonly string BD_VALIDATOR_PATH = "LastXmlValidatorFile";
-	public readonly string kn = "LastMd5CompareFile";
+	public readonly string Md5ZipFileKey = "LastMd5ZipFile";
+	public readonly string XmlValidatorFileKey = "LastXmlValidatorFile";
+	public readonly string Md5CompareFileKey = "LastMd5CompareFile";
 	public readonly string StatusKey = "RegistrationStatus";
 	public readonly string EmailKey = "RegistrationEmail";
 	public readonly string CompanyKey = "RegistrationCompany";

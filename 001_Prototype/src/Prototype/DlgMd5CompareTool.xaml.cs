@@ -43,7 +43,7 @@ namespace Prototype
         private void btn_open(object sender, RoutedEventArgs e)
         {
             UserSettings            svc         = new UserSettings();
-            string                  keystring   = svc.kn;
+            string                  keystring   = svc.Md5CompareFileKey;
             string                  strIndex    = svc.GetSetting(keystring);
 
             System.Windows.Forms.OpenFileDialog   dlg = new System.Windows.Forms.OpenFileDialog();

@@ -43,7 +43,7 @@ namespace Prototype
             // The last zip the user browsed to is remembered in UserSettings, and the file dialog
             // reopens there.
             UserSettings appCfg = new UserSettings();
-            string subKeyPath = appCfg.Registry__KeyText;
+            string subKeyPath = appCfg.Md5ZipFileKey;
             string subKeyVal = appCfg.GetSetting(subKeyPath);
             System.Windows.Forms.OpenFileDialog dialog = new System.Windows.Forms.OpenFileDialog();
             dialog.Filter = "Zip files (*.zip)|*.zip";

@@ -60,7 +60,7 @@ namespace Prototype
         private void Button_Browse_Click(object sender, RoutedEventArgs e)
         {
             UserSettings _UseSetting = new UserSettings();
-            string _varNameInUserSettings = _UseSetting.BD_VALIDATOR_PATH;
+            string _varNameInUserSettings = _UseSetting.XmlValidatorFileKey;
 
             string LastXmlFile = _UseSetting.GetSetting(_varNameInUserSettings);
 
