@@ -5,7 +5,7 @@ namespace Prototype.Business.Model.Code.PasswordGeneration
     /// </summary>
     public static class ModelAttribute
     {
-        public const string AG__InstanceID = "pk";
+        public const string RecordID = "pk";
         public const string IsActive = "slctActive";
     }
 }

@@ -185,7 +185,7 @@ namespace Prototype
             // sent.
             string restOfPath = fullName.Substring(fullName.IndexOf(FileOptions.FileCommandDirectorySeparatorCharacter));
             restOfPath = HrefOptions.PathTrim(restOfPath);
-            generator.AddItem(ModelAttribute.AG__InstanceID, m_Application.GetItemId());
+            generator.AddItem(ModelAttribute.RecordID, m_Application.GetItemId());
             generator.AddItem(ApplicationResource.AppName, this.NameTextBox.Text.Trim());
             generator.AddItem(ApplicationResource.AppNumber, this.NumberTextBox.Text.Trim());
             generator.AddItem(ManageResource.ProductFamilyID, productFamily.GetValue());
