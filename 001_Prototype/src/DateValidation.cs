@@ -5,6 +5,6 @@ namespace Prototype.Business.Model.Code.PasswordGeneration
     /// </summary>
     public static class DateValidation
     {
-        public const string DisplayMember = "publishkey";
+        public const string PublishNote = "publishkey";
     }
 }

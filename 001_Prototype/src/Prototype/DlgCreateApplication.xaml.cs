@@ -131,7 +131,7 @@ namespace Prototype
             // A new entry is always created active; only the edit dialog can change this.
             generator.AddItem(ModelAttribute.IsActive, true.ToString());
             // Sent as an empty value with every create request.
-            generator.AddItem(DateValidation.DisplayMember, string.Empty);
+            generator.AddItem(DateValidation.PublishNote, string.Empty);
 
             return generator;
 

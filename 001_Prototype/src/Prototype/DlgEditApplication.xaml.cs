@@ -195,7 +195,7 @@ namespace Prototype
             // IsChecked is a nullable bool; the XAML check box is two-state, so this yields "True"
             // or "False".
             generator.AddItem(ModelAttribute.IsActive, ActiveCheckBox.IsChecked.ToString());
-            generator.AddItem(DateValidation.DisplayMember, string.Empty);
+            generator.AddItem(DateValidation.PublishNote, string.Empty);
             return generator;
         }
 
