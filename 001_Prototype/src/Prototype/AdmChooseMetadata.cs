@@ -53,8 +53,8 @@ namespace Prototype
 				{
 					SequenceInfo entry = this.entries[index];
 					// Compared against true so an unset radio counts as false.
-					entry.Writable = (this.WritableRadio.IsChecked == new bool?(true));
-					entry.Locked = (this.LockedRadio.IsChecked == new bool?(true));
+					entry.Writable = (this.WritableRadio.IsChecked == true);
+					entry.Locked = (this.LockedRadio.IsChecked == true);
 					entry.ApplyStatus();
 				}
 				// Changes are only marked as pending on the owner; saving is left to it.
@@ -77,7 +77,7 @@ namespace Prototype
 			{
 				this.LockedRadio.IsEnabled = false;
 				this.UnlockedRadio.IsEnabled = false;
-				this.LockedRadio.IsChecked = new bool?(true);
+				this.LockedRadio.IsChecked = true;
 				this.LockOptionsLabel.Opacity = 0.5;
 			}
 			catch
@@ -91,7 +91,7 @@ namespace Prototype
 				this.LockedRadio.IsEnabled = true;
 				// Switching to Writable also resets the lock choice to Locked rather than keeping
 				// the earlier state.
-				this.LockedRadio.IsChecked = new bool?(true);
+				this.LockedRadio.IsChecked = true;
 				this.UnlockedRadio.IsEnabled = true;
 				this.LockOptionsLabel.Opacity = 1.0;
 			}

@@ -257,7 +257,7 @@ namespace Prototype
         }
         private void btnCancel_Click(object sender, RoutedEventArgs e)
         {
-            DialogResult = new bool?(false);
+            DialogResult = false;
         }
         private void window_loaded(object sender, RoutedEventArgs e)
         {

@@ -108,7 +108,7 @@ namespace Prototype
                 }
                 TreeNode2 toPosition = this.findSelectedLocation();
                 // true means place the node after the target, and false means before it.
-                if (this.builderWs.SubmitNodeMove(this.selectItem, toPosition, this.afterRadio.IsChecked.GetValueOrDefault() == true && this.afterRadio.IsChecked.HasValue))
+                if (this.builderWs.SubmitNodeMove(this.selectItem, toPosition, this.afterRadio.IsChecked == true))
                 {
                     this.Close();
                 }
@@ -119,7 +119,7 @@ namespace Prototype
         }
         private void btnCancel_Click(object sender, RoutedEventArgs e)
         {
-            DialogResult = new bool?(false);
+            DialogResult = false;
         }
         private void window_loaded(object sender, RoutedEventArgs e)
         {
@@ -188,7 +188,7 @@ namespace Prototype
             for (int i = 0; i < this.moveToItemList.Count; i++)
             {
                 TreeNode2 bi = this.moveToItemList[i];
-                if (this.beforeRadio.IsChecked.GetValueOrDefault() == true && this.beforeRadio.IsChecked.HasValue)
+                if (this.beforeRadio.IsChecked == true)
                 {
                     if (this.equalParent != null && bi.Equals(this.equalParent))
                     {
