@@ -9,7 +9,7 @@ internal sealed class AppBootstrapper
 {
 	private static Dictionary<string, string> applicationPaths = new Dictionary<string, string>();
 
-	public static void dtu()
+	public static void LoadApplicationPaths()
 	{
 		applicationPaths.Clear();
 		foreach (string name in ConfigurationManager.AppSettings.AllKeys)

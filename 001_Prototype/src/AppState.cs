@@ -29,15 +29,15 @@ internal sealed class AppState
 	/// <summary>
 	/// Sets the default date and time formats; the system settings replace them once read.
 	/// </summary>
-	public static void kb()
+	public static void SetDateTimeFormats()
 	{
-		kb("dd/MM/yyyy HH:mm:ss", "dd/MM/yyyy HH:mm:ss");
+		SetDateTimeFormats("dd/MM/yyyy HH:mm:ss", "dd/MM/yyyy HH:mm:ss");
 	}
 
 	/// <summary>
 	/// Keeps the date and time formats of the system settings.
 	/// </summary>
-	public static void kb(string timezone, string timezoneLog)
+	public static void SetDateTimeFormats(string timezone, string timezoneLog)
 	{
 		dateTimeFormat = timezone;
 		logDateTimeFormat = timezoneLog;

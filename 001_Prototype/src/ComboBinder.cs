@@ -13,7 +13,7 @@ namespace Prototype
         /// Selects the first item whose value (kept as the extra text) equals the given value, so
         /// the combo raises SelectionChanged; with no match the selection is left as it is.
         /// </summary>
-        public static void kh(ComboBox combo, ObservableCollection<LookupItem> items, string value)
+        public static void SelectByValue(ComboBox combo, ObservableCollection<LookupItem> items, string value)
         {
             for (int i = 0; i < items.Count; i++)
             {

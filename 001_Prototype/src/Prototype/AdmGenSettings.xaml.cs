@@ -166,7 +166,7 @@ namespace Prototype
             string format = timezone + " " + timezoneLog;
             customDateTimeConverter.SetFormat(format.Trim());
 
-            AppState.kb(timezone, timezoneLog);
+            AppState.SetDateTimeFormats(timezone, timezoneLog);
 
             SelectIndex(FirstOptionBox, timezone);
             SelectIndex(SecondOptionBox, timezoneLog);

@@ -98,7 +98,7 @@ namespace Prototype {
             // Binding the type combo last, after the member grid source is set, matters: a type
             // selection fires TypeComboBox_SelectionChanged, which clears and rebuilds Context's
             // entry items.
-            Prototype.ComboBinder.kh(TypeComboBox, typeItems, StringTable.aip(-20688947));
+            Prototype.ComboBinder.SelectByValue(TypeComboBox, typeItems, StringTable.aip(-20688947));
         }
 
         private void CancelButton_Click(object sender, System.Windows.RoutedEventArgs e) {

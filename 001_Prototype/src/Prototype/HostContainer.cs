@@ -27,7 +27,7 @@ namespace Prototype
         /// <summary>
         /// Key of the linked submission, or empty when the tab has none.
         /// </summary>
-        public string cx()
+        public string GetSubmissionKey()
         {
             MdLinkedSubmission submission = Tag as MdLinkedSubmission;
             if (submission == null)

@@ -48,7 +48,7 @@ namespace Prototype
             // Sets TLS 1.1 and 1.2 for the whole process before any server request is sent.
             ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
             RestorePrototypeState();
-            AppBootstrapper.dtu();
+            AppBootstrapper.LoadApplicationPaths();
         }
 
         #endregion
@@ -105,7 +105,7 @@ namespace Prototype
 
         public static void InitializeApplication()
         {
-            AppState.kb();
+            AppState.SetDateTimeFormats();
             // The executable path is derived from the application base directory and a relative
             // path constant.
             string resultPath = AppDomain.CurrentDomain.BaseDirectory;
@@ -562,7 +562,7 @@ namespace Prototype
             {
                 // A null selection, for example after the last tab is removed, clears the stored
                 // key and disables both toolbars before the comparison below.
-                WorkspaceTabs.Tag = oTabItem.cx();
+                WorkspaceTabs.Tag = oTabItem.GetSubmissionKey();
             }
             string sCurrentKey = (string)WorkspaceTabs.Tag;
             // Status bar and toolbars are rebuilt only when the selected key really changes;
