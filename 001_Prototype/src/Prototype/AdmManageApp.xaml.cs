@@ -47,7 +47,7 @@ namespace Prototype
             EditButton.IsEnabled = false;
             DeleteButton.IsEnabled = false;
 
-            GetRepositoryList(null, null);
+            LoadApplications(null, null);
         }
         private void TabControl_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
@@ -151,10 +151,10 @@ namespace Prototype
         }
         /// <summary>
         /// Reloads everything from one GETAPPS response. The list is cleared before the request, so
-        /// a failed request leaves the grid empty. The date-time entries and the four lookup sets
+        /// a failed request leaves the grid empty. The region entries and the four lookup sets
         /// are filled before the application list.
         /// </summary>
-        private void GetRepositoryList(object sender, RoutedEventArgs e)
+        private void LoadApplications(object sender, RoutedEventArgs e)
         {
             this.Cursor = Cursors.AppStarting;
             Model.GetApplicationItems().Clear();
@@ -165,16 +165,16 @@ namespace Prototype
             if (success)
             {
                 string applications = reader.Response;
-                string repositories = reader.GetAttributeValue("Repository");
-                string security = reader.GetAttributeValue("Security");
-                string batchRules = reader.GetAttributeValue("BatchRules");
-                string rules = reader.GetAttributeValue(StringTable.GetString(-20645848));
-                string dateTime = reader.GetAttributeValue("DateTime");
-                UpdateServerDateTime(dateTime);
-                this.FillRepositoryList(repositories);
-                FillApplicationGroups(security);
-                FillBulkGroups(batchRules);
-                FillRules(rules);
+                string productFamilies = reader.GetAttributeValue("Repository");
+                string products = reader.GetAttributeValue("Security");
+                string indications = reader.GetAttributeValue("BatchRules");
+                string repositories = reader.GetAttributeValue(StringTable.GetString(-20645848));
+                string regions = reader.GetAttributeValue("DateTime");
+                FillRegions(regions);
+                this.FillProductFamilies(productFamilies);
+                FillProducts(products);
+                FillIndications(indications);
+                FillRepositories(repositories);
                 FillApplicationList(applications);
             }
             this.Cursor = null;
@@ -183,7 +183,7 @@ namespace Prototype
         /// Each Fill method clears both the item list and its lookup before parsing, so a refresh
         /// replaces the previous contents instead of appending to them.
         /// </summary>
-        private void FillRepositoryList(string metadata)
+        private void FillProductFamilies(string metadata)
         {
             Model.GetNamedItems().Clear();
             Model.NamedItemNames.Clear();
@@ -200,7 +200,7 @@ namespace Prototype
                 Model.NamedItemNames.Add(repo.GetValue().ToLower().Trim(), repo.Name);
             }
         }
-        private void FillApplicationGroups(string metadata)
+        private void FillProducts(string metadata)
         {
             Model.GetMembers().Clear();
             Model.MemberNames.Clear();
@@ -215,7 +215,7 @@ namespace Prototype
                 Model.MemberNames.Add(repo.GetIdentifier().ToLower().Trim(), repo.Name);
             }
         }
-        private void FillBulkGroups(string metadata)
+        private void FillIndications(string metadata)
         {
             Model.GetProducts().Clear();
             Model.ProductNames.Clear();
@@ -230,7 +230,7 @@ namespace Prototype
                 Model.ProductNames.Add(repo.GetIdentifier().ToLower().Trim(), repo.Name);
             }
         }
-        private void FillRules(string metadata)
+        private void FillRepositories(string metadata)
         {
             Model.GetRepositories().Clear();
             Model.RepositoryNames.Clear();
@@ -261,7 +261,7 @@ namespace Prototype
                 Model.GetApplicationItems().Add(repo);
             }
         }
-        private void UpdateServerDateTime(string metadata)
+        private void FillRegions(string metadata)
         {
             Model.GetLookupItems().Clear();
             XmlDocument document = new XmlDocument { XmlResolver = null };
