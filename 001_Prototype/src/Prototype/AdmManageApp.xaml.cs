@@ -91,14 +91,14 @@ namespace Prototype
         /// at least one affected record. The finally block restores the cursor and re-enables
         /// Delete even if the request throws.
         /// </summary>
-        private void DeleteApplication(ApplicationItem batchdetails)
+        private void DeleteApplication(ApplicationItem application)
         {
             DeleteButton.IsEnabled = false;
             this.Cursor = Cursors.AppStarting;
             try
             {
                 RequestGenerator request = new RequestGenerator(PrototypeModules.BOT_HUB, PrototypeAction.DELETE, "DELETEBHAPP");
-                request.AddItem("ID", batchdetails.GetItemId());
+                request.AddItem("ID", application.GetItemId());
                 ServiceRequestHandler handler = new ServiceRequestHandler();
                 ResponseReader reader = handler.SendRequest(request, true);
                 bool success = reader.IsSuccess;
@@ -107,7 +107,7 @@ namespace Prototype
                     bool deleted = reader.RecordsAffected > 0;
                     if (deleted)
                     {
-                        this.Model.GetApplicationItems().Remove(batchdetails);
+                        this.Model.GetApplicationItems().Remove(application);
                     }
                 }
             }
