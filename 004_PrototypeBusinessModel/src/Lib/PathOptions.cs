@@ -29,6 +29,23 @@ namespace Prototype.Business.Model.Lib
             return path;
         }
 
+        /// <summary>
+        /// Returns true when folderPath resolves to basePath itself or to something beneath it.
+        /// Both paths are made absolute and given a trailing separator, so "C:\repo" does not match
+        /// "C:\repo2\x". The comparison ignores case. An empty base resolves against the current
+        /// directory, and GetFullPath throws on invalid path characters.
+        /// </summary>
+        public static bool IsInsideFolder(string basePath, string folderPath)
+        {
+            string baseFull = Path.GetFullPath(string.IsNullOrEmpty(basePath) ? "." : basePath);
+            baseFull = baseFull.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar)
+                + Path.DirectorySeparatorChar;
+            string targetFull = Path.GetFullPath(folderPath).TrimEnd(
+                Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar)
+                + Path.DirectorySeparatorChar;
+            return targetFull.StartsWith(baseFull, StringComparison.OrdinalIgnoreCase);
+        }
+
         /// <summary>The folder that holds the file or folder.</summary>
         public static string GetFolderPath(string path)
         {

@@ -368,7 +368,7 @@ namespace Prototype.Business.Controller
                     // Creates the folder only when the combined path stays under the repository
                     // root, so a folder name that climbs out of it with ".." is skipped without
                     // any error.
-                    if (IsInsideFolder(dsRepository.RepoPath, folderPath))
+                    if (PathOptions.IsInsideFolder(dsRepository.RepoPath, folderPath))
                     {
                         // Verify if path exists
                         bool vfolder = FileSystemOptions.VerifyFolderExists(folderPath);
@@ -505,7 +505,7 @@ namespace Prototype.Business.Controller
                     dsRepository = dsRepository.LoadRecord(preAppVal.RepoID);
                     string folderPath = PathOptions.Combine(dsRepository.RepoPath, relPath);
 
-                    if (IsInsideFolder(dsRepository.RepoPath, folderPath))
+                    if (PathOptions.IsInsideFolder(dsRepository.RepoPath, folderPath))
                     {
                         // Verify if path exists
                         bool vfolder = FileSystemOptions.VerifyFolderExists(folderPath);
@@ -995,23 +995,6 @@ namespace Prototype.Business.Controller
             catch
             {
             }
-        }
-
-        /// <summary>
-        /// Returns true when folderPath resolves to basePath itself or to something beneath it.
-        /// Both paths are made absolute and given a trailing separator, so "C:\repo" does not match
-        /// "C:\repo2\x". The comparison ignores case. An empty base resolves against the current
-        /// directory, and GetFullPath throws on invalid path characters.
-        /// </summary>
-        private static bool IsInsideFolder(string basePath, string folderPath)
-        {
-            string baseFull = System.IO.Path.GetFullPath(string.IsNullOrEmpty(basePath) ? "." : basePath);
-            baseFull = baseFull.TrimEnd(System.IO.Path.DirectorySeparatorChar, System.IO.Path.AltDirectorySeparatorChar)
-                + System.IO.Path.DirectorySeparatorChar;
-            string targetFull = System.IO.Path.GetFullPath(folderPath).TrimEnd(
-                System.IO.Path.DirectorySeparatorChar, System.IO.Path.AltDirectorySeparatorChar)
-                + System.IO.Path.DirectorySeparatorChar;
-            return targetFull.StartsWith(baseFull, StringComparison.OrdinalIgnoreCase);
         }
 
         /// <summary>

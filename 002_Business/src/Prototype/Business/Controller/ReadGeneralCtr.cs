@@ -148,7 +148,7 @@ namespace Prototype.Business.Controller
 
             appFullPath = PathOptions.Combine(path, prefix);
 
-            if (!IsUnderFolder(path, appFullPath) || !FileSystemOptions.VerifyFolderExists(appFullPath))
+            if (!PathOptions.IsInsideFolder(path, appFullPath) || !FileSystemOptions.VerifyFolderExists(appFullPath))
             {
                 req.Response.SetStatusAsFailure(MessageKeys.PATH_INVALID_IN, MessageKeys.PATH_INVALID_IN_HELP, string.Empty);
                 return;
@@ -226,7 +226,7 @@ namespace Prototype.Business.Controller
 
             appFullPath = PathOptions.Combine(path, prefix);
 
-            if (!IsUnderFolder(path, appFullPath) || !FileSystemOptions.VerifyFolderExists(appFullPath))
+            if (!PathOptions.IsInsideFolder(path, appFullPath) || !FileSystemOptions.VerifyFolderExists(appFullPath))
             {
                 req.Response.SetStatusAsFailure(MessageKeys.PATH_INVALID_IN, MessageKeys.PATH_INVALID_IN_HELP, string.Empty);
                 return;
@@ -317,7 +317,7 @@ namespace Prototype.Business.Controller
 
             appFullPath = PathOptions.Combine(path, prefix);
 
-            if (!IsUnderFolder(path, appFullPath) || !FileSystemOptions.VerifyFolderExists(appFullPath))
+            if (!PathOptions.IsInsideFolder(path, appFullPath) || !FileSystemOptions.VerifyFolderExists(appFullPath))
             {
                 req.Response.SetStatusAsFailure(MessageKeys.PATH_INVALID_IN, MessageKeys.PATH_INVALID_IN_HELP, string.Empty);
                 return;
@@ -1526,7 +1526,7 @@ namespace Prototype.Business.Controller
             String seqPath = PathOptions.Combine(appPath, seqNumber);
 
 
-            if (!IsUnderFolder(appPath, seqPath) || !FileSystemOptions.VerifyFolderExists(seqPath))
+            if (!PathOptions.IsInsideFolder(appPath, seqPath) || !FileSystemOptions.VerifyFolderExists(seqPath))
             {
 
                 req.Response.SetStatusAsFailure(MessageKeys.INVALID_SEQUENCE_NO, MessageKeys.INVALID_SEQUENCE_NO_HELP + seqNumber + MessageKeys.INVALID_SEQUENCE_NO_HELP2, string.Empty);
@@ -1636,13 +1636,6 @@ namespace Prototype.Business.Controller
 
             string result = XmlDoc.OuterXml;
             req.Response.SetStatusAsSuccess(result, string.Empty);
-        }
-
-        private static bool IsUnderFolder(string basePath, string fullPath)
-        {
-            string root = Path.GetFullPath(basePath).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
-            string target = Path.GetFullPath(fullPath).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
-            return target.StartsWith(root, StringComparison.OrdinalIgnoreCase);
         }
 
     }

@@ -76,7 +76,7 @@ namespace Prototype.Business.Util
                 // The work folder name comes from the request. Resolving both paths before
                 // comparing them rejects names such as ".." or rooted paths that would place the
                 // folder outside the temp folder.
-                if (!IsInsideFolder(tempFolder, workFolder))
+                if (!PathOptions.IsInsideFolder(tempFolder, workFolder))
                 {
                     throw new ArgumentException("The work folder must be located inside the temp folder.");
                 }
@@ -146,18 +146,6 @@ namespace Prototype.Business.Util
             }
 
             return true;
-        }
-
-        /// <summary>
-        /// Both paths get exactly one trailing separator, so a sibling whose name starts with the
-        /// base folder name, such as "temp2" against "temp", is not treated as inside it. The
-        /// comparison ignores case. An empty base resolves to the current directory.
-        /// </summary>
-        private static bool IsInsideFolder(string baseFolder, string path)
-        {
-            string basePath = Path.GetFullPath(string.IsNullOrEmpty(baseFolder) ? "." : baseFolder).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
-            string fullPath = Path.GetFullPath(path).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
-            return fullPath.StartsWith(basePath, StringComparison.OrdinalIgnoreCase);
         }
 
         /// <summary>
