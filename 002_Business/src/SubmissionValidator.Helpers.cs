@@ -169,35 +169,6 @@ internal sealed partial class SubmissionValidator : IXmlNodeHandler
         return isOlder;
     }
     /// <summary>
-    /// Keeps the first component as the whole part and joins all later components into the
-    /// fraction. So "3.2.1" parses as 3.21 and "1.10" as 1.10. Version comparison therefore checks
-    /// the components one by one, so "1.10" compares greater than "1.9". An input that splits into no components
-    /// returns 0.
-    /// </summary>
-    private decimal ParseVersionNumber(string confNumber)
-    {
-        decimal valueOfNumber = default(decimal);
-        List<string> every = TextOption.ParseStringComponentsFromDelimeter(confNumber, ConstNamingConv.BL_DECIMA, false);
-
-        string computeVals = string.Empty;
-        if (every.Count > 0)
-        {
-            string decNumber = confNumber;
-            for (int idx = 1; idx < every.Count; idx++)
-            {
-                computeVals += every[idx];
-            }
-
-            decNumber = every[0] + ConstNamingConv.BL_DECIMA + computeVals;
-
-            // Convert.ToDecimal uses the current culture, so the decimal separator must match it.
-            // A non-numeric component throws to the caller.
-            valueOfNumber = Convert.ToDecimal(decNumber);
-        }
-
-        return valueOfNumber;
-    }
-    /// <summary>
     /// Returns all children ordered by their attribute value, lower-cased and trimmed, with the
     /// groups sorted by that value. Nodes within a group keep their document order, so the result
     /// is a stable grouping.
