@@ -210,6 +210,21 @@ namespace Prototype.Business.Tests
             Assert.Equal("3", Root(opened.Response).GetAttribute("fileCnt"));
         }
 
+        // The same, for a sequence whose study tagging file is stf-v4.xml: its STF version reads as v4.
+        [Fact]
+        public void ALocalSequenceWithAVersion4StfOpensInTheValidatorAsV4()
+        {
+            string app = Application();
+            File.WriteAllText(Path.Combine(app, "0000", "stf-v4.xml"), "<ectd/>");
+            RequestGenerator open = new RequestGenerator(PrototypeModules.Validator, PrototypeAction.Get, "GetValToc");
+            open.AddItem(Constants.Attributes.ApplicationId, string.Empty);
+            open.AddItem(Constants.Attributes.ApplicationFolder, app);
+            open.AddItem(Constants.Attributes.SequenceNumber, "0000");
+            RequestReader openReader = new RequestReader(open.GetRequestXML());
+            new SpecialValidatorCtr().GetValToc(openReader);
+            Assert.Equal("STF-v4", new ResponseReader(openReader.Response.GetResponseXML()).GetAttributeValue(StringTable.Get(-20703862)));
+        }
+
         // DlgNewValidation.ValidateButton_Click's request for a sequence of the application
         // (appId empty for a local folder), its criteria list built as BuildCriteriaListXml builds
         // it, with one rule.

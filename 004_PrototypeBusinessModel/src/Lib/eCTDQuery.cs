@@ -266,14 +266,14 @@ namespace Prototype.Business.Model.Lib
          bool exists = FileSystemOptions.VerifyFileExists(filePath_14_2);
          if (exists)
          {
-            stfVersion = "STF-v4";
+            stfVersion = "STF_R2";
          }
          else
          {
             exists = FileSystemOptions.VerifyFileExists(filePath_14_0);
             if (exists)
             {
-               stfVersion = "STF_R2";
+               stfVersion = "STF-v4";
             }
          }
          return stfVersion;
