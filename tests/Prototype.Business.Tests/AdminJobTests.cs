@@ -377,6 +377,49 @@ namespace Prototype.Business.Tests
             Assert.Equal(2, Root(read.Response).ChildNodes.Count);
         }
 
+        // SysAdminWindow saves the mail settings with mail on, the test message going to a mail
+        // server on this machine; the password is kept encrypted and read back as typed.
+        [Fact]
+        public void MailSettingsKeepTheirPasswordEncrypted()
+        {
+            SignIn();
+            System.Net.Sockets.TcpListener server = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            server.Start();
+            System.Threading.Tasks.Task.Run(() =>
+            {
+                using (System.Net.Sockets.TcpClient client = server.AcceptTcpClient())
+                using (System.IO.StreamReader input = new System.IO.StreamReader(client.GetStream()))
+                using (System.IO.StreamWriter output = new System.IO.StreamWriter(client.GetStream()) { AutoFlush = true, NewLine = "\r\n" })
+                {
+                    output.WriteLine("220 ready");
+                    for (string line = input.ReadLine(); line != null && !line.StartsWith("QUIT"); line = input.ReadLine())
+                    {
+                        if (line.StartsWith("DATA"))
+                        {
+                            output.WriteLine("354 go on");
+                            while (input.ReadLine() != ".") { }
+                        }
+                        output.WriteLine("250 ok");
+                    }
+                    output.WriteLine("221 bye");
+                }
+            });
+            string port = ((System.Net.IPEndPoint)server.LocalEndpoint).Port.ToString();
+            ResponseReader mail = Send(Request(PrototypeModules.MODULE_SYS_ADMIN, PrototypeAction.ACTION_INFO_COMPANIES_RECORD, "SaveForOption", "Credentials", "true",
+                "FirstName", "127.0.0.1", "LastName", port, "UserName", "mail@example.org", "UserPassword", Encrypt("smtp secret"), "Admin", "false"));
+            server.Stop();
+            Assert.True(mail.IsSuccess, mail.ErrorMessage);
+
+            IDatabase common = Open(ConfigUtil.GetDBCommonDatabase());
+            SysSettings stored = new SysSettings(common).LoadAllSettings().Find(setting => setting.PropName == StringTable.Get(1595415702));
+            common.CloseConnection();
+            Assert.NotEqual("smtp secret", stored.PropValue);
+            ResponseReader read = Send(Request(PrototypeModules.MODULE_SYS_ADMIN, PrototypeAction.ACTION_INFO_COMPANIES, "Base"));
+            XmlDocument settings = new XmlDocument();
+            settings.LoadXml(read.Data1);
+            Assert.Equal("smtp secret", TextOption.GetDictionaryText(XMLQuery.GetDictionary(settings.DocumentElement, "Number", "Value"), StringTable.Get(1595415702)));
+        }
+
         // AdmUserManagement deletes an active user; AuditTrail's detail of the deletion.
         [Fact]
         public void ADeletedActiveUserIsAuditedAsActive()

@@ -240,13 +240,13 @@ namespace Prototype.Business.Controller
                  smtp_password = request.GetAttributeValue(AttName.fSsmtppassword);
                  smtp_ssl = request.GetAttributeValue(AttName.fSsmtpssl);
                  TextCryptoHelper cryptoObj = new TextCryptoHelper();
-                 smtp_password = cryptoObj.DecryptText(smtp_password);
+                 string smtp_plain_password = cryptoObj.DecryptText(smtp_password);
 
                  bool testSent = false;
                  SmtpMailer d;
                  try
                  {
-                     d = new SmtpMailer(smtp_host, Int32.Parse(smtp_port), TextOption.GetBoolFromString(smtp_ssl), smtp_user, smtp_password);
+                     d = new SmtpMailer(smtp_host, Int32.Parse(smtp_port), TextOption.GetBoolFromString(smtp_ssl), smtp_user, smtp_plain_password);
                      testSent = d.SendTestMessage();
                  }
                  catch

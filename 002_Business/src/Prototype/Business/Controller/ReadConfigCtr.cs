@@ -149,7 +149,7 @@ namespace Prototype.Business.Controller
                 XmlNode xNode = sysSettingsDoc.CreateElement(Keys.KW_DATASTORE.INS_ID);
                 XMLQuery.SetAttribute(xNode, Keys.KW_DATASTORE.DSTORE_ID, propInfo.PropID);
                 XMLQuery.SetAttribute(xNode, Keys.KW_DATASTORE.DSTORE_NAME, propInfo.PropName);
-                XMLQuery.SetAttribute(xNode, Keys.KW_DATASTORE.DSTORE_CODE, propInfo.PropValue);
+                XMLQuery.SetAttribute(xNode, Keys.KW_DATASTORE.DSTORE_CODE, TextOption.TextEquals(propInfo.PropName, StringTable.Get(1595415702)) ? new TextCryptoHelper().DecryptText(propInfo.PropValue) : propInfo.PropValue);
                 sysSettingsDoc.DocumentElement.AppendChild(xNode);
             }
             request.Response.SetStatusAsSuccess(xmlDoc.OuterXml, sysSettingsDoc.OuterXml);
