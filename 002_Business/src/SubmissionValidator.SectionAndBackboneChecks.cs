@@ -40,7 +40,7 @@ internal sealed partial class SubmissionValidator : IXmlNodeHandler
         string folderPath = PathOptions.GetFolderPath(leafPath);
         bool processFolderPath = false;
 
-        // A folder passes if it equals the module folder, is a prefix of it, or is accepted by the
+        // A folder passes if it equals the module folder, lies below it, or is accepted by the
         // frame's own test. The keyword fallback below runs only when all three fail.
         bool equals = PathOptions.PathEquals(folderPath, moduleName);
 
@@ -50,9 +50,9 @@ internal sealed partial class SubmissionValidator : IXmlNodeHandler
         }
         else
         {
-            // The module path is the first argument, so this asks whether the module path starts
-            // with the leaf's folder. A leaf stored higher up the module's own path passes.
-            bool startsWithModule = PathOptions.PathStartsWith(moduleName, folderPath);
+            // The leaf's folder is the first argument, so this asks whether it starts with the
+            // module path. A leaf stored below the module's own path passes.
+            bool startsWithModule = PathOptions.PathStartsWith(folderPath, moduleName);
 
             if (startsWithModule)
             {

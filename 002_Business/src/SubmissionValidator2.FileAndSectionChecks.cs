@@ -117,14 +117,14 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
 		string referencePath = reference ?? string.Empty;
 		string logicalParentName = XMLQuery.GetEctdLogicalParentName(leaf);
 		string expectedFolder = GetSubmissionFrame().GetStructure().GetExpectedFolder(true, logicalParentName);
-		// There are three ways to accept the folder: an exact match, the expected folder lying
-		// below the referenced folder, or the folder being accepted by the structure.
+		// There are three ways to accept the folder: an exact match, the referenced folder lying
+		// below the expected folder, or the folder being accepted by the structure.
 		bool isInExpectedFolder = false;
 		if (PathOptions.PathEquals(PathOptions.GetFolderPath(referencePath), expectedFolder))
 		{
 			isInExpectedFolder = true;
 		}
-		else if (PathOptions.PathStartsWith(expectedFolder, PathOptions.GetFolderPath(referencePath)))
+		else if (PathOptions.PathStartsWith(PathOptions.GetFolderPath(referencePath), expectedFolder))
 		{
 			isInExpectedFolder = true;
 		}
@@ -205,7 +205,7 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
 		{
 			isInExpectedFolder = true;
 		}
-		else if (PathOptions.PathStartsWith(expectedFolder, folderPath))
+		else if (PathOptions.PathStartsWith(folderPath, expectedFolder))
 		{
 			isInExpectedFolder = true;
 		}

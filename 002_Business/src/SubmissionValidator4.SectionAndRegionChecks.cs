@@ -124,9 +124,8 @@ internal sealed partial class SubmissionValidator4 : IXmlNodeHandler
         }
         else
         {
-            // The arguments run the other way from line 128. Here the link's folder only has to be
-            // a leading part of the expected folder.
-            bool startsWithFolder = PathOptions.PathStartsWith(expectedFolder, folder);
+            // The link's folder may also lie below the expected folder.
+            bool startsWithFolder = PathOptions.PathStartsWith(folder, expectedFolder);
             if (startsWithFolder)
             {
                 isValid = true;

@@ -349,9 +349,9 @@ internal sealed partial class SubmissionValidator5 : IXmlNodeHandler {
         if (eqs) {
             ff = true;
         } else {
-            // The argument order is reversed here. This tests whether the expected folder starts
-            // with the leaf's folder, so a shallower leaf folder is accepted.
-            sw1 = PathOptions.PathStartsWith(attribParent, dirpath);
+            // This tests whether the leaf's folder starts with the expected folder, so a leaf
+            // folder below it is accepted.
+            sw1 = PathOptions.PathStartsWith(dirpath, attribParent);
             if (sw1) {
                 ff = true;
             } else {

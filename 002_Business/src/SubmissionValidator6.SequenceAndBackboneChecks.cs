@@ -141,12 +141,12 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler {
 
         bool b = false;
 
-        // The folder is accepted if it equals the parent path, if the parent path starts with it,
+        // The folder is accepted if it equals the parent path, if it starts with the parent path,
         // or if the structure knows it. Only when all three fail does the fallback below run.
         if(PathOptions.PathEquals(folderPath, parentPath)) {
             b = true;
         }
-        else if(PathOptions.PathStartsWith(parentPath, folderPath)) {
+        else if(PathOptions.PathStartsWith(folderPath, parentPath)) {
             b = true;
         }        
         else {

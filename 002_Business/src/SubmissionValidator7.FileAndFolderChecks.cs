@@ -181,11 +181,11 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
 		string expectedFolder = GetSubmissionFrame().GetStructure().GetExpectedFolder(true, parentName);
 		string leafFolder = PathOptions.GetFolderPath(leafPath);
 		bool isValidFolder = false;
-		// A folder is accepted in three cases: it equals the expected folder, the expected folder
-		// lies beneath it, or the structure knows the folder.
+		// A folder is accepted in three cases: it equals the expected folder, it lies beneath the
+		// expected folder, or the structure knows the folder.
 		if (PathOptions.PathEquals(leafFolder, expectedFolder))
 			isValidFolder = true;
-		else if (PathOptions.PathStartsWith(expectedFolder, leafFolder))
+		else if (PathOptions.PathStartsWith(leafFolder, expectedFolder))
 			isValidFolder = true;
 		else
 			isValidFolder = GetSubmissionFrame().GetStructure().IsKnownFolder(leafFolder);
@@ -251,7 +251,7 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
 		bool isValidFolder = false;
 		if (PathOptions.PathEquals(leafFolder, expectedFolder))
 			isValidFolder = true;
-		else if (PathOptions.PathStartsWith(expectedFolder, leafFolder))
+		else if (PathOptions.PathStartsWith(leafFolder, expectedFolder))
 			isValidFolder = true;
 		else
 			isValidFolder = GetSubmissionFrame().GetStructure().IsKnownFolder(leafFolder);
