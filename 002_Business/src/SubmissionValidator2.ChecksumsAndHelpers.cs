@@ -465,37 +465,25 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
         return ret;
     }
     /// <summary>
-    /// True when d1 is a higher version than d2; the arguments are parsed crosswise into the names.
+    /// True when d1 is a higher version than d2. The versions are compared part by part, so "3.10"
+    /// ranks above "3.2"; a missing part counts as 0 and a non-numeric part makes Convert throw.
     /// </summary>
     private bool IsNewerVersion(string d1, string d2)
     {
-        decimal iD1 = ParseVersionNumber(d2);
-        decimal iD2 = ParseVersionNumber(d1);
-        bool dateGreater = iD2 > iD1;
-        return dateGreater;
-    }
-    /// <summary>
-    /// Joins every component after the first into one fraction, e.g. "3.2.1" becomes 3.21 and
-    /// "3.10" becomes 3.10, so "3.10" ranks below "3.2" at 3.2; a non-numeric part makes Convert
-    /// throw.
-    /// </summary>
-    private decimal ParseVersionNumber(string d)
-    {
-        decimal ret = decimal.Zero;
-        List<string> components = TextOption.ParseStringComponentsFromDelimeter(d, ".", false);
-        string decimalP = string.Empty;
-        if (components.Count > 0)
+        List<string> parts1 = TextOption.ParseStringComponentsFromDelimeter(d1, ".", false);
+        List<string> parts2 = TextOption.ParseStringComponentsFromDelimeter(d2, ".", false);
+        bool dateGreater = false;
+        for (int i = 0; i < Math.Max(parts1.Count, parts2.Count); i++)
         {
-            string dStr = d;
-            for (int i = 1; i < components.Count; i++)
+            decimal iD1 = i < parts1.Count ? Convert.ToDecimal(parts1[i], System.Globalization.CultureInfo.InvariantCulture) : 0;
+            decimal iD2 = i < parts2.Count ? Convert.ToDecimal(parts2[i], System.Globalization.CultureInfo.InvariantCulture) : 0;
+            if (iD1 != iD2)
             {
-                decimalP = decimalP + components[i];
+                dateGreater = iD1 > iD2;
+                break;
             }
-            dStr = components[0] + "." + decimalP;
-            ret = Convert.ToDecimal(dStr, System.Globalization.CultureInfo.InvariantCulture);
         }
-        return ret;
-
+        return dateGreater;
     }
     private List<string> GetDefaultFileNames()
     {

@@ -528,34 +528,19 @@ internal sealed partial class SubmissionValidator6 : IXmlNodeHandler
 
     private bool IsGreaterVersion(string sVersion, string sReference) {
 
-        decimal dReference = ParseVersionDecimal(sReference);
-        decimal dVersion = ParseVersionDecimal(sVersion);
-        bool bIsGreater = dVersion > dReference;
-        return bIsGreater;
-    }
-
-
-    //
-    //  Turn '1.2.3' into the decimal 1.23
-    //
-    private decimal ParseVersionDecimal(string sVersion) {
-
-        decimal dVersion = default(decimal);
-        List<string> lParts = TextOption.ParseStringComponentsFromDelimeter(sVersion, StringTable.zd(1595414535), false);
-        string sMinor = string.Empty;
-        // An empty version gives no parts and yields 0, which makes any positive version greater.
-        if (lParts.Count > 0) {
-            for (int iCounter = 1; iCounter < lParts.Count; iCounter++) {
-                sMinor += lParts[iCounter];
+        // Compared part by part, so '1.10' is greater than '1.2'; a missing part counts as 0.
+        List<string> lReference = TextOption.ParseStringComponentsFromDelimeter(sReference, StringTable.zd(1595414535), false);
+        List<string> lVersion = TextOption.ParseStringComponentsFromDelimeter(sVersion, StringTable.zd(1595414535), false);
+        bool bIsGreater = false;
+        for (int iCounter = 0; iCounter < Math.Max(lReference.Count, lVersion.Count); iCounter++) {
+            decimal dReference = iCounter < lReference.Count ? Convert.ToDecimal(lReference[iCounter], CultureInfo.InvariantCulture) : 0;
+            decimal dVersion = iCounter < lVersion.Count ? Convert.ToDecimal(lVersion[iCounter], CultureInfo.InvariantCulture) : 0;
+            if (dVersion != dReference) {
+                bIsGreater = dVersion > dReference;
+                break;
             }
-            // Every part after the first is concatenated into the fraction: '1.2.3' becomes 1.23
-            // and '1.10' becomes 1.10, so '1.10' compares lower than '1.2' (1.20).
-            // The text is read with the invariant culture, so the current culture does not
-            // change how it is read.
-            string sNormalized = lParts[0] + StringTable.zd(1595414535) + sMinor;
-            dVersion = Convert.ToDecimal(sNormalized, CultureInfo.InvariantCulture);
         }
-        return dVersion;
+        return bIsGreater;
     }
 
 
