@@ -470,9 +470,9 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
 
 
     /// <summary>
-    /// Every 'display' under msg-footers must have name "yes". The same "yes" comparison is also
-    /// applied to the 'display' elements under footer. The missing-element error is raised when the
-    /// parent is absent and also when it has no display children.
+    /// Every 'display' under msg-footers must have name "yes", and every 'display' under footer
+    /// name "no". The missing-element error is raised when the parent is absent and also when it
+    /// has no display children.
     /// </summary>
     private int ValidateRequiredNodeAttributes(XmlNode node)
     {
@@ -527,7 +527,7 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
             {
                 XmlNode headerNode = footerNo[k];
                 string nameValue = XMLQuery.GetAttribute(headerNode, "name");
-                bool isTrue = !TextOption.TextEquals(nameValue, "yes");
+                bool isTrue = !TextOption.TextEquals(nameValue, "no");
                 if (isTrue)
                 {
                     string message = "The value of attribute name should be no for element 'display' given value " + nameValue + " for element " + headerNode.ParentNode.Name;
