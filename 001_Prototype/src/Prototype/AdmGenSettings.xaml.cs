@@ -364,12 +364,12 @@ namespace Prototype
 
                 RequestGenerator rg = new RequestGenerator(PrototypeModules.AdmGenSettings, PrototypeAction.SaveGenSysSettingsInXML, "SaveGenSysSettingsInXML");
 
-                rg.AddItem("HasPC", EnableLimitCheck.IsChecked.ToString());
-                rg.AddItem("HasOS", SecondaryCheck.IsChecked.ToString());
-                rg.AddItem("HasDriver", TertiaryCheck.IsChecked.ToString());
-                rg.AddItem("HasMemory", QuaternaryCheck.IsChecked.ToString());
-                rg.AddItem("HasDisk", RangeCheck.IsChecked.ToString());
-                rg.AddItem("HasRAID", ExtraCheck.IsChecked.ToString());
+                rg.AddItem("HasPC", EnableLimitCheck.IsChecked == true ? "Yes" : "No");
+                rg.AddItem("HasOS", SecondaryCheck.IsChecked == true ? "Yes" : "No");
+                rg.AddItem("HasDriver", TertiaryCheck.IsChecked == true ? "Yes" : "No");
+                rg.AddItem("HasMemory", QuaternaryCheck.IsChecked == true ? "Yes" : "No");
+                rg.AddItem("HasDisk", RangeCheck.IsChecked == true ? "Yes" : "No");
+                rg.AddItem("HasRAID", ExtraCheck.IsChecked == true ? "Yes" : "No");
 
 
 
@@ -383,7 +383,7 @@ namespace Prototype
 
                 rg.AddItem("TimeZone", timezone.Content.ToString());
                 rg.AddItem("TimeZoneLog", timezoneLog.Content.ToString());
-                rg.AddItem("UseSDF_InMS", AttributeCheck.IsChecked.ToString());
+                rg.AddItem("UseSDF_InMS", AttributeCheck.IsChecked == true ? "Yes" : "No");
                 rg.AddItem("DataFormat", dateFormat.AttName);
 
                 ServiceRequestHandler requestHandler = new ServiceRequestHandler();
