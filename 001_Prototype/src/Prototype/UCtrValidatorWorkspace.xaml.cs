@@ -379,14 +379,15 @@ namespace Prototype
 			}
 			//
 			StepRecord currentRecord = (StepRecord)RecordGrid.SelectedItem;
-			// This is called by hand because an in-place update raises no selection event, yet the
-			// buttons, the main window state and the details still need refreshing. The call also
-			// re-runs LoadRecordResult for the selection.
-			RecordGrid_SelectionChanged(null, null);
 			ShowRecordDetails(currentRecord);
 			// The criteria from this response are applied only if their record id matches the
 			// selection; see LoadCriteria.
 			LoadCriteria(currentRecord, responseReader.Data1);
+			// This is called by hand because an in-place update raises no selection event, yet the
+			// buttons, the main window state and the details still need refreshing. The call also
+			// re-runs LoadRecordResult for the selection, so it comes last and its details,
+			// criteria and note are the ones left shown.
+			RecordGrid_SelectionChanged(null, null);
 		}
 
 		#endregion Public Methods
