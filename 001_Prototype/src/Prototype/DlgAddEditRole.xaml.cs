@@ -219,9 +219,9 @@ namespace Prototype
                 roleItem.SetFullAccess(role_admin);
                 roleItem.SetRoleCategory(role_code);
                 roleItem.ModPub = mod_pub;
-                roleItem.ModTool = mod_view;
+                roleItem.ModTool = mod_tool;
                 roleItem.ModVal = mod_val;
-                roleItem.ModView = mod_tool;
+                roleItem.ModView = mod_view;
                 roleItem.SetRoleDetail(String.Empty);
                 // The description lookup uses the code lowercased and trimmed; for example " VAL1
                 // " becomes "val1". When no entry matches, the detail stays empty.
@@ -242,7 +242,7 @@ namespace Prototype
                 item.SetFullAccess(role_admin);
                 item.SetRoleCategory(role_code);
                 item.ModPub = mod_pub;
-                item.ModTool = mod_view;
+                item.ModTool = mod_tool;
                 item.ModVal = mod_val;
                 item.SetRoleDetail(String.Empty);
                 string code = role_code.ToLower().Trim();
@@ -250,7 +250,7 @@ namespace Prototype
                 {
                     item.SetRoleDetail(parent.Model.HashGroupName[code]);
                 }
-                item.ModView = mod_tool;
+                item.ModView = mod_view;
             }
         }
 
