@@ -519,7 +519,7 @@ public sealed class ValidationReportWriter
         AppendLabelValueRow(sheetData, ref rowIndex, "Source:", "");
         AppendLabelValueRow(sheetData, ref rowIndex, "", "");
         AppendLabelValueRow(sheetData, ref rowIndex, "Start Time:", stepRecord.StartTS.ToString());
-        AppendLabelValueRow(sheetData, ref rowIndex, "Source size [KB]:", stepRecord.GetLocalEndTime().ToString());
+        AppendLabelValueRow(sheetData, ref rowIndex, "End Time:", stepRecord.GetLocalEndTime().ToString());
         AppendLabelValueRow(sheetData, ref rowIndex, "Time taken [s]:", stepRecord.TimeTaken);
         AppendLabelValueRow(sheetData, ref rowIndex, "", "");
         AppendLabelValueRow(sheetData, ref rowIndex, "Total tokens seen:", stepRecord.GetTotalSteps().ToString());
