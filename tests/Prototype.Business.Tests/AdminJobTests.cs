@@ -197,10 +197,10 @@ namespace Prototype.Business.Tests
 
             // AdmGenSettings' apply, then its load.
             ResponseReader saved = Send(Request(PrototypeModules.AdmGenSettings, PrototypeAction.SaveGenSysSettingsInXML, "SaveGenSysSettingsInXML",
-                "HasPC", "True", "HasOS", "False", "HasDriver", "False", "HasMemory", "False", "HasDisk", "False", "HasRAID", "False",
+                "HasPC", "Yes", "HasOS", "No", "HasDriver", "No", "HasMemory", "No", "HasDisk", "No", "HasRAID", "No",
                 "PCPollingTimeInMinute", "5", "OSDiskVolumeFullAlert", "90", "OSTemperatureAlert", "70", "RAIDPollingTimeInHour", "1",
                 "IOTAvailabilityPollingTimeInHour", "3", "IOTAvailabilityFailureCount", "1", "LoggingTimeInHour", "24",
-                "TimeZone", "UTC", "TimeZoneLog", "UTC", "UseSDF_InMS", "False", "DataFormat", "dd-MM-yyyy"));
+                "TimeZone", "UTC", "TimeZoneLog", "UTC", "UseSDF_InMS", "No", "DataFormat", "dd-MM-yyyy"));
             Assert.True(saved.IsSuccess, saved.ErrorMessage);
             read = Send(Request(PrototypeModules.AdmGenSettings, PrototypeAction.ReadGenSysSettingsInXML, "ReadGenSysSettingsInXML10"));
             XMLPropertyReader settings = new XMLPropertyReader(read.GetAttributeValue("FilePath"));
