@@ -197,13 +197,7 @@ namespace Prototype.Business.Tests
         {
             string app = Application();
 
-            RequestGenerator open = new RequestGenerator(PrototypeModules.Validator, PrototypeAction.Get, "GetValToc");
-            open.AddItem(Constants.Attributes.ApplicationId, string.Empty);
-            open.AddItem(Constants.Attributes.ApplicationFolder, app);
-            open.AddItem(Constants.Attributes.SequenceNumber, "0000");
-            RequestReader openReader = new RequestReader(open.GetRequestXML());
-            new SpecialValidatorCtr().GetValToc(openReader);
-            ResponseReader opened = new ResponseReader(openReader.Response.GetResponseXML());
+            ResponseReader opened = OpenInValidator(app);
             Assert.True(opened.IsSuccess, opened.ErrorMessage);
             Assert.Equal("aspirin", opened.GetAttributeValue(Constants.QueryResult.ApplicationType));
             Assert.Equal("3.2", opened.GetAttributeValue(StringTable.Get(-20703828)));
@@ -216,13 +210,19 @@ namespace Prototype.Business.Tests
         {
             string app = Application();
             File.WriteAllText(Path.Combine(app, "0000", "stf-v4.xml"), "<ectd/>");
+            Assert.Equal("STF-v4", OpenInValidator(app).GetAttributeValue(StringTable.Get(-20703862)));
+        }
+
+        // MainWindow.OpenSpecialValidatorTab's request for sequence 0000 of a local folder.
+        private static ResponseReader OpenInValidator(string app)
+        {
             RequestGenerator open = new RequestGenerator(PrototypeModules.Validator, PrototypeAction.Get, "GetValToc");
             open.AddItem(Constants.Attributes.ApplicationId, string.Empty);
             open.AddItem(Constants.Attributes.ApplicationFolder, app);
             open.AddItem(Constants.Attributes.SequenceNumber, "0000");
             RequestReader openReader = new RequestReader(open.GetRequestXML());
             new SpecialValidatorCtr().GetValToc(openReader);
-            Assert.Equal("STF-v4", new ResponseReader(openReader.Response.GetResponseXML()).GetAttributeValue(StringTable.Get(-20703862)));
+            return new ResponseReader(openReader.Response.GetResponseXML());
         }
 
         // DlgNewValidation.ValidateButton_Click's request for a sequence of the application
