@@ -151,7 +151,7 @@ internal sealed partial class SubmissionValidator : IXmlNodeHandler
     /// True only when the submitted version is strictly greater than the loaded one. Equal versions
     /// return false.
     /// </summary>
-    private bool IsGreaterVersion(string submittedNumber, string loadNumber)
+    internal static bool IsGreaterVersion(string submittedNumber, string loadNumber)
     {
         List<string> loadParts = TextOption.ParseStringComponentsFromDelimeter(loadNumber, ConstNamingConv.BL_DECIMA, false);
         List<string> submitParts = TextOption.ParseStringComponentsFromDelimeter(submittedNumber, ConstNamingConv.BL_DECIMA, false);

@@ -465,25 +465,11 @@ internal sealed partial class SubmissionValidator2 : IXmlNodeHandler
         return ret;
     }
     /// <summary>
-    /// True when d1 is a higher version than d2. The versions are compared part by part, so "3.10"
-    /// ranks above "3.2"; a missing part counts as 0 and a non-numeric part makes Convert throw.
+    /// True when d1 is a higher version than d2, compared part by part as the eu validator compares.
     /// </summary>
     private bool IsNewerVersion(string d1, string d2)
     {
-        List<string> parts1 = TextOption.ParseStringComponentsFromDelimeter(d1, ".", false);
-        List<string> parts2 = TextOption.ParseStringComponentsFromDelimeter(d2, ".", false);
-        bool dateGreater = false;
-        for (int i = 0; i < Math.Max(parts1.Count, parts2.Count); i++)
-        {
-            decimal iD1 = i < parts1.Count ? Convert.ToDecimal(parts1[i], System.Globalization.CultureInfo.InvariantCulture) : 0;
-            decimal iD2 = i < parts2.Count ? Convert.ToDecimal(parts2[i], System.Globalization.CultureInfo.InvariantCulture) : 0;
-            if (iD1 != iD2)
-            {
-                dateGreater = iD1 > iD2;
-                break;
-            }
-        }
-        return dateGreater;
+        return SubmissionValidator.IsGreaterVersion(d1, d2);
     }
     private List<string> GetDefaultFileNames()
     {
