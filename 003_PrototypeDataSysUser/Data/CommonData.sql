@@ -93,8 +93,8 @@ INSERT INTO MSysQueries (Name, SQL) VALUES ('usp_EditSysUser', 'UPDATE SysUser S
 INSERT INTO MSysQueries (Name, SQL) VALUES ('usp_UpdateSysUserPassword', 'UPDATE SysUser SET Password = @Password, IsActive = @IsActive, IsExpired = @IsExpired, PasswordDate = @PasswordDate WHERE UserID = @UserID');
 INSERT INTO MSysQueries (Name, SQL) VALUES ('usp_UpdateSysUserPwdFailCounter', 'UPDATE SysUser SET PwdFailCounter = @PwdFailCounter WHERE UserID = @UserID');
 INSERT INTO MSysQueries (Name, SQL) VALUES ('usp_UpdateSysUserPasswordDate', 'UPDATE SysUser SET PasswordDate = @PasswordDate WHERE UserID = @UserID');
-INSERT INTO MSysQueries (Name, SQL) VALUES ('usp_UpdateSysUserIsLocked', 'UPDATE SysUser SET IsLocked = ''Y'', IsExpired = @IsExpired WHERE UserID = @UserID');
-INSERT INTO MSysQueries (Name, SQL) VALUES ('usp_UpdateSysUserIsExpired', 'UPDATE SysUser SET IsExpired = ''Y'', IsActive = @IsActive WHERE UserID = @UserID');
+INSERT INTO MSysQueries (Name, SQL) VALUES ('usp_UpdateSysUserIsLocked', 'UPDATE SysUser SET IsLocked = @IsLocked WHERE UserID = @UserID');
+INSERT INTO MSysQueries (Name, SQL) VALUES ('usp_UpdateSysUserIsExpired', 'UPDATE SysUser SET IsExpired = @IsExpired WHERE UserID = @UserID');
 INSERT INTO MSysQueries (Name, SQL) VALUES ('usp_DeleteSysUser', 'DELETE FROM SysUser WHERE UserID = @UserID');
 INSERT INTO MSysQueries (Name, SQL) VALUES ('sel_repo_list', 'SELECT * FROM sys_repo ORDER BY repo_name');
 INSERT INTO MSysQueries (Name, SQL) VALUES ('sel_repo', 'SELECT * FROM sys_repo WHERE repo_id = @repo_id');

@@ -375,7 +375,7 @@ namespace Prototype.Data.SysUser
                 database.StartTransaction();
                 string q = "usp_UpdateSysUserIsLocked";
                 List<DatabaseParameter> dbParams = new List<DatabaseParameter>();
-                dbParams.Add(new DatabaseParameter("@IsExpired", "N"));
+                dbParams.Add(new DatabaseParameter("@IsLocked", "Y"));
                 dbParams.Add(new DatabaseParameter("@UserID", userID));
                 result = database.Execute(q, dbParams);
                 database.CommitTransaction();
@@ -399,7 +399,7 @@ namespace Prototype.Data.SysUser
                 database.StartTransaction();
                 string q = "usp_UpdateSysUserIsExpired";
                 List<DatabaseParameter> dbParams = new List<DatabaseParameter>();
-                dbParams.Add(new DatabaseParameter("@IsActive", "N"));
+                dbParams.Add(new DatabaseParameter("@IsExpired", "Y"));
                 dbParams.Add(new DatabaseParameter("@UserID", userID));
                 result = database.Execute(q, dbParams);
                 database.CommitTransaction();

@@ -84,10 +84,36 @@ namespace Prototype.Business.Tests
             Assert.Equal(2, new DSUser(db).Load("U1").PwdFailCounter);
             Assert.Equal("ERR_SIGN_IN_LOCKED", SignIn("jdoe", "nope").ErrorCode);
             Assert.True(new DSUser(db).Load("U1").IsLocked);
+            // Locking leaves a new user's forced password change in place.
+            Assert.True(new DSUser(db).Load("U1").IsExpired);
             // Once locked, the right password is refused too.
             Assert.Equal("ERR_SIGN_IN_LOCKED", SignIn("jdoe", Password).ErrorCode);
 
             Assert.Equal("ERR_SIGN_IN_ACCESS_DENIED", SignIn(RequestVars.U_LOGIN_COMMON, "nope").ErrorCode);
+            db.CloseConnection();
+        }
+
+        // Past the password period a sign-in marks the password expired and asks for a change; the
+        // next sign-in asks again instead of refusing the user.
+        [Fact]
+        public void AnExpiredPasswordIsAskedToBeChangedAtEachSignIn()
+        {
+            IDatabase db = Install("jdoe");
+            Assert.True(ChangePassword(Password, "pass2").IsSuccess);
+            Setting(db, DatastoreSessionSettings.PROP_PASSWORD_POLICY, "Y");
+            Setting(db, DatastoreSessionSettings.PROP_PASSWORD_PROMPT_EXPIRY_DAYS, "5");
+            List<DatabaseParameter> values = new List<DatabaseParameter>();
+            values.Add(new DatabaseParameter("@ts", DateTime.UtcNow.AddDays(-100), DatabaseParamType.DateTime));
+            values.Add(new DatabaseParameter("@id", "U1"));
+            db.Execute("UPDATE SysUser SET PasswordDate = @ts WHERE UserID = @id", values);
+
+            for (int i = 0; i < 2; i++)
+            {
+                ResponseReader response = SignIn("jdoe", "pass2");
+                Assert.True(response.IsSuccess, response.ErrorMessage);
+                Assert.Equal(ResponseVars.P_P_VALUE_PW_STATUS_CHANGE, response.GetAttributeValue(ResponseVars.P_P_PW_STATUS));
+            }
+            Assert.True(new DSUser(db).Load("U1").IsExpired);
             db.CloseConnection();
         }
 
