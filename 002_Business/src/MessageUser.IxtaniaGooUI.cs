@@ -187,9 +187,8 @@ internal sealed class MessageRepository
         XmlDocument newMsgXml = XMLQuery.GetInitXmlDoc ();
         for (int ix = 0; ix < messages.Count; ix++)
         {
-            // This test looks at the total number of messages, not the loop index, so a user with
-            // more than 5000 messages gets a document with no Message elements at all.
-            if (messages.Count > 5000)
+            // At most the first 5000 messages are exported.
+            if (ix >= 5000)
             {
                 break;
             }

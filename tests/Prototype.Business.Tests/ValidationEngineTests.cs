@@ -40,6 +40,23 @@ namespace Prototype.Business.Tests
             db.CloseConnection();
         }
 
+        // A user with more than 5000 messages gets the first 5000 exported.
+        [Fact]
+        public void AnExportOfMoreThan5000MessagesHoldsTheFirst5000()
+        {
+            IDatabase db = TestInstallation.Install();
+            DSMessage messages = new DSMessage(db);
+            db.StartTransaction();
+            for (int i = 0; i < 5001; i++)
+                messages.InsertRecord("Info", "Run", "Validation done", new List<string> { "U1" }, "admin", "", "", "");
+            db.CommitTransaction();
+
+            XmlDocument exported = new XmlDocument();
+            exported.LoadXml(new MessageRepository(db).ExportMessagesAsXml("U1"));
+            Assert.Equal(5000, exported.DocumentElement.ChildNodes.Count);
+            db.CloseConnection();
+        }
+
         // A local gb sequence's runner, built on a criteria file that names the gb backbone, with
         // the settings frame its run sets.
         private static IXmlNodeHandler HandlerForGbSequence(string seqFolder, string ichContent = "")
