@@ -703,8 +703,7 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
 
 
     /// <summary>
-    /// This reads docRegion through ExtractAltFolder. That value still begins with the '="' after
-    /// xlink:href.
+    /// This reads docRegion through ExtractAltFolder.
     /// </summary>
     private int ValidateIchPath(XmlNode node)
     {
@@ -813,8 +812,8 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
 
     /// <summary>
     /// This scans the "&lt;cover-letter-listed-authority" tag instead and takes the text after
-    /// "xlink:href" up to the last double quote before "attributes". The result still starts with
-    /// the '="' that follows the attribute name.
+    /// "xlink:href" up to the last double quote before "attributes", without the '="' that follows
+    /// the attribute name.
     /// </summary>
     private string ExtractAltFolder(XmlDocument doc)
     {
@@ -838,9 +837,8 @@ internal sealed partial class SubmissionValidator7 : IXmlNodeHandler
                     startM = country1.IndexOf(seaker);
                     if (startM > 0)
                     {
-                        // This skips the attribute name only, so the leading '="' stays in the
-                        // result.
                         string country2 = country1.Substring(startM + seaker.Length);
+                        country2 = country2.Substring(country2.IndexOf('"') + 1);
 
                         startM = country2.LastIndexOf("\"");
                         if (startM > 0)

@@ -57,25 +57,26 @@ namespace Prototype.Business.Tests
             db.CloseConnection();
         }
 
-        // A local gb sequence's runner, built on a criteria file that names the gb backbone, with
-        // the settings frame its run sets.
-        private static IXmlNodeHandler HandlerForGbSequence(string seqFolder, string ichContent = "")
+        // A local sequence's runner for the region (gb unless named), built on a criteria file that
+        // names the regional backbone, with the settings frame its run sets.
+        private static IXmlNodeHandler HandlerForSequence(string seqFolder, string ichContent = "", string region = "gb", string backbone = "<gb-backbone version=\"1.0\"/>")
         {
+            string regional = "m1/" + region + "/" + region + "-regional.xml";
             string appFolder = Path.GetDirectoryName(seqFolder);
-            Directory.CreateDirectory(Path.Combine(seqFolder, "m1", "gb"));
+            Directory.CreateDirectory(Path.Combine(seqFolder, "m1", region));
             File.WriteAllText(Path.Combine(seqFolder, "index.xml"),
                 "<ectd xmlns:xlink=\"http://www.w3.org/1999/xlink\" ich-ectd-version=\"3.2\">" + ichContent + "<m1-administrative-information>" +
-                "<leaf operation=\"new\" xlink:href=\"m1/gb/gb-regional.xml\"/></m1-administrative-information></ectd>");
-            File.WriteAllText(Path.Combine(seqFolder, "m1", "gb", "gb-regional.xml"), "<gb-backbone version=\"1.0\"/>");
+                "<leaf operation=\"new\" xlink:href=\"" + regional + "\"/></m1-administrative-information></ectd>");
+            File.WriteAllText(Path.Combine(seqFolder, regional), backbone);
 
             RequestGenerator generator = new RequestGenerator(PrototypeModules.Validator, PrototypeAction.Special, "ValidateStart");
             generator.AddItem(Constants.Attributes.ApplicationFolder, appFolder);
             generator.AddItem(Constants.Attributes.SequenceNumber, Path.GetFileName(seqFolder));
             RequestReader reader = new RequestReader(generator.GetRequestXML());
             SequenceBasicDbInfo sequenceInfo = new SequenceBasicDbInfo(reader);
-            sequenceInfo.appRecord.Region = "GB";
+            sequenceInfo.appRecord.Region = region.ToUpper();
             string criteria = Path.Combine(appFolder, "criteria.xml");
-            File.WriteAllText(criteria, "<criteria xmlns:xlink=\"http://www.w3.org/1999/xlink\" xlink:href=\"m1/gb/gb-regional.xml\"/>");
+            File.WriteAllText(criteria, "<criteria xmlns:xlink=\"http://www.w3.org/1999/xlink\" xlink:href=\"" + regional + "\"/>");
 
             SequenceRunner runner = new SequenceRunner(reader, null, null, null, "V1", sequenceInfo, criteria);
             runner.SetSettingsFrame(new ValSettingsFrame(runner.GetSubmissionFrame().Submission));
@@ -99,7 +100,7 @@ namespace Prototype.Business.Tests
             string seqFolder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "0000");
             Directory.CreateDirectory(Path.Combine(seqFolder, "m2"));
             File.WriteAllText(Path.Combine(seqFolder, "m2", "orphan.pdf"), "%PDF-1.4");
-            IXmlNodeHandler handler = HandlerForGbSequence(seqFolder);
+            IXmlNodeHandler handler = HandlerForSequence(seqFolder);
 
             Assert.IsType<SubmissionValidator3>(handler);
             Assert.Contains(RunRule(handler, 1595447137), m => m.Contains("orphan.pdf"));
@@ -111,7 +112,7 @@ namespace Prototype.Business.Tests
         public void GbChecksumFileOfWrongLengthOrMissingIsReported()
         {
             string seqFolder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "0000");
-            IXmlNodeHandler missing = HandlerForGbSequence(seqFolder);
+            IXmlNodeHandler missing = HandlerForSequence(seqFolder);
             Assert.Equal(new List<string> { StringTable.zd(1595460668) }, RunRule(missing, 1595447285));
 
             File.WriteAllText(Path.Combine(seqFolder, StringTable.zd(1595418686)), new string('a', 32) + "\n");
@@ -164,8 +165,18 @@ namespace Prototype.Business.Tests
         public void GbIchFolderCheckReadsTheBareOrganizationIdentifier()
         {
             string seqFolder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "0000");
-            IXmlNodeHandler handler = HandlerForGbSequence(seqFolder, "<custodian organizationIdentifier=\"X1\">C</custodian>");
+            IXmlNodeHandler handler = HandlerForSequence(seqFolder, "<custodian organizationIdentifier=\"X1\">C</custodian>");
             Assert.Equal(new List<string> { StringTable.zd(1595482874) + "X1" + StringTable.zd(1595443591) }, RunRule(handler, 1595486088));
+        }
+
+        // A ch cover letter's listed authority whose href starts with the required folder passes.
+        [Fact]
+        public void ChListedAuthorityHrefInTheRequiredFolderPasses()
+        {
+            string seqFolder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "0000");
+            IXmlNodeHandler handler = HandlerForSequence(seqFolder, "", "ch", "<ch-backbone xmlns:xlink=\"http://www.w3.org/1999/xlink\">" +
+                "<cover-letter-listed-authority xlink:href=\"us/list-eug/a.pdf\" attributes=\"\"/><envelope/></ch-backbone>");
+            Assert.Empty(RunRule(handler, 1595445261));
         }
 
         // A sequence without the regional backbone folder gets the backbone path finding, not an exception.
@@ -173,7 +184,7 @@ namespace Prototype.Business.Tests
         public void GbSequenceWithoutBackboneFolderIsReportedNotAborted()
         {
             string seqFolder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "0000");
-            IXmlNodeHandler handler = HandlerForGbSequence(seqFolder);
+            IXmlNodeHandler handler = HandlerForSequence(seqFolder);
             Assert.Single(RunRule(handler, 1595445946));
         }
     }
