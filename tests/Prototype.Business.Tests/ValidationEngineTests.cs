@@ -8,6 +8,7 @@ using Prototype.Business.Controller;
 using Prototype.Business.Model;
 using Prototype.Business.Model.Config;
 using Prototype.Business.Model.Data;
+using Prototype.Business.Model.Lib;
 using Prototype.Business.Model.Transport;
 using Prototype.Business.Val;
 using Prototype.Data.SysUser;
@@ -167,6 +168,15 @@ namespace Prototype.Business.Tests
             string seqFolder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "0000");
             IXmlNodeHandler handler = HandlerForSequence(seqFolder, "<custodian organizationIdentifier=\"X1\">C</custodian>");
             Assert.Equal(new List<string> { StringTable.zd(1595482874) + "X1" + StringTable.zd(1595443591) }, RunRule(handler, 1595486088));
+        }
+
+        // The leaf rules name a leaf's section: its logical parent, not the leaf itself.
+        [Fact]
+        public void ALeafsLogicalParentIsItsSection()
+        {
+            XmlDocument doc = new XmlDocument();
+            doc.LoadXml("<m2-3-introduction><leaf/></m2-3-introduction>");
+            Assert.Equal("m2-3-introduction", XMLQuery.GetEctdLogicalParentName(doc.DocumentElement.FirstChild));
         }
 
         // A ch cover letter's listed authority whose href starts with the required folder passes.

@@ -951,6 +951,7 @@ namespace Prototype.Business.Model.Lib
 
 			if(leaf != null)
 			{
+				leaf = leaf.ParentNode;
 				while(TextOption.TextEquals(leaf.Name, XMLNode.OPERATION))
 				{
 					leaf = leaf.ParentNode;
