@@ -107,6 +107,20 @@ namespace Prototype.Business.Tests
             Assert.Contains(RunRule(handler, 1595447137), m => m.Contains("orphan.pdf"));
         }
 
+        // An Office document whose text holds the word "Terminate" is not taken as password protected.
+        [Fact]
+        public void AnOfficeDocumentSayingTerminateIsNotPasswordProtected()
+        {
+            byte[] document = new byte[4096];
+            new byte[] { 0xD0, 0xCF, 0x11, 0xE0, 0xA1, 0xB1, 0x1A, 0xE1 }.CopyTo(document, 0);
+            document[30] = 9;
+            System.Text.Encoding.ASCII.GetBytes("Terminate the study.").CopyTo(document, 1024);
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".doc");
+            File.WriteAllBytes(file, document);
+
+            Assert.False(new MsOfficeHelper().IsPasswordProtected(file));
+        }
+
         // The checksum file must hold the backbone's MD5 alone: a trailing newline is reported as
         // a wrong length, a missing file as missing.
         [Fact]

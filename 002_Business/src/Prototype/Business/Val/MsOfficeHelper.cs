@@ -126,7 +126,7 @@ namespace Prototype.Business.Val
                 // Early MS Office documents just include a terminator
                 // and then a schema that doesn't have a password check
                 if (allBytes.Contains("TERMINATE") || allBytes.Contains("Terminate"))
-                    return true;
+                    return false;
 
                 // Get the directory index
                 var idxPos = allBytes.IndexOf("Encrypted",
