@@ -111,8 +111,8 @@ namespace Prototype
 
             XslCompiledTransform transformer = new XslCompiledTransform();
 
-            XmlReader xmrXMLReader = XmlReader.Create(xsltPath1, xrsSettings);
-            transformer.Load(xmrXMLReader, settings, null);
+            using (XmlReader xmrXMLReader = XmlReader.Create(xsltPath1, xrsSettings))
+                transformer.Load(xmrXMLReader, settings, null);
 
             transformer.Transform(inputXmlPath1, htmlPath);
 
@@ -1478,7 +1478,7 @@ namespace Prototype
         /// number and module code match the node's contributes its first child as a history row.
         /// For a sequence-tree node, the entry whose parent's segment number equals the current
         /// submission number is also picked for the properties pane. Otherwise the last matching
-        /// entry is shown.
+        /// entry is shown; with no matching entry the node gets no lifecycle rows.
         /// </summary>
         public void DisplayStudyLC(TreeNode2 node, ObservableCollection<ChangeEntry> lstLC)
         {
@@ -1516,6 +1516,8 @@ namespace Prototype
 
             if (xndMatchFileSeqAndSubmission == null)
             {
+                if (lstMatchingFiles.Count == 0)
+                    return;
                 xndMatchFileSeqAndSubmission = lstMatchingFiles[lstMatchingFiles.Count - 1];
             }
 
